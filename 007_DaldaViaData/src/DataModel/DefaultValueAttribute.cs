@@ -1,0 +1,39 @@
+using System;
+using System.Reflection;
+
+namespace DaldaVia.Data.DataModel
+{
+    [AttributeUsage(AttributeTargets.Class, AllowMultiple = false, Inherited = false)]
+    public sealed class DefaultValueAttribute : Attribute
+    {
+        #region Constructors
+
+        public DefaultValueAttribute(Type type)
+        {
+            // GetValue is found by name, so renaming it makes this constructor fail when the
+            // attribute is read.
+            MethodInfo generalGetValueInfo = typeof(Default).GetMethod("GetValue");
+            var getValueInfo = generalGetValueInfo.MakeGenericMethod(new[] { type });
+            // The default is computed whenever the attribute is created, so a DateTime default is
+            // the date on which it is read.
+            DefaultValue = getValueInfo.Invoke(null, new object[] { });
+        }
+
+        /// <summary>
+        /// A type passed as an argument selects the Type overload instead, so a Type cannot be
+        /// stored as a literal default here.
+        /// </summary>
+        public DefaultValueAttribute(object defaultValue)
+        {
+            DefaultValue = defaultValue;
+        }
+
+        #endregion
+
+        #region Properties
+
+        public object DefaultValue { get; private set; }
+
+        #endregion
+    }
+}

@@ -1,0 +1,29 @@
+using System;
+using Antlr.Runtime;
+using DaldaVia.Data.DataModel;
+using DaldaVia.Common.Diagnostics;
+
+namespace DaldaVia.Data.QueryLanguage
+{
+	[Serializable]
+	class AstNullLiteral : DaldaViaCommonTree
+	{
+		public AstNullLiteral()
+		{
+		}
+
+		public AstNullLiteral(IToken token)
+			: base(token)
+		{
+		}
+
+		/// <summary>
+		/// The null type matches any operand, so IN and comparison checks skip type matching for a
+		/// null literal.
+		/// </summary>
+		public override Type GetClrType()
+		{
+			return null;
+		}
+	}
+}

@@ -1,0 +1,13 @@
+/*
+ * Lists the states an upgrade item can be in.
+ */
+namespace DaldaVia.Windows.Controls.Dialogs.Upgrade
+{
+	public enum UpgradeItemState
+	{
+		NotDone,
+		Done,
+		Skipped,
+		Failed
+	}
+}

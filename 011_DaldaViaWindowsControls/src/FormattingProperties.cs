@@ -1,0 +1,12 @@
+namespace DaldaVia.Windows.Controls
+{
+    /// <summary>
+    /// Property types
+    /// </summary>
+    public enum FormattingProperties
+    {
+        Background,
+        Caption,
+        Footer,
+    }
+}

@@ -1,0 +1,14 @@
+/*
+ * Export formats a report can be produced in.
+ */
+namespace DaldaVia.Windows.Controls
+{
+	public enum ReportFormat
+	{
+		Pdf,
+		Word,
+		Excel,
+		WordOpenXML,
+		ExcelOpenXML
+	}
+}

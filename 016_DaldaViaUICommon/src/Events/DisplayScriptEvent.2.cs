@@ -1,0 +1,8 @@
+using DaldaVia.UI.Modules.Timesheet.Events.Presentation;
+
+namespace DaldaVia.UI.Common.Events
+{
+    public class DisplayScriptEvent : CompositePresentationEvent<string>
+    {
+    }
+}

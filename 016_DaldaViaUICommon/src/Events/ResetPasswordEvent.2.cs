@@ -1,0 +1,9 @@
+using System;
+using DaldaVia.UI.Modules.Timesheet.Events.Presentation;
+
+namespace DaldaVia.UI.Common.Events
+{
+    public class ResetPasswordEvent : CompositePresentationEvent<Object>
+    {
+    }
+}

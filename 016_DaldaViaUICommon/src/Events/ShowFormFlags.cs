@@ -1,0 +1,11 @@
+namespace DaldaVia.UI.Common.Events
+{
+    /// <summary>
+    /// Despite the name, plain values 0 and 1, not combinable bit flags.
+    /// </summary>
+    public enum ShowFormFlags
+    {
+        ApplyCancel,
+        SaveSaveAndCloseCancel
+    }
+}

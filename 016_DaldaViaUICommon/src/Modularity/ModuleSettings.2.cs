@@ -1,0 +1,12 @@
+using System;
+
+namespace DaldaVia.UI.Common.Modularity
+{
+    [Serializable]
+    public abstract class ModuleSettings
+    {
+        protected ModuleSettings()
+        {
+        }
+    }
+}

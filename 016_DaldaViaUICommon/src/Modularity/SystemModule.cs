@@ -1,0 +1,9 @@
+namespace DaldaVia.UI.Common.Modularity
+{
+    public class SystemModule : ApplicationModule
+    {
+        public SystemModule() : base()
+        {
+        }
+    }
+}

@@ -1,0 +1,7 @@
+namespace DaldaVia.UI.Modules.Navigation
+{
+
+    public partial class NavigationView
+    {
+    }
+}
