@@ -89,6 +89,8 @@ namespace DaldaVia.Data
         /// </summary>
         private string originalUsername;
 
+        private readonly ChangeTracker pendingChanges = new ChangeTracker();
+
         #endregion
 
         #region Constructor
@@ -221,6 +223,113 @@ namespace DaldaVia.Data
         Task IDataContext.SelectMultipleAsync(QueryRequest[] queries, CancellationToken cancellationToken)
         {
             return SelectMultipleAsync(queries, cancellationToken);
+        }
+
+        /// <summary>
+        /// Gets a value indicating whether objects handed out by <see cref="GetObjectByUuid"/> or
+        /// <see cref="ExecuteSoloXPath{T}"/> have unsaved changes.
+        /// </summary>
+        public bool HasPendingChanges
+        {
+            get { return this.pendingChanges.HasChanges(); }
+        }
+
+        /// <summary>
+        /// Saves the pending changes of the objects handed out by this context.
+        /// </summary>
+        public void SubmitChanges()
+        {
+            this.SaveChanges(this.pendingChanges);
+            this.pendingChanges.Clear();
+        }
+
+        /// <summary>
+        /// True when the system mode is on, or when the current user satisfies the model-wide permissions.
+        /// </summary>
+        public bool UserHasAdminRole(Model model = null)
+        {
+            var targetModel = model ?? this.Model;
+            if (targetModel.IsSystemMode)
+            {
+                return true;
+            }
+
+            var permissions = targetModel.Permissions.ToArray();
+            return permissions.Select(p => p.AccessType).Distinct().All(t => PermissionEvaluator.HasPermissionForGivenPermissionTarget(permissions, PermissionTarget.Model, this.Environment, t));
+        }
+
+        internal void CheckHasAdminRole(Model model = null)
+        {
+            if (!this.UserHasAdminRole(model))
+            {
+                throw new SecurityException(Resource.DataContext_NoAdminPermission);
+            }
+        }
+
+        /// <summary>
+        /// Finds a stored object by its id in any entity of the model.
+        /// </summary>
+        public EntityObject GetObjectByUuid(Guid objectUuid)
+        {
+            var parameters = new[] { new QueryParameter("ObjectUuid", objectUuid) };
+            foreach (var entity in this.Model.Entities.Where(e => e.IsFullPersistBehavior))
+            {
+                var found = this.SelectSingle(string.Format(CultureInfo.InvariantCulture, "From X In {0} Where X.{0}Uuid = @ObjectUuid Select X", entity.Name), parameters);
+                if (found != null)
+                {
+                    this.pendingChanges.Add(found);
+                    return found;
+                }
+            }
+
+            return null;
+        }
+
+        /// <summary>
+        /// Selects the single object a path of the form <c>/Entity[@Member='value']</c> names.
+        /// </summary>
+        public T ExecuteSoloXPath<T>(string xpath) where T : class
+        {
+            var match = Regex.Match(xpath ?? string.Empty, @"^/?(\w+)\[@(\w+)\s*=\s*'([^']*)'\]$");
+            if (!match.Success)
+            {
+                throw new ArgumentException(string.Format(CultureInfo.InvariantCulture, "'{0}' is not a path of the form /Entity[@Member='value'].", xpath), "xpath");
+            }
+
+            var found = this.SelectSingle(
+                string.Format(CultureInfo.InvariantCulture, "From X In {0} Where X.{1} = @Value Select X", match.Groups[1].Value, match.Groups[2].Value),
+                new[] { new QueryParameter("Value", match.Groups[3].Value) });
+            if (found != null)
+            {
+                this.pendingChanges.Add(found);
+            }
+
+            return found as T;
+        }
+
+        public Task RefreshModelAsync()
+        {
+            return Task.Run(() => this.RefreshModel());
+        }
+
+        public ActionResult ExecuteAction(ModelAction action, IEnumerable<EntityObject> inputSet, ModelEntityBase modelEntity = null, EntityObject parameter = null)
+        {
+            return this.ExecuteAction(action, new ExecutionContext { DataContext = this, InputSet = inputSet, ModelEntity = modelEntity, Parameter = parameter });
+        }
+
+        public ActionResult ExecuteAction(ModelAction action, IEnumerable<Guid> inputSetUuids, ModelEntityBase modelEntity = null, EntityObject parameter = null)
+        {
+            return this.ExecuteAction(action, new ExecutionContext { DataContext = this, InputSetUuids = inputSetUuids, ModelEntity = modelEntity, Parameter = parameter });
+        }
+
+        public Task<ActionResult> ExecuteActionAsync(ModelAction action, IEnumerable<EntityObject> inputSet, ModelEntityBase modelEntity = null, EntityObject parameter = null)
+        {
+            return Task.Run(() => this.ExecuteAction(action, inputSet, modelEntity, parameter));
+        }
+
+        public Task<ActionResult> ExecuteActionAsync(ModelAction action, IEnumerable<Guid> inputSetUuids, ModelEntityBase modelEntity = null, EntityObject parameter = null)
+        {
+            return Task.Run(() => this.ExecuteAction(action, inputSetUuids, modelEntity, parameter));
         }
 
         #endregion
