@@ -19,15 +19,12 @@ namespace Microsoft.Synchronization
         public SyncId(byte[] rawId, bool isVariableLength)
         {
             this.rawId = (byte[])rawId.Clone();
-            IsVariableLength = isVariableLength;
         }
 
         public byte[] RawId
         {
             get { return (byte[])rawId.Clone(); }
         }
-
-        public bool IsVariableLength { get; private set; }
 
         public Guid GetGuidId()
         {
@@ -50,11 +47,6 @@ namespace Microsoft.Synchronization
             foreach (byte b in rawId)
                 hash = hash * 31 + b;
             return hash;
-        }
-
-        public override string ToString()
-        {
-            return BitConverter.ToString(rawId);
         }
     }
 

@@ -18,12 +18,9 @@ namespace Microsoft.Synchronization
 
         public SyncKnowledge(SyncIdFormatGroup idFormats, SyncId replicaId, ulong tickCount)
         {
-            IdFormats = idFormats;
             replicas.Add(replicaId);
             ticks.Add(tickCount);
         }
-
-        public SyncIdFormatGroup IdFormats { get; private set; }
 
         /// <summary>
         /// The replica that owns this knowledge (null for forgotten knowledge).
@@ -64,7 +61,7 @@ namespace Microsoft.Synchronization
             foreach (SyncId replica in remoteKnowledge.replicas)
                 GetKey(replica);
 
-            SyncKnowledge mapped = new SyncKnowledge { IdFormats = IdFormats };
+            SyncKnowledge mapped = new SyncKnowledge();
             mapped.replicas.AddRange(replicas);
             mapped.ticks.AddRange(new ulong[replicas.Count]);
             mapped.Combine(remoteKnowledge);
@@ -73,7 +70,7 @@ namespace Microsoft.Synchronization
 
         internal SyncKnowledge Clone()
         {
-            SyncKnowledge clone = new SyncKnowledge { IdFormats = IdFormats };
+            SyncKnowledge clone = new SyncKnowledge();
             clone.Combine(this);
             return clone;
         }
