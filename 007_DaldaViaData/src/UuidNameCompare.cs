@@ -6,7 +6,7 @@ namespace DaldaVia.Data
 {
     public static class UuidNameCompare
     {
-        public static bool EqualsNamePlusUuid(string leftHand, string name)
+        public static bool EqualsNamePlusUuid(this string leftHand, string name)
         {
             return leftHand != null && name != null && leftHand.StartsWith(name) && leftHand.EndsWith("Uuid")
                 && leftHand.Length == (name.Length + 4);

@@ -4,8 +4,6 @@ using System.Globalization;
 using Antlr.Runtime;
 
 using DaldaVia.Data.DataModel;
-using DaldaVia.Data.QueryLanguage.Language;
-using DaldaVia.Data.StoreLayer;
 
 namespace DaldaVia.Data.QueryLanguage
 {

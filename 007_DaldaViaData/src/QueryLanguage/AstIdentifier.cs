@@ -3,7 +3,6 @@ using System;
 using Antlr.Runtime;
 
 using DaldaVia.Data.DataModel;
-using DaldaVia.Data.QueryLanguage.Language;
 
 namespace DaldaVia.Data.QueryLanguage
 {

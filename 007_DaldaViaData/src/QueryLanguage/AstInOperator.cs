@@ -6,14 +6,12 @@ using Antlr.Runtime;
 using Antlr.Runtime.Tree;
 using DaldaVia.Data.DataModel;
 using System.Dynamic;
-using DaldaVia.Common.Diagnostics;
 using System.ComponentModel;
 using System.Collections;
 using System.Data;
 using DaldaVia.Data.Database;
 using DaldaVia.Data.QueryLanguage.Functions;
 using DaldaVia.Data.Extensibility;
-using DaldaVia.Data.ApplicationServices;
 
 namespace DaldaVia.Data.QueryLanguage
 {

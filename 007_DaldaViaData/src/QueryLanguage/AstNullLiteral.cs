@@ -1,7 +1,6 @@
 using System;
 using Antlr.Runtime;
 using DaldaVia.Data.DataModel;
-using DaldaVia.Common.Diagnostics;
 
 namespace DaldaVia.Data.QueryLanguage
 {

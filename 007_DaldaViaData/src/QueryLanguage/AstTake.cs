@@ -3,7 +3,6 @@ using Antlr.Runtime;
 using Antlr.Runtime.Tree;
 using DaldaVia.Data.DataModel;
 using System.Diagnostics.CodeAnalysis;
-using DayDependency = DaldaVia.Common.DayDependency;
 
 namespace DaldaVia.Data.QueryLanguage
 {

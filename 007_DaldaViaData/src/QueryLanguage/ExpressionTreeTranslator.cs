@@ -20,28 +20,28 @@ namespace DaldaVia.Data.QueryLanguage
     {
         private static KeyValuePair<int, ExpressionType>[] binaryOperatorTranslationMatrix =
         {
-            new KeyValuePair<int, ExpressionType>(DaldaViaLexer.PLUS, ExpressionType.Add),
-            new KeyValuePair<int, ExpressionType>(DaldaViaLexer.MINUS, ExpressionType.Subtract), 
-            new KeyValuePair<int, ExpressionType>(DaldaViaLexer.MULTIPLICATION, ExpressionType.Multiply),
-            new KeyValuePair<int, ExpressionType>(DaldaViaLexer.DIVISION, ExpressionType.Divide),
-            new KeyValuePair<int, ExpressionType>(DaldaViaLexer.MODULO, ExpressionType.Modulo),
+            new KeyValuePair<int, ExpressionType>(QueryLanguageParser.PLUS, ExpressionType.Add),
+            new KeyValuePair<int, ExpressionType>(QueryLanguageParser.MINUS, ExpressionType.Subtract), 
+            new KeyValuePair<int, ExpressionType>(QueryLanguageParser.MULT, ExpressionType.Multiply),
+            new KeyValuePair<int, ExpressionType>(QueryLanguageParser.DIV, ExpressionType.Divide),
+            new KeyValuePair<int, ExpressionType>(QueryLanguageParser.MOD, ExpressionType.Modulo),
         };
 
         private static KeyValuePair<int, ExpressionType>[] relationalOperatorTranslationMatrix =
         {
-            new KeyValuePair<int, ExpressionType>(DaldaViaLexer.LESS_THAN, ExpressionType.LessThan),
-            new KeyValuePair<int, ExpressionType>(DaldaViaLexer.EQUAL, ExpressionType.Equal),
-            new KeyValuePair<int, ExpressionType>(DaldaViaLexer.NOT_EQUAL, ExpressionType.NotEqual),
-            new KeyValuePair<int, ExpressionType>(DaldaViaLexer.GREATER_THAN, ExpressionType.GreaterThan),
-            new KeyValuePair<int, ExpressionType>(DaldaViaLexer.GREATER_THAN_OR_EQUAL, ExpressionType.GreaterThanOrEqual),
-            new KeyValuePair<int, ExpressionType>(DaldaViaLexer.LESS_THAN, ExpressionType.LessThan),
-            new KeyValuePair<int, ExpressionType>(DaldaViaLexer.LESS_THAN_OR_EQUAL, ExpressionType.LessThanOrEqual),
+            new KeyValuePair<int, ExpressionType>(QueryLanguageParser.LESSTHAN, ExpressionType.LessThan),
+            new KeyValuePair<int, ExpressionType>(QueryLanguageParser.EQUAL, ExpressionType.Equal),
+            new KeyValuePair<int, ExpressionType>(QueryLanguageParser.DIFFERENT, ExpressionType.NotEqual),
+            new KeyValuePair<int, ExpressionType>(QueryLanguageParser.GREATERTHAN, ExpressionType.GreaterThan),
+            new KeyValuePair<int, ExpressionType>(QueryLanguageParser.GTEQ, ExpressionType.GreaterThanOrEqual),
+            new KeyValuePair<int, ExpressionType>(QueryLanguageParser.LESSTHAN, ExpressionType.LessThan),
+            new KeyValuePair<int, ExpressionType>(QueryLanguageParser.LTEQ, ExpressionType.LessThanOrEqual),
         };
 
         private static KeyValuePair<int, ExpressionType>[] logicalOperatorTranslationMatrix =
         {
-            new KeyValuePair<int, ExpressionType>(DaldaViaLexer.AND, ExpressionType.And),
-            new KeyValuePair<int, ExpressionType>(DaldaViaLexer.OR, ExpressionType.Or),
+            new KeyValuePair<int, ExpressionType>(QueryLanguageParser.AND, ExpressionType.And),
+            new KeyValuePair<int, ExpressionType>(QueryLanguageParser.OR, ExpressionType.Or),
         };
 
         /// <summary>
@@ -70,66 +70,66 @@ namespace DaldaVia.Data.QueryLanguage
             // NotSupportedException.
             switch (ast.Type)
             {
-                case DaldaViaParser.MemberAccess:
+                case QueryLanguageParser.MEMBERACCESS:
                     return translator.ConvertMemberAccessExpression(ast, current, typeOfCurrentObject, out resultingType);
 
-                case DaldaViaParser.EnvironmentAccess:
+                case QueryLanguageParser.ENVIRONMENTACCESS:
                     return translator.ConvertEnvironmentAccessExpression(ast, current, typeOfCurrentObject, out resultingType);
 
-                case DaldaViaParser.Identifier:
+                case QueryLanguageParser.IDENTIFIER:
                     return translator.ConvertIdentifierExpression(ast, current, typeOfCurrentObject, out resultingType);
 
-                case DaldaViaParser.LITERAL_BOOLEAN:
-                case DaldaViaParser.LITERAL_DATE:
-                case DaldaViaParser.LITERAL_DATETIME:
-                case DaldaViaParser.LITERAL_NUMBER:
-                case DaldaViaParser.LITERAL_STRING:
-                case DaldaViaParser.LITERAL_TIME:
+                case QueryLanguageParser.LITERALBOOLEAN:
+                case QueryLanguageParser.LITERALDATE:
+                case QueryLanguageParser.LITERALDATETIME:
+                case QueryLanguageParser.LITERALNUMERIC:
+                case QueryLanguageParser.LITERALSTRING:
+                case QueryLanguageParser.LITERALTIME:
                     return translator.ConvertLiteralExpression(ast, out resultingType);
 
-                case DaldaViaParser.LITERAL_NULL:
+                case QueryLanguageParser.LITERALNULL:
                     return translator.ConvertLiteralNullExpression(out resultingType);
 
-                case DaldaViaParser.LITERAL_GUID:
+                case QueryLanguageParser.LITERALGUID:
                     return translator.ConvertLiteralGuidExpression(ast, out resultingType);
 
-                case DaldaViaParser.MULTIPLICATION:
-                case DaldaViaParser.MINUS:
-                case DaldaViaParser.DIVISION:
-                case DaldaViaParser.MODULO:
-                case DaldaViaParser.PLUS:
+                case QueryLanguageParser.MULT:
+                case QueryLanguageParser.MINUS:
+                case QueryLanguageParser.DIV:
+                case QueryLanguageParser.MOD:
+                case QueryLanguageParser.PLUS:
                     return translator.ConvertBinaryExpression(ast, current, typeOfCurrentObject, out resultingType);
 
-                case DaldaViaParser.LESS_THAN:
-                case DaldaViaParser.LESS_THAN_OR_EQUAL:
-                case DaldaViaParser.GREATER_THAN:
-                case DaldaViaParser.GREATER_THAN_OR_EQUAL:
-                case DaldaViaParser.NOT_EQUAL:
-                case DaldaViaParser.EQUAL:
+                case QueryLanguageParser.LESSTHAN:
+                case QueryLanguageParser.LTEQ:
+                case QueryLanguageParser.GREATERTHAN:
+                case QueryLanguageParser.GTEQ:
+                case QueryLanguageParser.DIFFERENT:
+                case QueryLanguageParser.EQUAL:
                     return translator.ConvertRelationalExpression(ast, current, typeOfCurrentObject, out resultingType);
 
-                case DaldaViaParser.AND:
-                case DaldaViaParser.OR:
+                case QueryLanguageParser.AND:
+                case QueryLanguageParser.OR:
                     return translator.ConvertLogicalExpression(ast, current, typeOfCurrentObject, out resultingType);
 
-                case DaldaViaParser.Function:
+                case QueryLanguageParser.FUNCTION:
                     return translator.ConvertFunctionExpression(ast, current, typeOfCurrentObject, out resultingType);
 
-                case DaldaViaParser.LIKE:
-                case DaldaViaParser.NOT_LIKE:
+                case QueryLanguageParser.LIKE:
+                case QueryLanguageParser.NOTLIKE:
                     return translator.ConvertLikeExpression(ast, current, typeOfCurrentObject, out resultingType);
 
-                case DaldaViaParser.IN:
-                case DaldaViaParser.NOT_IN:
+                case QueryLanguageParser.IN:
+                case QueryLanguageParser.NOTIN:
                     return translator.ConvertInExpression(ast, current, typeOfCurrentObject, out resultingType);
 
-                case DaldaViaParser.IN_LITERAL_LIST:
+                case QueryLanguageParser.INLITERALLIST:
                     return translator.ConvertInLiteralListExpression(ast, current, typeOfCurrentObject, out resultingType);
 
-                case DaldaViaParser.Parameter:
+                case QueryLanguageParser.PARAMETERACCESS:
                     return translator.ConvertParameterExpression(ast, current, typeOfCurrentObject, out resultingType);
 
-                case DaldaViaParser.Set:
+                case QueryLanguageParser.SET:
                     return translator.ConvertSetExpression(ast, current, environmentParameter, typeOfCurrentObject, out resultingType);
 
                 default:
@@ -281,32 +281,31 @@ namespace DaldaVia.Data.QueryLanguage
             {
                 switch (literal.Type)
                 {
-                    case DaldaViaParser.LITERAL_BOOLEAN:
+                    case QueryLanguageParser.LITERALBOOLEAN:
                         resultingType = typeof(bool?);
                         // Boolean literals compare case-insensitively with TRUE, so anything else,
                         // such as 'yes', is false.
                         return Expression.Constant(literal.Text.ToUpper(CultureInfo.InvariantCulture) == "TRUE", resultingType);
-                    case DaldaViaParser.LITERAL_NUMBER:
+                    case QueryLanguageParser.LITERALNUMERIC:
                         resultingType = typeof(decimal?);
                         // Number literals are round-tripped through invariant text, so the decimal
                         // separator is always '.'.
                         return Expression.Constant(decimal.Parse(((decimal)literal.Value).ToString(CultureInfo.InvariantCulture), NumberStyles.AllowLeadingSign | NumberStyles.AllowDecimalPoint, CultureInfo.InvariantCulture), resultingType);
-                    case DaldaViaParser.LITERAL_WEEK:
-                    case DaldaViaParser.LITERAL_DATE:
-                    case DaldaViaParser.LITERAL_DATETIME:
+                    case QueryLanguageParser.LITERALDATE:
+                    case QueryLanguageParser.LITERALDATETIME:
                         resultingType = typeof(DateTime?);
                         // Date literals are parsed with the current culture and taken as local
                         // time.
                         return Expression.Convert(Expression.Constant(DateTime.Parse(literal.Text, null, DateTimeStyles.AssumeLocal)), resultingType);
-                    case DaldaViaParser.LITERAL_STRING:
+                    case QueryLanguageParser.LITERALSTRING:
                         resultingType = typeof(string);
                         // The escaped quotes \' and \" are unescaped. Other backslash sequences
                         // are kept as written.
                         return Expression.Constant(literal.Text.Replace("\\'", "\'").Replace("\\\"", "\""), resultingType);
-                    case DaldaViaParser.LITERAL_NULL:
+                    case QueryLanguageParser.LITERALNULL:
                         resultingType = null;
                         return Expression.Convert(Expression.Constant(null), resultingType);
-                    case DaldaViaParser.LITERAL_GUID:
+                    case QueryLanguageParser.LITERALGUID:
                         resultingType = typeof(Guid?);
                         return Expression.Convert(Expression.Constant(literal.Text), resultingType);
                 }
@@ -328,7 +327,7 @@ namespace DaldaVia.Data.QueryLanguage
                 Expression right = ExpressionTreeTranslator.ConvertToExpressionTree(sourceBinaryExpression.Children[1] as DaldaViaCommonTree, current, this.EnvironmentParameter, typeOfCurrentObject, out rightType, this.IgnorePermissions, this.ExpressionParameters);
                 // Operand types must match exactly, except for PLUS, which may mix a string with
                 // another type for concatenation.
-                if (leftType != rightType && op.First().Key != DaldaViaParser.PLUS)
+                if (leftType != rightType && op.First().Key != QueryLanguageParser.PLUS)
                 {
                     throw new ArgumentException(string.Format(CultureInfo.InvariantCulture, "The result types of the binary expression are not equal. Left: {0} Right: {1}", leftType.ToString(), rightType.ToString()));
                 }
@@ -339,7 +338,7 @@ namespace DaldaVia.Data.QueryLanguage
                 // turned into text with its parameterless ToString.
                 if (leftType == typeof(string) || rightType == typeof(string))
                 {
-                    if (op.First().Key == DaldaViaParser.PLUS)
+                    if (op.First().Key == QueryLanguageParser.PLUS)
                     {
                         MethodInfo concat = typeof(string).GetMethod("Concat", new Type[] { leftType, rightType });
                         Expression tmpLeft = left;
@@ -429,13 +428,13 @@ namespace DaldaVia.Data.QueryLanguage
                 Expression right = ExpressionTreeTranslator.ConvertToExpressionTree(sourceBinaryExpression.Children[1] as DaldaViaCommonTree, current, this.EnvironmentParameter, typeOfCurrentObject, out rightType, this.IgnorePermissions, this.ExpressionParameters);
                 switch (sourceBinaryExpression.Type)
                 {
-                    case DaldaViaParser.AND:
+                    case QueryLanguageParser.AND:
                         // AndAlso and OrElse short-circuit, so the right side is not evaluated
                         // when the left already decides the result.
                         BinaryExpression andExp = Expression.AndAlso(left, right);
                         resultingType = typeof(bool?);
                         return andExp;
-                    case DaldaViaParser.OR:
+                    case QueryLanguageParser.OR:
                         BinaryExpression orExp = Expression.OrElse(left, right);
                         resultingType = typeof(bool?);
                         return orExp;
@@ -471,15 +470,15 @@ namespace DaldaVia.Data.QueryLanguage
                 {
                     switch (sourceRelationalExpression.Type)
                     {
-                        case DaldaViaParser.EQUAL:
+                        case QueryLanguageParser.EQUAL:
                             exp = Expression.Equal(left, right);
                             break;
 
-                        case DaldaViaParser.NOT_EQUAL:
+                        case QueryLanguageParser.DIFFERENT:
                             exp = Expression.NotEqual(left, right);
                             break;
 
-                        case DaldaViaParser.LESS_THAN:
+                        case QueryLanguageParser.LESSTHAN:
                             // Strings have no built-in < operator in expression trees, so they are
                             // compared through the static helpers. This applies only when both
                             // sides are strings.
@@ -495,7 +494,7 @@ namespace DaldaVia.Data.QueryLanguage
 
                             break;
 
-                        case DaldaViaParser.LESS_THAN_OR_EQUAL:
+                        case QueryLanguageParser.LTEQ:
                             if (leftType == typeof(string) && leftType == rightType)
                             {
                                 MethodInfo conversionMethod = ((Func<string, string, bool>)ExpressionTreeTranslator.LessThanOrEqual).Method;
@@ -508,7 +507,7 @@ namespace DaldaVia.Data.QueryLanguage
 
                             break;
 
-                        case DaldaViaParser.GREATER_THAN:
+                        case QueryLanguageParser.GREATERTHAN:
                             if (leftType == typeof(string) && leftType == rightType)
                             {
                                 MethodInfo conversionMethod = ((Func<string, string, bool>)ExpressionTreeTranslator.GreaterThan).Method;
@@ -521,7 +520,7 @@ namespace DaldaVia.Data.QueryLanguage
 
                             break;
 
-                        case DaldaViaParser.GREATER_THAN_OR_EQUAL:
+                        case QueryLanguageParser.GTEQ:
                             if (leftType == typeof(string) && leftType == rightType)
                             {
                                 MethodInfo conversionMethod = ((Func<string, string, bool>)ExpressionTreeTranslator.GreaterThanOrEqual).Method;
@@ -583,7 +582,7 @@ namespace DaldaVia.Data.QueryLanguage
 
                 // NOT LIKE compares the match result with false, which inverts it without needing
                 // a separate Not node.
-                final = Expression.Equal(sourceRelationalExpression.Type == DaldaViaParser.LIKE ? Expression.Constant(true) : Expression.Constant(false), exp);
+                final = Expression.Equal(sourceRelationalExpression.Type == QueryLanguageParser.LIKE ? Expression.Constant(true) : Expression.Constant(false), exp);
 
                 // Both LIKE and NOT LIKE yield false for a null left operand, so NOT LIKE never
                 // matches a null value.

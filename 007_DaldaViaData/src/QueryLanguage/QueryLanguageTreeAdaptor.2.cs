@@ -469,7 +469,7 @@ namespace DaldaVia.Data.QueryLanguage
 					orderByNode.OrderByList.Add(new AstOrderByExpression
 					{
 						SortExpression = sortTree.Children[0] as DaldaViaCommonTree,
-						SortOrder = (sortTree.Children.Count > 1 ? (SortOrder)Enum.Parse(typeof(SortOrder), ((DaldaViaCommonTree)sortTree.Children[1]).Text, false) : SortOrder.ASC)
+						SortOrder = (sortTree.Children.Count > 1 ? (SortOrder)Enum.Parse(typeof(SortOrder), ((DaldaViaCommonTree)sortTree.Children[1]).Text, false) : SortOrder.Asc)
 					});
 				}
 				return orderByNode;

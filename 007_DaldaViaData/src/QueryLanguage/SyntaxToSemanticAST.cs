@@ -7,7 +7,7 @@ namespace DaldaVia.Data.QueryLanguage
     /// <summary>
     /// Builds up an AST representation of TCQL based on the expression tree created via Syntax
     /// </summary>
-    public class SyntaxToSemanticAST : Syntax.Visitor
+    public abstract class SyntaxToSemanticAST : Syntax.Visitor
     {
         /// <summary>
         /// A stack of tree nodes for building the tree; nothing in this class uses it yet.

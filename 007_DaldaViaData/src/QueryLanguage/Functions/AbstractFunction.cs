@@ -7,7 +7,7 @@ namespace DaldaVia.Data.QueryLanguage.Functions
     using Antlr.Runtime.Tree;
     using DataModel;
 
-    using ExpressionEvaluatorFunction = System.Func<EntityObject, Data.Environment, System.Collections.Generic.IEnumerable<Data.QueryParameter>, object>;
+    using ExpressionEvaluatorFunction = System.Func<EntityObject, Data.Environment, System.Collections.Generic.IEnumerable<Data.QueryLanguage.QueryParameter>, object>;
 
     /// <summary>
     /// Represents base class for algorithm functions (ABS, MIN, ...)

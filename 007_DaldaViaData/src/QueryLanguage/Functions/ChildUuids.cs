@@ -6,9 +6,6 @@ using System.Linq.Expressions;
 using System.Collections.Generic;
 using DaldaVia.Common;
 using DaldaVia.Data.DataModel;
-using DaldaVia.Data.Interfaces;
-using DaldaVia.Data.Sql;
-using DaldaVia.Data.QueryLanguage.Utils;
 
 namespace DaldaVia.Data.QueryLanguage.Functions
 {

@@ -5,9 +5,6 @@ using System.Linq.Expressions;
 using Antlr.Runtime.Tree;
 using DaldaVia.Common;
 using DaldaVia.Data.DataModel;
-using DaldaVia.Data.Interfaces;
-using DaldaVia.Data.Sql;
-using DaldaVia.Data.QueryLanguage.Utils;
 using System.Globalization;
 
 namespace DaldaVia.Data.QueryLanguage.Functions

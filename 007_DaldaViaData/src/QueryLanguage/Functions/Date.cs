@@ -4,7 +4,6 @@ using Antlr.Runtime.Tree;
 using DaldaVia.Data;
 using DaldaVia.Data.DataModel;
 using DaldaVia.Data.QueryLanguage;
-using Ast = DaldaVia.Data.QueryLanguage.Ast;
 
 namespace DaldaVia.Data.QueryLanguage.Functions
 {

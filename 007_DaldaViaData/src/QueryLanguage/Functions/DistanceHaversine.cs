@@ -3,7 +3,6 @@ using System.Linq;
 using System.Linq.Expressions;
 using DaldaVia.Data.DataModel;
 using DaldaVia.Data.Geolocation;
-using DaldaVia.Data.QueryLanguage.Utils;
 
 namespace DaldaVia.Data.QueryLanguage.Functions
 {
@@ -20,10 +19,10 @@ namespace DaldaVia.Data.QueryLanguage.Functions
         {
             Type type = null;
 
-            Expression latitude1 = ((DaldaViaCommonTree)function.Children[1]).ConvertToExpressionTree(param, this.EnvironmentParameter, modelEntity, out type, this.IgnorePermissions);
-            Expression longitude1 = ((DaldaViaCommonTree)function.Children[2]).ConvertToExpressionTree(param, this.EnvironmentParameter, modelEntity, out type, this.IgnorePermissions);
-            Expression latitude2 = ((DaldaViaCommonTree)function.Children[3]).ConvertToExpressionTree(param, this.EnvironmentParameter, modelEntity, out type, this.IgnorePermissions);
-            Expression longitude2 = ((DaldaViaCommonTree)function.Children[4]).ConvertToExpressionTree(param, this.EnvironmentParameter, modelEntity, out type, this.IgnorePermissions);
+            Expression latitude1 = ExpressionTreeTranslator.ConvertToExpressionTree((DaldaViaCommonTree)function.Children[1], param, this.EnvironmentParameter, modelEntity, out type, this.IgnorePermissions);
+            Expression longitude1 = ExpressionTreeTranslator.ConvertToExpressionTree((DaldaViaCommonTree)function.Children[2], param, this.EnvironmentParameter, modelEntity, out type, this.IgnorePermissions);
+            Expression latitude2 = ExpressionTreeTranslator.ConvertToExpressionTree((DaldaViaCommonTree)function.Children[3], param, this.EnvironmentParameter, modelEntity, out type, this.IgnorePermissions);
+            Expression longitude2 = ExpressionTreeTranslator.ConvertToExpressionTree((DaldaViaCommonTree)function.Children[4], param, this.EnvironmentParameter, modelEntity, out type, this.IgnorePermissions);
 
             var methodInfo = ((Func<decimal?, decimal?, decimal?, decimal?, decimal?>)NullableHaversine).Method;
             return Expression.Call(null, methodInfo, latitude1, longitude1, latitude2, longitude2);

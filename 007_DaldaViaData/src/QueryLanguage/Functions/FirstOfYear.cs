@@ -2,10 +2,7 @@ using System;
 using System.Linq.Expressions;
 using DaldaVia.Common;
 using DaldaVia.Data.DataModel;
-using DaldaVia.Data.Interfaces;
-using DaldaVia.Data.QueryLanguage.Utils;
 using Antlr.Runtime.Tree;
-using DaldaVia.Data.Sql;
 using System.Reflection;
 
 namespace DaldaVia.Data.QueryLanguage.Functions

@@ -6,7 +6,6 @@ using System.Reflection;
 using DaldaVia.Data;
 using DaldaVia.Data.QueryLanguage;
 using DaldaVia.Data.DataModel;
-using Ast = DaldaVia.Data.QueryLanguage.Ast;
 using DaldaVia.Data.Security;
 
 namespace DaldaVia.Data.QueryLanguage.Functions

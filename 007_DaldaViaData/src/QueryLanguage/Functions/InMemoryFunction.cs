@@ -7,7 +7,6 @@ using Antlr.Runtime;
 using DaldaVia.Data.DataModel;
 using DaldaVia.Data.Extensibility;
 using DaldaVia.Data.QueryLanguage.Functions;
-using DaldaVia.Security;
 
 namespace DaldaVia.Data.QueryLanguage.Functions
 {

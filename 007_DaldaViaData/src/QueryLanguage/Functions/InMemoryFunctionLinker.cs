@@ -8,10 +8,8 @@ namespace DaldaVia.Data.QueryLanguage.Functions
 	using System.Linq.Expressions;
 	using System.Reflection;
 	using Antlr.Runtime;
-	using DaldaVia.Common.Internationalization;
 	using DaldaVia.Data.DataModel;
 	using DaldaVia.Data.Extensibility;
-	using DaldaVia.Data.QueryLanguage.Resources;
 
 	/// <summary>
 	/// Transient function manager class.

@@ -10,7 +10,6 @@ using DaldaVia.Common;
 using DaldaVia.Data;
 using DaldaVia.Data.QueryLanguage;
 using DaldaVia.Data.DataModel;
-using Ast = DaldaVia.Data.QueryLanguage.Ast;
 
 namespace DaldaVia.Data.QueryLanguage.Functions
 {

@@ -7,7 +7,6 @@ using System.Reflection;
 using DaldaVia.Data;
 using DaldaVia.Data.QueryLanguage;
 using DaldaVia.Data.DataModel;
-using Ast = DaldaVia.Data.QueryLanguage.Ast;
 
 namespace DaldaVia.Data.QueryLanguage.Functions
 {

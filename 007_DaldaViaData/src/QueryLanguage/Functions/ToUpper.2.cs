@@ -4,9 +4,6 @@ using System.Linq.Expressions;
 using Antlr.Runtime.Tree;
 using DaldaVia.Common;
 using DaldaVia.Data.DataModel;
-using DaldaVia.Data.Interfaces;
-using DaldaVia.Data.Sql;
-using DaldaVia.Data.QueryLanguage.Utils;
 
 namespace DaldaVia.Data.QueryLanguage.Functions
 {

@@ -2,7 +2,6 @@ using System;
 using System.Linq.Expressions;
 using DaldaVia.Common;
 using DaldaVia.Data.DataModel;
-using DaldaVia.Data.QueryLanguage.Utils;
 
 namespace DaldaVia.Data.QueryLanguage.Functions
 {
