@@ -51,11 +51,13 @@ using ExecutionContext = DaldaVia.Data.DataModel.Actions.ExecutionContext;
 
 namespace DaldaVia.Data
 {
+    using DaldaVia.Data.AsyncOperations;
+
     /// <summary>
     /// Represents a DaldaVia data context
     /// </summary>
     [DataContract]
-    public sealed class DataContext : DynamicObject, IDisposable, IDataContext
+    public sealed partial class DataContext : DynamicObject, IDisposable, IDataContext
     {
         #region Private Fields
 
@@ -3946,4 +3948,42 @@ namespace DaldaVia.Data
         /// </summary>
         internal delegate EntityObject CreateObjectHandler(params object[] parameter);
     }
+}
+
+namespace DaldaVia.Data.AsyncOperations
+{
+    using System.Collections.Generic;
+    using DaldaVia.Data.Database;
+    using DaldaVia.Data.DataModel;
+    using DaldaVia.Data.QueryLanguage;
+
+    // Delegate types of the data context operations, for their BeginInvoke/EndInvoke pairs; imported
+    // inside DataContext's namespace block so they take precedence over the TCQL syntax node names.
+    internal delegate ICollection<EntityObject> Select(string query, SelectCache cache);
+
+    internal delegate ICollection<EntityObject> SelectWithParams(string query, IEnumerable<QueryParameter> queryParameters, SelectCache cache);
+
+    internal delegate EntityObject SelectSingle(string query, SelectCache cache);
+
+    internal delegate EntityObject SelectSingleWithParams(string query, IEnumerable<QueryParameter> queryParameters, SelectCache cache);
+
+    internal delegate ICollection<EntityObject> SelectTop(string query, int rowCount, IEnumerable<QueryParameter> queryParameters, SelectCache cache);
+
+    internal delegate EntityObject SelectByExample(IEntityObject entityObject, bool autoIncludeRelations, SelectCache cache);
+
+    internal delegate ICollection<EntityObject> SelectAstStatement(AstStatement astStatement, SelectCache cache);
+
+    internal delegate ICollection<EntityObject> SelectAstStatementWithParams(AstStatement astStatement, IEnumerable<QueryParameter> queryParameters, SelectCache cache);
+
+    internal delegate ICollection<EntityObject> SelectAstStatementTop(AstStatement astStatement, int rowCount, SelectCache cache);
+
+    internal delegate ICollection<EntityObject> SelectAstStatementTopWithParams(AstStatement astStatement, int rowCount, IEnumerable<QueryParameter> queryParameters, SelectCache cache);
+
+    internal delegate void Save(EntityObject entityObject);
+
+    internal delegate int SaveChanges(ChangeTracker tracker);
+
+    internal delegate void Delete(EntityObject entityObject);
+
+    internal delegate void SavePendingChanges(Model model);
 }

@@ -10,11 +10,6 @@ using DaldaVia.Data.DataModel;
 
 namespace DaldaVia.Data
 {
-    public sealed class RelationIdentifierChangedEventArgs : EventArgs
-    {
-        public string RelationName { get; set; }
-    }
-
     public sealed class RelationIdentifiers : DynamicObject
     {
         private EntityObject entityObject;

@@ -76,9 +76,8 @@ namespace DaldaVia.Data.Database
                     break;
 
                 case "System.Data.SqlServerCe.4.0":
-                    // CreateCeClient is an internal static delegate property; it must hold a
-                    // factory before this provider name is requested, because invoking it while it
-                    // is null throws a NullReferenceException.
+                    // CreateCeClient is an internal static delegate property; it starts as
+                    // SqlCompactDbClient.CreateInternal, and LegacySyncCe.Register sets it again.
                     client = CreateCeClient(settings);
                     break;
 
@@ -2632,7 +2631,7 @@ namespace DaldaVia.Data.Database
 		/// class.
 		/// </summary>
 		protected internal RetryStrategy RetryStrategy { get; protected set; }
-		internal static Func<DbClientSettings, DbClient> CreateCeClient { get; set; }
+		internal static Func<DbClientSettings, DbClient> CreateCeClient { get; set; } = SqlCompactDbClient.CreateInternal;
 
 		public delegate void BlobGarbageCleanupWorkerFinished(object sender, EventArgs e);
 		public event BlobGarbageCleanupWorkerFinished BlobGarbageCleanupFinished;

@@ -29,7 +29,7 @@ namespace DaldaVia.Data.Database
             // throws and keeps the previous value.
             set
             {
-                if(value != "System.Data.SqlClient" && value != "System.Data.SqlServerCe.4.0")
+                if(value != "Microsoft.Data.SqlClient" && value != "System.Data.SqlServerCe.4.0")
                 {
                     throw new ArgumentException("Invalid or unsupported provider name.");
                 }

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using Microsoft.Synchronization;
 using Microsoft.Synchronization.Data;
 using DaldaVia.Data.DataModel;
-using DaldaVia.Data.Import;
 using Microsoft.Synchronization.Data.SqlServerCe;
 using DaldaVia.Data.Sync.Database;
 using DaldaVia.Common;
