@@ -2633,6 +2633,38 @@ namespace DaldaVia.Data.Database
 		protected internal RetryStrategy RetryStrategy { get; protected set; }
 		internal static Func<DbClientSettings, DbClient> CreateCeClient { get; set; } = SqlCompactDbClient.CreateInternal;
 
+		/// <summary>
+		/// Runs the main methods of the in-memory functions that validation queued on the statement's
+		/// source contexts, side by side, then attaches their results to the statement in queue order.
+		/// </summary>
+		internal static async Task RunInMemoryTasks(AstStatement astStatement)
+		{
+			var sourceContexts = astStatement.FindElements<AstSourceContext>().ToList();
+			var queued = sourceContexts.SelectMany(s => s.InMemoryMainMethodTasks).ToList();
+			sourceContexts.ForEach(s => s.InMemoryMainMethodTasks.Clear());
+
+			foreach (var attachResult in await Task.WhenAll(queued.Select(task => Task.Run(task))))
+			{
+				attachResult();
+			}
+		}
+
+		/// <summary>
+		/// Executes the reader and wraps it in the provider's proxy, which reads decimals with their column scale.
+		/// </summary>
+		internal static DbDataReader ExecuteReaderProxyWithRetry(DbCommand command, RetryStrategy strategy)
+		{
+			var reader = command.ExecuteReaderWithRetry(strategy);
+			var sqlReader = reader as SqlDataReader;
+			if (sqlReader != null)
+			{
+				return new SqlDataReaderProxy(sqlReader);
+			}
+
+			var sqlCeReader = reader as System.Data.SqlServerCe.SqlCeDataReader;
+			return sqlCeReader != null ? new SqlCeDataReaderProxy(sqlCeReader) : reader;
+		}
+
 		public delegate void BlobGarbageCleanupWorkerFinished(object sender, EventArgs e);
 		public event BlobGarbageCleanupWorkerFinished BlobGarbageCleanupFinished;
 
