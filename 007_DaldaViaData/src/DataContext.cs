@@ -23,6 +23,7 @@ using System.IO;
 using System.Linq;
 using System.Reactive;
 using System.Reactive.Linq;
+using System.Reflection;
 using System.Runtime.Serialization;
 using System.Security.Cryptography.X509Certificates;
 using System.Text;
@@ -307,6 +308,60 @@ namespace DaldaVia.Data
             }
 
             return found as T;
+        }
+
+        /// <summary>
+        /// Runs a script on this context; its output goes to <paramref name="outputStream"/> when one is given.
+        /// </summary>
+        public void ExecuteScript(ExecutionInfo script, Stream outputStream = null)
+        {
+            new DataContextScriptHost().ExecuteScript(this, script, outputStream);
+        }
+
+        /// <summary>
+        /// Runs a script on this context and returns what it printed.
+        /// </summary>
+        public string ExecuteScriptReturnOutput(ExecutionInfo script)
+        {
+            using (var output = new MemoryStream())
+            {
+                this.ExecuteScript(script, output);
+                return Encoding.UTF8.GetString(output.ToArray());
+            }
+        }
+
+        public void ExecuteScriptFromResource(Assembly assembly, string resourceName, Stream outputStream = null)
+        {
+            new DataContextScriptHost().ExecuteScriptFromResource(this, assembly, resourceName, outputStream);
+        }
+
+        public ScriptResult GetScriptResult(ExecutionInfo script, Stream outputStream = null)
+        {
+            var host = new DataContextScriptHost();
+            return host.GetScriptResult(this, script, host.CreateScope(), outputStream);
+        }
+
+        /// <summary>
+        /// Calls a function of the script with the given arguments, without the admin role check.
+        /// </summary>
+        public T GetFunctionScriptResultWithoutAdminPermissions<T>(ExecutionInfo script, string functionName, object[] parameters) where T : class
+        {
+            var host = new DataContextScriptHost();
+            return host.GetFunctionScriptResultWithoutAdminPermission<T>(this, script, functionName, parameters, host.CreateScope(), null);
+        }
+
+        /// <summary>
+        /// Calls a function of the script with this context, the query parameters and the condition, without the admin role check.
+        /// </summary>
+        public T GetFunctionScriptResultWithoutAdminPermissions<T>(ExecutionInfo script, string functionName, IEnumerable<QueryParameter> queryParameters, string condition) where T : class
+        {
+            var host = new DataContextScriptHost();
+            return host.GetFunctionScriptResultWithoutAdminPermission<T>(this, script, functionName, queryParameters, condition, host.CreateScope(), null);
+        }
+
+        public IObservable<T> GetFunctionScriptResultWithoutAdminPermissionsAsync<T>(ExecutionInfo script, string functionName, IEnumerable<QueryParameter> queryParameters, string condition) where T : class
+        {
+            return Observable.Start(() => this.GetFunctionScriptResultWithoutAdminPermissions<T>(script, functionName, queryParameters, condition));
         }
 
         public Task RefreshModelAsync()
@@ -3537,9 +3592,9 @@ namespace DaldaVia.Data
                 {
                     queryParameters.AddRange(plainParameters["QueryParameters"] as IEnumerable<QueryParameter>);
                 }
-                else if (plainParameters["QueryParameters"] is List)
+                else if (plainParameters["QueryParameters"] is PythonList)
                 {
-                    queryParameters.AddRange((plainParameters["QueryParameters"] as List).OfType<QueryParameter>());
+                    queryParameters.AddRange((plainParameters["QueryParameters"] as PythonList).OfType<QueryParameter>());
                 }
             }
 
@@ -3986,4 +4041,6 @@ namespace DaldaVia.Data.AsyncOperations
     internal delegate void Delete(EntityObject entityObject);
 
     internal delegate void SavePendingChanges(Model model);
+
+    internal delegate string ExecuteScript(DaldaVia.Data.Scripting.ExecutionInfo script);
 }

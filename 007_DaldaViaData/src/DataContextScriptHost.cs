@@ -86,7 +86,7 @@ namespace DaldaVia.Data
 				{
 					// The list is cleared only when it holds exactly one hook; other counts are
 					// left as they are.
-					var pathHooks = pyc.SystemState.Get__dict__()["path_hooks"] as List;
+					var pathHooks = pyc.SystemState.Get__dict__()["path_hooks"] as PythonList;
 					if (pathHooks != null && pathHooks.Count == 1)
 						pathHooks.Clear();
 					else if (pathHooks.Count > 0)
@@ -622,18 +622,18 @@ namespace DaldaVia.Data
 
 			// Only positional parameters are counted. A function that needs more arguments than
 			// are supplied is rejected.
-			if (function.func_code.co_argcount > parameters.Length)
+			if (function.__code__.co_argcount > parameters.Length)
 			{
-				throw new System.InvalidOperationException($"Function '{functionName}' takes unsupported number of arguments: {function.func_code.co_argcount}, expected {parameters.Length}.");
+				throw new System.InvalidOperationException($"Function '{functionName}' takes unsupported number of arguments: {function.__code__.co_argcount}, expected {parameters.Length}.");
 			}
 
-			Logger.Write(LogLevel.Debug, "Invoking function '{0}' with {1} arguments of {2}.", functionName, function.func_code.co_argcount, parameters.Length);
+			Logger.Write(LogLevel.Debug, "Invoking function '{0}' with {1} arguments of {2}.", functionName, function.__code__.co_argcount, parameters.Length);
 
 			// call the function with a supported number of arguments - if defined functions
 			// expects less arguments it'll take them; use a Take()/ToArray() to accomodate
-			if (function.func_code.co_argcount < parameters.Length)
+			if (function.__code__.co_argcount < parameters.Length)
 			{
-				parameters = parameters.Take(function.func_code.co_argcount).ToArray();
+				parameters = parameters.Take(function.__code__.co_argcount).ToArray();
 			}
 
 			// invoke the actual function

@@ -96,6 +96,11 @@ namespace DaldaVia.Data
 		public Model Model { get; set; }
 
 		/// <summary>
+		/// Gets or sets the services the data context hands out through its Services property.
+		/// </summary>
+		public IServiceProvider Services { get; set; }
+
+		/// <summary>
 		/// Gets or sets the environment of the data context this settings shall be used for.
 		/// </summary>
 		public Environment Environment { get; set; }
@@ -182,6 +187,7 @@ namespace DaldaVia.Data
 				IsSyncMode = this.IsSyncMode,
 				Localizer = this.Localizer,
 				Model = this.Model,
+				Services = this.Services,
 				PerformVersionCheck = this.PerformVersionCheck,
 				PrepareLocalizations = this.PrepareLocalizations,
 				SkipDbClientCreation = this.SkipDbClientCreation,

@@ -26,6 +26,7 @@ namespace DaldaVia.Data.Database
     public enum DatabaseConnectionMode
     {
         KeepOpen,
-        CloseAndReopen
+        CloseAndReopen,
+        ImplicitTransaction
     }
 }

@@ -66,6 +66,16 @@ namespace DaldaVia.Data.Database
             return blobStorage;
         }
 
+        /// <summary>
+        /// Creates a blob storage that authenticates with a bearer token of the given credential.
+        /// </summary>
+        public static CloudBlobStorage Create(string azureBlobStorageAccountName, Azure.Core.TokenCredential credential, Guid clientReplicaId)
+        {
+            var token = credential.GetToken(new Azure.Core.TokenRequestContext(new[] { "https://storage.azure.com/.default" }), System.Threading.CancellationToken.None);
+            var cloudBlobUri = String.Format(CultureInfo.InvariantCulture, "https://{0}.blob.core.windows.net/", azureBlobStorageAccountName);
+            return new CloudBlobStorage(clientReplicaId) { cloudBlobClient = new CloudBlobClient(new Uri(cloudBlobUri), new StorageCredentials(new TokenCredential(token.Token))) };
+        }
+
         public override void OpenOrCreateCurrentContainer()
         {
             this.CreateContainer(this.CurrentContainer);

@@ -2637,7 +2637,7 @@ namespace DaldaVia.Data.Database
 		/// Runs the main methods of the in-memory functions that validation queued on the statement's
 		/// source contexts, side by side, then attaches their results to the statement in queue order.
 		/// </summary>
-		internal static async Task RunInMemoryTasks(AstStatement astStatement)
+		internal async Task RunInMemoryTasks(AstStatement astStatement)
 		{
 			var sourceContexts = astStatement.FindElements<AstSourceContext>().ToList();
 			var queued = sourceContexts.SelectMany(s => s.InMemoryMainMethodTasks).ToList();
@@ -3123,7 +3123,7 @@ namespace DaldaVia.Data.Database
 		/// Runs the observable Select synchronously and collects every object into a list. The
 		/// trace line shows at most the first 200 characters of the query.
 		/// </summary>
-		internal ICollection<EntityObject> Select(string query, Model model, SelectSettings settings, IEnumerable<QueryParameter> parameters, SelectCache cache)
+		internal ICollection<EntityObject> Select(string query, Model model, SelectSettings settings, IEnumerable<QueryParameter> parameters = null, SelectCache cache = null)
 		{
 			var sw = Stopwatch.StartNew();
 
@@ -3193,7 +3193,7 @@ namespace DaldaVia.Data.Database
 		/// exception goes to OnError. The returned disposable does nothing, so unsubscribing does
 		/// not stop the query.
 		/// </summary>
-		internal IObservable<EntityObject> Select(AstStatement astStatement, Model model, SelectSettings settings, IEnumerable<QueryParameter> parameters, SelectCache cache)
+		internal IObservable<EntityObject> Select(AstStatement astStatement, Model model, SelectSettings settings, IEnumerable<QueryParameter> parameters, SelectCache cache = null)
 		{
 			return Observable.Create<EntityObject>(o =>
 			{

@@ -65,6 +65,16 @@ namespace DaldaVia.Data.Database
 
         public Boolean EnsureBlobContainerExists { get; set; }
 
+        /// <summary>
+        /// Gets or sets the credential the blob storage authenticates with instead of an account or shared access key.
+        /// </summary>
+        public Azure.Core.TokenCredential AzureBlobStorageCredential { get; set; }
+
+        /// <summary>
+        /// Gets or sets the name of the sandbox environment the database belongs to, if any (read by the GetDataContextType function).
+        /// </summary>
+        public String SandboxEnvironment { get; set; }
+
         #region internal properties
 
         internal RetryStrategy RetryStrategy { get; set; }
@@ -90,6 +100,8 @@ namespace DaldaVia.Data.Database
                 AzureBlobStorageAccountName = this.AzureBlobStorageAccountName,
                 AzureBlobStorageKey = this.AzureBlobStorageKey,
                 AzureSharedAccessKey = this.AzureSharedAccessKey,
+                AzureBlobStorageCredential = this.AzureBlobStorageCredential,
+                SandboxEnvironment = this.SandboxEnvironment,
                 BlobEncryptionKey = this.BlobEncryptionKey,
                 BlobStorageType = this.BlobStorageType,
                 ConnectionString = this.ConnectionString,

@@ -65,11 +65,11 @@ namespace DaldaVia.Data.Database
 			// adapter fills.
 			switch (schemaName)
 			{
-				case DbMetaDataCollectionNames.Columns:
+				case "Columns":
 					queryToExecute = " SELECT * FROM INFORMATION_SCHEMA.Columns " +
 									 " WHERE (TABLE_CATALOG = @Catalog or (@Catalog is null)) and (TABLE_SCHEMA = @Owner or (@Owner is null)) and (TABLE_NAME = @Name or (@Name is null)) and (COLUMN_NAME = @TableType or (@TableType is null)) ";
 					break;
-				case DbMetaDataCollectionNames.Tables:
+				case "Tables":
 					queryToExecute = " SELECT * FROM INFORMATION_SCHEMA.Tables " +
 									 " WHERE (TABLE_CATALOG = @Catalog or (@Catalog is null)) and (TABLE_SCHEMA = @Owner or (@Owner is null)) and (TABLE_NAME = @Name or (@Name is null)) and (TABLE_TYPE = @TableType or (@TableType is null)) ";
 					break;

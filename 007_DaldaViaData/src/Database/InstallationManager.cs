@@ -8,7 +8,6 @@ using DaldaVia.Common;
 using DaldaVia.Data.Database.Install;
 using DaldaVia.Data.DataModel;
 using DaldaVia.Data.Install;
-using DaldaVia.Data.QueryLanguage.DataModel;
 using DaldaVia.Data.Scripting;
 using BatchParameters = DaldaVia.Data.Install.BatchParameters;
 

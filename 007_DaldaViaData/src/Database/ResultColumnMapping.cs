@@ -7,7 +7,6 @@ using DaldaVia.Data.Database.StringTemplates;
 using DaldaVia.Data.Database.Install;
 using System.Data.Common;
 using DaldaVia.Data.QueryLanguage;
-using DaldaVia.Data.Database.StringTemplates.Models;
 
 namespace DaldaVia.Data.Database
 {

@@ -8,7 +8,6 @@ using DaldaVia.Data.DataModel;
 using DaldaVia.Data.Database.StringTemplates;
 using DaldaVia.Data.Database.Install;
 using DaldaVia.Data.QueryLanguage;
-using DaldaVia.Data.Database.StringTemplates.Models;
 
 namespace DaldaVia.Data.Database
 {

@@ -168,7 +168,7 @@ namespace DaldaVia.Data.Database
 							// ulong, or the cast throws.
 							if (command.Transaction == null && TransactionCount > 0)
 							{
-								throw new System.Transactions.InvalidTransactionException(string.Format("No database transaction available while Transaction Count = {0}.", TransactionCount));
+								throw new InvalidTransactionException(string.Format("No database transaction available while Transaction Count = {0}.", TransactionCount));
 							}
 
 							// execute the command

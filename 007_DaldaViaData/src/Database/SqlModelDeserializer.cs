@@ -13,7 +13,6 @@ using Microsoft.Data.SqlClient;
 using DaldaVia.Data.Database.Install;
 using DaldaVia.Data.Database.StringTemplates;
 using DaldaVia.Data.DataModel;
-using DaldaVia.Data.Interfaces.Namespaces.DataType;
 
 namespace DaldaVia.Data.Database
 {

@@ -1,10 +1,7 @@
 using System;
 using System.Collections.Generic;
 using Microsoft.Synchronization;
-using Microsoft.Synchronization.Data;
 using DaldaVia.Data.DataModel;
-using Microsoft.Synchronization.Data.SqlServerCe;
-using DaldaVia.Data.Sync.Database;
 using DaldaVia.Common;
 
 namespace DaldaVia.Data.Sync

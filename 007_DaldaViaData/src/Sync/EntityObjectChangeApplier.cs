@@ -5,7 +5,6 @@ using Microsoft.Synchronization;
 using DaldaVia.Common;
 using DaldaVia.Data.Database;
 using DaldaVia.Data.DataModel;
-using DaldaVia.Data.Helper;
 using DaldaVia.Data.QueryLanguage;
 
 

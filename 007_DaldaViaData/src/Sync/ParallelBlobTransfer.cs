@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Microsoft.Synchronization.Data;
 using DaldaVia.Data.Database;
 using System.Threading.Tasks;
 using System.Threading;

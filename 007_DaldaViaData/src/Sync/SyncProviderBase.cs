@@ -217,14 +217,14 @@ namespace DaldaVia.Data.Sync
                 // exchanged.
                 if (SyncSession.ServerDataContext.DbClient.GetDeprecatedSyncClient(SyncSession.ClientReplicaId, SyncSession.CurrentDeviceId) != null)
                 {
-                    DeprecatedSyncClientException exception = new DeprecatedSyncClientException(SyncSession.CurrentDeviceId, deprecatedByAge: false);
+                    DeprecatedSyncClientException exception = new DeprecatedSyncClientException(SyncSession.CurrentDeviceId, implicitTimeout: false);
                     Logger.Write(LogLevel.ERROR, exception.Message);
 
                     throw exception;
                 }
                 else if (!(SyncSession.ServerDataContext.DbClient is SqlCompactDbClient) && !(SyncSession.ServerDataContext.DbClient.IsWithinMaxSyncPeriod(SyncSession.CurrentDeviceId)))
                 {
-                    throw new DeprecatedSyncClientException(SyncSession.CurrentDeviceId, deprecatedByAge: true);
+                    throw new DeprecatedSyncClientException(SyncSession.CurrentDeviceId, implicitTimeout: true);
                 }
             }
 
