@@ -1,7 +1,6 @@
 namespace DaldaVia.Data.QueryLanguage {
 #pragma warning disable 3021
   using System.Linq;
-  using Model;
   using Antlr.Runtime;
   using System.CodeDom.Compiler;
   using System;
@@ -9,7 +8,6 @@ namespace DaldaVia.Data.QueryLanguage {
 
   using Antlr.Runtime.Tree;
 
-  [GeneratedCode("ANTLR", "3.3.0.7239"), CLSCompliant(false)]
   public partial class QueryLanguageParser : Parser {
     public partial class fromClause_return : ParserRuleReturnScope<IToken>, IAstRuleReturnScope<object> {
       public object Tree { get => _tree; set => _tree = value; }

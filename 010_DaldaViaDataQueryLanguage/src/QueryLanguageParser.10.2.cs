@@ -15,8 +15,8 @@ using System.Diagnostics;
         /// only records success or failure.
         /// </summary>
         [GrammarRule("inExpression")]
-        private QueryLanguageParser.inExpression_return inExpression() {
-            QueryLanguageParser.inExpression_return retval = new QueryLanguageParser.inExpression_return();
+        private AstParserRuleReturnScope<object, IToken> inExpression() {
+            AstParserRuleReturnScope<object, IToken> retval = new AstParserRuleReturnScope<object, IToken>();
             retval.Start = input.LT(1);
             int inExpression_StartIndex = input.Index;
             object root_0 = null;
@@ -28,15 +28,15 @@ using System.Diagnostics;
             Antlr.Runtime.IToken char_literal9 = null;
             Antlr.Runtime.IToken RIGHTROUNDBR16 = null;
             Antlr.Runtime.IToken IN18 = null;
-            QueryLanguageParser.atomicExpression_return atomicExpression5 = null;
-            QueryLanguageParser.parameterAccess_return parameterAccess6 = null;
-            QueryLanguageParser.atomicExpression_return atomicExpression7 = null;
-            QueryLanguageParser.set_return set9 = null;
-            QueryLanguageParser.atomicExpression_return atomicExpression10 = null;
-            QueryLanguageParser.expression_return expression14 = null;
-            QueryLanguageParser.expression_return expression15 = null;
-            QueryLanguageParser.atomicExpression_return atomicExpression17 = null;
-            QueryLanguageParser.functionCall_return functionCall19 = null;
+            AstParserRuleReturnScope<object, IToken> atomicExpression5 = null;
+            AstParserRuleReturnScope<object, IToken> parameterAccess6 = null;
+            AstParserRuleReturnScope<object, IToken> atomicExpression7 = null;
+            AstParserRuleReturnScope<object, IToken> set9 = null;
+            AstParserRuleReturnScope<object, IToken> atomicExpression10 = null;
+            AstParserRuleReturnScope<object, IToken> expression14 = null;
+            AstParserRuleReturnScope<object, IToken> expression15 = null;
+            AstParserRuleReturnScope<object, IToken> atomicExpression17 = null;
+            AstParserRuleReturnScope<object, IToken> functionCall19 = null;
 
             object IN7_tree=null;
             RewriteRuleTokenStream stream_IN = new RewriteRuleTokenStream(adaptor,"token IN");
@@ -382,8 +382,8 @@ using System.Diagnostics;
         // $ANTLR start "notInExpression"
         // DaldaVia.Data.QueryLanguage/QueryLanguageParserGrammar.g:11:1: notInExpression : ( atomicExpression notInLiteral parameterAccess -> ^( notInLiteral atomicExpression parameterAccess ) | atomicExpression notInLiteral set -> ^( NOTIN atomicExpression set ) | atomicExpression notInLiteral LEFTROUNDBR expression ( ',' expression )* RIGHTROUNDBR -> ^( NOTIN atomicExpression ^( INLITERALLIST ( expression )+ ) ) | atomicExpression notInLiteral functionCall -> ^( NOTIN atomicExpression functionCall ) );
         [GrammarRule("notInExpression")]
-        private QueryLanguageParser.notInExpression_return notInExpression() {
-            QueryLanguageParser.notInExpression_return retval = new QueryLanguageParser.notInExpression_return();
+        private AstParserRuleReturnScope<object, IToken> notInExpression() {
+            AstParserRuleReturnScope<object, IToken> retval = new AstParserRuleReturnScope<object, IToken>();
             retval.Start = input.LT(1);
             int notInExpression_StartIndex = input.Index;
             object root_0 = null;
@@ -391,19 +391,19 @@ using System.Diagnostics;
             Antlr.Runtime.IToken LEFTROUNDBR28 = null;
             Antlr.Runtime.IToken char_literal25 = null;
             Antlr.Runtime.IToken RIGHTROUNDBR31 = null;
-            QueryLanguageParser.atomicExpression_return atomicExpression20 = null;
-            QueryLanguageParser.notInLiteral_return notInLiteral21 = null;
-            QueryLanguageParser.parameterAccess_return parameterAccess22 = null;
-            QueryLanguageParser.atomicExpression_return atomicExpression23 = null;
-            QueryLanguageParser.notInLiteral_return notInLiteral24 = null;
-            QueryLanguageParser.set_return set25 = null;
-            QueryLanguageParser.atomicExpression_return atomicExpression26 = null;
-            QueryLanguageParser.notInLiteral_return notInLiteral27 = null;
-            QueryLanguageParser.expression_return expression29 = null;
-            QueryLanguageParser.expression_return expression30 = null;
-            QueryLanguageParser.atomicExpression_return atomicExpression32 = null;
-            QueryLanguageParser.notInLiteral_return notInLiteral33 = null;
-            QueryLanguageParser.functionCall_return functionCall34 = null;
+            AstParserRuleReturnScope<object, IToken> atomicExpression20 = null;
+            AstParserRuleReturnScope<object, IToken> notInLiteral21 = null;
+            AstParserRuleReturnScope<object, IToken> parameterAccess22 = null;
+            AstParserRuleReturnScope<object, IToken> atomicExpression23 = null;
+            AstParserRuleReturnScope<object, IToken> notInLiteral24 = null;
+            AstParserRuleReturnScope<object, IToken> set25 = null;
+            AstParserRuleReturnScope<object, IToken> atomicExpression26 = null;
+            AstParserRuleReturnScope<object, IToken> notInLiteral27 = null;
+            AstParserRuleReturnScope<object, IToken> expression29 = null;
+            AstParserRuleReturnScope<object, IToken> expression30 = null;
+            AstParserRuleReturnScope<object, IToken> atomicExpression32 = null;
+            AstParserRuleReturnScope<object, IToken> notInLiteral33 = null;
+            AstParserRuleReturnScope<object, IToken> functionCall34 = null;
 
             RewriteRuleTokenStream stream_LEFTROUNDBR = new RewriteRuleTokenStream(adaptor,"token LEFTROUNDBR");
             RewriteRuleTokenStream stream_110 = new RewriteRuleTokenStream(adaptor,"token 110");
@@ -723,8 +723,8 @@ using System.Diagnostics;
         // $ANTLR start "notInLiteral"
         // DaldaVia.Data.QueryLanguage/QueryLanguageParserGrammar.g:21:1: notInLiteral : NOT IN -> ^( NOTIN ) ;
         [GrammarRule("notInLiteral")]
-        private QueryLanguageParser.notInLiteral_return notInLiteral() {
-            QueryLanguageParser.notInLiteral_return retval = new QueryLanguageParser.notInLiteral_return();
+        private AstParserRuleReturnScope<object, IToken> notInLiteral() {
+            AstParserRuleReturnScope<object, IToken> retval = new AstParserRuleReturnScope<object, IToken>();
             retval.Start = input.LT(1);
             int notInLiteral_StartIndex = input.Index;
             object root_0 = null;

@@ -18,9 +18,9 @@ namespace DaldaVia.Data.QueryLanguage
         /// the exception: they are delegated to the number rule, which builds its own subtree.
         /// </summary>
         [GrammarRule("literal")]
-        private literal_return literal()
+        private AstParserRuleReturnScope<object, IToken> literal()
         {
-            literal_return retval = new literal_return();
+            AstParserRuleReturnScope<object, IToken> retval = new AstParserRuleReturnScope<object, IToken>();
             retval.Start = (IToken) input.LT(1);
             int literal_StartIndex = input.Index;
             object root_0 = null;
@@ -31,7 +31,7 @@ namespace DaldaVia.Data.QueryLanguage
             IToken DATETIMELITERAL19 = null;
             IToken DATELITERAL21 = null;
             IToken TIMELITERAL23 = null;
-            QueryLanguageParser.number_return number22 = null;
+            AstParserRuleReturnScope<object, IToken> number22 = null;
             RewriteRuleTokenStream stream_NULL = new RewriteRuleTokenStream(this.adaptor, "token NULL");
             RewriteRuleTokenStream stream_GUIDLITERAL = new RewriteRuleTokenStream(this.adaptor, "token GUIDLITERAL");
             RewriteRuleTokenStream stream_STRINGLITERAL = new RewriteRuleTokenStream(this.adaptor, "token STRINGLITERAL");

@@ -4,7 +4,6 @@ using Antlr.Runtime;
 using Antlr.Runtime.Tree;
 using Hashtable = System.Collections.Hashtable;
 namespace DaldaVia.Data.QueryLanguage{
-[System.CodeDom.Compiler.GeneratedCode("ANTLR", "3.3.0.7239"), System.CLSCompliant(false)]
 public partial class QueryLanguageParser
 	: Parser
 {
@@ -575,35 +574,6 @@ public partial class QueryLanguageParser
 			new NoViableAltException(dfa.Description, 61, _s, input);
 		dfa.Error(nvae);
 		throw nvae;
-	}
-
-	   public override object RecoverFromMismatchedSet(IIntStream input, RecognitionException e, BitSet follow) { throw new AntlrSyntaxException(e.Message, e, input.ToString(), e.Line, e.Index, string.Format("Encountered a syntax error in {0} in line {2} between the characters {3} and {4} ({5})", (e.UnexpectedType != -1) ? tokenNames[e.UnexpectedType] : "unknown", (e.Token.Type != -1) ? tokenNames[e.Token.Type] : "unknown", e.Line, (((Antlr.Runtime.CommonToken)e.Token).StartIndex != -1) ? ((Antlr.Runtime.CommonToken)e.Token).StartIndex.ToString() : "unknown", (((Antlr.Runtime.CommonToken)e.Token).StopIndex != -1) ? ((Antlr.Runtime.CommonToken)e.Token).StopIndex.ToString() : "unknown", e.Token.Text), BaseRecognizer.GetRuleInvocationStack(new System.Diagnostics.StackTrace(e)), e.Token.ToString() ); }
-	   protected override object RecoverFromMismatchedToken(IIntStream input, int ttype, BitSet follow) { var re = new RecognitionException(input); throw new AntlrSyntaxException(re.Message, re, input.ToString(), re.Line, re.Index, string.Format("Encountered a syntax error in {0} in line {2} between the characters {3} and {4} ({5})", (re.UnexpectedType != -1) ? tokenNames[re.UnexpectedType] : "unknown", (re.Token.Type != -1) ? tokenNames[re.Token.Type] : "unknown", re.Line, (((Antlr.Runtime.CommonToken)re.Token).StartIndex != -1) ? ((Antlr.Runtime.CommonToken)re.Token).StartIndex.ToString() : "unknown", (((Antlr.Runtime.CommonToken)re.Token).StopIndex != -1) ? ((Antlr.Runtime.CommonToken)re.Token).StopIndex.ToString() : "unknown", re.Token.Text), BaseRecognizer.GetRuleInvocationStack(new System.Diagnostics.StackTrace(re)), re.Token.ToString() ); }
-	   
-	public override void Recover(IIntStream input, RecognitionException re) { throw new AntlrSyntaxException(re.Message, re, input.ToString(), re.Line, re.Index, string.Format("Encountered a syntax error in {0} in line {2} between the characters {3} and {4} ({5})", (re.UnexpectedType != -1) ? tokenNames[re.UnexpectedType] : "unknown", (re.Token.Type != -1) ? tokenNames[re.Token.Type] : "unknown", re.Line, (((Antlr.Runtime.CommonToken)re.Token).StartIndex != -1) ? ((Antlr.Runtime.CommonToken)re.Token).StartIndex.ToString() : "unknown", (((Antlr.Runtime.CommonToken)re.Token).StopIndex != -1) ? ((Antlr.Runtime.CommonToken)re.Token).StopIndex.ToString() : "unknown", re.Token.Text), BaseRecognizer.GetRuleInvocationStack(new System.Diagnostics.StackTrace(re)), re.Token.ToString() ); }
-	public standAloneExpression_return StandAloneExpression() // throws RecognitionException [1]
-	{
-		return standAloneExpression();
-	}
-	public expression_return Expression() // throws RecognitionException [1]
-	{
-		return expression();
-	}
-	public statement_return Statement() // throws RecognitionException [1]
-	{
-		return statement();
-	}
-	public nestedStatement_return NestedStatement() // throws RecognitionException [1]
-	{
-		return nestedStatement();
-	}
-	public searchCondition_return SearchCondition() // throws RecognitionException [1]
-	{
-		return searchCondition();
-	}
-	public equalityExpression_return EqualityExpression() // throws RecognitionException [1]
-	{
-		return equalityExpression();
 	}
 
     public class statement_return : ParserRuleReturnScope<IToken>, IAstRuleReturnScope<object>

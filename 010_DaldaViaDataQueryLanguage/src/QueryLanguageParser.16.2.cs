@@ -24,7 +24,8 @@ public partial class QueryLanguageParser : Parser
 		{
 			DFA60_transitionS = new string[]
 			{
-				"", "\x1\uffff", "\x1\uffff", "\x1\uffff", "\x1\uffff",
+				"\u0001\u000d\u0001\uffff\u0001\u0007\u0004\uffff\u0001\u000e\u0001\u000d\u0001\u000b\u0001\u000a\u0007\uffff\u0001\u000f\u0007\uffff\u0001\u0005\u0001\uffff\u0001\u0011\u0002\uffff\u0001\u0003\u0006\uffff\u0001\u0001\u0012\uffff\u0001\u000d\u0002\uffff\u0001\u000d\u0001\u0008\u0008\uffff\u0001\u0004\u0008\uffff\u0001\u0008\u0005\uffff\u0001\u0012\u0005\uffff\u0001\u0006\u0001\u000d\u0001\uffff\u0001\u000c\u0001\uffff\u0002\u0009\u0006\uffff\u0001\u0002\u0001\u0010",
+				"\x1\uffff", "\x1\uffff", "\x1\uffff", "\x1\uffff",
 				"\x1\uffff", "\x1\uffff", "\x1\uffff", "\x1\uffff", "\x1\uffff",
 				"\x1\uffff", "\x1\uffff", "\x1\uffff", "\x1\uffff", "\x1\uffff",
 				"\x1\uffff", "\x1\uffff", "\x1\uffff", "\x1\uffff", "",
@@ -66,28 +67,24 @@ public partial class QueryLanguageParser : Parser
 	private class DFA61 : DFA
 	{
 		const string DFA61_eotS =
-			"\x15\uffff";
+			"\u0015\uffff";
 		const string DFA61_eofS =
-			"\x15\uffff";
+			"\u0015\uffff";
 		const string DFA61_minS =
-			"\x1\x8e\x3\uffff\x11\x0\x2\uffff";
+			"\u0001\u0007\u0014\u0000";
 		const string DFA61_maxS =
-			"\x1\u00cd\x3\uffff\x11\x0\x2\uffff";
+			"\u0001\u0070\u0014\u0000";
 		const string DFA61_acceptS =
-			"\x1\uffff\x1\x1\x1\uffff\x1\x1\x11\uffff\x1\x2\x1\x3";
+			"\u0013\uffff\u0001\u0001\u0001\u0002";
 		const string DFA61_specialS =
-			"\x1\uffff\x3\uffff\x1\x0\x1\x1\x1\x2\x1\x3\x1\x4\x1\x5\x1\x6\x1"+
-			"\x7\x1\x8\x1\x9\x1\xa\x1\xb\x1\xc\x1\xd\x1\xe\x1\xf\x2\uffff}>";
+			"\u0001\uffff\u0001\u0000\u0001\u0001\u0001\u0002\u0001\u0003\u0001\u0004\u0001\u0005\u0001\u0006\u0001\u0007\u0001\u0008\u0001\u0009\u0001\u000a\u0001\u000b\u0001\u000c\u0001\u000d\u0001\u000e\u0001\u000f\u0001\u0010\u0001\u0011\u0002\uffff}>";
 		static readonly string[] DFA61_transitionS =
 			{
-				"\x1\x1\x18\uffff\x1\x4\x1\x5\x1\x6\x1\x7\x1\x8\x1\x9\x1\xa"+
-				"\x1\xb\x1\uffff\x1\xc\x1\xd\x1\xe\x1\uffff\x1\x17\x21\uffff"+
-				"\x1\xf\x1\x10\x1\x11\x29\uffff\x1\x12\x1\x13\x1\x14&2\uffff"+
-				"\x1\x15\x2\uffff\x1\x16\x1\x2\x1\x3",
-				"\x1\uffff", "\x1\uffff", "\x1\uffff", "\x1\uffff", "\x1\uffff",
-				"\x1\uffff", "\x1\uffff", "\x1\uffff", "\x1\uffff", "\x1\uffff",
-				"\x1\uffff", "\x1\uffff", "\x1\uffff", "\x1\uffff", "\x1\uffff",
-				"\x1\uffff", "\x1\uffff", "\x1\uffff", "", ""
+				"\u0001\u000d\u0001\uffff\u0001\u0007\u0004\uffff\u0001\u000e\u0001\u000d\u0001\u000b\u0001\u000a\u0007\uffff\u0001\u000f\u0007\uffff\u0001\u0005\u0001\uffff\u0001\u0011\u0002\uffff\u0001\u0003\u0006\uffff\u0001\u0001\u0012\uffff\u0001\u000d\u0002\uffff\u0001\u000d\u0001\u0008\u0008\uffff\u0001\u0004\u0008\uffff\u0001\u0008\u0005\uffff\u0001\u0012\u0005\uffff\u0001\u0006\u0001\u000d\u0001\uffff\u0001\u000c\u0001\uffff\u0002\u0009\u0006\uffff\u0001\u0002\u0001\u0010",
+				"\u0001\uffff", "\u0001\uffff", "\u0001\uffff", "\u0001\uffff", "\u0001\uffff",
+				"\u0001\uffff", "\u0001\uffff", "\u0001\uffff", "\u0001\uffff", "\u0001\uffff",
+				"\u0001\uffff", "\u0001\uffff", "\u0001\uffff", "\u0001\uffff", "\u0001\uffff",
+				"\u0001\uffff", "\u0001\uffff", "\u0001\uffff", "", ""
 			};
 
 		static readonly short[] DFA61_eot = DFA.UnpackEncodedString(DFA61_eotS);

@@ -133,7 +133,7 @@ public partial class QueryLanguageParser : Parser
             	    	// that follow stack balanced.
             	    	PushFollow(Follow._atomicExpression_in_likeExpression3982);
             	    	atomicExpression18 = atomicExpression();
-            	    	state.followingStackPointer--;
+            	    	state._fsp--;
             	    	if (state.failed) return retval;
             	    	// Subtrees are only collected outside backtracking, because speculative
             	    	// passes build no trees and their results are thrown away.
@@ -146,7 +146,7 @@ public partial class QueryLanguageParser : Parser
 
             	    	PushFollow(Follow._atomicExpression_in_likeExpression3986);
             	    	atomicExpression20 = atomicExpression();
-            	    	state.followingStackPointer--;
+            	    	state._fsp--;
             	    	if (state.failed) return retval;
             	    	if ( state.backtracking == 0 ) stream_atomicExpression.Add(atomicExpression20.Tree);
 
@@ -193,17 +193,17 @@ public partial class QueryLanguageParser : Parser
             	    	// notLikeLiteral, then operand.
             	    	PushFollow(Follow._atomicExpression_in_likeExpression4016);
             	    	atomicExpression21 = atomicExpression();
-            	    	state.followingStackPointer--;
+            	    	state._fsp--;
             	    	if (state.failed) return retval;
             	    	if ( state.backtracking == 0 ) stream_atomicExpression.Add(atomicExpression21.Tree);
             	    	PushFollow(Follow._notLikeLiteral_in_likeExpression4018);
             	    	notLikeLiteral22 = notLikeLiteral();
-            	    	state.followingStackPointer--;
+            	    	state._fsp--;
             	    	if (state.failed) return retval;
             	    	if ( state.backtracking == 0 ) stream_notLikeLiteral.Add(notLikeLiteral22.Tree);
             	    	PushFollow(Follow._atomicExpression_in_likeExpression4020);
             	    	atomicExpression23 = atomicExpression();
-            	    	state.followingStackPointer--;
+            	    	state._fsp--;
             	    	if (state.failed) return retval;
             	    	if ( state.backtracking == 0 ) stream_atomicExpression.Add(atomicExpression23.Tree);
 
@@ -449,12 +449,12 @@ public partial class QueryLanguageParser : Parser
             	    	// read by the rewrite below to build the node text.
             	    	PushFollow(Follow._unary_operator_in_number4102);
             	    	op = unary_operator();
-            	    	state.followingStackPointer--;
+            	    	state._fsp--;
             	    	if (state.failed) return retval;
             	    	if ( state.backtracking == 0 ) stream_unary_operator.Add(op.Tree);
             	    	PushFollow(Follow._unsigned_number_in_number4104);
             	    	n = unsigned_number();
-            	    	state.followingStackPointer--;
+            	    	state._fsp--;
             	    	if (state.failed) return retval;
             	    	if ( state.backtracking == 0 ) stream_unsigned_number.Add(n.Tree);
 
@@ -494,7 +494,7 @@ public partial class QueryLanguageParser : Parser
             	    	// example "3.5" for an unsigned float token.
             	    	PushFollow(Follow._unsigned_number_in_number4133);
             	    	n = unsigned_number();
-            	    	state.followingStackPointer--;
+            	    	state._fsp--;
             	    	if (state.failed) return retval;
             	    	if ( state.backtracking == 0 ) stream_unsigned_number.Add(n.Tree);
 

@@ -23,8 +23,6 @@ namespace DaldaVia.Data.QueryLanguage {
 	/// <summary>
 	/// Language grammar for the query language.
 	/// </summary>
-	[System.CodeDom.Compiler.GeneratedCode("ANTLR", "3.5.2-rc1")]
-	[System.CLSCompliant(false)]
 	public partial class QueryLanguageParser : Parser {
 		private static class Follow {
 			public static readonly BitSet _fromClause_in_statement808 = new BitSet(new ulong[]{0UL, 0x40000040000UL});

@@ -125,7 +125,16 @@ using AntlrRecognitionException = Antlr.Runtime.RecognitionException;
 		public const int T__111 = 111;
 		public const int T__112 = 112;
 
+		private DFA16 dfa16;
+		private DFA29 dfa29;
+		private DFA35 dfa35;
 		private DFA42 dfa42;
+		private DFA43 dfa43;
+		private DFA44 dfa44;
+		private DFA50 dfa50;
+		private DFA58 dfa58;
+		private DFA60 dfa60;
+		private DFA61 dfa61;
 
 		#region Constructors
 	

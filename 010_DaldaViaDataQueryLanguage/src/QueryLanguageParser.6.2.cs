@@ -11,9 +11,9 @@ namespace DaldaVia.Data.QueryLanguage
 		// $ANTLR start "multiplicativeExpression"
 		// Grammar/QueryLanguage.g:130:1: multiplicativeExpression : unaryExpression (( MULT | DIV | MOD ) ^ unaryExpression )* ;
 		[GrammarRule("multiplicativeExpression")]
-		private QueryLanguageParser.multiplicativeExpression_return multiplicativeExpression() 
+		private AstParserRuleReturnScope<object, IToken> multiplicativeExpression() 
 		{
-			QueryLanguageParser.multiplicativeExpression_return retval = new QueryLanguageParser.multiplicativeExpression_return();
+			AstParserRuleReturnScope<object, IToken> retval = new AstParserRuleReturnScope<object, IToken>();
 			retval.Start = input.LT(1);
 			int multiplicativeExpression_StartIndex = input.Index;
 			object root_0 = null;
@@ -21,9 +21,9 @@ namespace DaldaVia.Data.QueryLanguage
 			IToken MULT3 = null;
 			IToken DIV4 = null;
 			IToken MOD5 = null;
-			QueryLanguageParser.unaryExpression_return unaryExpression2 = default(QueryLanguageParser.unaryExpression_return);
+			AstParserRuleReturnScope<object, IToken> unaryExpression2 = default(AstParserRuleReturnScope<object, IToken>);
 
-			QueryLanguageParser.unaryExpression_return unaryExpression6 = default(QueryLanguageParser.unaryExpression_return);
+			AstParserRuleReturnScope<object, IToken> unaryExpression6 = default(AstParserRuleReturnScope<object, IToken>);
 
 
 			object MULT3_tree=null;
@@ -242,16 +242,16 @@ namespace DaldaVia.Data.QueryLanguage
 		// $ANTLR start "unaryExpression"
 		// Grammar/QueryLanguage.g:135:1: unaryExpression : atomicExpression ;
 		[GrammarRule("unaryExpression")]
-		private QueryLanguageParser.unaryExpression_return unaryExpression() 
+		private AstParserRuleReturnScope<object, IToken> unaryExpression() 
 		{
 			// This rule currently passes its single atomicExpression through unchanged, so its
 			// tree is exactly the atomicExpression tree.
-			QueryLanguageParser.unaryExpression_return retval = new QueryLanguageParser.unaryExpression_return();
+			AstParserRuleReturnScope<object, IToken> retval = new AstParserRuleReturnScope<object, IToken>();
 			retval.Start = input.LT(1);
 			int unaryExpression_StartIndex = input.Index;
 			object root_0 = null;
 
-			QueryLanguageParser.atomicExpression_return atomicExpression7 = default(QueryLanguageParser.atomicExpression_return);
+			AstParserRuleReturnScope<object, IToken> atomicExpression7 = default(AstParserRuleReturnScope<object, IToken>);
 
 
 
@@ -323,34 +323,34 @@ namespace DaldaVia.Data.QueryLanguage
 		// $ANTLR start "atomicExpression"
 		// Grammar/QueryLanguage.g:140:1: atomicExpression : ( LEFTROUNDBR conditionalOrExpression RIGHTROUNDBR -> conditionalOrExpression | nestedStatement | functionCall | aggregationFunctionCall | memberAccess | literal | environmentAccess | parameterAccess | hasChangedFunction | set );
 		[GrammarRule("atomicExpression")]
-		private QueryLanguageParser.atomicExpression_return atomicExpression() 
+		private AstParserRuleReturnScope<object, IToken> atomicExpression() 
 		{
-			QueryLanguageParser.atomicExpression_return retval = new QueryLanguageParser.atomicExpression_return();
+			AstParserRuleReturnScope<object, IToken> retval = new AstParserRuleReturnScope<object, IToken>();
 			retval.Start = input.LT(1);
 			int atomicExpression_StartIndex = input.Index;
 			object root_0 = null;
 
 			IToken LEFTROUNDBR8 = null;
 			IToken RIGHTROUNDBR10 = null;
-			QueryLanguageParser.conditionalOrExpression_return conditionalOrExpression9 = default(QueryLanguageParser.conditionalOrExpression_return);
+			AstParserRuleReturnScope<object, IToken> conditionalOrExpression9 = default(AstParserRuleReturnScope<object, IToken>);
 
-			QueryLanguageParser.nestedStatement_return nestedStatement11 = default(QueryLanguageParser.nestedStatement_return);
+			AstParserRuleReturnScope<object, IToken> nestedStatement11 = default(AstParserRuleReturnScope<object, IToken>);
 
-			QueryLanguageParser.functionCall_return functionCall12 = default(QueryLanguageParser.functionCall_return);
+			AstParserRuleReturnScope<object, IToken> functionCall12 = default(AstParserRuleReturnScope<object, IToken>);
 
-			QueryLanguageParser.aggregationFunctionCall_return aggregationFunctionCall13 = default(QueryLanguageParser.aggregationFunctionCall_return);
+			AstParserRuleReturnScope<object, IToken> aggregationFunctionCall13 = default(AstParserRuleReturnScope<object, IToken>);
 
-			QueryLanguageParser.memberAccess_return memberAccess14 = default(QueryLanguageParser.memberAccess_return);
+			AstParserRuleReturnScope<object, IToken> memberAccess14 = default(AstParserRuleReturnScope<object, IToken>);
 
-			QueryLanguageParser.literal_return literal15 = default(QueryLanguageParser.literal_return);
+			AstParserRuleReturnScope<object, IToken> literal15 = default(AstParserRuleReturnScope<object, IToken>);
 
-			QueryLanguageParser.environmentAccess_return environmentAccess16 = default(QueryLanguageParser.environmentAccess_return);
+			AstParserRuleReturnScope<object, IToken> environmentAccess16 = default(AstParserRuleReturnScope<object, IToken>);
 
-			QueryLanguageParser.parameterAccess_return parameterAccess17 = default(QueryLanguageParser.parameterAccess_return);
+			AstParserRuleReturnScope<object, IToken> parameterAccess17 = default(AstParserRuleReturnScope<object, IToken>);
 
-			QueryLanguageParser.hasChangedFunction_return hasChangedFunction18 = default(QueryLanguageParser.hasChangedFunction_return);
+			AstParserRuleReturnScope<object, IToken> hasChangedFunction18 = default(AstParserRuleReturnScope<object, IToken>);
 
-			QueryLanguageParser.set_return set19 = default(QueryLanguageParser.set_return);
+			AstParserRuleReturnScope<object, IToken> set19 = default(AstParserRuleReturnScope<object, IToken>);
 
 
 			object LEFTROUNDBR8_tree=null;
@@ -590,9 +590,9 @@ namespace DaldaVia.Data.QueryLanguage
 		// $ANTLR start "standAloneExpression"
 		// Grammar/QueryLanguage.g:155:1: standAloneExpression : ( expression EOF -> ^( expression ) | atomicExpression EOF -> ^( atomicExpression ) | parenthesizedExpression EOF -> ^( parenthesizedExpression ) );
 		[GrammarRule("standAloneExpression")]
-		private QueryLanguageParser.standAloneExpression_return standAloneExpression() 
+		private AstParserRuleReturnScope<object, IToken> standAloneExpression() 
 		{
-			QueryLanguageParser.standAloneExpression_return retval = new QueryLanguageParser.standAloneExpression_return();
+			AstParserRuleReturnScope<object, IToken> retval = new AstParserRuleReturnScope<object, IToken>();
 			retval.Start = input.LT(1);
 			int standAloneExpression_StartIndex = input.Index;
 			object root_0 = null;
@@ -600,11 +600,11 @@ namespace DaldaVia.Data.QueryLanguage
 			IToken EOF21 = null;
 			IToken EOF23 = null;
 			IToken EOF25 = null;
-			QueryLanguageParser.expression_return expression20 = default(QueryLanguageParser.expression_return);
+			AstParserRuleReturnScope<object, IToken> expression20 = default(AstParserRuleReturnScope<object, IToken>);
 
-			QueryLanguageParser.atomicExpression_return atomicExpression22 = default(QueryLanguageParser.atomicExpression_return);
+			AstParserRuleReturnScope<object, IToken> atomicExpression22 = default(AstParserRuleReturnScope<object, IToken>);
 
-			QueryLanguageParser.parenthesizedExpression_return parenthesizedExpression24 = default(QueryLanguageParser.parenthesizedExpression_return);
+			AstParserRuleReturnScope<object, IToken> parenthesizedExpression24 = default(AstParserRuleReturnScope<object, IToken>);
 
 
 			object EOF21_tree=null;
@@ -811,32 +811,32 @@ namespace DaldaVia.Data.QueryLanguage
 		// $ANTLR start "expression"
 		// Grammar/QueryLanguage.g:207:1: expression : ( conditionalOrExpression | nestedStatement | functionCall | aggregationFunctionCall | parenthesizedExpression | memberAccess | literal | environmentAccess | parameterAccess | set );
 		[GrammarRule("expression")]
-		private QueryLanguageParser.expression_return expression() 
+		private AstParserRuleReturnScope<object, IToken> expression() 
 		{
-			QueryLanguageParser.expression_return retval = new QueryLanguageParser.expression_return();
+			AstParserRuleReturnScope<object, IToken> retval = new AstParserRuleReturnScope<object, IToken>();
 			retval.Start = input.LT(1);
 			int expression_StartIndex = input.Index;
 			object root_0 = null;
 
-			QueryLanguageParser.conditionalOrExpression_return conditionalOrExpression26 = default(QueryLanguageParser.conditionalOrExpression_return);
+			AstParserRuleReturnScope<object, IToken> conditionalOrExpression26 = default(AstParserRuleReturnScope<object, IToken>);
 
-			QueryLanguageParser.nestedStatement_return nestedStatement27 = default(QueryLanguageParser.nestedStatement_return);
+			AstParserRuleReturnScope<object, IToken> nestedStatement27 = default(AstParserRuleReturnScope<object, IToken>);
 
-			QueryLanguageParser.functionCall_return functionCall28 = default(QueryLanguageParser.functionCall_return);
+			AstParserRuleReturnScope<object, IToken> functionCall28 = default(AstParserRuleReturnScope<object, IToken>);
 
-			QueryLanguageParser.aggregationFunctionCall_return aggregationFunctionCall29 = default(QueryLanguageParser.aggregationFunctionCall_return);
+			AstParserRuleReturnScope<object, IToken> aggregationFunctionCall29 = default(AstParserRuleReturnScope<object, IToken>);
 
-			QueryLanguageParser.parenthesizedExpression_return parenthesizedExpression30 = default(QueryLanguageParser.parenthesizedExpression_return);
+			AstParserRuleReturnScope<object, IToken> parenthesizedExpression30 = default(AstParserRuleReturnScope<object, IToken>);
 
-			QueryLanguageParser.memberAccess_return memberAccess31 = default(QueryLanguageParser.memberAccess_return);
+			AstParserRuleReturnScope<object, IToken> memberAccess31 = default(AstParserRuleReturnScope<object, IToken>);
 
-			QueryLanguageParser.literal_return literal32 = default(QueryLanguageParser.literal_return);
+			AstParserRuleReturnScope<object, IToken> literal32 = default(AstParserRuleReturnScope<object, IToken>);
 
-			QueryLanguageParser.environmentAccess_return environmentAccess33 = default(QueryLanguageParser.environmentAccess_return);
+			AstParserRuleReturnScope<object, IToken> environmentAccess33 = default(AstParserRuleReturnScope<object, IToken>);
 
-			QueryLanguageParser.parameterAccess_return parameterAccess34 = default(QueryLanguageParser.parameterAccess_return);
+			AstParserRuleReturnScope<object, IToken> parameterAccess34 = default(AstParserRuleReturnScope<object, IToken>);
 
-			QueryLanguageParser.set_return set35 = default(QueryLanguageParser.set_return);
+			AstParserRuleReturnScope<object, IToken> set35 = default(AstParserRuleReturnScope<object, IToken>);
 
 
 

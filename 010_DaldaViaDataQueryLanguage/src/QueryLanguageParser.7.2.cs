@@ -14,14 +14,14 @@ public partial class QueryLanguageParser : Parser {
     /// result is the inner expression's tree alone; "(a + b)" yields the same tree as "a + b".
     /// </summary>
     [GrammarRule("parenthesizedExpression")]
-    private QueryLanguageParser.parenthesizedExpression_return parenthesizedExpression()
+    private AstParserRuleReturnScope<object, IToken> parenthesizedExpression()
     {
-    	QueryLanguageParser.parenthesizedExpression_return retval = new QueryLanguageParser.parenthesizedExpression_return();
+    	AstParserRuleReturnScope<object, IToken> retval = new AstParserRuleReturnScope<object, IToken>();
     	retval.Start = input.LT(1);
     	int parenthesizedExpression_StartIndex = input.Index;
     	object root_0 = null;
 
-    	QueryLanguageParser.expression_return expression50 = default(QueryLanguageParser.expression_return);
+    	AstParserRuleReturnScope<object, IToken> expression50 = default(AstParserRuleReturnScope<object, IToken>);
 
     	try 
     	{
@@ -92,9 +92,9 @@ public partial class QueryLanguageParser : Parser {
     /// not match.
     /// </summary>
     [GrammarRule("memberAccess")]
-    private QueryLanguageParser.memberAccess_return memberAccess()
+    private AstParserRuleReturnScope<object, IToken> memberAccess()
     {
-    	QueryLanguageParser.memberAccess_return retval = new QueryLanguageParser.memberAccess_return();
+    	AstParserRuleReturnScope<object, IToken> retval = new AstParserRuleReturnScope<object, IToken>();
     	retval.Start = input.LT(1);
     	int memberAccess_StartIndex = input.Index;
     	object root_0 = null;
@@ -230,16 +230,16 @@ public partial class QueryLanguageParser : Parser {
     /// memberAccess.
     /// </summary>
     [GrammarRule("environmentAccess")]
-    private QueryLanguageParser.environmentAccess_return environmentAccess()
+    private AstParserRuleReturnScope<object, IToken> environmentAccess()
     {
-    	QueryLanguageParser.environmentAccess_return retval = new QueryLanguageParser.environmentAccess_return();
+    	AstParserRuleReturnScope<object, IToken> retval = new AstParserRuleReturnScope<object, IToken>();
     	retval.Start = input.LT(1);
     	int environmentAccess_StartIndex = input.Index;
     	object root_0 = null;
 
     	IToken ENVIRONMENTACCESS55 = null;
     	IToken DOT56 = null;
-    	QueryLanguageParser.memberAccess_return memberAccess57 = default(QueryLanguageParser.memberAccess_return);
+    	AstParserRuleReturnScope<object, IToken> memberAccess57 = default(AstParserRuleReturnScope<object, IToken>);
 
 
     	RewriteRuleTokenStream stream_ENVIRONMENTACCESS = new RewriteRuleTokenStream(adaptor,"token ENVIRONMENTACCESS");
@@ -365,9 +365,9 @@ public partial class QueryLanguageParser : Parser {
     /// Matches token 112 followed by an identifier.
     /// </summary>
     [GrammarRule("parameterAccess")]
-    private QueryLanguageParser.parameterAccess_return parameterAccess()
+    private AstParserRuleReturnScope<object, IToken> parameterAccess()
     {
-    	QueryLanguageParser.parameterAccess_return retval = new QueryLanguageParser.parameterAccess_return();
+    	AstParserRuleReturnScope<object, IToken> retval = new AstParserRuleReturnScope<object, IToken>();
     	retval.Start = input.LT(1);
     	int parameterAccess_StartIndex = input.Index;
     	object root_0 = null;
@@ -450,9 +450,9 @@ public partial class QueryLanguageParser : Parser {
     /// the leading token is matched without being added.
     /// </summary>
     [GrammarRule("functionNameLiteral")]
-    private QueryLanguageParser.functionNameLiteral_return functionNameLiteral()
+    private AstParserRuleReturnScope<object, IToken> functionNameLiteral()
     {
-    	QueryLanguageParser.functionNameLiteral_return retval = new QueryLanguageParser.functionNameLiteral_return();
+    	AstParserRuleReturnScope<object, IToken> retval = new AstParserRuleReturnScope<object, IToken>();
     	retval.Start = input.LT(1);
     	int functionNameLiteral_StartIndex = input.Index;
     	object root_0 = null;
