@@ -5,7 +5,6 @@ using System.Globalization;
 using System.Text.RegularExpressions;
 using Newtonsoft.Json;
 using DaldaVia.Common;
-using DaldaVia.Data.Globalization;
 
 namespace DaldaVia.Data.DataModel
 {

@@ -14,18 +14,11 @@ using System.Windows;
 using System.Xaml;
 using Newtonsoft.Json;
 using DaldaVia.Common;
-using DaldaVia.Common.Converter;
-using DaldaVia.Common.MachineConfiguration;
-using DaldaVia.Common.Storage;
 using DaldaVia.Data;
-using DaldaVia.Data.Converter;
 using DaldaVia.Data.DataModel;
 using DaldaVia.Data.Properties;
 using DaldaVia.Data.QueryLanguage;
-using DaldaVia.Data.Reflection;
-using DaldaVia.Data.ScopeHandlers;
 using DaldaVia.Data.Security;
-using DaldaVia.Data.Utilities;
 
 namespace DaldaVia.Data.DataModel
 {

@@ -3,13 +3,19 @@ using System.Reflection;
 
 namespace DaldaVia.Data.DataModel
 {
-    [AttributeUsage(AttributeTargets.Class, AllowMultiple = false, Inherited = false)]
+    [AttributeUsage(AttributeTargets.Class | AttributeTargets.Property, AllowMultiple = false, Inherited = false)]
     public sealed class DefaultValueAttribute : Attribute
     {
         #region Constructors
 
         public DefaultValueAttribute(Type type)
         {
+            // [DefaultValue(null)] on view properties binds here; it stands for a null default.
+            if (type == null)
+            {
+                return;
+            }
+
             // GetValue is found by name, so renaming it makes this constructor fail when the
             // attribute is read.
             MethodInfo generalGetValueInfo = typeof(Default).GetMethod("GetValue");

@@ -7,7 +7,6 @@ using Antlr.Runtime;
 using Antlr.Runtime.Tree;
 using DaldaVia.Common;
 using DaldaVia.Data.QueryLanguage;
-using Environment = DaldaVia.Data.DataModel.Environment;
 
 namespace DaldaVia.Data.DataModel
 {

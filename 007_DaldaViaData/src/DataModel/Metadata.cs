@@ -17,10 +17,10 @@ namespace DaldaVia.Data.DataModel
 
     using DaldaVia.Data.Database;
     using DaldaVia.Data.QueryLanguage;
-    using DaldaVia.Data.Unity;
     using DaldaVia.Common;
     using System.Collections.Specialized;
     using DaldaVia.Data.Security;
+    using Environment = DaldaVia.Data.Environment;
 
     /// <summary>
     /// Abstract base class for <see cref="ModelProperty"/> objects.

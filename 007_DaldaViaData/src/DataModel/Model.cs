@@ -8,13 +8,11 @@ using System.Collections.Specialized;
 using System.Linq.Expressions;
 using System.Dynamic;
 using DaldaVia.Data.DataModel.Actions;
-using DaldaVia.Data.Persistence;
 using DaldaVia.Data.Sync;
 using DaldaVia.Data.Security;
 using DaldaVia.Common;
 using Newtonsoft.Json;
 using DaldaVia.Data.DataModel.Triggers;
-using DaldaVia.Data.Resources;
 
 namespace DaldaVia.Data.DataModel
 {

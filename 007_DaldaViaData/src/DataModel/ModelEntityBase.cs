@@ -16,14 +16,13 @@ namespace DaldaVia.Data.DataModel
     using Newtonsoft.Json;
 
     using DaldaVia.Common;
-    using DaldaVia.Data.DataModel.Scripting;
     using DaldaVia.Data.DataModel.Triggers;
     using DaldaVia.Data.DataModel.View;
     using DaldaVia.Data.Extensibility;
     using DaldaVia.Data.QueryLanguage;
     using DaldaVia.Data.Security;
     using DaldaVia.Data.Sync;
-    using DaldaVia.Data.Utilities;
+    using Environment = DaldaVia.Data.Environment;
 
     [ContentProperty("Properties")]
     [DataContract]

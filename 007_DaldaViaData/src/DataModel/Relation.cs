@@ -13,6 +13,7 @@ namespace DaldaVia.Data.DataModel
 
   using DaldaVia.Data.QueryLanguage;
   using DaldaVia.Data.Security;
+  using Environment = DaldaVia.Data.Environment;
 
   /// <summary>
   /// Represents a relation between two entity object types, e.g., one-to-one, one-to-many or many-to-many.

@@ -7,7 +7,6 @@ using System.Reflection;
 using System.CodeDom;
 using System.CodeDom.Compiler;
 using System.Linq;
-using DaldaVia.Data.DataModel.Triggers.TriggerParameters;
 using System.Globalization;
 using System.Runtime.CompilerServices;
 using System.Collections.Concurrent;

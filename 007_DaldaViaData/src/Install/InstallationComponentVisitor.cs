@@ -1,6 +1,5 @@
 using DaldaVia.Data.DataModel;
 using DaldaVia.Data.Database;
-using DaldaVia.Data.DataModel.MetaModel;
 using DaldaVia.Data.QueryLanguage.Functions;
 
 namespace DaldaVia.Data.Install

@@ -7,8 +7,6 @@ using System;
 using System.ComponentModel;
 using System.Runtime.CompilerServices;
 using DaldaVia.Data.DataModel;
-using DaldaVia.Data.Query.Expressions;
-using DaldaVia.Exceptions;
 
 namespace DaldaVia.Data.Security
 {

@@ -7,7 +7,6 @@
 using System;
 using System.Collections.Concurrent;
 using DaldaVia.Data.DataModel;
-using DaldaVia.Data.Query.Expressions;
 using System.Linq;
 
 namespace DaldaVia.Data.Security

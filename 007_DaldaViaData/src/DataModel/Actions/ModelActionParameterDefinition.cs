@@ -8,7 +8,6 @@ using System.Collections.Generic;
 using DaldaVia.Common;
 
 using System.Collections;
-using DaldaVia.Data.DataModel.I18n;
 
 using Newtonsoft.Json;
 

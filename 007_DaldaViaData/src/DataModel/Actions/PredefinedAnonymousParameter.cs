@@ -6,7 +6,6 @@ using System.Runtime.Serialization;
 using DaldaVia.Common;
 
 using DaldaVia.Data.Security;
-using DaldaVia.Data.DataModel.I18n;
 
 using Newtonsoft.Json;
 

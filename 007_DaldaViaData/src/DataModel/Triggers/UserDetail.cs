@@ -5,7 +5,6 @@ namespace DaldaVia.Data.DataModel.Triggers
 
     using DaldaVia.Data.Database;
     using DaldaVia.Data.DataModel.Triggers;
-    using DaldaVia.Data.Annotations;
     using DaldaVia.Data.DataModel.Actions;
 
     /// <summary>

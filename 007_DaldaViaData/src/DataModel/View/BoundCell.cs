@@ -1,6 +1,5 @@
 using System;
 using System.Runtime.Serialization;
-using DaldaVia.Data.Resource.ExceptionsAndErrors;
 
 namespace DaldaVia.Data.DataModel.View
 {

@@ -4,8 +4,6 @@ using System.ComponentModel;
 using System.Linq;
 using System.Reflection;
 using System.Runtime.Serialization;
-using DaldaVia.Data.Model;
-using DaldaVia.Data.Resource.ExceptionsAndErrors;
 
 namespace DaldaVia.Data.DataModel.View
 {

@@ -1,7 +1,6 @@
 namespace DaldaVia.Data.DataModel.View
 {
 using System.Runtime.Serialization;
-using DaldaVia.Data.Serialization;
 
 /// <summary>
 /// Grid cell for a hierarchical relation; its value is shown as text.

@@ -1,6 +1,5 @@
 using System.ComponentModel;
 using System.Runtime.Serialization;
-using DaldaVia.Data.Model;
 
 namespace DaldaVia.Data.DataModel.View
 {

@@ -7,7 +7,6 @@ using System.Xml.Linq;
 using System.Xml.XPath;
 using DaldaVia.Common;
 using DaldaVia.Data.DataModel;
-using DaldaVia.Data.Syntax;
 using DaldaVia.Data.Sync;
 using System.Data.SqlClient;
 using System.Data;

@@ -1,0 +1,10 @@
+namespace DaldaVia.Data.DataModel
+{
+    public enum ContentProcessing
+    {
+        None,
+        Compress,
+        Encrypt,
+        CompressAndEncrypt
+    }
+}

@@ -1,0 +1,9 @@
+namespace DaldaVia.Data.DataModel
+{
+    public enum DatabaseOperation
+    {
+        Insert,
+        Update,
+        Delete
+    }
+}

@@ -1,0 +1,8 @@
+namespace DaldaVia.Data.DataModel
+{
+    public enum EvaluationPolicy
+    {
+        Logon,
+        EveryQuery
+    }
+}

@@ -1,0 +1,9 @@
+namespace DaldaVia.Data.DataModel
+{
+    public enum IntervalHandling
+    {
+        OnlyContained,
+        Partial,
+        Extend
+    }
+}

@@ -1,0 +1,11 @@
+namespace DaldaVia.Data.DataModel
+{
+    public enum TimeIntervalType
+    {
+        Day,
+        Week,
+        Month,
+        Quarter,
+        Year
+    }
+}

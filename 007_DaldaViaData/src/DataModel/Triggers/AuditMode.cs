@@ -1,0 +1,9 @@
+namespace DaldaVia.Data.DataModel.Triggers
+{
+    public enum AuditMode
+    {
+        None,
+        Audited,
+        DeleteAll
+    }
+}

@@ -1,0 +1,10 @@
+namespace DaldaVia.Data.DataModel.Triggers
+{
+    public enum TriggerExecutionMode
+    {
+        OnEverySave,
+        Once,
+        OnClient,
+        OnServer
+    }
+}

@@ -1,0 +1,12 @@
+using System.Runtime.Serialization;
+
+namespace DaldaVia.Data.DataModel.View
+{
+    /// <summary>
+    /// A plain list column.
+    /// </summary>
+    [DataContract]
+    public class Column : ColumnBase
+    {
+    }
+}

@@ -1,0 +1,8 @@
+namespace DaldaVia.Data.DataModel.View
+{
+    public enum SortDirection
+    {
+        Ascending,
+        Descending
+    }
+}
