@@ -40,6 +40,7 @@ namespace DaldaVia.Data.Database
     using Data.Sync;
 
     using DbConnectionExtensions = Common.Database.DbConnectionExtensions;
+    using Environment = DaldaVia.Data.Environment;
     using Microsoft.Data.SqlClient;
     using System.Diagnostics;
     using System.Runtime.CompilerServices;
