@@ -54,5 +54,20 @@ namespace DaldaVia.Common
         /// Warning-Priorität
         /// </summary>
         Warning = 1 << 2,
+
+        /// <summary>
+        /// Alle Meldungen
+        /// </summary>
+        All = int.MaxValue,
+
+        // Further names the callers use for the levels above.
+        Fatal = Critical, FATAL = Critical,
+        Severe = Error, ERROR = Error, Err = Error, Exception = Error, OptimisticConcurrencyError = Error,
+        Warn = Warning,
+        Info = Information, INFO = Information, Informational = Information, Note = Information, Hint = Information,
+        Audit = Information, SYNC = Information, MinimalVerbosity = Information, MediumVerbosity = Information,
+        Debug = Verbose, Trace = Verbose, Fine = Verbose, Detail = Verbose, Details = Verbose, Diagnostics = Verbose,
+        Diag = Verbose, DiagVerbose = Verbose, Data = Verbose, SyncDebug = Verbose, ReplicationInfo = Verbose,
+        Performance = Verbose, Technical = Verbose, DaldaViaSpecificInfo = Verbose,
     }
 }

@@ -183,7 +183,7 @@ namespace DaldaVia.SignalStorage
             // The payload starts right after it, so a 107-byte blob gives 100 bytes to decrypt.
             if (content.Length < 7 || content[0] != 84 || content[1] != 73 || content[2] != 67 || content[3] != 65 || content[4] != 119 || content[5] != 65 || content[6] != 65)
             {
-                throw new Data.DataModel.BlobFormatException("invalid chunk header");
+                throw new BlobFormatException("invalid chunk header");
             }
             var realContent = new byte[content.Length - len];
             Array.ConstrainedCopy(content, len, realContent, 0, content.Length - len);
