@@ -123,7 +123,7 @@ namespace DaldaVia.UI.Common
             }
             else
             {
-                var client = ManagementServiceProxy.Create(userName, password, DaldaViaApplication.Current.ApplicationSettings.ServiceEndpointName);
+                var client = ManagementServiceProxy.Create(userName, password, DaldaViaApplication.Current.ApplicationSettings.ServiceEndpointName, null);
                 client.ChangeCredentialsFunction = (r) => DaldaViaApplication.Current.ChangePasswordFunction(r);
 
                 return client;

@@ -813,7 +813,7 @@ namespace DaldaVia.UI.Shell.Configuration
                 return managementServiceProxies.First().Value;
             }
 
-            var managementServiceProxy = ManagementServiceProxy.Create(UserName, Password, DaldaViaApplication.Current.ApplicationSettings.ServiceEndpointName);
+            var managementServiceProxy = ManagementServiceProxy.Create(UserName, Password, DaldaViaApplication.Current.ApplicationSettings.ServiceEndpointName, null);
             // When the service asks for changed credentials, the application's password change
             // function is called.
             managementServiceProxy.ChangeCredentialsFunction = r => DaldaViaApplication.Current.ChangePasswordFunction(r);

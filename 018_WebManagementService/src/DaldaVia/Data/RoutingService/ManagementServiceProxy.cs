@@ -17,7 +17,7 @@ using WebManagementService;
 
 namespace DaldaVia.Data.RoutingService
 {
-    public class ManagementServiceProxy : IManagementService, IUnsecuredManagementService, IRoutingService
+    public partial class ManagementServiceProxy : IManagementService, IUnsecuredManagementService, IRoutingService
     {
         /// <summary>
         /// Private, so instances come only from Create, which checks the address first.
@@ -251,27 +251,6 @@ namespace DaldaVia.Data.RoutingService
             var client = factory.CreateChannel();
 
             client.ChangePasswordAuthenticated(userName, oldPassword, newPassword);
-        }
-
-        /// <summary>
-        /// A new factory per call keeps credentials set for one call from reaching another.
-        /// TransportWithMessageCredential sends over HTTPS and puts the user name and password into
-        /// the SOAP message.
-        /// </summary>
-        private ChannelFactory<IManagementService> CreateChannelFactory()
-        {
-            var transportBinding = new CustomBinding(new BasicHttpBinding(BasicHttpSecurityMode.TransportWithMessageCredential));
-            var endpointAddress = new EndpointAddress(EndpointAddress);
-            return new ChannelFactory<IManagementService>(transportBinding, endpointAddress);
-        }
-
-        private ChannelFactory<IUnsecuredManagementService> CreateUnsecuredChannelFactory()
-        {
-            // Transport security gives HTTPS without any client credential, matching the
-            // operations that need no login.
-            var transportBinding = new WSHttpBinding(SecurityMode.Transport);
-            var endpointAddress = new EndpointAddress(EndpointAddress);
-            return new ChannelFactory<IUnsecuredManagementService>(transportBinding, endpointAddress);
         }
 
         public Task<ConnectionInformation> GetConnectionInformationExtendedAsync(string userName)
