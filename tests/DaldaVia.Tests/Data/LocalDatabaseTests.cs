@@ -1,0 +1,107 @@
+using System;
+using System.IO;
+using System.Linq;
+using DaldaVia.Data;
+using DaldaVia.Data.Database;
+using DaldaVia.Data.DataModel;
+using DaldaVia.Data.QueryLanguage;
+using Xunit;
+
+namespace DaldaVia.Tests.Data
+{
+    /// <summary>
+    /// A new local database: created, installed, then used for objects and model changes.
+    /// </summary>
+    public class LocalDatabaseTests : IDisposable
+    {
+        private readonly string path = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".tic");
+
+        public void Dispose()
+        {
+            File.Delete(this.path);
+        }
+
+        private DataContext CreateContext()
+        {
+            var userAccountId = Guid.NewGuid();
+            var connectionString = "Data Source=" + this.path;
+            SqlCompactDbClient.CreateDatabase(connectionString, userAccountId);
+            return DataContext.Create(new DataContextSettings
+            {
+                DataContextType = DataContextType.Client,
+                InstallMissingSystemEntities = true,
+                DbClientSettings = new DbClientSettings
+                {
+                    ProviderName = "System.Data.SqlServerCe.4.0",
+                    ConnectionString = connectionString,
+                    UserAccountId = userAccountId,
+                    InstallMissingSystemObjects = true,
+                },
+            });
+        }
+
+        private static void AddEntity(DataContext context, string entityName, params string[] textProperties)
+        {
+            var model = context.GetWritableModel();
+            var entity = model.Entities.Contains(entityName) ? model.Entities[entityName] : new ModelEntity { Name = entityName };
+            foreach (var name in textProperties)
+            {
+                entity.Properties.Add(new TextProperty { Name = name, MaxStorageSize = 100, IsNullable = true });
+            }
+
+            if (!model.Entities.Contains(entityName))
+            {
+                model.Entities.Add(entity);
+            }
+
+            context.SaveModel(model);
+            context.RefreshModel();
+        }
+
+        [Fact]
+        public void ObjectsAreSavedSelectedUpdatedAndDeleted()
+        {
+            using (var context = this.CreateContext())
+            {
+                Assert.True(context.Model.Entities.Contains("UserAccount"));
+                AddEntity(context, "Customer", "Name");
+
+                var customer = context.Model.Entities["Customer"].CreateEntityObject<EntityObject>();
+                customer.SetMember("Name", "Smith");
+                context.SaveObject(customer);
+                Assert.False(customer.IsNew);
+
+                const string query = "From X In Customer Where X.Name = @Name Select X";
+                var read = context.SelectSingle(query, new[] { new QueryParameter("Name", "Smith") });
+                Assert.Equal(customer.ObjectUuid, read.ObjectUuid);
+
+                read.SetMember("Name", "Jones");
+                context.SaveObject(read);
+                Assert.Equal("Jones", context.Select("From X In Customer Select X").Single().GetMember("Name"));
+
+                context.DeleteObject(read);
+                Assert.Empty(context.Select("From X In Customer Select X"));
+            }
+        }
+
+        [Fact]
+        public void SaveModelAddsAnEntityAndAPropertyThatAreStored()
+        {
+            using (var context = this.CreateContext())
+            {
+                AddEntity(context, "Project", "Title");
+                AddEntity(context, "Project", "Code");
+                Assert.True(context.Model.Entities["Project"].Properties.Contains("Code"));
+
+                var project = context.Model.Entities["Project"].CreateEntityObject<EntityObject>();
+                project.SetMember("Title", "Build");
+                project.SetMember("Code", "B-1");
+                context.SaveObject(project);
+
+                var read = context.SelectSingle("From X In Project Select X");
+                Assert.Equal("B-1", read.GetMember("Code"));
+                Assert.Equal("Build", read.GetMember("Title"));
+            }
+        }
+    }
+}
