@@ -11,6 +11,7 @@ namespace DaldaVia.Data.DataModel
 
   using Newtonsoft.Json;
 
+  using DaldaVia.Common;
   using DaldaVia.Data.QueryLanguage;
   using DaldaVia.Data.Security;
   using Environment = DaldaVia.Data.Environment;

@@ -4,7 +4,7 @@
  */
 namespace DaldaVia.Data.QueryLanguage
 {
-    internal interface IAstMemberAccessNode
+    public interface IAstMemberAccessNode
     {
         string Source { get; }
 

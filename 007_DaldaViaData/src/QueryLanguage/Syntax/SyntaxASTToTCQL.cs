@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using DaldaVia.Common;
 using System.Globalization;
 using System.Linq;
 using System.Text;
