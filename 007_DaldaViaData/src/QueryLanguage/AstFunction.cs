@@ -116,7 +116,7 @@ namespace DaldaVia.Data.QueryLanguage
             }
             else if (typeof(TransientFunction).IsAssignableFrom(functionType))
             {
-                var ctor = functionType.GetConstructor(Type.EmptyTypes);
+                var ctor = functionType.GetConstructor(System.Type.EmptyTypes);
                 return (AbstractFunction)ctor.Invoke(new object[] { });
             }
             else
@@ -124,7 +124,7 @@ namespace DaldaVia.Data.QueryLanguage
                 var ctor = functionType.GetConstructor(
                   BindingFlags.NonPublic | BindingFlags.Instance,
                   null,
-                  Type.EmptyTypes,
+                  System.Type.EmptyTypes,
                   null);
                 return (AbstractFunction)ctor.Invoke(new object[] { });
             }

@@ -182,7 +182,7 @@ namespace DaldaVia.Data.QueryLanguage
 
                             List<IEnumerable<string>> referenceList = new List<IEnumerable<string>>();
                             AstFrom.RecursivelyIncludeRelations(from.SourceEntity.Relations.Where(r => !from.TransientRelations.ContainsKey(r.Name)), referenceList);
-                            AstFrom.IncludeRelationsOfCalculatedProperties(from.SourceEntity, referenceList);
+                            AstFrom.IncludeRelationsOfCalculatedProperties(from.SourceEntity, referenceList, null);
                             AstFrom.IncludeRelationsOfValidationRules(from.SourceEntity, referenceList);
 
                             string[] selfArr = new string[] { transientRelation.Name };

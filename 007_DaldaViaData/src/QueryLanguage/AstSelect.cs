@@ -228,7 +228,7 @@ namespace DaldaVia.Data.QueryLanguage
 
 						srcContext.SourceEntity = this.ResultModelEntity;
 
-						srcContext.ValidateEnvironment(srcContext.SourceEntity, this.Environment, true);
+						srcContext.ValidateEnvironment(srcContext.SourceEntity, this.Environment, true, this.SkipEveryQuerySetEvaluation);
 
 						// Any member referenced by the in-memory expression must exist on the
 						// result entity by name or by non-prefixed name, because the compiled

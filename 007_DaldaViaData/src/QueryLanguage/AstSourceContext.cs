@@ -541,7 +541,7 @@ namespace DaldaVia.Data.QueryLanguage
               {
                 string relation = join.RepresentsBackreference ? join.LogicalRelation.Name : join.ReferencedRelation.Name;
 
-                var member = adaptor.Create((int)syntaxType.IdentifierToken, relation) as DaldaViaCommonTree;
+                var member = adaptor.Create(QueryLanguageParser.IDENTIFIER, relation) as DaldaViaCommonTree;
                 // The child indexes are refreshed after each insert, before the parent is set, so
                 // the next insert sees them.
                 ma.Children.Insert(1, member);
@@ -549,7 +549,7 @@ namespace DaldaVia.Data.QueryLanguage
                 adaptor.SetParent(member, ma);
               }
 
-              var newContextNode = adaptor.Create((int)syntaxType.IdentifierToken, this.Alias) as DaldaViaCommonTree;
+              var newContextNode = adaptor.Create(QueryLanguageParser.IDENTIFIER, this.Alias) as DaldaViaCommonTree;
 
               // The rewrite only takes effect once the member access is validated again.
               adaptor.ReplaceChildren(ma, 0, 0, newContextNode);
@@ -564,7 +564,7 @@ namespace DaldaVia.Data.QueryLanguage
             // path, below the enclosing joins.
             foreach (AstMemberAccess ma in g)
             {
-              var member = adaptor.Create((int)syntaxType.IdentifierToken, logicalRelation.Name) as DaldaViaCommonTree;
+              var member = adaptor.Create(QueryLanguageParser.IDENTIFIER, logicalRelation.Name) as DaldaViaCommonTree;
               ma.Children.Insert(1, member);
               ma.FreshenParentAndChildIndexes();
               adaptor.SetParent(member, ma);
@@ -573,13 +573,13 @@ namespace DaldaVia.Data.QueryLanguage
               {
                 string relation = join.RepresentsBackreference ? join.LogicalRelation.Name : join.ReferencedRelation.Name;
 
-                member = adaptor.Create((int)syntaxType.IdentifierToken, relation) as DaldaViaCommonTree;
+                member = adaptor.Create(QueryLanguageParser.IDENTIFIER, relation) as DaldaViaCommonTree;
                 ma.Children.Insert(1, member);
                 ma.FreshenParentAndChildIndexes();
                 adaptor.SetParent(member, ma);
               }
 
-              var newContextNode = adaptor.Create((int)syntaxType.IdentifierToken, this.Alias) as DaldaViaCommonTree;
+              var newContextNode = adaptor.Create(QueryLanguageParser.IDENTIFIER, this.Alias) as DaldaViaCommonTree;
 
               adaptor.ReplaceChildren(ma, 0, 0, newContextNode);
 

@@ -140,6 +140,22 @@ namespace DaldaVia.Data.QueryLanguage
         }
 
         /// <summary>
+        /// The nearest ancestor of this node that is a T.
+        /// </summary>
+        public T FindAncestor<T>() where T : class
+        {
+            return FindAncestor<T>(this);
+        }
+
+        /// <summary>
+        /// This node when it is a T, then every T among its ancestors.
+        /// </summary>
+        public IList<T> FindAncestors<T>() where T : class
+        {
+            return FindAncestors<T>(this);
+        }
+
+        /// <summary>
         /// Searches only ancestors, never the element itself, and returns null once a parent is not
         /// a DaldaViaCommonTree.
         /// </summary>

@@ -40,7 +40,7 @@ namespace DaldaVia.Data.QueryLanguage
 
     #region Initialization (Public Constructors)
 
-    public JoinDescription(AstSourceContext sourceContext, ModelEntityBase baseEntity, JoinDescription parentRelation, String[] referencePath, Int32 startIndex)
+    public JoinDescription(AstSourceContext sourceContext, ModelEntityBase baseEntity, JoinDescription parentRelation, String[] referencePath, Int32 startIndex = 0)
     {
       this.sourceContext = sourceContext;
       AddReference(baseEntity, parentRelation, referencePath, startIndex);
@@ -145,7 +145,7 @@ namespace DaldaVia.Data.QueryLanguage
     /// relation of baseEntity, disagrees with the parent node, or disagrees with a relation already
     /// bound here.
     /// </summary>
-    public void AddReference(ModelEntityBase baseEntity, JoinDescription parentRelation, String[] referencePath, Int32 startIndex)
+    public void AddReference(ModelEntityBase baseEntity, JoinDescription parentRelation, String[] referencePath, Int32 startIndex = 0)
     {
       if (referencePath.Length > startIndex)
       {

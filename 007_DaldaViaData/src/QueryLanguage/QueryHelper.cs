@@ -89,7 +89,7 @@ resultEntity: {2} milliseconds", sw.ElapsedMilliseconds, sw2.ElapsedMilliseconds
         ast.FromClause.AddParameter(parameter);
       }
       Stopwatch sw6 = Stopwatch.StartNew();
-      var resultEntity = ast.GetResultModelEntity(model, settings.Environment);
+      ModelEntityBase resultEntity = ast.GetResultModelEntity(model, settings.Environment);
       sw6.Stop();
       Logger.Write(LogLevel.DaldaViaSpecificInfo, @"GetResultModelEntityAndIncludedRelations: parsingFirst {0} milliseconds, 
 copyModelTime: {1} milliseconds,

@@ -4,6 +4,7 @@ using System.Diagnostics;
 using System.Linq;
 using Antlr.Runtime;
 using Antlr.Runtime.Tree;
+using DaldaVia.Data.DataModel;
 
 namespace DaldaVia.Data.QueryLanguage
 {

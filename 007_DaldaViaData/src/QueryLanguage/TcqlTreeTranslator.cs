@@ -3,9 +3,9 @@ namespace DaldaVia.Data.QueryLanguage
     internal static class TcqlTreeTranslator
     {
         /// <summary>
-        /// lineBreakFormat is not read; the output comes only from the template.
+        /// preserveEscapedFormOfLiteral is not read; the output comes only from the template.
         /// </summary>
-        public static string ConvertToString(DaldaViaCommonTree ast, bool lineBreakFormat)
+        public static string ConvertToString(DaldaViaCommonTree ast, bool preserveEscapedFormOfLiteral)
         {
             StringTemplates.TcqlTemplate t = new StringTemplates.TcqlTemplate();
             t.abstractSyntaxTree(ast);

@@ -53,5 +53,10 @@ namespace DaldaVia.Common.T4
         {
             this.GenerationEnvironment.AppendLine();
         }
+
+        public void WriteLine(string textToAppend)
+        {
+            this.GenerationEnvironment.AppendLine(textToAppend);
+        }
     }
 }

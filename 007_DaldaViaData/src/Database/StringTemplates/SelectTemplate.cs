@@ -6,6 +6,7 @@ namespace DaldaVia.Data.Database.StringTemplates
     using System.Linq;
     using System.Text;
     using DaldaVia.Data;
+    using DaldaVia.Data.DataModel;
     using DaldaVia.Data.QueryLanguage;
     using System.Resources;
     

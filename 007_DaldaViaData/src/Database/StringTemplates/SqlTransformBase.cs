@@ -91,6 +91,11 @@ namespace DaldaVia.Data.Database.StringTemplates
             this.GenerationEnvironment.AppendLine();
         }
 
+        public void WriteLine(string textToAppend)
+        {
+            this.GenerationEnvironment.AppendLine(textToAppend);
+        }
+
         public void SchemaTemplate(string name)
         {
             // The compact dialect writes no schema prefix, so its table references are never

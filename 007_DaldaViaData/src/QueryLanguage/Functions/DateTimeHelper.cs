@@ -17,6 +17,14 @@ namespace DaldaVia.Data.QueryLanguage.Functions
 			return Expression.Call(dateParam, addDatePartDelegateCall, Expression.Constant(Convert.ToDouble(intervalsToAdd)));
 		}
 
+		/// <summary>
+		/// Seconds as hours, as the SQL rendering divides by 3600; null stays null.
+		/// </summary>
+		internal static decimal? SecondsToHours(decimal? seconds)
+		{
+			return seconds / 3600m;
+		}
+
 		internal static DateTime Add<T>(object dateTime, T amountToAdd, Func<DateTime, T, DateTime> functor)
 		{
 			// A boxed DateTime also unboxes as DateTime?, so the first branch covers non-null

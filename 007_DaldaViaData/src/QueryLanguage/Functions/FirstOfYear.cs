@@ -20,7 +20,7 @@ namespace DaldaVia.Data.QueryLanguage.Functions
         internal override Expression GetExpressionTree(AstFunction function, ParameterExpression param, ModelEntityBase modelEntity)
         {
             Type type = typeof(DateTime?);
-            Expression exp = ((DaldaViaCommonTree)function.Children[1]).ConvertToExpressionTree(param, this.EnvironmentParameter, modelEntity, out type, this.IgnorePermissions, this.ExpressionParameters);
+            Expression exp = ExpressionTreeTranslator.ConvertToExpressionTree((DaldaViaCommonTree)function.Children[1], param, this.EnvironmentParameter, modelEntity, out type, this.IgnorePermissions, this.ExpressionParameters);
 
             ConstructorInfo constructorInfo = typeof(DateTime).GetConstructor(new Type[] { typeof(int), typeof(int), typeof(int) });
 

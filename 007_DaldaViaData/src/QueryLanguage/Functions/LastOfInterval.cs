@@ -19,7 +19,7 @@ namespace DaldaVia.Data.QueryLanguage.Functions
 		{ }
 
 		public TimeIntervalType IntervalType { get; private set; }
-		public DayOfWeek FirstDayOfWeek { get; private set; }
+		public System.DayOfWeek FirstDayOfWeek { get; private set; }
 
 		/// <summary>
 		/// Maps the first day of week to its DayOfWeek number, Sunday being 0.
@@ -30,19 +30,19 @@ namespace DaldaVia.Data.QueryLanguage.Functions
 			{
 				switch (FirstDayOfWeek)
 				{
-					case DayOfWeek.Sunday:
+					case System.DayOfWeek.Sunday:
 						return 0;
-					case DayOfWeek.Monday:
+					case System.DayOfWeek.Monday:
 						return 1;
-					case DayOfWeek.Tuesday:
+					case System.DayOfWeek.Tuesday:
 						return 2;
-					case DayOfWeek.Wednesday:
+					case System.DayOfWeek.Wednesday:
 						return 3;
-					case DayOfWeek.Thursday:
+					case System.DayOfWeek.Thursday:
 						return 4;
-					case DayOfWeek.Friday:
+					case System.DayOfWeek.Friday:
 						return 5;
-					case DayOfWeek.Saturday:
+					case System.DayOfWeek.Saturday:
 						return 6;
 					default:
 						throw new InvalidOperationException($"Unexpected day of week: {FirstDayOfWeek}");
@@ -90,7 +90,7 @@ namespace DaldaVia.Data.QueryLanguage.Functions
 												addDays, Expression.Constant((double)-1));
 				case TimeIntervalType.Week:
 					// FirstDayOfWeek defaults to Sunday when no third argument is given.
-					return Expression.Convert(Expression.Call(new Func<DateTime, DayOfWeek, DateTime>(DateTimeExtensions.LastDayOfWeek).Method, date, Expression.Constant(FirstDayOfWeek)), typeof(DateTime?));
+					return Expression.Convert(Expression.Call(new Func<DateTime, System.DayOfWeek, DateTime>(DateTimeExtensions.LastDayOfWeek).Method, date, Expression.Constant(FirstDayOfWeek)), typeof(DateTime?));
 				default:
 					throw new NotImplementedException(string.Format("LastOfInterval does not support TimeIntervalType {0} yet.", IntervalType.ToString()));
 			}
@@ -124,10 +124,10 @@ namespace DaldaVia.Data.QueryLanguage.Functions
 			{
 				var thirdArgument = function.Children[3] as DaldaViaCommonTree;
 				var thirdArgumentClrType = thirdArgument.GetClrType();
-				if (thirdArgumentClrType == typeof(DayOfWeek))
-					FirstDayOfWeek = GetConstantValue<DayOfWeek>(function.Children[3], sourceContexts);
+				if (thirdArgumentClrType == typeof(System.DayOfWeek))
+					FirstDayOfWeek = GetConstantValue<System.DayOfWeek>(function.Children[3], sourceContexts);
 				else if (typeof(string).IsAssignableFrom(thirdArgumentClrType))
-					FirstDayOfWeek = (DayOfWeek)Enum.Parse(typeof(DayOfWeek), GetConstantValue<string>(function.Children[3], sourceContexts));
+					FirstDayOfWeek = (System.DayOfWeek)Enum.Parse(typeof(System.DayOfWeek), GetConstantValue<string>(function.Children[3], sourceContexts));
 				else
 					return false;
 
