@@ -5,7 +5,7 @@ namespace DaldaVia.Data.QueryLanguage
         /// <summary>
         /// preserveEscapedFormOfLiteral is not read; the output comes only from the template.
         /// </summary>
-        public static string ConvertToString(DaldaViaCommonTree ast, bool preserveEscapedFormOfLiteral)
+        public static string ConvertToString(DaldaViaCommonTree ast, bool preserveEscapedFormOfLiteral = false)
         {
             StringTemplates.TcqlTemplate t = new StringTemplates.TcqlTemplate();
             t.abstractSyntaxTree(ast);
