@@ -101,6 +101,14 @@ namespace DaldaVia.Data
         /// <summary>
         /// The private constructor of a data context
         /// </summary>
+        /// <summary>
+        /// Sets the hooks through which contexts reach the local SQL Server Compact client and the routing service.
+        /// </summary>
+        static DataContext()
+        {
+            global::DaldaVia.Data.Sync.LegacySyncCe.Register();
+        }
+
         private DataContext()
         {
         }

@@ -515,7 +515,7 @@ namespace DaldaVia.Data
 				{
 					// A failure while echoing source is logged, so the syntax error is still
 					// raised.
-					Logger.Write(LogLevel.Error, ex, null);
+					Logger.Write(LogLevel.Error, ex, (string)null);
 				}
 
 				throw new Exception(errorMessage.ToString(), syntaxException);

@@ -34,6 +34,7 @@ namespace DaldaVia.Data.Database
     using Data.Database.StringTemplates.SubTemplates;
     using DataModel;
     using Install;
+    using DaldaVia.Data.Install;
     using Data.Localization;
     using QueryLanguage;
     using Properties;

@@ -165,7 +165,7 @@ namespace DaldaVia.Data.Database
         /// </summary>
         /// <param name="installBatch">A batch of <see cref="InstallationComponent"/> in the order they should be applied</param>
         /// <param name="guidOfLastBatchToBeExecuted">If given: executes the update batches up to and including this batch.</param>
-        public void InstallMissingUpdateBatches(IEnumerable<InstallationComponent> installBatch, Guid? guidOfLastBatchToBeExecuted)
+        public void InstallMissingUpdateBatches(IEnumerable<InstallationComponent> installBatch, Guid? guidOfLastBatchToBeExecuted = null)
         {
             InstallMissingUpdateBatches(installBatch, guidOfLastBatchToBeExecuted, ComponentInstallationOptions.RememberAndInstall);
         }

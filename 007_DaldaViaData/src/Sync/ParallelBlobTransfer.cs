@@ -6,6 +6,7 @@ using System.Threading.Tasks;
 using System.Threading;
 using Microsoft.WindowsAzure.Storage;
 using DaldaVia.Common;
+using LogLevel = DaldaVia.Common.LogLevel;
 
 namespace DaldaVia.Data.Sync
 {
