@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Data.SqlServerCe;
 using System.Globalization;
 using System.Runtime.Serialization;
 using Newtonsoft.Json;

@@ -706,7 +706,7 @@ namespace DaldaVia.Data.DataModel
             {
                 // Anchors on the nearest ModelEntityBase ancestor, so a property element resolves
                 // against its own entity.
-                var element = modelElement.FindAncestor(me => me is ModelEntityBase) as ModelEntityBase;
+                var element = modelElement as ModelEntityBase ?? modelElement.FindAncestor(me => me is ModelEntityBase) as ModelEntityBase;
 
                 if (element != null)
                 {

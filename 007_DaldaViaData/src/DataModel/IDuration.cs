@@ -5,6 +5,7 @@ namespace DaldaVia.Data.DataModel
     /// <summary>
     /// A time span; also implemented by entities through ModelEntityInterface.
     /// </summary>
+    [ModelEntityInterface]
     public interface IDuration
     {
         DateTime BeginTime { get; set; }

@@ -1359,7 +1359,7 @@ namespace DaldaVia.Data.DataModel
 
                 if (this.DefaultFormName.StartsWith("=")) 
                 {
-                    ExpressionCompiler.Validate<CompiledExpression<object>, object>(ref messages, "DefaultFormName", this.DefaultFormName.TrimStart('='), this, typeof(string), isMandatory: true);
+                    ExpressionCompiler.Validate<CompiledExpression<object>, object>(ref messages, "DefaultFormName", this.DefaultFormName.TrimStart('='), this, typeof(string), true);
                 }
             }
 

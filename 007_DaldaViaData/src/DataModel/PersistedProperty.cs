@@ -93,17 +93,17 @@ namespace DaldaVia.Data.DataModel
                 if (!string.IsNullOrEmpty(attrib.SizePropertyName) && !isOnBlob)
                 {
                     column.Size =
-                        Convert.ToInt32(GetType().GetProperty(attrib.SizePropertyName).GetValue(this, null), CultureInfo.InvariantCulture);
+                        System.Convert.ToInt32(GetType().GetProperty(attrib.SizePropertyName).GetValue(this, null), CultureInfo.InvariantCulture);
                 }
                 if (!string.IsNullOrEmpty(attrib.PrecisionPropertyName) && !isOnBlob)
                 {
                     column.Precision =
-                        Convert.ToByte(GetType().GetProperty(attrib.PrecisionPropertyName).GetValue(this, null), CultureInfo.InvariantCulture);
+                        System.Convert.ToByte(GetType().GetProperty(attrib.PrecisionPropertyName).GetValue(this, null), CultureInfo.InvariantCulture);
                 }
                 if (!string.IsNullOrEmpty(attrib.ScalePropertyName) && !isOnBlob)
                 {
                     column.Scale =
-                        Convert.ToByte(GetType().GetProperty(attrib.ScalePropertyName).GetValue(this, null), CultureInfo.InvariantCulture);
+                        System.Convert.ToByte(GetType().GetProperty(attrib.ScalePropertyName).GetValue(this, null), CultureInfo.InvariantCulture);
                 }
                 column.IsStoredOnBlobStorage = isOnBlob;
                 return column;

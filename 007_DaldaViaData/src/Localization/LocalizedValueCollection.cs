@@ -65,7 +65,7 @@ namespace DaldaVia.Data.Localization
             // Reads go through GetValueInReverseOrder while ContainsKey and TryGetValue go
             // straight to the dictionary, so the indexer may resolve a key differently from those
             // two.
-            get { return localizedValues.GetValueInReverseOrder(key); }
+            get { return DictionaryLookup.GetValueInReverseOrder(localizedValues, key); }
             // The setter writes to the wrapped dictionary even though Add, Remove and Clear throw,
             // so this is the only mutation path.
             set { localizedValues[key] = value; }

@@ -12,6 +12,7 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
+using System.Reactive.Linq;
 using System.Threading.Tasks;
 using DaldaVia.Common;
 using DaldaVia.Data.DataModel;
@@ -479,7 +480,7 @@ namespace DaldaVia.Data.Localization.Default
 
                     //select all APP_CultureInfo's with one of the properties set
                     string query = $"From C In APP_CultureInfo Where {filter} Select C";
-                    var cultureInfos = await dataContext.SelectAsync(query);
+                    var cultureInfos = await dataContext.SelectAsync(query).ToList();
 
                     //deserialize each culture and add it to the localizer
                     foreach (EntityObject cultureInfo in cultureInfos)

@@ -1,0 +1,9 @@
+namespace DaldaVia.Data.Database.Install
+{
+    /// <summary>Whether a feature is recorded as installed in the database.</summary>
+    public enum FeatureStatus
+    {
+        NotInstalled,
+        Installed
+    }
+}
