@@ -678,7 +678,7 @@ namespace DaldaVia.Data.QueryLanguage
                         Expression compareExpression = targetExpression;
                         var check = Expression.Call(targetExpression, typeof(EntityObject).GetMethod(
                                 "GetMember",
-                                BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.CreateInstance,
+                                BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.CreateInstance,
                                 null,
                                 new Type[] { typeof(string), typeof(bool) },
                                 null),
@@ -778,7 +778,7 @@ namespace DaldaVia.Data.QueryLanguage
                     var getMemberIfNotNull = Expression.Call(expressionTreeNotationExpression,
                                        typeof(EntityObject).GetMethod(
                                            "GetMember",
-                                           BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.CreateInstance,
+                                           BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.CreateInstance,
                                            null,
                                            new Type[] { typeof(string), typeof(bool) },
                                            null),
