@@ -1,0 +1,199 @@
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.Linq;
+using System.Xaml;
+using DaldaVia.Data;
+using DaldaVia.Data.Database.Install;
+using DaldaVia.Data.DataModel;
+using DaldaVia.Data.Install;
+using DaldaVia.Data.Localization.Default;
+using Xunit;
+
+namespace DaldaVia.Tests.DataModel
+{
+    /// <summary>
+    /// The model built in code: names and ownership, tracking, validation, XAML, localization, entity interfaces.
+    /// </summary>
+    public class ModelTests
+    {
+        private static Model CreateModel()
+        {
+            var model = new Model();
+            var customer = new ModelEntity { Name = "Customer", InvariantFriendlyName = "Customer", Ownership = Ownership.User };
+            customer.Properties.Add(new TextProperty { Name = "Name", InvariantFriendlyName = "Name", MaxStorageSize = 50 });
+            model.Entities.Add(customer);
+            var order = new ModelEntity { Name = "Order", InvariantFriendlyName = "Order", Ownership = Ownership.User };
+            order.Properties.Add(new NumericProperty { Name = "Amount", InvariantFriendlyName = "Amount", Precision = 10, Scale = 2 });
+            order.Relations.Add(new Relation { Name = "Customer", InvariantFriendlyName = "Customer", Target = customer, BackReferenceName = "Orders" });
+            model.Entities.Add(order);
+            return model;
+        }
+
+        [Fact]
+        public void ModelBuiltInCodeNamesItsElementsAndTracksChanges()
+        {
+            var model = CreateModel();
+            var customer = model.Entities["Customer"];
+            var name = customer.Properties["Name"];
+
+            // The ownership gives the prefix; members take the ownership of their user entity.
+            Assert.Equal("USR_Customer", customer.Name);
+            Assert.Equal("Customer", customer.NonPrefixedName);
+            Assert.Equal("USR_Name", name.Name);
+            Assert.Same(customer, name.Parent);
+            Assert.Same(model, name.FindAncestor<Model>());
+            Assert.Contains(name, customer.Children);
+            Assert.Same(customer, model.Entities["USR_Customer"]);
+
+            model.TrackChanges = true;
+            var email = new TextProperty { Name = "Email", MaxStorageSize = 100 };
+            customer.Properties.Add(email);
+            email.MaxStorageSize = 200;
+            customer.Properties.Remove("Name");
+            var operations = model.PendingOperations.PendingOperations;
+            Assert.Contains(operations, o => o is CreateOperation && o.Element == email);
+            Assert.Contains(operations, o => o is DeleteOperation && o.Element == name && ((DeleteOperation)o).ParentElement == customer);
+            Assert.Null(name.Parent);
+
+            // Changes of a created element fold into its create; others are queued as updates.
+            Assert.DoesNotContain(operations, o => o is UpdateOperation && o.Element == email);
+            customer.InvariantFriendlyName = "Client";
+            Assert.Contains(operations, o => o is UpdateOperation && o.Element == customer && ((UpdateOperation)o).PropertyName == "InvariantFriendlyName");
+
+            Assert.True(ModelElement.IsValidIdentifier("Customer_2"));
+            Assert.False(ModelElement.IsValidIdentifier("2 Customers"));
+            Assert.Equal("Order", ModelElement.StripOwnershipPrefix("APP_Order"));
+        }
+
+        [Fact]
+        public void ValidationReportsEachRuleFamily()
+        {
+            var model = CreateModel();
+            var customer = model.Entities["Customer"];
+            var order = model.Entities["Order"];
+            customer.Properties.Add(new TextProperty { Name = "Customer", MaxStorageSize = 10 });
+            order.Relations["Customer"].BackReferenceName = null;
+            order.DefaultListName = "NoSuchList";
+            order.ValidationRules.Add(new ValidationRule { Name = "AmountRule", Condition = "Current.Amount >" });
+            order.LogicalRelations.Add(new LogicalRelation { Name = "Similar", Target = customer });
+            var de = new Culture { Name = "de" };
+            var en = new Culture { Name = "en" };
+            model.Cultures.Add(de);
+            model.Cultures.Add(en);
+            de.SetFallbackCulture(de);
+
+            IList<PropertyValidationMessage> messages = new List<PropertyValidationMessage>();
+            model.Validate(ref messages, true);
+            var texts = messages.Select(m => m.ToString()).ToList();
+
+            Assert.Contains(texts, t => t.Contains("must not have the same name as the declaring entity type"));
+            Assert.Contains(texts, t => t.StartsWith("ModelEntity.BackReferenceName:") && t.Contains("has no BackReferenceName"));
+            Assert.Contains(texts, t => t.StartsWith("ModelEntity.DefaultListName:"));
+            Assert.Contains(texts, t => t.StartsWith("ValidationRule.Condition:") && t.Contains("syntax errors"));
+            Assert.Contains(texts, t => t.StartsWith("LogicalRelation.Condition:"));
+            Assert.Contains(texts, t => t.StartsWith("Culture.FallbackCulture:"));
+            Assert.Contains(texts, t => t.StartsWith("Model.Cultures:"));
+
+            // The element's own findings are its IDataErrorInfo error.
+            Assert.Contains("no BackReferenceName", order.Error);
+        }
+
+        [Fact]
+        public void EntityRoundTripsThroughXaml()
+        {
+            var order = CreateModel().Entities["Order"];
+
+            var xaml = DaldaViaXamlServices.Save(order);
+            var loaded = (ModelEntityBase)XamlServices.Parse(xaml);
+
+            Assert.Equal("USR_Order", loaded.Name);
+            Assert.Equal(order.ElementGuid, loaded.ElementGuid);
+            var amount = (NumericProperty)loaded.Properties["Amount"];
+            Assert.Equal(order.Properties["Amount"].ElementGuid, amount.ElementGuid);
+            Assert.Equal(2, amount.Scale);
+            Assert.Same(loaded, amount.Parent);
+            Assert.Equal("Orders", loaded.Relations["Customer"].BackReferenceName);
+        }
+
+        [Fact]
+        public void ModelIsLocalizedAlongTheFallbackChain()
+        {
+            var model = CreateModel();
+            var customer = model.Entities["Customer"];
+            var english = InvariantFriendlyNameToLocalizationUpgrade.RetrieveLocalizationFromModel(model, "en");
+            english.Entities[customer.Name].FriendlyName["de"] = "Kunde";
+
+            // Each culture travels as its own JSON document.
+            var localizer = new DefaultLocalizer();
+            foreach (var culture in english.Cultures)
+            {
+                DefaultLocalizerJsonSerializer.FromJson(localizer, DefaultLocalizerJsonSerializer.ToJson(english, culture), culture);
+            }
+
+            var manager = new DefaultLocalizationManager(localizer, new Dictionary<string, string> { { "de-AT", "de" }, { "de", "en" } });
+            Assert.Equal("Kunde", manager.GetLocalizedFriendlyName(customer, new CultureInfo("de-AT")));
+            Assert.Equal("Customer", manager.GetLocalizedFriendlyName(customer, new CultureInfo("en")));
+            Assert.Equal("Name", manager.GetLocalizedFriendlyName(customer.Properties["Name"], new CultureInfo("de-AT")));
+
+            var friendlyName = localizer.Entities[customer.Name].FriendlyName;
+            Assert.True(friendlyName.ContainsCulture("de"));
+            friendlyName.RemoveCulture("de");
+            Assert.Equal(new[] { "de" }, friendlyName.DeletedCultures);
+            friendlyName.ClearDirtyFlag();
+            Assert.Empty(friendlyName.DeletedCultures);
+        }
+
+        [Fact]
+        public void EntityObjectsImplementTheEntityInterfaces()
+        {
+            var model = CreateModel();
+            var sickLeave = new ModelEntity { Name = "SickLeave", Ownership = Ownership.User };
+            sickLeave.Properties.Add(new DateTimeProperty { Name = "BeginTime" });
+            sickLeave.Properties.Add(new DateTimeProperty { Name = "EndTime" });
+            sickLeave.Properties.Add(new CalculatedProperty { Name = "DurationInHours", Formula = "(Current.EndTime - Current.BeginTime) * 24" });
+            model.Entities.Add(sickLeave);
+            sickLeave.AddImplementedInterface(typeof(IDuration).FullName);
+
+            var leave = sickLeave.CreateEntityObject<IDuration>();
+            leave.BeginTime = new DateTime(2020, 3, 2, 8, 0, 0);
+            leave.EndTime = new DateTime(2020, 3, 2, 20, 0, 0);
+
+            Assert.Equal(new DateTime(2020, 3, 2, 8, 0, 0), ((EntityObject)leave).GetMember("BeginTime"));
+            Assert.Equal(new DateTime(2020, 3, 2, 20, 0, 0), leave.EndTime);
+
+            IList<PropertyValidationMessage> messages = new List<PropertyValidationMessage>();
+            sickLeave.Validate(ref messages, true);
+            Assert.Empty(messages);
+
+            // Only interfaces marked as ModelEntityInterface that declare nothing but properties qualify.
+            sickLeave.ImplementedInterfaces.Add(new ModelEntityInterface { InterfaceType = typeof(IDisposable) });
+            sickLeave.Validate(ref messages, true);
+            Assert.Contains(messages, m => m.PropertyName == "InterfaceType");
+        }
+
+        [Fact]
+        public void InstallResourcesNameExistingStepsAndBatches()
+        {
+            var assembly = typeof(Model).Assembly;
+            InstallationGroup Load(string name)
+            {
+                using (var stream = assembly.GetManifestResourceStream(name))
+                {
+                    return (InstallationGroup)XamlServices.Load(stream);
+                }
+            }
+
+            var templates = typeof(InstallSystemObjectsTemplates);
+            var steps = Load("DaldaVia.Data.Database.Install.InstallSystemObjects.xaml").Components.Cast<SystemObjectInstall>().ToList();
+            Assert.Equal(new Guid("65c47852-eea9-4926-942d-dec052c80e4b"), steps[0].ComponentUuid);
+            Assert.All(steps.Select(s => s.ContentTemplate).Concat(steps.Select(s => s.MatchCriteriaQuery).Where(q => q.Length > 0)), name =>
+                Assert.NotNull(templates.GetMethod(name, new[] { typeof(string) })));
+            Assert.Contains(steps, s => s.ComponentUuid == SystemComponentUuids.LogicalRelations);
+
+            var batches = Load("DaldaVia.Data.Database.Install.InstallSystemEntities.xaml").Components.Cast<CompiledInstallationComponent>().ToList();
+            Assert.All(batches, b => Assert.NotNull(assembly.GetType(b.TypeName).GetMethod(b.MethodName)));
+            Assert.Equal("InstallDead", batches[0].MethodName);
+        }
+    }
+}
