@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.IO;
 using System.Linq;
+using System.Runtime.Serialization;
 using System.Text;
 using System.Xml.Linq;
 
@@ -88,8 +89,12 @@ namespace Microsoft.Reporting.WebForms
 
     public class Warning { }
 
+    /// <summary>Serializable: the callers render in a separate application domain.</summary>
+    [Serializable]
     public class LocalProcessingException : Exception
     {
         public LocalProcessingException(string message, Exception innerException) : base(message, innerException) { }
+
+        protected LocalProcessingException(SerializationInfo info, StreamingContext context) : base(info, context) { }
     }
 }
