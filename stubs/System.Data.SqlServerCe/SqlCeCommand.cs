@@ -4,6 +4,7 @@ namespace System.Data.SqlServerCe
     using System.Collections;
     using System.Collections.Generic;
     using System.Data.Common;
+    using System.Linq;
     using Microsoft.Data.Sqlite;
 
     public sealed class SqlCeCommand : DbCommand
@@ -79,10 +80,11 @@ namespace System.Data.SqlServerCe
             }
         }
 
+        /// <summary>Runs every statement of the text and gives the number of rows they changed.</summary>
         public override int ExecuteNonQuery()
         {
-            var steps = this.RunAllButLast();
-            return this.Run(steps[steps.Count - 1]);
+            this.CheckConnection();
+            return TSqlTranslator.Translate(this.CommandText).Select(this.Run).Aggregate(-1, (total, rows) => rows < 0 ? total : Math.Max(total, 0) + rows);
         }
 
         public override object ExecuteScalar()
@@ -117,11 +119,7 @@ namespace System.Data.SqlServerCe
         /// </summary>
         private List<TSqlStep> RunAllButLast()
         {
-            if (this.Connection == null || this.Connection.State != ConnectionState.Open)
-            {
-                throw new InvalidOperationException("ExecuteReader requires an open and available Connection. The connection's current state is closed.");
-            }
-
+            this.CheckConnection();
             var steps = TSqlTranslator.Translate(this.CommandText);
             for (int i = 0; i < steps.Count - 1; i++)
             {
@@ -136,6 +134,14 @@ namespace System.Data.SqlServerCe
             }
 
             return steps;
+        }
+
+        private void CheckConnection()
+        {
+            if (this.Connection == null || this.Connection.State != ConnectionState.Open)
+            {
+                throw new InvalidOperationException("The command requires an open and available Connection. The connection's current state is closed.");
+            }
         }
 
         private int Run(TSqlStep step)

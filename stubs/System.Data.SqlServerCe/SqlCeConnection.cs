@@ -85,7 +85,7 @@ namespace System.Data.SqlServerCe
         /// </summary>
         internal static SqliteConnection OpenFile(string path, SqliteOpenMode mode, int lockTimeout)
         {
-            var inner = new SqliteConnection(new SqliteConnectionStringBuilder { DataSource = path, Mode = mode, Pooling = false }.ToString());
+            var inner = new SqliteConnection(new SqliteConnectionStringBuilder { DataSource = path, Mode = mode, Pooling = false, DefaultTimeout = Math.Max(1, (lockTimeout + 999) / 1000) }.ToString());
             try
             {
                 inner.Open();

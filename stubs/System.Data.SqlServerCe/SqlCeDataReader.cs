@@ -65,7 +65,8 @@ namespace System.Data.SqlServerCe
 
         public override Type GetFieldType(int ordinal)
         {
-            return TSqlValues.FieldType(this.inner.GetDataTypeName(ordinal)) ?? TSqlValues.FromSqlite(null, this.inner.GetFieldType(ordinal) == typeof(long) ? (object)0L : string.Empty).GetType();
+            var type = TSqlValues.FieldType(this.inner.GetDataTypeName(ordinal)) ?? this.inner.GetFieldType(ordinal);
+            return type == typeof(long) ? typeof(int) : type;
         }
 
         public override object GetValue(int ordinal)
@@ -92,7 +93,7 @@ namespace System.Data.SqlServerCe
 
         public override char GetChar(int ordinal) => Convert.ToChar(this.GetValue(ordinal));
 
-        public override DateTime GetDateTime(int ordinal) => (DateTime)TSqlValues.Convert("datetime", this.GetValue(ordinal), null);
+        public override DateTime GetDateTime(int ordinal) => TSqlValues.ToDate(this.GetValue(ordinal));
 
         public override decimal GetDecimal(int ordinal) => Convert.ToDecimal(this.GetValue(ordinal));
 
@@ -102,7 +103,7 @@ namespace System.Data.SqlServerCe
 
         public override float GetFloat(int ordinal) => Convert.ToSingle(this.GetValue(ordinal));
 
-        public override Guid GetGuid(int ordinal) => (Guid)TSqlValues.Convert("uniqueidentifier", this.GetValue(ordinal), null);
+        public override Guid GetGuid(int ordinal) => TSqlValues.ToGuid(this.GetValue(ordinal));
 
         public override short GetInt16(int ordinal) => Convert.ToInt16(this.GetValue(ordinal));
 
