@@ -68,6 +68,6 @@ namespace DaldaVia.Common
         Audit = Information, SYNC = Information, MinimalVerbosity = Information, MediumVerbosity = Information,
         Debug = Verbose, Trace = Verbose, Fine = Verbose, Detail = Verbose, Details = Verbose, Diagnostics = Verbose,
         Diag = Verbose, DiagVerbose = Verbose, Data = Verbose, SyncDebug = Verbose, ReplicationInfo = Verbose,
-        Performance = Verbose, Technical = Verbose, DaldaViaSpecificInfo = Verbose,
+        Performance = Verbose, Technical = Verbose, DaldaViaSpecificInfo = Verbose, Debug8 = Verbose,
     }
 }

@@ -3394,7 +3394,7 @@ namespace DaldaVia.Data.Database
 											if (!Convert.IsDBNull(reader[contentName]))
 											{
 												// Set _entity object property (no changes must be logged yet!)
-												entityObject.LocalizedPropertyValues[property.Name].Localizations[culture.Name].SetValue(reader[contentName].ToString(), raiseEvent: false);
+												entityObject.LocalizedPropertyValues[property.Name].Localizations[culture.Name].SetValue(reader[contentName].ToString(), markAsChanged: false);
 											}
 										}
 									}
