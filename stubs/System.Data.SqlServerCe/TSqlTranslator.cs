@@ -172,6 +172,13 @@ namespace System.Data.SqlServerCe
                     limits.Add(new KeyValuePair<int, List<Tok>>(output.Count, Rewrite(new List<Tok> { next }, ref informationSchema)));
                     i++;
                 }
+                else if ((t.Kind == TokKind.Name || t.Kind == TokKind.Word) && next != null && next.Kind == TokKind.Dot && i + 3 < seq.Count && seq[i + 3].IsOp("=")
+                    && output.Count > 0 && (output[output.Count - 1].Is("SET") || output[output.Count - 1].Kind == TokKind.Comma)
+                    && seq.Take(i).Any(x => x.Is("UPDATE")) && !seq.Take(i).Any(x => x.Is("WHERE")))
+                {
+                    // UPDATE t SET t.c = ...: SQLite takes only the bare column name there.
+                    i++;
+                }
                 else if (t.Is("OFFSET") && next != null)
                 {
                     // OFFSET m ROWS [FETCH NEXT n ROWS ONLY] becomes LIMIT n OFFSET m.

@@ -48,6 +48,14 @@ namespace DaldaVia.Data.Database
         private long commandCacheMisses;
 
         /// <summary>
+        /// Makes the SQL Server Compact provider known to DbProviderFactories, which the constructor asks by its invariant name.
+        /// </summary>
+        static SqlCompactDbClient()
+        {
+            System.Data.SqlServerCe.SqlCeProviderFactory.Register();
+        }
+
+        /// <summary>
         /// Passes the provider factory found by its invariant name and a data adapter bound to the
         /// tenant schema to the base client.
         /// </summary>

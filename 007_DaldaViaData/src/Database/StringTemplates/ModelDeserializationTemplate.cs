@@ -113,11 +113,11 @@ public void ModelPropertyDeserializationCommand(string schema)
 
 #line default
 #line hidden
-            // SUBSTRING from position 28 strips a fixed-length namespace prefix from the stored
-            // type name; a type name whose prefix differs in length will match no branch and map
-            // to NULL.
+            // SUBSTRING from position 25 strips the namespace prefix "DaldaVia.Data.DataModel." from
+            // the stored type name; a type name whose prefix differs in length will match no branch
+            // and map to NULL.
             this.Write("SELECT p.SYS_PropertyUuid,\r\n\t\tp.SYS_PropertyName,\r\n\t\tcase SUBSTRING([SYS_PropertyTy" +
-                    "peName], 28, 10000)\r\n\t\t\twhen \'TextProperty\' then \'tp\'\r\n\t\t\twhen \'NumericProperty\' " +
+                    "peName], 25, 10000)\r\n\t\t\twhen \'TextProperty\' then \'tp\'\r\n\t\t\twhen \'NumericProperty\' " +
                     "then \'np\'\r\n\t\t\twhen \'GuidProperty\' then \'gp\'\r\n\t\t\twhen \'BooleanProperty\' then \'bp\'" +
                     "\r\n\t\t\twhen \'DateProperty\' then \'dp\'\r\n\t\t\twhen \'DateTimeProperty\' then \'dtp\'\r\n\t\t" +
                     "\twhen \'CalculatedProperty\' then \'cp\'\r\n\t\t\twhen \'FileProperty\' then \'fp\'\r\n\t\t\twhe" +
