@@ -53,13 +53,14 @@ namespace DaldaVia.Data.DataModel
 		}
 
 		/// <summary>
-		/// Positional access is unsupported, so code that binds or sorts by index will throw.
+		/// Positions run through Primary, then Secondary, as enumeration does (LINQ reads lists by index);
+		/// setting by position is unsupported.
 		/// </summary>
 		TBase IList<TBase>.this[int index]
 		{
 			get
 			{
-				throw new NotSupportedException();
+				return index < this.Primary.Count ? (TBase)(TPrimary)this.PrimaryList[index] : (TBase)(TSecondary)this.SecondaryList[index - this.Primary.Count];
 			}
 			set
 			{

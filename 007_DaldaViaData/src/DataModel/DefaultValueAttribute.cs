@@ -3,12 +3,17 @@ using System.Reflection;
 
 namespace DaldaVia.Data.DataModel
 {
+    /// <summary>
+    /// The default value of a property class, and, since it shadows System.ComponentModel.DefaultValue in this
+    /// namespace, of the view properties marked [DefaultValue]: as that attribute it lets XAML leave defaults out.
+    /// </summary>
     [AttributeUsage(AttributeTargets.Class | AttributeTargets.Property, AllowMultiple = false, Inherited = false)]
-    public sealed class DefaultValueAttribute : Attribute
+    public sealed class DefaultValueAttribute : System.ComponentModel.DefaultValueAttribute
     {
         #region Constructors
 
         public DefaultValueAttribute(Type type)
+            : base((object)null)
         {
             // [DefaultValue(null)] on view properties binds here; it stands for a null default.
             if (type == null)
@@ -30,6 +35,7 @@ namespace DaldaVia.Data.DataModel
         /// stored as a literal default here.
         /// </summary>
         public DefaultValueAttribute(object defaultValue)
+            : base((object)null)
         {
             DefaultValue = defaultValue;
         }
@@ -38,7 +44,11 @@ namespace DaldaVia.Data.DataModel
 
         #region Properties
 
-        public object DefaultValue { get; private set; }
+        public object DefaultValue
+        {
+            get { return this.Value; }
+            private set { this.SetValue(value); }
+        }
 
         #endregion
     }

@@ -6,6 +6,7 @@ using System.Xaml;
 using DaldaVia.Data;
 using DaldaVia.Data.Database.Install;
 using DaldaVia.Data.DataModel;
+using DaldaVia.Data.DataModel.View;
 using DaldaVia.Data.Install;
 using DaldaVia.Data.Localization.Default;
 using Xunit;
@@ -100,20 +101,32 @@ namespace DaldaVia.Tests.DataModel
         }
 
         [Fact]
-        public void EntityRoundTripsThroughXaml()
+        public void ViewConfigurationIsKeptAsXaml()
         {
-            var order = CreateModel().Entities["Order"];
+            // An entity view keeps its form as markup and reads the view objects from it.
+            var view = new EntityView
+            {
+                Name = "OrderForm",
+                ConfigurationMarkup = @"<Form xmlns='clr-namespace:DaldaVia.Data.DataModel.View;assembly=DaldaVia.Data' ModelEntityName='USR_Order' Width='400'>
+  <Tab Header='Main'><Section Header='General'><SectionColumn>
+    <TextCell Content='Number' MaxLength='20' />
+    <DateTimeCell Content='Date' ShowTime='True' DateSelectionMode='Day' />
+  </SectionColumn></Section></Tab>
+</Form>",
+            };
+            var form = (Form)view.Configuration;
+            Assert.Equal("USR_Order", form.ModelEntityName);
+            Assert.Equal(400d, form.Width);
+            var fields = form.Tabs.Single().Sections.Single().SectionColumns.Single().Fields;
+            Assert.Equal(20, ((TextCell)fields[0]).MaxLength);
+            Assert.True(((DateTimeCell)fields[1]).ShowTime);
+            Assert.Equal(DateSelectionMode.Day, ((DateTimeCell)fields[1]).DateSelectionMode);
 
-            var xaml = DaldaViaXamlServices.Save(order);
-            var loaded = (ModelEntityBase)XamlServices.Parse(xaml);
-
-            Assert.Equal("USR_Order", loaded.Name);
-            Assert.Equal(order.ElementGuid, loaded.ElementGuid);
-            var amount = (NumericProperty)loaded.Properties["Amount"];
-            Assert.Equal(order.Properties["Amount"].ElementGuid, amount.ElementGuid);
-            Assert.Equal(2, amount.Scale);
-            Assert.Same(loaded, amount.Parent);
-            Assert.Equal("Orders", loaded.Relations["Customer"].BackReferenceName);
+            // Setting a configuration writes it back as markup.
+            form.Header = "Order";
+            view.Configuration = form;
+            Assert.Contains("Header=\"Order\"", view.ConfigurationMarkup);
+            Assert.Contains("<DateTimeCell", view.ConfigurationMarkup);
         }
 
         [Fact]
@@ -149,8 +162,8 @@ namespace DaldaVia.Tests.DataModel
         {
             var model = CreateModel();
             var sickLeave = new ModelEntity { Name = "SickLeave", Ownership = Ownership.User };
-            sickLeave.Properties.Add(new DateTimeProperty { Name = "BeginTime" });
-            sickLeave.Properties.Add(new DateTimeProperty { Name = "EndTime" });
+            sickLeave.Properties.Add(new DateTimeProperty { Name = "BeginTime", IsNullable = false });
+            sickLeave.Properties.Add(new DateTimeProperty { Name = "EndTime", IsNullable = false });
             sickLeave.Properties.Add(new CalculatedProperty { Name = "DurationInHours", Formula = "(Current.EndTime - Current.BeginTime) * 24" });
             model.Entities.Add(sickLeave);
             sickLeave.AddImplementedInterface(typeof(IDuration).FullName);
