@@ -1,0 +1,85 @@
+using System.ComponentModel;
+using System.Runtime.Serialization;
+using System.Windows.Media;
+
+namespace DaldaVia.Data.DataModel.View
+{
+    /// <summary>
+    /// Shows an image, taken from a named resource or from a URI, with its size, stretch and tooltip.
+    /// </summary>
+    [DataContract]
+    public class ImageCell : Cell
+    {
+        string staticResource;
+        [DefaultValue(null)]
+        public string StaticResource
+        {
+            get { return staticResource; }
+            set
+            {
+                staticResource = value;
+                OnPropertyChanged(nameof(StaticResource));
+            }
+        }
+
+        string uri;
+        [DefaultValue(null)]
+        public string Uri
+        {
+            get { return uri; }
+            set
+            {
+                uri = value;
+                OnPropertyChanged(nameof(Uri));
+            }
+        }
+
+        double? imageWidth;
+        [DefaultValue(null)]
+        public double? ImageWidth
+        {
+            get { return imageWidth; }
+            set
+            {
+                imageWidth = value;
+                OnPropertyChanged(nameof(ImageWidth));
+            }
+        }
+
+        double? imageHeight;
+        [DefaultValue(null)]
+        public double? ImageHeight
+        {
+            get { return imageHeight; }
+            set
+            {
+                imageHeight = value;
+                OnPropertyChanged(nameof(ImageHeight));
+            }
+        }
+
+        Stretch? stretch;
+        [DefaultValue(null)]
+        public Stretch? Stretch
+        {
+            get { return stretch; }
+            set
+            {
+                stretch = value;
+                OnPropertyChanged(nameof(Stretch));
+            }
+        }
+
+        string tooltip;
+        [DefaultValue(null)]
+        public string Tooltip
+        {
+            get { return tooltip; }
+            set
+            {
+                tooltip = value;
+                OnPropertyChanged(nameof(Tooltip));
+            }
+        }
+    }
+}
