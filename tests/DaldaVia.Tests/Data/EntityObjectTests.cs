@@ -15,11 +15,11 @@ namespace DaldaVia.Tests.Data
         private static Model CreateModel()
         {
             var model = new Model();
-            var customer = new ModelEntity { Name = "Customer" };
+            var customer = new ModelEntity { Name = "Customer", Ownership = Ownership.User };
             customer.Properties.Add(new TextProperty { Name = "Name", MaxStorageSize = 10, IsNullable = false });
             customer.Properties.Add(new NumericProperty { Name = "Amount", Precision = 10, Scale = 2, IsNullable = true });
             model.Entities.Add(customer);
-            var order = new ModelEntity { Name = "Order" };
+            var order = new ModelEntity { Name = "Order", Ownership = Ownership.User };
             order.Properties.Add(new TextProperty { Name = "Number", MaxStorageSize = 20, IsNullable = true });
             order.Relations.Add(new Relation { Name = "Customer", Target = customer, BackReferenceName = "Orders", IsNullable = true });
             model.Entities.Add(order);
@@ -53,7 +53,7 @@ namespace DaldaVia.Tests.Data
         }
 
         [Fact]
-        public void PermissionsAndValidationRules()
+        public void PermissionsAndValidation()
         {
             var customer = CreateModel().Entities["Customer"].CreateEntityObject<EntityObject>();
 

@@ -28,7 +28,6 @@ namespace DaldaVia.Tests.Data
             SqlCompactDbClient.CreateDatabase(connectionString, userAccountId);
             return DataContext.Create(new DataContextSettings
             {
-                DataContextType = DataContextType.Client,
                 InstallMissingSystemEntities = true,
                 DbClientSettings = new DbClientSettings
                 {
@@ -43,7 +42,7 @@ namespace DaldaVia.Tests.Data
         private static void AddEntity(DataContext context, string entityName, params string[] textProperties)
         {
             var model = context.GetWritableModel();
-            var entity = model.Entities.Contains(entityName) ? model.Entities[entityName] : new ModelEntity { Name = entityName };
+            var entity = model.Entities.Contains(entityName) ? model.Entities[entityName] : new ModelEntity { Name = entityName, Ownership = Ownership.User };
             foreach (var name in textProperties)
             {
                 entity.Properties.Add(new TextProperty { Name = name, MaxStorageSize = 100, IsNullable = true });
