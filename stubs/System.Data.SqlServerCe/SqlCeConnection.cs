@@ -92,7 +92,11 @@ namespace System.Data.SqlServerCe
                 TSqlFunctions.Register(inner);
                 using (var command = inner.CreateCommand())
                 {
-                    command.CommandText = "PRAGMA foreign_keys = ON; PRAGMA busy_timeout = " + lockTimeout + "; PRAGMA schema_version;";
+                    command.CommandText = "SELECT COUNT(*) FROM sqlite_master";
+                    command.ExecuteScalar();
+                    command.CommandText = "PRAGMA foreign_keys = ON";
+                    command.ExecuteNonQuery();
+                    command.CommandText = "PRAGMA busy_timeout = " + lockTimeout;
                     command.ExecuteNonQuery();
                 }
 

@@ -66,7 +66,7 @@ namespace System.Data.SqlServerCe
         public override Type GetFieldType(int ordinal)
         {
             var type = TSqlValues.FieldType(this.inner.GetDataTypeName(ordinal)) ?? this.inner.GetFieldType(ordinal);
-            return type == typeof(long) ? typeof(int) : type;
+            return type == typeof(long) ? typeof(int) : type == typeof(byte[]) ? typeof(object) : type;
         }
 
         public override object GetValue(int ordinal)

@@ -47,10 +47,10 @@ namespace DaldaVia.Tests.SqlServerCe
             return rows;
         }
 
-        /// <summary>Runs a script the way the data layer does: one command per "go" batch.</summary>
+        /// <summary>Runs a script the way DbClient does: one command per batch between "go"s.</summary>
         public void Script(string script)
         {
-            foreach (var batch in System.Text.RegularExpressions.Regex.Split(script, @"^\s*go\s*$", System.Text.RegularExpressions.RegexOptions.Multiline | System.Text.RegularExpressions.RegexOptions.IgnoreCase))
+            foreach (var batch in System.Text.RegularExpressions.Regex.Split(script, @"\sgo\s", System.Text.RegularExpressions.RegexOptions.IgnoreCase))
             {
                 if (!string.IsNullOrWhiteSpace(batch))
                 {
