@@ -171,6 +171,8 @@ namespace System.Data.SqlServerCe
 
         private static readonly Regex GuidText = new Regex("^[0-9a-fA-F]{8}-[0-9a-fA-F]{4}-[0-9a-fA-F]{4}-[0-9a-fA-F]{4}-[0-9a-fA-F]{12}$");
 
+        private static readonly Regex DateText = new Regex(@"^\d{4}-\d\d-\d\d \d\d:\d\d:\d\d\.\d{3}$");
+
         private static readonly DateTime Zero = new DateTime(1900, 1, 1);
 
         public static string BaseType(string type)
@@ -227,7 +229,7 @@ namespace System.Data.SqlServerCe
         /// <summary>
         /// A stored value as the type the column was declared with; the value of an expression
         /// (no declared type) comes back as T-SQL gives it: whole numbers as int where they fit,
-        /// Guid-shaped text as Guid.
+        /// Guid-shaped text as Guid, dates in the stored form as DateTime.
         /// </summary>
         public static object FromSqlite(string declaredType, object value)
         {
@@ -263,7 +265,12 @@ namespace System.Data.SqlServerCe
                 return (int)l;
             }
 
-            return value is string s && GuidText.IsMatch(s) ? (object)Guid.Parse(s) : value;
+            if (value is string s && GuidText.IsMatch(s))
+            {
+                return Guid.Parse(s);
+            }
+
+            return value is string d && DateText.IsMatch(d) ? (object)ToDate(d) : value;
         }
 
         public static Type FieldType(string declaredType)

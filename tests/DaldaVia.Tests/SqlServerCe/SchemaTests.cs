@@ -109,6 +109,8 @@ namespace DaldaVia.Tests.SqlServerCe
 
             db.Execute("ALTER TABLE [Customer] ADD [Code] UNIQUEIDENTIFIER NOT NULL DEFAULT (newid())");
             Assert.Equal(3, db.Scalar("SELECT COUNT(DISTINCT Code) FROM [Customer]"));
+            db.Execute("\tALTER TABLE [Customer] ADD [Rate] \tDECIMAL(5, 2)\r\n\t CONSTRAINT [DF_Customer_Rate] DEFAULT CONVERT(\tDECIMAL(5, 2)\r\n, '3.5') ");
+            Assert.Equal(10.5m, Convert.ToDecimal(db.Scalar("SELECT SUM(Rate) FROM [Customer]")));
             db.Execute("ALTER TABLE [Customer] ALTER COLUMN [Code] drop default");
             Assert.Throws<SqlCeException>(() => db.Execute("INSERT INTO [Customer] (Name) VALUES ('b')"));
 

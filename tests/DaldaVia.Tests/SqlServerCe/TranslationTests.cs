@@ -73,10 +73,11 @@ namespace DaldaVia.Tests.SqlServerCe
         {
             var row = db.Rows("SELECT (DATEADD(mm, DATEDIFF(mm,0,Created), 0)), (DATEADD(mm, DATEDIFF(mm,0,Created)+1, -1)), DATEADD(dd, 0, DATEDIFF(dd, 0, Created)), "
                 + "DATEPART(qq, Created), ((DATEPART(weekday, Created) % 8) - 1), DATEDIFF(SS, Created, DATEADD(day, 1, Created)), DATEPART(yyyy, GETDATE()) FROM [Customer] WHERE Name = 'Bert'").Single();
-            Assert.Equal(new DateTime(2020, 2, 1), TsqlDate(row[0]));
-            Assert.Equal(new DateTime(2020, 2, 29), TsqlDate(row[1]));
-            Assert.Equal(new DateTime(2020, 2, 29), TsqlDate(row[2]));
+            Assert.Equal(new DateTime(2020, 2, 1), row[0]);
+            Assert.Equal(new DateTime(2020, 2, 29), row[1]);
+            Assert.Equal(new DateTime(2020, 2, 29), row[2]);
             Assert.Equal(new object[] { 1, (int)DayOfWeek.Saturday, 86400, DateTime.Now.Year }, row.Skip(3));
+            Assert.Equal(new DateTime(2020, 2, 29, 23, 59, 59), db.Scalar("SELECT @p0", new DateTime(2020, 2, 29, 23, 59, 59)));
         }
 
         [Fact]
@@ -146,7 +147,5 @@ namespace DaldaVia.Tests.SqlServerCe
                 Assert.Equal(25090, e.NativeError);
             }
         }
-
-        private static DateTime TsqlDate(object value) => DateTime.ParseExact((string)value, "yyyy-MM-dd HH:mm:ss.fff", System.Globalization.CultureInfo.InvariantCulture);
     }
 }
