@@ -1,7 +1,6 @@
 // Stand-in for SQL Server Compact's engine, connection string builder, errors and provider factory, on SQLite files.
 namespace System.Data.SqlServerCe
 {
-    using System.Data;
     using System.Data.Common;
     using System.IO;
     using System.Reflection;

@@ -3,7 +3,6 @@ namespace System.Data.SqlServerCe
 {
     using System.Collections.Concurrent;
     using System.Collections.Generic;
-    using System.Globalization;
     using System.Linq;
     using System.Text;
 
