@@ -23,6 +23,7 @@ using System.IO;
 using System.Linq;
 using System.Reactive;
 using System.Reactive.Linq;
+using System.Reflection;
 using System.Runtime.Serialization;
 using System.Security.Cryptography.X509Certificates;
 using System.Text;
@@ -51,11 +52,13 @@ using ExecutionContext = DaldaVia.Data.DataModel.Actions.ExecutionContext;
 
 namespace DaldaVia.Data
 {
+    using DaldaVia.Data.AsyncOperations;
+
     /// <summary>
     /// Represents a DaldaVia data context
     /// </summary>
     [DataContract]
-    public sealed class DataContext : DynamicObject, IDisposable, IDataContext
+    public sealed partial class DataContext : DynamicObject, IDisposable, IDataContext
     {
         #region Private Fields
 
@@ -89,6 +92,8 @@ namespace DaldaVia.Data
         /// </summary>
         private string originalUsername;
 
+        private readonly ChangeTracker pendingChanges = new ChangeTracker();
+
         #endregion
 
         #region Constructor
@@ -96,6 +101,14 @@ namespace DaldaVia.Data
         /// <summary>
         /// The private constructor of a data context
         /// </summary>
+        /// <summary>
+        /// Sets the hooks through which contexts reach the local SQL Server Compact client and the routing service.
+        /// </summary>
+        static DataContext()
+        {
+            global::DaldaVia.Data.Sync.LegacySyncCe.Register();
+        }
+
         private DataContext()
         {
         }
@@ -221,6 +234,167 @@ namespace DaldaVia.Data
         Task IDataContext.SelectMultipleAsync(QueryRequest[] queries, CancellationToken cancellationToken)
         {
             return SelectMultipleAsync(queries, cancellationToken);
+        }
+
+        /// <summary>
+        /// Gets a value indicating whether objects handed out by <see cref="GetObjectByUuid"/> or
+        /// <see cref="ExecuteSoloXPath{T}"/> have unsaved changes.
+        /// </summary>
+        public bool HasPendingChanges
+        {
+            get { return this.pendingChanges.HasChanges(); }
+        }
+
+        /// <summary>
+        /// Saves the pending changes of the objects handed out by this context.
+        /// </summary>
+        public void SubmitChanges()
+        {
+            this.SaveChanges(this.pendingChanges);
+            this.pendingChanges.Clear();
+        }
+
+        /// <summary>
+        /// True when the system mode is on, or when the current user satisfies the model-wide permissions.
+        /// </summary>
+        public bool UserHasAdminRole(Model model = null)
+        {
+            var targetModel = model ?? this.Model;
+            if (targetModel.IsSystemMode)
+            {
+                return true;
+            }
+
+            var permissions = targetModel.Permissions.ToArray();
+            return permissions.Select(p => p.AccessType).Distinct().All(t => PermissionEvaluator.HasPermissionForGivenPermissionTarget(permissions, PermissionTarget.Model, this.Environment, t));
+        }
+
+        internal void CheckHasAdminRole(Model model = null)
+        {
+            if (!this.UserHasAdminRole(model))
+            {
+                throw new SecurityException(Resource.DataContext_NoAdminPermission);
+            }
+        }
+
+        /// <summary>
+        /// Finds a stored object by its id in any entity of the model.
+        /// </summary>
+        public EntityObject GetObjectByUuid(Guid objectUuid)
+        {
+            var parameters = new[] { new QueryParameter("ObjectUuid", objectUuid) };
+            foreach (var entity in this.Model.Entities.Where(e => e.IsFullPersistBehavior))
+            {
+                var found = this.SelectSingle(string.Format(CultureInfo.InvariantCulture, "From X In {0} Where X.{0}Uuid = @ObjectUuid Select X", entity.Name), parameters);
+                if (found != null)
+                {
+                    this.pendingChanges.Add(found);
+                    return found;
+                }
+            }
+
+            return null;
+        }
+
+        /// <summary>
+        /// Selects the single object a path of the form <c>/Entity[@Member='value']</c> names.
+        /// </summary>
+        public T ExecuteSoloXPath<T>(string xpath) where T : class
+        {
+            var match = Regex.Match(xpath ?? string.Empty, @"^/?(\w+)\[@(\w+)\s*=\s*'([^']*)'\]$");
+            if (!match.Success)
+            {
+                throw new ArgumentException(string.Format(CultureInfo.InvariantCulture, "'{0}' is not a path of the form /Entity[@Member='value'].", xpath), "xpath");
+            }
+
+            var found = this.SelectSingle(
+                string.Format(CultureInfo.InvariantCulture, "From X In {0} Where X.{1} = @Value Select X", match.Groups[1].Value, match.Groups[2].Value),
+                new[] { new QueryParameter("Value", match.Groups[3].Value) });
+            if (found != null)
+            {
+                this.pendingChanges.Add(found);
+            }
+
+            return found as T;
+        }
+
+        /// <summary>
+        /// Runs a script on this context; its output goes to <paramref name="outputStream"/> when one is given.
+        /// </summary>
+        public void ExecuteScript(ExecutionInfo script, Stream outputStream = null)
+        {
+            new DataContextScriptHost().ExecuteScript(this, script, outputStream);
+        }
+
+        /// <summary>
+        /// Runs a script on this context and returns what it printed.
+        /// </summary>
+        public string ExecuteScriptReturnOutput(ExecutionInfo script)
+        {
+            using (var output = new MemoryStream())
+            {
+                this.ExecuteScript(script, output);
+                return Encoding.UTF8.GetString(output.ToArray());
+            }
+        }
+
+        public void ExecuteScriptFromResource(Assembly assembly, string resourceName, Stream outputStream = null)
+        {
+            new DataContextScriptHost().ExecuteScriptFromResource(this, assembly, resourceName, outputStream);
+        }
+
+        public ScriptResult GetScriptResult(ExecutionInfo script, Stream outputStream = null)
+        {
+            var host = new DataContextScriptHost();
+            return host.GetScriptResult(this, script, host.CreateScope(), outputStream);
+        }
+
+        /// <summary>
+        /// Calls a function of the script with the given arguments, without the admin role check.
+        /// </summary>
+        public T GetFunctionScriptResultWithoutAdminPermissions<T>(ExecutionInfo script, string functionName, object[] parameters) where T : class
+        {
+            var host = new DataContextScriptHost();
+            return host.GetFunctionScriptResultWithoutAdminPermission<T>(this, script, functionName, parameters, host.CreateScope(), null);
+        }
+
+        /// <summary>
+        /// Calls a function of the script with this context, the query parameters and the condition, without the admin role check.
+        /// </summary>
+        public T GetFunctionScriptResultWithoutAdminPermissions<T>(ExecutionInfo script, string functionName, IEnumerable<QueryParameter> queryParameters, string condition) where T : class
+        {
+            var host = new DataContextScriptHost();
+            return host.GetFunctionScriptResultWithoutAdminPermission<T>(this, script, functionName, queryParameters, condition, host.CreateScope(), null);
+        }
+
+        public IObservable<T> GetFunctionScriptResultWithoutAdminPermissionsAsync<T>(ExecutionInfo script, string functionName, IEnumerable<QueryParameter> queryParameters, string condition) where T : class
+        {
+            return Observable.Start(() => this.GetFunctionScriptResultWithoutAdminPermissions<T>(script, functionName, queryParameters, condition));
+        }
+
+        public Task RefreshModelAsync()
+        {
+            return Task.Run(() => this.RefreshModel());
+        }
+
+        public ActionResult ExecuteAction(ModelAction action, IEnumerable<EntityObject> inputSet, ModelEntityBase modelEntity = null, EntityObject parameter = null)
+        {
+            return this.ExecuteAction(action, new ExecutionContext { DataContext = this, InputSet = inputSet, ModelEntity = modelEntity, Parameter = parameter });
+        }
+
+        public ActionResult ExecuteAction(ModelAction action, IEnumerable<Guid> inputSetUuids, ModelEntityBase modelEntity = null, EntityObject parameter = null)
+        {
+            return this.ExecuteAction(action, new ExecutionContext { DataContext = this, InputSetUuids = inputSetUuids, ModelEntity = modelEntity, Parameter = parameter });
+        }
+
+        public Task<ActionResult> ExecuteActionAsync(ModelAction action, IEnumerable<EntityObject> inputSet, ModelEntityBase modelEntity = null, EntityObject parameter = null)
+        {
+            return Task.Run(() => this.ExecuteAction(action, inputSet, modelEntity, parameter));
+        }
+
+        public Task<ActionResult> ExecuteActionAsync(ModelAction action, IEnumerable<Guid> inputSetUuids, ModelEntityBase modelEntity = null, EntityObject parameter = null)
+        {
+            return Task.Run(() => this.ExecuteAction(action, inputSetUuids, modelEntity, parameter));
         }
 
         #endregion
@@ -3426,9 +3600,9 @@ namespace DaldaVia.Data
                 {
                     queryParameters.AddRange(plainParameters["QueryParameters"] as IEnumerable<QueryParameter>);
                 }
-                else if (plainParameters["QueryParameters"] is List)
+                else if (plainParameters["QueryParameters"] is PythonList)
                 {
-                    queryParameters.AddRange((plainParameters["QueryParameters"] as List).OfType<QueryParameter>());
+                    queryParameters.AddRange((plainParameters["QueryParameters"] as PythonList).OfType<QueryParameter>());
                 }
             }
 
@@ -3837,4 +4011,44 @@ namespace DaldaVia.Data
         /// </summary>
         internal delegate EntityObject CreateObjectHandler(params object[] parameter);
     }
+}
+
+namespace DaldaVia.Data.AsyncOperations
+{
+    using System.Collections.Generic;
+    using DaldaVia.Data.Database;
+    using DaldaVia.Data.DataModel;
+    using DaldaVia.Data.QueryLanguage;
+
+    // Delegate types of the data context operations, for their BeginInvoke/EndInvoke pairs; imported
+    // inside DataContext's namespace block so they take precedence over the TCQL syntax node names.
+    internal delegate ICollection<EntityObject> Select(string query, SelectCache cache);
+
+    internal delegate ICollection<EntityObject> SelectWithParams(string query, IEnumerable<QueryParameter> queryParameters, SelectCache cache);
+
+    internal delegate EntityObject SelectSingle(string query, SelectCache cache);
+
+    internal delegate EntityObject SelectSingleWithParams(string query, IEnumerable<QueryParameter> queryParameters, SelectCache cache);
+
+    internal delegate ICollection<EntityObject> SelectTop(string query, int rowCount, IEnumerable<QueryParameter> queryParameters, SelectCache cache);
+
+    internal delegate EntityObject SelectByExample(IEntityObject entityObject, bool autoIncludeRelations, SelectCache cache);
+
+    internal delegate ICollection<EntityObject> SelectAstStatement(AstStatement astStatement, SelectCache cache);
+
+    internal delegate ICollection<EntityObject> SelectAstStatementWithParams(AstStatement astStatement, IEnumerable<QueryParameter> queryParameters, SelectCache cache);
+
+    internal delegate ICollection<EntityObject> SelectAstStatementTop(AstStatement astStatement, int rowCount, SelectCache cache);
+
+    internal delegate ICollection<EntityObject> SelectAstStatementTopWithParams(AstStatement astStatement, int rowCount, IEnumerable<QueryParameter> queryParameters, SelectCache cache);
+
+    internal delegate void Save(EntityObject entityObject);
+
+    internal delegate int SaveChanges(ChangeTracker tracker);
+
+    internal delegate void Delete(EntityObject entityObject);
+
+    internal delegate void SavePendingChanges(Model model);
+
+    internal delegate string ExecuteScript(DaldaVia.Data.Scripting.ExecutionInfo script);
 }

@@ -34,12 +34,14 @@ namespace DaldaVia.Data.Database
     using Data.Database.StringTemplates.SubTemplates;
     using DataModel;
     using Install;
+    using DaldaVia.Data.Install;
     using Data.Localization;
     using QueryLanguage;
     using Properties;
     using Data.Sync;
 
     using DbConnectionExtensions = Common.Database.DbConnectionExtensions;
+    using Environment = DaldaVia.Data.Environment;
     using Microsoft.Data.SqlClient;
     using System.Diagnostics;
     using System.Runtime.CompilerServices;
@@ -76,9 +78,8 @@ namespace DaldaVia.Data.Database
                     break;
 
                 case "System.Data.SqlServerCe.4.0":
-                    // CreateCeClient is an internal static delegate property; it must hold a
-                    // factory before this provider name is requested, because invoking it while it
-                    // is null throws a NullReferenceException.
+                    // CreateCeClient is an internal static delegate property; it starts as
+                    // SqlCompactDbClient.CreateInternal, and LegacySyncCe.Register sets it again.
                     client = CreateCeClient(settings);
                     break;
 
@@ -2632,7 +2633,39 @@ namespace DaldaVia.Data.Database
 		/// class.
 		/// </summary>
 		protected internal RetryStrategy RetryStrategy { get; protected set; }
-		internal static Func<DbClientSettings, DbClient> CreateCeClient { get; set; }
+		internal static Func<DbClientSettings, DbClient> CreateCeClient { get; set; } = SqlCompactDbClient.CreateInternal;
+
+		/// <summary>
+		/// Runs the main methods of the in-memory functions that validation queued on the statement's
+		/// source contexts, side by side, then attaches their results to the statement in queue order.
+		/// </summary>
+		internal async Task RunInMemoryTasks(AstStatement astStatement)
+		{
+			var sourceContexts = astStatement.FindElements<AstSourceContext>().ToList();
+			var queued = sourceContexts.SelectMany(s => s.InMemoryMainMethodTasks).ToList();
+			sourceContexts.ForEach(s => s.InMemoryMainMethodTasks.Clear());
+
+			foreach (var attachResult in await Task.WhenAll(queued.Select(task => Task.Run(task))))
+			{
+				attachResult();
+			}
+		}
+
+		/// <summary>
+		/// Executes the reader and wraps it in the provider's proxy, which reads decimals with their column scale.
+		/// </summary>
+		internal static DbDataReader ExecuteReaderProxyWithRetry(DbCommand command, RetryStrategy strategy)
+		{
+			var reader = command.ExecuteReaderWithRetry(strategy);
+			var sqlReader = reader as SqlDataReader;
+			if (sqlReader != null)
+			{
+				return new SqlDataReaderProxy(sqlReader);
+			}
+
+			var sqlCeReader = reader as System.Data.SqlServerCe.SqlCeDataReader;
+			return sqlCeReader != null ? new SqlCeDataReaderProxy(sqlCeReader) : reader;
+		}
 
 		public delegate void BlobGarbageCleanupWorkerFinished(object sender, EventArgs e);
 		public event BlobGarbageCleanupWorkerFinished BlobGarbageCleanupFinished;
@@ -3092,7 +3125,7 @@ namespace DaldaVia.Data.Database
 		/// Runs the observable Select synchronously and collects every object into a list. The
 		/// trace line shows at most the first 200 characters of the query.
 		/// </summary>
-		internal ICollection<EntityObject> Select(string query, Model model, SelectSettings settings, IEnumerable<QueryParameter> parameters, SelectCache cache)
+		internal ICollection<EntityObject> Select(string query, Model model, SelectSettings settings, IEnumerable<QueryParameter> parameters = null, SelectCache cache = null)
 		{
 			var sw = Stopwatch.StartNew();
 
@@ -3162,7 +3195,7 @@ namespace DaldaVia.Data.Database
 		/// exception goes to OnError. The returned disposable does nothing, so unsubscribing does
 		/// not stop the query.
 		/// </summary>
-		internal IObservable<EntityObject> Select(AstStatement astStatement, Model model, SelectSettings settings, IEnumerable<QueryParameter> parameters, SelectCache cache)
+		internal IObservable<EntityObject> Select(AstStatement astStatement, Model model, SelectSettings settings, IEnumerable<QueryParameter> parameters, SelectCache cache = null)
 		{
 			return Observable.Create<EntityObject>(o =>
 			{
@@ -3361,7 +3394,7 @@ namespace DaldaVia.Data.Database
 											if (!Convert.IsDBNull(reader[contentName]))
 											{
 												// Set _entity object property (no changes must be logged yet!)
-												entityObject.LocalizedPropertyValues[property.Name].Localizations[culture.Name].SetValue(reader[contentName].ToString(), raiseEvent: false);
+												entityObject.LocalizedPropertyValues[property.Name].Localizations[culture.Name].SetValue(reader[contentName].ToString(), markAsChanged: false);
 											}
 										}
 									}

@@ -4,6 +4,7 @@ using System.Diagnostics;
 using System.Linq;
 using Antlr.Runtime;
 using Antlr.Runtime.Tree;
+using DaldaVia.Data.DataModel;
 
 namespace DaldaVia.Data.QueryLanguage
 {
@@ -469,7 +470,7 @@ namespace DaldaVia.Data.QueryLanguage
 					orderByNode.OrderByList.Add(new AstOrderByExpression
 					{
 						SortExpression = sortTree.Children[0] as DaldaViaCommonTree,
-						SortOrder = (sortTree.Children.Count > 1 ? (SortOrder)Enum.Parse(typeof(SortOrder), ((DaldaViaCommonTree)sortTree.Children[1]).Text, false) : SortOrder.ASC)
+						SortOrder = (sortTree.Children.Count > 1 ? (SortOrder)Enum.Parse(typeof(SortOrder), ((DaldaViaCommonTree)sortTree.Children[1]).Text, false) : SortOrder.Asc)
 					});
 				}
 				return orderByNode;

@@ -1,12 +1,12 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Microsoft.Synchronization.Data;
 using DaldaVia.Data.Database;
 using System.Threading.Tasks;
 using System.Threading;
 using Microsoft.WindowsAzure.Storage;
 using DaldaVia.Common;
+using LogLevel = DaldaVia.Common.LogLevel;
 
 namespace DaldaVia.Data.Sync
 {
