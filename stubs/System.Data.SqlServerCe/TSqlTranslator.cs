@@ -241,18 +241,6 @@ namespace System.Data.SqlServerCe
                 }
             }
 
-            if (statement[0].Is("UPDATE"))
-            {
-                // UPDATE t SET t.c = ...: SQLite names the column alone.
-                for (int i = statement.FindIndex(t => t.Is("SET")) + 1; i > 0 && i + 3 < statement.Count && !statement[i].Is("WHERE") && !statement[i].Is("FROM"); i++)
-                {
-                    if ((statement[i - 1].Is("SET") || statement[i - 1].Kind == TokKind.Comma) && statement[i + 1].Kind == TokKind.Dot && statement[i + 3].IsOp("="))
-                    {
-                        statement.RemoveRange(i, 2);
-                    }
-                }
-            }
-
             bool informationSchema = false;
             var sql = Emit(Rewrite(statement, ref informationSchema));
             if (informationSchema)
