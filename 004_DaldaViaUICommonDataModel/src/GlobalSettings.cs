@@ -17,7 +17,7 @@ namespace DaldaVia.UI.Common.DataModel
 	public class GlobalSettings
 	{
 
-		[Batch("B38EF038-5F79-47B2-A6FD-09A0B99E50B8", BatchMode.Upgrade)]
+		[Batch("B38EF038-5F79-47B2-A6FD-09A0B99E50B8", BatchMode.Install)]
 		public static void AddSupportEmailAddress(BatchParameters parameters)
 		{
 			Model model = parameters.Model;
@@ -30,7 +30,7 @@ namespace DaldaVia.UI.Common.DataModel
 			               		MaxStorageSize = 100,
 			               		IsNullable = true,
 			               		InvariantFriendlyName = "Support E-Mail Address",
-			               		Ownership = Ownership.Application
+			               		Ownership = Ownership.ApplicationSpecific
 			               	});
 			// Both GenericKeys and entity localizations are set here, while the flag batch below
 			// sets only entity localizations.
@@ -40,7 +40,7 @@ namespace DaldaVia.UI.Common.DataModel
 			DefaultLocalizationManager.SaveDirtyApplicationLocalizations(parameters.DataContext, localizer);
 		}
 
-		[Batch("916A4A5E-036F-45A7-B5B4-3F97665820AB", BatchMode.Upgrade)]
+		[Batch("916A4A5E-036F-45A7-B5B4-3F97665820AB", BatchMode.Install)]
 		public static void AddManagementFlags(BatchParameters parameters)
 		{
 			var globalSettings = parameters.Model.Entities["APP_GlobalSettings"];
@@ -52,7 +52,7 @@ namespace DaldaVia.UI.Common.DataModel
 			               		Name = "APP_DisableTenantManagement",
 			               		IsNullable = true,
 			               		InvariantFriendlyName = "Disable Tenant Management",
-			               		Ownership = Ownership.Application,
+			               		Ownership = Ownership.ApplicationSpecific,
 			               		DefaultValueExpression = "False"
 			               	});
 			properties.Add(new BooleanProperty()
@@ -60,7 +60,7 @@ namespace DaldaVia.UI.Common.DataModel
 			               		Name = "APP_DisableUserManagement",
 			               		IsNullable = true,
 			               		InvariantFriendlyName = "Disable User Management",
-			               		Ownership = Ownership.Application,
+			               		Ownership = Ownership.ApplicationSpecific,
 			               		DefaultValueExpression = "False"
 			               	});
 			var localizer = DefaultLocalizationManager.GetApplicationLocalizations(parameters.DataContext);

@@ -23,7 +23,7 @@ namespace DaldaVia.UI.Common.DataModel
     [Feature("3691B057-8D5F-41DF-B701-4FB86BA9C097", "Allow to persist column layout, sorting, grouping etc. for lists")]
     public class PersistableColumnLayout
     {
-        [Batch("1F8178CF-AED0-43C6-8621-7683F8E61E91", BatchMode.UpdateAndInstall)]
+        [Batch("1F8178CF-AED0-43C6-8621-7683F8E61E91", BatchMode.Install)]
         public static void AddEntityViewProfile(BatchParameters parameters)
         {
             string entityViewProfilename = "APP_EntityViewProfile";
@@ -37,7 +37,7 @@ namespace DaldaVia.UI.Common.DataModel
                 {
                     Name = entityViewProfilename,
                     ElementGuid = new Guid("85079DF8-63CD-4F08-902D-5E78E7CE7A37"),
-                    Ownership = Ownership.GlobalObject
+                    Ownership = Ownership.ApplicationSpecific
                 };
 
                 parameters.Model.Entities.Add(entityViewProfile);
@@ -51,7 +51,7 @@ namespace DaldaVia.UI.Common.DataModel
                     Name = "APP_UserDetail",
                     ElementGuid = new Guid("3118F181-47FF-42E8-9953-417131808B28"),
                     Target = parameters.Model.Entities["APP_UserDetail"],
-                    Ownership = Ownership.GlobalObject,
+                    Ownership = Ownership.ApplicationSpecific,
                     BackReferenceName = "EntityViewProfiles",
                     BackReferenceInvariantFriendlyName = "EntityViewProfiles",
                     IsNullable = false
@@ -64,7 +64,7 @@ namespace DaldaVia.UI.Common.DataModel
                     Name = "APP_EntityView",
                     ElementGuid = new Guid("9F655078-B2A6-488C-8B2C-CC0F07396061"),
                     Target = parameters.Model.Entities["SYS_EntityView"],
-                    Ownership = Ownership.GlobalObject,
+                    Ownership = Ownership.ApplicationSpecific,
                     BackReferenceName = "EntityViewProfiles",
                     BackReferenceInvariantFriendlyName = "EntityViewProfiles",
                     IsNullable = false
@@ -78,7 +78,7 @@ namespace DaldaVia.UI.Common.DataModel
                 {
                     Name = "APP_EntityViewProfileName",
                     ElementGuid = new Guid("D85BC3FF-5496-4544-ABBE-67BA8031D15D"),
-                    Ownership = Ownership.GlobalObject,
+                    Ownership = Ownership.ApplicationSpecific,
                     MaxStorageSize = 100,
                     IsNullable = false
                 };
@@ -91,9 +91,9 @@ namespace DaldaVia.UI.Common.DataModel
                 {
                     Name = "APP_Configuration",
                     ElementGuid = new Guid("B6C98990-5D8D-4210-8C9C-D003E877ED66"),
-                    Ownership = Ownership.GlobalObject,
+                    Ownership = Ownership.ApplicationSpecific,
                     ContentProcessing = ContentProcessing.None,
-                    StorageType = StorageType.Binary,
+                    StorageType = StorageType.InlineStorage,
                     IsNullable = true
                 };
 
@@ -105,7 +105,7 @@ namespace DaldaVia.UI.Common.DataModel
                 {
                     Name = "APP_IsDefault",
                     ElementGuid = new Guid("A4788248-9A84-45F0-9331-B593E845BFF1"),
-                    Ownership = Ownership.GlobalObject,
+                    Ownership = Ownership.ApplicationSpecific,
                     IsNullable = false
                 };
 
@@ -129,13 +129,13 @@ namespace DaldaVia.UI.Common.DataModel
             // duplicate it. It runs per instance before changes are applied, through an IronPython
             // binding that shares the trigger's name.
             if (!entityViewProfile.Triggers.Contains(trgName))
-                entityViewProfile.Triggers.Add(new Trigger()
+                entityViewProfile.Triggers.Add(new DaldaVia.Data.DataModel.Triggers.Trigger()
                 {
                     Name = trgName,
                     InvariantFriendlyName = "Ensure Single",
-                    TriggerType = TriggerType.InstanceTrigger,
-                    ExecutionMode = TriggerExecutionMode.Execution,
-                    ExecutionTime = TriggerExecutionTime.BeforeChanges,
+                    TriggerType = TriggerType.BeforeSave,
+                    ExecutionMode = TriggerExecutionMode.OnEverySave,
+                    ExecutionTime = TriggerExecutionTime.OnInsert | TriggerExecutionTime.OnUpdate,
                     Binding = new IronPythonBinding()
                     {
                         Name = trgName

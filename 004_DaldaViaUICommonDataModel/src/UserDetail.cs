@@ -18,7 +18,7 @@ namespace DaldaVia.UI.Common.DataModel
         /// Assigns a fixed value, so running it again leaves the model the same. The property is
         /// cast to TextProperty because MaxStorageSize is set on that type.
         /// </summary>
-        [Batch("E0A2331B-CF24-4C4F-A830-2C57A7B7A664", BatchMode.UpdateAndInstall)]
+        [Batch("E0A2331B-CF24-4C4F-A830-2C57A7B7A664", BatchMode.Install)]
         public static void UpdateUsernameLength(BatchParameters parameters)
         {
             (parameters.Model.Entities["APP_UserDetail"].Properties["APP_Username"] as TextProperty).MaxStorageSize = 254;

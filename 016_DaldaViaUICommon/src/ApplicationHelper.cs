@@ -177,14 +177,14 @@ namespace DaldaVia.UI.Common
        
             // Only the exact 4.0.30319.0 version needs the registry check. Any other runtime
             // version is accepted, except on a 64-bit OS, where it must be at least 4.0.30319.336.
-            if (Environment.Version != new Version("4.0.30319.0"))
+            if (Environment.Version != new System.Version("4.0.30319.0"))
             {
                 detectedVersion = Environment.Version.ToString();
                 
                 if (Environment.Is64BitOperatingSystem)
                 {
                     // https://support.microsoft.com/kb/3146716
-                    return (Environment.Version >= new Version("4.0.30319.336"));
+                    return (Environment.Version >= new System.Version("4.0.30319.336"));
                 }
                 
                 return true;

@@ -10,6 +10,32 @@ namespace DaldaVia.UI.Common
 		ApplicationServer,
 		ApplicationClient,
 		Server,
-		Client
+		Client,
+
+		// The shell's names of the application's two connections: signals are processed in the
+		// local database, and Input is the server context (the only one with ServerContextOnly).
+		Processing = ApplicationClient,
+		Input = ApplicationServer,
+
+		ClientOffline,
+		FullServerDataContext,
+		WorkManager,
+		SignalTracker,
+		Automatic,
+		Database,
+		ReplicaDatabase,
+		Sync,
+		Local,
+		Remote,
+		Online,
+		WCF,
+		SilverlightOut,
+		Individual,
+		Admin,
+		DeveloperSeperated,
+		AdministratorSeperated,
+
+		/// <summary>No connection: InitializeDataContext creates none for it.</summary>
+		None
 	}
 }

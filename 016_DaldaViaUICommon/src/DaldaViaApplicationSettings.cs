@@ -7,13 +7,10 @@ using System.Data.SqlServerCe;
 using DaldaVia.Data;
 using DaldaVia.Data.RoutingService;
 using DaldaVia.UI.Common.Settings;
-using DaldaVia.UI.Common.Proxies;
 using System.Threading;
 using System.Globalization;
 using DaldaVia.Common;
 using System.Reflection;
-using Microsoft.Synchronization.Data;
-using DaldaVia.UI.Common.Helpers;
 using System.Windows.Controls;
 namespace DaldaVia.UI.Common
 {

@@ -66,12 +66,12 @@ namespace DaldaVia.UI.Common
             return new DataContextConnection {ConnectionType = ConnectionType, Description = Description, Name = Name, CreateSettings = CreateSettings, VersionCheckFailed = VersionCheckFailed};
         }
 
-        public bool Initialize(bool interactive, bool initialConfiguration = false)
+        public bool Initialize(bool interactive = false, bool initialConfiguration = false)
         {
             return Initialize(interactive, initialConfiguration, false);
         }
 
-        public void InitializeOrThrow(bool interactive, bool initialConfiguration = false)
+        public void InitializeOrThrow(bool interactive = false, bool initialConfiguration = false)
         {
             Initialize(interactive, initialConfiguration, true);
         }

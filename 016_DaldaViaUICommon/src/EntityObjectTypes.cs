@@ -8,6 +8,7 @@ namespace DaldaVia.UI.Common
 	[Flags]
 	public enum EntityObjectTypes
 	{
+		None = 0,
 		/// <summary>
 		/// Powers of two so several kinds combine with | into one value.
 		/// </summary>

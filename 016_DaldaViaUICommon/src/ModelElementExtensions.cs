@@ -26,9 +26,9 @@ namespace DaldaVia.UI.Common
 
         public static IEnumerable<ModelEntityBase> GetModelEntities(Model model, bool includeActionParameterEntities)
         {
-            return model.Entities.Where(en => ((en.PersistBehavior == PersistBehavior.Implicit && en.SyncBehavior == Data.Sync.SyncContent.None)
+            return model.Entities.Where(en => ((en.PersistBehavior == PersistBehavior.Full && en.SyncBehavior == Data.Sync.SyncContent.None)
                                                || DaldaViaApplication.Current.ApplicationSettings.EnableDeveloperTools
-                                               || (includeActionParameterEntities && en.Ownership != Ownership.ActionParameter)
+                                               || (includeActionParameterEntities && en.Ownership != Ownership.None)
                                                || en.Ownership == Ownership.User))
                 .OrderBy(en => en.Name);
         }

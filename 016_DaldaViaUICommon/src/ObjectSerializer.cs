@@ -14,7 +14,6 @@ namespace DaldaVia.UI.Common
     using Newtonsoft.Json.Serialization;
 
     using DaldaVia.Data.DataModel;
-    using DaldaVia.UI.Common.Logging;
 
     /// <summary>
     /// The static object serializer, which serializes and deserializes objects into XML or strings.

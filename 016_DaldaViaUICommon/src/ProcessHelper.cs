@@ -322,7 +322,7 @@ namespace DaldaVia.UI.Common
             }
             catch (Exception ex)
             {
-                Logger.Write(LogLevel.Error, ex, null);
+                Logger.Write(LogLevel.Error, ex);
             }
 
             return false;

@@ -34,6 +34,17 @@ namespace DaldaVia.UI.Common
             }
         }
 
+        /// <summary>
+        /// Initializes a new instance of the <see cref="SecureConfiguration"/> class with a stored
+        /// key and initialization value (kept by the caller, e.g. the settings provider).
+        /// </summary>
+        public SecureConfiguration(byte[] key, byte[] iv)
+            : this((string)null)
+        {
+            this.Algorithm.Key = key;
+            this.Algorithm.IV = iv;
+        }
+
         #endregion
 
         #region Properties

@@ -669,7 +669,7 @@ namespace DaldaVia.UI.Common
                                 // Device-specific entities are never shown as a current item. If
                                 // nothing matches, CurrentSyncedItem stays null and the progress
                                 // handler counts nothing for this step.
-                                var modelEntity = this.EntitiesToSync.FirstOrDefault(s => s.ModelEntity.Name == p.EntityName && s.ModelEntity.Ownership != Ownership.DeviceSpecific);
+                                var modelEntity = this.EntitiesToSync.FirstOrDefault(s => s.ModelEntity.Name == p.EntityName && s.ModelEntity.PersistBehavior != PersistBehavior.OneRowPerClient);
 
                                 if (modelEntity != null)
                                 {
@@ -690,7 +690,7 @@ namespace DaldaVia.UI.Common
                             case SyncStep.Tombstones:
 
 
-                                var modelEntityDeleted = this.EntitiesToSync.FirstOrDefault(s => s.ModelEntity.Name == p.EntityName && s.ModelEntity.Ownership != Ownership.DeviceSpecific);
+                                var modelEntityDeleted = this.EntitiesToSync.FirstOrDefault(s => s.ModelEntity.Name == p.EntityName && s.ModelEntity.PersistBehavior != PersistBehavior.OneRowPerClient);
                                 
                                 if (modelEntityDeleted != null)
                                 {
@@ -846,7 +846,7 @@ namespace DaldaVia.UI.Common
                 }
 
                 var msgError = string.Format(Resources.StatusMessage_SyncFailed, DateTime.Now);
-                Logger.Write(LogLevel.Error, e, null);
+                Logger.Write(LogLevel.Error, e);
 
                 // Connection-type failures set isInTray to false. They are shown as a status
                 // message instead of an error, and published with the sync-status type.
@@ -938,7 +938,7 @@ namespace DaldaVia.UI.Common
                     }
                 }
 
-                EventAggregator.Instance.GetEvent<StatusMessageEvent>().Publish(new StatusMessage(msgError, isInTray ? StatusMessageType.Error : StatusMessageType.SyncStatus));
+                EventAggregator.Instance.GetEvent<StatusMessageEvent>().Publish(new StatusMessage(msgError, isInTray ? StatusMessageType.SyncErrorStatus : StatusMessageType.SyncStatus));
 
                 if (isInTray)
                 {

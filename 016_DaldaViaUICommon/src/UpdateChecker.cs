@@ -76,15 +76,15 @@ namespace DaldaVia.UI.Common
 
                 DownloadToken = recent.DownloadToken;
 
-                var current = new Version(IdentifierHelper.Version);
+                var current = new System.Version(IdentifierHelper.Version);
 
 
                 // Both latest versions must be present, otherwise the comparison is skipped and
                 // nothing is published.
-                if (recent.LatestUserInstallableVersion != null && recent.LatestAdminInstallableVersion != null && current != new Version(0, 0, 0, 0))
+                if (recent.LatestUserInstallableVersion != null && recent.LatestAdminInstallableVersion != null && current != new System.Version(0, 0, 0, 0))
                 {
-                    var recentUser = new Version(recent.LatestUserInstallableVersion.Version);
-                    var recentAdmin = new Version(recent.LatestAdminInstallableVersion.Version);
+                    var recentUser = new System.Version(recent.LatestUserInstallableVersion.Version);
+                    var recentAdmin = new System.Version(recent.LatestAdminInstallableVersion.Version);
                     // Admins are told about admin-installable versions as well; every user is told
                     // when a user-installable version is newer.
                     if ((info.IsTenantAdmin && recentAdmin > current) || recentUser > current)

@@ -87,7 +87,7 @@ namespace DaldaVia.UI.Common
             
         }
 
-        public static bool IsInputControl(UIElement element)
+        public static bool IsInputControl(this UIElement element)
         {
             return IsInputControl(element, false);
         }
@@ -98,7 +98,7 @@ namespace DaldaVia.UI.Common
         /// a TabControl, TabItem, ContentControl or RadMenuItem. Excluding ContentControl also
         /// excludes Button and CheckBox, which derive from it.
         /// </summary>
-        public static bool IsInputControl(UIElement element, bool ignoreDisabled)
+        public static bool IsInputControl(this UIElement element, bool ignoreDisabled)
         {
             return element != null && (element.GetType().Name == "TextBoxView" || (((element.IsEnabled || ignoreDisabled) && element is System.Windows.Controls.Control && ((System.Windows.Controls.Control)element).IsTabStop && element.Focusable && !(element is System.Windows.Controls.TabControl) && !(element is System.Windows.Controls.TabItem) && !(element is System.Windows.Controls.ContentControl) && !(element is Telerik.Windows.Controls.RadMenuItem))));
         }
@@ -107,7 +107,7 @@ namespace DaldaVia.UI.Common
         /// Returns at once. Focus runs later on the control's dispatcher thread, because a UI
         /// element can only be focused from its owning thread.
         /// </summary>
-        public static void SetFocusToControl(UIElement control)
+        public static void SetFocusToControl(this UIElement control)
         {
             Task.Factory.StartNew(() =>
             {

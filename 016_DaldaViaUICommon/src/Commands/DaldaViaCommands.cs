@@ -3,8 +3,6 @@ using DaldaVia.UI.Common.MouseWheel;
 using PresentationNavigationCommands = System.Windows.Input.NavigationCommands;
 using PresentationApplicationCommands = System.Windows.Input.ApplicationCommands;
 using Telerik.Windows.Controls;
-using DaldaVia.Common.DataFeeds;
-using DaldaVia.UI.Common.Modules;
 
 
 namespace DaldaVia.UI.Common.Commands

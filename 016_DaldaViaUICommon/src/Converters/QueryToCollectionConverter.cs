@@ -7,7 +7,6 @@ using System.Windows.Controls.Primitives;
 using System.Windows.Data;
 using System.Windows.Threading;
 using DaldaVia.Data;
-using DaldaVia.Data.Query;
 
 namespace DaldaVia.UI.Common.Converters
 {

@@ -173,7 +173,7 @@ namespace DaldaVia.UI.Common.DataModel
         if (model.Cultures.Count(c => c.Name == "USR_de") == 0)
         {
           // The new culture is user-owned and becomes the model's default culture.
-          var cultureDe = new Culture { Name = "de", InvariantFriendlyName = "German", Ownership = Ownership.User };
+          var cultureDe = new DaldaVia.Data.DataModel.Culture { Name = "de", InvariantFriendlyName = "German", Ownership = Ownership.User };
           model.Cultures.Add(cultureDe);
           model.SetDefaultCulture(cultureDe);
         }
@@ -184,7 +184,7 @@ namespace DaldaVia.UI.Common.DataModel
         // named "en".
         if (model.Cultures.Count(c => c.Name == "USR_en") == 0)
         {
-          var cultureEn = new Culture { Name = "en", InvariantFriendlyName = "English", Ownership = Ownership.User };
+          var cultureEn = new DaldaVia.Data.DataModel.Culture { Name = "en", InvariantFriendlyName = "English", Ownership = Ownership.User };
           model.Cultures.Add(cultureEn);
           model.SetDefaultCulture(cultureEn);
         }

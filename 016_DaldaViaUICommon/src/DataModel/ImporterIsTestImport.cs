@@ -14,7 +14,7 @@ namespace DaldaVia.UI.Common.DataModel
   [Feature("0FE712FC-4E7E-4709-A5EA-8595894F40EB", "Adds APP_IsTestImport to ImportLog entity", true)]
   public class ImporterIsTestImport
   {
-    [Batch("D8C17787-46FE-4A5A-9009-76ADD10A66DE", BatchMode.UpgradeOnce, true)]
+    [Batch("D8C17787-46FE-4A5A-9009-76ADD10A66DE", BatchMode.Install, true)]
     public static void CreateIsTestImport(BatchParameters parameters)
     {
       var model = parameters.Model;
@@ -31,7 +31,7 @@ namespace DaldaVia.UI.Common.DataModel
             InvariantFriendlyName = "IsTestImport",
             DefaultValueExpression = "True",
             IsDefaultDisplayProperty = false,
-            Ownership = Ownership.Manual,
+            Ownership = Ownership.ApplicationSpecific,
             IsNullable = true,
             ElementGuid = new System.Guid("3CA5FAD6-1358-47C2-992B-6D2245784C43")
           };
@@ -48,7 +48,7 @@ namespace DaldaVia.UI.Common.DataModel
       DefaultLocalizationManager.SaveDirtyApplicationLocalizations(parameters.DataContext, localizations);
     }
 
-    [Batch("313584E5-7CB6-462E-A681-D1F3E6F304D1", BatchMode.UpgradeOnce, true)]
+    [Batch("313584E5-7CB6-462E-A681-D1F3E6F304D1", BatchMode.Install, true)]
     public static void SetDefaultFormNameOnImportDefinition(BatchParameters parameters)
     {
       var model = parameters.Model;

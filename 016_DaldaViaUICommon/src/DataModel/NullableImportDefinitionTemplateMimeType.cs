@@ -9,7 +9,7 @@ namespace DaldaVia.UI.Common.DataModel {
     [Feature("0A645821-9ABD-4859-9340-FEDB9B6C43EE", "Nullable ImportDefinition.TemplateMimeType", false)]
     public class NullableImportDefinitionTemplateMimeType {
         
-        [Batch("DDF3B364-A9E1-4E2F-866C-6E6F8077B5F7", BatchMode.UpgradeOnce, false)]
+        [Batch("DDF3B364-A9E1-4E2F-866C-6E6F8077B5F7", BatchMode.Install, false)]
         public static void SetNullable(BatchParameters parameters) {
             DaldaVia.Data.DataModel.Model model = parameters.Model;
             DaldaVia.Data.DataModel.ModelEntityBase modelEntityBase = null;

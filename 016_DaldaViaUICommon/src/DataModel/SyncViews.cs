@@ -13,7 +13,7 @@ namespace DaldaVia.UI.Common.DataModel
 		/// <summary>
 		/// Creates the sync device status list and writes the entity view labels it needs.
 		/// </summary>
-		[Batch("90D2E8B9-7D45-41D5-8259-DBAC0812446C", BatchMode.Update, false)]
+		[Batch("90D2E8B9-7D45-41D5-8259-DBAC0812446C", BatchMode.Install, false)]
 		public static void AddSyncDeviceStatusList(BatchParameters parameters)
 		{
 			EntityViewDefinitions.CreateSyncDeviceStatusList(parameters.Model);

@@ -14,7 +14,7 @@ namespace DaldaVia.UI.Common.DataModel
 		/// Updates three import views, then refreshes the generic localization keys and saves only
 		/// the labels that changed.
 		/// </summary>
-		[Batch("52F5C233-FA62-4746-AFB8-DB993316214D", BatchMode.Update, false)]
+		[Batch("52F5C233-FA62-4746-AFB8-DB993316214D", BatchMode.Install, false)]
 		public static void RemoveFilesFromLists(BatchParameters parameters)
         {
             EntityViewDefinitions.UpdateDefinition(parameters.Model, "APP_DefaultImportLogList");

@@ -15,7 +15,7 @@ namespace DaldaVia.UI.Common.DataModel
 	[Feature("3C044D29-B1F7-4706-BDE5-A9A3A2E84667", "Update UserDetailRole", true)]
 	public class UserDetailRole
 	{
-		[Batch("C3C2ED21-F159-47C5-8598-983CC8AB6DAF", BatchMode.Update, true)]
+		[Batch("C3C2ED21-F159-47C5-8598-983CC8AB6DAF", BatchMode.Install, true)]
 		public static void CreateAndUseDefaultDisplayProperty(BatchParameters parameters)
 		{
 			Model model = parameters.Model;
@@ -30,7 +30,7 @@ namespace DaldaVia.UI.Common.DataModel
 				{
 					Name = "Fullname",
 					InvariantFriendlyName = "Fullname",
-					Ownership = Ownership.ReadOnlyUpdatable,
+					Ownership = Ownership.ApplicationSpecific,
 					ElementGuid = new Guid("CD311652-0740-4AAA-86C6-FC96CB88C223"),
 					IsDefaultDisplayProperty = true,
 					Formula = ":DisplayValue(Current.UserDetail) + ' - ' + :DisplayValue(Current.UserRole)"

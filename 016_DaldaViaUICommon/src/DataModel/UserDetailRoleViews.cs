@@ -13,7 +13,7 @@ namespace DaldaVia.UI.Common.DataModel
         /// <summary>
         /// Refreshes the user detail role list and form, then the generic labels they use.
         /// </summary>
-        [Batch("6AEC0070-7284-424C-818C-16928B9CA700", BatchMode.Update, false)]
+        [Batch("6AEC0070-7284-424C-818C-16928B9CA700", BatchMode.Install, false)]
         public static void UpdateViewsUserDetailIsHidden(BatchParameters parameters)
         {
             EntityViewDefinitions.UpdateDefinition(parameters.Model, "APP_DefaultUserDetailRoleList");
@@ -25,7 +25,7 @@ namespace DaldaVia.UI.Common.DataModel
             DefaultLocalizationManager.SaveDirtyApplicationLocalizations(parameters.DataContext, localizer);
         }
 
-        [Batch("A251511B-7FF8-4FF1-AF04-B2B056C4EF88", BatchMode.Update, false)]
+        [Batch("A251511B-7FF8-4FF1-AF04-B2B056C4EF88", BatchMode.Install, false)]
         public static void AddUserDetailRoleBackRefList(BatchParameters parameters)
         {
             // The back-reference list must exist before the user detail form is updated, because

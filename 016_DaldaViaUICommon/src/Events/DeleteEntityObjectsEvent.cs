@@ -10,7 +10,6 @@ using DaldaVia.Data;
 using DaldaVia.Data.DataModel;
 using DaldaVia.Data.DataModel.Actions;
 using DaldaVia.Data.DataModel.View;
-using DaldaVia.UI.Common.ApplicationModel;
 using DaldaVia.UI.Modules.Timesheet.Events.Presentation;
 
 namespace DaldaVia.UI.Common.Events

@@ -2,7 +2,6 @@
  * Event whose payload pairs a status text with a StatusMessageType; both properties have public
  * setters, so the payload stays mutable after construction.
  */
-using DaldaVia.ApplicationResources;
 using DaldaVia.UI.Modules.Timesheet.Events.Presentation;
 
 namespace DaldaVia.UI.Common.Events

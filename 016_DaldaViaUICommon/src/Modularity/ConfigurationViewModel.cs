@@ -12,6 +12,7 @@ using DaldaVia.Data.DataModel;
 using DaldaVia.Data.DataModel.View;
 using DaldaVia.Data.Security;
 using DaldaVia.UI.Common.Composition;
+using DefaultValueAttribute = System.ComponentModel.DefaultValueAttribute;
 
 
 namespace DaldaVia.UI.Common.Modularity

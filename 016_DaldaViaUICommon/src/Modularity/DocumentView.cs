@@ -69,10 +69,10 @@ namespace DaldaVia.UI.Common.Modularity
 
                 RadWindow.Confirm(new DialogParameters
                 {
-                    Header = Resources.DocumentView_CurrentlyBusyTitle,
-                    Content = Resources.DocumentView_CurrentlyBusyDescription,
-                    OkButtonContent = Resources.DocumentView_Close,
-                    CancelButtonContent = Resources.DocumentView_DoNotClose,
+                    Header = Properties.Resources.DocumentView_CurrentlyBusyTitle,
+                    Content = Properties.Resources.DocumentView_CurrentlyBusyDescription,
+                    OkButtonContent = Properties.Resources.DocumentView_Close,
+                    CancelButtonContent = Properties.Resources.DocumentView_DoNotClose,
                     Closed = (sender, e) =>
                     {
                         result = e.DialogResult.HasValue ? e.DialogResult.Value : true;
@@ -85,10 +85,10 @@ namespace DaldaVia.UI.Common.Modularity
 
                 RadWindow.Confirm(new DialogParameters
                 {
-                    Header = Resources.DocumentView_SaveChangesTitle,
-                    Content = Resources.DocumentView_SaveChangesDescription,
-                    OkButtonContent = Resources.DocumentView_Save,
-                    CancelButtonContent = Resources.DocumentView_DoNotSave,
+                    Header = Properties.Resources.DocumentView_SaveChangesTitle,
+                    Content = Properties.Resources.DocumentView_SaveChangesDescription,
+                    OkButtonContent = Properties.Resources.DocumentView_Save,
+                    CancelButtonContent = Properties.Resources.DocumentView_DoNotSave,
                     Closed = (sender, e) =>
                     {
                         if (e.DialogResult == true)

@@ -2,9 +2,7 @@ using System.Windows;
 using DaldaVia.Common;
 using System.Windows.Controls;
 using Telerik.Windows.Data;
-using Telerik.Windows.Input;
 using Telerik.Windows.Controls;
-using Telerik.Windows.Controls.TreeView;
 using DaldaVia.UI.Common.Composition;
 
 namespace DaldaVia.UI.Common.Tracing

@@ -158,7 +158,7 @@ namespace DaldaVia.UI.Common.Version
             IEnumerable<InstallationComponent> clientSchemaFull = clientSchemaSystemObjects.Union(clientSchemaSystemEntities);
 
             InstallationManager installationManager = InstallationManager.Create(this.DbClient);
-            IEnumerable<InstallationComponent> missing = installationManager.GetMissingComponents(clientSchemaSystemObjects);
+            IEnumerable<InstallationComponent> missing = installationManager.GetMissingComponents(clientSchemaSystemObjects, null);
 
             // Hack to install remaning objects in the case some objects are dependend on others further down the list
             if (missing.Any())
@@ -178,7 +178,7 @@ namespace DaldaVia.UI.Common.Version
 
             installationManager = InstallationManager.Create(dataContext, null, DaldaViaApplication.Current.DataModelLanguage);
             // Only logged; the full-set installation below covers these objects again.
-            IEnumerable<InstallationComponent> stillMissing = installationManager.GetMissingComponents(clientSchemaSystemObjects);
+            IEnumerable<InstallationComponent> stillMissing = installationManager.GetMissingComponents(clientSchemaSystemObjects, null);
 
             if (stillMissing.Any())
             {
@@ -186,7 +186,7 @@ namespace DaldaVia.UI.Common.Version
             }
 
 
-            missing = installationManager.GetMissingComponents(clientSchemaFull);
+            missing = installationManager.GetMissingComponents(clientSchemaFull, null);
 
             if (missing.Any())
             {

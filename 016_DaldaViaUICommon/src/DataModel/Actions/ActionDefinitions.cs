@@ -53,7 +53,7 @@ namespace DaldaVia.UI.Common.DataModel.Actions
 		public static void UpdateAllChanged(Model model)
 		{
 			foreach (ModelAction action in (from x in model.Actions
-									   where x.Ownership == Ownership.PackageLocked
+									   where x.Ownership == Ownership.ApplicationSpecific
 									   select x))
 			{
 				try

@@ -71,13 +71,13 @@ namespace DaldaVia.UI.Common.DataModel.EntityViews
 		}
 
 		/// <summary>
-		/// Refreshes only views with PackageLocked ownership, so views the user owns or customised
-		/// are never overwritten.
+		/// Refreshes only the application's (package-locked) views, so views the user owns or
+		/// customised are never overwritten.
 		/// </summary>
 		public static void UpdateAllChanged(Model model)
 		{
 			foreach (EntityView view in (from x in model.EntityViews
-										 where x.Ownership == Ownership.PackageLocked
+										 where x.Ownership == Ownership.ApplicationSpecific
 										 select x))
 			{
 				// Each view is handled in its own try block so one failing view is logged and the
@@ -228,7 +228,7 @@ namespace DaldaVia.UI.Common.DataModel.EntityViews
 						Name = "APP_ReadPermission",
 						InvariantFriendlyName = "APP_ReadPermission",
 						Message = "You are not allowed to view this list.",
-						Ownership = Ownership.PackageLocked,
+						Ownership = Ownership.ApplicationSpecific,
 						Condition = @"'Admin' In Set('CurrentUserRoles', 'Code')",
 						AccessType = PermissionType.Read,
 					});
@@ -257,7 +257,7 @@ namespace DaldaVia.UI.Common.DataModel.EntityViews
 						Name = "APP_ReadPermission",
 						InvariantFriendlyName = "APP_ReadPermission",
 						Message = "You are not allowed to view this list.",
-						Ownership = Ownership.PackageLocked,
+						Ownership = Ownership.ApplicationSpecific,
 						Condition = @"'Admin' In Set('CurrentUserRoles', 'Code')",
 						AccessType = PermissionType.Read,
 					});
@@ -286,7 +286,7 @@ namespace DaldaVia.UI.Common.DataModel.EntityViews
 						Name = "APP_ReadPermission",
 						InvariantFriendlyName = "APP_ReadPermission",
 						Message = "You are not allowed to view this list.",
-						Ownership = Ownership.PackageLocked,
+						Ownership = Ownership.ApplicationSpecific,
 						Condition = @"'Admin' In Set('CurrentUserRoles', 'Code')",
 						AccessType = PermissionType.Read,
 					});
@@ -401,6 +401,24 @@ namespace DaldaVia.UI.Common.DataModel.EntityViews
 					TypeName = "DaldaVia.Data.DataModel.View.Form",
 					TargetEntity = targetModel.Entities["APP_EntityViewReport"],
 					ConfigurationMarkup = GetDefinition("APP_EntityViewReportForm")
+				};
+				
+				targetModel.EntityViews.Add(entityView);
+			}
+		}
+
+		public static void CreateDefaultEntityViewProfileForm(Model targetModel)
+		{
+            // APP_DefaultEntityViewProfileForm
+            if (!targetModel.EntityViews.Contains("APP_DefaultEntityViewProfileForm") && targetModel.Entities.Contains("APP_EntityViewProfile"))
+			{
+				EntityView entityView = new EntityView()
+				{
+					// Configuration (EntityView)
+					Name = "APP_DefaultEntityViewProfileForm",
+					TypeName = "DaldaVia.Data.DataModel.View.Form",
+					TargetEntity = targetModel.Entities["APP_EntityViewProfile"],
+					ConfigurationMarkup = GetDefinition("APP_DefaultEntityViewProfileForm")
 				};
 				
 				targetModel.EntityViews.Add(entityView);
