@@ -10,7 +10,7 @@ namespace Microsoft.TeamFoundation.WorkItemTracking.Client
     {
         Title,
         State,
-        Revision,
+        Rev,
         AssignedTo,
         TeamProject,
         WorkItemType,
