@@ -1,6 +1,7 @@
 using System;
 using System.ComponentModel;
 using System.ComponentModel.Composition;
+using System.ComponentModel.Composition.Hosting;
 using System.Diagnostics;
 using System.Drawing;
 using System.Globalization;
@@ -291,6 +292,10 @@ namespace DaldaVia.SignalTracker.UI
 
 		protected override void OnStartup(StartupEventArgs e)
 		{
+			// The MEF container of this program: its own assembly and the suite's assemblies beside it (trackers,
+			// signal providers, settings, views), set before anything asks CompositionCatalog.Current for exports.
+			CompositionCatalog.Current = new CompositionContainer(new AggregateCatalog(new AssemblyCatalog(typeof(App).Assembly), new DirectoryCatalog(AppDomain.CurrentDomain.BaseDirectory, "DaldaVia.*.dll")), true);
+
 			ApplicationHelper.SetAppUserModelId("com.squirrel.DaldaVia.DaldaVia.UI");
 
 			TLS.SetupClientProtocols();
