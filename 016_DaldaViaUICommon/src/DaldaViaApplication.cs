@@ -37,6 +37,8 @@ namespace DaldaVia.UI.Common
 
         private readonly DaldaViaApplicationMessageService messageService = new DaldaViaApplicationMessageService();
 
+        private readonly HashSet<DataContextConnection> upgradedConnections = new HashSet<DataContextConnection>();
+
         private DataContextConnection[] impersonatedConnections;
 
         public static DaldaViaApplication Current
@@ -292,12 +294,14 @@ namespace DaldaVia.UI.Common
         /// <summary>
         /// A database that lacks what these binaries bring (system objects, entities, features) is
         /// brought up to date, shown to the registered upgrade observer when interactive; true lets
-        /// the connection open again. A database newer than the binaries cannot be mended here.
+        /// the connection open again. Each connection is upgraded once: a database the upgrade did
+        /// not mend (e.g. one newer than the binaries) fails its next check for good.
         /// </summary>
         private bool UpgradeDatabase(DataContextConnection connection, bool interactive, InstallationComponentStatus status, bool initialConfiguration)
         {
             if ((status & (InstallationComponentStatus.BinariesContainsMore | InstallationComponentStatus.BinariesContainsMoreMandatory)) == 0
-                || (status & (InstallationComponentStatus.DatabaseContainsMoreMandatory | InstallationComponentStatus.ClientOutdated)) != 0)
+                || (status & InstallationComponentStatus.ClientOutdated) != 0
+                || !this.upgradedConnections.Add(connection))
             {
                 return false;
             }

@@ -1030,7 +1030,6 @@ namespace DaldaVia.UI.Common
         }
 
         [UserScopedSetting()]
-        [DefaultSettingValue("")]
         public string[] RecentlyUsedExportTemplates
         {
             // Null and empty entries are filtered out, and a null list gives an empty array, so

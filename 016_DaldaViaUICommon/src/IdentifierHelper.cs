@@ -44,7 +44,7 @@ namespace DaldaVia.UI.Common
 
         public static string DaldaViaApplicationDataPath
         {
-            get { return Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData) + @"\Example Vendor\DaldaVia"; }
+            get { return Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "Example Vendor", "DaldaVia"); }
         }
 
         public static string ApplicationTitleWithConfiguration
@@ -110,16 +110,16 @@ namespace DaldaVia.UI.Common
         public static string BuildConfigurationFilePath(string configurationName)
         {
             if (String.IsNullOrEmpty(configurationName))
-                return String.Format(@"{0}\DaldaVia.{1}", DaldaViaApplicationDataPath, ConfigFileExtension);
-            return String.Format(@"{0}\DaldaVia.{1}.{2}", DaldaViaApplicationDataPath, configurationName, ConfigFileExtension);
+                return Path.Combine(DaldaViaApplicationDataPath, String.Format("DaldaVia.{0}", ConfigFileExtension));
+            return Path.Combine(DaldaViaApplicationDataPath, String.Format("DaldaVia.{0}.{1}", configurationName, ConfigFileExtension));
         }
 
         public static string CreateLogFileName(string applicationName)
         {
             var configurationName = ConfigurationName;
             if (String.IsNullOrEmpty(configurationName))
-                return String.Format(@"{0}\DaldaVia.{1}.{2}", DaldaViaApplicationDataPath, applicationName, LogFileExtension);
-            return String.Format(@"{0}\DaldaVia.{1}.{2}.{3}", DaldaViaApplicationDataPath, applicationName, configurationName, LogFileExtension);
+                return Path.Combine(DaldaViaApplicationDataPath, String.Format("DaldaVia.{0}.{1}", applicationName, LogFileExtension));
+            return Path.Combine(DaldaViaApplicationDataPath, String.Format("DaldaVia.{0}.{1}.{2}", applicationName, configurationName, LogFileExtension));
         }
 
         public static string CreatePipeName(string baseName, bool includeServiceSuffix)
