@@ -8,6 +8,13 @@ namespace DaldaVia.UI.Common.Events
         Apply,
         SaveAndClose,
         Cancel,
-        ErrorOccured
+        ErrorOccured,
+
+        /// <summary>The object shown was deleted in the form.</summary>
+        Delete,
+
+        // The names the lists and the action handler use for a form closed with save.
+        Ok = SaveAndClose,
+        OK = SaveAndClose
     }
 }

@@ -6,6 +6,12 @@ namespace DaldaVia.UI.Common.Events
     public enum ShowFormFlags
     {
         ApplyCancel,
-        SaveSaveAndCloseCancel
+        SaveSaveAndCloseCancel,
+
+        /// <summary>No buttons of the above.</summary>
+        None,
+
+        /// <summary>The form opens as a modal dialog.</summary>
+        ShowDialog
     }
 }

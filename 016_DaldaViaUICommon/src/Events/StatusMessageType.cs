@@ -1,13 +1,22 @@
 namespace DaldaVia.UI.Common.Events
 {
-	/// <summary>
-	/// Implicit values 0 to 3 follow declaration order; reordering changes them.
-	/// </summary>
 	public enum StatusMessageType
 	{
 		ApplicationStatus, 
 		BusyApplicationStatus,
 		SyncStatus,
-		SyncErrorStatus
+		SyncErrorStatus,
+
+		// The names the shell's status bar and the modules use for the same four kinds.
+		ApplicationInfo = ApplicationStatus,
+		Information = ApplicationStatus,
+		Info = ApplicationStatus,
+		Ready = ApplicationStatus,
+		Unspecified = ApplicationStatus,
+		None = ApplicationStatus,
+		ApplicationIsBusy = BusyApplicationStatus,
+		Busy = BusyApplicationStatus,
+		SyncProgress = SyncStatus,
+		SyncFailed = SyncErrorStatus
 	}
 }

@@ -161,6 +161,15 @@ namespace DaldaVia.UI.Common.Properties {
         }
 
         /// <summary>
+        ///   Looks up a localized string similar to Cancel
+        /// </summary>
+        public static string ProgressDialog_Cancel {
+            get {
+                return ResourceManager.GetString("ProgressDialog_Cancel", resourceCulture);
+            }
+        }
+
+        /// <summary>
         ///   Looks up a localized string similar to Reset configuration
         /// </summary>
         public static string ResetConfiguration_Header {

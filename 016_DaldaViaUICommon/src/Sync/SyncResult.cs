@@ -11,6 +11,13 @@ namespace DaldaVia.UI.Common.Sync
         TenantLocked,
 		RoutingServiceUnavailable,
 		SqlServerUnavailable,
-		Fail
+		Fail,
+
+        /// <summary>Another sync is running; this one did not start.</summary>
+        SyncInProgress,
+
+        // The names the signal tracker and the configuration dialog use for Fail.
+        Failed = Fail,
+        Error = Fail
 	}
 }
