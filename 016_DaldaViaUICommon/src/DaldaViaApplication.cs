@@ -154,15 +154,15 @@ namespace DaldaVia.UI.Common
         }
 
         /// <summary>
-        /// An exported routing service (e.g. a test double) comes first; otherwise the management
+        /// An exported routing service comes first (the first of several); otherwise the management
         /// service at the configured endpoint.
         /// </summary>
         public IRoutingService CreateRoutingService()
         {
-            var service = CompositionCatalog.Current.GetExportedValueOrDefault<IRoutingService>();
+            var service = CompositionCatalog.Current.GetExports<IRoutingService>().FirstOrDefault();
             if (service != null)
             {
-                return service;
+                return service.Value;
             }
 
             var proxy = ManagementServiceProxy.Create(
