@@ -131,7 +131,7 @@ namespace DaldaVia.Data.Sync
                 {
                     if (thisIsClientSyncProvider)
                     {
-                        if (SyncSession.CurrentSyncSource != PartnerType.Server)
+                        if (SyncSession.CurrentSyncSource != PartnerType.Client)
                         {
                             // Both branches of this conditional read the same flag, which is
                             // already true at this point, so the client store is always the one
@@ -617,7 +617,7 @@ namespace DaldaVia.Data.Sync
         private void ProcessBlobChangeBatch(ConflictResolutionPolicy resolutionPolicy, ChangeBatch sourceChanges, IChangeDataRetriever changeDataRetriever, SyncKnowledge knowledge, SyncCallbacks syncCallbacks)
         {
             NotifyingChangeApplier notifyingChangeApplier = new NotifyingChangeApplier(IdFormats);
-            BlobChangeApplier blobChangeApplier = new BlobChangeApplier(SyncSession, this is ClientSyncProvider ? PartnerType.Client : PartnerType.Server, IdFormats);
+            BlobChangeApplier blobChangeApplier = new BlobChangeApplier(SyncSession, this is ClientSyncProvider ? PartnerType.Server : PartnerType.Client, IdFormats);
 
             // The local state of each incoming blob is reported as unknown, so each one is treated
             // as new to this replica.
@@ -762,14 +762,14 @@ namespace DaldaVia.Data.Sync
         protected abstract Model GetModel();
 
         /// <summary>
-        /// The body runs against the store of the current sync source, with that store's own
+        /// The body runs against the store that receives the changes, with that store's own
         /// definition of the current entity. If that store has no entity with the name, body is not
         /// called.
         /// </summary>
         internal void ExecuteOnDbClient(Action<DbClient, ModelEntityBase> body)
         {
             ModelEntityBase entity = null;
-            if (SyncSession.CurrentSyncSource == PartnerType.Server)
+            if (SyncSession.CurrentSyncSource == PartnerType.Client)
             {
                 if (SyncSession.ServerDataContext.Model.Entities.TryGetValue(SyncSession.CurrentSyncEntity.Entity.Name, out entity))
                     body(SyncSession.ServerDataContext.DbClient, entity);
