@@ -14,12 +14,14 @@ namespace DaldaVia.Data.Sync
         BlobCleanupServer,
         DeadCleanupClient,
         DeadCleanupServer,
-        Data,
-        Tombstones,
-        ChunkDownloadOrUpload,
-        FlagDeadBlobs,
-        FlagDeadBlobsInternal,
-        DeleteDeadBlobs,
-        DeleteDeadBlobsInternal
+
+        // Names under which the sync view (SyncManager) asks for the same steps.
+        Data = DataUpdate,
+        Tombstones = DataDelete,
+        ChunkDownloadOrUpload = Blobs,
+        DeleteDeadBlobs = BlobCleanupClient,
+        FlagDeadBlobs = BlobCleanupServer,
+        DeleteDeadBlobsInternal = DeadCleanupClient,
+        FlagDeadBlobsInternal = DeadCleanupServer
     }
 }
