@@ -9,11 +9,15 @@ namespace Microsoft.Synchronization
         Remote
     }
 
+    /// <summary>
+    /// UploadAndDownload is the value 0: SyncSettings starts from 0 and the sync view (SyncManager),
+    /// which sets no order, numbers its steps for an upload followed by a download.
+    /// </summary>
     public enum SyncDirectionOrder
     {
+        UploadAndDownload,
         Upload,
         Download,
-        UploadAndDownload,
         DownloadAndUpload
     }
 
