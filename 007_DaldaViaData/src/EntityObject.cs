@@ -187,6 +187,12 @@ namespace DaldaVia.Data
             int index = this.ContentMap.TryGetIndex(name);
             if (index < 0)
             {
+                // the object's own id answers to the name of its uuid column ("SYS_DeadUuid", "DeadUuid")
+                if (name == this.Entity.Name + "Uuid" || name == this.Entity.NonPrefixedName + "Uuid")
+                {
+                    return this.ObjectUuid;
+                }
+
                 return base.GetMember(name);
             }
 
