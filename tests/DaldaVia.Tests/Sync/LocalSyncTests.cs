@@ -180,6 +180,22 @@ namespace DaldaVia.Tests.Sync
         }
 
         [Fact]
+        public void APropertyAddedAndRemovedOnTheServerIsAddedAndRemovedOnTheClient()
+        {
+            var model = this.server.GetWritableModel();
+            model.Entities["Customer"].Properties.Add(new TextProperty { Name = "Note", MaxStorageSize = 100, IsNullable = true });
+            this.server.SaveModel(model);
+            this.Sync(SyncDirectionOrder.Download);
+            Assert.True(this.client.Model.Entities["Customer"].Properties.Contains("Note"));
+
+            model = this.server.GetWritableModel();
+            model.Entities["Customer"].Properties.Remove("USR_Note");
+            this.server.SaveModel(model);
+            this.Sync(SyncDirectionOrder.Download);
+            Assert.False(this.client.Model.Entities["Customer"].Properties.Contains("Note"));
+        }
+
+        [Fact]
         public void MoreThanAThousandChangesOfAnEntityTravelInBatchesOfAThousand()
         {
             for (int i = 0; i < 1001; i++)
