@@ -1,4 +1,4 @@
-// Plain stand-in of the Outlook application: a profile whose calendar holds no appointments.
+// Plain stand-in of the Outlook application: a profile whose calendar and sent items hold nothing.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -8,6 +8,7 @@ namespace Microsoft.Office.Interop.Outlook
 {
     public enum OlDefaultFolders
     {
+        olFolderSentMail = 5,
         olFolderCalendar = 9,
     }
 
@@ -19,15 +20,19 @@ namespace Microsoft.Office.Interop.Outlook
     public class NameSpace
     {
         private readonly Folder calendar = new Folder { Name = "Calendar" };
+        private readonly Folder sentMail = new Folder { Name = "Sent Items" };
 
         public Folder GetDefaultFolder(OlDefaultFolders folderType)
         {
-            if (folderType != OlDefaultFolders.olFolderCalendar)
+            switch (folderType)
             {
-                throw new COMException("The profile has no folder of type " + folderType + ".");
+                case OlDefaultFolders.olFolderCalendar:
+                    return this.calendar;
+                case OlDefaultFolders.olFolderSentMail:
+                    return this.sentMail;
+                default:
+                    throw new COMException("The profile has no folder of type " + folderType + ".");
             }
-
-            return this.calendar;
         }
 
         public Folder GetFolderFromID(string entryIDFolder, object entryIDStore)
@@ -56,6 +61,17 @@ namespace Microsoft.Office.Interop.Outlook
         public bool AllDayEvent { get; set; }
 
         public OlSensitivity Sensitivity { get; set; }
+    }
+
+    public class MailItem
+    {
+        public DateTime SentOn { get; set; }
+
+        public string To { get; set; }
+
+        public string Subject { get; set; }
+
+        public string EntryID { get; set; }
     }
 
     /// <summary>
