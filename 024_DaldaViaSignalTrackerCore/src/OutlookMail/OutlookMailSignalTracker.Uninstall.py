@@ -1,0 +1,1 @@
+# Uninstalls a tracker from a server: its recorded signals stay, so nothing is removed.
