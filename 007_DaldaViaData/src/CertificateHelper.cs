@@ -17,6 +17,9 @@ namespace DaldaVia.Data
         private static readonly Regex SignatureBlock = new Regex(
             @"\r?\n# SIG # Begin signature block\r?\n# Thumbprint: (?<thumbprint>[0-9A-Fa-f]+)\r?\n# Signature: (?<signature>[A-Za-z0-9+/=]+)\r?\n# SIG # End signature block\s*$");
 
+        private static readonly Regex VBSignatureBlock = new Regex(
+            @"\r?\n'' SIG '' Begin signature block\r?\n'' SIG '' Thumbprint: (?<thumbprint>[0-9A-Fa-f]+)\r?\n'' SIG '' Signature: (?<signature>[A-Za-z0-9+/=]+)\r?\n'' SIG '' End signature block\s*$");
+
         internal static bool TryGetThumbprintFromPythonScriptSignature(string script, ref string thumbprint)
         {
             var match = SignatureBlock.Match(script);
@@ -74,6 +77,29 @@ namespace DaldaVia.Data
             {
                 return rsa != null && rsa.VerifyData(content, Convert.FromBase64String(match.Groups["signature"].Value), HashAlgorithmName.SHA256, RSASignaturePadding.Pkcs1);
             }
+        }
+
+        /// <summary>
+        /// Signed report code (Visual Basic): the same block as VB comments ("'' SIG '' Begin signature block", ...),
+        /// signed by one of the certificates.
+        /// </summary>
+        internal static bool IsValidSignedVBScriptMultipleCerts(this string script, IEnumerable<X509Certificate2> certificates)
+        {
+            var match = VBSignatureBlock.Match(script);
+            if (!match.Success || certificates == null)
+            {
+                return false;
+            }
+
+            var content = Encoding.UTF8.GetBytes(script.Substring(0, match.Index));
+            var signature = Convert.FromBase64String(match.Groups["signature"].Value);
+            return certificates.Where(c => string.Equals(match.Groups["thumbprint"].Value, c.Thumbprint, StringComparison.OrdinalIgnoreCase)).Any(c =>
+            {
+                using (var rsa = c.GetRSAPublicKey())
+                {
+                    return rsa != null && rsa.VerifyData(content, signature, HashAlgorithmName.SHA256, RSASignaturePadding.Pkcs1);
+                }
+            });
         }
 
         internal static bool IsValidSignedPythonScriptMultipleCerts(string script, IEnumerable<X509Certificate2> certificates)

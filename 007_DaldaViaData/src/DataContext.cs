@@ -361,7 +361,7 @@ namespace DaldaVia.Data
         /// <summary>
         /// Calls a function of the script with this context, the query parameters and the condition, without the admin role check.
         /// </summary>
-        public T GetFunctionScriptResultWithoutAdminPermissions<T>(ExecutionInfo script, string functionName, IEnumerable<QueryParameter> queryParameters, string condition) where T : class
+        public T GetFunctionScriptResultWithoutAdminPermissions<T>(ExecutionInfo script, string functionName, IEnumerable<QueryParameter> queryParameters, string condition = null) where T : class
         {
             var host = new DataContextScriptHost();
             return host.GetFunctionScriptResultWithoutAdminPermission<T>(this, script, functionName, queryParameters, condition, host.CreateScope(), null);

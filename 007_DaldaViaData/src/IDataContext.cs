@@ -38,11 +38,15 @@ namespace DaldaVia.Data
 
         IObservable<EntityObject> SelectAsync(string query, IEnumerable<QueryParameter> queryParameters, SelectCache cache = null);
 
+        IObservable<EntityObject> SelectSingleAsync(string query, SelectCache cache = null);
+
         IObservable<EntityObject> SelectSingleAsync(string query, IEnumerable<QueryParameter> queryParameters, SelectCache cache = null);
 
         IObservable<EntityObject> SelectSingleAsync(IEntityObject entityObject, bool autoIncludeRelations, SelectCache cache = null);
 
         Task SelectMultipleAsync(QueryRequest[] queries, CancellationToken cancellationToken);
+
+        Task<EntityObject[]> GetScriptListResultAsync(ScriptListRequest request);
 
         void BeginSelect(string query, AsyncCallback callback, object state);
 

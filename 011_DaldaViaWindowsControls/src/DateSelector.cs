@@ -418,7 +418,7 @@ namespace DaldaVia.Windows.Controls
             }
             catch (Exception ex)
             {
-                Common.Logger.Write(Common.LogLevel.Error, ex, null);
+                Common.Logger.Write(Common.LogLevel.Error, ex);
                 ErrorDialog.ShowErrorMessage(ex);
             }
         }

@@ -142,7 +142,7 @@ namespace DaldaVia.Windows.Controls
             "DateSelectionMode",
             typeof(DateSelectionMode),
             typeof(DateTimeSelector),
-            new PropertyMetadata(DateSelectionMode.None));
+            new PropertyMetadata(DaldaVia.Data.DataModel.View.DateSelectionMode.Date));
 
         /// <summary>
         /// Identifies the DataContextConnection  dependency property.

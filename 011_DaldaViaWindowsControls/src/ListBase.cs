@@ -247,7 +247,7 @@ namespace DaldaVia.Windows.Controls
                     // leaves the items as they are.
                     Action<ShowFormEventResponse, WindowPreviewClosedEventArgs> formClosed = (ShowFormEventResponse r, WindowPreviewClosedEventArgs windowPreviewClosedEventArgs) =>
                     {
-                        if (r == ShowFormEventResponse.OK)
+                        if (r == ShowFormEventResponse.SaveAndClose)
                         {
                             ReloadItems();
                         }
@@ -589,7 +589,7 @@ namespace DaldaVia.Windows.Controls
 
                 Action<ShowFormEventResponse, WindowPreviewClosedEventArgs> formClosed = (ShowFormEventResponse r, WindowPreviewClosedEventArgs windowPreviewClosedEventArgs) =>
                 {
-                    if (r == ShowFormEventResponse.OK)
+                    if (r == ShowFormEventResponse.SaveAndClose)
                     {
                         AddItemToList(newEntityObject);
                     }

@@ -23,6 +23,8 @@ using DaldaVia.UI.Common.Converters;
 using DaldaVia.UI.Common.Events;
 using DaldaVia.Windows.Controls.ModelEntityControls;
 using Telerik.Windows.Controls;
+using System.Reactive.Threading.Tasks;
+using ExpressionConverter = DaldaVia.UI.Common.Converters.ExpressionConverter;
 
 namespace DaldaVia.Windows.Controls
 {

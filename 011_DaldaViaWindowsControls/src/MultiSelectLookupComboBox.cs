@@ -7,12 +7,12 @@ using System.Windows.Controls;
 using System.Data;
 using System.Collections.ObjectModel;
 using Telerik.Windows.Controls;
-using Telerik.Windows.Controls.Navigation;
 using DaldaVia.Data;
 using DaldaVia.Data.QueryLanguage;
 using DaldaVia.Common;
 using DaldaVia.UI.Common;
 using DaldaVia.Data.DataModel;
+using System.Reactive.Linq;
 
 namespace DaldaVia.Windows.Controls
 {

@@ -6,11 +6,9 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using Telerik.Windows.Controls;
-using Telerik.Windows.Controls.TileView;
 using System.IO;
 using System.Diagnostics;
 using Telerik.Windows.Documents.Fixed;
-using Telerik.Windows.Documents.Actions;
 using DaldaVia.Data;
 using DaldaVia.Data.DataModel.View;
 using DaldaVia.Data.DataModel;
@@ -25,7 +23,6 @@ using SaveFileDialog = System.Windows.Forms.SaveFileDialog;
 using DialogResult = System.Windows.Forms.DialogResult;
 using System.Text;
 using DaldaVia.Data.QueryLanguage;
-using DaldaVia.Data.QueryLanguage.Internal;
 using Microsoft.CSharp.RuntimeBinder;
 using System.Text.RegularExpressions;
 using System.Threading.Tasks;
@@ -272,8 +269,8 @@ namespace DaldaVia.Windows.Controls
                             // save report settings for user
                             RadWindow.Confirm(new DialogParameters()
                             {
-                                Header = Resources.PdfReportViewer_ConfirmSaveSettingsAsDefaultHeader,
-                                Content = Resources.PdfReportViewer_ConfirmSaveSettingsAsDefaultMessage,
+                                Header = Properties.Resources.PdfReportViewer_ConfirmSaveSettingsAsDefaultHeader,
+                                Content = Properties.Resources.PdfReportViewer_ConfirmSaveSettingsAsDefaultMessage,
                                 DialogStartupLocation = WindowStartupLocation.CenterScreen,
                                 Closed = (sender, e) =>
                                 {
@@ -322,14 +319,14 @@ namespace DaldaVia.Windows.Controls
             };
 
             this.WrapModes = new ObservableCollection<KeyValuePair<WrapMode, string>>();
-            this.WrapModes.Add(new KeyValuePair<WrapMode, string>(DaldaVia.Windows.Controls.Reporting.WrapMode.AutoFit, Resources.Reporting_WrapModeAutoFit));
-            this.WrapModes.Add(new KeyValuePair<WrapMode, string>(DaldaVia.Windows.Controls.Reporting.WrapMode.Wrap, Resources.Reporting_WrapModeWrap));
-            this.WrapModes.Add(new KeyValuePair<WrapMode, string>(DaldaVia.Windows.Controls.Reporting.WrapMode.Truncate, Resources.Reporting_WrapModeTruncate));
+            this.WrapModes.Add(new KeyValuePair<WrapMode, string>(DaldaVia.Windows.Controls.Reporting.WrapMode.AutoFit, Properties.Resources.Reporting_WrapModeAutoFit));
+            this.WrapModes.Add(new KeyValuePair<WrapMode, string>(DaldaVia.Windows.Controls.Reporting.WrapMode.Wrap, Properties.Resources.Reporting_WrapModeWrap));
+            this.WrapModes.Add(new KeyValuePair<WrapMode, string>(DaldaVia.Windows.Controls.Reporting.WrapMode.Truncate, Properties.Resources.Reporting_WrapModeTruncate));
 
             this.PageOrientations = new ObservableCollection<KeyValuePair<PageOrientation, string>>();
-            this.PageOrientations.Add(new KeyValuePair<PageOrientation, string>(DaldaVia.Windows.Controls.Reporting.PageOrientation.Automatic, Resources.Reporting_PageOrientationAutomatic));
-            this.PageOrientations.Add(new KeyValuePair<PageOrientation, string>(DaldaVia.Windows.Controls.Reporting.PageOrientation.Portrait, Resources.Reporting_PageOrientationPortrait));
-            this.PageOrientations.Add(new KeyValuePair<PageOrientation, string>(DaldaVia.Windows.Controls.Reporting.PageOrientation.Landscape, Resources.Reporting_PageOrientationLandscape));
+            this.PageOrientations.Add(new KeyValuePair<PageOrientation, string>(DaldaVia.Windows.Controls.Reporting.PageOrientation.Automatic, Properties.Resources.Reporting_PageOrientationAutomatic));
+            this.PageOrientations.Add(new KeyValuePair<PageOrientation, string>(DaldaVia.Windows.Controls.Reporting.PageOrientation.Portrait, Properties.Resources.Reporting_PageOrientationPortrait));
+            this.PageOrientations.Add(new KeyValuePair<PageOrientation, string>(DaldaVia.Windows.Controls.Reporting.PageOrientation.Landscape, Properties.Resources.Reporting_PageOrientationLandscape));
 
             this.PaperSizes = new ObservableCollection<PaperSize>();
             // Sizes are given in centimetres in portrait form, with width smaller than height.

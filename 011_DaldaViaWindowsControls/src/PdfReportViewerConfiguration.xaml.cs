@@ -2,9 +2,9 @@ using System.Collections.Generic;
 using System.ComponentModel.Composition;
 using System.Windows;
 
+using DaldaVia.Data;
 using DaldaVia.Data.DataModel;
 using DaldaVia.Data.DataModel.View;
-using DaldaVia.Data.EntityHandling;
 using DaldaVia.Data.QueryLanguage;
 using DaldaVia.Data.Security;
 using DaldaVia.UI.Common.Modularity;

@@ -9,8 +9,8 @@ using DaldaVia.Data.DataModel.View;
 using DaldaVia.Common;
 using Telerik.Windows.Controls;
 using Telerik.Windows.Data;
-using DaldaVia.Data.Property;
 using DaldaVia.Windows.Controls.ModelEntityControls;
+using System.Reactive.Linq;
 
 namespace DaldaVia.Windows.Controls
 {

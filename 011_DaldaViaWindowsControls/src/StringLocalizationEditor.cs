@@ -6,7 +6,6 @@ using DaldaVia.Data;
 using DaldaVia.Data.DataModel;
 using DaldaVia.Data.DataModel.View;
 using DaldaVia.Data.Localization.Default;
-using DaldaVia.Data.Property;
 using DaldaVia.UI.Common;
 
 namespace DaldaVia.Windows.Controls

@@ -1,8 +1,11 @@
 using System;
 using System.Linq;
+using System.Reactive;
+using System.Reactive.Linq;
+using System.Reactive.Threading.Tasks;
 using System.Threading.Tasks;
 using DaldaVia.Data;
-using DaldaVia.Data.Property;
+using System.Collections.Generic;
 
 namespace DaldaVia.Windows.Controls
 {
@@ -32,6 +35,15 @@ namespace DaldaVia.Windows.Controls
         internal static IObservable<EntityObject> ObserveOnDispatcher(this Task<EntityObject> source)
         {
             return source.ToObservable().ObserveOnDispatcher();
+        }
+
+        /// <summary>
+        /// Runs the sequence to its end on the calling thread and returns its items; an error of the
+        /// sequence is thrown here.
+        /// </summary>
+        internal static IList<T> RunSync<T>(Func<IObservable<T>> source)
+        {
+            return source().ToList().Wait();
         }
     }
 

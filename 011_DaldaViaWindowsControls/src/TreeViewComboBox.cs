@@ -12,6 +12,7 @@ using DaldaVia.Data;
 using DaldaVia.Data.DataModel;
 using DaldaVia.Data.DataModel.View;
 using DaldaVia.Windows.Controls.ModelEntityControls;
+using System.Reactive.Linq;
 
 namespace DaldaVia.Windows.Controls
 {
@@ -372,7 +373,7 @@ namespace DaldaVia.Windows.Controls
                 }
                 catch (Exception exception)
                 {
-                    Common.Logger.Write(Common.LogLevel.Error, exception, null);
+                    Common.Logger.Write(Common.LogLevel.Error, exception);
                     this.OnErrorOccured(exception.ToString());
                 }
             }

@@ -29,7 +29,7 @@ namespace DaldaVia.Windows.Controls
 					}
 					catch (Exception)
 					{
-						ErrorDialog.ShowErrorMessage(Resources.UrlTextBlock_UrlNotValidTitle, Resources.UrlTextBlock_UrlNotValidDescription);
+						ErrorDialog.ShowErrorMessage(Properties.Resources.UrlTextBlock_UrlNotValidTitle, Properties.Resources.UrlTextBlock_UrlNotValidDescription);
 					}
 				},
 				(object o) => !string.IsNullOrEmpty(this.Url));

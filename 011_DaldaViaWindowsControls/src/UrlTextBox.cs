@@ -47,7 +47,7 @@ namespace DaldaVia.Windows.Controls
                         Uri uri;
                         if (!TryGetWebUri(this.Url, out uri))
                         {
-                            ErrorDialog.ShowErrorMessage(Resources.UrlTextBox_UrlNotValidTitle, Resources.UrlTextBox_UrlNotValidDescription);
+                            ErrorDialog.ShowErrorMessage(Properties.Resources.UrlTextBox_UrlNotValidTitle, Properties.Resources.UrlTextBox_UrlNotValidDescription);
                             return;
                         }
 
@@ -57,7 +57,7 @@ namespace DaldaVia.Windows.Controls
                     }
                     catch (System.Exception)
                     {
-                        ErrorDialog.ShowErrorMessage(Resources.UrlTextBox_UrlNotValidTitle, Resources.UrlTextBox_UrlNotValidDescription);
+                        ErrorDialog.ShowErrorMessage(Properties.Resources.UrlTextBox_UrlNotValidTitle, Properties.Resources.UrlTextBox_UrlNotValidDescription);
                     }
                 },
                 (o) =>

@@ -16,7 +16,7 @@ namespace DaldaVia.Windows.Controls
         [DllImport("wininet.dll", CharSet = CharSet.Auto, SetLastError = true)]
         public static extern bool InternetSetCookie(string lpszUrlName, string lpszCookieName, string lpszCookieData);
 
-        public WebBrowserScriptInterface(WebBrowser webBrowser, DataContextConnection dataContextConnection, Dispatcher dispatcher)
+        public WebBrowserScriptInterface(System.Windows.Controls.WebBrowser webBrowser, DataContextConnection dataContextConnection, Dispatcher dispatcher)
         {
             WebBrowser = webBrowser;
             DataContextConnection = dataContextConnection;
@@ -26,7 +26,7 @@ namespace DaldaVia.Windows.Controls
 
         public DataContextConnection DataContextConnection { get; set; }
 
-        public WebBrowser WebBrowser { get; set; }
+        public System.Windows.Controls.WebBrowser WebBrowser { get; set; }
 
         public Dispatcher Dispatcher { get; set; }
 
@@ -60,7 +60,7 @@ namespace DaldaVia.Windows.Controls
                 {
                     try
                     {
-                        if (response == ShowFormEventResponse.Ok)
+                        if (response == ShowFormEventResponse.SaveAndClose)
                         {
                             WebBrowser.InvokeScript("reloadData", entityObjectName, entity.ObjectUuid.ToString());
                         }

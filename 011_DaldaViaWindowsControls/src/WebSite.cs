@@ -124,7 +124,7 @@ namespace DaldaVia.Windows.Controls
       }
 
       // The resource string is formatted with the address and the exception message.
-      Error = string.Format(Resources.WebSite_SiteNotAvailable, Uri, ex.Message);
+      Error = string.Format(Properties.Resources.WebSite_SiteNotAvailable, Uri, ex.Message);
     }
 
     private void ShowException(ValidationError e)
@@ -138,7 +138,7 @@ namespace DaldaVia.Windows.Controls
 
       // Same as above, but it reports the validation error content instead of an exception
       // message.
-      Error = string.Format(Resources.WebSite_SiteNotAvailable, Uri, e.ErrorContent);
+      Error = string.Format(Properties.Resources.WebSite_SiteNotAvailable, Uri, e.ErrorContent);
     }
   }
 }

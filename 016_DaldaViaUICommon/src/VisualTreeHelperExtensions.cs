@@ -58,7 +58,7 @@ namespace DaldaVia.UI.Common
         /// together with its whole subtree, so criteria prunes the walk rather than just filtering
         /// results.
         /// </summary>
-        public static IEnumerable<T> GetChildren<T>(T root, Predicate<T> criteria) where T : DependencyObject
+        public static IEnumerable<T> GetChildren<T>(this T root, Predicate<T> criteria) where T : DependencyObject
         {
             return GetChildren(root, criteria, 0);
         }

@@ -135,12 +135,16 @@ namespace ICSharpCode.AvalonEdit.Highlighting
         string Name { get; }
     }
 
-    /// <summary>The stand-in editor draws no highlighting, so no definition is known.</summary>
+    /// <summary>The stand-in editor draws no highlighting, so only registered definitions are known.</summary>
     public class HighlightingManager
     {
+        private readonly System.Collections.Generic.Dictionary<string, IHighlightingDefinition> definitions = new System.Collections.Generic.Dictionary<string, IHighlightingDefinition>();
+
         public static HighlightingManager Instance { get; } = new HighlightingManager();
 
-        public IHighlightingDefinition GetDefinition(string name) => null;
+        public IHighlightingDefinition GetDefinition(string name) => name != null && definitions.TryGetValue(name, out var definition) ? definition : null;
+
+        public void RegisterHighlighting(string name, string[] extensions, IHighlightingDefinition highlighting) => definitions[name] = highlighting ?? throw new ArgumentNullException(nameof(highlighting));
     }
 }
 

@@ -67,6 +67,8 @@ namespace Telerik.Windows.Data
         public object DisplayContent { get; set; }
 
         public ListSortDirection? SortDirection { get; set; }
+
+        public System.Collections.ObjectModel.ObservableCollection<AggregateFunction> AggregateFunctions { get; } = new System.Collections.ObjectModel.ObservableCollection<AggregateFunction>();
     }
 
     public interface IFilterDescriptor

@@ -500,7 +500,7 @@ namespace DaldaVia.Data.Security
         /// <summary>
         /// Determines whether the permissions of a given list can be satisified statically.
         /// </summary>
-        internal static bool HasMatchingStaticallyEvaluatablePermission(Environment environment, List<Permission> permissions, PermissionType permissionType)
+        internal static bool HasMatchingStaticallyEvaluatablePermission(this Environment environment, List<Permission> permissions, PermissionType permissionType)
         {
             try
             {

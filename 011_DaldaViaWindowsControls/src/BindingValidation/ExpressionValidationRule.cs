@@ -9,6 +9,7 @@ using System.Windows.Controls;
 using DaldaVia.Data.DataModel;
 using DaldaVia.Data.QueryLanguage;
 using DaldaVia.UI.Common;
+using ValidationRule = System.Windows.Controls.ValidationRule;
 
 namespace DaldaVia.Windows.Controls.BindingValidation
 {

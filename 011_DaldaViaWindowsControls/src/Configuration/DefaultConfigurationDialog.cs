@@ -396,7 +396,7 @@ namespace DaldaVia.Windows.Controls.Configuration
               UserAccountId = userAccountId
             };
             dataContextSettings.InstallMissingSystemEntities = true;
-            dataContextSettings.DataContextType = DataContextType.Client;
+            dataContextSettings.DataContextType = Data.DataModel.DataContextType.Client;
             dataContextSettings.PerformVersionCheck = false;
 
             using (var dataContext = Data.DataContext.Create(dataContextSettings))
@@ -497,7 +497,7 @@ namespace DaldaVia.Windows.Controls.Configuration
       saveFileDialog.CreatePrompt = false;
       saveFileDialog.DefaultExt = ".tic";
       saveFileDialog.Filter = Properties.Resources.DefaultConfigurationDialog_Filter;
-      saveFileDialog.InitialDirectory = Environment.GetFolderPath(Environment.SpecialFolder.Personal);
+      saveFileDialog.InitialDirectory = System.Environment.GetFolderPath(System.Environment.SpecialFolder.Personal);
       saveFileDialog.OverwritePrompt = true;
       var result = saveFileDialog.ShowDialog();
       // ShowDialog returns a nullable bool; only an explicit true changes the path, while
@@ -598,9 +598,9 @@ namespace DaldaVia.Windows.Controls.Configuration
           // initialize sync manager and synchronize
           this.IsSyncing = true;
           this.SyncManager = new UI.Common.SyncManager();
-          // Starts at SyncInProgress and changes only when SyncFinished fires; if the event never
-          // fires the value stays and the run is treated as failed.
-          var result = UI.Common.Sync.SyncResult.SyncInProgress;
+          // Starts at Fail and changes only when SyncFinished fires; if the event never fires the
+          // value stays and the run is treated as failed.
+          var result = UI.Common.Sync.SyncResult.Fail;
           this.SyncManager.SyncFinished += (s, e) => { result = e.Result; };
           // Local copy because a dependency property can only be read on the UI thread, while the
           // lambda runs on a background task.

@@ -3,6 +3,7 @@ using System.Windows;
 using ICSharpCode.AvalonEdit.Folding;
 using ICSharpCode.AvalonEdit.Highlighting;
 using ICSharpCode.AvalonEdit.Search;
+using System.Reactive.Linq;
 
 namespace DaldaVia.Windows.Controls.Editor
 {
@@ -55,7 +56,7 @@ namespace DaldaVia.Windows.Controls.Editor
                         // Folds are rebuilt on each text change, on the dispatcher thread, because
                         // the folding manager belongs to the UI.
                         this.foldingUpdateObservable = Observable
-                                .FromEvent<ICSharpCode.AvalonEdit.Document.DocumentChangeEventArgs>(this.Document, "Changed")
+                                .FromEventPattern<ICSharpCode.AvalonEdit.Document.DocumentChangeEventArgs>(this.Document, "Changed")
                                 .ObserveOnDispatcher()                                    
                                 .Subscribe(_ =>                                    
                                     {

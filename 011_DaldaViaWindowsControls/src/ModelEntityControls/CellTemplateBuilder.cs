@@ -19,14 +19,12 @@ using DaldaVia.UI.Common.Converters;
 using System.Text.RegularExpressions;
 using DaldaVia.Data;
 using System.ComponentModel;
-using DaldaVia.Data.Extensions;
 using DaldaVia.Data.Localization;
-using DaldaVia.Data.Reflection;
 using DaldaVia.UI.Common.Commands;
 using DaldaVia.UI.Common.Composition;
 using DaldaVia.Data.DataModel;
-using DaldaVia.UI.Common.ViewModels;
 using DaldaVia.UI.Common;
+using ExpressionConverter = DaldaVia.UI.Common.Converters.ExpressionConverter;
 
 namespace DaldaVia.Windows.Controls.ModelEntityControls
 {
@@ -627,9 +625,10 @@ namespace DaldaVia.Windows.Controls.ModelEntityControls
         /// <summary>
         /// Builds the attributes shared by all cell controls. Foreground, Visibility and alignment
         /// are always considered. Background, unless skipBackground is set, and IsEnabled are
-        /// emitted only when the cell is editable.
+        /// emitted only when the cell is editable. alignLeft puts the control on the left whatever
+        /// the cell's alignment.
         /// </summary>
-        protected string BuildDefaultProperties(bool skipBackground = false)
+        protected string BuildDefaultProperties(bool skipBackground = false, bool alignLeft = false)
         {
             bool isNotEditable = !this.IsEditable();
 
@@ -645,7 +644,11 @@ namespace DaldaVia.Windows.Controls.ModelEntityControls
                 propertyStart += this.BuildControlProperty("Visibility", zin, "BooleanToVisibilityConverter", null, BindingMode.OneWay);
             }
 
-            if (this.SetHorizontalAlignment && !string.IsNullOrEmpty(this.HorizontalAlignment))
+            if (alignLeft)
+            {
+                propertyStart += this.BuildControlProperty("HorizontalAlignment", "Left");
+            }
+            else if (this.SetHorizontalAlignment && !string.IsNullOrEmpty(this.HorizontalAlignment))
             {
                 propertyStart += this.BuildControlProperty("HorizontalAlignment", this.HorizontalAlignment);
             }

@@ -7,6 +7,7 @@
  */
 using DaldaVia.Data;
 using DaldaVia.Data.DataModel.View;
+using DaldaVia.Windows.Controls.ModelEntityControls.ResultViews;
 
 namespace DaldaVia.Windows.Controls.ModelEntityControls
 {

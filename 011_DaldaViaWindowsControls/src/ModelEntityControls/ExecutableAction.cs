@@ -106,7 +106,7 @@ namespace DaldaVia.Windows.Controls.ModelEntityControls
             }
             catch (Exception exception)
             {
-                Logger.Write(Common.LogLevel.Error, exception, null);
+                Logger.Write(Common.LogLevel.Error, exception);
                 ErrorDialog.ShowErrorMessage(exception);
                 // On any failure the error is logged and shown, then cancel is reported so that
                 // the caller can undo what the start callback did.
@@ -128,7 +128,7 @@ namespace DaldaVia.Windows.Controls.ModelEntityControls
                 executionContext.InputSet = entityObjects;
                 // Only an Active status enables the command. Any other status disables it, as does
                 // missing permission.
-                if (this.action.GetStatus(executionContext) == Data.DataModel.Actions.Status.Active)
+                if (this.action.GetStatus(executionContext) == Data.DataModel.Actions.Status.Executable)
                 {
                     return true;
                 }

@@ -16,7 +16,6 @@ using DaldaVia.Data.DataModel;
 using DaldaVia.Data.DataModel.View;
 using DaldaVia.Data.Export;
 using DaldaVia.Data.QueryLanguage;
-using DaldaVia.Windows.Controls.Language;
 using DaldaVia.Windows.Controls.Properties;
 using Telerik.Windows.Controls;
 using DaldaVia.UI.Common;
@@ -52,12 +51,12 @@ namespace DaldaVia.Windows.Controls.ModelEntityControls
         /// Starts with the "no filter applied" text so the summary has content before
         /// UpdateFilterText first runs.
         /// </summary>
-        public static readonly DependencyProperty FilterTextProperty = DependencyProperty.Register("FilterText", typeof(string), typeof(FilterForm), new PropertyMetadata(Resources.FilterForm_NoFilterApplied));
+        public static readonly DependencyProperty FilterTextProperty = DependencyProperty.Register("FilterText", typeof(string), typeof(FilterForm), new PropertyMetadata(Properties.Resources.FilterForm_NoFilterApplied));
         /// <summary>
         /// Starts with the same placeholder, but UpdateFilterText later sets it to an empty string
         /// when there are no advanced filter items.
         /// </summary>
-        public static readonly DependencyProperty AdvancedFilterValueProperty = DependencyProperty.Register("AdvancedFilterValue", typeof(string), typeof(FilterForm), new PropertyMetadata(Resources.FilterForm_NoFilterApplied));
+        public static readonly DependencyProperty AdvancedFilterValueProperty = DependencyProperty.Register("AdvancedFilterValue", typeof(string), typeof(FilterForm), new PropertyMetadata(Properties.Resources.FilterForm_NoFilterApplied));
         /// <summary>
         /// Internal. Setting it rebuilds the filter entity once the template is applied, and it is
         /// the base that UpdateFilter appends WHERE conditions to.
@@ -81,7 +80,7 @@ namespace DaldaVia.Windows.Controls.ModelEntityControls
 
         public FilterForm()
         {
-            this.ApplyContent = Resources.FilterForm_Apply;
+            this.ApplyContent = Properties.Resources.FilterForm_Apply;
             QueryParameters = new ObservableCollection<QueryParameter>();
             // Can always execute. Validation happens inside CheckFilter, which shows a message
             // instead of disabling the button.
@@ -399,7 +398,7 @@ namespace DaldaVia.Windows.Controls.ModelEntityControls
                 this.FormName = null;
 
                 //hack, because first must be setted back FormName to null and then set Form (and then set ModelEntityName)
-                this.Form = view.Configuration;
+                this.Form = (Form)view.Configuration;
                 this.ModelEntityName = Form.ModelEntityName;
             }
             // Runs before base.OnApplyTemplate. templateApplied is still false at this point, so
@@ -605,7 +604,7 @@ namespace DaldaVia.Windows.Controls.ModelEntityControls
             // The full-text value is added as an extra export parameter only when it is non-empty.
             if (!string.IsNullOrEmpty(this.FullTextFilterValue))
             {
-                exportParameters = exportParameters.Concat(new[] { new ExportParameter(Resources.FilterForm_FullTextSearch, string.Empty, this.FullTextFilterValue) });
+                exportParameters = exportParameters.Concat(new[] { new ExportParameter(Properties.Resources.FilterForm_FullTextSearch, string.Empty, this.FullTextFilterValue) });
             }
             return exportParameters;
         }
@@ -735,11 +734,11 @@ namespace DaldaVia.Windows.Controls.ModelEntityControls
                             {
                                 if ((bool)rightValue)
                                 {
-                                    rightValue = Resources.FilterForm_TrueText;
+                                    rightValue = Properties.Resources.FilterForm_TrueText;
                                 }
                                 else
                                 {
-                                    rightValue = Resources.FilterForm_FalseText;
+                                    rightValue = Properties.Resources.FilterForm_FalseText;
                                 }
                             }
 
@@ -770,7 +769,7 @@ namespace DaldaVia.Windows.Controls.ModelEntityControls
             }
 
             if (!string.IsNullOrEmpty(this.FullTextFilterValue))
-                AppendFilterText(stringBuilder, Resources.FilterForm_FullTextSearch, this.FullTextFilterValue);
+                AppendFilterText(stringBuilder, Properties.Resources.FilterForm_FullTextSearch, this.FullTextFilterValue);
 
             if (this.filterControl != null)
             {
@@ -797,21 +796,21 @@ namespace DaldaVia.Windows.Controls.ModelEntityControls
                         // shown. This happens only when the left side is a property.
                         if (filterItem.FilterOperator.IsBooleanOperator)
                         {
-                            if (filterItem.LeftTreeType == ExpressionTreeMemberType.Property)
+                            if (filterItem.LeftTreeType == ModelEntityFilterType.MemberAccess)
                             {
                                 if (filterItem.FilterOperator.Type == ModelEntityFilterOperatorType.IS_TRUE)
                                 {
-                                    rightValue = Resources.FilterForm_TrueText;
+                                    rightValue = Properties.Resources.FilterForm_TrueText;
                                 }
                                 else if (filterItem.FilterOperator.Type == ModelEntityFilterOperatorType.IS_FALSE)
                                 {
-                                    rightValue = Resources.FilterForm_FalseText;
+                                    rightValue = Properties.Resources.FilterForm_FalseText;
                                 }
                             }
                         }
                         else if (filterItem.FilterOperator.IsNullOperator)
                         {
-                            if (filterItem.LeftTreeType == ExpressionTreeMemberType.Property)
+                            if (filterItem.LeftTreeType == ModelEntityFilterType.MemberAccess)
                             {
                                 if (filterItem.FilterOperator.Type == ModelEntityFilterOperatorType.IS_NULL)
                                 {
@@ -848,7 +847,7 @@ namespace DaldaVia.Windows.Controls.ModelEntityControls
             // An empty summary shows the placeholder text instead.
             if (stringBuilder.Length == 0)
             {
-                stringBuilder.Append(Resources.FilterForm_NoFilterApplied.ToString());
+                stringBuilder.Append(Properties.Resources.FilterForm_NoFilterApplied.ToString());
             }
 
             this.FilterText = stringBuilder.ToString();

@@ -2,7 +2,6 @@ using System;
 using System.Linq;
 using System.Windows.Controls;
 using System.Windows;
-using DaldaVia.UI.Common.Authorization;
 using DaldaVia.Data.DataModel.View;
 using DaldaVia.Data.RoutingService;
 using DaldaVia.Data.DataModel;
@@ -14,8 +13,8 @@ using System.ComponentModel;
 using System.ComponentModel.Composition;
 using System.Collections.ObjectModel;
 using DaldaVia.Data;
-using DaldaVia.Data.Common;
 using System.Reactive.Linq;
+using DefaultValueAttribute = System.ComponentModel.DefaultValueAttribute;
 
 namespace DaldaVia.Windows.Controls.ModelEntityControls
 {
@@ -68,7 +67,7 @@ namespace DaldaVia.Windows.Controls.ModelEntityControls
         {
             DataTemplate template = null;
             var filterItem = this.Content as ModelEntityFilterItem;
-            if (filterItem != null && filterItem.LeftTreeType == LeftTreeType.Property)
+            if (filterItem != null && filterItem.LeftTreeType == ModelEntityFilterType.MemberAccess)
             {
                 var filterValue = filterItem.LeftValue as ModelEntityFilterProperty;
                 if (filterValue != null)
@@ -87,13 +86,13 @@ namespace DaldaVia.Windows.Controls.ModelEntityControls
                         CellTemplateBuilder templateBuilder = null;
                         templateBuilder = CellTemplateBuilder.Create(
                             cell: cell,
-                            entity: filterValue.Property.Parent as ModelEntityBase,
+                            modelEntity: filterValue.Property.Parent as ModelEntityBase,
                             modelProperty: modelProperty,
                             relation: relation,
                             dataContext: null,
-                            isEditCell: true,
-                            showInvalidRelations: false,
-                            usageName: null);
+                            setHorizontalAlignment: false,
+                            defaultReadOnly: false,
+                            dataContextConnectionName: null);
 
                         // Filter editors are always editable and load their values automatically,
                         // whatever the property's own settings are.
@@ -315,7 +314,7 @@ namespace DaldaVia.Windows.Controls.ModelEntityControls
         {
             this.ModelEntityNames.Clear();
             // Only persistent entities with common sync content can be chosen, sorted by name.
-            model.Entities.Where(en => en.PersistBehavior == PersistBehavior.Persistent && en.SyncBehavior == Data.Sync.SyncContent.Common).OrderBy(en => en.Name).ToList().ForEach(e => this.ModelEntityNames.Add(e.Name));
+            model.Entities.Where(en => en.PersistBehavior == PersistBehavior.Full && en.SyncBehavior == Data.Sync.SyncContent.DataOnly).OrderBy(en => en.Name).ToList().ForEach(e => this.ModelEntityNames.Add(e.Name));
         }
 
         [OnDeserializing]

@@ -111,12 +111,12 @@ namespace DaldaVia.Windows.Controls.ModelEntityControls
                             filterProperty = CellUtils.DervicePropertyFromClrType(originalProperty.DataType);
                             filterProperty.Name = newName;
                             filterProperty.InvariantFriendlyName = originalProperty.InvariantFriendlyName;
-                            filterProperty.PersistBehavior = PersistBehavior.Compute;
-                            filterProperty.Ownership = Ownership.Relationship;
+                            filterProperty.PersistBehavior = PersistBehavior.None;
+                            filterProperty.Ownership = Ownership.None;
                         }
                         else
                         {
-                            filterProperty = originalProperty.ShallowCopy(newName, PersistBehavior.Compute, Ownership.Relationship, true, true);
+                            filterProperty = originalProperty.ShallowCopy(newName, PersistBehavior.None, Ownership.None, true, true);
                         }
                         
                         // A cell whose mandatory expression evaluates to true gets a non-nullable
@@ -137,7 +137,7 @@ namespace DaldaVia.Windows.Controls.ModelEntityControls
                     else if (lastEntity.Relations.Contains(targetPropertyName))
                     {
                         Relation originalRelation = lastEntity.Relations[targetPropertyName];
-                        Relation filterRelation = originalRelation.ShallowCopy(newName, PersistBehavior.Compute, Ownership.Relationship, true, true) as Relation;
+                        Relation filterRelation = originalRelation.ShallowCopy(newName, PersistBehavior.None, Ownership.None, true, true) as Relation;
                         // The back reference is named after the source entity.
                         filterRelation.BackReferenceName = originalModelEntity.Name;
                         filterRelation.BackReferenceInvariantFriendlyName = originalModelEntity.Name;

@@ -15,10 +15,8 @@ using DaldaVia.Data;
 using DaldaVia.Data.DataModel;
 using DaldaVia.Data.Export;
 using DaldaVia.Data.QueryLanguage;
-using DaldaVia.Data.Reporting;
 using DaldaVia.UI.Common;
 using DaldaVia.UI.Common.Modularity;
-using DaldaVia.Windows.Controls.About;
 using Telerik.Windows.Controls;
 
 namespace DaldaVia.Windows.Controls.ModelEntityControls
@@ -354,7 +352,7 @@ namespace DaldaVia.Windows.Controls.ModelEntityControls
                 }
                 catch (Exception ex)
                 {
-                    Logger.Write(LogLevel.Error, ex, null);
+                    Logger.Write(LogLevel.Error, ex);
                     ErrorDialog.ShowErrorMessage(ex);
                 }
             }

@@ -6,6 +6,7 @@ using DaldaVia.Data.QueryLanguage;
 using System.Collections.Concurrent;
 using DaldaVia.UI.Common.Modularity;
 using DaldaVia.Data;
+using System.Reactive.Linq;
 
 namespace DaldaVia.Windows.Controls.ModelEntityControls
 {

@@ -20,7 +20,7 @@ namespace DaldaVia.Windows.Controls.ModelEntityControls
     /// <summary>
     /// Strips every occurrence, not just a leading prefix, so "USR_APP_Name" becomes "Name".
     /// </summary>
-    public static string GetUnprefixedName(string name)
+    public static string GetUnprefixedName(this string name)
     {
       return name.Replace("SYS_", string.Empty).Replace("APP_", string.Empty).Replace("USR_", string.Empty);
     }

@@ -32,6 +32,12 @@ namespace DaldaVia.Windows.Controls.ModelEntityControls
     using Telerik.Windows.Controls;
     using System.Windows.Media.Animation;
     using DaldaVia.Windows.Controls.Properties;
+    using System.Reactive.Linq;
+    using System.Reactive.Threading.Tasks;
+    using ExpressionConverter = DaldaVia.UI.Common.Converters.ExpressionConverter;
+    using BooleanToVisibilityConverter = DaldaVia.UI.Common.Converters.BooleanToVisibilityConverter;
+    using GuidConverter = DaldaVia.UI.Common.Converters.GuidConverter;
+    using EditMode = DaldaVia.Data.DataModel.Reports.EditMode;
 
     /// <summary>
     /// The NamedForm control displays the form of a model entity.
@@ -789,7 +795,7 @@ namespace DaldaVia.Windows.Controls.ModelEntityControls
             // so errors are recomputed at most about three times a second while typing or
             // clicking. Subscriptions are kept in disposables and released in OnClosed.
             disposables.Add(
-            Observable.FromEvent<KeyEventArgs>(this, "KeyUp")
+            Observable.FromEventPattern<KeyEventArgs>(this, "KeyUp")
             .Sample(TimeSpan.FromMilliseconds(this.delayTimeSpan))
             .ObserveOnDispatcher()
             .Do(e =>
@@ -808,7 +814,7 @@ namespace DaldaVia.Windows.Controls.ModelEntityControls
             .Subscribe());
 
             disposables.Add(
-            Observable.FromEvent<EventArgs>(this, "DependencyEntityObjectErrorPropertyChanged")
+            Observable.FromEventPattern<EventArgs>(this, "DependencyEntityObjectErrorPropertyChanged")
             .Sample(TimeSpan.FromMilliseconds(this.delayTimeSpan))
             .ObserveOnDispatcher()
             .Do(e =>
@@ -824,7 +830,7 @@ namespace DaldaVia.Windows.Controls.ModelEntityControls
             .Subscribe());
 
             disposables.Add(
-            Observable.FromEvent<MouseButtonEventArgs>(this, "PreviewMouseUp")
+            Observable.FromEventPattern<MouseButtonEventArgs>(this, "PreviewMouseUp")
             .Sample(TimeSpan.FromMilliseconds(this.delayTimeSpan))
             .ObserveOnDispatcher()
             .Do(e =>
@@ -1039,9 +1045,9 @@ namespace DaldaVia.Windows.Controls.ModelEntityControls
         {
             if (dataContext.Model.EntityViews.Contains(formName))
             {
-                foreach (Permission permission in dataContext.Model.EntityViews[formName].Permissions.Where(p => !p.IsDisabled && p.AccessType == PermissionType.ReadUpdate).ToArray())
+                foreach (Permission permission in dataContext.Model.EntityViews[formName].Permissions.Where(p => !p.IsDisabled && p.AccessType == (PermissionType.Read | PermissionType.Update)).ToArray())
                 {
-                    if (!PermissionEvaluator.HasPermissionForGivenPermissionTarget(new Permission[] { permission }, PermissionTarget.Form, dataContext.Environment, PermissionType.ReadUpdate))
+                    if (!PermissionEvaluator.HasPermissionForGivenPermissionTarget(new Permission[] { permission }, PermissionTarget.EntityView, dataContext.Environment, (PermissionType.Read | PermissionType.Update)))
                     {
                         return permission;
                     }
@@ -2569,14 +2575,13 @@ namespace DaldaVia.Windows.Controls.ModelEntityControls
                     if (namedForm.ModelEntity != null)
                     {
                         // Actions without conditions, or with a condition for this entity, are
-                        // candidates. Only those whose status is Available or Indeterminate are
-                        // offered.
+                        // candidates. Only those whose status is Executable are offered.
                         var actions = namedForm.DataContextConnection.DataContext.Model.Actions.Where(a => a.Conditions.Count == 0 || a.Conditions.OfType<ModelEntityTypeCondition>().Any(c => c.ModelEntityName == ((DependencyEntityObject)e.NewValue).EntityObject.Entity.Name)).Where(a =>
                         {
                             var context = new ModelActionContext { IDataContext = namedForm.DataContextConnection.DataContext, ModelEntity = ((DependencyEntityObject)e.NewValue).EntityObject.Entity };
 
                             Status availabilityStatus = a.GetStatus(context);
-                            return availabilityStatus == Status.Available || availabilityStatus == Status.Indeterminate;
+                            return availabilityStatus == Status.Executable;
                         }).ToList();
 
                         actions.ForEach(a => namedForm.Actions.Add(a));
@@ -2755,7 +2760,7 @@ namespace DaldaVia.Windows.Controls.ModelEntityControls
                 IEnumerable<Permission> missingPermissions = PermissionEvaluator.GetUnsatisfiedEntityCrudPermissions(this.DependencyEntityObject.EntityObject, this.DataContextConnection.DataContext.Environment);
                 // Create permission matters only for new records, and update permission only for
                 // existing ones.
-                bool insertForbidden = !PermissionEvaluator.HasEntityPermission(this.DependencyEntityObject.EntityObject, PermissionType.Create) && this.DependencyEntityObject.EntityObject.IsNew;
+                bool insertForbidden = !PermissionEvaluator.HasEntityPermission(this.DependencyEntityObject.EntityObject, PermissionType.Insert) && this.DependencyEntityObject.EntityObject.IsNew;
                 bool updateForbidden = !PermissionEvaluator.HasEntityPermission(this.DependencyEntityObject.EntityObject, PermissionType.Update) && !this.DependencyEntityObject.EntityObject.IsNew;
 
                 this.IsValid = this.DependencyEntityObject != null && this.DependencyEntityObject.IsValid && validationError == null && !insertForbidden && !updateForbidden;
@@ -2839,7 +2844,7 @@ namespace DaldaVia.Windows.Controls.ModelEntityControls
             // Saving is allowed before any wrapper exists. After that, a new record needs create
             // permission and an existing one needs update permission. Read-only records can never
             // be saved.
-            return !this.IsReadOnly && (this.DependencyEntityObject == null || this.DependencyEntityObject != null && this.DependencyEntityObject.EntityObject != null && ((PermissionEvaluator.HasEntityPermission(this.DependencyEntityObject.EntityObject, PermissionType.Create) && this.DependencyEntityObject.EntityObject.IsNew) || (PermissionEvaluator.HasEntityPermission(this.DependencyEntityObject.EntityObject, PermissionType.Update) && !this.DependencyEntityObject.EntityObject.IsNew)));
+            return !this.IsReadOnly && (this.DependencyEntityObject == null || this.DependencyEntityObject != null && this.DependencyEntityObject.EntityObject != null && ((PermissionEvaluator.HasEntityPermission(this.DependencyEntityObject.EntityObject, PermissionType.Insert) && this.DependencyEntityObject.EntityObject.IsNew) || (PermissionEvaluator.HasEntityPermission(this.DependencyEntityObject.EntityObject, PermissionType.Update) && !this.DependencyEntityObject.EntityObject.IsNew)));
         }
 
         /// <summary>

@@ -11,15 +11,12 @@ using System.Windows.Input;
 using Telerik.Windows.Controls;
 using DaldaVia.Common;
 using DaldaVia.Data;
-using DaldaVia.Data.Analyzers.Cortex;
 using DaldaVia.Data.DataModel;
 using DaldaVia.Data.DataModel.View;
-using DaldaVia.Data.Serialization;
 using DaldaVia.UI.Common;
 using DaldaVia.UI.Common.Events;
 using DaldaVia.UI.Common.Modularity;
 using DaldaVia.UI.Common.Tracing;
-using DaldaVia.UI.Common.ViewHelpers;
 using DaldaVia.Windows.Controls.Reporting;
 
 namespace DaldaVia.Windows.Controls.ModelEntityControls

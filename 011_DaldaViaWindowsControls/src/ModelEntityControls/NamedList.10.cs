@@ -20,14 +20,10 @@ using DaldaVia.Data.DataModel.View;
 using DaldaVia.Data.QueryLanguage;
 using DaldaVia.Data.Security;
 using DaldaVia.UI.Common;
-using DaldaVia.UI.Common.Controls;
 using DaldaVia.UI.Common.Modularity;
-using DaldaVia.UI.Common.Services;
-using DaldaVia.Windows.Controls.ModelEntityControls.Views;
 using DaldaVia.Common;
-using DaldaVia.Data.Security.Actions;
-using DaldaVia.UI.Common.Reporting;
 using DaldaVia.UI.Common.Tracing;
+using EditMode = DaldaVia.Data.DataModel.Reports.EditMode;
 
 namespace DaldaVia.Windows.Controls.ModelEntityControls
 {
@@ -99,13 +95,20 @@ namespace DaldaVia.Windows.Controls.ModelEntityControls
         #region Expand all / collapse all rows
 
         /// <summary>
+        /// Set while all groups are being expanded: the expanded groups then need not mark their parents.
+        /// </summary>
+        private bool expandAll;
+
+        /// <summary>
         /// The method, that will be executed when the ExpandAllCommand is invoked.
         /// </summary>
         private void ExpandAll()
         {
             if (this.listDataGrid != null)
             {
+                this.expandAll = true;
                 this.listDataGrid.ExpandAllGroups();
+                this.expandAll = false;
             }
         }
 

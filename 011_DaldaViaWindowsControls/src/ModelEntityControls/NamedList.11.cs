@@ -13,14 +13,13 @@ using DaldaVia.UI.Common.Modularity;
 using DaldaVia.UI.Common.Tracing;
 using Telerik.Windows.Controls;
 using Telerik.Windows.Controls.GridView;
+using System.Reactive.Linq;
 
 namespace DaldaVia.Windows.Controls.ModelEntityControls
 {
     /// <summary>
 	/// Represents a ApplicationPart that provides a named list of ModelEntities.
     /// </summary>
-    [PartCreationPolicy(CreationPolicy.NonShared)]
-    [ApplicationPartMetadata(Type = typeof(NamedList), InvariantFriendlyName = "Named List of Model Entities", ApplicationPartConfigurationType = typeof(NamedListConfiguration), ApplicationPartConfigurationViewType = typeof(NamedListConfigurationView))]
     [TemplatePart(Name = "PART_ListContainer", Type = typeof(ContentControl))]
     [TemplatePart(Name = "PART_FilterForm", Type = typeof(FilterForm))]
     public partial class NamedList : ApplicationPart, ITracingContextProvider{

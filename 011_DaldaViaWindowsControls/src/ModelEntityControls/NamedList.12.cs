@@ -23,20 +23,12 @@ namespace DaldaVia.Windows.Controls.ModelEntityControls
     using DaldaVia.Data;
     using DaldaVia.Data.Database;
     using DaldaVia.Data.DataModel.Actions;
-    using DaldaVia.Data.DataModel.Functions;
-    using DaldaVia.Data.DataModel.Portal;
     using DaldaVia.Data.Localization;
-	using DaldaVia.Data.Linq;
 	using DaldaVia.Data.QueryLanguage;
 	using DaldaVia.Data.DataModel.View;
-	using DaldaVia.Data.Connectivity;
 
 	using DaldaVia.UI.Common;
-    using DaldaVia.UI.Common.ApplicationManagement;
-	using DaldaVia.UI.Common.ApplicationStyles;
-	using DaldaVia.UI.Common.DocumentTypes;
 	using DaldaVia.UI.Common.Modularity;
-    using DaldaVia.UI.Common.Security;
 	using DaldaVia.UI.Common.Tracing;
 	using DaldaVia.Windows.Controls.Reporting;
 	using DaldaVia.Windows.Controls.ModelEntityControls.ResultViews;
@@ -45,13 +37,10 @@ namespace DaldaVia.Windows.Controls.ModelEntityControls
     {
         #region Template Initialization
         /// <summary>
-        /// Method is called when all template parts are wired up in xaml.
-        /// Initialize the grid events here.
+        /// Initialize the grid events here; called by BuildDefaultList for each new grid.
         /// </summary>
-        protected override void OnApplyTemplate()
+        private void InitializeGridEvents()
         {
-            base.OnApplyTemplate();
-
             // Every grouping action is mirrored into CurrentList.Groups by position, so the index
             // of a descriptor in listDataGrid.GroupDescriptors must match the index of its Group
             // in the saved list definition.

@@ -15,7 +15,6 @@ using DaldaVia.Data.Security;
 using DaldaVia.UI.Common;
 using DaldaVia.UI.Common.Modularity;
 using DaldaVia.UI.Common.Events;
-using DaldaVia.Windows.Controls.MessageBoxes;
 using DaldaVia.Windows.Controls.ModelEntityControls;
 using Telerik.Windows.Controls;
 using DaldaVia.Data.QueryLanguage;

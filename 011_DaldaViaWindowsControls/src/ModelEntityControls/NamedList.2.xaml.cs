@@ -22,7 +22,6 @@ using Telerik.Windows.Controls;
 using Telerik.Windows.Controls.GridView;
 using Telerik.Windows.Data;
 using IEntityObject = DaldaVia.Data.IEntityObject;
-using DaldaVia.UI.Common.Validation;
 
 namespace DaldaVia.Windows.Controls.ModelEntityControls
 {
@@ -47,7 +46,7 @@ namespace DaldaVia.Windows.Controls.ModelEntityControls
 				{
 					// Deletion is all-or-nothing: if any selected object is read-only or its
 					// entity is locked, nothing is published and no job is added.
-					if (eoStoreNonDelete.All(s => !s.IsReadOnly && s.Entity.Ownership != Ownership.Locked))
+					if (eoStoreNonDelete.All(s => !s.IsReadOnly && s.Entity.Ownership != Ownership.System))
 					{
 						AddJob();
 

@@ -20,6 +20,7 @@ using DaldaVia.UI.Common.Tracing;
 using DaldaVia.Windows.Controls.ModelEntityControls.ResultViews;
 using DaldaVia.Windows.Controls.Properties;
 using DaldaVia.Windows.Controls.Reporting;
+using EditMode = DaldaVia.Data.DataModel.Reports.EditMode;
 
 namespace DaldaVia.Windows.Controls.ModelEntityControls
 {
@@ -51,7 +52,7 @@ namespace DaldaVia.Windows.Controls.ModelEntityControls
                 // Captured by the confirm callback below; closing is refused only if that callback
                 // has run and cleared this flag before the check that follows.
                 bool close = true;
-                RadWindow.Confirm(Resources.NamedList_CloseDespiteUnsavedReports,
+                RadWindow.Confirm(Properties.Resources.NamedList_CloseDespiteUnsavedReports,
                     delegate (object sender, WindowClosedEventArgs eventArgs)
                     {
                         // A dialog dismissed without an answer (no DialogResult) counts as a
@@ -483,7 +484,7 @@ namespace DaldaVia.Windows.Controls.ModelEntityControls
             }
             catch (Exception ex)
             {
-                Logger.Write(LogLevel.Error, ex, null);
+                Logger.Write(LogLevel.Error, ex);
                 ErrorDialog.ShowErrorMessage(ex);
                 base.RemoveJob();
             }
@@ -601,7 +602,7 @@ namespace DaldaVia.Windows.Controls.ModelEntityControls
             catch (Exception ex)
             {
                 ErrorDialog.ShowErrorMessage(ex);
-                Logger.Write(LogLevel.Error, ex, null);
+                Logger.Write(LogLevel.Error, ex);
                 base.RemoveJob();
             }
         }
@@ -643,7 +644,7 @@ namespace DaldaVia.Windows.Controls.ModelEntityControls
             }
             catch (Exception ex)
             {
-                Logger.Write(LogLevel.Error, ex, null);
+                Logger.Write(LogLevel.Error, ex);
                 // The error is logged here and the caller handles it; unlike OpenReport, no dialog
                 // is shown.
                 throw ex;
@@ -679,7 +680,7 @@ namespace DaldaVia.Windows.Controls.ModelEntityControls
                 }
                 catch (Exception ex)
                 {
-                    Logger.Write(LogLevel.Error, ex, null);
+                    Logger.Write(LogLevel.Error, ex);
                     ErrorDialog.ShowErrorMessage(ex);
                     base.RemoveJob();
                 }
@@ -708,7 +709,7 @@ namespace DaldaVia.Windows.Controls.ModelEntityControls
                       BuildListOfResultViews(temporaryResultViews, resultViews, t);
                   }, delegate (Exception ex)
                   {
-                      Logger.Write(LogLevel.Error, ex, null);
+                      Logger.Write(LogLevel.Error, ex);
                       ErrorDialog.ShowErrorMessage(ex);
                       base.RemoveJob();
                   }, delegate

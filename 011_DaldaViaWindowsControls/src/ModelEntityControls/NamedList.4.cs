@@ -8,24 +8,20 @@ using System.Windows.Markup;
 using Telerik.Windows;
 using Telerik.Windows.Data;
 using Telerik.Windows.Controls;
-using Telerik.Windows.Controls.Navigation;
 using Telerik.Windows.Controls.GridView;
 using DaldaVia.Common;
 using DaldaVia.Data;
 using DaldaVia.Data.DataModel;
 using DaldaVia.Data.DataModel.Actions;
 using DaldaVia.Data.DataModel.View;
-using DaldaVia.Data.DataModel.View.Configuration;
-using DaldaVia.Data.Interfaces;
 using DaldaVia.Data.QueryLanguage;
 using DaldaVia.Data.Security;
 using DaldaVia.UI.Common;
-using DaldaVia.UI.Common.Eventing;
-using DaldaVia.UI.Common.Logging;
 using DaldaVia.UI.Common.Modularity;
 using DaldaVia.UI.Common.Tracing;
 using System.ComponentModel.Composition;
 using DaldaVia.Windows.Controls.Properties;
+using EditMode = DaldaVia.Data.DataModel.Reports.EditMode;
 
 namespace DaldaVia.Windows.Controls.ModelEntityControls
 {
@@ -268,7 +264,7 @@ namespace DaldaVia.Windows.Controls.ModelEntityControls
                     // query and no columns.
                     if (namedList.EditModelEntity == null)
                     {
-                        namedList.Error = Resources.NamedList_EditModelEntityNameNotCorrect;
+                        namedList.Error = Properties.Resources.NamedList_EditModelEntityNameNotCorrect;
                         return;
                     }
                 }
@@ -335,10 +331,9 @@ namespace DaldaVia.Windows.Controls.ModelEntityControls
                                 {
                                     var action = namedList.DataContextConnection.DataContext.Model.Actions[listAction.Name];
                                     var status = action.GetStatus(context);
-                                    // Only actions whose status for the edit entity is Opened or
-                                    // ConfirmationRequired are offered. A name missing from the
-                                    // model is ignored.
-                                    if (status == Status.Opened || status == Status.ConfirmationRequired)
+                                    // Only actions executable for the edit entity are offered. A
+                                    // name missing from the model is ignored.
+                                    if (status == Status.Executable)
                                     {
                                         namedList.Actions.Add(action);
                                     }
@@ -352,7 +347,7 @@ namespace DaldaVia.Windows.Controls.ModelEntityControls
                             namedList.DataContextConnection.DataContext.Model.Actions.Where(a =>
                                 {
                                     var status = a.GetStatus(context);
-                                    return (status == Status.Opened || status == Status.ConfirmationRequired) && a.ShowInLists(namedList.DataContextConnection.DataContext);
+                                    return (status == Status.Executable) && a.ShowInLists(namedList.DataContextConnection.DataContext);
                                 }).ToList().ForEach(a => namedList.Actions.Add(a));
                         }
                     }
@@ -497,8 +492,8 @@ namespace DaldaVia.Windows.Controls.ModelEntityControls
             if (namedList.EditModelEntity != null)
             {
                 // A null permission result counts as allowed for both insert and delete.
-                namedList.hasInsertPermission = PermissionEvaluator.HasModelEntityPermission(namedList.DataContextConnection.DataContext, namedList.EditModelEntity, PermissionType.ENTITY_INSERT) ?? true;
-                namedList.hasDeletePermission = PermissionEvaluator.HasModelEntityPermission(namedList.DataContextConnection.DataContext, namedList.EditModelEntity, PermissionType.ENTITY_DELETE) ?? true;
+                namedList.hasInsertPermission = PermissionEvaluator.HasModelEntityPermission(namedList.DataContextConnection.DataContext, namedList.EditModelEntity, PermissionType.Insert) ?? true;
+                namedList.hasDeletePermission = PermissionEvaluator.HasModelEntityPermission(namedList.DataContextConnection.DataContext, namedList.EditModelEntity, PermissionType.Delete) ?? true;
             }
         }
 

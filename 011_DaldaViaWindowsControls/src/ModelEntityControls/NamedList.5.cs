@@ -26,7 +26,6 @@ namespace DaldaVia.Windows.Controls.ModelEntityControls
     using DaldaVia.UI.Common.Modularity;
     using DaldaVia.UI.Common.Tracing;
     using DaldaVia.UI.Modules.Timesheet.Events;
-    using DaldaVia.Windows.Controls.Forms;
 
     public partial class NamedList : ApplicationPart, ITracingContextProvider
     {
@@ -340,7 +339,7 @@ namespace DaldaVia.Windows.Controls.ModelEntityControls
                 select a).FirstOrDefault<DaldaVia.Data.DataModel.View.ListAction>();
             // The status check comes before ShowInLists, so a disabled action is rejected even
             // when it is hidden.
-            if (action.GetStatus(ctxt) != Status.Enabled)
+            if (action.GetStatus(ctxt) != Status.Executable)
             {
                 return false;
             }
@@ -414,7 +413,7 @@ namespace DaldaVia.Windows.Controls.ModelEntityControls
             }
             catch (Exception exception)
             {
-                Logger.Write(LogLevel.Error, exception, null);
+                Logger.Write(LogLevel.Error, exception);
                 ErrorDialog.ShowErrorMessage(exception);
                 base.RemoveJob();
             }
@@ -511,11 +510,21 @@ namespace DaldaVia.Windows.Controls.ModelEntityControls
             }
             catch (Exception exception)
             {
-                Logger.Write(LogLevel.Error, exception, null);
+                Logger.Write(LogLevel.Error, exception);
                 ErrorDialog.ShowErrorMessage(exception);
                 base.RemoveJob();
             }
         }
+        private void listDataGrid_onExecutedCopy(object sender, ExecutedRoutedEventArgs e)
+        {
+            this.OnCopy();
+        }
+
+        private void listDataGrid_onCanExecuteCopy(object sender, CanExecuteRoutedEventArgs e)
+        {
+            e.CanExecute = this.AllowCopy;
+        }
+
         /// <summary>
         /// Copies the selection as tab-separated text, one line per item and one field per bound
         /// cell, with a trailing tab on each line. A null item still produces an empty line.
@@ -567,7 +576,7 @@ namespace DaldaVia.Windows.Controls.ModelEntityControls
             catch (Exception exception)
             {
                 ErrorDialog.ShowErrorMessage(exception);
-                Logger.Write(LogLevel.Error, exception, null);
+                Logger.Write(LogLevel.Error, exception);
             }
         }
     }

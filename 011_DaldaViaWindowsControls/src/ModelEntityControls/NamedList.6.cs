@@ -22,6 +22,9 @@ using DaldaVia.UI.Common.Modularity;
 using DaldaVia.UI.Common.Tracing;
 using DaldaVia.Windows.Controls.ModelEntityControls.ResultViews;
 using ListView = DaldaVia.Windows.Controls.ModelEntityControls.ResultViews.ListView;
+using System.Reactive.Linq;
+using ExpressionConverter = DaldaVia.UI.Common.Converters.ExpressionConverter;
+using EditMode = DaldaVia.Data.DataModel.Reports.EditMode;
 
 namespace DaldaVia.Windows.Controls.ModelEntityControls
 {
@@ -32,7 +35,7 @@ namespace DaldaVia.Windows.Controls.ModelEntityControls
     {
         #region Private Methods
 
-        private void Execute(bool showAll, EntityObject changedEntityObject)
+        private void Execute(bool showAll, EntityObject changedEntityObject = null)
         {
             // One load runs at a time. Calls made while a job is pending are dropped rather than
             // queued.
@@ -471,7 +474,7 @@ namespace DaldaVia.Windows.Controls.ModelEntityControls
 
                 var localizer = DataContextConnection.DataContext.Localizer;
 
-                foreach (var item in Actions.Select(action => new Tuple<string, string>(action.Action, action.GetLocalizedName(localizer))).OrderBy(t => t.Item2).ToArray())
+                foreach (var item in Actions.Select(action => new Tuple<string, string>(action.Name, localizer.GetLocalizedFriendlyName(action, System.Globalization.CultureInfo.CurrentUICulture))).OrderBy(t => t.Item2).ToArray())
                 {
                     var miAction = new RadMenuItem()
                     {
@@ -512,7 +515,7 @@ namespace DaldaVia.Windows.Controls.ModelEntityControls
 
             // Count covers only entity rows, so group rows and other non-entity items are not
             // counted.
-            this.listDataGrid.Items.CollectionChanged += (o, e) =>
+            ((System.Collections.Specialized.INotifyCollectionChanged)this.listDataGrid.Items).CollectionChanged += (o, e) =>
             {
                 this.Count = this.listDataGrid.Items.OfType<EntityObject>().Count();
             };
@@ -521,13 +524,15 @@ namespace DaldaVia.Windows.Controls.ModelEntityControls
             {
             };
 
+            InitializeGridEvents();
+
             this.listDataGrid.MouseDoubleClick += (o, e) =>
             {
                 // Double-click opens an editor only for the Item entity, and only when a command
                 // is available.
-                if (ModelEntity == "Item" && DaldaViaCommands.GetCommand() != null)
+                if (ModelEntity != null && ModelEntity.Name == "Item" && DaldaViaCommands.Edit.CanExecute(null, this))
                 {
-                    MenuItemEditItemHandler(selectedItems.ToArray());
+                    OnEditCommand();
                 }
             };
 
@@ -569,7 +574,7 @@ namespace DaldaVia.Windows.Controls.ModelEntityControls
                 // and shown.
                 if (InternalList.EditMode == EditMode.ReadDependencies)
                 {
-                    eosForListDataGrid = Items.Select(s => new DependencyEntityObject(s, DataModel, null, false)).Cast<DynamicObject>();
+                    eosForListDataGrid = Items.Select(s => DependencyEntityObject.Create(s, DataContextConnection.DataContext)).Cast<DynamicObject>();
                 }
 
                 // Without a prior sort, items keep their loaded order. Otherwise they are ordered
@@ -583,11 +588,11 @@ namespace DaldaVia.Windows.Controls.ModelEntityControls
                 {
                     if (sortingColumn.SortMemberPath.StartsWith("="))
                     {
-                        this.listDataGrid.ItemsSource = eosForListDataGrid.OrderBy(x => DaldaVia.Data.DataModel.ExpressionCompiler.Evaluate<Object>(sortingColumn.SortMemberPath.Substring(1), this.DataContextConnection.Name, (EntityObject)x)).ToList();
+                        this.listDataGrid.ItemsSource = eosForListDataGrid.OrderBy(x => DaldaVia.Data.DataModel.ExpressionCompiler.Evaluate<Object>(sortingColumn.SortMemberPath.Substring(1), this.DataContextConnection.DataContext.Environment, (EntityObject)x)).ToList();
                     }
                     else
                     {
-                        this.listDataGrid.ItemsSource = eosForListDataGrid.OrderBy(x => x.Get<Object>(sortingColumn.SortMemberPath)).ToList();
+                        this.listDataGrid.ItemsSource = eosForListDataGrid.OrderBy(x => this.GetMember(x, sortingColumn.SortMemberPath)).ToList();
                     }
 
                     sortingColumn.SortingState = sortingState;
@@ -596,11 +601,11 @@ namespace DaldaVia.Windows.Controls.ModelEntityControls
                 {
                     if (sortingColumn.SortMemberPath.StartsWith("="))
                     {
-                        this.listDataGrid.ItemsSource = eosForListDataGrid.OrderByDescending(x => DaldaVia.Data.DataModel.ExpressionCompiler.Evaluate<Object>(sortingColumn.SortMemberPath.Substring(1), this.DataContextConnection.Name, (EntityObject)x)).ToList();
+                        this.listDataGrid.ItemsSource = eosForListDataGrid.OrderByDescending(x => DaldaVia.Data.DataModel.ExpressionCompiler.Evaluate<Object>(sortingColumn.SortMemberPath.Substring(1), this.DataContextConnection.DataContext.Environment, (EntityObject)x)).ToList();
                     }
                     else
                     {
-                        this.listDataGrid.ItemsSource = eosForListDataGrid.OrderByDescending(x => x.Get<Object>(sortingColumn.SortMemberPath)).ToList();
+                        this.listDataGrid.ItemsSource = eosForListDataGrid.OrderByDescending(x => this.GetMember(x, sortingColumn.SortMemberPath)).ToList();
                     }
 
                     sortingColumn.SortingState = sortingState;

@@ -17,30 +17,24 @@ using ICSharpCode.AvalonEdit.Highlighting;
 using Microsoft.Reporting.WebForms;
 using Telerik.Windows.Controls;
 using Telerik.Windows.Controls.GridView;
-using Telerik.Windows.Controls.Navigation;
 using Telerik.Windows.Data;
 using DaldaVia.Data;
 using DaldaVia.Data.Database;
 using DaldaVia.Data.DataModel;
 using DaldaVia.Data.DataModel.View;
-using DaldaVia.Data.MessageExchange;
 using DaldaVia.Data.QueryLanguage;
 using DaldaVia.Data.RoutingService;
 using DaldaVia.UI.Common;
-using DaldaVia.UI.Common.Actions;
-using DaldaVia.UI.Common.Enums;
 using DaldaVia.UI.Common.Events;
 using DaldaVia.UI.Common.Modularity;
-using DaldaVia.UI.Common.Services;
-using DaldaVia.UI.Common.Themes;
 using DaldaVia.UI.Common.Tracing;
 using DaldaVia.UI.Modules.Timesheet.Events;
-using DaldaVia.Windows.Controls.CompositeApproval;
 using DaldaVia.Windows.Controls.ModelEntityControls.ResultViews;
 using DaldaVia.Windows.Controls.Properties;
 using DaldaVia.Windows.Controls.Reporting;
-using DaldaVia.Windows.Controls.Resources;
 using Group = DaldaVia.Data.DataModel.View.Group;
+using EditMode = DaldaVia.Data.DataModel.Reports.EditMode;
+using AggregateFunction = Telerik.Windows.Data.AggregateFunction;
 
 namespace DaldaVia.Windows.Controls.ModelEntityControls
 {
@@ -69,14 +63,14 @@ namespace DaldaVia.Windows.Controls.ModelEntityControls
 
                 var showFormEventArgs = new ShowFormEventArgs(entityReport, DataContextConnection, (response, windowPreviewClosedEventArgs) =>
                 {
-                    if (response == ShowFormEventResponse.Ok)
+                    if (response == ShowFormEventResponse.SaveAndClose)
                     {
                         // The file-based view is replaced by the stored one only when the user
                         // confirms the form. Cancelling leaves the file view in place.
                         this.ResultViews.Remove(view);
                         this.UpdateCustomReportViews(entityReport.ObjectUuid);
                     }
-                }, ShowFormFlags.ShowDialog);
+                }, ShowFormFlags.SaveSaveAndCloseCancel);
                 EventAggregator.Instance.GetEvent<ShowFormEvent>().Publish(showFormEventArgs);
             }
         }
@@ -361,7 +355,7 @@ namespace DaldaVia.Windows.Controls.ModelEntityControls
 			NamedListGroupDescriptor groupDescriptor = new NamedListGroupDescriptor(columnGroupPath, targetColumn.DataFormatString, header, sortDirection, autoExpand);
 			// Every column aggregate is attached to each group descriptor, so each group row shows
 			// the same totals as the grid footer.
-			this.listDataGrid.Columns.Cast<GridViewColumn>().SelectMany(c => c.AggregateFunctions).ToList().ForEach(f => groupDescriptor.AggregateFunctions.Add(f));
+			this.listDataGrid.Columns.Cast<Telerik.Windows.Controls.GridViewColumn>().SelectMany(c => c.AggregateFunctions).ToList().ForEach(f => groupDescriptor.AggregateFunctions.Add(f));
 
 			// A negative index means the descriptor is appended. Otherwise it is inserted at that
 			// position.

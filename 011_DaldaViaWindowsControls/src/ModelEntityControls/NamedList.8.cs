@@ -19,31 +19,22 @@ namespace DaldaVia.Windows.Controls.ModelEntityControls
     using DaldaVia.Data.Database;
     using DaldaVia.Data.DataModel;
     using DaldaVia.Data.DataModel.View;
-    using DaldaVia.Data.Helper;
-    using DaldaVia.Data.ModelAccess;
     using DaldaVia.Data.QueryLanguage;
-    using DaldaVia.Data.Reflection;
     using DaldaVia.UI.Common.Events;
     using DaldaVia.UI.Common.Modularity;
-    using DaldaVia.UI.Common.Routing;
-    using DaldaVia.UI.Common.Specifications;
     using DaldaVia.UI.Common.Tracing;
-    using DaldaVia.UI.Common.UserProfile;
-    using DaldaVia.UI.Common.Utility;
-    using DaldaVia.UI.Common.ViewModel;
     using DaldaVia.UI.Modules.Timesheet;
     using DaldaVia.UI.Modules.Timesheet.Events;
     using DaldaVia.UI.Modules.Timesheet.Events.Presentation;
-    using DaldaVia.UI.Modules.Timesheet.Interfaces.Dialog;
     using DaldaVia.Windows.Controls;
     using DaldaVia.Windows.Controls.Properties;
 
     using Common;
-    using Common.Specifications;
-    using UI.Common.ModelEntityControl;
     using System.Threading;
     using System.Threading.Tasks;
     using DockPosition = DaldaVia.Data.DataModel.View.DockPosition;
+    using System.Reactive.Subjects;
+    using System.Reactive.Linq;
 
     /// <summary>
     /// Provides a application part to show a list of model entities
@@ -69,7 +60,7 @@ namespace DaldaVia.Windows.Controls.ModelEntityControls
                     if (List == null)
                     {
                         this.UpdateModelEntityForQuery();
-                        this.InternalList = this.BuildDefaultList(this.ModelEntity, this.DataContextConnection, this.AstStatement, null, null);
+                        this.InternalList = BuildDefaultList(this.ModelEntity, this.DataContextConnection, this.AstStatement, null, null);
 
                         this.ReloadAllViews();
                     }
@@ -421,7 +412,7 @@ namespace DaldaVia.Windows.Controls.ModelEntityControls
             // When an edit entity name is configured, the row must also give a usable uuid in its
             // edit property; this way a row without a linked record cannot be edited.
             return this.EditModelEntity != null
-                   && ((Ownership)this.EditModelEntity.Ownership) != Ownership.Model
+                   && ((Ownership)this.EditModelEntity.Ownership) != Ownership.System
                    && this.listDataGrid != null
                    && this.listDataGrid.ItemsSource != null
                    && this.listDataGrid.SelectedItem != null
@@ -480,7 +471,7 @@ namespace DaldaVia.Windows.Controls.ModelEntityControls
             }
         }
 
-        private void OnEditCommand(DockPosition? dockPosition)
+        private void OnEditCommand(DockPosition? dockPosition = null)
         {
             if (this.CanEdit())
             {
@@ -566,7 +557,7 @@ namespace DaldaVia.Windows.Controls.ModelEntityControls
             // AllowCopy is null, AllowEdit decides. For example, AllowCopy = false blocks copying
             // even when AllowEdit is true.
             return this.EditModelEntity != null
-                   && ((Ownership)this.EditModelEntity.Ownership) != Ownership.Model
+                   && ((Ownership)this.EditModelEntity.Ownership) != Ownership.System
                    && this.listDataGrid != null
                    && this.listDataGrid.ItemsSource != null
                    && this.listDataGrid.SelectedItem != null
@@ -647,7 +638,7 @@ namespace DaldaVia.Windows.Controls.ModelEntityControls
                                         {
                                             var title =
                                                 String.Format(
-                                                    Resources.NamedList_CopyOfWindowTitle,
+                                                    Properties.Resources.NamedList_CopyOfWindowTitle,
                                                     copy.ToString());
 
                                             // The entity name is passed as null, and the form
@@ -704,7 +695,7 @@ namespace DaldaVia.Windows.Controls.ModelEntityControls
             // uuid. The user must also hold delete permission.
             return this.InternalList != null // ist eine gültige liste zugeordnet
                    && this.EditModelEntity != null
-                   && ((Ownership)this.EditModelEntity.Ownership) != Ownership.Model
+                   && ((Ownership)this.EditModelEntity.Ownership) != Ownership.System
                    && this.listDataGrid != null
                    && this.listDataGrid.ItemsSource != null
                    && this.listDataGrid.SelectedItem != null

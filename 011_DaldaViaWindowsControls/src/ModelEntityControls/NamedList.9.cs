@@ -7,9 +7,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using Telerik.Windows.Controls;
-using DaldaVia.UI.Aspects;
 using DaldaVia.UI.Common;
-using DaldaVia.Windows.Controls.Localization;
 using DaldaVia.UI.Common.Modularity;
 using DaldaVia.Data;
 using DaldaVia.Data.DataModel;
@@ -17,14 +15,11 @@ using DaldaVia.Data.DataModel.View;
 using System.ComponentModel.Composition;
 using Telerik.Windows;
 using Telerik.Windows.Data;
-using DaldaVia.Data.Aspects;
 using DaldaVia.UI.Common.Tracing;
-using DaldaVia.Windows.Controls.Resources;
 using Telerik.Windows.Controls.GridView;
-using DaldaVia.UI.Common.Communication;
-using DaldaVia.Data.DataModel.Globalization;
-using Telerik.Windows.Controls.TreeViewInternal;
 using DaldaVia.Data.QueryLanguage;
+using AggregateFunction = Telerik.Windows.Data.AggregateFunction;
+using EditMode = DaldaVia.Data.DataModel.Reports.EditMode;
 
 namespace DaldaVia.Windows.Controls.ModelEntityControls
 {
@@ -33,10 +28,6 @@ namespace DaldaVia.Windows.Controls.ModelEntityControls
     /// </summary>
     [TemplatePart(Name = "PART_ListContainer", Type = typeof(ContentControl))]
     [TemplatePart(Name = "PART_FilterForm", Type = typeof(FilterForm))]
-    [PartCreationPolicy(CreationPolicy.NonShared)]
-    [ApplicationPartMetadata(Type = typeof(NamedList), InvariantFriendlyName = "Named List of Model Entities", 
-        ApplicationPartConfigurationType = typeof(NamedListConfiguration),
-        ApplicationPartConfigurationViewType = typeof(NamedListConfigurationView))]
     public partial class NamedList : ApplicationPart, ITracingContextProvider
     {
         /// <summary>

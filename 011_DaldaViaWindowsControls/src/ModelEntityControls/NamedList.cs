@@ -27,18 +27,17 @@ namespace DaldaVia.Windows.Controls.ModelEntityControls
     using DaldaVia.Data.QueryLanguage;
     using DaldaVia.UI.Common;
     using DaldaVia.UI.Common.Commands;
-	using DaldaVia.UI.Common.Controls;
 	using DaldaVia.UI.Common.Converters;
 	using DaldaVia.UI.Common.Events;
-	using DaldaVia.UI.Common.Extensions;
-	using DaldaVia.UI.Common.Metadata;
 	using DaldaVia.UI.Common.Modularity;
 	using DaldaVia.UI.Common.Tracing;
-	using DaldaVia.UI.Common.Windows;
-	using DaldaVia.Windows.Controls.Common;
 	using DaldaVia.Windows.Controls.ModelEntityControls.ResultViews;
 	using DaldaVia.Windows.Controls.Properties;
 	using DaldaVia.Windows.Controls.Reporting;
+	using ExpressionConverter = DaldaVia.UI.Common.Converters.ExpressionConverter;
+	using BooleanToVisibilityConverter = DaldaVia.UI.Common.Converters.BooleanToVisibilityConverter;
+	using GuidConverter = DaldaVia.UI.Common.Converters.GuidConverter;
+	using EditMode = DaldaVia.Data.DataModel.Reports.EditMode;
 
     /// <summary>
     ///     A named list is used to show a list, whose configuration is saved in the model by the name specified.
@@ -861,12 +860,6 @@ namespace DaldaVia.Windows.Controls.ModelEntityControls
         /// The entity type behind the list. It is set internally once the layout is resolved.
         /// </summary>
         internal ModelEntityBase ModelEntity { get; private set; }
-
-        /// <summary>
-        /// The effective list layout, as opposed to the public List property. Loading and
-        /// pending-change checks read this one, and it may be null until a layout is resolved.
-        /// </summary>
-        private List InternalList { get; set; }
 
         /// <summary>
         /// Remembers the last focused input so focus can be restored after the list refreshes.

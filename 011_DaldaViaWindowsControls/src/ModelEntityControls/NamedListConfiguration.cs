@@ -17,6 +17,7 @@ using DaldaVia.UI.Common.Modularity;
 using DaldaVia.Data.DataModel;
 using DaldaVia.UI.Common.Commands;
 using System.Windows.Controls;
+using DefaultValueAttribute = System.ComponentModel.DefaultValueAttribute;
 
 namespace DaldaVia.Windows.Controls.ModelEntityControls
 {
@@ -258,7 +259,7 @@ namespace DaldaVia.Windows.Controls.ModelEntityControls
         public void LoadAvailableListNames(Model model)
         {
             ListNames.Clear();
-            model.EntityViews.Where(ev => ev.TypeName.Equals(typeof(View.List).FullName)).OrderBy(ev => ev.Name).ToList().ForEach(v =>
+            model.EntityViews.Where(ev => ev.TypeName.Equals(typeof(DaldaVia.Data.DataModel.View.List).FullName)).OrderBy(ev => ev.Name).ToList().ForEach(v =>
             {
                 ListNames.Add(v.Name);
             });
@@ -268,7 +269,7 @@ namespace DaldaVia.Windows.Controls.ModelEntityControls
         {
             ModelEntityNames.Clear();
             // Only persisted entities with bidirectional sync are offered, sorted by name.
-            model.Entities.Where(en => en.PersistBehavior == PersistBehavior.Persisted && en.SyncBehavior == Data.Sync.SyncContent.SyncBidirectional).OrderBy(en => en.Name).ToList().ForEach(e =>
+            model.Entities.Where(en => en.PersistBehavior == PersistBehavior.Full && en.SyncBehavior == Data.Sync.SyncContent.DataOnly).OrderBy(en => en.Name).ToList().ForEach(e =>
             {
                 ModelEntityNames.Add(e.Name);
             });

@@ -1,11 +1,9 @@
 using System;
 using System.Text;
 
-using DaldaVia.Common.Localization;
 using DaldaVia.Data.DataModel.View;
 using System.Collections.Generic;
 using System.Linq;
-using DaldaVia.Data.Proxies;
 using DaldaVia.Data.DataModel;
 
 namespace DaldaVia.Windows.Controls.ModelEntityControls {

@@ -1,11 +1,9 @@
 using System;
 using System.Text;
 
-using DaldaVia.Common.Localization;
 using DaldaVia.Data.DataModel;
 using DaldaVia.Data.DataModel.View;
 using System.Linq;
-using DaldaVia.Data.Proxies;
 
 namespace DaldaVia.Windows.Controls.ModelEntityControls {
 	/// <summary>

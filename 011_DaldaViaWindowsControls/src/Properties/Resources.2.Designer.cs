@@ -95,6 +95,18 @@ namespace DaldaVia.Windows.Controls.Properties {
             }
         }
         
+        public static string ChangePassword_PasswordRequired {
+            get {
+                return ResourceManager.GetString("ChangePassword_PasswordRequired", resourceCulture);
+            }
+        }
+        
+        public static string ChangePassword_PasswordWrong {
+            get {
+                return ResourceManager.GetString("ChangePassword_PasswordWrong", resourceCulture);
+            }
+        }
+        
         public static string DefaultConfigurationControl_AdvancedSettings {
             get {
                 return ResourceManager.GetString("DefaultConfigurationControl_AdvancedSettings", resourceCulture);
@@ -1412,6 +1424,18 @@ namespace DaldaVia.Windows.Controls.Properties {
         public static string WizardView_Previous {
             get {
                 return ResourceManager.GetString("WizardView_Previous", resourceCulture);
+            }
+        }
+        
+        public static string WorkingUnitTextBox_UnitNotValidDescription {
+            get {
+                return ResourceManager.GetString("WorkingUnitTextBox_UnitNotValidDescription", resourceCulture);
+            }
+        }
+        
+        public static string WorkingUnitTextBox_UnitNotValidTitle {
+            get {
+                return ResourceManager.GetString("WorkingUnitTextBox_UnitNotValidTitle", resourceCulture);
             }
         }
     }

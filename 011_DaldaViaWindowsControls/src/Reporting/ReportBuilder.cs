@@ -19,6 +19,7 @@ using DaldaVia.Data.QueryLanguage;
 using DaldaVia.Data.Scripting;
 using DaldaVia.Windows.Controls.ModelEntityControls;
 using DaldaVia.Windows.Controls.Properties;
+using Group = DaldaVia.Data.DataModel.View.Group;
 
 namespace DaldaVia.Windows.Controls.Reporting
 {
@@ -165,9 +166,9 @@ namespace DaldaVia.Windows.Controls.Reporting
                     return "Sum";
                 case DefaultAggregateFunction.Average:
                     return "Avg";
-                case DefaultAggregateFunction.Minimum:
+                case DefaultAggregateFunction.Min:
                     return "Min";
-                case DefaultAggregateFunction.Maximum:
+                case DefaultAggregateFunction.Max:
                     return "Max";
                 default:
                     return null;

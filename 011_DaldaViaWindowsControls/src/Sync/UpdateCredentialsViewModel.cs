@@ -89,7 +89,7 @@ namespace DaldaVia.Windows.Controls.Sync
                 {
                     try
                     {
-                        ConnectionInformation connectionInfo =
+                        WebManagementService.ConnectionInformation connectionInfo =
                         this.RoutingService.GetConnectionInformation(this.Username, this.Password, false);
 
                         // Credentials that sign in but belong to another account are rejected.

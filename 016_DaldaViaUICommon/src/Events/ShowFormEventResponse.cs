@@ -8,6 +8,8 @@ namespace DaldaVia.UI.Common.Events
         Apply,
         SaveAndClose,
         Cancel,
-        ErrorOccured
+        ErrorOccured,
+        // The form deleted its object.
+        Delete
     }
 }

@@ -36,6 +36,9 @@ namespace DaldaVia.UI.Common.Modularity
         public static readonly DependencyProperty BusyReasonProperty =
             DependencyProperty.Register("BusyReason", typeof(string), typeof(ApplicationPart), new PropertyMetadata(string.Empty));
 
+        public static readonly DependencyProperty BusyContentProperty =
+            DependencyProperty.Register("BusyContent", typeof(object), typeof(ApplicationPart), new PropertyMetadata(null));
+
         private readonly List<string> jobList = new List<string>();
 
         private readonly object busyLock = new object();
@@ -75,6 +78,15 @@ namespace DaldaVia.UI.Common.Modularity
         }
 
         /// <summary>
+        /// What the part shows while it is busy, when the job that runs gave one (null otherwise).
+        /// </summary>
+        public object BusyContent
+        {
+            get { return GetValue(BusyContentProperty); }
+            private set { SetValue(BusyContentProperty, value); }
+        }
+
+        /// <summary>
         /// Where the part opens when the caller names no dock position.
         /// </summary>
         public DockPosition DefaultDockPosition { get; set; }
@@ -109,6 +121,23 @@ namespace DaldaVia.UI.Common.Modularity
             EventAggregator.Instance.GetEvent<ModelUpdatedEvent>().Unsubscribe(this.ModelUpdated);
         }
 
+        /// <summary>
+        /// A job without a name: the part only counts it.
+        /// </summary>
+        public void AddJob()
+        {
+            this.AddJob(string.Empty);
+        }
+
+        /// <summary>
+        /// A named job whose busy content (a text block "Saving", say) the part shows while it runs.
+        /// </summary>
+        public void AddJob(string name, object busyContent)
+        {
+            this.BusyContent = busyContent;
+            this.AddJob(name);
+        }
+
         public void AddJob(string name)
         {
             lock (this.busyLock)
@@ -128,6 +157,11 @@ namespace DaldaVia.UI.Common.Modularity
             }
         }
 
+        public void RemoveJob()
+        {
+            this.RemoveJob(string.Empty);
+        }
+
         public void RemoveJob(string name)
         {
             lock (this.busyLock)
@@ -137,6 +171,7 @@ namespace DaldaVia.UI.Common.Modularity
                     if (this.jobList.Count == 0)
                     {
                         this.BusyReason = string.Empty;
+                        this.BusyContent = null;
                         this.IsBusy = false;
                         this.OnIsBusyChanged();
                     }
@@ -210,6 +245,20 @@ namespace DaldaVia.UI.Common.Modularity
             }
 
             return !(e.OriginalSource is ButtonBase);
+        }
+
+        /// <summary>
+        /// Gives the focus back to a control that lost it by being disabled while the part was busy,
+        /// once it is enabled again; the handler then removes itself.
+        /// </summary>
+        protected void FocusedElement_IsEnabledChanged(object sender, DependencyPropertyChangedEventArgs e)
+        {
+            var element = (UIElement)sender;
+            if (element.IsEnabled)
+            {
+                element.IsEnabledChanged -= this.FocusedElement_IsEnabledChanged;
+                element.Focus();
+            }
         }
 
         [SecurityPermission(SecurityAction.Demand, Flags = SecurityPermissionFlag.UnmanagedCode)]

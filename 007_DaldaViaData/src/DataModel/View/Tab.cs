@@ -24,6 +24,21 @@ namespace DaldaVia.Data.DataModel.View
             }
         }
 
+        bool? verticalTabOrder;
+        /// <summary>
+        /// Tab moves down the columns of the tab's sections rather than across (a section may say otherwise).
+        /// </summary>
+        [DefaultValue(null)]
+        public bool? VerticalTabOrder
+        {
+            get { return verticalTabOrder; }
+            set
+            {
+                verticalTabOrder = value;
+                OnPropertyChanged(nameof(VerticalTabOrder));
+            }
+        }
+
         [DefaultValue(null)]
         public ObservableCollection<Section> Sections { get; private set; }
 

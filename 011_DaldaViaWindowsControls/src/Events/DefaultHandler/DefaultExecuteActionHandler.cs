@@ -10,6 +10,8 @@ using DaldaVia.UI.Common;
 using DaldaVia.UI.Common.Events;
 using DaldaVia.UI.Common.Tracing;
 using DaldaVia.Windows.Controls.Properties;
+using System.Reactive.Linq;
+using System.Reactive.Threading.Tasks;
 
 namespace DaldaVia.Windows.Controls.Events.DefaultHandler
 {
@@ -31,19 +33,19 @@ namespace DaldaVia.Windows.Controls.Events.DefaultHandler
 
                 var typedParameter = eventArgs.Action.Parameter as TypedParameter;
                 var modelEntityForm = typedParameter != null ? typedParameter.ModelEntityForm : null;
-                ShowFormEventArgs eventMsg = new ShowFormEventArgs(parameter: parameter,
+                ShowFormEventArgs eventMsg = new ShowFormEventArgs(entityObject: parameter,
                                                                dataContextConnection: eventArgs.DataContextConnection,
-                                                               modelEntityFormName: modelEntityForm,
-                                                               listName: null,
-                                                               onConfirmedFunc: delegate (ShowFormEventResponse r, WindowPreviewClosedEventArgs windowPreviewClosedEventArgs)
+                                                               formName: modelEntityForm,
+                                                               title: null,
+                                                               responseCallback: delegate (ShowFormEventResponse r, WindowPreviewClosedEventArgs windowPreviewClosedEventArgs)
                                                                 {
-                                                                    if (r == ShowFormEventResponse.Ok || r == ShowFormEventResponse.Apply)
+                                                                    if (r == ShowFormEventResponse.SaveAndClose || r == ShowFormEventResponse.Apply)
                                                                         DispatchExecuteAction(eventArgs, parameter,
                                                                                               windowPreviewClosedEventArgs);
                                                                     else if (eventArgs.Canceled != null)
                                                                         eventArgs.Canceled();
                                                                 },
-                                                               flags: ShowFormFlags.None);
+                                                               flags: ShowFormFlags.ApplyCancel);
                 EventAggregator.Instance.GetEvent<ShowFormEvent>().Publish(eventMsg);
             }
             else if (eventArgs.Confirm.HasValue && eventArgs.Confirm.Value || eventArgs.Confirm.HasValue == false && action.ExecuteWithoutPrompt == false)

@@ -12,6 +12,7 @@ using DaldaVia.UI.Common.Composition;
 using DaldaVia.UI.Common.Events;
 using DaldaVia.Windows.Controls.ModelEntityControls;
 using DaldaVia.Windows.Controls.Properties;
+using System.Reactive.Linq;
 
 namespace DaldaVia.Windows.Controls.Events.DefaultHandler
 {

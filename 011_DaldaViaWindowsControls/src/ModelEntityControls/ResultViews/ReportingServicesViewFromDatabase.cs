@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Windows;
 using DaldaVia.Data.DataModel.View;
 
@@ -11,5 +12,13 @@ namespace DaldaVia.Windows.Controls.ModelEntityControls.ResultViews
     {
         public Guid ReportingServicesViewUuid { get; internal set; }
         public int SortOrder { get; internal set; }
+
+        /// <summary>
+        /// The stored report object (entity APP_EntityViewReport, uuid <see cref="ReportingServicesViewUuid"/>).
+        /// </summary>
+        public KeyValuePair<string, Guid> Identifier
+        {
+            get { return new KeyValuePair<string, Guid>("APP_EntityViewReport", this.ReportingServicesViewUuid); }
+        }
     }
 }

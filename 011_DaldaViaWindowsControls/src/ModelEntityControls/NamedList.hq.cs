@@ -1,0 +1,23 @@
+using System;
+using DaldaVia.Data;
+
+namespace DaldaVia.Windows.Controls.ModelEntityControls
+{
+    public partial class NamedList
+    {
+        /// <summary>
+        /// The fields of the hidden nested piece hq (NamedList.11.cs) whose own declaration is missing;
+        /// declared only so that the piece compiles (nothing creates an hq).
+        /// </summary>
+        private sealed partial class hq
+        {
+            public NamedList bbs;
+
+            public EntityObject changedEntityObject;
+
+            public bool showAll;
+
+            public Action reload;
+        }
+    }
+}
