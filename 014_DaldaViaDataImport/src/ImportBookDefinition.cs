@@ -98,7 +98,7 @@ namespace DaldaVia.Data.Import
         {
             if (!string.IsNullOrEmpty(xaml))
             {
-                return (ImportBookDefinition)System.Windows.Markup.XamlReader.Parse(xaml);
+                return (ImportBookDefinition)System.Xaml.XamlServices.Parse(xaml);
             }
             else
             {

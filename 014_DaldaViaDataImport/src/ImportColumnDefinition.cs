@@ -21,6 +21,9 @@ namespace DaldaVia.Data.Import
         private string preprocessFormula;
         private string postprocessFormula;
 
+        private string handleOnInsertExpression;
+        private string handleOnUpdateExpression;
+
         public event PropertyChangedEventHandler PropertyChanged;
 
         public ImportColumnDefinition()
@@ -141,6 +144,39 @@ namespace DaldaVia.Data.Import
         }
 
         /// <summary>
+        /// Condition for setting the value on a new object; it sees @SourceValue and
+        /// @PreprocessedValue. Empty sets it always.
+        /// </summary>
+        public string HandleOnInsertExpression
+        {
+            get => handleOnInsertExpression;
+            set
+            {
+                if (handleOnInsertExpression != value)
+                {
+                    handleOnInsertExpression = value;
+                    OnPropertyChanged(nameof(HandleOnInsertExpression));
+                }
+            }
+        }
+
+        /// <summary>
+        /// Condition for setting the value on an existing object, like HandleOnInsertExpression.
+        /// </summary>
+        public string HandleOnUpdateExpression
+        {
+            get => handleOnUpdateExpression;
+            set
+            {
+                if (handleOnUpdateExpression != value)
+                {
+                    handleOnUpdateExpression = value;
+                    OnPropertyChanged(nameof(HandleOnUpdateExpression));
+                }
+            }
+        }
+
+        /// <summary>
         /// Serializes to an ImportColumnDefinition element in ImportBookDefinition.Namespace. The
         /// three name attributes are always written, with null saved as an empty string, so null
         /// and empty cannot be told apart after a round trip.
@@ -178,6 +214,16 @@ namespace DaldaVia.Data.Import
             if (!string.IsNullOrEmpty(PostprocessFormula))
             {
                 columnDefinition.Add(new XAttribute(nameof(PostprocessFormula), PostprocessFormula));
+            }
+
+            if (!string.IsNullOrEmpty(HandleOnInsertExpression))
+            {
+                columnDefinition.Add(new XAttribute(nameof(HandleOnInsertExpression), HandleOnInsertExpression));
+            }
+
+            if (!string.IsNullOrEmpty(HandleOnUpdateExpression))
+            {
+                columnDefinition.Add(new XAttribute(nameof(HandleOnUpdateExpression), HandleOnUpdateExpression));
             }
 
             return columnDefinition;

@@ -5,7 +5,6 @@ using ClosedXML.Excel;
 using DaldaVia.Data.Import.Properties;
 using DaldaVia.Data.QueryLanguage;
 using Newtonsoft.Json;
-using DaldaVia.Data.ValueSerializer;
 
 namespace DaldaVia.Data.Import
 {

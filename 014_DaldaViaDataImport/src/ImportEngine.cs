@@ -30,7 +30,7 @@ namespace DaldaVia.Data.Import
     /// <summary>
     /// Performs imports based on ImportDefinitions.
     /// </summary>
-    public abstract class ImportEngine
+    public abstract partial class ImportEngine
     {
         /// <summary>
         /// Identifies a batch whose presence is checked through HasBatchInstalled; PerformImport
@@ -84,20 +84,6 @@ namespace DaldaVia.Data.Import
             // relies on this count to choose between commit and rollback.
             this.OnMessage += (source, worksheet, row, severity, message) => { this.MessageCount++; };
         }
-
-        /// <summary>
-        /// A callback for progress notification.
-        /// </summary>
-        /// <param name="source">The import engine that caused the callback.</param>
-        /// <param name="worksheet">An identifier for the worksheet currently being imported.</param>
-        /// <param name="maximum">The maximum count of data rows.</param>
-        /// <param name="value">The current data row.</param>
-        /// <param name="created">The number of created entities.</param>
-        /// <param name="updated">The number of updated entities.</param>
-        /// <param name="isPartialInfo">In case this is false, the numbers are complete and can e.g. be used for a final notification.
-        /// In case this is true, only some rows have been processed and maximum, created and updated show only preliminary results.
-        /// In this case, no new value should be displayed to the operator as it might look confusing but the progress bar should be updated.</param>
-        public delegate void ProgressCallback(ImportEngine source, string worksheet, int maximum, int value, int created, int updated, bool isPartialInfo);
 
         /// <summary>
         /// A callback for notification of import messages.
@@ -395,7 +381,7 @@ namespace DaldaVia.Data.Import
                 DataContext.DbClient.BeginTransaction();
 
                 this.cancellationToken.ThrowIfCancellationRequested();
-                this.ReportProgress(Resources.ImportEngine_PreparingSource, 0, 0, 0, 0, true);
+                this.ReportProgress(Resources.ImportEngine_PreparingSource, 0, 0, 0, 0);
                 Logger.Write(LogLevel.Debug, "PrepareImportWorkbook in PerformImport, stateIdGuid = {0}", importTaskId);
                 // Opens and checks the source. Its boolean result is not inspected here: anything
                 // it reports through AddMessage raises MessageCount, and ImportSheet then stops
@@ -569,7 +555,7 @@ namespace DaldaVia.Data.Import
 
                 // Partial progress with zeros lets a UI show activity while existing items are
                 // loaded.
-                this.ReportProgress(string.Format("{0} - {1}", this.currentWorksheetName, Resources.ImportEngine_FetchExistingItems), 0, 0, 0, 0, true);
+                this.ReportProgress(string.Format("{0} - {1}", this.currentWorksheetName, Resources.ImportEngine_FetchExistingItems), 0, 0, 0, 0);
 
                 Dictionary<int, string> rowKeyValues = null;
                 // updateCache maps key strings to existing objects; rowKeyValues maps source row
@@ -664,7 +650,7 @@ namespace DaldaVia.Data.Import
                                 List<ValidationRule> notProcessedRules = new List<ValidationRule>();
                                 // Only the notProcessedProperties list is turned into error
                                 // messages here.
-                                entityObject.Validate(ref notProcessedProperties, ref notProcessedRules, this.DataContext.Localizer);
+                                entityObject.Validate(out notProcessedProperties, out notProcessedRules, this.DataContext.Localizer);
                                 if (notProcessedProperties.Count > 0)
                                 {
                                     foreach (string notProcessedMessage in notProcessedProperties)
@@ -1128,10 +1114,10 @@ namespace DaldaVia.Data.Import
             if (!isCellEmpty)
             {
                 ImportColumnType inputColumnType = column.SourceColumnType;
-                // Automatic picks the parse type from the target property class; text and binary
-                // targets read the cell as text. A property of any other class keeps Automatic and
+                // Default (automatic) picks the parse type from the target property class; text and binary
+                // targets read the cell as text. A property of any other class keeps Default and
                 // reaches the unexpected-type error.
-                if (inputColumnType == ImportColumnType.Automatic)
+                if (inputColumnType == ImportColumnType.Default)
                 {
                     if (targetProperty is TextProperty || targetProperty is BinaryProperty)
                     {
@@ -1553,7 +1539,7 @@ namespace DaldaVia.Data.Import
             // FetchItemsToUpdate splits keys into batches of 200 in that case.
             if (dataContext.DbClient.SupportsTableValuedParameters)
             {
-                qps.Add(new QueryParameter("ImportKeys", keyValues.Select(v => v.Value).ToArray().BuildDataTable()));
+                qps.Add(new QueryParameter("ImportKeys", TableValuedParameterHelper.BuildDataTable(keyValues.Select(v => v.Value).ToArray())));
                 inClause = TCQLExpression.MakeBinary(BinaryOperator.In, selector, TCQLExpression.Parameter("ImportKeys"));
             }
             else
@@ -1825,7 +1811,7 @@ namespace DaldaVia.Data.Import
                     batchCount++;
                     // Example without table-valued parameters: 450 keys report 200, 400 and
                     // finally 450 of 450.
-                    this.ReportProgress(progressKey, keyValues.Count, Math.Min(batchSize * batchCount, keyValues.Count), 0, 0, true);
+                    this.ReportProgress(progressKey, keyValues.Count, Math.Min(batchSize * batchCount, keyValues.Count), 0, 0);
                 }
             }
 
@@ -1851,25 +1837,6 @@ namespace DaldaVia.Data.Import
         }
 
         /// <summary>
-        /// Progress handler exceptions are logged and swallowed, so reporting never interrupts the
-        /// import.
-        /// </summary>
-        private void ReportProgress(string worksheet, int maximum, int current, int created, int updated, bool isPartialInfo = false)
-        {
-            if (this.OnProgress != null)
-            {
-                try
-                {
-                    this.OnProgress(this, worksheet, maximum, current, created, updated, isPartialInfo);
-                }
-                catch (Exception x)
-                {
-                    Logger.Write(LogLevel.Warning, x, "An exception occurred while notifying OnProgress listeners.");
-                }
-            }
-        }
-
-        /// <summary>
         /// Performs preprocessing actions on source data and makes sure Excel-formats are properly handled.
         /// The source data input must not have been preprocessed already and must be in the original file format.
         /// \returns Preprocessed source data which can be applied with PerformImport.
@@ -1892,7 +1859,7 @@ namespace DaldaVia.Data.Import
                 ModelEntity me = new ModelEntity();
                 me.Name = "ImportPreprocessing";
                 var propertyName = "ImportData";
-                me.Properties.Add(new BinaryProperty() { Name = propertyName, ContentProcessing = ContentProcessing.Full });
+                me.Properties.Add(new BinaryProperty() { Name = propertyName, ContentProcessing = ContentProcessing.None });
                 var eo = me.NewInstance();
 
                 eo.SetMember(propertyName, sourceData);

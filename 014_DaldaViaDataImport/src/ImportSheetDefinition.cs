@@ -40,6 +40,16 @@ namespace DaldaVia.Data.Import
         private int headerRowNumber = 1;
 
         /// <summary>
+        /// Condition (an expression on the filled entity object) under which a new row is saved; empty saves every new row.
+        /// </summary>
+        private string handleOnInsertExpression;
+
+        /// <summary>
+        /// Condition (an expression on the filled entity object) under which a changed row is saved; empty saves every changed row.
+        /// </summary>
+        private string handleOnUpdateExpression;
+
+        /// <summary>
         /// Event for change notification.
         /// </summary>
         public event PropertyChangedEventHandler PropertyChanged;
@@ -140,6 +150,38 @@ namespace DaldaVia.Data.Import
         }
 
         /// <summary>
+        /// Gets or sets the condition under which a new row is saved.
+        /// </summary>
+        public string HandleOnInsertExpression
+        {
+            get { return handleOnInsertExpression; }
+            set
+            {
+                if (handleOnInsertExpression != value)
+                {
+                    handleOnInsertExpression = value;
+                    OnPropertyChanged("HandleOnInsertExpression");
+                }
+            }
+        }
+
+        /// <summary>
+        /// Gets or sets the condition under which a changed row is saved.
+        /// </summary>
+        public string HandleOnUpdateExpression
+        {
+            get { return handleOnUpdateExpression; }
+            set
+            {
+                if (handleOnUpdateExpression != value)
+                {
+                    handleOnUpdateExpression = value;
+                    OnPropertyChanged("HandleOnUpdateExpression");
+                }
+            }
+        }
+
+        /// <summary>
         /// Writes a sheet definition to XML.
         /// </summary>
         /// <returns>An XML representation of the given sheet definition.</returns>
@@ -152,6 +194,12 @@ namespace DaldaVia.Data.Import
 
             if (HeaderRowNumber != 1)
                 r.Add(new XAttribute("HeaderRowNumber", HeaderRowNumber));
+
+            if (!string.IsNullOrEmpty(HandleOnInsertExpression))
+                r.Add(new XAttribute("HandleOnInsertExpression", HandleOnInsertExpression));
+
+            if (!string.IsNullOrEmpty(HandleOnUpdateExpression))
+                r.Add(new XAttribute("HandleOnUpdateExpression", HandleOnUpdateExpression));
 
             foreach (var column in columns)
             {

@@ -3,6 +3,7 @@ using Newtonsoft.Json.Linq;
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using DaldaVia.Common;
 
 namespace DaldaVia.Data.Import
 {
@@ -15,6 +16,11 @@ namespace DaldaVia.Data.Import
             // array and the properties below never see null from this constructor.
             this.SampleValues = sampleValues ?? new string[] { };
             this.TypeHint = typeHint;
+        }
+
+        public PreviewColumn(string name, IEnumerable<string> sampleValues)
+            : this(name, sampleValues, null)
+        {
         }
 
         public string Name { get; private set; }

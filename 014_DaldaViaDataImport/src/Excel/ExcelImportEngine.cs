@@ -9,7 +9,6 @@ using DaldaVia.Common;
 using DaldaVia.Data.DataModel;
 using DaldaVia.Data.Import.Properties;
 using DaldaVia.Data.QueryLanguage;
-using DaldaVia.Data.ValueSerializer;
 
 namespace DaldaVia.Data.Import.Excel
 {
@@ -147,7 +146,7 @@ namespace DaldaVia.Data.Import.Excel
       if (SourceWorkbook == null)
       {
         var definition = DataContext.SelectSingle(@"From I In APP_ImportDefinition Where I.APP_ImportDefinitionName = @ImportDefinitionName Select New With { I.APP_TemplateFile }",
-          new QueryParameter("@ImportDefinitionName", DefinitionName));
+          new[] { new QueryParameter("@ImportDefinitionName", DefinitionName) });
         if (definition!=null)
         {
           var templateData = definition.GetMember("TemplateFile") as byte[];

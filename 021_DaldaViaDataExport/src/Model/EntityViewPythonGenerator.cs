@@ -4,7 +4,6 @@ namespace DaldaVia.Data.Export.Model {
     using System.Text;
     using DaldaVia.Data.DataModel;
     using DaldaVia.Common.T4;
-    using DaldaVia.Common.Extensions;
 
     /// <summary>
     /// Generated text template writer that emits a saved entity view as a Python script assignment
