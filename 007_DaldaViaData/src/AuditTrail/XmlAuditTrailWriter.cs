@@ -12,7 +12,7 @@ namespace DaldaVia.Data.AuditTrail
     /// <summary>
     /// Writes the audit trail entry of one save as XML: the members of the object with their stored (old) and saved (new) values.
     /// </summary>
-    internal static class XmlAuditTrailWriter
+    public static class XmlAuditTrailWriter
     {
         /// <summary>
         /// Writes the members that the operation touches: every set member of an insert, the changed members of an

@@ -40,8 +40,8 @@ namespace DaldaVia.Data.Export.Model {
             this.Write(this.ToStringHelper.ToStringWithCulture(targetView.Name));
             this.Write("\",\r\n\t\"InvariantFriendlyName\" : \"");
             this.Write(this.ToStringHelper.ToStringWithCulture(targetView.InvariantFriendlyName));
-            this.Write("\",\r\n\t\"Ownership\": Ownership.");
-            this.Write(this.ToStringHelper.ToStringWithCulture(targetView.Ownership));
+            this.Write("\",\r\n\t\"Ownership\": ");
+            this.Write(PythonSyntax.EnumValue(targetView.Ownership));
             this.Write(",\r\n\t\"TargetEntity\" : model.");
             this.Write(this.ToStringHelper.ToStringWithCulture(targetView.TargetEntity.Name));
             // TypeName and ConfigurationMarkup are wrapped in triple-quoted Python strings so

@@ -39,8 +39,8 @@ namespace DaldaVia.Data.Export.Model
             this.Write(this.ToStringHelper.ToStringWithCulture(modelAction.Name));
             this.Write("\",\r\n\t\"InvariantFriendlyName\" : '''");
             this.Write(this.ToStringHelper.ToStringWithCulture(modelAction.InvariantFriendlyName));
-            this.Write("''',\r\n\t\"Ownership\" : Ownership.");
-            this.Write(this.ToStringHelper.ToStringWithCulture(modelAction.Ownership));
+            this.Write("''',\r\n\t\"Ownership\" : ");
+            this.Write(PythonSyntax.EnumValue(modelAction.Ownership));
             this.Write(",\r\n\t\"RunsOnUIThread\" : ");
             this.Write(this.ToStringHelper.ToStringWithCulture(modelAction.RunsOnUIThread));
             this.Write(",\r\n\t\"ExecuteWithoutPrompt\" : ");

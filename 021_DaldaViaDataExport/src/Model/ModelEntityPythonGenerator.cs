@@ -10,8 +10,9 @@ namespace DaldaVia.Data.Export.Model
     #endregion
 
     /// <summary>
-    /// Writes a script that adds a model entity, with its properties, relations, validation rules
-    /// and permissions, to the writable model of the script's Context and saves that model.
+    /// Writes a script that adds a model entity, with its properties (which carry the default display
+    /// property), relations, validation rules and permissions, to the writable model of the script's
+    /// Context and saves that model.
     /// </summary>
     [GeneratedCode("Microsoft.VisualStudio.TextTemplating", "15.0.0.0")]
     public class ModelEntityPythonGenerator : FastTransformBase
@@ -45,10 +46,9 @@ namespace DaldaVia.Data.Export.Model
             this.Write(this.ToStringHelper.ToStringWithCulture(entity.Name));
             this.Write("\",\r\n\t\"InvariantFriendlyName\" : '''");
             this.Write(this.ToStringHelper.ToStringWithCulture(entity.InvariantFriendlyName));
-            this.Write("''',\r\n\t\"Ownership\" : Ownership.");
-            this.Write(this.ToStringHelper.ToStringWithCulture(entity.Ownership));
+            this.Write("''',\r\n\t\"Ownership\" : ");
+            this.Write(PythonSyntax.EnumValue(entity.Ownership));
             this.Write(",\r\n");
-            this.WriteOptional("DefaultDisplayPropertyName", entity.DefaultDisplayPropertyName);
             this.WriteOptional("ReadOnlyExpression", entity.ReadOnlyExpression);
             this.WriteOptional("DefaultListName", entity.DefaultListName);
             this.WriteOptional("DefaultFormName", entity.DefaultFormName);

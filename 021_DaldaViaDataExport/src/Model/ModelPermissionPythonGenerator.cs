@@ -38,11 +38,10 @@ namespace DaldaVia.Data.Export.Model
             this.Write(this.ToStringHelper.ToStringWithCulture(permission.Name));
             this.Write("\",\r\n\t\"InvariantFriendlyName\" : '''");
             this.Write(this.ToStringHelper.ToStringWithCulture(permission.InvariantFriendlyName));
-            this.Write("''',\r\n\t\"Ownership\" : Ownership.");
-            this.Write(this.ToStringHelper.ToStringWithCulture(permission.Ownership));
-            // A combined access type ("Read, Update") is written as "PermissionType.Read | PermissionType.Update".
-            this.Write(",\r\n\t\"AccessType\" : PermissionType.");
-            this.Write(this.ToStringHelper.ToStringWithCulture(permission.AccessType).Replace(", ", " | PermissionType."));
+            this.Write("''',\r\n\t\"Ownership\" : ");
+            this.Write(PythonSyntax.EnumValue(permission.Ownership));
+            this.Write(",\r\n\t\"AccessType\" : ");
+            this.Write(PythonSyntax.EnumValue(permission.AccessType));
             this.Write(",\r\n\t\"Condition\" : '''");
             this.Write(this.ToStringHelper.ToStringWithCulture(permission.Condition));
             this.Write("''',\r\n\t\"Message\" : '''");

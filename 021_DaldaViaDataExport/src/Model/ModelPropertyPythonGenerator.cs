@@ -95,8 +95,8 @@ namespace DaldaVia.Data.Export.Model
             this.Write(this.ToStringHelper.ToStringWithCulture(relation.Name));
             this.Write("\", \n\t\"InvariantFriendlyName\" : '''");
             this.Write(this.ToStringHelper.ToStringWithCulture(relation.InvariantFriendlyName));
-            this.Write("''',\n\t\"Ownership\": Ownership.");
-            this.Write(this.ToStringHelper.ToStringWithCulture(relation.Ownership));
+            this.Write("''',\n\t\"Ownership\": ");
+            this.Write(PythonSyntax.EnumValue(relation.Ownership));
             this.Write(",\n\t\"IsNullable\" : ");
             this.Write(this.ToStringHelper.ToStringWithCulture(relation.IsNullable ? "True": "False"));
             this.Write(",\n\t\"Target\": ");
@@ -118,8 +118,8 @@ namespace DaldaVia.Data.Export.Model
             this.Write(this.ToStringHelper.ToStringWithCulture(modelProperty.Name));
             this.Write("\",\r\n\t\"InvariantFriendlyName\" : '''");
             this.Write(this.ToStringHelper.ToStringWithCulture(modelProperty.InvariantFriendlyName));
-            this.Write("''',\r\n\t\"Ownership\" : Ownership.");
-            this.Write(this.ToStringHelper.ToStringWithCulture(modelProperty.Ownership));
+            this.Write("''',\r\n\t\"Ownership\" : ");
+            this.Write(PythonSyntax.EnumValue(modelProperty.Ownership));
             this.Write(",\r\n\t\"IsNullable\" : ");
             this.Write(this.ToStringHelper.ToStringWithCulture(modelProperty.IsNullable));
             this.Write(",\r\n\t\"IsDefaultDisplayProperty\" :  ");
@@ -128,8 +128,8 @@ namespace DaldaVia.Data.Export.Model
             this.Write(this.ToStringHelper.ToStringWithCulture(modelProperty.DefaultValueExpression));
             this.Write("''',\r\n\t\"EvaluateDefaultValueExpression\" : '''");
             this.Write(this.ToStringHelper.ToStringWithCulture(modelProperty.EvaluateDefaultValueExpression));
-            this.Write("''',\r\n\t\"DefaultAggregateFunction\" : DefaultAggregateFunction.");
-            this.Write(this.ToStringHelper.ToStringWithCulture(modelProperty.DefaultAggregateFunction));
+            this.Write("''',\r\n\t\"DefaultAggregateFunction\" : ");
+            this.Write(PythonSyntax.EnumValue(modelProperty.DefaultAggregateFunction));
             this.Write(",\r\n");
         }
 
@@ -249,12 +249,12 @@ namespace DaldaVia.Data.Export.Model
             this.Write(this.ToStringHelper.ToStringWithCulture(variableName));
             this.Write("= BinaryProperty({\r\n");
             this.WriteStandardProperty(binaryProperty);
-            this.Write("\t\"StorageType\" : StorageType.");
-            this.Write(this.ToStringHelper.ToStringWithCulture(binaryProperty.StorageType));
+            this.Write("\t\"StorageType\" : ");
+            this.Write(PythonSyntax.EnumValue(binaryProperty.StorageType));
             this.Write(",\r\n\t\"MaxStorageSize\" : ");
             this.Write(this.ToStringHelper.ToStringWithCulture(binaryProperty.MaxStorageSize));
-            this.Write(",\r\n\t\"ContentProcessing\" : ContentProcessing.");
-            this.Write(this.ToStringHelper.ToStringWithCulture(binaryProperty.ContentProcessing));
+            this.Write(",\r\n\t\"ContentProcessing\" : ");
+            this.Write(PythonSyntax.EnumValue(binaryProperty.ContentProcessing));
             this.Write("\r\n\t})\r\n");
             this.Write(this.ToStringHelper.ToStringWithCulture(variableName));
             this.Write(".ElementGuid = Guid(\"");
@@ -267,12 +267,12 @@ namespace DaldaVia.Data.Export.Model
             this.Write(this.ToStringHelper.ToStringWithCulture(variableName));
             this.Write("= FileProperty({\r\n");
             this.WriteStandardProperty(fileProperty);
-            this.Write("\t\"StorageType\" : StorageType.");
-            this.Write(this.ToStringHelper.ToStringWithCulture(fileProperty.StorageType));
+            this.Write("\t\"StorageType\" : ");
+            this.Write(PythonSyntax.EnumValue(fileProperty.StorageType));
             this.Write(",\r\n\t\"MaxStorageSize\" : ");
             this.Write(this.ToStringHelper.ToStringWithCulture(fileProperty.MaxStorageSize));
-            this.Write(",\r\n\t\"ContentProcessing\" : ContentProcessing.");
-            this.Write(this.ToStringHelper.ToStringWithCulture(fileProperty.ContentProcessing));
+            this.Write(",\r\n\t\"ContentProcessing\" : ");
+            this.Write(PythonSyntax.EnumValue(fileProperty.ContentProcessing));
             this.Write(",\r\n\t\"FileNameColumn\" : \"");
             this.Write(this.ToStringHelper.ToStringWithCulture(fileProperty.FileNameColumn));
             this.Write("\",\r\n\t\"FileMimeTypeColumn\" : '''");

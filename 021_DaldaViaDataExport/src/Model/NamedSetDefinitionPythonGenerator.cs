@@ -49,8 +49,8 @@ namespace DaldaVia.Data.Export.Model
             this.Write("\t\"InvariantFriendlyName\" : \"");
             this.Write(this.ToStringHelper.ToStringWithCulture(namedSetDefinition.InvariantFriendlyName));
             this.Write("\",\r\n");
-            this.Write("\t\"Ownership\" : Ownership.");
-            this.Write(this.ToStringHelper.ToStringWithCulture(namedSetDefinition.Ownership));
+            this.Write("\t\"Ownership\" : ");
+            this.Write(PythonSyntax.EnumValue(namedSetDefinition.Ownership));
             this.Write(",\r\n\t\"Query\" : '''");
             this.Write(this.ToStringHelper.ToStringWithCulture(namedSetDefinition.Query));
             this.Write("''',\r\n})\r\n");

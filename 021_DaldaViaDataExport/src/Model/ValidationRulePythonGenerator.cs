@@ -36,8 +36,8 @@ namespace DaldaVia.Data.Export.Model {
             this.Write(this.ToStringHelper.ToStringWithCulture(validationRule.Name));
             this.Write("\",\r\n\t\"InvariantFriendlyName\" : \"");
             this.Write(this.ToStringHelper.ToStringWithCulture(validationRule.InvariantFriendlyName));
-            this.Write("\",\r\n\t\"Ownership\" : Ownership.");
-            this.Write(this.ToStringHelper.ToStringWithCulture(validationRule.Ownership));
+            this.Write("\",\r\n\t\"Ownership\" : ");
+            this.Write(PythonSyntax.EnumValue(validationRule.Ownership));
             // Condition and Message go inside triple single quotes unescaped, so text containing
             // ''' ends the Python string early.
             this.Write(",\r\n\t\"Condition\" : \'\'\'");
