@@ -1,6 +1,5 @@
 using System.ComponentModel;
 using System.Runtime.Serialization;
-using System.Windows.Media;
 
 namespace DaldaVia.Data.DataModel.View
 {
@@ -81,5 +80,17 @@ namespace DaldaVia.Data.DataModel.View
                 OnPropertyChanged(nameof(Tooltip));
             }
         }
+    }
+
+    /// <summary>
+    /// How the image fills its cell; the names are those of the WPF Stretch the form markup is built with. Kept in
+    /// the data layer, so that the view types load where WPF is absent (the script preamble imports them all).
+    /// </summary>
+    public enum Stretch
+    {
+        None,
+        Fill,
+        Uniform,
+        UniformToFill
     }
 }
