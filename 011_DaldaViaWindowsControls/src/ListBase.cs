@@ -247,7 +247,7 @@ namespace DaldaVia.Windows.Controls
                     // leaves the items as they are.
                     Action<ShowFormEventResponse, WindowPreviewClosedEventArgs> formClosed = (ShowFormEventResponse r, WindowPreviewClosedEventArgs windowPreviewClosedEventArgs) =>
                     {
-                        if (r == ShowFormEventResponse.SaveAndClose)
+                        if (r == ShowFormEventResponse.OK)
                         {
                             ReloadItems();
                         }
@@ -589,7 +589,7 @@ namespace DaldaVia.Windows.Controls
 
                 Action<ShowFormEventResponse, WindowPreviewClosedEventArgs> formClosed = (ShowFormEventResponse r, WindowPreviewClosedEventArgs windowPreviewClosedEventArgs) =>
                 {
-                    if (r == ShowFormEventResponse.SaveAndClose)
+                    if (r == ShowFormEventResponse.OK)
                     {
                         AddItemToList(newEntityObject);
                     }

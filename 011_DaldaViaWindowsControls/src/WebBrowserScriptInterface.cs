@@ -60,7 +60,7 @@ namespace DaldaVia.Windows.Controls
                 {
                     try
                     {
-                        if (response == ShowFormEventResponse.SaveAndClose)
+                        if (response == ShowFormEventResponse.Ok)
                         {
                             WebBrowser.InvokeScript("reloadData", entityObjectName, entity.ObjectUuid.ToString());
                         }

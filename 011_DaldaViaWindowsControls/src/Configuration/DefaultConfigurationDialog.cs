@@ -396,7 +396,7 @@ namespace DaldaVia.Windows.Controls.Configuration
               UserAccountId = userAccountId
             };
             dataContextSettings.InstallMissingSystemEntities = true;
-            dataContextSettings.DataContextType = Data.DataModel.DataContextType.Client;
+            dataContextSettings.DataContextType = DataContextType.Client;
             dataContextSettings.PerformVersionCheck = false;
 
             using (var dataContext = Data.DataContext.Create(dataContextSettings))
@@ -598,9 +598,9 @@ namespace DaldaVia.Windows.Controls.Configuration
           // initialize sync manager and synchronize
           this.IsSyncing = true;
           this.SyncManager = new UI.Common.SyncManager();
-          // Starts at Fail and changes only when SyncFinished fires; if the event never fires the
-          // value stays and the run is treated as failed.
-          var result = UI.Common.Sync.SyncResult.Fail;
+          // Starts at SyncInProgress and changes only when SyncFinished fires; if the event never
+          // fires the value stays and the run is treated as failed.
+          var result = UI.Common.Sync.SyncResult.SyncInProgress;
           this.SyncManager.SyncFinished += (s, e) => { result = e.Result; };
           // Local copy because a dependency property can only be read on the UI thread, while the
           // lambda runs on a background task.

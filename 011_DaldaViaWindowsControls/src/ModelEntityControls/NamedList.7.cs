@@ -63,14 +63,14 @@ namespace DaldaVia.Windows.Controls.ModelEntityControls
 
                 var showFormEventArgs = new ShowFormEventArgs(entityReport, DataContextConnection, (response, windowPreviewClosedEventArgs) =>
                 {
-                    if (response == ShowFormEventResponse.SaveAndClose)
+                    if (response == ShowFormEventResponse.Ok)
                     {
                         // The file-based view is replaced by the stored one only when the user
                         // confirms the form. Cancelling leaves the file view in place.
                         this.ResultViews.Remove(view);
                         this.UpdateCustomReportViews(entityReport.ObjectUuid);
                     }
-                }, ShowFormFlags.SaveSaveAndCloseCancel);
+                }, ShowFormFlags.ShowDialog);
                 EventAggregator.Instance.GetEvent<ShowFormEvent>().Publish(showFormEventArgs);
             }
         }

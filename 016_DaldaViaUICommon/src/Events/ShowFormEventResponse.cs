@@ -9,7 +9,12 @@ namespace DaldaVia.UI.Common.Events
         SaveAndClose,
         Cancel,
         ErrorOccured,
-        // The form deleted its object.
-        Delete
+
+        /// <summary>The object shown was deleted in the form.</summary>
+        Delete,
+
+        // The names the lists and the action handler use for a form closed with save.
+        Ok = SaveAndClose,
+        OK = SaveAndClose
     }
 }

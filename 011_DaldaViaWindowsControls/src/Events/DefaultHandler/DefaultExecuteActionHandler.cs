@@ -39,13 +39,13 @@ namespace DaldaVia.Windows.Controls.Events.DefaultHandler
                                                                title: null,
                                                                responseCallback: delegate (ShowFormEventResponse r, WindowPreviewClosedEventArgs windowPreviewClosedEventArgs)
                                                                 {
-                                                                    if (r == ShowFormEventResponse.SaveAndClose || r == ShowFormEventResponse.Apply)
+                                                                    if (r == ShowFormEventResponse.Ok || r == ShowFormEventResponse.Apply)
                                                                         DispatchExecuteAction(eventArgs, parameter,
                                                                                               windowPreviewClosedEventArgs);
                                                                     else if (eventArgs.Canceled != null)
                                                                         eventArgs.Canceled();
                                                                 },
-                                                               flags: ShowFormFlags.ApplyCancel);
+                                                               flags: ShowFormFlags.None);
                 EventAggregator.Instance.GetEvent<ShowFormEvent>().Publish(eventMsg);
             }
             else if (eventArgs.Confirm.HasValue && eventArgs.Confirm.Value || eventArgs.Confirm.HasValue == false && action.ExecuteWithoutPrompt == false)

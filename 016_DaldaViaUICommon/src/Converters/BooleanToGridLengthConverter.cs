@@ -3,22 +3,22 @@ using System.Globalization;
 using System.Windows;
 using System.Windows.Data;
 
-namespace DaldaVia.Windows.Controls.ModelEntityControls
+namespace DaldaVia.UI.Common.Converters
 {
     /// <summary>
-    /// True gives the length given as converter parameter (Auto without one), false a zero length: a row or column shown or hidden.
+    /// Shows (true) or collapses (false) a grid row or column: true gives the length named by the
+    /// parameter (e.g. "Auto", "2*", "100"), or one star without a parameter; false gives zero.
     /// </summary>
     public class BooleanToGridLengthConverter : IValueConverter
     {
-        private static readonly GridLengthConverter lengthConverter = new GridLengthConverter();
-
         public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
         {
             if (!(value is bool) || !(bool)value)
             {
                 return new GridLength(0);
             }
-            return parameter == null ? GridLength.Auto : (GridLength)lengthConverter.ConvertFrom(null, CultureInfo.InvariantCulture, parameter);
+
+            return parameter == null ? new GridLength(1, GridUnitType.Star) : (GridLength)new GridLengthConverter().ConvertFrom(null, CultureInfo.InvariantCulture, parameter);
         }
 
         public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
