@@ -8,6 +8,14 @@ namespace DaldaVia.Windows.Controls
     public static class ApplicationResources
     {
         /// <summary>
+        /// The application resource of the key, or null when there is none.
+        /// </summary>
+        public static object FindResource(object key)
+        {
+            return Application.Current == null ? null : Application.Current.TryFindResource(key);
+        }
+
+        /// <summary>
         /// Adds the resource to the application resources under its type name, unless one is already there.
         /// </summary>
         public static void EnsureResource(object resource)
