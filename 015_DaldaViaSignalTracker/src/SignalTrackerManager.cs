@@ -13,7 +13,6 @@ using System.Windows;
 using DaldaVia.Common;
 using DaldaVia.Data;
 using DaldaVia.Data.Database;
-using DaldaVia.Data.DataModel;
 using DaldaVia.Data.QueryLanguage;
 using DaldaVia.Data.Scripting;
 using DaldaVia.UI.Common;

@@ -609,7 +609,7 @@ namespace DaldaVia.SignalTracker.UI
 				this.hasSyncError = false;
 				this.FailedSyncAttemptCount = 0;
 			}
-			else if (e.Result == SyncResult.Failed)
+			else if (e.Result == SyncResult.Fail)
 			{
 				this.hasSyncError = true;
 				this.FailedSyncAttemptCount++;

@@ -1,0 +1,98 @@
+using System;
+using System.IO;
+using DaldaVia.Data;
+using DaldaVia.Data.Database;
+using DaldaVia.Data.DataModel;
+using DaldaVia.SignalTracker;
+
+namespace DaldaVia.Tests.SignalTracker
+{
+    /// <summary>
+    /// A local database with the entities the trackers write, completed by the base signal script as a server
+    /// installation is, one device and a lineage (recording run) of it, as the manager starts one.
+    /// </summary>
+    public sealed class TrackerDatabase : IDisposable
+    {
+        // Entity name, then its members (T: date and time, G: Guid, else text).
+        private static readonly string[] Entities =
+        {
+            "PhoneCallSignal BeginTime:T EndTime:T Direction PhoneNumber RemoteParty NumberType",
+            "ShortMessageSignal EventTime:T Direction PhoneNumber RemoteParty NumberType Subject",
+            "PhoneCsvSignalTrackerState FetchedUntil:T",
+            "IpConnectSignal EventTime:T InterfaceName HostName DHCPServerName DNSSuffix GatewayName NetworkName NetworkId:G",
+            "IpDisconnectSignal EventTime:T InterfaceName",
+            "CleansedPhoneCallSignal BeginTime:T EndTime:T",
+        };
+
+        private readonly string path = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".tic");
+        private readonly Guid userAccountId = Guid.NewGuid();
+
+        public TrackerDatabase()
+        {
+            SqlCompactDbClient.CreateDatabase("Data Source=" + this.path, this.userAccountId);
+            this.Context = this.OpenContext();
+
+            this.Context.EnableSystemMode();
+            var model = this.Context.GetWritableModel();
+            foreach (var definition in Entities)
+            {
+                var names = definition.Split(' ');
+                var entity = new ModelEntity { Name = "APP_" + names[0] };
+                for (var i = 1; i < names.Length; i++)
+                {
+                    var member = names[i].Split(':');
+                    var name = "APP_" + member[0];
+                    entity.Properties.Add(member.Length == 1 ? new TextProperty { Name = name, MaxStorageSize = 200, IsNullable = true }
+                        : member[1] == "T" ? new DateTimeProperty { Name = name, IsNullable = true } : (ModelProperty)new GuidProperty { Name = name, IsNullable = true });
+                }
+
+                model.Entities.Add(entity);
+            }
+
+            this.Context.SaveModel(model);
+            this.Context.RefreshModel();
+            this.Context.DisableSystemMode();
+            this.Context.ExecuteScriptFromResource(typeof(SignalWriteQueue).Assembly, "DaldaVia.SignalTracker.Scripts.BaseSignals.py");
+
+            var device = this.Context.Model.Entities["Device"].CreateEntityObject<EntityObject>();
+            device.SetMember("DeviceName", "Notebook");
+            this.Context.SaveObject(device);
+
+            this.Lineage = this.Context.Model.Entities["SYS_SignalLineage"].CreateEntityObject<EntityObject>();
+            this.Lineage.SetMember("BeginTime", DateTime.Now);
+            this.Lineage.SetMember("EndTime", DateTime.Now);
+            this.Lineage.SetMember("Device", device.ObjectUuid);
+            this.Context.SaveObject(this.Lineage);
+        }
+
+        public DataContext Context { get; }
+
+        /// <summary>A context on the database, opened as the program's connections open theirs.</summary>
+        public DataContext OpenContext()
+        {
+            return DataContext.Create(new DataContextSettings
+            {
+                InstallMissingSystemEntities = true,
+                AllowUnsignedScripts = true,
+                DbClientSettings = new DbClientSettings
+                {
+                    ProviderName = "System.Data.SqlServerCe.4.0",
+                    ConnectionString = "Data Source=" + this.path,
+                    UserAccountId = this.userAccountId,
+                    InstallMissingSystemObjects = true,
+                },
+            });
+        }
+
+        public EntityObject Lineage { get; }
+
+        public void Dispose()
+        {
+            this.Context.Dispose();
+            foreach (var file in Directory.GetFiles(Path.GetDirectoryName(this.path), Path.GetFileName(this.path) + "*"))
+            {
+                File.Delete(file);
+            }
+        }
+    }
+}
