@@ -200,8 +200,7 @@ namespace DaldaVia.SignalTracker.Core.Network
             NetworkChange.NetworkAvailabilityChanged -= NetworkChange_NetworkAddressChanged;
             if (wlanClient != null)
             {
-                // Unsubscribes wireless notifications; this class never subscribes them, so the
-                // loop only matters if another path does.
+                // Unsubscribes the wireless notifications subscribed when the client was created.
                 foreach (WlanClient.WlanInterface h in wlanClient.Interfaces)
                 {
                     h.WlanNotification -= NetworkInterface_WlanNotification;
@@ -238,6 +237,10 @@ namespace DaldaVia.SignalTracker.Core.Network
                     if (IsWirelessAvailable())
                     {
                         wlanClient = new WlanClient();
+                        foreach (WlanClient.WlanInterface h in wlanClient.Interfaces)
+                        {
+                            h.WlanNotification += NetworkInterface_WlanNotification;
+                        }
                     }
                 }
                 else if (IsWirelessAvailable())
