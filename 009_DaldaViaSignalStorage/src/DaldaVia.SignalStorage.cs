@@ -1,9 +1,6 @@
 using DaldaVia.Data;
-using DaldaVia.Data.Client;
 using DaldaVia.Data.Database;
-using DaldaVia.Data.DataModel.Configuration;
 using DaldaVia.Data.DataModel.Signals;
-using DaldaVia.Data.Procedures;
 using DaldaVia.Data.QueryLanguage;
 using System;
 using System.Collections.Concurrent;
@@ -504,6 +501,19 @@ namespace DaldaVia.SignalStorage
                         GetEndTime(s)));
             }
 
+        }
+
+        /// <summary>
+        /// Returns the signals of a cached chunk: its content blob, unpacked, kept in signalCache by content id.
+        /// </summary>
+        private IEnumerable<EntityObject> GetRelatedData(SimpleChunk chunk)
+        {
+            return signalCache.GetOrAdd(chunk.ContentUuid, contentUuid =>
+            {
+                var blob = DataContext.DbClient.BlobStorage.GetBlobContent(contentUuid, ChunkEntityUuid, ContentPropertyUuid);
+                var contentProperty = (BinaryProperty)DataContext.Model.Entities["Chunk"].Properties["Content"];
+                return blob == null ? null : (IEnumerable<EntityObject>)contentProperty.Unpack(blob, DataContext.DbClient.BlobEncryptionKey);
+            });
         }
 
         /// <param name="device">EntityObject (UUID) of the device</param>
