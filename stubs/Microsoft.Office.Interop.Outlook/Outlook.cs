@@ -11,6 +11,14 @@ namespace Microsoft.Office.Interop.Outlook
         olFolderCalendar = 9,
     }
 
+    public enum OlSensitivity
+    {
+        olNormal,
+        olPersonal,
+        olPrivate,
+        olConfidential
+    }
+
     public class Application
     {
         public NameSpace Session { get; } = new NameSpace();

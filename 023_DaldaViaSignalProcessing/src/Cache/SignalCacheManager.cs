@@ -52,7 +52,7 @@ namespace DaldaVia.SignalProcessing.Cache
 			Factory = DbProviderFactories.GetFactory(ServiceMode ? "System.Data.SqlClient" : "System.Data.SqlServerCe.4.0");
 			ContentPropertyUuid = DataContext.Model.Entities["Chunk"].Properties["Content"].ElementGuid;
 			ChunkEntityUuid = DataContext.Model.Entities["Chunk"].ElementGuid;
-			ConnectionString = ServiceMode ? DataContext.DbClient.ConnectionString : SqlCompactDbClient.GetConnectionString(ClientConnectionString, DataContext.DbClient.UserAccountId);
+			ConnectionString = ServiceMode ? DataContext.DbClient.ConnectionString : SqlCompactDbClient.GetConnectionStringInternal(ClientConnectionString, DataContext.DbClient.UserAccountId);
 
 			// Dictionary.Add throws on a repeated key, so a name listed twice in SignalTypeNames
 			// makes construction fail.
@@ -69,7 +69,7 @@ namespace DaldaVia.SignalProcessing.Cache
 			// Only a remote context with a blob path gets this step. When the storage folder holds
 			// exactly one subdirectory, that directory's name replaces the container derived from
 			// the replica id. With zero or several directories, the replica id is kept.
-			if (DataContext.DataContextType == Data.DataContextType.Remote && !string.IsNullOrEmpty(this.BlobStoragePath))
+			if (DataContext.DataContextType == DataContextType.Remote && !string.IsNullOrEmpty(this.BlobStoragePath))
 			{
 				var directories = Directory.GetDirectories(this.BlobStoragePath);
 				if (directories.Length == 1)

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Windows.Markup;
 using DaldaVia.Common;
-using DaldaVia.Common.ViewModels;
 using DaldaVia.SignalProcessing.Operations;
 using DaldaVia.SignalProcessing.Operations.Details;
 using DaldaVia.SignalProcessing.SignalTypes;

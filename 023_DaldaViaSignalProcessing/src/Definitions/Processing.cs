@@ -1,13 +1,11 @@
 using System.Collections.Generic;
 using System.Linq;
 using DaldaVia.Common;
-using DaldaVia.Common.ViewModels;
 using DaldaVia.SignalProcessing.Operations;
 using DaldaVia.SignalProcessing.Operations.Details;
 using DaldaVia.SignalProcessing.SignalTypes;
 using System.Xaml;
 using System.Windows.Markup;
-using DaldaVia.Common.Xml;
 using DaldaVia.SignalProcessing.Definitions;
 using DaldaVia.SignalProcessing.Util;
 

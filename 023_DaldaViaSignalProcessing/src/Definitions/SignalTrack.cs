@@ -1,7 +1,5 @@
 using System.Collections.Generic;
 using DaldaVia.Common;
-using DaldaVia.Common.ViewModels;
-using DaldaVia.Common.Xml;
 using DaldaVia.SignalProcessing.Definitions;
 using DaldaVia.SignalProcessing.Operations;
 using DaldaVia.SignalProcessing.SignalTypes;

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using DaldaVia.Common;
-using DaldaVia.Common.ViewModels;
 using DaldaVia.SignalProcessing.Operations;
 using DaldaVia.SignalProcessing.Operations.Details;
 using DaldaVia.SignalProcessing.SignalTypes;

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.Windows.Markup;
 using DaldaVia.Common;
-using DaldaVia.Common.ViewModels;
 using DaldaVia.SignalProcessing.Operations;
 using DaldaVia.SignalProcessing.Operations.Details;
 using DaldaVia.SignalProcessing.SignalTypes;

@@ -2,10 +2,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using DaldaVia.Common;
-using DaldaVia.Common.Exceptions;
 using DaldaVia.Data;
-using DaldaVia.Data.Linq;
-using DaldaVia.Data.Linq.Query;
 
 namespace DaldaVia.SignalProcessing.Details
 {

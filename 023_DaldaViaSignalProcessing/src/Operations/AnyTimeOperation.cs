@@ -3,11 +3,9 @@ using System.Threading;
 using System.Threading.Tasks;
 using DaldaVia.Common;
 using DaldaVia.Data;
-using DaldaVia.Data.CommonModel;
 using DaldaVia.Data.DataModel;
 using DaldaVia.SignalProcessing.SignalTypes;
 using System.Linq;
-using DaldaVia.Common.Implementation;
 
 namespace DaldaVia.SignalProcessing.Operations
 {

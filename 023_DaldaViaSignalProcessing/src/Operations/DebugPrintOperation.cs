@@ -3,7 +3,6 @@ using System.Linq;
 using System.Text;
 using System.Threading;
 using DaldaVia.Data;
-using DaldaVia.Data.CommonModel;
 using DaldaVia.Data.DataModel;
 using DaldaVia.SignalProcessing.SignalTypes;
 

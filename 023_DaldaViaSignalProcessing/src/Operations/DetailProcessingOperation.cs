@@ -1,7 +1,6 @@
 using System;
 using DaldaVia.Common;
 using DaldaVia.Data;
-using DaldaVia.Data.CommonModel;
 using DaldaVia.Data.DataModel;
 using DaldaVia.SignalProcessing.Details;
 using DaldaVia.SignalProcessing.SignalTypes;

@@ -1,7 +1,6 @@
 using System.Linq;
 using System.Reactive.Linq;
 using DaldaVia.Data;
-using DaldaVia.Data.CommonModel;
 using DaldaVia.Data.DataModel;
 using DaldaVia.SignalProcessing.SignalTypes;
 

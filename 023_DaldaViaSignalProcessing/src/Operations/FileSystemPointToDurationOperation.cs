@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Reactive.Linq;
 using DaldaVia.Data;
-using DaldaVia.Data.CommonModel;
 using DaldaVia.Data.DataModel;
 using DaldaVia.SignalProcessing.SignalTypes;
 

@@ -2,7 +2,6 @@ using System.Linq;
 using System.Reactive.Linq;
 using System.Threading;
 using DaldaVia.Data;
-using DaldaVia.Data.CommonModel;
 using DaldaVia.Data.DataModel;
 using DaldaVia.SignalProcessing.SignalTypes;
 

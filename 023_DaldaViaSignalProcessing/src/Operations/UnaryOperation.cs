@@ -1,6 +1,7 @@
 using System.Threading;
 using System.Threading.Tasks;
 using DaldaVia.Common;
+using TaskExtensions = DaldaVia.Common.TaskExtensions;
 using DaldaVia.Data;
 using DaldaVia.Data.DataModel;
 using DaldaVia.SignalProcessing.SignalTypes;

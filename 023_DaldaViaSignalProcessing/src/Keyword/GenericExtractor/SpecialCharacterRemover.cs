@@ -3,10 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Reactive.Linq;
 using DaldaVia.Common;
-using DaldaVia.Common.Implementation;
-using DaldaVia.Common.Interfaces;
 using DaldaVia.Data;
-using DaldaVia.Data.CommonModel;
 using DaldaVia.SignalProcessing.Details;
 using DaldaVia.SignalProcessing.SignalTypes;
 
