@@ -152,6 +152,8 @@ namespace DaldaVia.Data
             set { this.SetMember(name, value); }
         }
 
+        private static readonly XNamespace SerializationNamespace = "Daldavia";
+
         public static EntityObject Deserialize(string xml, Environment environment, Model model)
         {
             var element = XElement.Parse(xml);
@@ -159,17 +161,17 @@ namespace DaldaVia.Data
             var eo = entity.CreateEntityObject<EntityObject>(new Guid((string)element.Attribute("ObjectUuid")), null, false, false, true, environment);
             eo.CreationVersion = (ulong?)element.Attribute("CreationVersion") ?? 0;
             eo.LastUpdateVersion = (ulong?)element.Attribute("LastUpdateVersion") ?? 0;
-            foreach (var member in element.Elements("Member"))
+            foreach (var member in element.Element(SerializationNamespace + "Properties").Elements())
             {
-                var name = (string)member.Attribute("Name");
-                var isNull = (bool?)member.Attribute("IsNull") ?? false;
+                var name = member.Name.LocalName;
+                var text = System.Text.Encoding.UTF8.GetString(Convert.FromBase64String(member.Value));
                 if (entity.AllRelations.Contains(name))
                 {
-                    eo.RelationIdentifiers.SetMember(name, isNull ? (object)null : new Guid(member.Value), true);
+                    eo.RelationIdentifiers.SetMember(name, new Guid(text), true);
                 }
                 else if (entity.Properties.Contains(name))
                 {
-                    eo.SetMember(name, isNull ? null : FromXmlValue(entity.Properties[name].DataType, member.Value), true, true, true);
+                    eo.SetMember(name, FromXmlValue(entity.Properties[name].DataType, text), true, true, true);
                 }
             }
 
@@ -546,7 +548,9 @@ namespace DaldaVia.Data
         }
 
         /// <summary>
-        /// Writes the object as an EntityObject element; unless <paramref name="fragment"/> is set, as a whole document.
+        /// Writes the object as an EntityObject element (namespace "Daldavia") holding a Properties element with one
+        /// element per member, named by its prefixed name, the form in which stored chunks hold their signals;
+        /// unless <paramref name="fragment"/> is set, as a whole document.
         /// </summary>
         public void Serialize(XmlWriter writer, bool fragment)
         {
@@ -555,7 +559,7 @@ namespace DaldaVia.Data
                 writer.WriteStartDocument();
             }
 
-            writer.WriteStartElement("EntityObject");
+            writer.WriteStartElement("EntityObject", SerializationNamespace.NamespaceName);
             writer.WriteAttributeString("Entity", this.Entity.Name);
             writer.WriteAttributeString("ObjectUuid", this.ObjectUuid.ToString());
             writer.WriteAttributeString("CreationVersion", this.CreationVersion.ToString(CultureInfo.InvariantCulture));
@@ -563,28 +567,20 @@ namespace DaldaVia.Data
             writer.WriteAttributeString("IsNew", XmlConvert.ToString(this.IsNew));
             writer.WriteAttributeString("IsChanged", XmlConvert.ToString(this.IsChanged));
             writer.WriteAttributeString("IsDeleted", XmlConvert.ToString(this.IsDeleted));
+            writer.WriteStartElement("Properties", SerializationNamespace.NamespaceName);
             foreach (var info in this.ContentMap.ModelElements)
             {
-                if (info.ModelElement is CalculatedProperty)
+                object value = info.IsRelation ? this.RelationIdentifiers.GetMember(info.PrefixedName, true) : this.content[info.Index];
+                if (info.ModelElement is CalculatedProperty || value == null || value == DBNull.Value)
                 {
                     continue;
                 }
 
-                object value = info.IsRelation ? this.RelationIdentifiers.GetMember(info.PrefixedName, true) : this.content[info.Index];
-                writer.WriteStartElement("Member");
-                writer.WriteAttributeString("Name", info.PrefixedName);
-                if (value == null || value == DBNull.Value)
-                {
-                    writer.WriteAttributeString("IsNull", "true");
-                }
-                else
-                {
-                    writer.WriteString(ToXmlValue(value));
-                }
-
-                writer.WriteEndElement();
+                // Each value is written as Base64 of its UTF-8 text; a null member is left out.
+                writer.WriteElementString(info.PrefixedName, SerializationNamespace.NamespaceName, Convert.ToBase64String(System.Text.Encoding.UTF8.GetBytes(ToXmlValue(value))));
             }
 
+            writer.WriteEndElement();
             writer.WriteEndElement();
             if (!fragment)
             {
@@ -636,6 +632,7 @@ namespace DaldaVia.Data
 
         private static object FromXmlValue(Type type, string text)
         {
+            type = type == null ? null : Nullable.GetUnderlyingType(type) ?? type;
             if (type == typeof(byte[]))
             {
                 return Convert.FromBase64String(text);

@@ -247,10 +247,10 @@ namespace DaldaVia.Data.Database
 						// deserialize normal relations which are "object id" typed and set the object id
 						// to the actual entity object.
 						var relationMappingTableMapping = relationMapping.Relations.Single();
-						// Plain relations are set only while the member is still initialized, so a
+						// Plain relations are set only while the member is not yet initialized, so a
 						// value set earlier, such as an included object, is not overwritten by a
 						// bare object id.
-						if (entityObject.GetMemberStatus(relationMapping.RelationIndex) == MemberStatus.Initialized)
+						if (entityObject.GetMemberStatus(relationMapping.RelationIndex) == MemberStatus.NotInitialized)
 						{
 							var objectId = row[relationMappingTableMapping.ObjectUuidColumnIndex];
 							if (objectId != DBNull.Value)
