@@ -189,7 +189,8 @@ namespace DaldaVia.Data
             int index = this.ContentMap.TryGetIndex(name);
             if (index < 0)
             {
-                return base.GetMember(name);
+                // The id member ("<Entity>Uuid", prefixed or not) is the object's id even where the model holds no such property.
+                return name == this.Entity.Name + "Uuid" || name == this.Entity.NonPrefixedName + "Uuid" ? this.ObjectUuid : base.GetMember(name);
             }
 
             return this.GetMember(index, ignorePermissions);

@@ -105,7 +105,15 @@ namespace DaldaVia.Common
 
         public static bool IsOutlookUsable()
         {
-            return Type.GetTypeFromProgID("Outlook.Application") != null;
+            // A runtime without COM activation (Mono) reaches no Outlook.
+            try
+            {
+                return Type.GetTypeFromProgID("Outlook.Application") != null;
+            }
+            catch (NotImplementedException)
+            {
+                return false;
+            }
         }
 
         /// <summary>

@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using DaldaVia.Common;
 using DaldaVia.Data;
 using DaldaVia.Data.Database;
@@ -33,30 +34,39 @@ namespace DaldaVia.Tests.Signals
             SqlCompactDbClient.CreateDatabase(this.ConnectionString, this.userAccountId);
             using (var setup = this.Open(DataContextType.NotSet))
             {
+                // The standard model's entities (APP_) are installed in system mode.
+                setup.EnableSystemMode();
                 var model = setup.GetWritableModel();
                 foreach (var definition in SignalEntities)
                 {
                     var names = definition.Split(' ');
-                    var entity = new ModelEntity { Name = names[0], Ownership = Ownership.User };
-                    entity.Properties.Add(new DateTimeProperty { Name = names[1], IsNullable = true });
-                    if (names[1] == "BeginTime")
-                    {
-                        entity.Properties.Add(new DateTimeProperty { Name = "EndTime", IsNullable = true });
-                        entity.Properties.Add(new CalculatedProperty { Name = "DurationInHours", Formula = "(Current.EndTime - Current.BeginTime) * 24" });
-                    }
-
+                    var entity = AddEntity(model, names[0], names[1], names[1] == "BeginTime" ? "EndTime" : null);
                     for (var i = 2; i < names.Length; i++)
                     {
-                        entity.Properties.Add(new TextProperty { Name = names[i], MaxStorageSize = 200, IsNullable = true });
+                        entity.Properties.Add(new TextProperty { Name = "APP_" + names[i], MaxStorageSize = 200, IsNullable = true });
                     }
 
-                    entity.Properties.Add(new BooleanProperty { Name = "Finalized" });
-                    entity.Relations.Add(new Relation { Name = "Lineage", Target = model.Entities["SignalLineage"], BackReferenceName = names[0] + "s", IsNullable = true });
+                    entity.Properties.Add(new BooleanProperty { Name = "APP_Finalized" });
+                    entity.Relations.Add(new Relation { Name = "APP_Lineage", Target = model.Entities["SignalLineage"], BackReferenceName = "APP_" + names[0] + "s", IsNullable = true });
                     entity.AddImplementedInterface(names[1] == "BeginTime" ? "DaldaVia.Data.DataModel.IDuration" : "DaldaVia.Data.DataModel.Signals.IPointSignal");
-                    model.Entities.Add(entity);
                 }
 
+                // The user's timesheets, which processing books activity against.
+                var user = AddEntity(model, "UserDetail");
+                user.Properties.Add(new TextProperty { Name = "APP_Username", MaxStorageSize = 100, IsNullable = true });
+                user.Relations.Add(new Relation { Name = "APP_UserAccount", Target = model.Entities["UserAccount"], BackReferenceName = "APP_UserDetails", IsNullable = true });
+                var timesheet = AddEntity(model, "Timesheet", "BeginTime", "EndTime");
+                timesheet.Properties.Add(new BooleanProperty { Name = "APP_IsDurationTimesheet", IsNullable = true });
+                timesheet.Relations.Add(new Relation { Name = "APP_UserDetail", Target = user, BackReferenceName = "APP_Timesheets", IsNullable = true });
                 setup.SaveModel(model);
+                setup.RefreshModel();
+
+                var account = setup.Model.Entities["UserAccount"].CreateEntityObject<EntityObject>(this.userAccountId, null);
+                account.MarkAsNew(true);
+                setup.SaveObject(account);
+                var detail = setup.Model.Entities["UserDetail"].CreateEntityObject<EntityObject>();
+                detail.RelationIdentifiers["UserAccount"] = this.userAccountId;
+                setup.SaveObject(detail);
             }
 
             this.Context = this.Open(DataContextType.Client);
@@ -79,6 +89,16 @@ namespace DaldaVia.Tests.Signals
         public EntityObject Lineage { get; }
 
         public string BlobStoragePath => Path.Combine(this.Folder, "daldavia blob store");
+
+        /// <summary>A timesheet of the current user.</summary>
+        public void AddTimesheet(DateTime beginTime, DateTime endTime)
+        {
+            var timesheet = this.Context.Model.Entities["Timesheet"].CreateEntityObject<EntityObject>();
+            timesheet.SetMember("BeginTime", beginTime);
+            timesheet.SetMember("EndTime", endTime);
+            timesheet.RelationIdentifiers["UserDetail"] = this.Context.Environment.CurrentUser.ObjectUuid;
+            this.Context.SaveObject(timesheet);
+        }
 
         public EntityObject NewLineage(EntityObject device, DateTime beginTime, DateTime endTime)
         {
@@ -114,6 +134,23 @@ namespace DaldaVia.Tests.Signals
         {
             this.Context.Dispose();
             Directory.Delete(this.Folder, true);
+        }
+
+        private static ModelEntity AddEntity(Model model, string name, params string[] times)
+        {
+            var entity = new ModelEntity { Name = "APP_" + name };
+            foreach (var time in times.Where(t => t != null))
+            {
+                entity.Properties.Add(new DateTimeProperty { Name = "APP_" + time, IsNullable = true });
+            }
+
+            if (times.Contains("EndTime"))
+            {
+                entity.Properties.Add(new CalculatedProperty { Name = "APP_DurationInHours", Formula = "(Current.EndTime - Current.BeginTime) * 24" });
+            }
+
+            model.Entities.Add(entity);
+            return entity;
         }
 
         private DataContext Open(DataContextType type)
