@@ -72,6 +72,7 @@ namespace DaldaVia.Tests.Signals
             this.Context = this.Open(DataContextType.Client);
             this.Device = this.Context.Model.Entities["Device"].CreateEntityObject<EntityObject>();
             this.Device.SetMember("DeviceName", "Notebook");
+            this.Device.RelationIdentifiers["UserAccount"] = this.userAccountId;
             this.Context.SaveObject(this.Device);
             this.Lineage = this.NewLineage(this.Device, new DateTime(2024, 3, 4, 8, 0, 0), new DateTime(2024, 3, 4, 18, 0, 0));
         }

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Text;
@@ -43,6 +44,32 @@ namespace DaldaVia.Tests.Signals
 
                 var loaded = storage.Load(new MultiDuration(Day.AddHours(9.6), Day.AddHours(12)), "CleansedWindowActiveSignal", db.Device.ObjectUuid);
                 Assert.Equal(new[] { "Mail", "Open" }, loaded.Select(s => (string)s.GetMember("WindowTitle")).OrderBy(t => t));
+            }
+        }
+
+        [Fact]
+        public void RemovingARangeKeepsSignalsReachingOutsideItAndRemovingAllDataClearsTheAccount()
+        {
+            using (var db = new SignalDatabase())
+            {
+                var storage = new SignalStorageManager(db.Context);
+                storage.Store(new[]
+                {
+                    db.NewSignal("CleansedUserActiveSignal", Day.AddHours(9.25), Day.AddHours(9.5)),
+                    db.NewSignal("CleansedUserActiveSignal", Day.AddHours(9.75), Day.AddHours(10.25)),
+                    db.NewSignal("CleansedUserActiveSignal", Day.AddHours(12), Day.AddHours(12.5)),
+                });
+                var entityUuid = db.Context.Model.Entities["CleansedUserActiveSignal"].ElementGuid;
+
+                storage.RemoveSignalsWithinRange(Day.AddHours(9), Day.AddHours(10), db.Device.ObjectUuid, entityUuid);
+                var left = storage.Load(new MultiDuration(Day, Day.AddDays(1)), "CleansedUserActiveSignal");
+                Assert.Equal(new object[] { Day.AddHours(9.75), Day.AddHours(12) }, left.Select(s => s.GetMember("BeginTime")).OrderBy(t => t));
+
+                var progress = new List<int>();
+                SignalStorageManager.RemoveAllSignalData(db.Context, db.Context.DbClient.UserAccountId, (done, total) => progress.Add(total));
+                Assert.Empty(db.Context.Select("From C In Chunk Select C"));
+                Assert.Equal(2, progress.First());
+                Assert.Null(db.Context.SelectSingle("From U In UserAccount Select U").GetMember("BlobEncryptionKey"));
             }
         }
     }
