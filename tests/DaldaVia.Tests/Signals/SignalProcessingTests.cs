@@ -89,7 +89,9 @@ namespace DaldaVia.Tests.Signals
                 });
                 db.AddTimesheet(At(10), At(12));
 
-                var result = Request(db, db.Device.ObjectUuid, new[] { db.Device.ObjectUuid, phone.ObjectUuid }, "UnbookedActivity", "BookedActivity", "OtherBooked");
+                // Every track the calendar asks for the selected device comes back.
+                var result = Request(db, db.Device.ObjectUuid, new[] { db.Device.ObjectUuid, phone.ObjectUuid }, "UnbookedActivity", "BookedActivity", "OtherBooked", "OtherComputerActivity",
+                    "PhoneCalls", "ShortMessages", "WorkItemChanges", "ChangeSets", "Email", "UserNotes", "NonAllDayOutlookAppointments", "AllDayOutlookAppointments");
 
                 Assert.Equal(new[] { "09:00-10:00" }, Spans(result["UnbookedActivity"]));
                 Assert.Equal(new[] { "10:00-11:00" }, Spans(result["BookedActivity"]));
