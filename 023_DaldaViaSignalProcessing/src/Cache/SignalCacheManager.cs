@@ -570,7 +570,12 @@ namespace DaldaVia.SignalProcessing.Cache
 
 			void ChunkAvailable(SignalBase[] signals)
 			{
-				this.completedChunks.Add(signals);
+				// Chunks arrive from parallel blob reads, so adding to the list is locked.
+				lock (this.completedChunks)
+				{
+					this.completedChunks.Add(signals);
+				}
+
 				// The decrement is interlocked, so exactly one arrival sees zero and `completed`
 				// runs once, after every chunk has reported. Signals come back in arrival order,
 				// not in the order the chunks were passed in.

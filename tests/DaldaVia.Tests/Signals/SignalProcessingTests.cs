@@ -37,8 +37,10 @@ namespace DaldaVia.Tests.Signals
             {
                 var track = new SignalTrackRequest(names, new MultiDuration(Day, Day.AddDays(1).AddTicks(-1)), device, Priority.High, CancellationToken.None, (name, signals) =>
                 {
-                    results[name] = signals;
-                    done.Signal();
+                    if (results.TryAdd(name, signals))
+                    {
+                        done.Signal();
+                    }
                 });
                 manager.Request(new ProcessingRequest(new[] { track }, new SignalDetailRequest[0], new SignalLookupRequest[0], allDevices, new ProcessingConfiguration()));
                 Assert.True(done.Wait(TimeSpan.FromSeconds(30)), "Tracks not finished: " + string.Join(", ", names.Except(results.Keys)));
