@@ -189,8 +189,13 @@ namespace DaldaVia.Data
             int index = this.ContentMap.TryGetIndex(name);
             if (index < 0)
             {
-                // The id member ("<Entity>Uuid", prefixed or not) is the object's id even where the model holds no such property.
-                return name == this.Entity.Name + "Uuid" || name == this.Entity.NonPrefixedName + "Uuid" ? this.ObjectUuid : base.GetMember(name);
+                // the object's own id answers to the name of its uuid column ("SYS_DeadUuid", "DeadUuid")
+                if (name == this.Entity.Name + "Uuid" || name == this.Entity.NonPrefixedName + "Uuid")
+                {
+                    return this.ObjectUuid;
+                }
+
+                return base.GetMember(name);
             }
 
             return this.GetMember(index, ignorePermissions);

@@ -4,7 +4,6 @@ namespace DaldaVia.Data.Export.Model {
     using System.Text;
     using DaldaVia.Data.DataModel;
     using DaldaVia.Common.T4;
-    using DaldaVia.Common.Extensions;
 
     /// <summary>
     /// Generated text template writer that emits a saved entity view as a Python script assignment
@@ -41,8 +40,8 @@ namespace DaldaVia.Data.Export.Model {
             this.Write(this.ToStringHelper.ToStringWithCulture(targetView.Name));
             this.Write("\",\r\n\t\"InvariantFriendlyName\" : \"");
             this.Write(this.ToStringHelper.ToStringWithCulture(targetView.InvariantFriendlyName));
-            this.Write("\",\r\n\t\"Ownership\": Ownership.");
-            this.Write(this.ToStringHelper.ToStringWithCulture(targetView.Ownership));
+            this.Write("\",\r\n\t\"Ownership\": ");
+            this.Write(PythonSyntax.EnumValue(targetView.Ownership));
             this.Write(",\r\n\t\"TargetEntity\" : model.");
             this.Write(this.ToStringHelper.ToStringWithCulture(targetView.TargetEntity.Name));
             // TypeName and ConfigurationMarkup are wrapped in triple-quoted Python strings so
