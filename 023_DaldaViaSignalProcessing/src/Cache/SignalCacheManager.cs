@@ -69,7 +69,7 @@ namespace DaldaVia.SignalProcessing.Cache
 			// Only a remote context with a blob path gets this step. When the storage folder holds
 			// exactly one subdirectory, that directory's name replaces the container derived from
 			// the replica id. With zero or several directories, the replica id is kept.
-			if (DataContext.DataContextType == DataContextType.Remote && !string.IsNullOrEmpty(this.BlobStoragePath))
+			if (DataContext.DataContextType == Data.DataContextType.Remote && !string.IsNullOrEmpty(this.BlobStoragePath))
 			{
 				var directories = Directory.GetDirectories(this.BlobStoragePath);
 				if (directories.Length == 1)
