@@ -116,7 +116,12 @@ namespace DaldaVia.SignalTracker
             {
                 lock (notification)
                 {
-                    Monitor.Wait(notification);
+                    // FinishWork cancels before it pulses: a cancellation seen here means its pulse may
+                    // already have gone by, and waiting for it would never end.
+                    if (!WorkerCancellation.IsCancellationRequested)
+                    {
+                        Monitor.Wait(notification);
+                    }
                 }
 
                 var trackers = default(ISignalTracker[]);

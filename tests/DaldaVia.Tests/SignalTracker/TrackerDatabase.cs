@@ -8,20 +8,17 @@ using DaldaVia.SignalTracker;
 namespace DaldaVia.Tests.SignalTracker
 {
     /// <summary>
-    /// A local database with the entities the trackers write, completed by the base signal script as a server
-    /// installation is, one device and a lineage (recording run) of it, as the manager starts one.
+    /// A local database with the entities the trackers and their signal providers write, completed by the base signal
+    /// script as a server installation is, and one device.
     /// </summary>
     public sealed class TrackerDatabase : IDisposable
     {
         // Entity name, then its members (T: date and time, G: Guid, else text).
         private static readonly string[] Entities =
         {
-            "PhoneCallSignal BeginTime:T EndTime:T Direction PhoneNumber RemoteParty NumberType",
-            "ShortMessageSignal EventTime:T Direction PhoneNumber RemoteParty NumberType Subject",
-            "PhoneCsvSignalTrackerState FetchedUntil:T",
             "IpConnectSignal EventTime:T InterfaceName HostName DHCPServerName DNSSuffix GatewayName NetworkName NetworkId:G",
             "IpDisconnectSignal EventTime:T InterfaceName",
-            "CleansedPhoneCallSignal BeginTime:T EndTime:T",
+            "CleansedIpConnectSignal BeginTime:T EndTime:T InterfaceName HostName DHCPServerName DNSSuffix GatewayName NetworkName NetworkId:G",
         };
 
         private readonly string path = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".tic");
@@ -54,15 +51,9 @@ namespace DaldaVia.Tests.SignalTracker
             this.Context.DisableSystemMode();
             this.Context.ExecuteScriptFromResource(typeof(SignalWriteQueue).Assembly, "DaldaVia.SignalTracker.Scripts.BaseSignals.py");
 
-            var device = this.Context.Model.Entities["Device"].CreateEntityObject<EntityObject>();
-            device.SetMember("DeviceName", "Notebook");
-            this.Context.SaveObject(device);
-
-            this.Lineage = this.Context.Model.Entities["SYS_SignalLineage"].CreateEntityObject<EntityObject>();
-            this.Lineage.SetMember("BeginTime", DateTime.Now);
-            this.Lineage.SetMember("EndTime", DateTime.Now);
-            this.Lineage.SetMember("Device", device.ObjectUuid);
-            this.Context.SaveObject(this.Lineage);
+            this.Device = this.Context.Model.Entities["Device"].CreateEntityObject<EntityObject>();
+            this.Device.SetMember("DeviceName", "Notebook");
+            this.Context.SaveObject(this.Device);
         }
 
         public DataContext Context { get; }
@@ -84,7 +75,18 @@ namespace DaldaVia.Tests.SignalTracker
             });
         }
 
-        public EntityObject Lineage { get; }
+        public EntityObject Device { get; }
+
+        /// <summary>A recording run of the device, as the manager records one.</summary>
+        public EntityObject NewLineage(DateTime beginTime, DateTime endTime)
+        {
+            var lineage = this.Context.Model.Entities["SYS_SignalLineage"].CreateEntityObject<EntityObject>();
+            lineage.SetMember("BeginTime", beginTime);
+            lineage.SetMember("EndTime", endTime);
+            lineage.SetMember("Device", this.Device.ObjectUuid);
+            this.Context.SaveObject(lineage);
+            return lineage;
+        }
 
         public void Dispose()
         {
