@@ -307,9 +307,12 @@ namespace DaldaVia.Data
                 throw new ArgumentException(string.Format(CultureInfo.InvariantCulture, "'{0}' is not a path of the form /Entity[@Member='value'].", xpath), "xpath");
             }
 
+            // A uuid member (such as the object's Uuid) is compared with a uuid, not with its text.
+            Guid uuid;
+            var value = Guid.TryParse(match.Groups[3].Value, out uuid) ? (object)uuid : match.Groups[3].Value;
             var found = this.SelectSingle(
                 string.Format(CultureInfo.InvariantCulture, "From X In {0} Where X.{1} = @Value Select X", match.Groups[1].Value, match.Groups[2].Value),
-                new[] { new QueryParameter("Value", match.Groups[3].Value) });
+                new[] { new QueryParameter("Value", value) });
             if (found != null)
             {
                 this.pendingChanges.Add(found);

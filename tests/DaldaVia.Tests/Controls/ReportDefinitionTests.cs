@@ -13,31 +13,22 @@ using Xunit;
 namespace DaldaVia.Tests.Controls
 {
     /// <summary>
-    /// The print view of a list: the report definition built for its columns, rendered by the report helper.
+    /// The print view of a list: the report definition built for its columns, rendered by the report helper. The
+    /// controls' assembly names WPF in its attributes, which Mono's XAML reader then fails on, so it is only loaded in
+    /// an application domain of its own.
     /// </summary>
     public class ReportDefinitionTests
     {
-        private static ReportConfiguration Configuration(PageOrientation orientation)
+        private static T InReportDomain<T>(Func<ReportRunner, T> run)
         {
-            return new ReportConfiguration { FontFamily = "Arial", FontSize = 9, Title = "Customers & Co", PageWidth = 21m, PageHeight = 29.7m, PageOrientation = orientation, WrapMode = WrapMode.Wrap };
-        }
-
-        private static List<ReportColumn> Columns(int count)
-        {
-            return Enumerable.Range(1, count).Select(i => new ReportColumn { Name = "C" + i, Header = "Column " + i, DataType = typeof(string), ShowInResult = true }).ToList();
-        }
-
-        private static XDocument Definition(ReportTemplate template)
-        {
-            var culture = Thread.CurrentThread.CurrentCulture;
-            Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
+            var domain = AppDomain.CreateDomain("Reports", null, AppDomain.CurrentDomain.SetupInformation);
             try
             {
-                return XDocument.Parse(template.TransformText());
+                return run((ReportRunner)domain.CreateInstanceAndUnwrap(typeof(ReportRunner).Assembly.FullName, typeof(ReportRunner).FullName));
             }
             finally
             {
-                Thread.CurrentThread.CurrentCulture = culture;
+                AppDomain.Unload(domain);
             }
         }
 
@@ -50,37 +41,55 @@ namespace DaldaVia.Tests.Controls
         [Fact]
         public void TheDefinitionOfAListRendersToPdf()
         {
-            var columns = Columns(2);
-            columns.Add(new ReportColumn { Name = "Amount", Header = "Amount", DataType = typeof(decimal), ShowInResult = true, AggregateFunction = "Sum" });
-            var template = new ReportTemplate(columns, new List<ReportGroup>(), new List<FilterValue>(), null, Configuration(PageOrientation.Portrait), ReportFormat.Pdf, null);
-
             // Built under a German culture, the definition still holds invariant numbers and escaped text.
-            var definition = Definition(template);
+            var definition = XDocument.Parse(InReportDomain(r => r.Definition(2, true, "Portrait")));
             Assert.Equal(new[] { "C1", "C2", "Amount" }, definition.Descendants().Where(e => e.Name.LocalName == "Field").Select(f => (string)f.Attribute("Name")));
             Assert.Contains(definition.Descendants(), e => e.Name.LocalName == "Value" && e.Value == "Customers & Co");
             Assert.True(ColumnWidths(definition).Sum() <= 19m);
 
-            var data = new DataTable("Customers");
-            data.Columns.Add("C1");
-            data.Columns.Add("C2");
-            data.Columns.Add("Amount", typeof(decimal));
-            data.Rows.Add("Smith", "London", 12.5m);
-            var pdf = new ReportHelper().RenderReport("PDF", definition.ToString(), data);
-
-            Assert.Equal("ReportDataSet", data.TableName);
-            Assert.StartsWith("%PDF", Encoding.ASCII.GetString(pdf, 0, 4));
+            var pdf = InReportDomain(r => r.Render(definition.ToString()));
+            Assert.StartsWith("ReportDataSet:%PDF", pdf);
         }
 
         [Fact]
         public void ColumnsWiderThanAPortraitPageTurnItToLandscapeAndFitItsWidth()
         {
-            var narrow = new ReportTemplate(Columns(3), new List<ReportGroup>(), new List<FilterValue>(), null, Configuration(PageOrientation.Automatic), ReportFormat.Pdf, null);
-            Assert.DoesNotContain("29.7cm</PageWidth>", narrow.TransformText());
+            var narrow = XDocument.Parse(InReportDomain(r => r.Definition(3, false, "Automatic")));
+            Assert.Equal("21cm", narrow.Descendants().First(e => e.Name.LocalName == "PageWidth").Value);
 
-            var wide = new ReportTemplate(Columns(12), new List<ReportGroup>(), new List<FilterValue>(), null, Configuration(PageOrientation.Automatic), ReportFormat.Pdf, null);
-            var definition = Definition(wide);
-            Assert.Contains("29.7cm", definition.Descendants().First(e => e.Name.LocalName == "PageWidth").Value);
-            Assert.All(ColumnWidths(definition), w => Assert.True(w <= 27.7m));
+            var wide = XDocument.Parse(InReportDomain(r => r.Definition(12, false, "Automatic")));
+            Assert.Equal("29.7cm", wide.Descendants().First(e => e.Name.LocalName == "PageWidth").Value);
+            Assert.All(ColumnWidths(wide), w => Assert.True(w <= 27.7m));
+        }
+
+        /// <summary>
+        /// Runs in the report domain: builds the definition for text columns (and an amount) and renders it.
+        /// </summary>
+        public class ReportRunner : MarshalByRefObject
+        {
+            public string Definition(int textColumns, bool amount, string orientation)
+            {
+                var columns = Enumerable.Range(1, textColumns).Select(i => new ReportColumn { Name = "C" + i, Header = "Column " + i, DataType = typeof(string), ShowInResult = true }).ToList();
+                if (amount)
+                {
+                    columns.Add(new ReportColumn { Name = "Amount", Header = "Amount", DataType = typeof(decimal), ShowInResult = true, AggregateFunction = "Sum" });
+                }
+
+                var configuration = new ReportConfiguration { FontFamily = "Arial", FontSize = 9, Title = "Customers & Co", PageWidth = 21m, PageHeight = 29.7m, PageOrientation = (PageOrientation)Enum.Parse(typeof(PageOrientation), orientation), WrapMode = WrapMode.Wrap };
+                Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
+                return new ReportTemplate(columns, new List<ReportGroup>(), new List<FilterValue>(), null, configuration, ReportFormat.Pdf, null).TransformText();
+            }
+
+            public string Render(string definition)
+            {
+                var data = new DataTable("Customers");
+                data.Columns.Add("C1");
+                data.Columns.Add("C2");
+                data.Columns.Add("Amount", typeof(decimal));
+                data.Rows.Add("Smith", "London", 12.5m);
+                var pdf = new ReportHelper().RenderReport("PDF", definition, data);
+                return data.TableName + ":" + Encoding.ASCII.GetString(pdf, 0, 4);
+            }
         }
     }
 }

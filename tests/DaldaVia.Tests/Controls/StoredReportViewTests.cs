@@ -33,7 +33,7 @@ namespace DaldaVia.Tests.Controls
             }))
             {
                 var model = context.GetWritableModel();
-                var entity = new ModelEntity { Name = "Report", Ownership = Ownership.None };
+                var entity = new ModelEntity { Name = "Report", Ownership = Ownership.User };
                 entity.Properties.Add(new TextProperty { Name = "Title", MaxStorageSize = 100, IsNullable = true });
                 model.Entities.Add(entity);
                 context.SaveModel(model);

@@ -158,7 +158,7 @@ namespace DaldaVia.Data.DataModel.View
 
         /// <summary>
         /// The value of a flag given as "True"/"False" or as an expression ("=..."), evaluated in the
-        /// environment of the data context; empty or unreadable text is false.
+        /// environment of the data context when there is one; empty or unreadable text is false.
         /// </summary>
         public static bool EvaluateBooleanExpression(IDataContext dataContext, string expression)
         {
@@ -169,7 +169,9 @@ namespace DaldaVia.Data.DataModel.View
 
             if (expression.StartsWith("="))
             {
-                return ExpressionCompiler.Evaluate<bool>(expression.Substring(1), dataContext == null ? null : dataContext.Environment);
+                return dataContext == null
+                    ? ExpressionCompiler.Evaluate<bool>(expression.Substring(1))
+                    : ExpressionCompiler.Evaluate<bool>(expression.Substring(1), dataContext.Environment);
             }
 
             bool value;
