@@ -1,4 +1,5 @@
 using System;
+using System.ComponentModel.Composition.Hosting;
 using System.IO;
 using System.Linq;
 using CommandLine.Text;
@@ -11,6 +12,7 @@ using DaldaVia.Programmability;
 using DaldaVia.UI;
 using DaldaVia.UI.Common;
 using DaldaVia.UI.Common.Composition;
+using Environment = System.Environment;
 
 namespace DaldaVia.ExecuteScript
 {
@@ -25,6 +27,9 @@ namespace DaldaVia.ExecuteScript
 
         public static void Main(string[] args)
         {
+            // The MEF container of this program: its own assembly and the suite's assemblies beside it (modules,
+            // feature providers), set before anything asks CompositionCatalog.Current for exports.
+            CompositionCatalog.Current = new CompositionContainer(new AggregateCatalog(new AssemblyCatalog(typeof(ExecuteScript).Assembly), new DirectoryCatalog(AppDomain.CurrentDomain.BaseDirectory, "DaldaVia.*.dll")), true);
             TLS.SetupClientProtocols();
             ApplicationHelper.EnableStartupOptimizations();
             ApplicationHelper.SendLogEmail = ErrorReportHandler.SendLogMail;
@@ -91,7 +96,7 @@ namespace DaldaVia.ExecuteScript
                 }
                 catch (Exception unhandledException)
                 {
-                    Logger.Write(LogLevel.Error, unhandledException, null);
+                    Logger.Write(LogLevel.Error, unhandledException);
                     DaldaViaApplication.Current.Dispose();
                     Logger.Shutdown();
                     Environment.Exit(-1);

@@ -330,7 +330,7 @@ namespace DaldaVia.UI
         /// Writes a launcher script next to the versioned app folder so a fixed path keeps working
         /// across updates.
         /// </summary>
-        private static void SetupRedirect(string binaryName, Version version)
+        private static void SetupRedirect(string binaryName, System.Version version)
         {
             // Create batch file redirecting to setup folder
             var appFolderName = $"app-{version.Major}.{version.Minor}.{version.Build}";
