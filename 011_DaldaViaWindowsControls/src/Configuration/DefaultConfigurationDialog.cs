@@ -497,7 +497,7 @@ namespace DaldaVia.Windows.Controls.Configuration
       saveFileDialog.CreatePrompt = false;
       saveFileDialog.DefaultExt = ".tic";
       saveFileDialog.Filter = Properties.Resources.DefaultConfigurationDialog_Filter;
-      saveFileDialog.InitialDirectory = Environment.GetFolderPath(Environment.SpecialFolder.Personal);
+      saveFileDialog.InitialDirectory = System.Environment.GetFolderPath(System.Environment.SpecialFolder.Personal);
       saveFileDialog.OverwritePrompt = true;
       var result = saveFileDialog.ShowDialog();
       // ShowDialog returns a nullable bool; only an explicit true changes the path, while
