@@ -136,7 +136,7 @@ namespace DaldaVia.UI.Shell
 				else
 				{
 					// report error
-					MessageBox.Show(String.Format(Properties.Resources.App_ApplicationAlreadyRunning, GlobalApplicationResources.ApplicationSuiteName));
+					MessageBox.Show(String.Format(Shell.Properties.Resources.App_ApplicationAlreadyRunning, GlobalApplicationResources.ApplicationSuiteName));
 					Logger.Write(LogLevel.Detail, "Startup terminating early because another instance is already running.");
 				}
 				ApplicationExtensions.ShutdownClean(Application.Current, -1);

@@ -65,7 +65,7 @@ namespace DaldaVia.UI.Shell
                     // expression evaluates to false. The role check only runs when the expression
                     // has already denied access.
                     if (this.TypeName == AdministrationModuleTypeName &&
-                        IDataContextExtensions.UserHasAdminRole(this.DataContextConnection.DataContext, null))
+                        this.DataContextConnection.DataContext.UserHasAdminRole(null))
                         result = true;
                 }
 
@@ -89,7 +89,7 @@ namespace DaldaVia.UI.Shell
                     // Same administrator override as IsEnabled, so administrators can always see
                     // administration even when the configured expression hides it.
                     if (this.TypeName == AdministrationModuleTypeName &&
-                        IDataContextExtensions.UserHasAdminRole(this.DataContextConnection.DataContext, null))
+                        this.DataContextConnection.DataContext.UserHasAdminRole(null))
                         result = true;
                 }
 

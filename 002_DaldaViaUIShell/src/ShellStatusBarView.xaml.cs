@@ -6,7 +6,6 @@ using DaldaVia.Common;
 using DaldaVia.UI.Common.Converters;
 using DaldaVia.UI.Common;
 using DaldaVia.UI.Common.Composition;
-using DaldaVia.UI.Common.ViewModel;
 using System.ServiceModel;
 using System.Threading.Tasks;
 

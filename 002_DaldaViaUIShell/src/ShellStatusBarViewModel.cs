@@ -17,6 +17,7 @@ using DaldaVia.UI.Common.Events;
 using DaldaVia.UI.Shell.Properties;
 using DaldaVia.Data;
 using DaldaVia.Data.Sync;
+using DaldaVia.Data.Database;
 
 namespace DaldaVia.UI.Shell {
     /// <summary>
@@ -242,7 +243,7 @@ namespace DaldaVia.UI.Shell {
                         string unsyncedChanges = string.Empty;
                         using (var conn = dc.DbClient.CreateAndOpenConnection())
                         {
-                            SyncConfigValues syncConfigValues = dc.DbClient.GetSyncConfig(conn);
+                            TenantDatabaseVersion syncConfigValues = dc.DbClient.GetSyncConfig(conn);
 
                             // Without a server replica id, nothing is counted or published, and
                             // the status bar keeps its previous values.
@@ -252,7 +253,7 @@ namespace DaldaVia.UI.Shell {
                                 // culture, so the summary lines appear alphabetically in that
                                 // language.
                                 var unsyncedEntities = dc.Model.Entities.Where(e => e.SyncBehavior == SyncContent.Data &&
-                                                        e.PersistBehavior == PersistBehavior.Persisted &&
+                                                        e.PersistBehavior == PersistBehavior.Full &&
                                                         e.Ownership != Ownership.WebServer).OrderBy(e => dc.Localizer.GetLocalizedFriendlyName(e, CultureInfo.CurrentUICulture)).ToList();
 
                                 Dictionary<Guid, byte[]> lastSendAnchors = new Dictionary<Guid, byte[]>();

@@ -24,7 +24,6 @@ using DaldaVia.Data.Client.Wcf;
 using DaldaVia.Common.Collections;
 using DaldaVia.UI.Common.ViewModel;
 using DaldaVia.UI.Common.Activities;
-using Telerik.Windows.Controls.Layout;
 using DaldaVia.Data;
 using DaldaVia.UI.Common.Converters;
 using DaldaVia.UI.Common;

@@ -22,10 +22,8 @@ using System.Windows.Controls;
 using System.Windows.Data;
 using System.Windows.Input;
 using Telerik.Windows.Controls;
-using Telerik.Windows.Controls.TabControl;
 using DaldaVia.Common;
 using DaldaVia.UI.Common;
-using DaldaVia.UI.Common.Components;
 using DaldaVia.UI.Common.Composition;
 using DaldaVia.UI.Common.Converters;
 using DaldaVia.UI.Common.Events;
@@ -250,7 +248,7 @@ namespace DaldaVia.UI.Shell
                         }
                         catch (Exception e)
                         {
-                            Logger.Write(LogLevel.Warning, e, null);
+                            Logger.Write(LogLevel.Warning, e);
                         }
                     });
             }
@@ -277,8 +275,8 @@ namespace DaldaVia.UI.Shell
                 // The close is always cancelled here because RadWindow.Confirm returns before the
                 // user answers. Shutdown happens later, only from the dialog's Closed callback.
                 e.Cancel = true;
-                string header = string.Format(Resources.Close_ConfirmHeader, GlobalApplicationResources.ApplicationSuiteName);
-                string message = string.Format(Resources.Close_ConfirmQuestion, GlobalApplicationResources.ApplicationSuiteName);
+                string header = string.Format(Properties.Resources.Close_ConfirmHeader, GlobalApplicationResources.ApplicationSuiteName);
+                string message = string.Format(Properties.Resources.Close_ConfirmQuestion, GlobalApplicationResources.ApplicationSuiteName);
                 RadWindow.Confirm(new DialogParameters
                 {
                     Content = message,
@@ -316,7 +314,7 @@ namespace DaldaVia.UI.Shell
         /// </summary>
         private void LoadModules()
         {
-            EventAggregator.Instance.GetEvent<StatusMessageEvent>().Publish(new StatusMessage(Resources.StatusMessage_LoadModules, StatusMessageType.Unspecified));
+            EventAggregator.Instance.GetEvent<StatusMessageEvent>().Publish(new StatusMessage(Properties.Resources.StatusMessage_LoadModules, StatusMessageType.Unspecified));
 
             // store the selected item since clearing the items will lose the selection
             RadOutlookBarItem previouslySelectedRadOutlookBarItem = this.OutlookBar.SelectedItem as RadOutlookBarItem;

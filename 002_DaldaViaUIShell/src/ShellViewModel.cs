@@ -544,7 +544,7 @@ namespace DaldaVia.UI.Shell
                 }
                 catch (Exception ex)
                 {
-                    ex.ShowErrorMessage();
+                    ErrorDialog.ShowErrorMessage(ex);
                     Logger.Write(LogLevel.Error, "Error while trying exporting to excel: " + ex.Message);
                 }
             }
@@ -608,7 +608,7 @@ namespace DaldaVia.UI.Shell
                                            ex => Logger.Write(LogLevel.Warn, ex, "TASK EXCEPTION."));
                                        if (task.Exception != null && task.Exception.InnerException != null)
                                        {
-                                           task.Exception.InnerException.ShowErrorMessage();
+                                           ErrorDialog.ShowErrorMessage(task.Exception.InnerException);
                                        }
                                    },
                                CancellationToken.None,
@@ -678,11 +678,11 @@ namespace DaldaVia.UI.Shell
             var factory = new ChannelFactory<Common.Interfaces.ISyncCleansingOrchestrator>(new NetNamedPipeBinding(), new EndpointAddress(IdentifierHelper.CreatePipeName("SignalTracker.SyncCleansingOrchestrator", true)));
             try
             {
-                factory.Using(client => client.InitializeCleansing());
+                WCFHelper.Using(factory, client => client.InitializeCleansing());
             }
             catch (Exception ex)
             {
-                ex.ShowErrorMessage();
+                ErrorDialog.ShowErrorMessage(ex);
             }
         }
 
@@ -751,7 +751,7 @@ namespace DaldaVia.UI.Shell
             }
             catch (Exception ex)
             {
-                ex.ShowErrorMessage();
+                ErrorDialog.ShowErrorMessage(ex);
             }
         }
 
@@ -786,7 +786,7 @@ namespace DaldaVia.UI.Shell
             }
             catch (Exception ex)
             {
-                ex.ShowErrorMessage();
+                ErrorDialog.ShowErrorMessage(ex);
             }
         }
 

@@ -66,11 +66,11 @@ namespace DaldaVia.UI.Shell.Blob
                 }
             }
 
-            // Every valid blob starts with one of these headers; the length argument is 0 because
-            // only the leading bytes are compared.
+            // Every valid blob starts with one of these headers (one per processing flag value); the
+            // length argument is 0 because only the leading bytes are compared.
             var possibleBlobHeaders = new[] {
-                DaldaVia.Data.DataModel.BinaryProperty.BuildHeader(DaldaVia.Data.DataModel.ContentProcessing.NoneSpecified, 0),
-                DaldaVia.Data.DataModel.BinaryProperty.BuildHeader(DaldaVia.Data.DataModel.ContentProcessing.Clear, 0),
+                DaldaVia.Data.DataModel.BinaryProperty.BuildHeader(DaldaVia.Data.DataModel.ContentProcessing.None, 0),
+                DaldaVia.Data.DataModel.BinaryProperty.BuildHeader(DaldaVia.Data.DataModel.ContentProcessing.CompressAndEncrypt, 0),
                 DaldaVia.Data.DataModel.BinaryProperty.BuildHeader(DaldaVia.Data.DataModel.ContentProcessing.Compress, 0),
                 DaldaVia.Data.DataModel.BinaryProperty.BuildHeader(DaldaVia.Data.DataModel.ContentProcessing.Encrypt, 0)
             };

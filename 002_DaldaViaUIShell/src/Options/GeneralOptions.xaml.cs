@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.ComponentModel.Composition;
 using System.Linq;
+using System.Reactive.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Documents;
@@ -56,8 +57,6 @@ namespace DaldaVia.UI.Shell.Options
             // Cultures stream in one by one and are added to a local list on the dispatcher; the
             // bound property is set only on completion, so the combo box fills once.
             DataContextConnections.Default.DataContext.SelectAsync("From C In APP_CultureInfo Where C.APP_IsRelevant = True And C.APP_IsSpecific = True Order By C.APP_CultureInfoEnglishName Select C")
-             .ToObservable()
-             .SelectMany(eds => eds)
              .ObserveOnDispatcher()
              .Subscribe(
                 eo =>

@@ -23,7 +23,7 @@ namespace DaldaVia.UI.Shell.Options
 			// Adds the signal cleanup binding to the window, so that command counts as executable
 			// while the options dialog is open.
 			this.CommandBindings.Add(this.Model.ShowSignalCleanupDialogCommandBinding);
-			this.HeaderDescription = string.Format(Resources.Option_Description, GlobalApplicationResources.ApplicationSuiteName);
+			this.HeaderDescription = string.Format(Properties.Resources.Option_Description, GlobalApplicationResources.ApplicationSuiteName);
 			InitializeComponent();
 		}
 

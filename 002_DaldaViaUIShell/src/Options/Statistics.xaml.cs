@@ -17,7 +17,7 @@ namespace DaldaVia.UI.Shell.Options
 		{
 			this.DataContext = model;
 			this.Model = model;
-			this.Title = Resources.Statistics_Title;
+			this.Title = Properties.Resources.Statistics_Title;
             InitializeComponent();
         }
     }

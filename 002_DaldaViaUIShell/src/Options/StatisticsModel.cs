@@ -1,10 +1,12 @@
 using System;
 using System.ComponentModel.Composition;
 using System.Configuration;
+using System.Reactive.Threading.Tasks;
 using DaldaVia.Common;
 using DaldaVia.Data;
 using DaldaVia.UI.Common;
 using DaldaVia.UI.Common.Options;
+using Environment = System.Environment;
 
 namespace DaldaVia.UI.Shell.Options
 {
@@ -96,7 +98,7 @@ namespace DaldaVia.UI.Shell.Options
 
             // The chunk count is queried asynchronously. ChunkCount stays 0 until the continuation
             // sets it, and a failed query leaves it at 0.
-            DataContextConnections.Default.DataContext.SelectSingleAsync("From C In Chunk Select New With { .Summe = Count() }")
+            DataContextConnections.Default.DataContext.SelectSingleAsync("From C In Chunk Select New With { .Summe = Count() }").ToTask()
                 .ContinueWith(t => this.ChunkCount = (decimal)t.Result.GetMember("Summe"))
                 .DebugWriteExceptions();
 

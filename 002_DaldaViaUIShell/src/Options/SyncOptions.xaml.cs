@@ -17,7 +17,7 @@ namespace DaldaVia.UI.Shell.Options
 		{
             this.Model = model;
 			this.DataContext = model;
-			this.Title = Resources.SyncOptions_Title;
+			this.Title = Properties.Resources.SyncOptions_Title;
             InitializeComponent();
         }
     }

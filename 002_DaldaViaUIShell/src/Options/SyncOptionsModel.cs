@@ -252,6 +252,17 @@ namespace DaldaVia.UI.Shell.Options
 		}
 
 		/// <summary>
+		/// The page as a whole has no error of its own beyond its properties' (IDataErrorInfo).
+		/// </summary>
+		public string Error
+		{
+			get
+			{
+				return this.Validate(null);
+			}
+		}
+
+		/// <summary>
 		/// Address and port are checked only while UseProxy is on; every other column is always
 		/// valid.
 		/// </summary>

@@ -6,6 +6,9 @@ namespace DaldaVia.Data.DataModel
         None,
         System,
         ApplicationSpecific,
-        User
+        User,
+
+        /// <summary>Elements only the web server holds; the shell's count of unsent changes leaves them out.</summary>
+        WebServer
     }
 }
