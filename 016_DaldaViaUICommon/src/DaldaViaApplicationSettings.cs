@@ -620,6 +620,8 @@ namespace DaldaVia.UI.Common
 
         [UserScopedSetting()]
         [SecureSetting()]
+        // The client endpoint of the programs' app.config.
+        [DefaultSettingValue("CustomBinding_IManagementService")]
         public string ServiceEndpointName
         {
             get

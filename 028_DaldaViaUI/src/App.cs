@@ -52,6 +52,10 @@ namespace DaldaVia.UI
         /// <param name="e">A <see cref="T:System.Windows.StartupEventArgs" /> that contains the event data.</param>
         protected override void OnStartup(StartupEventArgs e)
         {
+            // The MEF container of this program: its own assembly and the suite's assemblies beside it (shell, modules,
+            // controls, feature providers), set before anything asks CompositionCatalog.Current for exports.
+            CompositionCatalog.Current = new CompositionContainer(new AggregateCatalog(new AssemblyCatalog(typeof(App).Assembly), new DirectoryCatalog(AppDomain.CurrentDomain.BaseDirectory, "DaldaVia.*.dll")), true);
+
             // In Windows 7 and above, a process can explicitly declare that it is grouped with related processes under 
             // a particular taskbar button. This is done by setting the same unique AppID on the initial window of the application.
             // https://msdn.microsoft.com/en-us/library/windows/desktop/dd391569(v=vs.85).aspx

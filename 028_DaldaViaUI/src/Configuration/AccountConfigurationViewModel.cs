@@ -15,7 +15,6 @@ namespace DaldaVia.UI.Configuration
     using Common;
     using Common.Commands;
     using DaldaVia.Common;
-    using DaldaVia.Common.Exceptions;
     using DaldaVia.Data;
     using DaldaVia.Data.Database;
     using DaldaVia.Data.QueryLanguage;
@@ -25,6 +24,7 @@ namespace DaldaVia.UI.Configuration
     using DaldaVia.Windows.Controls;
     using DaldaVia.Windows.Controls.Wizard;
     using Telerik.Windows.Controls;
+    using Environment = System.Environment;
 
     /// <summary>
     /// Wizard to create a database file etc.
@@ -660,7 +660,7 @@ namespace DaldaVia.UI.Configuration
                                     {
                                         // Defaults to "en" when no data-model language is set.
                                         var culture = DaldaViaApplication.Current.DataModelLanguage ?? "en";
-                                        var configuration = Data.Database.InstallationManager.Create(dataContext, culture: culture);
+                                        var configuration = Data.Database.InstallationManager.Create(dataContext, dataModelLanguage: culture);
                                         if (UpdateCoordinator.FeatureCheckRequired())
                                         {
                                             configuration.ActivateAndInstallFeatures(UpdateCoordinator.GetFeatures(culture).ToArray());
