@@ -143,6 +143,15 @@ namespace DaldaVia.Windows.Controls.Wizard
         }
 
         /// <summary>
+        /// The wizard of XAML markup whose root is a WizardDefinition, e.g. an embedded resource (the shell's export
+        /// wizard, the account configuration wizard).
+        /// </summary>
+        public WizardViewModel(System.IO.Stream resourceStream, bool createPageInstances)
+            : this(System.Windows.Markup.XamlReader.Load(resourceStream) as WizardDefinition, createPageInstances)
+        {
+        }
+
+        /// <summary>
         /// Every notification goes through Dispatcher.Invoke because page changes happen in the
         /// validation callback on a pool thread; dependent properties are raised recursively
         /// through this same override.
