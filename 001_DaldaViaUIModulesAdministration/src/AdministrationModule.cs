@@ -50,6 +50,14 @@ namespace DaldaVia.UI.Modules.Administration
         // Ribbon
         public AdministrationRibbonTabView AdministrationRibbonTab { get; set; }
 
+        /// <summary>
+        /// The connection selected in the object explorer, which editors start on.
+        /// </summary>
+        public static DataContextConnection DataContextConnection
+        {
+            get { return CompositionCatalog.Current.GetExportedValue<ObjectExplorerViewModel>().SelectedDataContextConnection; }
+        }
+
         #region Methods
         /// <summary>
         /// Closing asks for confirmation whenever any editor pane is still open in the dock site.

@@ -161,6 +161,15 @@ namespace DaldaVia.UI.Modules.Administration
 					document.ViewModel.OpenFile(filename);
 					EventAggregator.Instance.GetEvent<AddWindowEvent>().Publish(document);
 				}
+				else if (Path.GetExtension(filename).Equals(".xaml"))
+				{
+					// An installation group: its features are installed or removed from the editor.
+					var document = CompositionCatalog.Current.GetExportedValue<InstallationGroupView>();
+					var viewModel = (InstallationGroupViewModel)document.Model;
+					viewModel.Prepare(dataContextConnection);
+					viewModel.OpenFile(filename);
+					EventAggregator.Instance.GetEvent<AddWindowEvent>().Publish(document);
+				}
 			}
 		}
 	}

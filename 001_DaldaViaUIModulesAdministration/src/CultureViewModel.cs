@@ -131,9 +131,9 @@ namespace DaldaVia.UI.Modules.Administration {
 
         public void Prepare(DataContextConnection dcc) {
             DataContextConnection = dcc;
-            // Only the developer and administrator separated connections load a writable model.
+            // Only server contexts (database and server connections) load a writable model.
             // Every other connection edits nothing and shows the shared model read-only.
-            if (DataContextConnection.ConnectionType == ConnectionType.DeveloperSeperated || DataContextConnection.ConnectionType == ConnectionType.AdministratorSeperated) {
+            if (DataContextConnection.ConnectionType == ConnectionType.Database || DataContextConnection.ConnectionType == ConnectionType.Server) {
                 AddJob(Properties.Resources.LoadingModel);
                 Task.Factory.StartNew(() => {
                     // Load model

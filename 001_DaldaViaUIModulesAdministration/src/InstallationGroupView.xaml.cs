@@ -1,11 +1,18 @@
+using System;
 using System.ComponentModel.Composition;
+using System.Linq;
 using System.Windows;
 using System.Windows.Input;
 using System.Xaml;
 using Microsoft.Win32;
 using Telerik.Windows.Controls;
+using DaldaVia.Common;
+using DaldaVia.Data.Database;
+using DaldaVia.Data.Install;
 using DaldaVia.UI.Common;
+using DaldaVia.UI.Common.Events;
 using DaldaVia.UI.Common.Modularity;
+using DaldaVia.Windows.Controls;
 
 namespace DaldaVia.UI.Modules.Administration
 {
@@ -67,6 +74,40 @@ namespace DaldaVia.UI.Modules.Administration
       if (dialogResult != null && (bool)dialogResult)
       {
         Save(filePath);
+      }
+    }
+
+    /// <summary>
+    /// Installs (true) or removes (false) the features of the installation group in the editor on
+    /// the connection, in system mode, as the shell's feature commands do.
+    /// </summary>
+    public void Change(bool install)
+    {
+      try
+      {
+        var features = ((InstallationGroup)XamlServices.Parse(ScriptDocument.Text)).Components.OfType<Feature>().ToArray();
+        var context = DataContextConnection.FullDataContext;
+        context.EnableSystemMode();
+        try
+        {
+          var manager = InstallationManager.Create(context, null, DaldaViaApplication.Current.DataModelLanguage);
+          if (install)
+            manager.ActivateAndInstallFeatures(features);
+          else
+            manager.RemoveFeatures(features, true);
+        }
+        finally
+        {
+          context.DisableSystemMode();
+        }
+        context.RefreshModel();
+        EventAggregator.Instance.GetEvent<ModelUpdatedEvent>().Publish(DataContextConnection.DataContext.Model);
+        RadWindow.Alert(Properties.Resources.InstallationGroup_InstallSuccessful);
+      }
+      catch (Exception ex)
+      {
+        Logger.Write(LogLevel.Error, ex);
+        ErrorDialog.ShowErrorMessage(Properties.Resources.InstallationGroup_InstallFailed, ex.ToString());
       }
     }
   }

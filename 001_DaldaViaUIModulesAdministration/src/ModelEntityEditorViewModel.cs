@@ -626,9 +626,9 @@ namespace DaldaVia.UI.Modules.Administration
         {
             this.DataContextConnection = dcc;
 
-            // Only Online and Remote connections load a separate writable model. Every other
-            // connection shows the data context's own model read-only.
-            if (this.DataContextConnection.ConnectionType == ConnectionType.Online || this.DataContextConnection.ConnectionType == ConnectionType.Remote)
+            // Only server contexts (database and server connections, as in the object explorer) load a
+            // separate writable model. Every other connection shows the data context's own model read-only.
+            if (this.DataContextConnection.ConnectionType == ConnectionType.Database || this.DataContextConnection.ConnectionType == ConnectionType.Server)
             {
                 this.AddJob(Resources.LoadingModel);
 

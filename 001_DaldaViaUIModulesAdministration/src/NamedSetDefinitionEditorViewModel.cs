@@ -195,10 +195,10 @@ namespace DaldaVia.UI.Modules.Administration
         {
             DataContextConnection = dcc;
 
-            // Only individual and admin connections get a writable model; every other connection
+            // Only server contexts (database and server connections) get a writable model; every other
             // type is read-only.
-            if (DataContextConnection.ConnectionType == ConnectionType.Individual ||
-                DataContextConnection.ConnectionType == ConnectionType.Admin)
+            if (DataContextConnection.ConnectionType == ConnectionType.Database ||
+                DataContextConnection.ConnectionType == ConnectionType.Server)
             {
                 // Add a model loading job until async background task is finished
                 base.AddJob(Properties.Resources.LoadingModel);

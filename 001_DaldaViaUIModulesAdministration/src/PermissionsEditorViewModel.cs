@@ -147,8 +147,8 @@ namespace DaldaVia.UI.Modules.Administration
         {
             DataContextConnection = dcc;
 
-            if (DataContextConnection.ConnectionType == ConnectionType.Individual ||
-                DataContextConnection.ConnectionType == ConnectionType.Admin)
+            if (DataContextConnection.ConnectionType == ConnectionType.Database ||
+                DataContextConnection.ConnectionType == ConnectionType.Server)
             {
                 // Read-only connections edit the shared model directly, but IsWriteable false
                 // stops any saving or changes.
