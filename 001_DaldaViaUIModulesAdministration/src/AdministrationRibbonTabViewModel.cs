@@ -60,7 +60,16 @@ namespace DaldaVia.UI.Modules.Administration
     /// <value>
     /// The administration module.
     /// </value>
-    public AdministrationModule AdministrationModule { get; set; }
+    private AdministrationModule administrationModule;
+
+    /// <summary>
+    /// Set after the tab is built; the tab's buttons bind their command targets through it.
+    /// </summary>
+    public AdministrationModule AdministrationModule
+    {
+      get { return administrationModule; }
+      set { administrationModule = value; OnPropertyChanged("AdministrationModule"); }
+    }
 
     /// <summary>
     /// Gets the action items.

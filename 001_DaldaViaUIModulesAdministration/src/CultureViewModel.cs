@@ -186,7 +186,7 @@ namespace DaldaVia.UI.Modules.Administration {
                 try {
                     // The fallback is only applied to cultures with standard ownership. Any other
                     // ownership is saved without changing it.
-                    if (WritableCulture.Ownership == Ownership.Standard) {
+                    if (WritableCulture.Ownership == Ownership.ApplicationSpecific) {
                         WritableCulture.SetFallbackCulture(FallbackCulture);
                     }
                     // Validation errors the culture reports after the change abort the save, and
