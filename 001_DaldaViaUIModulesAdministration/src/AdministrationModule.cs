@@ -4,7 +4,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using Telerik.Windows.Controls;
-using DaldaVia.Common.Model;
 using DaldaVia.UI.Common;
 using DaldaVia.UI.Common.Composition;
 using DaldaVia.UI.Common.Modularity;

@@ -31,21 +31,21 @@ namespace DaldaVia.UI.Modules.Administration
             // none, yields an empty list.
             if (permission.Parent != null && permission.Parent is ModelEntityBase)
             {
-                permissionList.AddRange(PermissionTypeInfo.GetInformation().Where(x => x.Target == PermissionTarget.Entity).Select(x => x.Identifier));
+                permissionList.AddRange(PermissionTypeInfo.GetInformation().Where(x => x.Target == PermissionTarget.ModelEntity).Select(x => x.Identifier));
             }
             else if (permission.Parent != null && permission.Parent is ModelProperty)
             {
-                permissionList.AddRange(PermissionTypeInfo.GetInformation().Where(x => x.Target == PermissionTarget.Property).Select(x => x.Identifier));
+                permissionList.AddRange(PermissionTypeInfo.GetInformation().Where(x => x.Target == PermissionTarget.ModelProperty).Select(x => x.Identifier));
             }
             else if (permission.Parent != null && permission.Parent is Relation)
             {
                 // Relations use the property permission types, since no separate relation target
                 // is selected.
-                permissionList.AddRange(PermissionTypeInfo.GetInformation().Where(x => x.Target == PermissionTarget.Property).Select(x => x.Identifier));
+                permissionList.AddRange(PermissionTypeInfo.GetInformation().Where(x => x.Target == PermissionTarget.ModelProperty).Select(x => x.Identifier));
             }
             else if (permission.Parent != null && permission.Parent is ModelAction)
             {
-                permissionList.AddRange(PermissionTypeInfo.GetInformation().Where(x => x.Target == PermissionTarget.Action).Select(x => x.Identifier));
+                permissionList.AddRange(PermissionTypeInfo.GetInformation().Where(x => x.Target == PermissionTarget.ModelAction).Select(x => x.Identifier));
             }
             else if (permission.Parent != null && permission.Parent is EntityView)
             {

@@ -11,13 +11,10 @@ using Telerik.Windows.Controls;
 using Telerik.Windows.Controls.GridView;
 using DaldaVia.Common;
 using DaldaVia.Data;
-using DaldaVia.Data.Actions;
 using DaldaVia.Data.DataModel;
-using DaldaVia.Data.DataModel.Queries;
-using DaldaVia.Data.DataModel.QueryResult;
+using DaldaVia.Data.DataModel.Actions;
 using DaldaVia.Data.DataModel.Triggers;
-using DaldaVia.Data.QueryLanguage.Tcql.Ast;
-using DaldaVia.Data.QueryLanguage.Tcql.Viewer;
+using Trigger = DaldaVia.Data.DataModel.Triggers.Trigger;
 using DaldaVia.UI.Common;
 using DaldaVia.UI.Common.Commands;
 using DaldaVia.UI.Common.Events;
@@ -299,17 +296,17 @@ namespace DaldaVia.UI.Modules.Administration
 
         private void ExecutionTimeOnInsert_Click(object sender, RoutedEventArgs e)
         {
-            UpdateExecutionTime(sender, TriggerExecutionTime.Insert);
+            UpdateExecutionTime(sender, TriggerExecutionTime.OnInsert);
         }
 
         private void ExecutionTimeOnUpdate_Click(object sender, RoutedEventArgs e)
         {
-            UpdateExecutionTime(sender, TriggerExecutionTime.Update);
+            UpdateExecutionTime(sender, TriggerExecutionTime.OnUpdate);
         }
 
         private void ExecutionTimeOnDelete_Click(object sender, RoutedEventArgs e)
         {
-            UpdateExecutionTime(sender, TriggerExecutionTime.Delete);
+            UpdateExecutionTime(sender, TriggerExecutionTime.OnDelete);
         }
 
         /// <summary>

@@ -8,15 +8,14 @@ using System.Threading;
 using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Input;
+using Trigger = DaldaVia.Data.DataModel.Triggers.Trigger;
 using System.Xml.Serialization;
 using DaldaVia.Common;
 using DaldaVia.Data;
 using DaldaVia.Data.DataModel;
 using DaldaVia.Data.DataModel.Triggers;
-using DaldaVia.Data.Export.DataModel;
 using DaldaVia.Data.Localization.Default;
 using DaldaVia.Data.QueryLanguage;
-using DaldaVia.Data.QueryLanguage.Ast;
 using DaldaVia.Data.Security;
 using DaldaVia.UI.Common;
 using DaldaVia.UI.Common.Commands;
@@ -28,7 +27,6 @@ using DaldaVia.UI.Modules.Administration.LocalizationGrid;
 using DaldaVia.UI.Modules.Administration.Properties;
 using DaldaVia.UI.Modules.Timesheet.Events;
 using Telerik.Windows.Controls;
-using DaldaVia.UI.Shell.Mvvm;
 using DaldaVia.Windows.Controls;
 using DaldaVia.Data.DataModel.View;
 
@@ -87,8 +85,8 @@ namespace DaldaVia.UI.Modules.Administration
             this.AggregationFunctions.Add(new KeyValuePair<DefaultAggregateFunction, string>(DefaultAggregateFunction.None, DefaultAggregateFunction.None.ToString()));
             this.AggregationFunctions.Add(new KeyValuePair<DefaultAggregateFunction, string>(DefaultAggregateFunction.Sum, DefaultAggregateFunction.Sum.ToString()));
             this.AggregationFunctions.Add(new KeyValuePair<DefaultAggregateFunction, string>(DefaultAggregateFunction.Average, DefaultAggregateFunction.Average.ToString()));
-            this.AggregationFunctions.Add(new KeyValuePair<DefaultAggregateFunction, string>(DefaultAggregateFunction.Minimum, DefaultAggregateFunction.Minimum.ToString()));
-            this.AggregationFunctions.Add(new KeyValuePair<DefaultAggregateFunction, string>(DefaultAggregateFunction.Maximum, DefaultAggregateFunction.Maximum.ToString()));
+            this.AggregationFunctions.Add(new KeyValuePair<DefaultAggregateFunction, string>(DefaultAggregateFunction.Min, DefaultAggregateFunction.Min.ToString()));
+            this.AggregationFunctions.Add(new KeyValuePair<DefaultAggregateFunction, string>(DefaultAggregateFunction.Max, DefaultAggregateFunction.Max.ToString()));
 
             this.TriggerExecutionModes = new ObservableCollection<KeyValuePair<TriggerExecutionMode, string>>();
             this.TriggerExecutionModes.Add(new KeyValuePair<TriggerExecutionMode, string>(TriggerExecutionMode.Once, TriggerExecutionMode.Once.ToString()));
@@ -1037,7 +1035,7 @@ namespace DaldaVia.UI.Modules.Administration
                         {
                             Name = page.Model.PermissionName,
                             InvariantFriendlyName = page.Model.PermissionName,
-                            AccessType = PermissionType.NoAccess,
+                            AccessType = PermissionType.None,
                             Condition = defaultCondition,
                             Message = page.Model.PermissionName
                         };

@@ -58,8 +58,8 @@ namespace DaldaVia.UI.Modules.Administration
             // Offers only the two policies the update policy selector may show; other values of
             // the enum are not listed.
             EvaluationPolicies = new System.Collections.ObjectModel.ObservableCollection<EvaluationPolicy>();
-            EvaluationPolicies.Add(EvaluationPolicy.OnPerspectiveCellEvaluation);
-            EvaluationPolicies.Add(EvaluationPolicy.OnScopeEntry);
+            EvaluationPolicies.Add(EvaluationPolicy.AlwaysExecuteQuery);
+            EvaluationPolicies.Add(EvaluationPolicy.ExecuteQueryOnce);
             // The subscription is removed in OnClosed, so a closed editor stops reacting to
             // deletions.
             EventAggregator.Instance.GetEvent<ModelElementDeletedEvent>().Subscribe(OnDeleted);

@@ -3,7 +3,6 @@ using System.ComponentModel.Composition;
 using DaldaVia.Windows.Controls;
 using DaldaVia.UI.Common;
 using DaldaVia.UI.Common.Commands;
-using DaldaVia.UI.Common.Utils;
 using DaldaVia.UI.Modules.Administration.Properties;
 
 namespace DaldaVia.UI.Modules.Administration

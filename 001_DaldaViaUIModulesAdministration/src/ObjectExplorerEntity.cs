@@ -1,4 +1,3 @@
-using DaldaVia.Common.Model;
 using DaldaVia.Data.DataModel;
 using System.Linq;
 using System.Collections.Generic;

@@ -144,7 +144,7 @@ namespace DaldaVia.UI.Modules.Administration
                             this.RemoveJob("Opening Data Context");
                             if (context.connection.Initialized)
                             {
-                                DataContext currentContext = context.connection.DataContext;
+                                IDataContext currentContext = context.connection.DataContext;
                                 if (currentContext != null)
                                 {
                                     // The backing field is assigned only once the connection is
@@ -1004,7 +1004,7 @@ namespace DaldaVia.UI.Modules.Administration
                             DaldaVia.Data.DataModel.Actions.ExecutionContext executionContext = new DaldaVia.Data.DataModel.Actions.ExecutionContext();
                             executionContext.DataContext = context;
 
-                            if (action.GetStatus(executionContext) == Status.Active)
+                            if (action.GetStatus(executionContext) == Status.Executable)
                                 args.CanExecute = true;
                         }
                     }

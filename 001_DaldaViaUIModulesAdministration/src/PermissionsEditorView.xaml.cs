@@ -13,7 +13,6 @@ using System.Collections.Specialized;
 using System.Windows.Controls;
 
 using Telerik.Windows;
-using DaldaVia.UI.Common.ModelEntities;
 using DaldaVia.Windows.Controls;
 using DaldaVia.Windows.Controls.ModelEntityControls;
 

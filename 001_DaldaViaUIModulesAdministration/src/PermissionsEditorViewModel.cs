@@ -131,7 +131,7 @@ namespace DaldaVia.UI.Modules.Administration
             {
                 // Only permission types aimed at timesheets are offered, listed by their
                 // identifier text.
-                return PermissionTypeInfo.GetInformation().Where(pt => pt.Target == PermissionTarget.Timesheet).Select(tp => tp.Identifier.ToString());
+                return PermissionTypeInfo.GetInformation().Where(pt => pt.Target == PermissionTarget.Function).Select(tp => tp.Identifier.ToString());
             }
         }
 

@@ -17,7 +17,6 @@ using DaldaVia.UI.Modules.Administration.Events;
 using DaldaVia.Data.DataModel;
 using DaldaVia.UI.Common.Modularity;
 using DaldaVia.Data;
-using DaldaVia.Data.Notification.Command;
 
 namespace DaldaVia.UI.Modules.Administration
 {

@@ -13,7 +13,7 @@ namespace DaldaVia.UI.Common
         /// </summary>
         /// <param name="name">The name.</param>
         /// <returns><c>true</c> if the specified name is a valid identifier; otherwise, <c>false</c>.</returns>
-        public static bool IsValidIdentifier(string name)
+        public static bool IsValidIdentifier(this string name)
         {
             if (!ModelElement.IsValidIdentifier(name))
                 return false;
@@ -24,7 +24,7 @@ namespace DaldaVia.UI.Common
             return ValidIdentifierRegex.IsMatch(name);
         }
 
-        public static IEnumerable<ModelEntityBase> GetModelEntities(Model model, bool includeActionParameterEntities)
+        public static IEnumerable<ModelEntityBase> GetModelEntities(this Model model, bool includeActionParameterEntities)
         {
             return model.Entities.Where(en => ((en.PersistBehavior == PersistBehavior.Full && en.SyncBehavior == Data.Sync.SyncContent.None)
                                                || DaldaViaApplication.Current.ApplicationSettings.EnableDeveloperTools

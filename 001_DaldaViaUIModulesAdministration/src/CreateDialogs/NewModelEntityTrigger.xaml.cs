@@ -72,9 +72,9 @@ namespace DaldaVia.UI.Modules.Administration.CreateDialogs
             result.InvariantFriendlyName = this.TriggerName;
 
             result.IsDisabled = false;
-            result.ExecutionMode = TriggerExecutionMode.Synchronously;
-            result.ExecutionTime = TriggerExecutionTime.Before | TriggerExecutionTime.BeforeCommit | TriggerExecutionTime.AfterCommit;
-            result.TriggerType = TriggerType.AnyCreation;
+            result.ExecutionMode = TriggerExecutionMode.OnEverySave;
+            result.ExecutionTime = TriggerExecutionTime.OnInsert | TriggerExecutionTime.OnUpdate | TriggerExecutionTime.OnDelete | TriggerExecutionTime.BeforeCommit;
+            result.TriggerType = TriggerType.BeforeSave;
             result.Binding = new IronPythonBinding();
 
             return result;

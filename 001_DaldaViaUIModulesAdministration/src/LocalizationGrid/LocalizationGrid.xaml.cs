@@ -7,6 +7,7 @@ namespace DaldaVia.UI.Modules.Administration.LocalizationGrid
     using System.Windows;
     using System.Windows.Input;
     using Common;
+    using DaldaVia.Common;
     using Common.Commands;
     using Telerik.Windows.Controls;
     using Telerik.Windows.Controls.GridView;

@@ -4,12 +4,11 @@ using System.ComponentModel;
 using System.Linq;
 using System.Windows.Controls;
 using System.Windows.Input;
+using ValidationRule = DaldaVia.Data.DataModel.ValidationRule;
 using DaldaVia.Data.DataModel;
 using DaldaVia.Data.DataModel.Actions;
 using DaldaVia.Data.Localization.Default;
-using DaldaVia.Data.Repositories;
 using DaldaVia.Data.Security;
-using DaldaVia.UI.Common.ServiceModel;
 using System.Collections.ObjectModel;
 using Telerik.Windows.Controls;
 

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Collections.ObjectModel;
 
 namespace DaldaVia.UI.Modules.Administration.LocalizationGrid
@@ -5,7 +6,7 @@ namespace DaldaVia.UI.Modules.Administration.LocalizationGrid
     public static class ObservableCollectionExtensions
     {
         //This method is not exact, but it will find an appropriate place for the item.
-        public static void AddSortedByKey(ObservableCollection<RowViewModel> target, RowViewModel rvm)
+        public static void AddSortedByKey(this ObservableCollection<RowViewModel> target, RowViewModel rvm)
         {
             // Binary search for the first index whose Key is not less than rvm.Key, using
             // culture-sensitive string comparison. For keys A, C, D, inserting B goes to index 1.
@@ -27,6 +28,14 @@ namespace DaldaVia.UI.Modules.Administration.LocalizationGrid
             }
 
             target.Insert(begin, rvm);
+        }
+
+        public static void AddRange<T>(this ObservableCollection<T> target, IEnumerable<T> items)
+        {
+            foreach (var item in items)
+            {
+                target.Add(item);
+            }
         }
     }
 }

@@ -4,6 +4,7 @@ using System.Collections.ObjectModel;
 using System.ComponentModel;
 using System.Linq;
 using System.Text;
+using DaldaVia.Common;
 using DaldaVia.Data.Localization.Default;
 
 namespace DaldaVia.UI.Modules.Administration.LocalizationGrid
