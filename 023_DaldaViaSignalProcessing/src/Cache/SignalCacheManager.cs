@@ -52,7 +52,7 @@ namespace DaldaVia.SignalProcessing.Cache
 			Factory = DbProviderFactories.GetFactory(ServiceMode ? "System.Data.SqlClient" : "System.Data.SqlServerCe.4.0");
 			ContentPropertyUuid = DataContext.Model.Entities["Chunk"].Properties["Content"].ElementGuid;
 			ChunkEntityUuid = DataContext.Model.Entities["Chunk"].ElementGuid;
-			ConnectionString = ServiceMode ? DataContext.DbClient.ConnectionString : SqlCompactDbClient.GetConnectionString(ClientConnectionString, DataContext.DbClient.UserAccountId);
+			ConnectionString = ServiceMode ? DataContext.DbClient.ConnectionString : SqlCompactDbClient.GetConnectionStringInternal(ClientConnectionString, DataContext.DbClient.UserAccountId);
 
 			// Dictionary.Add throws on a repeated key, so a name listed twice in SignalTypeNames
 			// makes construction fail.
@@ -570,7 +570,12 @@ namespace DaldaVia.SignalProcessing.Cache
 
 			void ChunkAvailable(SignalBase[] signals)
 			{
-				this.completedChunks.Add(signals);
+				// Chunks arrive from parallel blob reads, so adding to the list is locked.
+				lock (this.completedChunks)
+				{
+					this.completedChunks.Add(signals);
+				}
+
 				// The decrement is interlocked, so exactly one arrival sees zero and `completed`
 				// runs once, after every chunk has reported. Signals come back in arrival order,
 				// not in the order the chunks were passed in.
