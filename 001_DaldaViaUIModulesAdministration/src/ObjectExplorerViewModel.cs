@@ -914,7 +914,6 @@ namespace DaldaVia.UI.Modules.Administration
                 var activeConnection = this.SelectedDataContextConnection;
                 PermissionsEditorView permissionsEditorView = CompositionCatalog.Current.GetExportedValue<PermissionsEditorView>();
                 permissionsEditorView.ViewModel.Prepare(activeConnection);
-                permissionsEditorView.ViewModel.Model = activeConnection.DataContext.Model;
                 permissionsEditorView.Loaded += (o, e) => ((UIElement)o).Focus();
                 EventAggregator.Instance.GetEvent<AddWindowEvent>().Publish(permissionsEditorView);
             }

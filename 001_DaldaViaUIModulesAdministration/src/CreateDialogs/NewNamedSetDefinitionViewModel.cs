@@ -47,7 +47,7 @@ namespace DaldaVia.UI.Modules.Administration.CreateDialogs
                     error = Resources.NewNamedSetDefinition_NameRequired;
                 else if (Name.IsValidIdentifier() == false)
                     error = Resources.NewNamedSetDefinition_NameNotValid;
-                else if (this.DataContextConnection.DataContext.Model.Actions.Contains(this.Name))
+                else if (this.DataContextConnection.DataContext.Model.NamedSetDefinitions.Contains(this.Name))
                     error = Resources.NewNamedSetDefinition_NamedSetDefinitionAlreadyExists;
             }
 
