@@ -4,7 +4,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using Telerik.Windows.Controls;
-using DaldaVia.Common.Model;
 using DaldaVia.UI.Common;
 using DaldaVia.UI.Common.Composition;
 using DaldaVia.UI.Common.Modularity;
@@ -49,6 +48,14 @@ namespace DaldaVia.UI.Modules.Administration
 
         // Ribbon
         public AdministrationRibbonTabView AdministrationRibbonTab { get; set; }
+
+        /// <summary>
+        /// The connection selected in the object explorer, which editors start on.
+        /// </summary>
+        public static DataContextConnection DataContextConnection
+        {
+            get { return CompositionCatalog.Current.GetExportedValue<ObjectExplorerViewModel>().SelectedDataContextConnection; }
+        }
 
         #region Methods
         /// <summary>

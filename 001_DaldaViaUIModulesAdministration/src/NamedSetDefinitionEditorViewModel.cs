@@ -58,8 +58,8 @@ namespace DaldaVia.UI.Modules.Administration
             // Offers only the two policies the update policy selector may show; other values of
             // the enum are not listed.
             EvaluationPolicies = new System.Collections.ObjectModel.ObservableCollection<EvaluationPolicy>();
-            EvaluationPolicies.Add(EvaluationPolicy.OnPerspectiveCellEvaluation);
-            EvaluationPolicies.Add(EvaluationPolicy.OnScopeEntry);
+            EvaluationPolicies.Add(EvaluationPolicy.AlwaysExecuteQuery);
+            EvaluationPolicies.Add(EvaluationPolicy.ExecuteQueryOnce);
             // The subscription is removed in OnClosed, so a closed editor stops reacting to
             // deletions.
             EventAggregator.Instance.GetEvent<ModelElementDeletedEvent>().Subscribe(OnDeleted);
@@ -195,10 +195,10 @@ namespace DaldaVia.UI.Modules.Administration
         {
             DataContextConnection = dcc;
 
-            // Only individual and admin connections get a writable model; every other connection
+            // Only server contexts (database and server connections) get a writable model; every other
             // type is read-only.
-            if (DataContextConnection.ConnectionType == ConnectionType.Individual ||
-                DataContextConnection.ConnectionType == ConnectionType.Admin)
+            if (DataContextConnection.ConnectionType == ConnectionType.Database ||
+                DataContextConnection.ConnectionType == ConnectionType.Server)
             {
                 // Add a model loading job until async background task is finished
                 base.AddJob(Properties.Resources.LoadingModel);

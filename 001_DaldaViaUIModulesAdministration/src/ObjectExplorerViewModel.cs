@@ -144,7 +144,7 @@ namespace DaldaVia.UI.Modules.Administration
                             this.RemoveJob("Opening Data Context");
                             if (context.connection.Initialized)
                             {
-                                DataContext currentContext = context.connection.DataContext;
+                                IDataContext currentContext = context.connection.DataContext;
                                 if (currentContext != null)
                                 {
                                     // The backing field is assigned only once the connection is
@@ -914,7 +914,6 @@ namespace DaldaVia.UI.Modules.Administration
                 var activeConnection = this.SelectedDataContextConnection;
                 PermissionsEditorView permissionsEditorView = CompositionCatalog.Current.GetExportedValue<PermissionsEditorView>();
                 permissionsEditorView.ViewModel.Prepare(activeConnection);
-                permissionsEditorView.ViewModel.Model = activeConnection.DataContext.Model;
                 permissionsEditorView.Loaded += (o, e) => ((UIElement)o).Focus();
                 EventAggregator.Instance.GetEvent<AddWindowEvent>().Publish(permissionsEditorView);
             }
@@ -1004,7 +1003,7 @@ namespace DaldaVia.UI.Modules.Administration
                             DaldaVia.Data.DataModel.Actions.ExecutionContext executionContext = new DaldaVia.Data.DataModel.Actions.ExecutionContext();
                             executionContext.DataContext = context;
 
-                            if (action.GetStatus(executionContext) == Status.Active)
+                            if (action.GetStatus(executionContext) == Status.Executable)
                                 args.CanExecute = true;
                         }
                     }

@@ -131,7 +131,7 @@ namespace DaldaVia.UI.Modules.Administration
             {
                 // Only permission types aimed at timesheets are offered, listed by their
                 // identifier text.
-                return PermissionTypeInfo.GetInformation().Where(pt => pt.Target == PermissionTarget.Timesheet).Select(tp => tp.Identifier.ToString());
+                return PermissionTypeInfo.GetInformation().Where(pt => pt.Target == PermissionTarget.Function).Select(tp => tp.Identifier.ToString());
             }
         }
 
@@ -147,8 +147,8 @@ namespace DaldaVia.UI.Modules.Administration
         {
             DataContextConnection = dcc;
 
-            if (DataContextConnection.ConnectionType == ConnectionType.Individual ||
-                DataContextConnection.ConnectionType == ConnectionType.Admin)
+            if (DataContextConnection.ConnectionType == ConnectionType.Database ||
+                DataContextConnection.ConnectionType == ConnectionType.Server)
             {
                 // Read-only connections edit the shared model directly, but IsWriteable false
                 // stops any saving or changes.
