@@ -13,6 +13,7 @@ namespace DaldaVia.UI.Export
     using DaldaVia.UI.Common.Commands;
     using DaldaVia.UI.Export.Properties;
     using DaldaVia.Windows.Controls.Wizard;
+    using Environment = System.Environment;
 
     #endregion
 
