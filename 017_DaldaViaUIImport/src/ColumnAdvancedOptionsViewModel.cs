@@ -42,9 +42,9 @@ namespace DaldaVia.UI.Import
 		public static readonly DependencyProperty TargetEntityProperty = DependencyProperty.Register("TargetEntity", typeof(ModelEntityBase), typeof(ColumnAdvancedOptionsViewModel), null);
 		public static readonly DependencyProperty MappingNameProperty = DependencyProperty.Register("MappingName", typeof(string), typeof(ColumnAdvancedOptionsViewModel), null);
 		/// <summary>
-		/// The type is nullable, so null is allowed, but the registered default is String.
+		/// The type is nullable, so null is allowed, but the registered default is Default.
 		/// </summary>
-		public static readonly DependencyProperty SourceColumnTypeProperty = DependencyProperty.Register("SourceColumnType", typeof(ImportColumnType?), typeof(ColumnAdvancedOptionsViewModel), new PropertyMetadata(ImportColumnType.String));
+		public static readonly DependencyProperty SourceColumnTypeProperty = DependencyProperty.Register("SourceColumnType", typeof(ImportColumnType?), typeof(ColumnAdvancedOptionsViewModel), new PropertyMetadata(ImportColumnType.Default));
 
 		/// <summary>
 		/// Created once per instance and filled in the constructor, so the Add calls below set the
@@ -54,13 +54,13 @@ namespace DaldaVia.UI.Import
 
 		public ColumnAdvancedOptionsViewModel()
 		{
-			sourceColumnTypes.Add(ImportColumnType.String);
-			sourceColumnTypes.Add(ImportColumnType.Integer);
+			// The types the import engine parses (Default: from the target property); integers are Numeric,
+			// XML and binary targets are read as Text.
+			sourceColumnTypes.Add(ImportColumnType.Default);
+			sourceColumnTypes.Add(ImportColumnType.Text);
 			sourceColumnTypes.Add(ImportColumnType.Boolean);
 			sourceColumnTypes.Add(ImportColumnType.Numeric);
 			sourceColumnTypes.Add(ImportColumnType.DateTime);
-			sourceColumnTypes.Add(ImportColumnType.XML);
-			sourceColumnTypes.Add(ImportColumnType.Binary);
 		}
 
 		public string PostprocessFormula

@@ -1,4 +1,5 @@
 using System;
+using System.Reactive.Linq;
 using System.ComponentModel.Composition;
 using System.Globalization;
 using System.Windows;
@@ -47,13 +48,13 @@ namespace DaldaVia.UI.Import
                 {
                     // Both save commands need the view model to allow saving, no binding
                     // validation error in the visual tree and no view model error.
-                    return viewModel.CanSaveDefinition() && this.Error() == null && !ViewModel.HasError;
+                    return viewModel.CanSaveDefinition() && Validator.Error(this) == null && !ViewModel.HasError;
                 });
 
             viewModel.SaveDefinitionCommand = new DelegateCommand((o) => viewModel.SaveDefinition(),
             (o) =>
             {
-                return viewModel.CanSaveDefinition() && this.Error() == null && !ViewModel.HasError;
+                return viewModel.CanSaveDefinition() && Validator.Error(this) == null && !ViewModel.HasError;
             });
 
 
@@ -74,7 +75,7 @@ namespace DaldaVia.UI.Import
             // updates the shown message and re-evaluates both save commands.
             this.AddHandler(Validation.ErrorEvent, new RoutedEventHandler((o, ea) =>
                 {
-                    var error = this.Error();
+                    var error = Validator.Error(this);
                     ViewModel.Error = error?.ErrorContent.ToString();
                     ViewModel.SaveAndCloseDefinitionCommand.InvalidateCanExecute();
                     ViewModel.SaveDefinitionCommand.InvalidateCanExecute();
@@ -143,7 +144,7 @@ namespace DaldaVia.UI.Import
 
         void undoBindingCommand_CanExecute(object sender, CanExecuteRoutedEventArgs e)
         {
-            e.CanExecute = ViewModel.CanSaveDefinition() && this.Error() == null;
+            e.CanExecute = ViewModel.CanSaveDefinition() && Validator.Error(this) == null;
         }
 
         void undoBindingCommand_Executed(object sender, ExecutedRoutedEventArgs e)

@@ -6,6 +6,7 @@ using System.ComponentModel;
 using System.ComponentModel.Composition;
 using System.IO;
 using System.Linq;
+using System.Reactive.Linq;
 using System.Text;
 using System.Threading.Tasks;
 using System.Windows;
@@ -486,7 +487,7 @@ namespace DaldaVia.UI.Import
             // Importable entities are not system elements, have Immutable persist behavior and
             // have a name outside ExcludeEntities. The name match is exact and case-sensitive.
             return entities.Where(e => !e.IsSystemElement
-                && e.PersistBehavior == PersistBehavior.Immutable
+                && e.PersistBehavior == PersistBehavior.Full
                 && !ExcludeEntities.Contains(e.Name)).ToArray();
         }
 

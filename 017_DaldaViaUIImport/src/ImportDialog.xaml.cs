@@ -4,6 +4,7 @@ using System.ComponentModel;
 using System.ComponentModel.Composition;
 using System.IO;
 using System.Linq;
+using System.Reactive.Linq;
 using System.Text;
 using System.Windows;
 using System.Windows.Controls;
@@ -83,55 +84,62 @@ namespace DaldaVia.UI.Import
                 foreach (var item in result.CreatedCounts)
                 {
                     // Only a count of exactly 1 gets the singular word, so 0 prints as "0 Rows".
-                    sbMessages.AppendLine(string.Format("{0}: {1} {2}", item.Key, item.Value, item.Value == 1 ? Resources.ImportDialog_Row : Resources.ImportDialog_Rows));
+                    sbMessages.AppendLine(string.Format("{0}: {1} {2}", item.Key, item.Value, item.Value == 1 ? Properties.Resources.ImportDialog_Row : Properties.Resources.ImportDialog_Rows));
                 }
 
                 sbMessages.AppendLine();
                 sbMessages.AppendLine("Updated:");
                 foreach (var item in result.UpdatedCounts)
                 {
-                    sbMessages.AppendLine(string.Format("{0}: {1} {2}", item.Key, item.Value, item.Value == 1 ? Resources.ImportDialog_Row : Resources.ImportDialog_Rows));
+                    sbMessages.AppendLine(string.Format("{0}: {1} {2}", item.Key, item.Value, item.Value == 1 ? Properties.Resources.ImportDialog_Row : Properties.Resources.ImportDialog_Rows));
                 }
 
                 contentMessage = string.Empty;
+                // The patterns take the created, updated and deleted totals (the import deletes nothing); the
+                // "One" pattern, used when CreatedCounts holds a single entity type, first takes that type.
+                var created = result.CreatedCounts.Values.Sum();
+                var updated = result.UpdatedCounts.Values.Sum();
                 if (result.Committed ==false)
                 {
-                    // The singular or plural pattern depends on how many entity types appear in
-                    // CreatedCounts, not on row totals. With 2 keys the "Many" pattern is used
-                    // with 2, even if one key has 0 rows.
                     if (result.CreatedCounts.Count == 1)
                     {
-                        contentMessage = string.Format(Resources.ImportDialog_TestImportSuccessfulFormatPatternOne, result.CreatedCounts.Count);
+                        contentMessage = string.Format(Properties.Resources.ImportDialog_TestImportSuccessfulFormatPatternOne, result.CreatedCounts.Keys.First(), created, updated, 0);
                     }
                     else
                     {
-                        contentMessage = string.Format(Resources.ImportDialog_TestImportSuccessfulFormatPatternMany, result.CreatedCounts.Count);
+                        contentMessage = string.Format(Properties.Resources.ImportDialog_TestImportSuccessfulFormatPatternMany, created, updated, 0);
                     }
                     // The body is the summary line, a blank line, the Created and Updated lists,
                     // then the note saying whether the data was committed.
                     contentMessage += "\n\n" + sbMessages.ToString();
-                    contentMessage += "\n" + Resources.ImportDialog_ImportSuccessNotCommitted;
+                    contentMessage += "\n" + Properties.Resources.ImportDialog_ImportSuccessNotCommitted;
                
                 }
                 else
                 {
                     if (result.CreatedCounts.Count == 1)
                     {
-                        contentMessage = string.Format(Resources.ImportDialog_ImportSuccessfulFormatPatternOne, result.CreatedCounts.Count);
+                        contentMessage = string.Format(Properties.Resources.ImportDialog_ImportSuccessfulFormatPatternOne, result.CreatedCounts.Keys.First(), created, updated, 0);
                     }
                     else
                     {
-                        contentMessage = string.Format(Resources.ImportDialog_ImportSuccessfulFormatPatternMany, result.CreatedCounts.Count);
+                        contentMessage = string.Format(Properties.Resources.ImportDialog_ImportSuccessfulFormatPatternMany, created, updated, 0);
                     }
                     contentMessage += "\n\n" + sbMessages.ToString();
-                    contentMessage += "\n" + Resources.ImportDialog_ImportSuccessCommitted;
+                    contentMessage += "\n" + Properties.Resources.ImportDialog_ImportSuccessCommitted;
                 }
-                headerMessage = Resources.ImportDialog_ImportSuccessfulHeader;
+                headerMessage = Properties.Resources.ImportDialog_ImportSuccessfulHeader;
             }
             else 
             {
-                contentMessage = Resources.ImportDialog_ImportFailedContent;
-                headerMessage = Resources.ImportDialog_ImportFailedHeader;
+                contentMessage = Properties.Resources.ImportDialog_ImportFailedContent;
+                if (result != null)
+                {
+                    // The text takes the sheet, the number of messages and the first message with its row.
+                    var first = result.Messages.First();
+                    contentMessage = string.Format(contentMessage, first.SheetName, result.Messages.Count(), first.RowNumber + ": " + first.Message);
+                }
+                headerMessage = Properties.Resources.ImportDialog_ImportFailedHeader;
             }
             // Setting Owner ties the alert to this dialog's window.
             RadWindow.Alert(new DialogParameters()

@@ -34,13 +34,11 @@ namespace DaldaVia.UI.Import
         public WorkbookViewModel(ImportBookDefinition model, Model contextModel, PreviewWorkbook sourceWorkbook, NameLocalizer localizer)
         {
             // This insertion order is the order the column types are offered in.
-            this.sourceColumnTypes.Add(ImportColumnType.String);
-            this.sourceColumnTypes.Add(ImportColumnType.Int);
+            // The types the import engine parses: numbers of every kind are read as Numeric (decimal).
+            this.sourceColumnTypes.Add(ImportColumnType.Text);
+            this.sourceColumnTypes.Add(ImportColumnType.Numeric);
             this.sourceColumnTypes.Add(ImportColumnType.DateTime);
             this.sourceColumnTypes.Add(ImportColumnType.Date);
-            this.sourceColumnTypes.Add(ImportColumnType.Time);
-            this.sourceColumnTypes.Add(ImportColumnType.Decimal);
-            this.sourceColumnTypes.Add(ImportColumnType.Double);
 
             this.contextModel = contextModel;
             this.model = model;

@@ -24,9 +24,6 @@ using DaldaVia.Data.Localization;
 using DaldaVia.UI.Common;
 using DaldaVia.UI.Common.Composition;
 using DaldaVia.UI.Common.Events;
-using DaldaVia.UI.Common.ExportImport.Python;
-using DaldaVia.UI.Common.Services.Recorder;
-using DaldaVia.UI.WizardSteps;
 using DaldaVia.Windows.Controls;
 using DaldaVia.Windows.Controls.Events;
 
