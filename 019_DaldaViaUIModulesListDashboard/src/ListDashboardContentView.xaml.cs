@@ -29,6 +29,13 @@ namespace DaldaVia.UI.Modules.ListDashboard
         public ListDashboardContentView()
         {
             InitializeComponent();
+            this.DockSite.ActivePaneChanged += (sender, e) =>
+            {
+                if (this.ContentViewModel != null)
+                {
+                    this.ContentViewModel.ActiveList = e.NewPane != null ? e.NewPane.Content as NamedList : null;
+                }
+            };
             this.DockSite.LayoutChangeEnded += (sender, e) =>
             {
                 // Saving while any pane floats is skipped, so the stored layout only ever reflects
@@ -212,7 +219,7 @@ namespace DaldaVia.UI.Modules.ListDashboard
                     }
                 });
                 listFilter.UpdateFilter();
-                list.ReloadData();
+                list.ReloadData(false);
                 // Detaching after a successful copy keeps later Loaded events from reloading data
                 // again.
                 list.Loaded -= NamedList_Loaded;

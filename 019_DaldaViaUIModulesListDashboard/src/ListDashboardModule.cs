@@ -79,6 +79,8 @@ namespace DaldaVia.UI.Modules.ListDashboard
             // triggers LoadFilter, which reads the configured filter list name.
             this.filterView.ViewModel.Configuration = configuration;
             this.ribbonTab = CompositionCatalog.Current.GetExportedValue<ListDashboardRibbonTabView>();
+            // The ribbon acts on the filter view's model (its own import is another instance).
+            this.ribbonTab.DataContext = this.filterView.ViewModel;
             string defaultDataContextName = (string)module.GetMember("SYS_DefaultDataContext");
             if (!string.IsNullOrEmpty(defaultDataContextName))
             {

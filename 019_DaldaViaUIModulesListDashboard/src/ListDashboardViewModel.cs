@@ -116,7 +116,7 @@ namespace DaldaVia.UI.Modules.ListDashboard
                             {
                                 RemoveJob(Properties.Resources.ListDashboardModule_OpeningDataContext);
                                 Exception e = t.Exception.InnerException;
-                                Logger.Write(LogLevel.Error, e, null);
+                                Logger.Write(LogLevel.Error, e);
                                 // A store-lock failure carries its text on the exception nested
                                 // inside the task's own error, so only that message is shown,
                                 // without the full error dialog.
@@ -153,7 +153,7 @@ namespace DaldaVia.UI.Modules.ListDashboard
                         // Errors from the synchronous open and from scheduling the task are logged
                         // and shown here; errors inside the background task go to the
                         // continuations instead.
-                        Logger.Write(LogLevel.Error, e, null);
+                        Logger.Write(LogLevel.Error, e);
                         ErrorDialog.ShowErrorMessage(e);
                     }
                 }
@@ -165,6 +165,21 @@ namespace DaldaVia.UI.Modules.ListDashboard
         }
 
         public NamedList FilterList { get; set; }
+
+        private NamedList activeList;
+
+        /// <summary>
+        /// The list of the active pane: the target of the ribbon's list commands (new, export, actions).
+        /// </summary>
+        public NamedList ActiveList
+        {
+            get { return activeList; }
+            set
+            {
+                activeList = value;
+                OnPropertyChanged("ActiveList");
+            }
+        }
         public ListDashboardConfiguration Configuration { get; set; }
 
         public void OnApplyFilter()
