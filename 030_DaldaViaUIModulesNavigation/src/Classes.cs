@@ -3,6 +3,8 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.ComponentModel.Composition;
 using System.Linq;
+using System.Reactive.Linq;
+using System.Reactive.Threading.Tasks;
 using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Input;
@@ -234,7 +236,7 @@ namespace DaldaVia.UI.Modules.Navigation
                             {
                                 if(!value.Initialized)
                                 {
-                                    value.Initialize(init: true, checkPartition: false);
+                                    value.Initialize(true, false, true);
                                 }
                             });
                             // Runs on the captured UI context and only on success. The busy job is
@@ -292,7 +294,7 @@ namespace DaldaVia.UI.Modules.Navigation
                         {
                             if (!value.Initialized)
                             {
-                                value.InitializeOrThrow(init: true, checkPartition: false);
+                                value.InitializeOrThrow(true, false);
                             }
 
                             if (value.Initialized && value.DataContext != null)
@@ -432,7 +434,7 @@ namespace DaldaVia.UI.Modules.Navigation
                     if (action.Conditions.IsEmpty() && action.ShowInLists(ctx))
                     {
                         var context = new ExecutionContext { IDataContext = ctx };
-                        if (action.GetStatus(context) == Status.Enabled)
+                        if (action.GetStatus(context) == Status.Executable)
                         {
                             args.CanExecute = true;
                         }
@@ -512,7 +514,7 @@ namespace DaldaVia.UI.Modules.Navigation
                 var parms = new QueryParameter[] { new QueryParameter("@UIModuleUuid", uuid) };
 
                 AddJob(Resources.NavigationModule_LoadingSections);
-                SelectedDataContextConnection.DataContext.SelectAsync("From N In NavigationCommand Where N.NavigationSection.UIModule.UIModuleUuid = @UIModuleUuid Order By N.NavigationSection.SortOrder, N.SortOrder Select N", parms).ContinueWith(t =>
+                SelectedDataContextConnection.DataContext.SelectAsync("From N In NavigationCommand Where N.NavigationSection.UIModule.UIModuleUuid = @UIModuleUuid Order By N.NavigationSection.SortOrder, N.SortOrder Select N", parms).ToList().ToTask().ContinueWith(t =>
                 {
                     // switch back to UI thread
                     return this.Dispatcher.BeginInvoke(new Action(() =>

@@ -2,7 +2,6 @@ using System;
 using DaldaVia.Data;
 using DaldaVia.Data.DataModel;
 using DaldaVia.Data.Export;
-using DaldaVia.UI.Common.Descriptions;
 using DaldaVia.Common;
 
 namespace DaldaVia.UI.Modules.Navigation

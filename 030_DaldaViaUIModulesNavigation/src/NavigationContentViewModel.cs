@@ -5,7 +5,6 @@ using System.Windows.Controls;
 using DaldaVia.UI.Common;
 using DaldaVia.UI.Common.Events;
 using DaldaVia.UI.Common.Modularity;
-using DaldaVia.UI.Modules.Navigation.Workspaces.Configurator;
 using DaldaVia.Data;
 using DaldaVia.Windows.Controls;
 using DaldaVia.Windows.Controls.Events;

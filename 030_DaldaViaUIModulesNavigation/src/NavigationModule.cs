@@ -12,7 +12,6 @@ namespace DaldaVia.UI.Modules.Navigation
     using DaldaVia.UI.Common.Events;
     using DaldaVia.UI.Common.Modularity;
     using DaldaVia.UI.Common.Regions;
-    using DaldaVia.UI.Common.Services;
     using DaldaVia.UI.Modules.Navigation.Properties;
     using Telerik.Windows.Controls;
 
@@ -193,9 +192,9 @@ namespace DaldaVia.UI.Modules.Navigation
         /// <param name="types">The data level to update.</param>
         public void DataUpdated(EntityObjectTypes types)
         {
-            // Sections are reloaded only when both the Module and Section flags are set. Either
-            // flag alone does nothing.
-            if ((types & (EntityObjectTypes.Module | EntityObjectTypes.Section)) == (EntityObjectTypes.Module | EntityObjectTypes.Section))
+            // Sections are reloaded only when both the section and command flags are set (the
+            // navigation tree editor saves both). Either flag alone does nothing.
+            if ((types & (EntityObjectTypes.NavigationSections | EntityObjectTypes.NavigationCommands)) == (EntityObjectTypes.NavigationSections | EntityObjectTypes.NavigationCommands))
             {
                 this.Dispatcher.Invoke(() =>
                 {
@@ -223,7 +222,7 @@ namespace DaldaVia.UI.Modules.Navigation
         public void OpenApplicationPartTab(OpenApplicationPartTabEventArgs eventArgs)
         {
             // A missing dock position becomes the enum's default value.
-            this.contentView.ContentViewModel.OpenTab(eventArgs.Part, eventArgs.DockPosition.GetValueOrDefault(), eventArgs.Target, eventArgs.Title);
+            this.contentView.ContentViewModel.OpenTab(eventArgs.Part, eventArgs.DockPosition.GetValueOrDefault(), eventArgs.Target, eventArgs.Title, null);
         }
 
         private void MainWindow_PreviewKeyDown(object sender, KeyEventArgs e)

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Telerik.Windows.Controls.Navigation;
 using DaldaVia.Data;
 using DaldaVia.UI.Common;
 using DaldaVia.UI.Common.Modularity;
@@ -139,8 +138,8 @@ namespace DaldaVia.UI.Modules.Navigation
       // Deletions are applied only after all remaining sections and commands are saved.
       this.DeletedObjects.ToList().ForEach(n => this.DataContextConnection.DataContext.DeleteObject(n));
 
-      // Tells other parts of the app that navigation commands changed, so they can reload.
-      EventAggregator.Instance.GetEvent<DataUpdatedEvent>().Publish(Common.EntityObjectTypes.NavigationCommand);
+      // Tells other parts of the app that navigation sections and commands changed, so they can reload.
+      EventAggregator.Instance.GetEvent<DataUpdatedEvent>().Publish(Common.EntityObjectTypes.NavigationSections | Common.EntityObjectTypes.NavigationCommands);
     }
 
     public void CreateCommand(NavigationTreeSection section)
@@ -439,10 +438,10 @@ namespace DaldaVia.UI.Modules.Navigation
           new Data.QueryLanguage.QueryParameter("@UIModuleUuid", this.Parent.ObjectUuid)
         };
 
-        Data.EntityObject[] sections = this.DataContextConnection.DataContext.Select("From N In NavigationSection.Include('UIModule') Where N.UIModule.UIModuleUuid = @UIModuleUuid Order By N.SYS_SortOrder Select N", parameter);
+        Data.EntityObject[] sections = this.DataContextConnection.DataContext.Select("From N In NavigationSection.Include('UIModule') Where N.UIModule.UIModuleUuid = @UIModuleUuid Order By N.SYS_SortOrder Select N", parameter).ToArray();
         // All links are loaded and matched to their sections in memory by section uuid; links of
         // sections from other modules are simply never picked up.
-        Data.EntityObject[] navigationCommands = this.DataContextConnection.DataContext.Select("From N In NavigationCommand.Include('NavigationSection') Order By N.SYS_SortOrder Select N");
+        Data.EntityObject[] navigationCommands = this.DataContextConnection.DataContext.Select("From N In NavigationCommand.Include('NavigationSection') Order By N.SYS_SortOrder Select N").ToArray();
 
         var newTree = new NavigationTree();
         // Re-sorts sections and their links by sort order and then re-selects the previously

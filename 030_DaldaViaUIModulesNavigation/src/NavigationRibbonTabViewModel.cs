@@ -7,7 +7,6 @@ using Telerik.Windows.Controls;
 using DaldaVia.Data;
 using DaldaVia.Data.DataModel;
 using DaldaVia.UI.Common.Commands;
-using DaldaVia.UI.Common.Data;
 
 namespace DaldaVia.UI.Modules.Navigation
 {

@@ -67,6 +67,21 @@ namespace DaldaVia.UI.Common.Events
             this.Confirm = confirm;
         }
 
+        /// <summary>
+        /// Runs the action without fetching modifications; whether to confirm is left to the
+        /// action (its ExecuteWithoutPrompt).
+        /// </summary>
+        public ExecuteActionEventArgs(
+            DataContextConnection dataContextConnection,
+            ModelAction action,
+            ModelEntityBase modelEntity,
+            IEnumerable<EntityObject> inputSet,
+            Action<ActionResult> finished,
+            Action canceled)
+            : this(dataContextConnection, action, modelEntity, inputSet, finished, canceled, false, null)
+        {
+        }
+
         public DataContextConnection DataContextConnection { get; private set; }
 
         public ModelAction Action { get; private set; }

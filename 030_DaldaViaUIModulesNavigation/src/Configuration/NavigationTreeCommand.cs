@@ -11,7 +11,6 @@ namespace DaldaVia.UI.Modules.Navigation.Configuration {
   using DaldaVia.UI.Common.Events;
   using DaldaVia.UI.Modules.Timesheet.Events;
   using System.ComponentModel.Composition.Hosting;
-  using DaldaVia.UI.Common.Login;
   using DaldaVia.UI.Common.Commands;
   using DaldaVia.Data.Export.Model;
   using DaldaVia.Data.DataModel;
