@@ -7,18 +7,9 @@ using System.ComponentModel.Composition;
 using DaldaVia.UI.Common.Commands;
 using DaldaVia.UI.Common.Composition;
 using DaldaVia.UI.Common.Regions;
-using DaldaVia.UI.Common.Presentation;
 using System.Windows;
 using System.Windows.Controls;
-using DaldaVia.UI.Wpf;
 using DaldaVia.UI.Common;
-using DaldaVia.UI.Common.Presentation.DataForms;
-using DaldaVia.UI.Common.Presentation.DataGrid;
-using DaldaVia.UI.Common.Presentation.PropertyGrid;
-using DaldaVia.ServiceModel.Data;
-using DaldaVia.ServiceModel.Data.Paging;
-using DaldaVia.ServiceModel.Data.Sorting;
-using DaldaVia.ServiceModel.Data.Filtering;
 
 namespace DaldaVia.UI.Modules.SignalTracker.Events
 {
