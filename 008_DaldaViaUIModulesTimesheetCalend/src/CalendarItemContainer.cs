@@ -1,12 +1,9 @@
 using System;
 using DaldaVia.Data.DataModel;
-using DaldaVia.SignalProcessing.Function.Rules;
 using DaldaVia.UI.Common.Composition;
-using DaldaVia.UI.Common.Environment;
 using DaldaVia.UI.Common.Modularity;
 using DaldaVia.UI.Modules.TimesheetCalendar.Configuration;
 using DaldaVia.UI.Modules.TimesheetCalendar.Controls;
-using DaldaVia.UI.Modules.TimesheetCalendar.Functions;
 
 namespace DaldaVia.UI.Modules.TimesheetCalendar
 {

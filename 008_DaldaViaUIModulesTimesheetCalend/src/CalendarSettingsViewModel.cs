@@ -13,14 +13,12 @@ namespace DaldaVia.UI.Modules.TimesheetCalendar
     using DaldaVia.Data.QueryLanguage;
     using DaldaVia.Data.Security;
     using DaldaVia.UI.Common;
-    using DaldaVia.UI.Common.Authentication;
     using DaldaVia.UI.Common.Commands;
     using DaldaVia.UI.Common.Composition;
     using DaldaVia.UI.Common.Events;
     using DaldaVia.UI.Common.Modularity;
     using DaldaVia.Windows.Controls;
     using DaldaVia.Windows.Controls.ModelEntityControls;
-    using DaldaVia.UI.Common.Synchronization;
     using DaldaVia.Common;
     using System.Threading.Tasks;
     using System.Text.RegularExpressions;

@@ -10,6 +10,7 @@ using DaldaVia.SignalProcessing;
 using DaldaVia.SignalProcessing.SignalTypes;
 using DaldaVia.UI.Common;
 using DaldaVia.UI.Modules.TimesheetCalendar.Configuration;
+using FormattingPropertyValue = DaldaVia.UI.Modules.TimesheetCalendar.Configuration.FormattingPropertyValue;
 using DaldaVia.UI.Modules.TimesheetCalendar.Options;
 using DaldaVia.UI.Modules.TimesheetCalendar.Properties;
 using DaldaVia.Windows.Controls;

@@ -18,7 +18,6 @@ using DaldaVia.Common;
 using DaldaVia.Data;
 using DaldaVia.Data.DataModel;
 using DaldaVia.Data.DataModel.View;
-using DaldaVia.Data.JsonSerialization;
 using DaldaVia.Data.QueryLanguage;
 using DaldaVia.UI.Common;
 using DaldaVia.UI.Common.Commands;

@@ -11,18 +11,13 @@ using DaldaVia.Data;
 using System.Globalization;
 using DaldaVia.Data.DataModel;
 using DaldaVia.Programmability;
-using DaldaVia.Data.DataModel.BusinessLogic;
 using DaldaVia.Data.Scripting;
 using DaldaVia.UI.Common;
 using DaldaVia.UI.Common.Commands;
 using System.Threading;
 using DaldaVia.Common;
-using DaldaVia.Data.DataModel.Metadata;
-using DaldaVia.Common.Extensions;
-using DaldaVia.Common.Data;
 using System.Windows.Media;
 using DaldaVia.Windows.Controls;
-using DaldaVia.UI.Common.Wizard;
 
 namespace DaldaVia.UI.Modules.TimesheetCalendar.Controls
 {

@@ -5,7 +5,6 @@ using Telerik.Windows;
 using Telerik.Windows.Controls;
 using Telerik.Windows.Controls.ChartView;
 using Telerik.Windows.Controls.Map;
-using DaldaVia.Data.Model;
 using DaldaVia.SignalProcessing.Details;
 using DaldaVia.UI.Common;
 using DaldaVia.UI.Common.Composition;

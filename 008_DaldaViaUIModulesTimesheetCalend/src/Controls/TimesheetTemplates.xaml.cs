@@ -1,5 +1,4 @@
 using Telerik.Windows.Controls;
-using DaldaVia.Data.Client.ModelExtensions;
 using DaldaVia.UI.Common.Composition;
 using DaldaVia.UI.Modules.TimesheetCalendar.Configuration;
 

@@ -5,6 +5,7 @@ using System.Windows.Data;
 using DaldaVia.Common;
 using DaldaVia.Data;
 using DaldaVia.UI.Modules.TimesheetCalendar.Configuration;
+using FormattingPropertyValue = DaldaVia.UI.Modules.TimesheetCalendar.Configuration.FormattingPropertyValue;
 using Telerik.Windows.Controls;
 using Telerik.Windows.Data;
 using DaldaVia.UI.Common;

@@ -1,8 +1,6 @@
 using System.ComponentModel.Composition;
 using System.Windows.Controls;
 using DaldaVia.UI.Common.Options;
-using DaldaVia.UI.Modules.TimesheetCalendar.Common;
-using DaldaVia.UI.Modules.TimesheetCalendar.Modules.CalendarOverview;
 using DaldaVia.UI.Modules.TimesheetCalendar.Properties;
 
 namespace DaldaVia.UI.Modules.TimesheetCalendar.Options {

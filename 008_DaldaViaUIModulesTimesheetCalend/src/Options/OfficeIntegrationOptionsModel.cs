@@ -3,9 +3,10 @@ namespace DaldaVia.UI.Modules.TimesheetCalendar.Options
     using System;
     using System.Collections.Generic;
     using System.Collections.ObjectModel;
-    using System.Concurrency;
+    using System.Reactive.Concurrency;
     using System.ComponentModel.Composition;
-    using System.Disposables;
+    using System.Reactive.Disposables;
+    using System.Reactive.Linq;
     using System.Linq;
     using DaldaVia.Common;
     using DaldaVia.UI.Common;
@@ -301,13 +302,13 @@ namespace DaldaVia.UI.Modules.TimesheetCalendar.Options
         private void LoadOutlookCalendars()
         {
             Logger.Write(LogLevel.Debug, "CalendarOptions.LoadOutlookCalendars");
-            var query = Observable.CreateWithDisposable<Calendar>(
+            var query = Observable.Create<Calendar>(
                 o =>
                 {
                     // The cancellation token is returned to the subscriber but never checked, so
                     // disposing the subscription does not stop the enumeration.
                     var disposable = new CancellationDisposable();
-                    Scheduler.TaskPool.Schedule(() =>
+                    TaskPoolScheduler.Default.Schedule(() =>
                         {
                             try
                             {

@@ -12,11 +12,11 @@ namespace DaldaVia.Windows.Controls.Editor
 
         public ExpressionEditor()
         {
-            this.TextChanged += (s, e) =>
+            this.Document.TextChanged += (s, e) =>
             {
-                if (this.SourceCode != this.Text)
+                if (this.SourceCode != this.Document.Text)
                 {
-                    this.SourceCode = this.Text;
+                    this.SourceCode = this.Document.Text;
                 }
             };
         }
@@ -31,9 +31,9 @@ namespace DaldaVia.Windows.Controls.Editor
         {
             var editor = (ExpressionEditor)d;
             var text = (string)e.NewValue ?? string.Empty;
-            if (editor.Text != text)
+            if (editor.Document.Text != text)
             {
-                editor.Text = text;
+                editor.Document.Text = text;
             }
         }
     }
