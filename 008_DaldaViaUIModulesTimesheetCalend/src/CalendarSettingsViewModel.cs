@@ -25,6 +25,8 @@ namespace DaldaVia.UI.Modules.TimesheetCalendar
     using DaldaVia.UI.Modules.TimesheetCalendar.Configuration;
     using DaldaVia.Data.DataModel;
     using System.Linq;
+    using System.Reactive.Linq;
+    using FormattingPropertyValue = DaldaVia.UI.Modules.TimesheetCalendar.Configuration.FormattingPropertyValue;
 
     /// <summary>
     /// View model for the calendar settings (data context connection, user, date and formatting profiles).
@@ -622,7 +624,7 @@ namespace DaldaVia.UI.Modules.TimesheetCalendar
         {
             // A user or environment change reloads everything, and that also reloads formatting
             // profiles. The else branch therefore handles only profile-only changes.
-            if (((types & EntityObjectTypes.User) == EntityObjectTypes.User) || ((types & EntityObjectTypes.Environment) == EntityObjectTypes.Environment))
+            if (((types & EntityObjectTypes.UserDetail) == EntityObjectTypes.UserDetail) || ((types & EntityObjectTypes.GlobalSettings) == EntityObjectTypes.GlobalSettings))
             {
                 this.RefreshDataContext();
             }

@@ -83,7 +83,7 @@ namespace DaldaVia.UI.Modules.TimesheetCalendar
 			// Days are created from the first day of the week containing BeginTime up to
 			// lastDayInCalendar; LoadSignals looks up each day with Single, so every date it walks
 			// must exist here exactly once.
-			for (var workingDay = this.BeginTime.FirstDayOfWeek(); workingDay <= this.lastDayInCalendar; workingDay = workingDay.AddDays(1))
+			for (var workingDay = this.BeginTime.FirstDayOfWeek(DayOfWeek.Monday); workingDay <= this.lastDayInCalendar; workingDay = workingDay.AddDays(1))
 			{
                 this.Days.Add(new Day(workingDay, this, i++) { IsSelected = workingDay == date });
 			}
@@ -695,42 +695,42 @@ namespace DaldaVia.UI.Modules.TimesheetCalendar
 				// so; otherwise an empty grouping is used and null is passed below.
 				var timesheetsDurationGroupedByDay = includeDurationTimesheetsInHoursOfWork ? this.TimesheetsDuration.Select(t => t.Timesheet).GroupBy(t => ((DateTime)t.GetMember("BeginTime", true)).Date).ToDictionary(t => t.Key) : new Dictionary<DateTime, IGrouping<DateTime, EntityObject>>();
 
-				this.TimesheetEntriesDay = ActualHoursOfWork.GetActualHoursOfWorkSingleUser(
+				this.TimesheetEntriesDay = WorkingTime.GetActualHoursOfWorkSingleUser(
 					timesheetsTimeGroupedByDay.Where(t => t.Key == this.SelectedDay).SelectMany(t => t.Value).ToArray(),
 					includeDurationTimesheetsInHoursOfWork ? timesheetsDurationGroupedByDay.Where(t => t.Key == this.SelectedDay).SelectMany(t => t.Value).ToArray() : null,
 					this.SelectedDay, this.SelectedDay, true);
 
 				// The week runs from its first day inclusive to seven days later exclusive,
 				// matching whole dates produced by the grouping.
-				this.TimesheetEntriesWeek = ActualHoursOfWork.GetActualHoursOfWorkSingleUser(
+				this.TimesheetEntriesWeek = WorkingTime.GetActualHoursOfWorkSingleUser(
 					timesheetsTimeGroupedByDay.Where(t => t.Key >= this.SelectedDay.FirstDayOfWeek() && t.Key < this.SelectedDay.FirstDayOfWeek().AddDays(7)).SelectMany(t => t.Value).ToArray(),
 					includeDurationTimesheetsInHoursOfWork ? timesheetsDurationGroupedByDay.Where(t => t.Key >= this.SelectedDay.FirstDayOfWeek() && t.Key < this.SelectedDay.FirstDayOfWeek().AddDays(7)).SelectMany(t => t.Value).ToArray() : null,
 					this.SelectedDay.FirstDayOfWeek(), this.SelectedDay.LastDayOfWeek(), true);
 
-				this.TimesheetEntriesMonth = ActualHoursOfWork.GetActualHoursOfWorkSingleUser(
+				this.TimesheetEntriesMonth = WorkingTime.GetActualHoursOfWorkSingleUser(
 					timesheetsTimeGroupedByDay.Where(t => t.Key >= this.BeginTime.FirstDayOfMonth() && t.Key < this.BeginTime.FirstDayOfMonth().AddMonths(1)).SelectMany(t => t.Value).ToArray(),
 					includeDurationTimesheetsInHoursOfWork ? timesheetsDurationGroupedByDay.Where(t => t.Key >= this.BeginTime.FirstDayOfMonth() && t.Key < this.BeginTime.FirstDayOfMonth().AddMonths(1)).SelectMany(t => t.Value).ToArray() : null,
 					this.BeginTime.FirstDayOfMonth(), this.BeginTime.LastDayOfMonth(), true);
 
-				this.HoursPerDay = PlannedHoursOfWork.GetPlannedHoursOfWorkSingleUser(
+				this.HoursPerDay = WorkingTime.GetPlannedHoursOfWorkSingleUser(
 					this.User, this.LegalHolidays, this.Vacations, this.SickLeaves, this.WeeklyHoursOfWork, this.SelectedDay, this.SelectedDay, false).Hours;
 
-				this.HoursPerWeek = PlannedHoursOfWork.GetPlannedHoursOfWorkSingleUser(
+				this.HoursPerWeek = WorkingTime.GetPlannedHoursOfWorkSingleUser(
 					this.User, this.LegalHolidays, this.Vacations, this.SickLeaves, this.WeeklyHoursOfWork, this.SelectedDay.FirstDayOfWeek(), this.SelectedDay.LastDayOfWeek(), false).Hours;
 
-				this.HoursPerMonth = PlannedHoursOfWork.GetPlannedHoursOfWorkSingleUser(
+				this.HoursPerMonth = WorkingTime.GetPlannedHoursOfWorkSingleUser(
 					this.User, this.LegalHolidays, this.Vacations, this.SickLeaves, this.WeeklyHoursOfWork, this.BeginTime.FirstDayOfMonth(), this.BeginTime.LastDayOfMonth(), false).Hours;
 
 				// Milestone hours are the planned hours up to today at most, so a period still
 				// running is compared only against the part already passed. Example: on the 10th
 				// of a month the month milestone covers the 1st to the 10th.
-				this.MilestoneHoursPerDay = PlannedHoursOfWork.GetPlannedHoursOfWorkSingleUser(
+				this.MilestoneHoursPerDay = WorkingTime.GetPlannedHoursOfWorkSingleUser(
 					this.User, this.LegalHolidays, this.Vacations, this.SickLeaves, this.WeeklyHoursOfWork, this.SelectedDay, this.SelectedDay <= DateTime.Today ? this.SelectedDay : DateTime.Today, false).Hours;
 
-				this.MilestoneHoursPerWeek = PlannedHoursOfWork.GetPlannedHoursOfWorkSingleUser(
+				this.MilestoneHoursPerWeek = WorkingTime.GetPlannedHoursOfWorkSingleUser(
 					this.User, this.LegalHolidays, this.Vacations, this.SickLeaves, this.WeeklyHoursOfWork, this.SelectedDay.FirstDayOfWeek(), this.SelectedDay.LastDayOfWeek() <= DateTime.Today ? this.SelectedDay.LastDayOfWeek() : DateTime.Today, false).Hours;
 
-				this.MilestoneHoursPerMonth = PlannedHoursOfWork.GetPlannedHoursOfWorkSingleUser(
+				this.MilestoneHoursPerMonth = WorkingTime.GetPlannedHoursOfWorkSingleUser(
 					this.User, this.LegalHolidays, this.Vacations, this.SickLeaves, this.WeeklyHoursOfWork, this.BeginTime, this.BeginTime.LastDayOfMonth() <= DateTime.Today ? this.BeginTime.LastDayOfMonth() : DateTime.Today, false).Hours;
 
 				// Deviation is actual minus milestone hours, so a negative value means fewer hours

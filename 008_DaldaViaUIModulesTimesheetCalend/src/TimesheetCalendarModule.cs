@@ -335,7 +335,7 @@ namespace DaldaVia.UI.Modules.TimesheetCalendar
                             query = warmUpModelEntityQueries.First();
                             EntityObjectProxy proxy = new EntityObjectProxy(Guid.Empty, query);
 
-                            entityQuery = dataContext.SelectSingleAsync(proxy, true, selectCache: null);
+                            entityQuery = dataContext.SelectSingleAsync(proxy, true, cache: null);
                             warmUpModelEntityQueries.Remove(warmUpModelEntityQueries.First());
                         }
 

@@ -21,6 +21,7 @@ using DaldaVia.UI.Common.Modularity;
 using DaldaVia.UI.Modules.TimesheetCalendar.Configuration;
 using DaldaVia.UI.Modules.TimesheetCalendar.Converters;
 using DaldaVia.Windows.Controls;
+using ExecutionContext = DaldaVia.Data.DataModel.Actions.ExecutionContext;
 
 namespace DaldaVia.UI.Modules.TimesheetCalendar
 {

@@ -38,5 +38,13 @@ namespace DaldaVia.Common
         {
             return date.FirstDayOfMonth().AddMonths(1).AddDays(-1);
         }
+
+        /// <summary>
+        /// The week of the year (by the current culture's rule) for weeks starting on the given day.
+        /// </summary>
+        public static int WeekNumber(this DateTime date, DayOfWeek firstDayOfWeek)
+        {
+            return CultureInfo.CurrentCulture.Calendar.GetWeekOfYear(date, CultureInfo.CurrentCulture.DateTimeFormat.CalendarWeekRule, firstDayOfWeek);
+        }
     }
 }

@@ -22,6 +22,8 @@ namespace Microsoft.Office.Interop.Outlook
     public class Application
     {
         public NameSpace Session { get; } = new NameSpace();
+
+        public Explorers Explorers { get; } = new Explorers();
     }
 
     public class NameSpace
@@ -44,7 +46,7 @@ namespace Microsoft.Office.Interop.Outlook
         }
     }
 
-    public class Folder
+    public class Folder : MAPIFolder
     {
         public string Name { get; set; }
 

@@ -6,6 +6,7 @@ using System.ComponentModel.Composition;
 using DaldaVia.UI.Common.Composition;
 using System.ComponentModel;
 using System.Linq;
+using System.Reactive.Linq;
 using Telerik.Windows.Controls;
 using DaldaVia.Data;
 using System.Globalization;
@@ -269,10 +270,10 @@ namespace DaldaVia.UI.Modules.TimesheetCalendar.Controls
 
                 // The week header shows full, middle or minimum detail at 770 and 490 px of width.
                 // The same rule runs again on every resize.
-                viewModel.WeekHeaderDisplayMode = RootGrid.ActualWidth >= 770 ? WeekHeaderDisplayMode.Full : RootGrid.ActualWidth >= 490 ? WeekHeaderDisplayMode.Middle : WeekHeaderDisplayMode.Minimum;
+                viewModel.WeekHeaderDisplayMode = RootGrid.ActualWidth >= 770 ? WeekHeaderDisplayMode.Full : RootGrid.ActualWidth >= 490 ? WeekHeaderDisplayMode.Abbreviated : WeekHeaderDisplayMode.None;
                 RootGrid.SizeChanged += (sender1, e1) =>
                 {
-                    viewModel.WeekHeaderDisplayMode = RootGrid.ActualWidth >= 770 ? WeekHeaderDisplayMode.Full : RootGrid.ActualWidth >= 490 ? WeekHeaderDisplayMode.Middle : WeekHeaderDisplayMode.Minimum;
+                    viewModel.WeekHeaderDisplayMode = RootGrid.ActualWidth >= 770 ? WeekHeaderDisplayMode.Full : RootGrid.ActualWidth >= 490 ? WeekHeaderDisplayMode.Abbreviated : WeekHeaderDisplayMode.None;
                 };
                 
                 WeekGrid.MouseWheel += (sender1, e1) =>
@@ -400,7 +401,7 @@ namespace DaldaVia.UI.Modules.TimesheetCalendar.Controls
                             },
                             ex =>
                             {
-                                DaldaVia.Common.Logger.Write(LogLevel.Info, ex, null);
+                                DaldaVia.Common.Logger.Write(LogLevel.Info, ex);
                                 ErrorDialog.ShowErrorMessage(ex);
                             },
                             () =>
@@ -559,7 +560,7 @@ namespace DaldaVia.UI.Modules.TimesheetCalendar.Controls
 
                 // Work view pins Saturday and Sunday at 30 px. The remaining modes let those Auto
                 // columns grow.
-                if (viewModel.CalendarViewMode == CalendarViewMode.Work)
+                if (viewModel.CalendarViewMode == CalendarViewMode.WorkWeek)
                 {
                     SaturdayColumn.MinWidth = minColumnWidth;
                     SundayColumn.MinWidth = minColumnWidth;
@@ -1058,7 +1059,7 @@ namespace DaldaVia.UI.Modules.TimesheetCalendar.Controls
                 }
                 catch (Exception ex)
                 {
-                    DaldaVia.Common.Logger.Write(LogLevel.Error, ex, null);
+                    DaldaVia.Common.Logger.Write(LogLevel.Error, ex);
                     ErrorDialog.ShowErrorMessage(ex);
                     ViewModel.SelectedMonth.ReloadTimesheets();
                 }

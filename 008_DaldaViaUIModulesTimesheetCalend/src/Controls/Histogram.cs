@@ -29,8 +29,8 @@ namespace DaldaVia.UI.Modules.TimesheetCalendar.Controls
             // ActualWordRankingData, which holds the trimmed and sorted view.
             WordRankingDataProperty = DependencyProperty.Register("WordRankingData", typeof(IEnumerable<RankedWord>), typeof(Histogram), new PropertyMetadata(null, OnWordRankingDataChanged));
             ActualWordRankingDataProperty = DependencyProperty.Register("ActualWordRankingData", typeof(IEnumerable<RankedWord>), typeof(Histogram), new PropertyMetadata(null));
-            DetailLevelProperty = DependencyProperty.Register("DetailLevel", typeof(DetailLevel), typeof(Histogram), new PropertyMetadata(DetailLevel.Small, OnDetailLevelChanged));
-            SortOrderProperty = DependencyProperty.Register("SortOrder", typeof(SortOrder), typeof(Histogram), new PropertyMetadata(SortOrder.Ranking, OnSortOrderChanged));
+            DetailLevelProperty = DependencyProperty.Register("DetailLevel", typeof(DetailLevel), typeof(Histogram), new PropertyMetadata(DetailLevel.Low, OnDetailLevelChanged));
+            SortOrderProperty = DependencyProperty.Register("SortOrder", typeof(SortOrder), typeof(Histogram), new PropertyMetadata(SortOrder.Value, OnSortOrderChanged));
 
             DefaultStyleKeyProperty.OverrideMetadata(typeof(Histogram), new FrameworkPropertyMetadata(typeof(Histogram)));
         }
@@ -100,7 +100,7 @@ namespace DaldaVia.UI.Modules.TimesheetCalendar.Controls
                 // of the first ones in source order.
                 result = WordRankingData.OrderByDescending(w => w.Ranking);
                 // Any level other than Small or Medium keeps every word.
-                if (DetailLevel == DetailLevel.Small)
+                if (DetailLevel == DetailLevel.Low)
                 {
                     result = result.Take(5);
 
@@ -110,7 +110,7 @@ namespace DaldaVia.UI.Modules.TimesheetCalendar.Controls
                     result = result.Take(10);
                 }
 
-                if (SortOrder == SortOrder.Alphabetical)
+                if (SortOrder == SortOrder.Text)
                 {
                     result = result.OrderBy(w => w.Word);
 

@@ -23,7 +23,7 @@ namespace DaldaVia.UI.Modules.TimesheetCalendar.Controls
         static HistogramTree()
         {
             RankingTreeProperty = DependencyProperty.Register("RankingTree", typeof(RankingTree), typeof(HistogramTree), new PropertyMetadata(null));
-            DetailLevelProperty = DependencyProperty.Register("DetailLevel", typeof(DetailLevel), typeof(HistogramTree), new PropertyMetadata(DetailLevel.Small));
+            DetailLevelProperty = DependencyProperty.Register("DetailLevel", typeof(DetailLevel), typeof(HistogramTree), new PropertyMetadata(DetailLevel.Low));
             DefaultStyleKeyProperty.OverrideMetadata(typeof(HistogramTree), new FrameworkPropertyMetadata(typeof(HistogramTree)));
         }
 

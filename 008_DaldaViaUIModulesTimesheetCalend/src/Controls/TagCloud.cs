@@ -34,7 +34,7 @@ namespace DaldaVia.UI.Modules.TimesheetCalendar.Controls
             DependencyProperty.Register("DetailLevel", typeof(DetailLevel), typeof(TagCloud), new PropertyMetadata(DetailLevel.Low, OnDetailLevelChanged));
 
         public static readonly DependencyProperty SortOrderProperty =
-            DependencyProperty.Register("SortOrder", typeof(SortOrder), typeof(TagCloud), new PropertyMetadata(SortOrder.Alphabetical, OnSortOrderChanged));
+            DependencyProperty.Register("SortOrder", typeof(SortOrder), typeof(TagCloud), new PropertyMetadata(SortOrder.Text, OnSortOrderChanged));
 
         /// <summary>
         /// Number of top-ranked words shown, 50 by default. It has no change callback, so assigning
@@ -169,7 +169,7 @@ namespace DaldaVia.UI.Modules.TimesheetCalendar.Controls
                 var rwList = rwListTemp.Select(wr => new RankedWord() { Word = wr.Word, Ranking = corrector(wr.Ranking), Time = wr.Time });
 
                 // Any order other than Alphabetical sorts by weight, highest first.
-                if (SortOrder == SortOrder.Alphabetical)
+                if (SortOrder == SortOrder.Text)
                     ActualWordRankingData = rwList.OrderBy(wr => wr.Word);
                 else
                     ActualWordRankingData = rwList.OrderByDescending(wr => wr.Ranking);

@@ -16,7 +16,7 @@ namespace DaldaVia.UI.Modules.TimesheetCalendar.Options {
 		/// </summary>
 		[ImportingConstructor]
 		public CalendarOptions(CalendarOptionsModel model) {
-			Title = Resources.CalendarOptions_Title;
+			Title = Properties.Resources.CalendarOptions_Title;
 			Model = model;
 			// Assigned before InitializeComponent, so bindings on the selectors and combo box see
 			// the model immediately.

@@ -22,7 +22,7 @@ namespace DaldaVia.UI.Modules.TimesheetCalendar.Options
         {
             // The title and data context are set before InitializeComponent, so the bindings in
             // XAML resolve against the model.
-            this.Title = Resources.ProcessingOptions_Title;
+            this.Title = Properties.Resources.ProcessingOptions_Title;
             this.Model = model;
             this.DataContext = model;
 
