@@ -9,7 +9,9 @@ using System.Windows.Input;
 using DaldaVia.Common;
 using DaldaVia.UI.Common.Commands;
 using DaldaVia.UI.Common.Composition;
+using DaldaVia.UI.Modules.TimesheetCalendar.SignalCleanup;
 using DaldaVia.Windows.Controls;
+using DaldaVia.Windows.Controls.Wizard;
 
 namespace DaldaVia.UI.Modules.TimesheetCalendar
 {
@@ -49,6 +51,7 @@ namespace DaldaVia.UI.Modules.TimesheetCalendar
                 new CommandBinding(DaldaViaCommands.GoToNextDay, (s, e) => this.GoToDay(1), this.CanNavigate),
                 new CommandBinding(DaldaViaCommands.GoToPreviousWeek, (s, e) => this.GoToDay(-7), this.CanNavigate),
                 new CommandBinding(DaldaViaCommands.GoToNextWeek, (s, e) => this.GoToDay(7), this.CanNavigate),
+                new CommandBinding(DaldaViaCommands.ShowSignalCleanupDialog, (s, e) => this.ShowSignalCleanupDialog(), this.CanNavigate),
             };
 
             this.Loaded += (s, e) => this.SetZoomHeight(this.viewModel.ApplicationSettings.CalendarMinHeight);
@@ -111,6 +114,35 @@ namespace DaldaVia.UI.Modules.TimesheetCalendar
         private void GoToDay(int days)
         {
             this.viewModel.SelectDay(this.viewModel.SelectedMonth.BeginTime, this.viewModel.SelectedDay.AddDays(days));
+        }
+
+        /// <summary>
+        /// The signal cleanup wizard (device, range, confirmation); finishing it removes the signals.
+        /// </summary>
+        private void ShowSignalCleanupDialog()
+        {
+            var definition = new WizardDefinition { WindowTitle = Properties.Resources.SignalCleanup_Title };
+            definition.Pages.Add(new WizardPageDefinition { PageControlType = typeof(DeviceSelection), PageTitle = Properties.Resources.SignalCleanup_DeviceSelectionTitle, PageDescription = Properties.Resources.SignalCleanup_DeviceSelectionDescription });
+            definition.Pages.Add(new WizardPageDefinition { PageControlType = typeof(RangeSelection), PageTitle = Properties.Resources.SignalCleanup_RangeSelectionTitle, PageDescription = Properties.Resources.SignalCleanup_RangeSelectionDescription });
+            definition.Pages.Add(new WizardPageDefinition { PageControlType = typeof(Confirmation), PageTitle = Properties.Resources.SignalCleanup_ConfirmationTitle, PageDescription = Properties.Resources.SignalCleanup_ConfirmationDescription });
+            var wizard = new WizardViewModel<SignalCleanupViewModel>(definition, true);
+            var wizardWindow = CompositionCatalog.Current.GetExportedValue<WizardViewWindow>();
+            wizardWindow.ViewModel = wizard;
+            var window = new ModalWindow { Width = 600, Height = 450, Content = wizardWindow, Title = definition.WindowTitle };
+            window.ShowDialog();
+            if (window.DialogResult == true)
+            {
+                try
+                {
+                    wizard.UnderlyingViewModel.Cleanup();
+                    this.viewModel.SelectedMonth.ReloadTimesheets();
+                }
+                catch (Exception ex)
+                {
+                    Logger.Write(LogLevel.Error, ex);
+                    ErrorDialog.ShowErrorMessage(ex);
+                }
+            }
         }
 
         /// <summary>
