@@ -487,7 +487,7 @@ namespace DaldaVia.UI.Modules.TimesheetCalendar
 				}
 
 				// The duration cache is invalidated before the signals are requested again.
-				this.TimesheetCalendarViewModel.ProcessingManager.TimesheetDurationCache.Invalidate();
+				this.TimesheetCalendarViewModel.ProcessingManager?.TimesheetDurationCache.Invalidate();
 				this.LoadSignals(skipOutlookCalendarItems);
 			}
 			else
@@ -501,7 +501,7 @@ namespace DaldaVia.UI.Modules.TimesheetCalendar
 					this.NotifyTimesheetUpdates(days);
 				}
 
-				this.TimesheetCalendarViewModel.ProcessingManager.TimesheetDurationCache.Invalidate();
+				this.TimesheetCalendarViewModel.ProcessingManager?.TimesheetDurationCache.Invalidate();
 				this.LoadSignals(days, skipOutlookCalendarItems);
 			}
 
