@@ -13,20 +13,20 @@ namespace DaldaVia.UI.Modules.TimesheetCalendar
     using DaldaVia.Data.QueryLanguage;
     using DaldaVia.Data.Security;
     using DaldaVia.UI.Common;
-    using DaldaVia.UI.Common.Authentication;
     using DaldaVia.UI.Common.Commands;
     using DaldaVia.UI.Common.Composition;
     using DaldaVia.UI.Common.Events;
     using DaldaVia.UI.Common.Modularity;
     using DaldaVia.Windows.Controls;
     using DaldaVia.Windows.Controls.ModelEntityControls;
-    using DaldaVia.UI.Common.Synchronization;
     using DaldaVia.Common;
     using System.Threading.Tasks;
     using System.Text.RegularExpressions;
     using DaldaVia.UI.Modules.TimesheetCalendar.Configuration;
     using DaldaVia.Data.DataModel;
     using System.Linq;
+    using System.Reactive.Linq;
+    using FormattingPropertyValue = DaldaVia.UI.Modules.TimesheetCalendar.Configuration.FormattingPropertyValue;
 
     /// <summary>
     /// View model for the calendar settings (data context connection, user, date and formatting profiles).
@@ -624,7 +624,7 @@ namespace DaldaVia.UI.Modules.TimesheetCalendar
         {
             // A user or environment change reloads everything, and that also reloads formatting
             // profiles. The else branch therefore handles only profile-only changes.
-            if (((types & EntityObjectTypes.User) == EntityObjectTypes.User) || ((types & EntityObjectTypes.Environment) == EntityObjectTypes.Environment))
+            if (((types & EntityObjectTypes.UserDetail) == EntityObjectTypes.UserDetail) || ((types & EntityObjectTypes.GlobalSettings) == EntityObjectTypes.GlobalSettings))
             {
                 this.RefreshDataContext();
             }

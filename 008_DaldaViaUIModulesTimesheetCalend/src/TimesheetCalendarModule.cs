@@ -18,7 +18,6 @@ using DaldaVia.Common;
 using DaldaVia.Data;
 using DaldaVia.Data.DataModel;
 using DaldaVia.Data.DataModel.View;
-using DaldaVia.Data.JsonSerialization;
 using DaldaVia.Data.QueryLanguage;
 using DaldaVia.UI.Common;
 using DaldaVia.UI.Common.Commands;
@@ -336,7 +335,7 @@ namespace DaldaVia.UI.Modules.TimesheetCalendar
                             query = warmUpModelEntityQueries.First();
                             EntityObjectProxy proxy = new EntityObjectProxy(Guid.Empty, query);
 
-                            entityQuery = dataContext.SelectSingleAsync(proxy, true, selectCache: null);
+                            entityQuery = dataContext.SelectSingleAsync(proxy, true, cache: null);
                             warmUpModelEntityQueries.Remove(warmUpModelEntityQueries.First());
                         }
 

@@ -1,8 +1,6 @@
 using System.ComponentModel.Composition;
 using System.Windows.Controls;
 using DaldaVia.UI.Common.Options;
-using DaldaVia.UI.Modules.TimesheetCalendar.Common;
-using DaldaVia.UI.Modules.TimesheetCalendar.Modules.CalendarOverview;
 using DaldaVia.UI.Modules.TimesheetCalendar.Properties;
 
 namespace DaldaVia.UI.Modules.TimesheetCalendar.Options {
@@ -18,7 +16,7 @@ namespace DaldaVia.UI.Modules.TimesheetCalendar.Options {
 		/// </summary>
 		[ImportingConstructor]
 		public CalendarOptions(CalendarOptionsModel model) {
-			Title = Resources.CalendarOptions_Title;
+			Title = Properties.Resources.CalendarOptions_Title;
 			Model = model;
 			// Assigned before InitializeComponent, so bindings on the selectors and combo box see
 			// the model immediately.
