@@ -23,7 +23,7 @@ namespace DaldaVia.Programmability {
             // relation must resolve to a non-null EntityObject, since the cast and the
             // InitialPermission access are unguarded.
             return entityObjects.Where(
-                e => ((EntityObject)e.GetMember(relationName, withUnBoxing: true)).InitialPermission.HasFlag(PermissionType.View));
+                e => ((EntityObject)e.GetMember(relationName, true)).InitialPermission.HasFlag(PermissionType.Read));
         }
 
     }

@@ -11,8 +11,9 @@ namespace DaldaVia.Data.AuditTrail
 
     /// <summary>
     /// Writes the audit trail entry of one save as XML: the members of the object with their stored (old) and saved (new) values.
+    /// Public so that the namespace exists for scripts (the script preamble imports DaldaVia.Data.AuditTrail).
     /// </summary>
-    internal static class XmlAuditTrailWriter
+    public static class XmlAuditTrailWriter
     {
         /// <summary>
         /// Writes the members that the operation touches: every set member of an insert, the changed members of an

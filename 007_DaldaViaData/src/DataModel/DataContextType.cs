@@ -1,4 +1,4 @@
-namespace DaldaVia.Data.DataModel
+namespace DaldaVia.Data
 {
     /// <summary>
     /// Where a data context works: on the local client database or on the server.

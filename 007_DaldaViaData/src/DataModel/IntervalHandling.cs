@@ -4,6 +4,9 @@ namespace DaldaVia.Data.DataModel
     {
         OnlyContained,
         Partial,
-        Extend
+        Extend,
+
+        // The name under which the time functions ask for the clipped intervals.
+        InclusiveOverlap = Partial
     }
 }

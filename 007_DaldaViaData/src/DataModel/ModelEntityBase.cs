@@ -748,6 +748,12 @@ namespace DaldaVia.Data.DataModel
             return this.CreateEntityObject<T>(objectUuid, properties, true);
         }
 
+        public T CreateEntityObject<T>(Guid objectUuid)
+        where T : class
+        {
+            return this.CreateEntityObject<T>(objectUuid, null, true);
+        }
+
         public EntityObject CreateAuditTrailMessage(string username)
         {
             Model model = this.Parent as Model;

@@ -10,7 +10,7 @@ namespace DaldaVia.Data.DataModel
         /// <summary>
         /// Enumerates all dates inclusively between startDate and endDate, at the given granularity
         /// </summary>
-        public static List<Duration> IntervalDurationRange(DateTime startDate, DateTime endDate, TimeIntervalType timeIntervalType, IntervalHandling intervalHandling, DayOfWeek firstDayOfWeek = DayOfWeek.Sunday)
+        public static List<Duration> IntervalDurationRange(DateTime startDate, DateTime endDate, TimeIntervalType timeIntervalType, IntervalHandling intervalHandling = IntervalHandling.Partial, DayOfWeek firstDayOfWeek = DayOfWeek.Sunday)
         {
             // Each interval becomes a Duration from its first to its last day.
             return IntervalRange(startDate, endDate, timeIntervalType, intervalHandling, (x, y) => new Duration(x, y), firstDayOfWeek);

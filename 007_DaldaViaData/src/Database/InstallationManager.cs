@@ -442,7 +442,12 @@ namespace DaldaVia.Data.Database
             {
                 if (installationOption == ComponentInstallationOptions.Install || installationOption == ComponentInstallationOptions.RememberAndInstall)
                 {
-                    context.ExecuteScript(ExecutionInfo.FromString(pythonBatch.Script));
+                    // The script works on the model of this installation, as compiled batches do
+                    // through BatchParameters.Model; it is saved with the batch records.
+                    var host = new DataContextScriptHost();
+                    var scope = host.CreateScope();
+                    scope.SetVariable("WritableModel", WritableModel);
+                    host.ExecuteScript(context, ExecutionInfo.FromString(pythonBatch.Script), false, scope, null);
                 }
             }
         }

@@ -5,7 +5,6 @@ using DaldaVia.Data.Database;
 using DaldaVia.Data.DataModel;
 using DaldaVia.Data.QueryLanguage;
 using DaldaVia.Data.QueryLanguage.Functions;
-using DaldaVia.Data.TypeMapping;
 
 namespace DaldaVia.Programmability.Functions
 {

@@ -8,6 +8,7 @@ using DaldaVia.Data.QueryLanguage;
 using DaldaVia.Data.QueryLanguage.Functions;
 using Antlr.Runtime;
 using Antlr.Runtime.Tree;
+using DayOfWeek = System.DayOfWeek;
 
 namespace DaldaVia.Programmability.Functions
 {

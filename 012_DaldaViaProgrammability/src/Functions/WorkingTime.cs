@@ -58,7 +58,7 @@ namespace DaldaVia.Programmability.Functions
                 // that start before or end after it contribute just their overlapping days.
                 if (hoursByDay.Count > 0)
                 {
-                    var days = DaldaVia.Data.DataModel.TimeEnumerable.IntervalEndRange(beginTime, endTime);
+                    var days = DaldaVia.Data.DataModel.TimeEnumerable.IntervalEndRange(beginTime, endTime, DaldaVia.Data.DataModel.TimeIntervalType.Day);
 
                     var durationPerDay = 0.0M;
                     foreach (var day in days)

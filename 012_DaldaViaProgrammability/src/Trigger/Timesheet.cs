@@ -1,13 +1,10 @@
 using DaldaVia.Data;
-using DaldaVia.Data.UI;
 using DaldaVia.Data.DataModel;
 using DaldaVia.Data.DataModel.Actions;
 using DaldaVia.Data.DataModel.Triggers;
-using DaldaVia.Windows.Presentation.Controls.Charts;
 using DaldaVia.Data.QueryLanguage;
 using DaldaVia.Data.Database;
 using DaldaVia.UI.Common;
-using DaldaVia.UI.Common.Services;
 
 namespace DaldaVia.Programmability.Trigger
 {

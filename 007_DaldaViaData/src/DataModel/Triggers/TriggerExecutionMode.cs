@@ -5,6 +5,12 @@ namespace DaldaVia.Data.DataModel.Triggers
         OnEverySave,
         Once,
         OnClient,
-        OnServer
+        OnServer,
+
+        // Names under which the features ask for a trigger that runs for each saved object.
+        Python = OnEverySave,
+        Sql = OnEverySave,
+        Manual = OnEverySave,
+        ImmediateAsynchronous = OnEverySave
     }
 }

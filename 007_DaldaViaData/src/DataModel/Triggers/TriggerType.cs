@@ -4,6 +4,11 @@ namespace DaldaVia.Data.DataModel.Triggers
     {
         BeforeSave,
         AfterSave,
-        Manual
+        Manual,
+
+        // Names under which the features ask for the same kinds.
+        OnInsertUpdate = BeforeSave,
+        ObjectTrigger = BeforeSave,
+        OnDeleteUpdate = AfterSave
     }
 }

@@ -61,7 +61,7 @@ namespace DaldaVia.Programmability.DataModel.Actions
 		{
 			// Only locally owned actions are refreshed. A failure for one action, such as a
 			// missing resource, is logged, and the loop goes on with the others.
-			foreach (var action in model.Actions.Where(a => a.Ownership == Data.DataModel.Ownership.Local))
+			foreach (var action in model.Actions.Where(a => a.Ownership == Data.DataModel.Ownership.ApplicationSpecific))
 			{
 				try
 				{

@@ -73,7 +73,7 @@ namespace DaldaVia.Programmability.DataModel.Actions
         public static void UpdateAllChanged(Model model)
         {
             // only update actions that were delivered with the product
-            var actions = model.Actions.Where(a => a.Ownership == Ownership.Delivered);
+            var actions = model.Actions.Where(a => a.Ownership == Ownership.ApplicationSpecific);
 
             foreach (var action in actions)
             {

@@ -42,7 +42,7 @@ namespace DaldaVia.Programmability.DataModel.EntityViews
 		#region UpdateDefinition
 
 		/// <summary>
-		/// Replaces a view's markup unconditionally, without the comparison or the Ownership.Base
+		/// Replaces a view's markup unconditionally, without the comparison or the Ownership.ApplicationSpecific
 		/// filter that UpdateAllChanged applies, so it also overwrites views with other ownership.
 		/// The view name must already exist in model.EntityViews.
 		/// </summary>
@@ -64,9 +64,9 @@ namespace DaldaVia.Programmability.DataModel.EntityViews
 		/// </summary>
 		public static void UpdateAllChanged(Model model)
 		{
-			// Only views with Ownership.Base are refreshed, so views with any other ownership keep
+			// Only views with Ownership.ApplicationSpecific are refreshed, so views with any other ownership keep
 			// their markup even if it differs from the shipped definition.
-			foreach (var entityView in model.EntityViews.Where(x => x.Ownership == Ownership.Base))
+			foreach (var entityView in model.EntityViews.Where(x => x.Ownership == Ownership.ApplicationSpecific))
 			{
 				// The try sits inside the loop, so a view whose definition cannot be loaded is
 				// logged and skipped while the remaining views are still refreshed.

@@ -87,7 +87,7 @@ namespace DaldaVia.Programmability.DataModel.EntityViews
             // changes only each view's ConfigurationMarkup, never the EntityViews collection being
             // enumerated.
             foreach (var entityView in 
-                model.EntityViews.Where(x => x.Ownership == Ownership.Programmable))
+                model.EntityViews.Where(x => x.Ownership == Ownership.ApplicationSpecific))
             {
                 // The try sits inside the loop, so an exception from one view's lookup or
                 // assignment is logged and the next view is still processed. Example: with three

@@ -13,9 +13,6 @@ using DaldaVia.Common;
 using DaldaVia.Data.DataModel;
 using DaldaVia.Data.Localization;
 using DaldaVia.Data.Localization.Default;
-using DaldaVia.Data.DataModel.Attributes;
-using DaldaVia.Data.Wrapper;
-using DaldaVia.Data.DataBackend;
 using DaldaVia.UI.Common.DataModel.Localization;
 
 namespace DaldaVia.Programmability.DataModel.Localization

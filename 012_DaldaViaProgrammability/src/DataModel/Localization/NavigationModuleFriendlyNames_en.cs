@@ -1,12 +1,6 @@
 namespace DaldaVia.Programmability.DataModel.Localization {
     using DaldaVia.Data;
-    using DaldaVia.Data.Application;
-    using DaldaVia.Data.Common;
-    using DaldaVia.Data.ListMerge;
     using DaldaVia.Data.Localization.Default;
-    using DaldaVia.Data.MultiTenant;
-    using DaldaVia.Data.Permissions;
-    using DaldaVia.Data.PropertyBagFeature;
     using System;
 
     /// <summary>

@@ -1,16 +1,13 @@
 using System;
+using DaldaVia.Data;
 using System.ComponentModel.Composition;
 using System.Linq;
 using System.Xaml;
-using DaldaVia.Data.DataLayer;
-using DaldaVia.Data.DataLayer.DataDefinitions;
 using DaldaVia.Data.DataModel;
 using DaldaVia.Data.DataModel.Actions;
 using DaldaVia.Data.Install;
 using DaldaVia.Data.Localization;
-using DaldaVia.Data.Localization.Elements;
 using DaldaVia.Data.Security;
-using DaldaVia.Programmability.DataModel.BusinessRules;
 using DaldaVia.Programmability.DataModel.EntityViews;
 using DaldaVia.UI.Common.Version;
 
@@ -50,7 +47,7 @@ namespace DaldaVia.Programmability.DataModel.Version_1_10
                     // conditions below treat Null the same as False.
                     propertyIsBreak.IsNullable = true;
                     propertyIsBreak.DefaultValueExpression = "False";
-                    propertyIsBreak.Ownership = DaldaVia.Data.DataModel.Ownership.External;
+                    propertyIsBreak.Ownership = DaldaVia.Data.DataModel.Ownership.ApplicationSpecific;
                     propertyIsBreak.ElementGuid = new Guid("60C007C6-450F-4D83-9FF4-6E6922A11458");
 
                     BooleanProperty propertyIsBreak1 = propertyIsBreak;
@@ -68,7 +65,7 @@ namespace DaldaVia.Programmability.DataModel.Version_1_10
                     // fails, and the same weight with Weight = 0 or IsBreak = Null passes.
                     validationRuleValidateBreak.Condition = "Current.IsBreak = Null Or Current.IsBreak = False Or Current.Weight = 0";
                     validationRuleValidateBreak.Message = "The weight must be 0 for breaks.";
-                    validationRuleValidateBreak.Ownership = Ownership.External;
+                    validationRuleValidateBreak.Ownership = Ownership.ApplicationSpecific;
                     validationRuleValidateBreak.ElementGuid = new Guid("BF2DA625-2162-4C4E-A692-1023D5EC3143");
 
                     ValidationRule validationRule = validationRuleValidateBreak;
@@ -93,7 +90,7 @@ namespace DaldaVia.Programmability.DataModel.Version_1_10
                     // checks stop the rule from following a missing reference.
                     validationRuleValidateBreak.Condition = "Current.IsDurationTimesheet = False Or Current.APP_WorkingTimeWeight = Null Or Current.APP_WorkingTimeWeight.IsBreak = Null Or Current.APP_WorkingTimeWeight.IsBreak = False";
                     validationRuleValidateBreak.Message = "Duration time sheet entries must not use working time weights, that are marked as break.";
-                    validationRuleValidateBreak.Ownership = Ownership.External;
+                    validationRuleValidateBreak.Ownership = Ownership.ApplicationSpecific;
                     validationRuleValidateBreak.ElementGuid = new Guid("8933C2D3-9458-4D71-88B9-C13C8E1E1BED");
 
                     ValidationRule validationRule = validationRuleValidateBreak;

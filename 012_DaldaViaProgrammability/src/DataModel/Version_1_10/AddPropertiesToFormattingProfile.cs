@@ -1,23 +1,16 @@
 using System;
+using DaldaVia.Data;
 using System.Collections.Generic;
 using System.ComponentModel.Composition;
 using System.Linq;
 using System.Xaml;
-using DaldaVia.Data.DataLayer;
-using DaldaVia.Data.DataLayer.DataDefinitions;
 using DaldaVia.Data.DataModel;
 using DaldaVia.Data.DataModel.Actions;
 using DaldaVia.Data.Install;
 using DaldaVia.Data.Localization;
-using DaldaVia.Data.Localization.Elements;
 using DaldaVia.Data.Security;
-using DaldaVia.Programmability.DataModel.BusinessRules;
 using DaldaVia.Programmability.DataModel.EntityViews;
-using DaldaVia.Data.DataModel.Validation;
-using DaldaVia.Programmability.DataModel.Functions;
 using DaldaVia.UI.Common.Version;
-using DaldaVia.Data.Logging;
-using DaldaVia.Data.UserSession;
 
 namespace DaldaVia.Programmability.DataModel.Version_1_10
 {
@@ -54,7 +47,7 @@ namespace DaldaVia.Programmability.DataModel.Version_1_10
                     // Up to 4000 characters for the expression text, against 100 for the format
                     // pattern.
                     propertyKeyFigureExpression.MaxStorageSize = 4000;
-                    propertyKeyFigureExpression.Ownership = Ownership.External;
+                    propertyKeyFigureExpression.Ownership = Ownership.ApplicationSpecific;
                     propertyKeyFigureExpression.ElementGuid = new Guid("86DEFF21-C574-432E-82A7-D5CF8A3D9380");
                     
                     TextProperty propertyKeyFigureExpression1 = propertyKeyFigureExpression;
@@ -71,7 +64,7 @@ namespace DaldaVia.Programmability.DataModel.Version_1_10
                     propertyKeyFigureFormatPattern.InvariantFriendlyName = "KeyFigureFormatPattern";
                     propertyKeyFigureFormatPattern.IsNullable = true;
                     propertyKeyFigureFormatPattern.MaxStorageSize = 100;
-                    propertyKeyFigureFormatPattern.Ownership = Ownership.External;
+                    propertyKeyFigureFormatPattern.Ownership = Ownership.ApplicationSpecific;
                     propertyKeyFigureFormatPattern.ElementGuid = new Guid("7F1539AA-6244-4F20-A31B-48C5FB96CDD2");
                     
                     TextProperty propertyKeyFigureFormatPattern1 = propertyKeyFigureFormatPattern;
@@ -89,7 +82,7 @@ namespace DaldaVia.Programmability.DataModel.Version_1_10
                     // with "<> True", so Null is treated the same as False.
                     propertyShowKeyFigureInPercent.IsNullable = true;
                     propertyShowKeyFigureInPercent.DefaultValueExpression = "False";
-                    propertyShowKeyFigureInPercent.Ownership = Ownership.External;
+                    propertyShowKeyFigureInPercent.Ownership = Ownership.ApplicationSpecific;
                     propertyShowKeyFigureInPercent.ElementGuid = new Guid("693A7D8D-3596-45FE-80B5-5D65BA2A780F");
                     
                     BooleanProperty propertyShowKeyFigureInPercent1 = propertyShowKeyFigureInPercent;
@@ -105,7 +98,7 @@ namespace DaldaVia.Programmability.DataModel.Version_1_10
                     propertyUsePlannedHoursOfWorkAsBaseForKeyFigure.InvariantFriendlyName = "UsePlannedHoursOfWorkAsBaseForKeyFigure";
                     propertyUsePlannedHoursOfWorkAsBaseForKeyFigure.IsNullable = true;
                     propertyUsePlannedHoursOfWorkAsBaseForKeyFigure.DefaultValueExpression = "False";
-                    propertyUsePlannedHoursOfWorkAsBaseForKeyFigure.Ownership = Ownership.External;
+                    propertyUsePlannedHoursOfWorkAsBaseForKeyFigure.Ownership = Ownership.ApplicationSpecific;
                     propertyUsePlannedHoursOfWorkAsBaseForKeyFigure.ElementGuid = new Guid("5FADBD44-8D97-420C-92E6-7799F3B1A5E1");
 
                     BooleanProperty propertyUsePlannedHoursOfWork = propertyUsePlannedHoursOfWorkAsBaseForKeyFigure;
@@ -126,7 +119,7 @@ namespace DaldaVia.Programmability.DataModel.Version_1_10
                     permissionReadFormattingProfile.AccessType = PermissionType.Read;
                     permissionReadFormattingProfile.Message = "ReadFormattingProfile";
                     permissionReadFormattingProfile.Condition = "Current.APP_UserDetail = Null Or Current.APP_UserDetail.APP_UserDetailUuid = Environment.CurrentUser.APP_UserDetailUuid";
-                    permissionReadFormattingProfile.Ownership = Ownership.External;
+                    permissionReadFormattingProfile.Ownership = Ownership.ApplicationSpecific;
                     permissionReadFormattingProfile.ElementGuid = new Guid("75C53638-3373-4060-91E8-0406986A94AE");
 
                     Permission permissionReadFormattingProfile1 = permissionReadFormattingProfile;
@@ -146,7 +139,7 @@ namespace DaldaVia.Programmability.DataModel.Version_1_10
                     permissionReadFormattingProfile.AccessType = PermissionType.Write;
                     permissionReadFormattingProfile.Message = "WriteFormattingProfile";
                     permissionReadFormattingProfile.Condition = "Current.APP_UserDetail = Null Or Current.APP_UserDetail.APP_UserDetailUuid = Environment.CurrentUser.APP_UserDetailUuid";
-                    permissionReadFormattingProfile.Ownership = Ownership.External;
+                    permissionReadFormattingProfile.Ownership = Ownership.ApplicationSpecific;
                     permissionReadFormattingProfile.ElementGuid = new Guid("4BE2932B-9C7C-4395-8393-110154BDF369");
 
                     Permission permissionReadFormattingProfile1 = permissionReadFormattingProfile;
@@ -167,7 +160,7 @@ namespace DaldaVia.Programmability.DataModel.Version_1_10
                         validationRule.InvariantFriendlyName = "ShowKeyFigureInPercentNotValid";
                         validationRule.Condition = "Current.ShowKeyFigureInPercent <> True Or :IsNullOrEmpty(Current.KeyFigureExpression) = False";
                         validationRule.Message = "You can only show the key figure in percent, if you have entered a key figure.";
-                        validationRule.Ownership = Ownership.External;
+                        validationRule.Ownership = Ownership.ApplicationSpecific;
                         validationRule.ElementGuid = new Guid("AEECC3F4-EA06-4EEA-B37B-19701E8FDBF5");
                         ValidationRule validationRule1 = validationRule;
                         entity.ValidationRules.Add(validationRule1);
@@ -182,7 +175,7 @@ namespace DaldaVia.Programmability.DataModel.Version_1_10
                     // pattern of "0.00" with no expression fails.
                     validationRule.Condition = ":IsNullOrEmpty(Current.KeyFigureFormatPattern) = True Or :IsNullOrEmpty(Current.KeyFigureExpression) = False";
                     validationRule.Message = "You can only enter a format pattern for the key figure, if you have entered a key figure.";
-                    validationRule.Ownership = Ownership.External;
+                    validationRule.Ownership = Ownership.ApplicationSpecific;
                     validationRule.ElementGuid = new Guid("445A4FB4-AD65-4626-A43B-03A5CD0CE7A2"); 
                     ValidationRule validationRule1 = validationRule;
                     entity.ValidationRules.Add(validationRule);
@@ -197,7 +190,7 @@ namespace DaldaVia.Programmability.DataModel.Version_1_10
                     // flag set.
                     validationRule.Condition = "Current.UsePlannedHoursOfWorkAsBaseForKeyFigure <> True Or (:IsNullOrEmpty(Current.KeyFigureExpression) = False And Current.ShowKeyFigureInPercent = True)";
                     validationRule.Message = "You can only use the planned hours of work as base for the key figure, if you have entered a key figure and show it in percent.";
-                    validationRule.Ownership = Ownership.External;
+                    validationRule.Ownership = Ownership.ApplicationSpecific;
                     validationRule.ElementGuid = new Guid("5301444C-1B95-421A-957C-1F31A535B29E");
                     ValidationRule validationRule1 = validationRule;
                     entity.ValidationRules.Add(validationRule);

@@ -1,22 +1,15 @@
 using System;
+using DaldaVia.Data;
 using System.ComponentModel.Composition;
 using System.Linq;
 using System.Xaml;
-using DaldaVia.Data.DataLayer;
-using DaldaVia.Data.DataLayer.DataDefinitions;
 using DaldaVia.Data.DataModel;
 using DaldaVia.Data.DataModel.Actions;
 using DaldaVia.Data.Install;
 using DaldaVia.Data.Localization;
-using DaldaVia.Data.Localization.Elements;
 using DaldaVia.Data.Security;
-using DaldaVia.Programmability.DataModel.BusinessRules;
 using DaldaVia.Programmability.DataModel.EntityViews;
-using DaldaVia.Data.DataModel.Validation;
-using DaldaVia.Programmability.DataModel.Functions;
 using DaldaVia.UI.Common.Version;
-using DaldaVia.Data.Logging;
-using DaldaVia.Data.UserSession;
 
 namespace DaldaVia.Programmability.DataModel.Version_1_10
 {
@@ -49,7 +42,7 @@ namespace DaldaVia.Programmability.DataModel.Version_1_10
                 // The message is the rule name, not user-facing text, so readable wording has to
                 // come from localization, which replaces Message when a translation exists.
                 validationRule.Message = "ProjectMustNotBeClosed";
-                validationRule.Ownership = Ownership.External;
+                validationRule.Ownership = Ownership.ApplicationSpecific;
                 validationRule.ElementGuid = new Guid("A0B8D920-0810-4FDA-AE62-6BDB420863DE");
                 ValidationRule validationRule1 = validationRule;
                 entity.ValidationRules.Add(validationRule1);

@@ -25,7 +25,7 @@ namespace DaldaVia.Programmability.DataModel.Version_1_10 {
             InvariantFriendlyName     = "IsTestImport",
             DefaultValueExpression    = "True",
             IsDefaultDisplayProperty  = false,
-            Ownership                 = DaldaVia.Data.DataModel.Ownership.FeatureOwned,
+            Ownership                 = DaldaVia.Data.DataModel.Ownership.ApplicationSpecific,
             IsNullable                = true,
             ElementGuid               = new Guid("3CA5FAD6-1358-47C2-992B-6D2245784C43")
           }

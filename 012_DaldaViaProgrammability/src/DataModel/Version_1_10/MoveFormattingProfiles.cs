@@ -3,14 +3,11 @@ using System.Linq;
 using System.Text;
 using DaldaVia.Data.DataModel;
 using DaldaVia.Data;
-using DaldaVia.Data.Linq;
-using DaldaVia.Reporting;
 using DaldaVia.Programmability.DataModel.Version_1_10;
 using DaldaVia.Data.Install;
 using DaldaVia.UI.Common.Version;
 using System.Data.Common;
 using System.Transactions;
-using DaldaVia.Common.Services;
 using System.Windows.Media;
 using System.IO;
 using System.Xml;
@@ -38,15 +35,15 @@ namespace DaldaVia.Programmability.DataModel.Version_1_10
                         ElementGuid = new Guid("81CF2B28-D05E-472D-841E-454C36FB5620"),
                         Name = "FormattingProfile",
                         InvariantFriendlyName = "Formatting Profile",
-                        Ownership = Ownership.Internal,
+                        Ownership = Ownership.ApplicationSpecific,
                         Properties =
             {
 
-                    new TextProperty(){ Name="Name",IsDefaultDisplayProperty = true,InvariantFriendlyName="Name",MaxStorageSize = 100, IsNullable = false, Ownership = Ownership.Internal, ElementGuid = new Guid("8BC47822-BF89-4E10-A954-36B8ED65292A")},
-                    new TextProperty(){ Name="CaptionExpression",InvariantFriendlyName="Caption Expression",MaxStorageSize = 4000, IsNullable = true, Ownership = Ownership.Internal, ElementGuid = new Guid("04305AB2-42AB-4153-98F4-9635543A701F")},
-                    new TextProperty(){ Name="FooterExpression",InvariantFriendlyName="Footer Expression",MaxStorageSize = 4000, IsNullable = true, Ownership = Ownership.Internal,  ElementGuid = new Guid("F88DE422-1FEE-4A25-9ED0-073CC762EDA6")},
-                    new TextProperty(){ Name="BackgroundExpression",InvariantFriendlyName="Background Expression",MaxStorageSize = 4000, IsNullable = true, Ownership = Ownership.Internal, ElementGuid = new Guid("1F9ACF3E-10C6-43EC-ACB9-F889244EF643")},
-                    new NumericProperty(){ Name="SortOrder",InvariantFriendlyName="Sort Order",Precision = 18, Scale = 0, IsNullable = true, Ownership = Ownership.Internal, ElementGuid = new Guid("F0C03209-102B-4534-9231-E839DDDD856C")},
+                    new TextProperty(){ Name="Name",IsDefaultDisplayProperty = true,InvariantFriendlyName="Name",MaxStorageSize = 100, IsNullable = false, Ownership = Ownership.ApplicationSpecific, ElementGuid = new Guid("8BC47822-BF89-4E10-A954-36B8ED65292A")},
+                    new TextProperty(){ Name="CaptionExpression",InvariantFriendlyName="Caption Expression",MaxStorageSize = 4000, IsNullable = true, Ownership = Ownership.ApplicationSpecific, ElementGuid = new Guid("04305AB2-42AB-4153-98F4-9635543A701F")},
+                    new TextProperty(){ Name="FooterExpression",InvariantFriendlyName="Footer Expression",MaxStorageSize = 4000, IsNullable = true, Ownership = Ownership.ApplicationSpecific,  ElementGuid = new Guid("F88DE422-1FEE-4A25-9ED0-073CC762EDA6")},
+                    new TextProperty(){ Name="BackgroundExpression",InvariantFriendlyName="Background Expression",MaxStorageSize = 4000, IsNullable = true, Ownership = Ownership.ApplicationSpecific, ElementGuid = new Guid("1F9ACF3E-10C6-43EC-ACB9-F889244EF643")},
+                    new NumericProperty(){ Name="SortOrder",InvariantFriendlyName="Sort Order",Precision = 18, Scale = 0, IsNullable = true, Ownership = Ownership.ApplicationSpecific, ElementGuid = new Guid("F0C03209-102B-4534-9231-E839DDDD856C")},
 
                     },
                         Relations =
@@ -62,7 +59,7 @@ namespace DaldaVia.Programmability.DataModel.Version_1_10
                                     BackReferenceName = "FormattingProfiles",
                                     BackReferenceInvariantFriendlyName = "Formatting profiles",
                                     IsNullable = true,
-                                    Ownership = Ownership.Internal,
+                                    Ownership = Ownership.ApplicationSpecific,
                                     ElementGuid=new Guid("DCD9F0FA-DB7A-4D3E-ADE8-98CAAEE34EF9"),
                                 }
             },
@@ -76,12 +73,12 @@ namespace DaldaVia.Programmability.DataModel.Version_1_10
                         ElementGuid = new Guid("B1FFF7B0-D6EE-4C34-BD38-260530AB8248"),
                         Name = "FormattingProfileColor",
                         InvariantFriendlyName = "Formatting Profile Color",
-                        Ownership = Ownership.Internal,
+                        Ownership = Ownership.ApplicationSpecific,
                         Properties =
             {
 
-                    new TextProperty(){ Name="Caption",IsDefaultDisplayProperty = true,InvariantFriendlyName="Caption",MaxStorageSize = 100, IsNullable = false, Ownership = Ownership.Internal, ElementGuid = new Guid("C2E70342-EA08-4B66-930B-13C9C88A9C22")},
-                    new TextProperty(){ Name="Color",InvariantFriendlyName="Color",MaxStorageSize = 10, IsNullable = false, Ownership = Ownership.Internal, ElementGuid = new Guid("5CF561B2-3743-45FA-BA9E-D3D33F0B51F6")},
+                    new TextProperty(){ Name="Caption",IsDefaultDisplayProperty = true,InvariantFriendlyName="Caption",MaxStorageSize = 100, IsNullable = false, Ownership = Ownership.ApplicationSpecific, ElementGuid = new Guid("C2E70342-EA08-4B66-930B-13C9C88A9C22")},
+                    new TextProperty(){ Name="Color",InvariantFriendlyName="Color",MaxStorageSize = 10, IsNullable = false, Ownership = Ownership.ApplicationSpecific, ElementGuid = new Guid("5CF561B2-3743-45FA-BA9E-D3D33F0B51F6")},
                     },
                         Relations =
             {
@@ -96,7 +93,7 @@ namespace DaldaVia.Programmability.DataModel.Version_1_10
                                     BackReferenceName = "FormattingProfileColors",
                                     BackReferenceInvariantFriendlyName = "Formatting profile colors",
                                     IsNullable = true,
-                                    Ownership = Ownership.Internal,
+                                    Ownership = Ownership.ApplicationSpecific,
                                     ElementGuid=new Guid("EE381E35-9F78-4630-8557-8C89182F9244"),
                                 }
             },

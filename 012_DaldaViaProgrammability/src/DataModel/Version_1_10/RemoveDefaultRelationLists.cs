@@ -13,7 +13,6 @@ using DaldaVia.UI.Common.Version;
 using DaldaVia.Data.Install;
 using DaldaVia.Common;
 using DaldaVia.Data.DataModel;
-using DaldaVia.Data.DataModel.Expressions;
 
 namespace DaldaVia.Programmability.DataModel.Version_1_10
 {

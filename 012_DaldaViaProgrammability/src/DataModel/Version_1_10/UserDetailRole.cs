@@ -20,7 +20,7 @@ namespace DaldaVia.Programmability.DataModel.Version_1_10 {
             new CalculatedProperty {
               Name = "Fullname",
               InvariantFriendlyName = "Fullname",
-              Ownership = Ownership.FeatureOwned,
+              Ownership = Ownership.ApplicationSpecific,
               ElementGuid = new Guid("CD311652-0740-4AAA-86C6-FC96CB88C223"),
               IsDefaultDisplayProperty = true,
               Formula = ":DisplayValue(Current.UserDetail) + ' - ' + :DisplayValue(Current.UserRole)"

@@ -6,7 +6,6 @@ namespace DaldaVia.Programmability.DataModel.Version_1_16
 	using DaldaVia.Data;
 	using DaldaVia.Data.Database;
 	using DaldaVia.Data.DataModel;
-	using DaldaVia.Data.DynamicSql;
 	using DaldaVia.Data.Install;
 	using DaldaVia.Data.Localization.Default;
 	using DaldaVia.UI.Common.Version;
@@ -41,7 +40,7 @@ namespace DaldaVia.Programmability.DataModel.Version_1_16
 
 			var showAbsoluteWorkingTimeInCalendar = new BooleanProperty
 			{
-				Ownership = Ownership.Local,
+				Ownership = Ownership.ApplicationSpecific,
 				Name = "APP_ShowAbsoluteWorkingTimeInCalendar",
 				InvariantFriendlyName = "APP_ShowAbsoluteWorkingTimeInCalendar",
 				IsNullable = true,

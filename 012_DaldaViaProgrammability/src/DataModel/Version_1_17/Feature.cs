@@ -6,7 +6,6 @@ namespace DaldaVia.Programmability.DataModel.Version_1_17
 	using DaldaVia.Data;
 	using DaldaVia.Data.Database;
 	using DaldaVia.Data.DataModel;
-	using DaldaVia.Data.DynamicSql;
 	using DaldaVia.Data.Install;
 	using DaldaVia.Data.Localization.Default;
 	using DaldaVia.UI.Common.Version;
@@ -42,7 +41,7 @@ namespace DaldaVia.Programmability.DataModel.Version_1_17
 				needUpdate = true;
 				var numberOfItemsInLists = new NumericProperty
 				{
-					Ownership = Ownership.Local,
+					Ownership = Ownership.ApplicationSpecific,
 					Name = "APP_NumberOfItemsInLists",
 					InvariantFriendlyName = "APP_NumberOfItemsInLists",
 					Precision = 10,
@@ -59,7 +58,7 @@ namespace DaldaVia.Programmability.DataModel.Version_1_17
 				needUpdate = true;
 				var numberOfItemsInRelationCell = new NumericProperty
 				{
-					Ownership = Ownership.Local,
+					Ownership = Ownership.ApplicationSpecific,
 					Name = "APP_NumberOfItemsInRelationCells",
 					InvariantFriendlyName = "APP_NumberOfItemsInRelationCells",
 					Precision = 10,

@@ -4,7 +4,6 @@ namespace DaldaVia.Programmability.DataModel.Version_1_20
 	using DaldaVia.Data;
 	using DaldaVia.Data.Database;
 	using DaldaVia.Data.DataModel;
-	using DaldaVia.Data.DynamicSql;
 	using DaldaVia.Data.Install;
 	using DaldaVia.Data.Localization.Default;
 	using DaldaVia.UI.Common.Version;

@@ -6,7 +6,6 @@ namespace DaldaVia.Programmability.DataModel.Version_1_20
 	using DaldaVia.Data;
 	using DaldaVia.Data.Database;
 	using DaldaVia.Data.DataModel;
-	using DaldaVia.Data.DynamicSql;
 	using DaldaVia.Data.Install;
 	using DaldaVia.Data.Localization.Default;
 	using DaldaVia.UI.Common.Version;
@@ -42,7 +41,7 @@ namespace DaldaVia.Programmability.DataModel.Version_1_20
 			{
 				var reportingShowFilter = new BooleanProperty
 				{
-					Ownership = Ownership.Local,
+					Ownership = Ownership.ApplicationSpecific,
 					Name = "APP_ReportingShowFilter",
 					InvariantFriendlyName = "APP_ReportingShowFilter",
 					IsNullable = true,
@@ -58,7 +57,7 @@ namespace DaldaVia.Programmability.DataModel.Version_1_20
 			{
 				var reportingPageOrientation = new TextProperty
 				{
-					Ownership = Ownership.Local,
+					Ownership = Ownership.ApplicationSpecific,
 					Name = "APP_ReportingPageOrientation",
 					InvariantFriendlyName = "APP_ReportingPageOrientation",
 					IsNullable = true,
@@ -74,7 +73,7 @@ namespace DaldaVia.Programmability.DataModel.Version_1_20
 				// of 210.00.
 				var reportingPageWidth = new NumericProperty
 				{
-					Ownership = Ownership.Local,
+					Ownership = Ownership.ApplicationSpecific,
 					Name = "APP_ReportingPageWidth",
 					InvariantFriendlyName = "APP_ReportingPageWidth",
 					Precision = 10,
@@ -90,7 +89,7 @@ namespace DaldaVia.Programmability.DataModel.Version_1_20
 			{
 				var reportingPageHeight = new NumericProperty
 				{
-					Ownership = Ownership.Local,
+					Ownership = Ownership.ApplicationSpecific,
 					Name = "APP_ReportingPageHeight",
 					InvariantFriendlyName = "APP_ReportingPageHeight",
 					Precision = 10,
@@ -106,7 +105,7 @@ namespace DaldaVia.Programmability.DataModel.Version_1_20
 			{
 				var reportingFontFamily = new TextProperty
 				{
-					Ownership = Ownership.Local,
+					Ownership = Ownership.ApplicationSpecific,
 					Name = "APP_ReportingFontFamily",
 					InvariantFriendlyName = "APP_ReportingFontFamily",
 					IsNullable = true,
@@ -121,7 +120,7 @@ namespace DaldaVia.Programmability.DataModel.Version_1_20
 				// Precision 3 with scale 0 allows whole font sizes from 0 to 999.
 				var reportingFontSize = new NumericProperty
 				{
-					Ownership = Ownership.Local,
+					Ownership = Ownership.ApplicationSpecific,
 					Name = "APP_ReportingFontSize",
 					InvariantFriendlyName = "APP_ReportingFontSize",
 					Precision = 3,
@@ -137,7 +136,7 @@ namespace DaldaVia.Programmability.DataModel.Version_1_20
 			{
 				var reportingWrapMode = new TextProperty
 				{
-					Ownership = Ownership.Local,
+					Ownership = Ownership.ApplicationSpecific,
 					Name = "APP_ReportingWrapMode",
 					InvariantFriendlyName = "APP_ReportingWrapMode",
 					IsNullable = true,
@@ -151,7 +150,7 @@ namespace DaldaVia.Programmability.DataModel.Version_1_20
 			{
 				var reportingMainColor = new TextProperty
 				{
-					Ownership = Ownership.Local,
+					Ownership = Ownership.ApplicationSpecific,
 					Name = "APP_ReportingMainColor",
 					InvariantFriendlyName = "APP_ReportingMainColor",
 					IsNullable = true,

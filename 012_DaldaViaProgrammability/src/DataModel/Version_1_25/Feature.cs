@@ -3,7 +3,6 @@ using System.Linq;
 using DaldaVia.Data;
 using DaldaVia.Data.DataModel;
 using DaldaVia.Data.DataModel.Actions;
-using DaldaVia.Data.DataModel.Service;
 using DaldaVia.Data.Install;
 using DaldaVia.Data.Localization.Default;
 using DaldaVia.Programmability.DataModel.Localization;
@@ -45,7 +44,7 @@ namespace DaldaVia.Programmability.DataModel.Version_1_25
           ElementGuid = new Guid("4F77E1F9-CDDF-4C67-AF3D-75A61E6DBAC2"),
           Name = "CompensatoryTime",
           InvariantFriendlyName = "Compensatory Time",
-          Ownership = Ownership.User,
+          Ownership = Ownership.ApplicationSpecific,
         };
 
         // Add Property Start Time
@@ -56,7 +55,7 @@ namespace DaldaVia.Programmability.DataModel.Version_1_25
           IsNullable = false,
           FractionalSecondsPrecision = 0,
           ShowTime = true,
-          Ownership = Ownership.User,
+          Ownership = Ownership.ApplicationSpecific,
           ElementGuid = new Guid("BFCC055F-3704-4A0F-913F-BBD6E3E5FDA3")
         });
 
@@ -68,7 +67,7 @@ namespace DaldaVia.Programmability.DataModel.Version_1_25
           IsNullable = false,
           FractionalSecondsPrecision = 0,
           ShowTime = true,
-          Ownership = Ownership.User,
+          Ownership = Ownership.ApplicationSpecific,
           ElementGuid = new Guid("4E7E65CD-154D-4815-8448-88F2890D502E")
         });
 
@@ -80,7 +79,7 @@ namespace DaldaVia.Programmability.DataModel.Version_1_25
           MaxStorageSize = 500,
           IsNullable = true,
           ElementGuid = new Guid("32668135-5891-4F8D-A174-8DBE50DFAB7F"),
-          Ownership = Ownership.User
+          Ownership = Ownership.ApplicationSpecific
         });
 
         // Add Boolean property
@@ -91,7 +90,7 @@ namespace DaldaVia.Programmability.DataModel.Version_1_25
           IsNullable = false,
           DefaultValueExpression = "True",
           ElementGuid = new Guid("061E3497-DCB9-42DB-957A-174CCD723112"),
-          Ownership = Ownership.User
+          Ownership = Ownership.ApplicationSpecific
         });
 
         // Add calculated property DurationInHours
@@ -101,7 +100,7 @@ namespace DaldaVia.Programmability.DataModel.Version_1_25
           InvariantFriendlyName = "Duration [h]",
           Formula = "(Current.EndTime - Current.BeginTime) * 24",          
           ElementGuid = new Guid("ED0C4ED0-AD9D-4A8E-B29F-7C00EBF50966"),
-          Ownership = Ownership.User
+          Ownership = Ownership.ApplicationSpecific
         });
 
         // Add relation to user
@@ -114,7 +113,7 @@ namespace DaldaVia.Programmability.DataModel.Version_1_25
           BackReferenceInvariantFriendlyName = "Compensatory Time",
           IsNullable = false,
           ElementGuid = new Guid("25E6B0EE-74DF-442E-92B9-457AD964A793"),
-          Ownership = Ownership.User
+          Ownership = Ownership.ApplicationSpecific
         });
 
         // Add validation rule Begin EndTime
@@ -124,7 +123,7 @@ namespace DaldaVia.Programmability.DataModel.Version_1_25
           Condition = "Current.EndTime >= Current.BeginTime",
           Message = "The end time has to be after or equals begin time.",
           ElementGuid = new Guid("4C5C1268-5143-472A-A013-C9E369263D5A"),
-          Ownership = Ownership.User
+          Ownership = Ownership.ApplicationSpecific
         });
 
         // Add validation rule BeginTimeEndTime same day
@@ -134,7 +133,7 @@ namespace DaldaVia.Programmability.DataModel.Version_1_25
           Condition = ":Iif(Current.IsWholeDay = False, :Day(Current.BeginTime) = :Day(Current.EndTime), True)",
           Message = "Begin and end have to be within the same calendar day if 'All-Day' is not selected.",
           ElementGuid = new Guid("F8701DD5-8E9E-45BF-B293-146EA3A0F0ED"),
-          Ownership = Ownership.User
+          Ownership = Ownership.ApplicationSpecific
         });
 
         // Add the entity to the model
@@ -204,7 +203,7 @@ namespace DaldaVia.Programmability.DataModel.Version_1_25
       }
 
       // Update localization
-      ApplicationLocalizations localizations = DefaultLocalizationManager.GetApplicationLocalizations(dataContext);
+      DefaultLocalizer localizations = DefaultLocalizationManager.GetApplicationLocalizations(dataContext);
 
       // Translations are refreshed after the entity is saved, and only dirty ones are written
       // back, so running this again writes nothing when nothing changed.

@@ -1,20 +1,12 @@
 namespace DaldaVia.Programmability.DataModel.Version_1_26 {
 	using System;
-	using DaldaVia.Common.Resources;
 	using DaldaVia.UI.Common.Version;
 	using DaldaVia.Data;
 	using DaldaVia.Data.Install;
 	using DaldaVia.Data.DataModel;
 	using DaldaVia.Data.DataModel.Actions;
-	using DaldaVia.Data.DataModel.ActionPanes;
-	using DaldaVia.Data.DataModel.Resources;
-	using DaldaVia.Data.DataModel.Security;
-	using DaldaVia.Data.DataModel.Resources.StandardEntities;
-	using DaldaVia.Data.DataModel.Resources.StandardSecurity;
-	using DaldaVia.Data.DataModel.Reporting;
 	using DaldaVia.Programmability.DataModel;
 	using DaldaVia.Programmability.DataModel.Localization;
-	using DaldaVia.Programmability.DataModel.SourceCode;
 	using DaldaVia.Programmability.DataModel.EntityViews;
 	using DaldaVia.Data.Localization.Default;
 
@@ -39,7 +31,7 @@ namespace DaldaVia.Programmability.DataModel.Version_1_26 {
 				InvariantFriendlyName = "NoEmptyOvertimeCorrection",
 				Condition = "Current.OvertimeInHours <> Null",
 				Message = "A value for overtime has to be provided.",
-				Ownership = Ownership.Application,
+				Ownership = Ownership.ApplicationSpecific,
 				ElementGuid = new Guid("836691F5-BACD-4C15-880A-24AF8B2D00B8"),
 			};
 			// No Contains check: if the rule already exists this Add is not guarded against a

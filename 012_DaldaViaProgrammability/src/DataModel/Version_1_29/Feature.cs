@@ -3,21 +3,13 @@ namespace DaldaVia.Programmability.DataModel.Version_1_29 {
 	using System.Collections.Generic;
 	using System.Linq;
 	using System.Globalization;
-	using DaldaVia.Common.Resources;
 	using DaldaVia.UI.Common.Version;
 	using DaldaVia.Data;
 	using DaldaVia.Data.Install;
 	using DaldaVia.Data.DataModel;
 	using DaldaVia.Data.DataModel.Actions;
-	using DaldaVia.Data.DataModel.ActionPanes;
-	using DaldaVia.Data.DataModel.Resources;
-	using DaldaVia.Data.DataModel.Security;
-	using DaldaVia.Data.DataModel.Resources.StandardEntities;
-	using DaldaVia.Data.DataModel.Resources.StandardSecurity;
-	using DaldaVia.Data.DataModel.Reporting;
 	using DaldaVia.Programmability.DataModel;
 	using DaldaVia.Programmability.DataModel.Localization;
-	using DaldaVia.Programmability.DataModel.SourceCode;
 	using DaldaVia.Programmability.DataModel.EntityViews;
 	using DaldaVia.Data.Localization.Default;
 
@@ -44,8 +36,8 @@ namespace DaldaVia.Programmability.DataModel.Version_1_29 {
 					MaxStorageSize = int.MaxValue,
 					ElementGuid = new Guid("076B201C-BF41-4921-9209-2940372B9C4C"),
 					IsNullable = true,
-					Ownership = Ownership.Application,
-					StorageType = StorageType.Database,
+					Ownership = Ownership.ApplicationSpecific,
+					StorageType = StorageType.DatabaseStore,
 					ContentProcessing = ContentProcessing.None,
 				});
 			}
@@ -106,7 +98,7 @@ namespace DaldaVia.Programmability.DataModel.Version_1_29 {
 					Name = "ValidateQueryAndPythonScript",
 					InvariantFriendlyName = "ValidateQueryAndPythonScript",
 					ElementGuid = new System.Guid("AB32CDB7-0BFC-415A-BA82-D82F8302EEC2"),
-					Ownership = DaldaVia.Data.DataModel.Ownership.Application,
+					Ownership = DaldaVia.Data.DataModel.Ownership.ApplicationSpecific,
 					Binding = new DaldaVia.Data.DataModel.Actions.IronPythonBinding(),
 				}));
 			} else {

@@ -1,21 +1,13 @@
 namespace DaldaVia.Programmability.DataModel.Version_1_33 {
 	using System;
 	using System.Linq;
-	using DaldaVia.Common.Resources;
 	using DaldaVia.UI.Common.Version;
 	using DaldaVia.Data;
 	using DaldaVia.Data.Install;
 	using DaldaVia.Data.DataModel;
 	using DaldaVia.Data.DataModel.Actions;
-	using DaldaVia.Data.DataModel.ActionPanes;
-	using DaldaVia.Data.DataModel.Resources;
-	using DaldaVia.Data.DataModel.Security;
-	using DaldaVia.Data.DataModel.Resources.StandardEntities;
-	using DaldaVia.Data.DataModel.Resources.StandardSecurity;
-	using DaldaVia.Data.DataModel.Reporting;
 	using DaldaVia.Programmability.DataModel;
 	using DaldaVia.Programmability.DataModel.Localization;
-	using DaldaVia.Programmability.DataModel.SourceCode;
 	using DaldaVia.Programmability.DataModel.EntityViews;
 	using DaldaVia.Data.Localization.Default;
 
@@ -46,7 +38,7 @@ namespace DaldaVia.Programmability.DataModel.Version_1_33 {
 						InvariantFriendlyName = "Duration [h]",
 						Formula = "(Current.EndTime - Current.BeginTime) * 24",
 						ElementGuid = new Guid("9D265EC4-646E-4B3E-A039-7FCDB298EE67"),
-						Ownership = Ownership.Application
+						Ownership = Ownership.ApplicationSpecific
 					});
 				}
 				// Matched on the full interface type name string; adding it again when it is

@@ -1,19 +1,11 @@
 namespace DaldaVia.Programmability.DataModel.Version_1_37 {
-	using DaldaVia.Common.Resources;
 	using DaldaVia.UI.Common.Version;
 	using DaldaVia.Data;
 	using DaldaVia.Data.Install;
 	using DaldaVia.Data.DataModel;
 	using DaldaVia.Data.DataModel.Actions;
-	using DaldaVia.Data.DataModel.ActionPanes;
-	using DaldaVia.Data.DataModel.Resources;
-	using DaldaVia.Data.DataModel.Security;
-	using DaldaVia.Data.DataModel.Resources.StandardEntities;
-	using DaldaVia.Data.DataModel.Resources.StandardSecurity;
-	using DaldaVia.Data.DataModel.Reporting;
 	using DaldaVia.Programmability.DataModel;
 	using DaldaVia.Programmability.DataModel.Localization;
-	using DaldaVia.Programmability.DataModel.SourceCode;
 	using DaldaVia.Programmability.DataModel.EntityViews;
 	#pragma warning disable 162
 

@@ -162,7 +162,7 @@ namespace DaldaVia.Programmability.DataModel.Version_1_39
             // codes lifts the protection.
             if (!workingTimeLimitEntity.Permissions.Contains("APP_PreventDeletionOfPreConfigured")) {
                 // The condition reads Current.Code, while the property declared above is APP_Code.
-                workingTimeLimitEntity.Permissions.Add(new Permission { Name = "APP_PreventDeletionOfPreConfigured", InvariantFriendlyName = "Prevent Deletion of Preconfigured Working Time Limits.", AccessType = PermissionType.All, Condition = "Current.Code <> 'DefaultAustria' And Current.Code <> 'DefaultGermany'", Message = "Preconfigured working time limits cannot be deleted." });
+                workingTimeLimitEntity.Permissions.Add(new Permission { Name = "APP_PreventDeletionOfPreConfigured", InvariantFriendlyName = "Prevent Deletion of Preconfigured Working Time Limits.", AccessType = PermissionType.Write, Condition = "Current.Code <> 'DefaultAustria' And Current.Code <> 'DefaultGermany'", Message = "Preconfigured working time limits cannot be deleted." });
             }            
             
             // Extend entity APP_GlobalSettings

@@ -1,16 +1,12 @@
 using System;
 using DaldaVia.Data;
-using DaldaVia.Data.Middleware;
 using DaldaVia.Data.DataModel;
 using DaldaVia.Data.Database;
 using DaldaVia.Data.Install;
 using DaldaVia.UI.Common.Version;
 using DaldaVia.Programmability.DataModel.Reports;
-using DaldaVia.Programmability.DataModel.ACL;
 using DaldaVia.Data.QueryLanguage;
-using DaldaVia.Programmability.Data;
 using DaldaVia.Programmability.DataModel.EntityViews;
-using DaldaVia.Programmability.DataModel.Document;
 
 namespace DaldaVia.Programmability.DataModel.Version_1_40
 {
@@ -25,7 +21,7 @@ namespace DaldaVia.Programmability.DataModel.Version_1_40
 			DaldaVia.Data.DataModel.Model model = parameters.Model;
 			DataContext dataContext = parameters.DataContext;
 
-			EntityObject entityViewReport = dataContext.SelectSingle("From R In APP_EntityViewReport Where R.APP_EntityViewReportUuid = @Rid Select R", new QueryParameter("@Rid", new Guid("662609AE-5C8C-4FAF-AE1F-AEAE13631007")));
+			EntityObject entityViewReport = dataContext.SelectSingle("From R In APP_EntityViewReport Where R.APP_EntityViewReportUuid = @Rid Select R", new[] { new QueryParameter("@Rid", new Guid("662609AE-5C8C-4FAF-AE1F-AEAE13631007")) });
 			byte[] definition = null;
 			// If the report row with this UUID is missing, or APP_SalesTrend has no definition,
 			// the batch does nothing.

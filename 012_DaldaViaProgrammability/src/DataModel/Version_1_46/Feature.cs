@@ -1,16 +1,12 @@
 using System;
 using DaldaVia.Data;
-using DaldaVia.Data.Middleware;
 using DaldaVia.Data.DataModel;
 using DaldaVia.Data.Database;
 using DaldaVia.Data.Install;
 using DaldaVia.UI.Common.Version;
 using DaldaVia.Programmability.DataModel.Reports;
-using DaldaVia.Programmability.DataModel.ACL;
 using DaldaVia.Data.QueryLanguage;
-using DaldaVia.Programmability.Data;
 using DaldaVia.Programmability.DataModel.EntityViews;
-using DaldaVia.Programmability.DataModel.Document;
 
 namespace DaldaVia.Programmability.DataModel.Version_1_46
 {
@@ -39,7 +35,7 @@ namespace DaldaVia.Programmability.DataModel.Version_1_46
 			DaldaVia.Programmability.DataModel.Localization.NavigationModuleFriendlyNames.SetNavigationModuleFriendlyNames(localizer);
 			DaldaVia.Data.Localization.Default.DefaultLocalizationManager.SaveDirtyApplicationLocalizations(dataContext, localizer);
 
-			EntityObject entityViewReport = dataContext.SelectSingle("From R In APP_EntityViewReport Where R.APP_EntityViewReportUuid = @Rid Select R", new QueryParameter("@Rid", new Guid("7DD35F33-D2C1-49ED-B341-D2C2250E7A49")));
+			EntityObject entityViewReport = dataContext.SelectSingle("From R In APP_EntityViewReport Where R.APP_EntityViewReportUuid = @Rid Select R", new[] { new QueryParameter("@Rid", new Guid("7DD35F33-D2C1-49ED-B341-D2C2250E7A49")) });
 			byte[] definition = null;
 			// Nothing is changed if the report row is missing or no definition is found.
 			if (entityViewReport != null && ReportDefinitions.GetDefinition("APP_TimeReport", out definition))

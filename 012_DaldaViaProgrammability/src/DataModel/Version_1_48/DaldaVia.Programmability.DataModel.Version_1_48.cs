@@ -65,7 +65,7 @@ namespace DaldaVia.Programmability.DataModel.Version_1_48
                 // Nullable with a default expression of False, so existing task rows need no value
                 // when the property is added. The fixed ElementGuid keeps the property's identity
                 // the same on every database.
-                entityTask.Properties.Add(new DaldaVia.Data.DataModel.BooleanProperty { Name = "APP_Closed", InvariantFriendlyName = "Closed", IsNullable = true, DefaultValueExpression = "False", Ownership = DaldaVia.Data.DataModel.Ownership.User, ElementGuid = new System.Guid("A1E1D0C7-EA40-40AC-B93A-DF06B1FC58A5") });
+                entityTask.Properties.Add(new DaldaVia.Data.DataModel.BooleanProperty { Name = "APP_Closed", InvariantFriendlyName = "Closed", IsNullable = true, DefaultValueExpression = "False", Ownership = DaldaVia.Data.DataModel.Ownership.ApplicationSpecific, ElementGuid = new System.Guid("A1E1D0C7-EA40-40AC-B93A-DF06B1FC58A5") });
             }
 
             // Runs after the property is added so views built on APP_Task can pick up the new

@@ -1,17 +1,13 @@
 using System;
 using System.Linq;
 using DaldaVia.Data;
-using DaldaVia.Data.Middleware;
 using DaldaVia.Data.DataModel;
 using DaldaVia.Data.Database;
 using DaldaVia.Data.Install;
 using DaldaVia.UI.Common.Version;
 using DaldaVia.Programmability.DataModel.Reports;
-using DaldaVia.Programmability.DataModel.ACL;
 using DaldaVia.Data.QueryLanguage;
-using DaldaVia.Programmability.Data;
 using DaldaVia.Programmability.DataModel.EntityViews;
-using DaldaVia.Programmability.DataModel.Document;
 
 namespace DaldaVia.Programmability.DataModel.Version_1_49
 {
@@ -91,7 +87,7 @@ namespace DaldaVia.Programmability.DataModel.Version_1_49
 			DaldaVia.Programmability.DataModel.Localization.NavigationModuleFriendlyNames.SetNavigationModuleFriendlyNames(localizer);
 			DaldaVia.Data.Localization.Default.DefaultLocalizationManager.SaveDirtyApplicationLocalizations(dataContext, localizer);
 
-			EntityObject entityViewReport = dataContext.SelectSingle("From R In APP_EntityViewReport Where R.APP_EntityViewReportUuid = @Rid Select R", new QueryParameter("@Rid", new Guid("7DD35F33-D2C1-49ED-B341-D2C2250E7A49")));
+			EntityObject entityViewReport = dataContext.SelectSingle("From R In APP_EntityViewReport Where R.APP_EntityViewReportUuid = @Rid Select R", new[] { new QueryParameter("@Rid", new Guid("7DD35F33-D2C1-49ED-B341-D2C2250E7A49")) });
 			byte[] definition = null;
 			// The report is updated only when the stored row exists and a definition named
 			// APP_TimeReport is available. Otherwise it is skipped quietly.

@@ -1,10 +1,4 @@
-using DaldaVia.Data.DataModel.Caching;
-using DaldaVia.Data.DataModel.Linq;
-using DaldaVia.Data.DataModel.Python;
-using DaldaVia.Data.DataModel.Wiql;
 using DaldaVia.Data.Install;
-using DaldaVia.Data.Logging;
-using DaldaVia.Data.Utils;
 using DaldaVia.Data;
 using DaldaVia.Data.DataModel;
 using DaldaVia.Programmability.DataModel.EntityViews;

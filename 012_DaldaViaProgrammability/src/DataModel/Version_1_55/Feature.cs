@@ -39,7 +39,7 @@ namespace DaldaVia.Programmability.DataModel.Version_1_55
                         IsNullable = true,
                         FormatPattern = "#,##0.00",
                         InvariantFriendlyName = "Deviating Revenue",
-                        Ownership = Ownership.Solution
+                        Ownership = Ownership.ApplicationSpecific
                     });
                 }
 
@@ -65,7 +65,7 @@ namespace DaldaVia.Programmability.DataModel.Version_1_55
                         IsNullable = true,
                         FormatPattern = "#,##0.00",
                         InvariantFriendlyName = "Deviating Revenue",
-                        Ownership = Ownership.Solution
+                        Ownership = Ownership.ApplicationSpecific
                     });
                 }
 

@@ -9,15 +9,10 @@ using DaldaVia.UI.Common;
 namespace DaldaVia.Programmability.DataModel.Version_1_65
 {
     using System;
-    using DaldaVia.Constraints;
     using DaldaVia.Data;
     using DaldaVia.Data.Database;
     using DaldaVia.Data.DataModel;
-    using DaldaVia.Data.Formatting;
     using DaldaVia.Data.Install;
-    using DaldaVia.Localization.Constraints;
-    using DaldaVia.Localization.Expressions;
-    using DaldaVia.Metadata;
     using DaldaVia.UI.Common;
     using DaldaVia.UI.Common.DataModel;
     using DaldaVia.UI.Common.DataModel.EntityViews;
@@ -41,7 +36,7 @@ namespace DaldaVia.Programmability.DataModel.Version_1_65
             if (!entity.Properties.Contains("ShowRemainingVacationsInTimesheetCalendar"))
                 entity.Properties.Add(new BooleanProperty()
                 {
-                    Ownership = DaldaVia.Data.DataModel.Ownership.Overwrite,
+                    Ownership = DaldaVia.Data.DataModel.Ownership.ApplicationSpecific,
                     Name = "APP_ShowRemainingVacationsInTimesheetCalendar",
                     InvariantFriendlyName = "APP_ShowRemainingVacationsInTimesheetCalendar",
                     IsNullable = true,
@@ -53,7 +48,7 @@ namespace DaldaVia.Programmability.DataModel.Version_1_65
             if (!entity.Properties.Contains("ShowOvertimeInTimesheetCalendar"))
                 entity.Properties.Add(new BooleanProperty()
                 {
-                    Ownership = DaldaVia.Data.DataModel.Ownership.Overwrite,
+                    Ownership = DaldaVia.Data.DataModel.Ownership.ApplicationSpecific,
                     Name = "APP_ShowOvertimeInTimesheetCalendar",
                     InvariantFriendlyName = "APP_ShowOvertimeInTimesheetCalendar",
                     IsNullable = true,
@@ -69,7 +64,7 @@ namespace DaldaVia.Programmability.DataModel.Version_1_65
             if (!entity.Properties.Contains("ShowRemainingVacationsInTimesheetCalendar"))
                 entity.Properties.Add(new BooleanProperty()
                 {
-                    Ownership = DaldaVia.Data.DataModel.Ownership.Overwrite,
+                    Ownership = DaldaVia.Data.DataModel.Ownership.ApplicationSpecific,
                     Name = "APP_ShowRemainingVacationsInTimesheetCalendar",
                     InvariantFriendlyName = "APP_ShowRemainingVacationsInTimesheetCalendar",
                     IsNullable = true,
@@ -81,7 +76,7 @@ namespace DaldaVia.Programmability.DataModel.Version_1_65
             if (!entity.Properties.Contains("ShowOvertimeInTimesheetCalendar"))
                 entity.Properties.Add(new BooleanProperty()
                 {
-                    Ownership = DaldaVia.Data.DataModel.Ownership.Overwrite,
+                    Ownership = DaldaVia.Data.DataModel.Ownership.ApplicationSpecific,
                     Name = "APP_ShowOvertimeInTimesheetCalendar",
                     InvariantFriendlyName = "APP_ShowOvertimeInTimesheetCalendar",
                     IsNullable = true,

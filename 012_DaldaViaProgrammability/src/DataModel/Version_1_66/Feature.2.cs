@@ -44,7 +44,7 @@ namespace DaldaVia.Programmability.DataModel.Version_1_66
             if (!entity.Properties.Contains("NumberOfItemsPerPageEditableLists"))
                 entity.Properties.Add(new NumericProperty()
                 {
-                    Ownership = DaldaVia.Data.DataModel.Ownership.Overwrite,
+                    Ownership = DaldaVia.Data.DataModel.Ownership.ApplicationSpecific,
                     Name = "APP_NumberOfItemsPerPageEditableLists",
                     Precision = 10,
                     Scale = 0,

@@ -9,18 +9,12 @@
 using System;
 using System.Linq;
 using DaldaVia.Data;
-using DaldaVia.Data.Common;
 using DaldaVia.Data.DataModel;
-using DaldaVia.Data.DataModel.Aggregation;
-using DaldaVia.Data.DataModel.Builders;
-using DaldaVia.Data.DataModel.Policies;
 using DaldaVia.Data.DataModel.Triggers;
-using DaldaVia.Data.DataModel.Validation;
 using DaldaVia.Data.Install;
 using DaldaVia.Data.Localization;
 using DaldaVia.Data.Localization.Default;
 using DaldaVia.Data.QueryLanguage;
-using DaldaVia.Programmability.Common.DataModel;
 using DaldaVia.Programmability.DataModel.Triggers;
 using DaldaVia.UI.Common.Version;
 
@@ -57,7 +51,7 @@ namespace DaldaVia.Programmability.DataModel.Version_1_66
                 // rows without a value, and no default expression is given.
                 var numberOfItemsPerPage = new NumericProperty
                 {
-                    Ownership = Ownership.System,
+                    Ownership = Ownership.ApplicationSpecific,
                     Name = "APP_NumberOfItemsPerPageEditableLists",
                     Precision = 10,
                     Scale = 0,

@@ -8,24 +8,21 @@
 using System;
 using System.Linq;
 using DaldaVia.Data;
-using DaldaVia.Data.Common;
 using DaldaVia.Data.DataModel;
 using DaldaVia.Data.DataModel.Actions;
-using DaldaVia.Data.DataModel.Aggregation;
-using DaldaVia.Data.DataModel.Builders;
-using DaldaVia.Data.DataModel.Policies;
 using DaldaVia.Data.DataModel.Triggers;
-using DaldaVia.Data.DataModel.Validation;
 using DaldaVia.Data.Install;
 using DaldaVia.Data.Localization;
 using DaldaVia.Data.Localization.Default;
 using DaldaVia.Data.QueryLanguage;
-using DaldaVia.Programmability.Common.DataModel;
 using DaldaVia.Programmability.DataModel.Triggers;
 using DaldaVia.UI.Common.Version;
 
 namespace DaldaVia.Programmability.DataModel.Version_1_70
 {
+    // The model trigger, not the namespace DaldaVia.Programmability.Trigger.
+    using Trigger = DaldaVia.Data.DataModel.Triggers.Trigger;
+
     #region Feature
     /// <summary>
     /// Container class for all version 1.70 batch methods.

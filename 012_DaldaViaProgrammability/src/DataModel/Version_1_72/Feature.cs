@@ -6,15 +6,10 @@
 using DaldaVia.Data.Localization.Default;
 using DaldaVia.Data.DataModel;
 using DaldaVia.Data.DataModel.Triggers;
-using DaldaVia.Data.DataModel.Builders;
 using DaldaVia.Data.Install;
 using DaldaVia.Data;
 using DaldaVia.Data.QueryLanguage;
-using DaldaVia.Data.DataModel.Policies;
-using DaldaVia.Data.DataModel.Validation;
-using DaldaVia.Data.DataModel.Aggregation;
 using DaldaVia.Programmability.DataModel.Triggers;
-using DaldaVia.Programmability.Common.DataModel;
 using DaldaVia.UI.Common.Version;
 
 namespace DaldaVia.Programmability.DataModel.Version_1_72

@@ -11,15 +11,10 @@ using System;
 using DaldaVia.Data.Localization.Default;
 using DaldaVia.Data.DataModel;
 using DaldaVia.Data.DataModel.Triggers;
-using DaldaVia.Data.DataModel.Builders;
 using DaldaVia.Data.Install;
 using DaldaVia.Data;
 using DaldaVia.Data.QueryLanguage;
-using DaldaVia.Data.DataModel.Policies;
-using DaldaVia.Data.DataModel.Validation;
-using DaldaVia.Data.DataModel.Aggregation;
 using DaldaVia.Programmability.DataModel.Triggers;
-using DaldaVia.Programmability.Common.DataModel;
 using DaldaVia.UI.Common.Version;
 using DaldaVia.UI.Common.DataModel;
 
@@ -49,7 +44,7 @@ namespace DaldaVia.Programmability.DataModel.Version_1_73
             // IsNullable lets existing settings rows hold no value, while the False default
             // expression supplies the value for new rows. The fixed ElementGuid gives the property
             // the same identity in every model this batch runs against.
-            globalSettings.Properties.Add(new BooleanProperty() { Ownership = Ownership.System, Name = "APP_ShowHomeOfficeInfo", InvariantFriendlyName = "Show Home Office Info", IsNullable = true, IsDefaultDisplayProperty = false, DefaultValueExpression = "False", ElementGuid = new Guid("9D2C2DE5-6CEC-4146-8AA2-71CBB5E15B99") });
+            globalSettings.Properties.Add(new BooleanProperty() { Ownership = Ownership.ApplicationSpecific, Name = "APP_ShowHomeOfficeInfo", InvariantFriendlyName = "Show Home Office Info", IsNullable = true, IsDefaultDisplayProperty = false, DefaultValueExpression = "False", ElementGuid = new Guid("9D2C2DE5-6CEC-4146-8AA2-71CBB5E15B99") });
             // The two view definitions are updated after the Add, so the model already contains
             // the new property when they are rebuilt.
             EntityViews.EntityViewDefinitions.UpdateDefinition(model, "APP_GlobalSettingsForm");
@@ -60,7 +55,7 @@ namespace DaldaVia.Programmability.DataModel.Version_1_73
             // Same pattern as the settings flag: nullable, default False and a fixed ElementGuid.
             // The timesheet views that present it are refreshed in UpdateHomeOfficeViews, not
             // here.
-            timeSheet.Properties.Add(new BooleanProperty() { Ownership = Ownership.System, Name = "APP_IsHomeOffice", InvariantFriendlyName = "Home Office", IsNullable = true, IsDefaultDisplayProperty = false, DefaultValueExpression = "False", ElementGuid = new Guid("F27B3839-1399-4773-81E5-BD4A5284D131") });
+            timeSheet.Properties.Add(new BooleanProperty() { Ownership = Ownership.ApplicationSpecific, Name = "APP_IsHomeOffice", InvariantFriendlyName = "Home Office", IsNullable = true, IsDefaultDisplayProperty = false, DefaultValueExpression = "False", ElementGuid = new Guid("F27B3839-1399-4773-81E5-BD4A5284D131") });
 
             //localizations
             DefaultLocalizer localizer = DefaultLocalizationManager.GetApplicationLocalizations(parameters.DataContext);

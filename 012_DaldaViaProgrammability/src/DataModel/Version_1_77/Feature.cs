@@ -14,15 +14,10 @@ using System;
 using DaldaVia.Data.Localization.Default;
 using DaldaVia.Data.DataModel;
 using DaldaVia.Data.DataModel.Triggers;
-using DaldaVia.Data.DataModel.Builders;
 using DaldaVia.Data.Install;
 using DaldaVia.Data;
 using DaldaVia.Data.QueryLanguage;
-using DaldaVia.Data.DataModel.Policies;
-using DaldaVia.Data.DataModel.Validation;
-using DaldaVia.Data.DataModel.Aggregation;
 using DaldaVia.Programmability.DataModel.Triggers;
-using DaldaVia.Programmability.Common.DataModel;
 using DaldaVia.UI.Common.Version;
 using DaldaVia.UI.Common.DataModel;
 #endregion
@@ -138,7 +133,7 @@ namespace DaldaVia.Programmability.DataModel.Version_1_77
                     ElementGuid = new Guid("549C1C0C-46EA-49D5-87CF-7FB153BA96DE"),
                     Name = entityName,
                     InvariantFriendlyName = "Print time reports",
-                    Ownership = Ownership.System,
+                    Ownership = Ownership.ApplicationSpecific,
                 };
                 parameters.Model.Entities.Add(entity);
 

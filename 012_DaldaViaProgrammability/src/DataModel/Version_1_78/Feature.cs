@@ -18,35 +18,26 @@ using System.ComponentModel;
 using System.ComponentModel.Design;
 
 using DaldaVia.Data;
-using DaldaVia.Data.Common;
 using DaldaVia.Data.DataModel;
-using DaldaVia.Data.DataModel.Controls;
 using DaldaVia.Data.DataModel.Triggers;
 using DaldaVia.Data.DataModel.Actions;
 using DaldaVia.Data.QueryLanguage;
-using DaldaVia.Data.Reporting;
 using DaldaVia.UI.Common.Version;
-using DaldaVia.UI.Common.Toolbar;
-using DaldaVia.UI.Common.Forms;
 using DaldaVia.Common;
-using DaldaVia.Data.Expose;
-using DaldaVia.Data.Codecs;
 using DaldaVia.Data.Localization;
 using DaldaVia.Data.Localization.Default;
-using DaldaVia.Localization;
-using DaldaVia.Common.Reporting;
 using DaldaVia.Programmability.DataModel.Localization;
 using DaldaVia.Programmability.DataModel.EntityViews;
 using DaldaVia.Programmability.DataModel.Actions;
 using DaldaVia.Programmability.DataModel.Triggers;
 using DaldaVia.Programmability.DataModel.Reports;
-using DaldaVia.Common.ExceptionManagement;
 using DaldaVia.Data.Install;
-using DaldaVia.Data.Helpers;
-using DaldaVia.Data.Setup;
 
 namespace DaldaVia.Programmability.DataModel.Version_1_78
 {
+	// The model trigger, not the namespace DaldaVia.Programmability.Trigger.
+	using Trigger = DaldaVia.Data.DataModel.Triggers.Trigger;
+
 	/// <summary>
 	/// Each public static method marked with Batch receives the shared BatchParameters. Its Model
 	/// holds the metadata being edited and its DataContext reads and writes rows.
@@ -147,13 +138,13 @@ namespace DaldaVia.Programmability.DataModel.Version_1_78
                     Name = entityName,
                     ElementGuid = new Guid("0FD3E86A-F3E5-4965-998A-B84ACE63EAEC"),
                     InvariantFriendlyName = "Assign to Existing Outgoing Invoice",
-                    Ownership = Ownership.Platform
+                    Ownership = Ownership.ApplicationSpecific
                 };
                 parameters.Model.Entities.Add(entity);
 
                 // Each parameter object points at one invoice. The back-reference name gives
                 // APP_Invoice a collection of these parameter objects.
-                entity.Relations.Add(new Relation { Name = "APP_Invoice", ElementGuid = new Guid("99FAFF02-3202-4157-8359-09EB54B0B614"), Target = parameters.Model.Entities["APP_Invoice"], Ownership = Ownership.Platform, InvariantFriendlyName = "Outgoing Invoice", BackReferenceName = "AssignTimesheetToInvoiceActionParams", BackReferenceInvariantFriendlyName = "AssignTimesheetToInvoiceActionParams" });
+                entity.Relations.Add(new Relation { Name = "APP_Invoice", ElementGuid = new Guid("99FAFF02-3202-4157-8359-09EB54B0B614"), Target = parameters.Model.Entities["APP_Invoice"], Ownership = Ownership.ApplicationSpecific, InvariantFriendlyName = "Outgoing Invoice", BackReferenceName = "AssignTimesheetToInvoiceActionParams", BackReferenceInvariantFriendlyName = "AssignTimesheetToInvoiceActionParams" });
 
                 // The form is created first and then set by name as the entity's default form.
                 EntityViewDefinitions.CreateAssignTimesheetToInvoiceActionParamForm(parameters.Model);
@@ -307,7 +298,7 @@ namespace DaldaVia.Programmability.DataModel.Version_1_78
             // therefore has no effect on a model that already has the property.
             if (!entity.Properties.Contains(name))
             {
-                entity.Properties.Add(new BooleanProperty() { Name = name, ElementGuid = new Guid("28A75223-7DF5-429C-8C87-D8F0A8E49DBA"), InvariantFriendlyName = "Display Deviating Net Revenue", Ownership = Ownership.Platform, DefaultValueExpression = "False", IsNullable = true });
+                entity.Properties.Add(new BooleanProperty() { Name = name, ElementGuid = new Guid("28A75223-7DF5-429C-8C87-D8F0A8E49DBA"), InvariantFriendlyName = "Display Deviating Net Revenue", Ownership = Ownership.ApplicationSpecific, DefaultValueExpression = "False", IsNullable = true });
             }
 
             name = "APP_InvoiceNumberPrefixStructure";
@@ -315,7 +306,7 @@ namespace DaldaVia.Programmability.DataModel.Version_1_78
             {
                 // Holds an expression, not a literal prefix, of up to 1000 characters;
                 // AddBaseDataEntries fills it with a date-based formula.
-                entity.Properties.Add(new TextProperty() { Name = name, ElementGuid = new Guid("905A4D56-5FBD-4E5C-8DF3-22F85B25C86B"), InvariantFriendlyName = "Structure Invoice Number Prefix", Ownership = Ownership.Platform, MaxStorageSize = 1000, IsNullable = true });
+                entity.Properties.Add(new TextProperty() { Name = name, ElementGuid = new Guid("905A4D56-5FBD-4E5C-8DF3-22F85B25C86B"), InvariantFriendlyName = "Structure Invoice Number Prefix", Ownership = Ownership.ApplicationSpecific, MaxStorageSize = 1000, IsNullable = true });
             }
 
             name = "APP_NumberOfInvoiceSequenceDigits";
@@ -323,13 +314,13 @@ namespace DaldaVia.Programmability.DataModel.Version_1_78
             {
                 // Precision 2 with scale 0 allows whole numbers up to 99; AddBaseDataEntries sets
                 // 3.
-                entity.Properties.Add(new NumericProperty() { Name = name, ElementGuid = new Guid("CABD286F-4097-4420-989F-AD8D9509D84A"), InvariantFriendlyName = "Number of Digits in Invoice Sequence", Ownership = Ownership.Platform, Precision = 2, Scale = 0, IsNullable = true });
+                entity.Properties.Add(new NumericProperty() { Name = name, ElementGuid = new Guid("CABD286F-4097-4420-989F-AD8D9509D84A"), InvariantFriendlyName = "Number of Digits in Invoice Sequence", Ownership = Ownership.ApplicationSpecific, Precision = 2, Scale = 0, IsNullable = true });
             }
 
             name = "APP_RestartInvoiceSequenceOnChange";
             if (!entity.Properties.Contains(name))
             {
-                entity.Properties.Add(new BooleanProperty() { Name = name, ElementGuid = new Guid("3DC69402-A948-481D-A670-270BB3B7C0E5"), InvariantFriendlyName = "Restart Invoice Sequence on Change of Prefix", Ownership = Ownership.Platform, DefaultValueExpression = "True", IsNullable = true });
+                entity.Properties.Add(new BooleanProperty() { Name = name, ElementGuid = new Guid("3DC69402-A948-481D-A670-270BB3B7C0E5"), InvariantFriendlyName = "Restart Invoice Sequence on Change of Prefix", Ownership = Ownership.ApplicationSpecific, DefaultValueExpression = "True", IsNullable = true });
             }
 
             // Rebuilt after the four properties exist, so the form can refer to them.
@@ -355,7 +346,7 @@ namespace DaldaVia.Programmability.DataModel.Version_1_78
                 {
                     Name = entityName,
                     ElementGuid = new Guid("D1888E60-5DC9-41FB-9549-2E2D3D7D6556"),
-                    Ownership = Ownership.Platform
+                    Ownership = Ownership.ApplicationSpecific
                 };
                 // Added to the collection before its properties, which are then checked and added
                 // on the entity either way.
@@ -366,14 +357,14 @@ namespace DaldaVia.Programmability.DataModel.Version_1_78
             name = "APP_InvoiceNumberPrefix";
             if (!entity.Properties.Contains(name))
             {
-                entity.Properties.Add(new TextProperty() { Name = name, ElementGuid = new Guid("F73B6737-AE3E-4C1A-88F3-DAB9AFABEC31"), InvariantFriendlyName = "Prefix", Ownership = Ownership.Platform, MaxStorageSize = 100, IsNullable = true });
+                entity.Properties.Add(new TextProperty() { Name = name, ElementGuid = new Guid("F73B6737-AE3E-4C1A-88F3-DAB9AFABEC31"), InvariantFriendlyName = "Prefix", Ownership = Ownership.ApplicationSpecific, MaxStorageSize = 100, IsNullable = true });
             }
             
             name = "APP_LatestSequenceNumber";
             if (!entity.Properties.Contains(name))
             {
                 // Twelve digits, scale 0 and default 0, so a new prefix row starts from zero.
-                entity.Properties.Add(new NumericProperty() { Name = name, ElementGuid = new Guid("BD7B048B-948B-4B96-9481-4B5FC65ED7EC"), InvariantFriendlyName = "Latest Sequence Number", Ownership = Ownership.Platform, Precision = 12, Scale = 0, IsNullable = true, DefaultValueExpression = "0" });
+                entity.Properties.Add(new NumericProperty() { Name = name, ElementGuid = new Guid("BD7B048B-948B-4B96-9481-4B5FC65ED7EC"), InvariantFriendlyName = "Latest Sequence Number", Ownership = Ownership.ApplicationSpecific, Precision = 12, Scale = 0, IsNullable = true, DefaultValueExpression = "0" });
             }
 
             EntityViewDefinitions.CreateInvoiceNumberForm(parameters.Model);
@@ -397,7 +388,7 @@ namespace DaldaVia.Programmability.DataModel.Version_1_78
             name = "APP_IsEuMember";
             if (!entity.Properties.Contains(name))
             {
-                entity.Properties.Add(new BooleanProperty() { Name = name, ElementGuid = new Guid("B805C392-FACE-4949-9C38-69E3E1879DDD"), InvariantFriendlyName = "EU Member", Ownership = Ownership.Platform, DefaultValueExpression = "False", IsNullable = true });
+                entity.Properties.Add(new BooleanProperty() { Name = name, ElementGuid = new Guid("B805C392-FACE-4949-9C38-69E3E1879DDD"), InvariantFriendlyName = "EU Member", Ownership = Ownership.ApplicationSpecific, DefaultValueExpression = "False", IsNullable = true });
             }
 
             // Both the form and the default list are rebuilt so the EU flag appears in each.
@@ -418,7 +409,7 @@ namespace DaldaVia.Programmability.DataModel.Version_1_78
 					Name = entityName,
 					ElementGuid = new Guid("3AAF8130-9B4E-4316-BFA8-773ECCB79332"),
 					InvariantFriendlyName = "Set Invoice Number",
-					Ownership = Ownership.Platform
+					Ownership = Ownership.ApplicationSpecific
 				};
 				parameters.Model.Entities.Add(entity);
 
@@ -427,13 +418,13 @@ namespace DaldaVia.Programmability.DataModel.Version_1_78
 				{
 					// The prefix is required here, while APP_InvoiceNumberPrefix on
 					// APP_InvoiceNumber is nullable.
-					entity.Properties.Add(new TextProperty() { Name = name, ElementGuid = new Guid("65170AE6-F8B0-4D37-810A-66096CEDF96A"), InvariantFriendlyName = "Prefix", Ownership = Ownership.Platform, MaxStorageSize = 100, IsNullable = false });
+					entity.Properties.Add(new TextProperty() { Name = name, ElementGuid = new Guid("65170AE6-F8B0-4D37-810A-66096CEDF96A"), InvariantFriendlyName = "Prefix", Ownership = Ownership.ApplicationSpecific, MaxStorageSize = 100, IsNullable = false });
 				}
 
 				name = "APP_InvoiceSequence";
 				if (!entity.Properties.Contains(name))
 				{
-					entity.Properties.Add(new NumericProperty() { Name = name, ElementGuid = new Guid("0B23E90A-AF9D-447C-A7CA-ABEFEC8CA7AF"), InvariantFriendlyName = "Latest Sequence Number", Ownership = Ownership.Platform, Precision = 12, Scale = 0, IsNullable = true });
+					entity.Properties.Add(new NumericProperty() { Name = name, ElementGuid = new Guid("0B23E90A-AF9D-447C-A7CA-ABEFEC8CA7AF"), InvariantFriendlyName = "Latest Sequence Number", Ownership = Ownership.ApplicationSpecific, Precision = 12, Scale = 0, IsNullable = true });
 				}
 
 				EntityViewDefinitions.CreateSetInvoiceNumberParameterForm(parameters.Model);
@@ -454,7 +445,7 @@ namespace DaldaVia.Programmability.DataModel.Version_1_78
                     Name = entityName,
                     ElementGuid = new Guid("871FE14E-CCFE-4669-9E07-245210F274C3"),
                     InvariantFriendlyName = "Company",
-                    Ownership = Ownership.Platform
+                    Ownership = Ownership.ApplicationSpecific
                 };
                 parameters.Model.Entities.Add(entity);
             }
@@ -465,76 +456,76 @@ namespace DaldaVia.Programmability.DataModel.Version_1_78
                 // The only required company text field. The display-property flag is set after the
                 // property is added to the entity, as for the other display properties in this
                 // method.
-                var companyNameProperty = new TextProperty() { Name = name, ElementGuid = new Guid("941AB02A-CEC3-43B8-9518-0A732671AEC3"), InvariantFriendlyName = "Company Name", Ownership = Ownership.Platform, MaxStorageSize = 100, IsNullable = false };
+                var companyNameProperty = new TextProperty() { Name = name, ElementGuid = new Guid("941AB02A-CEC3-43B8-9518-0A732671AEC3"), InvariantFriendlyName = "Company Name", Ownership = Ownership.ApplicationSpecific, MaxStorageSize = 100, IsNullable = false };
                 entity.Properties.Add(companyNameProperty);
                 companyNameProperty.IsDefaultDisplayProperty = true;
             }
             name = "APP_Street";
             if (!entity.Properties.Contains(name))
             {
-                entity.Properties.Add(new TextProperty() { Name = name, ElementGuid = new Guid("6B03AC10-BB39-4734-B895-AF0100F063AD"), InvariantFriendlyName = "Street", Ownership = Ownership.Platform, MaxStorageSize = 200, IsNullable = true });
+                entity.Properties.Add(new TextProperty() { Name = name, ElementGuid = new Guid("6B03AC10-BB39-4734-B895-AF0100F063AD"), InvariantFriendlyName = "Street", Ownership = Ownership.ApplicationSpecific, MaxStorageSize = 200, IsNullable = true });
             }
             name = "APP_ZipCode";
             if (!entity.Properties.Contains(name))
             {
-                entity.Properties.Add(new TextProperty() { Name = name, ElementGuid = new Guid("AF42ACE0-C06B-4A0F-B191-3AB22503D831"), InvariantFriendlyName = "ZIP Code", Ownership = Ownership.Platform, MaxStorageSize = 100, IsNullable = true });
+                entity.Properties.Add(new TextProperty() { Name = name, ElementGuid = new Guid("AF42ACE0-C06B-4A0F-B191-3AB22503D831"), InvariantFriendlyName = "ZIP Code", Ownership = Ownership.ApplicationSpecific, MaxStorageSize = 100, IsNullable = true });
             }
             name = "APP_Town";
             if (!entity.Properties.Contains(name))
             {
-                entity.Properties.Add(new TextProperty() { Name = name, ElementGuid = new Guid("06E20951-52E4-42C9-B13E-D1A0E97B26F6"), InvariantFriendlyName = "Town", Ownership = Ownership.Platform, MaxStorageSize = 100, IsNullable = true });
+                entity.Properties.Add(new TextProperty() { Name = name, ElementGuid = new Guid("06E20951-52E4-42C9-B13E-D1A0E97B26F6"), InvariantFriendlyName = "Town", Ownership = Ownership.ApplicationSpecific, MaxStorageSize = 100, IsNullable = true });
             }
             name = "APP_Phone";
             if (!entity.Properties.Contains(name))
             {
-                entity.Properties.Add(new TextProperty() { Name = name, ElementGuid = new Guid("07CA50F9-EE2B-4785-A174-ACCA37C29032"), InvariantFriendlyName = "Phone", Ownership = Ownership.Platform, MaxStorageSize = 25, IsNullable = true });
+                entity.Properties.Add(new TextProperty() { Name = name, ElementGuid = new Guid("07CA50F9-EE2B-4785-A174-ACCA37C29032"), InvariantFriendlyName = "Phone", Ownership = Ownership.ApplicationSpecific, MaxStorageSize = 25, IsNullable = true });
             }
             name = "APP_Website";
             if (!entity.Properties.Contains(name))
             {
-                entity.Properties.Add(new TextProperty() { Name = name, ElementGuid = new Guid("5765A8D1-2CD7-4AFB-B7C0-E82D75744EBE"), InvariantFriendlyName = "Website", Ownership = Ownership.Platform, MaxStorageSize = 200, IsNullable = true });
+                entity.Properties.Add(new TextProperty() { Name = name, ElementGuid = new Guid("5765A8D1-2CD7-4AFB-B7C0-E82D75744EBE"), InvariantFriendlyName = "Website", Ownership = Ownership.ApplicationSpecific, MaxStorageSize = 200, IsNullable = true });
             }
             name = "APP_Email";
             if (!entity.Properties.Contains(name))
             {
-                entity.Properties.Add(new TextProperty() { Name = name, ElementGuid = new Guid("FF6814F8-A532-46C0-8F36-1756E648BCAA"), InvariantFriendlyName = "Email", Ownership = Ownership.Platform, MaxStorageSize = 254, IsNullable = true });
+                entity.Properties.Add(new TextProperty() { Name = name, ElementGuid = new Guid("FF6814F8-A532-46C0-8F36-1756E648BCAA"), InvariantFriendlyName = "Email", Ownership = Ownership.ApplicationSpecific, MaxStorageSize = 254, IsNullable = true });
             }
             name = "APP_BankingInstitution";
             if (!entity.Properties.Contains(name))
             {
-                entity.Properties.Add(new TextProperty() { Name = name, ElementGuid = new Guid("252C550A-62B6-40AF-B319-5F40CF73513D"), InvariantFriendlyName = "Banking Institution", Ownership = Ownership.Platform, MaxStorageSize = 100, IsNullable = true });
+                entity.Properties.Add(new TextProperty() { Name = name, ElementGuid = new Guid("252C550A-62B6-40AF-B319-5F40CF73513D"), InvariantFriendlyName = "Banking Institution", Ownership = Ownership.ApplicationSpecific, MaxStorageSize = 100, IsNullable = true });
             }
             name = "APP_BIC";
             if (!entity.Properties.Contains(name))
             {
-                entity.Properties.Add(new TextProperty() { Name = name, ElementGuid = new Guid("771AE0B4-82F0-4BE4-AEC8-43F923771B66"), InvariantFriendlyName = "BIC", Ownership = Ownership.Platform, MaxStorageSize = 100, IsNullable = true });
+                entity.Properties.Add(new TextProperty() { Name = name, ElementGuid = new Guid("771AE0B4-82F0-4BE4-AEC8-43F923771B66"), InvariantFriendlyName = "BIC", Ownership = Ownership.ApplicationSpecific, MaxStorageSize = 100, IsNullable = true });
             }
             name = "APP_IBAN";
             if (!entity.Properties.Contains(name))
             {
-                entity.Properties.Add(new TextProperty() { Name = name, ElementGuid = new Guid("62A0A462-4716-4A54-9653-344883F0E1CF"), InvariantFriendlyName = "IBAN", Ownership = Ownership.Platform, MaxStorageSize = 100, IsNullable = true });
+                entity.Properties.Add(new TextProperty() { Name = name, ElementGuid = new Guid("62A0A462-4716-4A54-9653-344883F0E1CF"), InvariantFriendlyName = "IBAN", Ownership = Ownership.ApplicationSpecific, MaxStorageSize = 100, IsNullable = true });
             }
             name = "APP_VatID";
             if (!entity.Properties.Contains(name))
             {
-                entity.Properties.Add(new TextProperty() { Name = name, ElementGuid = new Guid("E96FAF76-9281-417F-BF8B-4B188F9D996F"), InvariantFriendlyName = "VAT ID", Ownership = Ownership.Platform, MaxStorageSize = 25, IsNullable = true });
+                entity.Properties.Add(new TextProperty() { Name = name, ElementGuid = new Guid("E96FAF76-9281-417F-BF8B-4B188F9D996F"), InvariantFriendlyName = "VAT ID", Ownership = Ownership.ApplicationSpecific, MaxStorageSize = 25, IsNullable = true });
             }
             name = "APP_CommercialRegNumber";
             if (!entity.Properties.Contains(name))
             {
-                entity.Properties.Add(new TextProperty() { Name = name, ElementGuid = new Guid("0B217EDB-5413-4348-BB9D-B487D713F3FD"), InvariantFriendlyName = "Commercial Register Number", Ownership = Ownership.Platform, MaxStorageSize = 25, IsNullable = true });
+                entity.Properties.Add(new TextProperty() { Name = name, ElementGuid = new Guid("0B217EDB-5413-4348-BB9D-B487D713F3FD"), InvariantFriendlyName = "Commercial Register Number", Ownership = Ownership.ApplicationSpecific, MaxStorageSize = 25, IsNullable = true });
             }
             name = "APP_CommercialRegCourt";
             if (!entity.Properties.Contains(name))
             {
-                entity.Properties.Add(new TextProperty() { Name = name, ElementGuid = new Guid("52C80836-1D62-411B-BFAB-0710EE8849D8"), InvariantFriendlyName = "Commercial Register Court", Ownership = Ownership.Platform, MaxStorageSize = 100, IsNullable = true });
+                entity.Properties.Add(new TextProperty() { Name = name, ElementGuid = new Guid("52C80836-1D62-411B-BFAB-0710EE8849D8"), InvariantFriendlyName = "Commercial Register Court", Ownership = Ownership.ApplicationSpecific, MaxStorageSize = 100, IsNullable = true });
             }
             name = "APP_Country";
             if (!entity.Relations.Contains(name))
             {
                 // Each company must have a country; the back reference gives APP_Country a
                 // Companies collection.
-                entity.Relations.Add(new Relation { Name = name, ElementGuid = new Guid("BB9B43A2-0E1A-4FEB-929A-C9B3C1926105"), Target = parameters.Model.Entities["APP_Country"], Ownership = Ownership.Platform, InvariantFriendlyName = "Country", BackReferenceName = "Companies", BackReferenceInvariantFriendlyName = "Companies", IsNullable = false });
+                entity.Relations.Add(new Relation { Name = name, ElementGuid = new Guid("BB9B43A2-0E1A-4FEB-929A-C9B3C1926105"), Target = parameters.Model.Entities["APP_Country"], Ownership = Ownership.ApplicationSpecific, InvariantFriendlyName = "Country", BackReferenceName = "Companies", BackReferenceInvariantFriendlyName = "Companies", IsNullable = false });
             }
 
             // Forms and lists are created before the defaults name them. These three defaults are
@@ -557,7 +548,7 @@ namespace DaldaVia.Programmability.DataModel.Version_1_78
                     Name = entityName,
                     ElementGuid = new Guid("5BC7FAED-8E12-43CA-9B34-6AACE5F4AD30"),
                     InvariantFriendlyName = "Unit",
-                    Ownership = Ownership.Platform
+                    Ownership = Ownership.ApplicationSpecific
                 };
                 parameters.Model.Entities.Add(entity);
 
@@ -565,14 +556,14 @@ namespace DaldaVia.Programmability.DataModel.Version_1_78
             name = "APP_Code";
             if (!entity.Properties.Contains(name))
             {
-                entity.Properties.Add(new TextProperty() { Name = name, ElementGuid = new Guid("CEE2AB27-2EC4-4D3A-8BDA-D103B7DF4F23"), InvariantFriendlyName = "Code", Ownership = Ownership.Platform, MaxStorageSize = 100, IsNullable = false });
+                entity.Properties.Add(new TextProperty() { Name = name, ElementGuid = new Guid("CEE2AB27-2EC4-4D3A-8BDA-D103B7DF4F23"), InvariantFriendlyName = "Code", Ownership = Ownership.ApplicationSpecific, MaxStorageSize = 100, IsNullable = false });
             }
             name = "APP_Description";
             if (!entity.Properties.Contains(name))
             {
                 // Nullable in storage but localized, and made required by the validation rule
                 // below. Its friendly name is Name although the member is APP_Description.
-                var unitDescriptionProperty = new TextProperty() { Name = name, ElementGuid = new Guid("75174FE2-23D7-4B9C-9B95-D117D0AF8151"), InvariantFriendlyName = "Name", Ownership = Ownership.Platform, MaxStorageSize = 100, IsNullable = true };
+                var unitDescriptionProperty = new TextProperty() { Name = name, ElementGuid = new Guid("75174FE2-23D7-4B9C-9B95-D117D0AF8151"), InvariantFriendlyName = "Name", Ownership = Ownership.ApplicationSpecific, MaxStorageSize = 100, IsNullable = true };
                 entity.Properties.Add(unitDescriptionProperty);
                 unitDescriptionProperty.IsDefaultDisplayProperty = true;
                 unitDescriptionProperty.IsLocalized = true;
@@ -588,7 +579,7 @@ namespace DaldaVia.Programmability.DataModel.Version_1_78
             if (!entity.Properties.Contains(name))
             {
                 // Not nullable, with a default of False.
-                entity.Properties.Add(new BooleanProperty() { Name = name, ElementGuid = new Guid("C3875902-9FC8-40F7-B313-2DD6BC8EC87B"), InvariantFriendlyName = "Hidden", Ownership = Ownership.Platform, DefaultValueExpression = "False", IsNullable = false });
+                entity.Properties.Add(new BooleanProperty() { Name = name, ElementGuid = new Guid("C3875902-9FC8-40F7-B313-2DD6BC8EC87B"), InvariantFriendlyName = "Hidden", Ownership = Ownership.ApplicationSpecific, DefaultValueExpression = "False", IsNullable = false });
             }
 
             EntityViewDefinitions.CreateUnitForm(parameters.Model);
@@ -606,13 +597,13 @@ namespace DaldaVia.Programmability.DataModel.Version_1_78
             name = "APP_EmailBilling";
             if (!entity.Properties.Contains(name))
             {
-                entity.Properties.Add(new TextProperty() { Name = name, ElementGuid = new Guid("D750A5E9-9E04-48B4-A06B-D93F6659F04A"), InvariantFriendlyName = "Email Billing", Ownership = Ownership.Platform, MaxStorageSize = 254, IsNullable = true });
+                entity.Properties.Add(new TextProperty() { Name = name, ElementGuid = new Guid("D750A5E9-9E04-48B4-A06B-D93F6659F04A"), InvariantFriendlyName = "Email Billing", Ownership = Ownership.ApplicationSpecific, MaxStorageSize = 254, IsNullable = true });
             }
             name = "APP_PaymentTarget";
             if (!entity.Properties.Contains(name))
             {
                 // Precision 5 with scale 0 gives whole days up to 99999.
-                entity.Properties.Add(new NumericProperty() { Name = name, ElementGuid = new Guid("D0914188-1AB2-42C9-ACAB-1EFD5518D174"), InvariantFriendlyName = "Payment Term [Days]", Ownership = Ownership.Platform, Precision = 5, Scale = 0, IsNullable = true });
+                entity.Properties.Add(new NumericProperty() { Name = name, ElementGuid = new Guid("D0914188-1AB2-42C9-ACAB-1EFD5518D174"), InvariantFriendlyName = "Payment Term [Days]", Ownership = Ownership.ApplicationSpecific, Precision = 5, Scale = 0, IsNullable = true });
             }
 
             EntityViewDefinitions.UpdateDefinition(parameters.Model, "APP_CustomerForm");
@@ -623,7 +614,7 @@ namespace DaldaVia.Programmability.DataModel.Version_1_78
             name = "APP_InvoiceFAO";
             if (!entity.Properties.Contains(name))
             {
-                entity.Properties.Add(new TextProperty() { Name = name, ElementGuid = new Guid("CBA6B900-6011-49F3-9883-DDD57087567F"), InvariantFriendlyName = "Invoice FAO", Ownership = Ownership.Platform, MaxStorageSize = 100, IsNullable = true });
+                entity.Properties.Add(new TextProperty() { Name = name, ElementGuid = new Guid("CBA6B900-6011-49F3-9883-DDD57087567F"), InvariantFriendlyName = "Invoice FAO", Ownership = Ownership.ApplicationSpecific, MaxStorageSize = 100, IsNullable = true });
             }
             name = "APP_InvoiceFAOActual";
             if (!entity.Properties.Contains(name))
@@ -631,24 +622,24 @@ namespace DaldaVia.Programmability.DataModel.Version_1_78
                 // Resolves the addressee: the project's own value when it has text, otherwise the
                 // customer's APP_InvoiceFAO. An empty project value with a customer value of
                 // Accounts gives Accounts.
-                entity.Properties.Add(new CalculatedProperty() { Name = name, ElementGuid = new Guid("5C51E322-01F8-41DC-A0B9-D175EE973072"), InvariantFriendlyName = "Invoice FAO", Ownership = Ownership.Platform, Formula = @":Iif(:IsNullOrEmpty(Current.APP_InvoiceFAO), Current.APP_Customer.APP_InvoiceFAO, Current.APP_InvoiceFAO)" });
+                entity.Properties.Add(new CalculatedProperty() { Name = name, ElementGuid = new Guid("5C51E322-01F8-41DC-A0B9-D175EE973072"), InvariantFriendlyName = "Invoice FAO", Ownership = Ownership.ApplicationSpecific, Formula = @":Iif(:IsNullOrEmpty(Current.APP_InvoiceFAO), Current.APP_Customer.APP_InvoiceFAO, Current.APP_InvoiceFAO)" });
             }
             name = "APP_EmailBilling";
             if (!entity.Properties.Contains(name))
             {
-                entity.Properties.Add(new TextProperty() { Name = name, ElementGuid = new Guid("A355F0C0-B217-4550-9A19-B3E21B05C243"), InvariantFriendlyName = "Email Billing", Ownership = Ownership.Platform, MaxStorageSize = 254, IsNullable = true });
+                entity.Properties.Add(new TextProperty() { Name = name, ElementGuid = new Guid("A355F0C0-B217-4550-9A19-B3E21B05C243"), InvariantFriendlyName = "Email Billing", Ownership = Ownership.ApplicationSpecific, MaxStorageSize = 254, IsNullable = true });
             }
             name = "APP_EmailBillingActual";
             if (!entity.Properties.Contains(name))
             {
                 // Same fallback for the billing email: the project's value first, the customer's
                 // when the project's is empty or null.
-                entity.Properties.Add(new CalculatedProperty() { Name = name, ElementGuid = new Guid("F18168AE-0758-47CA-9B2F-05EBCC8E8C9C"), InvariantFriendlyName = "Invoice FAO", Ownership = Ownership.Platform, Formula = @":Iif(:IsNullOrEmpty(Current.APP_EmailBilling), Current.APP_Customer.APP_EmailBilling, Current.APP_EmailBilling)" });
+                entity.Properties.Add(new CalculatedProperty() { Name = name, ElementGuid = new Guid("F18168AE-0758-47CA-9B2F-05EBCC8E8C9C"), InvariantFriendlyName = "Invoice FAO", Ownership = Ownership.ApplicationSpecific, Formula = @":Iif(:IsNullOrEmpty(Current.APP_EmailBilling), Current.APP_Customer.APP_EmailBilling, Current.APP_EmailBilling)" });
             }
             name = "APP_PaymentTarget";
             if (!entity.Properties.Contains(name))
             {
-                entity.Properties.Add(new NumericProperty() { Name = name, ElementGuid = new Guid("43ACB3E6-911B-439F-9558-87FA78F270E8"), InvariantFriendlyName = "Payment Term [Days]", Ownership = Ownership.Platform, Precision = 5, Scale = 0, IsNullable = true });
+                entity.Properties.Add(new NumericProperty() { Name = name, ElementGuid = new Guid("43ACB3E6-911B-439F-9558-87FA78F270E8"), InvariantFriendlyName = "Payment Term [Days]", Ownership = Ownership.ApplicationSpecific, Precision = 5, Scale = 0, IsNullable = true });
             }
 
             EntityViewDefinitions.UpdateDefinition(parameters.Model, "APP_ProjectForm");
@@ -662,7 +653,7 @@ namespace DaldaVia.Programmability.DataModel.Version_1_78
             {
                 // Shows the code alone when the description is empty, otherwise the code, a bar
                 // and the description. Code A1 with description Setup gives A1 | Setup.
-                entity.Properties.Add(new CalculatedProperty() { Name = name, ElementGuid = new Guid("62730A67-E42C-488C-87B8-7CD14C50243E"), InvariantFriendlyName = "Task", Ownership = Ownership.Platform, Formula = @":Iif(:IsNullOrEmpty(Current.APP_Description)=True, Current.APP_Code, Current.APP_Code + ' | ' + Current.APP_Description)" });
+                entity.Properties.Add(new CalculatedProperty() { Name = name, ElementGuid = new Guid("62730A67-E42C-488C-87B8-7CD14C50243E"), InvariantFriendlyName = "Task", Ownership = Ownership.ApplicationSpecific, Formula = @":Iif(:IsNullOrEmpty(Current.APP_Description)=True, Current.APP_Code, Current.APP_Code + ' | ' + Current.APP_Description)" });
             }
 
 
@@ -675,7 +666,7 @@ namespace DaldaVia.Programmability.DataModel.Version_1_78
                     Name = entityName,
                     ElementGuid = new Guid("705B185B-B62C-4AD5-AF24-4B432863CBD0"),
                     InvariantFriendlyName = "Article",
-                    Ownership = Ownership.Platform
+                    Ownership = Ownership.ApplicationSpecific
                 };
                 parameters.Model.Entities.Add(entity);
 
@@ -683,14 +674,14 @@ namespace DaldaVia.Programmability.DataModel.Version_1_78
             name = "APP_Code";
             if (!entity.Properties.Contains(name))
             {
-                entity.Properties.Add(new TextProperty() { Name = name, ElementGuid = new Guid("DE164CAE-D999-48F0-80A9-BC9263B11F42"), InvariantFriendlyName = "Code", Ownership = Ownership.Platform, MaxStorageSize = 100, IsNullable = false });
+                entity.Properties.Add(new TextProperty() { Name = name, ElementGuid = new Guid("DE164CAE-D999-48F0-80A9-BC9263B11F42"), InvariantFriendlyName = "Code", Ownership = Ownership.ApplicationSpecific, MaxStorageSize = 100, IsNullable = false });
             }
             name = "APP_ArticleName";
             if (!entity.Properties.Contains(name))
             {
                 // The display property, and localized like the unit name; APP_ValidateArticleName
                 // below makes it required.
-                var articleNameProperty = new TextProperty() { Name = name, ElementGuid = new Guid("3579D1F4-80DB-44D8-8FAF-46E1955731F1"), InvariantFriendlyName = "Name", Ownership = Ownership.Platform, MaxStorageSize = 100, IsNullable = true };
+                var articleNameProperty = new TextProperty() { Name = name, ElementGuid = new Guid("3579D1F4-80DB-44D8-8FAF-46E1955731F1"), InvariantFriendlyName = "Name", Ownership = Ownership.ApplicationSpecific, MaxStorageSize = 100, IsNullable = true };
                 entity.Properties.Add(articleNameProperty);
                 articleNameProperty.IsDefaultDisplayProperty = true;
                 articleNameProperty.IsLocalized = true;
@@ -703,7 +694,7 @@ namespace DaldaVia.Programmability.DataModel.Version_1_78
             name = "APP_ArticleDescription";
             if (!entity.Properties.Contains(name))
             {
-                var articleDescriptionProperty = new TextProperty() { Name = name, ElementGuid = new Guid("7239E883-0863-447C-8E95-9F166470BF06"), InvariantFriendlyName = "Description", Ownership = Ownership.Platform, MaxStorageSize = 200, IsNullable = true };
+                var articleDescriptionProperty = new TextProperty() { Name = name, ElementGuid = new Guid("7239E883-0863-447C-8E95-9F166470BF06"), InvariantFriendlyName = "Description", Ownership = Ownership.ApplicationSpecific, MaxStorageSize = 200, IsNullable = true };
                 entity.Properties.Add(articleDescriptionProperty);
                 articleDescriptionProperty.IsLocalized = true;
             }
@@ -718,12 +709,12 @@ namespace DaldaVia.Programmability.DataModel.Version_1_78
             {
                 // Two decimals allow placing an article between others, for example 1.5 between 1
                 // and 2; the default articles use 1 and 2.
-                entity.Properties.Add(new NumericProperty() { Name = name, ElementGuid = new Guid("6FB77C83-E67D-44B0-A9E7-03CF084E387C"), InvariantFriendlyName = "Sort Order", Ownership = Ownership.Platform, Precision = 18, Scale = 2, IsNullable = false, DefaultValueExpression = "0" });
+                entity.Properties.Add(new NumericProperty() { Name = name, ElementGuid = new Guid("6FB77C83-E67D-44B0-A9E7-03CF084E387C"), InvariantFriendlyName = "Sort Order", Ownership = Ownership.ApplicationSpecific, Precision = 18, Scale = 2, IsNullable = false, DefaultValueExpression = "0" });
             }
             name = "APP_Price";
             if (!entity.Properties.Contains(name))
             {
-                entity.Properties.Add(new NumericProperty() { Name = name, ElementGuid = new Guid("49326B64-8FAA-41B2-A21B-546BE73154B6"), InvariantFriendlyName = "Price", Ownership = Ownership.Platform, Precision = 18, Scale = 2, IsNullable = false });
+                entity.Properties.Add(new NumericProperty() { Name = name, ElementGuid = new Guid("49326B64-8FAA-41B2-A21B-546BE73154B6"), InvariantFriendlyName = "Price", Ownership = Ownership.ApplicationSpecific, Precision = 18, Scale = 2, IsNullable = false });
             }
             name = "APP_VatRate";
             if (!entity.Properties.Contains(name))
@@ -731,25 +722,25 @@ namespace DaldaVia.Programmability.DataModel.Version_1_78
                 // The rate is stored as a fraction, which the price formulas add to 1, and the P
                 // format shows it as a percentage: 0.20 displays as 20 %. Precision 5 with scale 4
                 // leaves one integer digit, so values go up to 9.9999.
-                entity.Properties.Add(new NumericProperty() { Name = name, ElementGuid = new Guid("93B8C191-0FFA-4AA1-B37F-1F9F0B794CD9"), InvariantFriendlyName = "VAT [%]", Ownership = Ownership.Platform, Precision = 5, Scale = 4, IsNullable = false, FormatPattern = "P" });
+                entity.Properties.Add(new NumericProperty() { Name = name, ElementGuid = new Guid("93B8C191-0FFA-4AA1-B37F-1F9F0B794CD9"), InvariantFriendlyName = "VAT [%]", Ownership = Ownership.ApplicationSpecific, Precision = 5, Scale = 4, IsNullable = false, FormatPattern = "P" });
             }
             name = "APP_IsHidden";
             if (!entity.Properties.Contains(name))
             {
-                entity.Properties.Add(new BooleanProperty() { Name = name, ElementGuid = new Guid("EC953D5B-4E63-4F49-961B-2848495F02CB"), InvariantFriendlyName = "Hidden", Ownership = Ownership.Platform, DefaultValueExpression = "False", IsNullable = false });
+                entity.Properties.Add(new BooleanProperty() { Name = name, ElementGuid = new Guid("EC953D5B-4E63-4F49-961B-2848495F02CB"), InvariantFriendlyName = "Hidden", Ownership = Ownership.ApplicationSpecific, DefaultValueExpression = "False", IsNullable = false });
             }
             name = "APP_PriceVat";
             if (!entity.Properties.Contains(name))
             {
                 // Gross unit price from net price and rate: 0.40 at 0.20 gives 0.40 × 1.20 = 0.48.
-                entity.Properties.Add(new CalculatedProperty() { Name = name, ElementGuid = new Guid("5CCE89CD-8EB0-4F79-9558-4589618291F4"), InvariantFriendlyName = "Price (incl. VAT)", Ownership = Ownership.Platform, Formula = @"Current.APP_Price * (1 + Current.APP_VatRate)", FormatPattern = "#,##0.00" });
+                entity.Properties.Add(new CalculatedProperty() { Name = name, ElementGuid = new Guid("5CCE89CD-8EB0-4F79-9558-4589618291F4"), InvariantFriendlyName = "Price (incl. VAT)", Ownership = Ownership.ApplicationSpecific, Formula = @"Current.APP_Price * (1 + Current.APP_VatRate)", FormatPattern = "#,##0.00" });
             }
             name = "APP_Unit";
             if (!entity.Relations.Contains(name))
             {
                 // Every article needs a unit; the default articles use the hour and kilometer
                 // units from AddBaseDataEntries.
-                entity.Relations.Add(new Relation { Name = name, ElementGuid = new Guid("F0C50656-152F-4EE6-A4A5-76325DCE923A"), Target = parameters.Model.Entities["APP_Unit"], Ownership = Ownership.Platform, InvariantFriendlyName = "Unit", BackReferenceName = "Articles", BackReferenceInvariantFriendlyName = "Articles", IsNullable = false });
+                entity.Relations.Add(new Relation { Name = name, ElementGuid = new Guid("F0C50656-152F-4EE6-A4A5-76325DCE923A"), Target = parameters.Model.Entities["APP_Unit"], Ownership = Ownership.ApplicationSpecific, InvariantFriendlyName = "Unit", BackReferenceName = "Articles", BackReferenceInvariantFriendlyName = "Articles", IsNullable = false });
             }
 
             EntityViewDefinitions.CreateArticleForm(parameters.Model);
@@ -772,7 +763,7 @@ namespace DaldaVia.Programmability.DataModel.Version_1_78
                     Name = entityName,
                     ElementGuid = new Guid("E310375E-58A3-435C-A4ED-42040D73602C"),
                     InvariantFriendlyName = "Invoice Item",
-                    Ownership = Ownership.Platform
+                    Ownership = Ownership.ApplicationSpecific
                 };
                 parameters.Model.Entities.Add(entity);
 
@@ -783,24 +774,24 @@ namespace DaldaVia.Programmability.DataModel.Version_1_78
                 // Required invoice link whose back reference gives each invoice an InvoiceDetails
                 // collection. The task and unit relations reuse the same back-reference name on
                 // their own targets.
-                entity.Relations.Add(new Relation { Name = name, ElementGuid = new Guid("6D118AE5-57DF-4ACD-8BC0-A298B335C317"), Target = parameters.Model.Entities["APP_Invoice"], Ownership = Ownership.Platform, InvariantFriendlyName = "Outgoing Invoice", BackReferenceName = "InvoiceDetails", BackReferenceInvariantFriendlyName = "InvoiceDetails", IsNullable = false });
+                entity.Relations.Add(new Relation { Name = name, ElementGuid = new Guid("6D118AE5-57DF-4ACD-8BC0-A298B335C317"), Target = parameters.Model.Entities["APP_Invoice"], Ownership = Ownership.ApplicationSpecific, InvariantFriendlyName = "Outgoing Invoice", BackReferenceName = "InvoiceDetails", BackReferenceInvariantFriendlyName = "InvoiceDetails", IsNullable = false });
             }
             name = "APP_Task";
             if (!entity.Relations.Contains(name))
             {
-                entity.Relations.Add(new Relation { Name = name, ElementGuid = new Guid("77596C41-B8D7-47A3-A8A6-42E808738317"), Target = parameters.Model.Entities["APP_Task"], Ownership = Ownership.Platform, InvariantFriendlyName = "Task", BackReferenceName = "InvoiceDetails", BackReferenceInvariantFriendlyName = "InvoiceDetails", IsNullable = true });
+                entity.Relations.Add(new Relation { Name = name, ElementGuid = new Guid("77596C41-B8D7-47A3-A8A6-42E808738317"), Target = parameters.Model.Entities["APP_Task"], Ownership = Ownership.ApplicationSpecific, InvariantFriendlyName = "Task", BackReferenceName = "InvoiceDetails", BackReferenceInvariantFriendlyName = "InvoiceDetails", IsNullable = true });
             }
             name = "APP_Unit";
             if (!entity.Relations.Contains(name))
             {
-                entity.Relations.Add(new Relation { Name = name, ElementGuid = new Guid("6A8BF547-DD44-46FC-9FF1-CF3E3F15D632"), Target = parameters.Model.Entities["APP_Unit"], Ownership = Ownership.Platform, InvariantFriendlyName = "Unit", BackReferenceName = "InvoiceDetails", BackReferenceInvariantFriendlyName = "InvoiceDetails", IsNullable = false });
+                entity.Relations.Add(new Relation { Name = name, ElementGuid = new Guid("6A8BF547-DD44-46FC-9FF1-CF3E3F15D632"), Target = parameters.Model.Entities["APP_Unit"], Ownership = Ownership.ApplicationSpecific, InvariantFriendlyName = "Unit", BackReferenceName = "InvoiceDetails", BackReferenceInvariantFriendlyName = "InvoiceDetails", IsNullable = false });
             }
             name = "APP_InvoiceDetailPosition";
             if (!entity.Properties.Contains(name))
             {
                 // Position of the item on the invoice, as whole numbers up to 99999; the sort up
                 // and down actions are created right after it.
-                entity.Properties.Add(new NumericProperty() { Name = name, ElementGuid = new Guid("F8A709AC-D055-4428-9619-39E6E599B26B"), InvariantFriendlyName = "Pos.", Ownership = Ownership.Platform, Precision = 5, Scale = 0, IsNullable = false });
+                entity.Properties.Add(new NumericProperty() { Name = name, ElementGuid = new Guid("F8A709AC-D055-4428-9619-39E6E599B26B"), InvariantFriendlyName = "Pos.", Ownership = Ownership.ApplicationSpecific, Precision = 5, Scale = 0, IsNullable = false });
             }
             ActionDefinitions.CreateSortInvoiceDetailUpAction(parameters.Model);
             ActionDefinitions.CreateSortInvoiceDetailDownAction(parameters.Model);
@@ -808,36 +799,36 @@ namespace DaldaVia.Programmability.DataModel.Version_1_78
             name = "APP_Description";
             if (!entity.Properties.Contains(name))
             {
-                entity.Properties.Add(new TextProperty() { Name = name, ElementGuid = new Guid("E66F6BDF-52C9-45B0-B65B-418272708657"), InvariantFriendlyName = "Description", Ownership = Ownership.Platform, MaxStorageSize = 500, IsNullable = false });
+                entity.Properties.Add(new TextProperty() { Name = name, ElementGuid = new Guid("E66F6BDF-52C9-45B0-B65B-418272708657"), InvariantFriendlyName = "Description", Ownership = Ownership.ApplicationSpecific, MaxStorageSize = 500, IsNullable = false });
             }
             name = "APP_Quantity";
             if (!entity.Properties.Contains(name))
             {
                 // Defaults to 1 and allows two decimals up to 999999.99, so 1.5 hours can be
                 // entered.
-                entity.Properties.Add(new NumericProperty() { Name = name, ElementGuid = new Guid("E35B1ABF-6A0D-480D-9597-34A5B9551D3B"), InvariantFriendlyName = "Quantity", Ownership = Ownership.Platform, Precision = 8, Scale = 2, IsNullable = false, DefaultValueExpression = "1" });
+                entity.Properties.Add(new NumericProperty() { Name = name, ElementGuid = new Guid("E35B1ABF-6A0D-480D-9597-34A5B9551D3B"), InvariantFriendlyName = "Quantity", Ownership = Ownership.ApplicationSpecific, Precision = 8, Scale = 2, IsNullable = false, DefaultValueExpression = "1" });
             }
             name = "APP_Price";
             if (!entity.Properties.Contains(name))
             {
-                entity.Properties.Add(new NumericProperty() { Name = name, ElementGuid = new Guid("7EAB607E-0D3B-4C0B-B27C-F3635C9E8820"), InvariantFriendlyName = "Quantity", Ownership = Ownership.Platform, Precision = 18, Scale = 2, IsNullable = false });
+                entity.Properties.Add(new NumericProperty() { Name = name, ElementGuid = new Guid("7EAB607E-0D3B-4C0B-B27C-F3635C9E8820"), InvariantFriendlyName = "Quantity", Ownership = Ownership.ApplicationSpecific, Precision = 18, Scale = 2, IsNullable = false });
             }
             name = "APP_VatRate";
             if (!entity.Properties.Contains(name))
             {
-                entity.Properties.Add(new NumericProperty() { Name = name, ElementGuid = new Guid("491D07BF-FDE0-43E0-B621-803D44D9002F"), InvariantFriendlyName = "Quantity", Ownership = Ownership.Platform, Precision = 5, Scale = 4, IsNullable = false, FormatPattern = "P" });
+                entity.Properties.Add(new NumericProperty() { Name = name, ElementGuid = new Guid("491D07BF-FDE0-43E0-B621-803D44D9002F"), InvariantFriendlyName = "Quantity", Ownership = Ownership.ApplicationSpecific, Precision = 5, Scale = 4, IsNullable = false, FormatPattern = "P" });
             }
             name = "APP_PriceSum";
             if (!entity.Properties.Contains(name))
             {
                 // Net line total: a quantity of 2.5 at a price of 80 gives 200.00.
-                entity.Properties.Add(new CalculatedProperty() { Name = name, ElementGuid = new Guid("722E7986-4C3A-45A0-BCA8-788521F13106"), InvariantFriendlyName = "Total", Ownership = Ownership.Platform, Formula = @"Current.APP_Quantity * Current.APP_Price", FormatPattern = "#,##0.00" });
+                entity.Properties.Add(new CalculatedProperty() { Name = name, ElementGuid = new Guid("722E7986-4C3A-45A0-BCA8-788521F13106"), InvariantFriendlyName = "Total", Ownership = Ownership.ApplicationSpecific, Formula = @"Current.APP_Quantity * Current.APP_Price", FormatPattern = "#,##0.00" });
             }
             name = "APP_PriceSumVat";
             if (!entity.Properties.Contains(name))
             {
                 // Gross line total built on the net total: 200.00 at a rate of 0.20 gives 240.00.
-                entity.Properties.Add(new CalculatedProperty() { Name = name, ElementGuid = new Guid("B9001A93-58AF-4467-A7A6-21C87930557E"), InvariantFriendlyName = "Total (incl. VAT)", Ownership = Ownership.Platform, Formula = @"Current.APP_PriceSum * (1 + Current.APP_VatRate)", FormatPattern = "#,##0.00" });
+                entity.Properties.Add(new CalculatedProperty() { Name = name, ElementGuid = new Guid("B9001A93-58AF-4467-A7A6-21C87930557E"), InvariantFriendlyName = "Total (incl. VAT)", Ownership = Ownership.ApplicationSpecific, Formula = @"Current.APP_PriceSum * (1 + Current.APP_VatRate)", FormatPattern = "#,##0.00" });
             }
 
             EntityViewDefinitions.CreateInvoiceDetailForm(parameters.Model);
@@ -884,7 +875,7 @@ namespace DaldaVia.Programmability.DataModel.Version_1_78
                 // The default start is the first day of the previous month.
                 // :AddMonths(:Today(),-1) steps back one month and :FirstOfMonth moves to day 1,
                 // so any day of a month yields day 1 of the month before.
-                entity.Properties.Add(new DateProperty() { Name = name, ElementGuid = new Guid("591D332D-2046-418D-ADCC-AF79A0517677"), InvariantFriendlyName = "Service Period Start", Ownership = Ownership.Platform, DefaultValueExpression = ":FirstOfMonth(:AddMonths(:Today(),-1))", IsNullable = true });
+                entity.Properties.Add(new DateProperty() { Name = name, ElementGuid = new Guid("591D332D-2046-418D-ADCC-AF79A0517677"), InvariantFriendlyName = "Service Period Start", Ownership = Ownership.ApplicationSpecific, DefaultValueExpression = ":FirstOfMonth(:AddMonths(:Today(),-1))", IsNullable = true });
             }
             validationRuleName = "APP_ValidateServiceStartDate";
             if (!entity.ValidationRules.Contains(validationRuleName))
@@ -899,7 +890,7 @@ namespace DaldaVia.Programmability.DataModel.Version_1_78
                 // The default end is the day before the first of the current month, i.e. the last
                 // day of the previous month. Together with the start default, this spans the whole
                 // previous month.
-                entity.Properties.Add(new DateProperty() { Name = name, ElementGuid = new Guid("259FECA2-A8FC-48CE-8274-86A42D016C6E"), InvariantFriendlyName = "Service Period End", Ownership = Ownership.Platform, DefaultValueExpression = ":AddDays(:FirstOfMonth(:Today()), -1)", IsNullable = true });
+                entity.Properties.Add(new DateProperty() { Name = name, ElementGuid = new Guid("259FECA2-A8FC-48CE-8274-86A42D016C6E"), InvariantFriendlyName = "Service Period End", Ownership = Ownership.ApplicationSpecific, DefaultValueExpression = ":AddDays(:FirstOfMonth(:Today()), -1)", IsNullable = true });
             }
             validationRuleName = "APP_ValidateServiceEndDate";
             if (!entity.ValidationRules.Contains(validationRuleName))
@@ -919,7 +910,7 @@ namespace DaldaVia.Programmability.DataModel.Version_1_78
                 // Defaults to the project's term when it has one, otherwise the term of the
                 // project's customer. The evaluate expression is true only while the term is null
                 // and a project is set.
-                entity.Properties.Add(new NumericProperty() { Name = name, ElementGuid = new Guid("89FA72DD-FEE3-4AD1-A98C-5D9D8DEB2404"), InvariantFriendlyName = "Payment Term [Days]", Ownership = Ownership.Platform, Precision = 5, Scale = 0, IsNullable = true, DefaultValueExpression = @":Iif(Current.APP_Project.APP_PaymentTarget <> Null, Current.APP_Project.APP_PaymentTarget, Current.APP_Project.APP_Customer.APP_PaymentTarget)", EvaluateDefaultValueExpression = @":Iif(Current.APP_PaymentTarget = Null And Current.APP_Project <> Null, True, False)" });
+                entity.Properties.Add(new NumericProperty() { Name = name, ElementGuid = new Guid("89FA72DD-FEE3-4AD1-A98C-5D9D8DEB2404"), InvariantFriendlyName = "Payment Term [Days]", Ownership = Ownership.ApplicationSpecific, Precision = 5, Scale = 0, IsNullable = true, DefaultValueExpression = @":Iif(Current.APP_Project.APP_PaymentTarget <> Null, Current.APP_Project.APP_PaymentTarget, Current.APP_Project.APP_Customer.APP_PaymentTarget)", EvaluateDefaultValueExpression = @":Iif(Current.APP_PaymentTarget = Null And Current.APP_Project <> Null, True, False)" });
             }
             name = "APP_Street";
             if (!entity.Properties.Contains(name))
@@ -927,35 +918,35 @@ namespace DaldaVia.Programmability.DataModel.Version_1_78
                 // Street, ZIP code and town share one pattern. The default reads the customer's
                 // value through the project, and the evaluate expression is true only while the
                 // field is empty and a project is set.
-                entity.Properties.Add(new TextProperty() { Name = name, ElementGuid = new Guid("23D77F96-E99F-420B-8A2A-C7FD4DE2B506"), InvariantFriendlyName = "Street", Ownership = Ownership.Platform, MaxStorageSize = 200, IsNullable = true, DefaultValueExpression = "Current.APP_Project.APP_Customer.APP_Street", EvaluateDefaultValueExpression = @":Iif(:IsNullOrEmpty(Current.APP_Street) And Current.APP_Project <> Null, True, False)" });
+                entity.Properties.Add(new TextProperty() { Name = name, ElementGuid = new Guid("23D77F96-E99F-420B-8A2A-C7FD4DE2B506"), InvariantFriendlyName = "Street", Ownership = Ownership.ApplicationSpecific, MaxStorageSize = 200, IsNullable = true, DefaultValueExpression = "Current.APP_Project.APP_Customer.APP_Street", EvaluateDefaultValueExpression = @":Iif(:IsNullOrEmpty(Current.APP_Street) And Current.APP_Project <> Null, True, False)" });
             }
             name = "APP_ZipCode";
             if (!entity.Properties.Contains(name))
             {
-                entity.Properties.Add(new TextProperty() { Name = name, ElementGuid = new Guid("765C0397-85F6-48FF-BFB2-105B2DF45101"), InvariantFriendlyName = "ZIP Code", Ownership = Ownership.Platform, MaxStorageSize = 100, IsNullable = true, DefaultValueExpression = "Current.APP_Project.APP_Customer.APP_ZipCode", EvaluateDefaultValueExpression = @":Iif(:IsNullOrEmpty(Current.APP_ZipCode) And Current.APP_Project <> Null, True, False)" });
+                entity.Properties.Add(new TextProperty() { Name = name, ElementGuid = new Guid("765C0397-85F6-48FF-BFB2-105B2DF45101"), InvariantFriendlyName = "ZIP Code", Ownership = Ownership.ApplicationSpecific, MaxStorageSize = 100, IsNullable = true, DefaultValueExpression = "Current.APP_Project.APP_Customer.APP_ZipCode", EvaluateDefaultValueExpression = @":Iif(:IsNullOrEmpty(Current.APP_ZipCode) And Current.APP_Project <> Null, True, False)" });
             }
             name = "APP_Town";
             if (!entity.Properties.Contains(name))
             {
-                entity.Properties.Add(new TextProperty() { Name = name, ElementGuid = new Guid("83622674-5283-423B-BDDC-209198703A70"), InvariantFriendlyName = "Town", Ownership = Ownership.Platform, MaxStorageSize = 100, IsNullable = true, DefaultValueExpression = "Current.APP_Project.APP_Customer.APP_Town", EvaluateDefaultValueExpression = @":Iif(:IsNullOrEmpty(Current.APP_Town) And Current.APP_Project <> Null, True, False)" });
+                entity.Properties.Add(new TextProperty() { Name = name, ElementGuid = new Guid("83622674-5283-423B-BDDC-209198703A70"), InvariantFriendlyName = "Town", Ownership = Ownership.ApplicationSpecific, MaxStorageSize = 100, IsNullable = true, DefaultValueExpression = "Current.APP_Project.APP_Customer.APP_Town", EvaluateDefaultValueExpression = @":Iif(:IsNullOrEmpty(Current.APP_Town) And Current.APP_Project <> Null, True, False)" });
             }
             name = "APP_InvoiceFAO";
             if (!entity.Properties.Contains(name))
             {
                 // Mirrors the project's APP_InvoiceFAOActual: the project's value if it has text,
                 // otherwise the customer's.
-                entity.Properties.Add(new TextProperty() { Name = name, ElementGuid = new Guid("E743E3C8-286E-450F-9F43-CBBFE16BC7A0"), InvariantFriendlyName = "Invoice FAO", Ownership = Ownership.Platform, MaxStorageSize = 100, IsNullable = true, DefaultValueExpression = @":Iif(:IsNullOrEmpty(Current.APP_Project.APP_InvoiceFAO), Current.APP_Project.APP_Customer.APP_InvoiceFAO, Current.APP_Project.APP_InvoiceFAO)", EvaluateDefaultValueExpression = @":Iif(:IsNullOrEmpty(Current.APP_InvoiceFAO) And Current.APP_Project <> Null, True, False)" });
+                entity.Properties.Add(new TextProperty() { Name = name, ElementGuid = new Guid("E743E3C8-286E-450F-9F43-CBBFE16BC7A0"), InvariantFriendlyName = "Invoice FAO", Ownership = Ownership.ApplicationSpecific, MaxStorageSize = 100, IsNullable = true, DefaultValueExpression = @":Iif(:IsNullOrEmpty(Current.APP_Project.APP_InvoiceFAO), Current.APP_Project.APP_Customer.APP_InvoiceFAO, Current.APP_Project.APP_InvoiceFAO)", EvaluateDefaultValueExpression = @":Iif(:IsNullOrEmpty(Current.APP_InvoiceFAO) And Current.APP_Project <> Null, True, False)" });
             }
             name = "APP_DiscountPercentage";
             if (!entity.Properties.Contains(name))
             {
                 // Discount rate as a fraction shown as a percentage; 0.03 displays as 3 %.
-                entity.Properties.Add(new NumericProperty() { Name = name, ElementGuid = new Guid("700051EF-D2F1-4C33-98B4-4225DD35028E"), InvariantFriendlyName = "Discount [%]", Ownership = Ownership.Platform, Precision = 5, Scale = 4, IsNullable = true, FormatPattern = "P" });
+                entity.Properties.Add(new NumericProperty() { Name = name, ElementGuid = new Guid("700051EF-D2F1-4C33-98B4-4225DD35028E"), InvariantFriendlyName = "Discount [%]", Ownership = Ownership.ApplicationSpecific, Precision = 5, Scale = 4, IsNullable = true, FormatPattern = "P" });
             }
             name = "APP_DiscountDays";
             if (!entity.Properties.Contains(name))
             {
-                entity.Properties.Add(new NumericProperty() { Name = name, ElementGuid = new Guid("1804D13E-7039-44AC-9895-43E19BFFFFE9"), InvariantFriendlyName = "Discount [Days]", Ownership = Ownership.Platform, Precision = 3, Scale = 0, IsNullable = true });
+                entity.Properties.Add(new NumericProperty() { Name = name, ElementGuid = new Guid("1804D13E-7039-44AC-9895-43E19BFFFFE9"), InvariantFriendlyName = "Discount [Days]", Ownership = Ownership.ApplicationSpecific, Precision = 3, Scale = 0, IsNullable = true });
             }
             validationRuleName = "APP_ValidateDiscountDays";
             if (!entity.ValidationRules.Contains(validationRuleName))
@@ -968,7 +959,7 @@ namespace DaldaVia.Programmability.DataModel.Version_1_78
             name = "APP_Country";
             if (!entity.Relations.Contains(name))
             {
-                entity.Relations.Add(new Relation { Name = name, ElementGuid = new Guid("6A4644CC-8595-4ADE-9C55-BFD260550194"), Target = parameters.Model.Entities["APP_Country"], Ownership = Ownership.Platform, InvariantFriendlyName = "Country", BackReferenceName = "Invoices", BackReferenceInvariantFriendlyName = "Invoices", IsNullable = true, DefaultValueExpression = "Current.APP_Project.APP_Customer.APP_Country", EvaluateDefaultValueExpression = @":Iif(Current.APP_Country = Null And Current.APP_Project <> Null, True, False)" });
+                entity.Relations.Add(new Relation { Name = name, ElementGuid = new Guid("6A4644CC-8595-4ADE-9C55-BFD260550194"), Target = parameters.Model.Entities["APP_Country"], Ownership = Ownership.ApplicationSpecific, InvariantFriendlyName = "Country", BackReferenceName = "Invoices", BackReferenceInvariantFriendlyName = "Invoices", IsNullable = true, DefaultValueExpression = "Current.APP_Project.APP_Customer.APP_Country", EvaluateDefaultValueExpression = @":Iif(Current.APP_Country = Null And Current.APP_Project <> Null, True, False)" });
             }
 
             validationRuleName = "APP_ValidateDiscountData";
@@ -983,26 +974,26 @@ namespace DaldaVia.Programmability.DataModel.Version_1_78
             {
                 // The invoice date plus the discount days, or plus 0 when none are set, so without
                 // a discount the due date equals the invoice date.
-                entity.Properties.Add(new CalculatedProperty() { Name = name, ElementGuid = new Guid("DC94FCAB-61D9-43E9-A9F3-DB90BBCA08D0"), InvariantFriendlyName = "Discount Due Date", Ownership = Ownership.Platform, Formula = @":AddDays(Current.APP_InvoiceDate, :Iif(Current.DiscountDays <> Null, Current.DiscountDays, 0))" });
+                entity.Properties.Add(new CalculatedProperty() { Name = name, ElementGuid = new Guid("DC94FCAB-61D9-43E9-A9F3-DB90BBCA08D0"), InvariantFriendlyName = "Discount Due Date", Ownership = Ownership.ApplicationSpecific, Formula = @":AddDays(Current.APP_InvoiceDate, :Iif(Current.DiscountDays <> Null, Current.DiscountDays, 0))" });
             }
             name = "APP_GrossRevenue";
             if (!entity.Properties.Contains(name))
             {
                 // A stored value, not a calculated one; the invoice-level formulas below read it.
-                entity.Properties.Add(new NumericProperty() { Name = name, ElementGuid = new Guid("F9A8DDA1-5008-4E71-86FE-BBEC379E1E89"), InvariantFriendlyName = "Gross Revenue", Ownership = Ownership.Platform, Precision = 18, Scale = 2, IsNullable = true });
+                entity.Properties.Add(new NumericProperty() { Name = name, ElementGuid = new Guid("F9A8DDA1-5008-4E71-86FE-BBEC379E1E89"), InvariantFriendlyName = "Gross Revenue", Ownership = Ownership.ApplicationSpecific, Precision = 18, Scale = 2, IsNullable = true });
             }
             name = "APP_InvoiceDetailCount";
             if (!entity.Properties.Contains(name))
             {
                 // A stored count of items on the invoice, defaulting to 0.
-                entity.Properties.Add(new NumericProperty() { Name = name, ElementGuid = new Guid("0FE4AFD2-5600-4319-83D9-11D56D665652"), InvariantFriendlyName = "Invoice Detail Count", Ownership = Ownership.Platform, Precision = 5, Scale = 0, FormatPattern = "#", IsNullable = true, DefaultValueExpression = "0" });
+                entity.Properties.Add(new NumericProperty() { Name = name, ElementGuid = new Guid("0FE4AFD2-5600-4319-83D9-11D56D665652"), InvariantFriendlyName = "Invoice Detail Count", Ownership = Ownership.ApplicationSpecific, Precision = 5, Scale = 0, FormatPattern = "#", IsNullable = true, DefaultValueExpression = "0" });
             }
             name = "APP_ReadOnlyGrossRevenueWithDiscount";
             if (!entity.Properties.Contains(name))
             {
                 // Gross revenue reduced by the discount rate when one is set: 1000.00 at 0.02
                 // gives 980.00. Without a rate it equals the gross revenue.
-                entity.Properties.Add(new CalculatedProperty() { Name = name, ElementGuid = new Guid("B2B3CEEB-5EB7-477D-8D82-EDA9D5657D1D"), InvariantFriendlyName = "Discounted Gross Revenue", Ownership = Ownership.Platform, Formula = @":Iif(Current.APP_DiscountPercentage = Null, Current.APP_GrossRevenue, Current.APP_GrossRevenue * (1 - Current.APP_DiscountPercentage))" });
+                entity.Properties.Add(new CalculatedProperty() { Name = name, ElementGuid = new Guid("B2B3CEEB-5EB7-477D-8D82-EDA9D5657D1D"), InvariantFriendlyName = "Discounted Gross Revenue", Ownership = Ownership.ApplicationSpecific, Formula = @":Iif(Current.APP_DiscountPercentage = Null, Current.APP_GrossRevenue, Current.APP_GrossRevenue * (1 - Current.APP_DiscountPercentage))" });
             }
             name = "APP_ReadOnlyVat";
             if (!entity.Properties.Contains(name))
@@ -1010,12 +1001,12 @@ namespace DaldaVia.Programmability.DataModel.Version_1_78
                 // Zero when there is no gross revenue, when it is 0, or when DeviatingRevenue is
                 // set. Otherwise it is gross revenue minus APP_ReadOnlyRevenue, for example
                 // 1190.00 minus 1000.00 gives 190.00.
-                entity.Properties.Add(new CalculatedProperty() { Name = name, ElementGuid = new Guid("61D9D433-376C-461D-A6DB-C2E33F21A54D"), InvariantFriendlyName = "VAT", Ownership = Ownership.Platform, Formula = @":Iif(Current.APP_GrossRevenue = Null Or Current.APP_GrossRevenue = 0 Or Current.DeviatingRevenue <> Null, 0, Current.APP_GrossRevenue - Current.APP_ReadOnlyRevenue)" });
+                entity.Properties.Add(new CalculatedProperty() { Name = name, ElementGuid = new Guid("61D9D433-376C-461D-A6DB-C2E33F21A54D"), InvariantFriendlyName = "VAT", Ownership = Ownership.ApplicationSpecific, Formula = @":Iif(Current.APP_GrossRevenue = Null Or Current.APP_GrossRevenue = 0 Or Current.DeviatingRevenue <> Null, 0, Current.APP_GrossRevenue - Current.APP_ReadOnlyRevenue)" });
             }
             name = "APP_InvoiceIsSent";
             if (!entity.Properties.Contains(name))
             {
-                entity.Properties.Add(new BooleanProperty() { Name = name, ElementGuid = new Guid("08C23EF7-779C-47D4-9D2B-DD07E2EFB0DD"), InvariantFriendlyName = "Invoice Sent", Ownership = Ownership.Platform, DefaultValueExpression = "False", IsNullable = true });
+                entity.Properties.Add(new BooleanProperty() { Name = name, ElementGuid = new Guid("08C23EF7-779C-47D4-9D2B-DD07E2EFB0DD"), InvariantFriendlyName = "Invoice Sent", Ownership = Ownership.ApplicationSpecific, DefaultValueExpression = "False", IsNullable = true });
             }
             name = "APP_PaymentAmount";
             if (!entity.Properties.Contains(name))
@@ -1025,17 +1016,17 @@ namespace DaldaVia.Programmability.DataModel.Version_1_78
                 // otherwise the full gross: 1190.00 at 0.03 paid in time gives 1154.30. The
                 // evaluate expression is true only once a received date exists and no amount is
                 // set.
-                entity.Properties.Add(new NumericProperty() { Name = name, ElementGuid = new Guid("85804E88-E1D5-4ECB-BFA9-374C615C81B3"), InvariantFriendlyName = "Payment Amount", Ownership = Ownership.Platform, Precision = 18, Scale = 2, IsNullable = true, DefaultValueExpression = @":Iif(Current.APP_DiscountPercentage = Null, Current.APP_GrossRevenue, :Iif(Current.APP_PaymentReceivedOn <= Current.APP_DiscountDueDate, Current.APP_ReadOnlyGrossRevenueWithDiscount, Current.APP_GrossRevenue))", EvaluateDefaultValueExpression = @":Iif(Current.APP_PaymentAmount = Null And Current.APP_PaymentReceivedOn <> Null, True, False)" });
+                entity.Properties.Add(new NumericProperty() { Name = name, ElementGuid = new Guid("85804E88-E1D5-4ECB-BFA9-374C615C81B3"), InvariantFriendlyName = "Payment Amount", Ownership = Ownership.ApplicationSpecific, Precision = 18, Scale = 2, IsNullable = true, DefaultValueExpression = @":Iif(Current.APP_DiscountPercentage = Null, Current.APP_GrossRevenue, :Iif(Current.APP_PaymentReceivedOn <= Current.APP_DiscountDueDate, Current.APP_ReadOnlyGrossRevenueWithDiscount, Current.APP_GrossRevenue))", EvaluateDefaultValueExpression = @":Iif(Current.APP_PaymentAmount = Null And Current.APP_PaymentReceivedOn <> Null, True, False)" });
             }
             name = "APP_IncludeTimesheetsOnReport";
             if (!entity.Properties.Contains(name))
             {
-                entity.Properties.Add(new BooleanProperty() { Name = name, ElementGuid = new Guid("17791C3F-5936-4DAB-AAD3-AB3A749B64CB"), InvariantFriendlyName = "Incl. Timesheets on Invoice Document", Ownership = Ownership.Platform, DefaultValueExpression = "True", IsNullable = true });
+                entity.Properties.Add(new BooleanProperty() { Name = name, ElementGuid = new Guid("17791C3F-5936-4DAB-AAD3-AB3A749B64CB"), InvariantFriendlyName = "Incl. Timesheets on Invoice Document", Ownership = Ownership.ApplicationSpecific, DefaultValueExpression = "True", IsNullable = true });
             }
             name = "APP_InvoiceNumberIsSet";
             if (!entity.Properties.Contains(name))
             {
-                entity.Properties.Add(new BooleanProperty() { Name = name, ElementGuid = new Guid("90C824BF-B160-4F34-B8DA-67788C653DB4"), InvariantFriendlyName = "InvoiceNumberIsSet", Ownership = Ownership.Platform, DefaultValueExpression = "False", IsNullable = true });
+                entity.Properties.Add(new BooleanProperty() { Name = name, ElementGuid = new Guid("90C824BF-B160-4F34-B8DA-67788C653DB4"), InvariantFriendlyName = "InvoiceNumberIsSet", Ownership = Ownership.ApplicationSpecific, DefaultValueExpression = "False", IsNullable = true });
             }
 
             // Rebuilt after all the new invoice fields exist, so the form and list can refer to
@@ -1063,17 +1054,17 @@ namespace DaldaVia.Programmability.DataModel.Version_1_78
             name = "APP_ServiceStartDate";
             if (!entity.Properties.Contains(name))
             {
-                entity.Properties.Add(new DateProperty() { Name = name, ElementGuid = new Guid("C77BC378-E565-4F79-A2DD-3CDF96CF6A0D"), InvariantFriendlyName = "Service Period Start", Ownership = Ownership.Platform, IsNullable = true });
+                entity.Properties.Add(new DateProperty() { Name = name, ElementGuid = new Guid("C77BC378-E565-4F79-A2DD-3CDF96CF6A0D"), InvariantFriendlyName = "Service Period Start", Ownership = Ownership.ApplicationSpecific, IsNullable = true });
             }
             name = "APP_ServiceEndDate";
             if (!entity.Properties.Contains(name))
             {
-                entity.Properties.Add(new DateProperty() { Name = name, ElementGuid = new Guid("86FA15BF-A251-48B8-ADB2-87FAF9992398"), InvariantFriendlyName = "Service Period End", Ownership = Ownership.Platform, IsNullable = true });
+                entity.Properties.Add(new DateProperty() { Name = name, ElementGuid = new Guid("86FA15BF-A251-48B8-ADB2-87FAF9992398"), InvariantFriendlyName = "Service Period End", Ownership = Ownership.ApplicationSpecific, IsNullable = true });
             }
             name = "APP_InvoiceNumberIsSet";
             if (!entity.Properties.Contains(name))
             {
-                entity.Properties.Add(new BooleanProperty() { Name = name, ElementGuid = new Guid("90842CA2-B452-4F73-AA2B-1CB9FF2F4D22"), InvariantFriendlyName = "InvoiceNumberIsSet", Ownership = Ownership.Platform, DefaultValueExpression = "False", IsNullable = true });
+                entity.Properties.Add(new BooleanProperty() { Name = name, ElementGuid = new Guid("90842CA2-B452-4F73-AA2B-1CB9FF2F4D22"), InvariantFriendlyName = "InvoiceNumberIsSet", Ownership = Ownership.ApplicationSpecific, DefaultValueExpression = "False", IsNullable = true });
             }
 
 
@@ -1088,7 +1079,7 @@ namespace DaldaVia.Programmability.DataModel.Version_1_78
                     Name = entityName,
                     ElementGuid = new Guid("2A8B6336-BE88-44A4-AF4C-E1B6079A9423"),
                     InvariantFriendlyName = "Select Article",
-                    Ownership = Ownership.Platform
+                    Ownership = Ownership.ApplicationSpecific
                 };
                 parameters.Model.Entities.Add(entity);
 
@@ -1096,7 +1087,7 @@ namespace DaldaVia.Programmability.DataModel.Version_1_78
             name = "APP_Article";
             if (!entity.Relations.Contains(name))
             {
-                entity.Relations.Add(new Relation { Name = name, ElementGuid = new Guid("ABE07E2E-36DD-4D5B-A74B-ACCC90BBEEDC"), Target = parameters.Model.Entities["APP_Article"], Ownership = Ownership.Platform, InvariantFriendlyName = "Article", BackReferenceName = "SetArticleToInvoiceDetailActionParams", BackReferenceInvariantFriendlyName = "SetArticleToInvoiceDetailActionParams", IsNullable = false });
+                entity.Relations.Add(new Relation { Name = name, ElementGuid = new Guid("ABE07E2E-36DD-4D5B-A74B-ACCC90BBEEDC"), Target = parameters.Model.Entities["APP_Article"], Ownership = Ownership.ApplicationSpecific, InvariantFriendlyName = "Article", BackReferenceName = "SetArticleToInvoiceDetailActionParams", BackReferenceInvariantFriendlyName = "SetArticleToInvoiceDetailActionParams", IsNullable = false });
             }
 
             EntityViewDefinitions.CreateSetArticleToInvoiceDetailActionParamForm(parameters.Model);
@@ -1336,7 +1327,7 @@ namespace DaldaVia.Programmability.DataModel.Version_1_78
 			if (!entity.Properties.Contains(name))
 			{
 				// Up to 100 characters and nullable, so it may stay empty.
-				entity.Properties.Add(new TextProperty() { Name = name, ElementGuid = new Guid("8C81CEE4-4DCE-4F13-9E07-1ED5A4E2FC91"), Ownership = Ownership.Platform, InvariantFriendlyName = "Deviating List for User Management in Account Information", MaxStorageSize = 100, IsNullable = true });
+				entity.Properties.Add(new TextProperty() { Name = name, ElementGuid = new Guid("8C81CEE4-4DCE-4F13-9E07-1ED5A4E2FC91"), Ownership = Ownership.ApplicationSpecific, InvariantFriendlyName = "Deviating List for User Management in Account Information", MaxStorageSize = 100, IsNullable = true });
 			}
 		}
 

@@ -13,7 +13,6 @@ using DaldaVia.Data.Localization.Default;
 using DaldaVia.Programmability.DataModel.Localization;
 using DaldaVia.Programmability.DataModel.EntityViews;
 using DaldaVia.UI.Common.Version;
-using DaldaVia.Data.Install.Utilities;
 
 namespace DaldaVia.Programmability.DataModel.Version_1_80
 {
@@ -49,7 +48,7 @@ namespace DaldaVia.Programmability.DataModel.Version_1_80
                 {
                     Name = propAPP_BreakCheckAllWorkDurationsForBreaksIsActive,
                     ElementGuid = new Guid("95A40489-5FFB-432F-8B6F-F79E983FDCAC"),
-                    Ownership = Ownership.System,
+                    Ownership = Ownership.ApplicationSpecific,
                     InvariantFriendlyName = "Check all time sheet entries for breaks.",
                     DefaultValueExpression = "False",
                     IsNullable = true

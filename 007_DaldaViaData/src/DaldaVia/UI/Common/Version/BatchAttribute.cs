@@ -20,14 +20,19 @@ namespace DaldaVia.UI.Common.Version
       /// <param name="batchGuid">The unique GUID of the version batch which this method implements.</param>
       /// <param name="mode">The installation mode of this version batch.</param>
       /// <param name="mandatory"><c>True</c> if it is mandatory to execute this version batch.</param>
-      public BatchAttribute(string batchGuid, BatchMode mode = BatchMode.Install, bool mandatory = true)
+      /// <param name="installApplicationBatch"><c>True</c> if the batch belongs to the application installation.</param>
+      /// <param name="identifier">The GUID of the version batch, when it is not given as <paramref name="batchGuid"/>.</param>
+      /// <param name="runOnce"><c>True</c> if the version batch is meant to run only once.</param>
+      public BatchAttribute(string batchGuid = null, BatchMode mode = BatchMode.Install, bool mandatory = true, bool installApplicationBatch = true, string identifier = null, bool runOnce = true)
       {
          // Guid.Parse throws on a null or malformed string. Attribute constructors run when
          // reflection reads the attribute, so the error appears at the GetCustomAttributes call
          // rather than at compile time.
-         this.BatchGuid = Guid.Parse(batchGuid);
+         this.BatchGuid = Guid.Parse(batchGuid ?? identifier);
          this.BatchMode = mode;
          this.Mandatory = mandatory;
+         this.InstallApplicationBatch = installApplicationBatch;
+         this.RunOnce = runOnce;
       }
 
       /// <summary>
@@ -44,5 +49,15 @@ namespace DaldaVia.UI.Common.Version
       /// Gets a value indicating whether it is mandatory to execute this version batch.
       /// </summary>
       public bool Mandatory { get; private set; }
+
+      /// <summary>
+      /// Gets a value indicating whether the version batch belongs to the application installation.
+      /// </summary>
+      public bool InstallApplicationBatch { get; private set; }
+
+      /// <summary>
+      /// Gets a value indicating whether the version batch is meant to run only once.
+      /// </summary>
+      public bool RunOnce { get; private set; }
    }
 }

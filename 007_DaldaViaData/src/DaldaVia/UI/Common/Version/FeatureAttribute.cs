@@ -20,8 +20,10 @@ namespace DaldaVia.UI.Common.Version
       /// <param name="featureGuid">The unique GUID of the feature.</param>
       /// <param name="invariantFriendlyName">The name of the feature.</param>
       /// <param name="mandatory"><c>True</c> if it is mandatory to install this feature.</param>
-      public FeatureAttribute(string featureGuid, string invariantFriendlyName, bool mandatory = true)
+      /// <param name="migrationsOnly"><c>True</c> if the feature only migrates existing data.</param>
+      public FeatureAttribute(string featureGuid, string invariantFriendlyName, bool mandatory = true, bool migrationsOnly = false)
       {
+         this.MigrationsOnly = migrationsOnly;
          // A null or malformed string makes Guid.Parse throw when reflection creates the
          // attribute. The parsed value becomes the feature's ComponentUuid, which the next feature
          // in a chain lists as its prerequisite.
@@ -44,5 +46,10 @@ namespace DaldaVia.UI.Common.Version
       /// Gets a value indicating whether it is mandatory to install this feature.
       /// </summary>
       public bool Mandatory { get; private set; }
+
+      /// <summary>
+      /// Gets a value indicating whether the feature only migrates existing data.
+      /// </summary>
+      public bool MigrationsOnly { get; private set; }
    }
 }

@@ -81,15 +81,14 @@ namespace DaldaVia.UI.Common.Version
             ic.ComponentUuid = batchMetaData.BatchGuid;
             ic.Mandatory = batchMetaData.Mandatory;
 
-            // A mode that is neither Install nor Uninstall puts the component in neither list, so
-            // it is dropped.
-            if (batchMetaData.BatchMode == BatchMode.Install)
-            {
-               feature.InstallComponents.Add(ic);
-            }
-            else if (batchMetaData.BatchMode == BatchMode.Uninstall)
+            // Uninstall batches go to the uninstall list; every other mode is an install batch.
+            if (batchMetaData.BatchMode == BatchMode.Uninstall)
             {
                feature.UninstallComponents.Add(ic);
+            }
+            else
+            {
+               feature.InstallComponents.Add(ic);
             }
          }
 
