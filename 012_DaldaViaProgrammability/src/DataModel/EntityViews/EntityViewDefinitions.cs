@@ -33,22 +33,21 @@ namespace DaldaVia.Programmability.DataModel.EntityViews
         /// <returns></returns>
         public static string GetDefinition(string entityViewName)
         {
-            // Starts as null and is passed by reference to both lookups. It is returned as null
-            // only if neither lookup assigns it, and callers copy the result straight into
-            // ConfigurationMarkup, so a null here becomes the view's markup.
+            // Starts as null and is passed as the out argument of both lookups. It is returned as
+            // null only if neither lookup finds the markup, and callers copy the result straight
+            // into ConfigurationMarkup, so a null here becomes the view's markup.
             string xml = null;
 
             // The first lookup passes this class's type, and only its Boolean result decides
             // whether the second lookup runs. Example: a name this call resolves returns true, so
             // its xml is returned at once. A name it does not resolve returns false and leads to
             // the second call.
-            if (!DaldaVia.UI.Common.DataModel.EntityViews.EntityViewDefinitions.GetDefinition(entityViewName, ref xml, typeof(EntityViewDefinitions)))
+            if (!DaldaVia.UI.Common.DataModel.EntityViews.EntityViewDefinitions.GetDefinition(entityViewName, out xml, typeof(EntityViewDefinitions)))
             {
-                // The second lookup passes null instead of a type, and its return value is
-                // ignored. Whatever it leaves in xml becomes the result, possibly still null.
-                // Anything the first call wrote into xml before returning false survives only if
-                // this call does not assign xml.
-                DaldaVia.UI.Common.DataModel.EntityViews.EntityViewDefinitions.GetDefinition(entityViewName, ref xml, null);
+                // The second lookup passes null instead of a type (the UI.Common markup), and its
+                // return value is ignored. Whatever it assigns to xml becomes the result, possibly
+                // null.
+                DaldaVia.UI.Common.DataModel.EntityViews.EntityViewDefinitions.GetDefinition(entityViewName, out xml, null);
             }
 
             // There is no caching. Every creator, UpdateDefinition and each pass of

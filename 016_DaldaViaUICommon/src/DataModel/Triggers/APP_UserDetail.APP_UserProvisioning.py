@@ -1,0 +1,40 @@
+# Guards the master data of the users: users are never deleted, only tenant admins change the
+# master data ('Enabled', 'Tenant Admin', first name, last name and user name), users do not disable
+# themselves or drop their own tenant admin flag, and user names are valid and unique.
+import clr
+from System import String
+from System.Globalization import CultureInfo
+from DaldaVia.Data.DataModel import ValidationException
+from DaldaVia.Data.QueryLanguage import QueryParameter
+
+def provision(actionContext):
+	dc = actionContext.DataContext
+
+	def fail(reason):
+		key = 'Trigger.APP_UserDetail.APP_UserProvisioning.' + reason
+		raise ValidationException(key if dc.Localizer is None else dc.Localizer.GetLocalizedText(key, CultureInfo.CurrentUICulture))
+
+	if dc.Model.IsSystemMode:
+		return
+
+	current = dc.Environment.CurrentUser
+	isTenantAdmin = current is not None and current.GetMember('APP_IsTenantAdmin') == True
+	for user in actionContext.InputSet:
+		if user.IsDeleted:
+			fail('DeleteForbidden')
+
+		username = user.GetMember('APP_Username')
+		if String.IsNullOrWhiteSpace(username) or username.Trim() != username or ' ' in username:
+			fail('InvalidUsername')
+
+		parameters = [QueryParameter('@Username', username), QueryParameter('@Id', user.ObjectUuid)]
+		if dc.Select('From U In APP_UserDetail Where U.APP_Username = @Username And U.APP_UserDetailUuid <> @Id Select U', parameters).Count > 0:
+			fail('DuplicateUsername')
+
+		stored = None if user.IsNew else dc.SelectSingle('From U In APP_UserDetail Where U.APP_UserDetailUuid = @Id Select U', [QueryParameter('@Id', user.ObjectUuid)])
+		changed = stored is None or any(stored.GetMember(name) != user.GetMember(name) for name in ['APP_IsEnabled', 'APP_IsTenantAdmin', 'APP_Firstname', 'APP_Lastname', 'APP_Username'])
+		if changed and not isTenantAdmin:
+			fail('NoTenantAdmin')
+
+		if current is not None and user.ObjectUuid == current.ObjectUuid and (user.GetMember('APP_IsEnabled') == False or (current.GetMember('APP_IsTenantAdmin') == True and user.GetMember('APP_IsTenantAdmin') != True)):
+			fail('NoSelfDisable')
