@@ -295,7 +295,8 @@ namespace DaldaVia.Data
                     value = this.CheckValue(property, value);
                 }
 
-                this.content[index] = value;
+                // A database null (DBNull, as query results deliver it) is kept as null, as for relations.
+                this.content[index] = value == DBNull.Value ? null : value;
             }
 
             if (initialization)

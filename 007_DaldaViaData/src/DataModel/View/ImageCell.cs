@@ -1,6 +1,5 @@
 using System.ComponentModel;
 using System.Runtime.Serialization;
-using System.Windows.Media;
 
 namespace DaldaVia.Data.DataModel.View
 {
@@ -58,9 +57,11 @@ namespace DaldaVia.Data.DataModel.View
             }
         }
 
-        Stretch? stretch;
+        // The name of a System.Windows.Media.Stretch value (Uniform, Fill, ...): kept as text so that the data
+        // model needs no WPF assembly where it runs without one (scripts reflect over every view type).
+        string stretch;
         [DefaultValue(null)]
-        public Stretch? Stretch
+        public string Stretch
         {
             get { return stretch; }
             set

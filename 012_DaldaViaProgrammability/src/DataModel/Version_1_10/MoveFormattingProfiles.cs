@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Linq;
 using System.Text;
 using DaldaVia.Data.DataModel;
@@ -8,7 +9,6 @@ using DaldaVia.Data.Install;
 using DaldaVia.UI.Common.Version;
 using System.Data.Common;
 using System.Transactions;
-using System.Windows.Media;
 using System.IO;
 using System.Xml;
 using System.Xml.Linq;
@@ -166,15 +166,16 @@ namespace DaldaVia.Programmability.DataModel.Version_1_10
 
                         XElement valueElement = colorElement.Element(name: tcuimonfns + "Value");
                         // Each channel is parsed as a byte, so a value outside 0–255 throws. Any
-                        // alpha element is ignored, and FromRgb always sets alpha to 255.
-                        Color wpfColor = Color.FromRgb(byte.Parse(valueElement.Element(name: XName.Get("R", "http://schemas.datacontract.org/2004/07/System.Windows.Media")).Value),
-                                                       byte.Parse(valueElement.Element(name: XName.Get("G", "http://schemas.datacontract.org/2004/07/System.Windows.Media")).Value),
-                                                       byte.Parse(valueElement.Element(name: XName.Get("B", "http://schemas.datacontract.org/2004/07/System.Windows.Media")).Value));
+                        // alpha element is ignored and the alpha is always 255.
+                        byte red = byte.Parse(valueElement.Element(name: XName.Get("R", "http://schemas.datacontract.org/2004/07/System.Windows.Media")).Value);
+                        byte green = byte.Parse(valueElement.Element(name: XName.Get("G", "http://schemas.datacontract.org/2004/07/System.Windows.Media")).Value);
+                        byte blue = byte.Parse(valueElement.Element(name: XName.Get("B", "http://schemas.datacontract.org/2004/07/System.Windows.Media")).Value);
 
-                        // Color.ToString gives "#AARRGGBB". For example, R=255, G=128, B=0 gives
-                        // "#FFFF8000", which is 9 characters and fits the 10-character Color
-                        // column.
-                        appFormatingProfileColorObject.SetMember("Color", wpfColor.ToString());
+                        // The color text is "#AARRGGBB", as a WPF Color prints it (built here without
+                        // the WPF assembly, which the data layer does not load). For example, R=255,
+                        // G=128, B=0 gives "#FFFF8000", which is 9 characters and fits the
+                        // 10-character Color column.
+                        appFormatingProfileColorObject.SetMember("Color", string.Format(CultureInfo.InvariantCulture, "#FF{0:X2}{1:X2}{2:X2}", red, green, blue));
 
                         dataContext.SaveObject(appFormatingProfileColorObject);
                     }

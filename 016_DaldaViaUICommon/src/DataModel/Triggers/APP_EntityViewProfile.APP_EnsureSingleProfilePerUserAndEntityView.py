@@ -2,15 +2,14 @@
 import clr
 from System.Globalization import CultureInfo
 from DaldaVia.Data.DataModel import ValidationException
-from DaldaVia.Data.QueryLanguage import QueryParameter
 
 def ensureSingleDefaultProfile(actionContext):
 	dc = actionContext.DataContext
 	for profile in actionContext.InputSet:
-		if profile.GetMember('APP_IsDefault') != True:
+		if profile.APP_IsDefault != True:
 			continue
-
-		parameters = [QueryParameter('@User', profile.RelationIdentifiers['UserDetail']), QueryParameter('@View', profile.RelationIdentifiers['EntityView']), QueryParameter('@Id', profile.ObjectUuid)]
-		if dc.Select('From P In APP_EntityViewProfile Where P.APP_UserDetail = @User And P.APP_EntityView = @View And P.APP_IsDefault = True And P.APP_EntityViewProfileUuid <> @Id Select P', parameters).Count > 0:
+		others = dc.SelectWithParams({'Query': 'From P In APP_EntityViewProfile Where P.APP_UserDetail = @User And P.APP_EntityView = @View And P.APP_IsDefault = True And P.APP_EntityViewProfileUuid <> @Id Select P',
+			'@User': profile.RelationIdentifiers['UserDetail'], '@View': profile.RelationIdentifiers['EntityView'], '@Id': profile.ObjectUuid})
+		if len(list(others)) > 0:
 			key = 'Trigger.APP_EntityViewProfile.APP_EnsureSingleProfilePerUserAndEntityView'
 			raise ValidationException(key if dc.Localizer is None else dc.Localizer.GetLocalizedText(key, CultureInfo.CurrentUICulture))

@@ -5,7 +5,6 @@ import clr
 from System import String
 from System.Globalization import CultureInfo
 from DaldaVia.Data.DataModel import ValidationException
-from DaldaVia.Data.QueryLanguage import QueryParameter
 
 def provision(actionContext):
 	dc = actionContext.DataContext
@@ -18,23 +17,23 @@ def provision(actionContext):
 		return
 
 	current = dc.Environment.CurrentUser
-	isTenantAdmin = current is not None and current.GetMember('APP_IsTenantAdmin') == True
+	isTenantAdmin = current is not None and current.APP_IsTenantAdmin == True
 	for user in actionContext.InputSet:
 		if user.IsDeleted:
 			fail('DeleteForbidden')
 
-		username = user.GetMember('APP_Username')
-		if String.IsNullOrWhiteSpace(username) or username.Trim() != username or ' ' in username:
+		username = user.APP_Username
+		if String.IsNullOrWhiteSpace(username) or ' ' in username:
 			fail('InvalidUsername')
 
-		parameters = [QueryParameter('@Username', username), QueryParameter('@Id', user.ObjectUuid)]
-		if dc.Select('From U In APP_UserDetail Where U.APP_Username = @Username And U.APP_UserDetailUuid <> @Id Select U', parameters).Count > 0:
+		others = dc.SelectWithParams({'Query': 'From U In APP_UserDetail Where U.APP_Username = @Username And U.APP_UserDetailUuid <> @Id Select U', '@Username': username, '@Id': user.ObjectUuid})
+		if len(list(others)) > 0:
 			fail('DuplicateUsername')
 
-		stored = None if user.IsNew else dc.SelectSingle('From U In APP_UserDetail Where U.APP_UserDetailUuid = @Id Select U', [QueryParameter('@Id', user.ObjectUuid)])
-		changed = stored is None or any(stored.GetMember(name) != user.GetMember(name) for name in ['APP_IsEnabled', 'APP_IsTenantAdmin', 'APP_Firstname', 'APP_Lastname', 'APP_Username'])
-		if changed and not isTenantAdmin:
+		stored = None if user.IsNew else dc.SelectSingleWithParams({'Query': 'From U In APP_UserDetail Where U.APP_UserDetailUuid = @Id Select U', '@Id': user.ObjectUuid})
+		masterData = ['APP_IsEnabled', 'APP_IsTenantAdmin', 'APP_Firstname', 'APP_Lastname', 'APP_Username']
+		if not isTenantAdmin and (stored is None or any(getattr(stored, name) != getattr(user, name) for name in masterData)):
 			fail('NoTenantAdmin')
 
-		if current is not None and user.ObjectUuid == current.ObjectUuid and (user.GetMember('APP_IsEnabled') == False or (current.GetMember('APP_IsTenantAdmin') == True and user.GetMember('APP_IsTenantAdmin') != True)):
+		if current is not None and user.ObjectUuid == current.ObjectUuid and (user.APP_IsEnabled == False or (current.APP_IsTenantAdmin == True and user.APP_IsTenantAdmin != True)):
 			fail('NoSelfDisable')
