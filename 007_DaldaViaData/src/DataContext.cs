@@ -2075,6 +2075,11 @@ namespace DaldaVia.Data
             {
                 return new Action(DisableSystemMode);
             }
+            else if (name.Equals("IsSystemMode"))
+            {
+                // Read like a property: scripts (triggers) skip their guards while the system installs.
+                return Model != null && Model.IsSystemMode;
+            }
             else if (name.Equals("Dispose"))
             {
                 return new Action(Dispose);
@@ -2189,6 +2194,7 @@ namespace DaldaVia.Data
                 "ReplicaId",
                 "EnableSystemMode",
                 "DisableSystemMode",
+                "IsSystemMode",
                 "Dispose",
                 "ReadLocalizedTextValues",
                 "UserHasAdminRole",

@@ -187,6 +187,27 @@ namespace DaldaVia.Data
             int index = this.ContentMap.TryGetIndex(name);
             if (index < 0)
             {
+                // The identifier is no property of the entity: "APP_UserDetailUuid" (or "UserDetailUuid") reads ObjectUuid.
+                if (name.EqualsNamePlusUuid(this.Entity.Name) || name.EqualsNamePlusUuid(this.Entity.NonPrefixedName))
+                {
+                    return this.ObjectUuid;
+                }
+
+                // The "Me" pseudo-member (as in "Environment.CurrentUser.Me") is the object itself.
+                if (name == "Me")
+                {
+                    return this;
+                }
+
+                // "Relation.TargetUuid", which compiled conditions read to compare relations, is the related object's identifier.
+                var dot = name.IndexOf('.');
+                var relationIndex = dot > 0 ? this.ContentMap.TryGetIndex(name.Substring(0, dot)) : -1;
+                if (relationIndex >= 0 && this.ContentMap.ModelElements[relationIndex].IsRelation)
+                {
+                    var related = this.GetMember(relationIndex, ignorePermissions);
+                    return related is EntityObject relatedObject ? relatedObject.ObjectUuid : related;
+                }
+
                 return base.GetMember(name);
             }
 

@@ -19,11 +19,14 @@ namespace DaldaVia.Programmability {
         public static IEnumerable<EntityObject> RemoveRelationsWithoutPermission(this IEnumerable<EntityObject> entityObjects,
             string relationName) {
 
-            // Because Where is deferred, the check runs only on enumeration; every element's
-            // relation must resolve to a non-null EntityObject, since the cast and the
-            // InitialPermission access are unguarded.
-            return entityObjects.Where(
-                e => ((EntityObject)e.GetMember(relationName, true)).InitialPermission.HasFlag(PermissionType.Read));
+            // Because Where is deferred, the check runs only on enumeration. A related object that
+            // was not loaded (the select did not include the relation, so the member holds its
+            // identifier) carries no permission to check, and the entity is kept.
+            return entityObjects.Where(e =>
+            {
+                var related = e.GetMember(relationName, true) as EntityObject;
+                return related == null || related.InitialPermission.HasFlag(PermissionType.Read);
+            });
         }
 
     }

@@ -225,10 +225,10 @@ namespace DaldaVia.Data.Database
 						// deserialize subobject if they are supposed to be included - only set it if not set otherwise because that
 						// the included objects are deserialized before alternatives from simple relations...
 						var relationMappingTableMapping = relationMapping.Relations.Single();
-						// The included object is set when the member is still initialized, its
+						// The included object is set when the member is not yet read, its
 						// relation identifier is null, or its value is null; otherwise the
 						// existing value is kept.
-						if (entityObject.GetMemberStatus(relationMapping.RelationIndex) == MemberStatus.Initialized ||
+						if (entityObject.GetMemberStatus(relationMapping.RelationIndex) == MemberStatus.NotInitialized ||
 						    entityObject.RelationIdentifiers.GetMember(relationMapping.RelationName, true) == null || entityObject.GetMember(relationMapping.RelationIndex, true) == null)
 						{
 							// deserialize related entities which have been added as included relationships
@@ -247,10 +247,10 @@ namespace DaldaVia.Data.Database
 						// deserialize normal relations which are "object id" typed and set the object id
 						// to the actual entity object.
 						var relationMappingTableMapping = relationMapping.Relations.Single();
-						// Plain relations are set only while the member is still initialized, so a
+						// Plain relations are set only while the member is not yet read, so a
 						// value set earlier, such as an included object, is not overwritten by a
 						// bare object id.
-						if (entityObject.GetMemberStatus(relationMapping.RelationIndex) == MemberStatus.Initialized)
+						if (entityObject.GetMemberStatus(relationMapping.RelationIndex) == MemberStatus.NotInitialized)
 						{
 							var objectId = row[relationMappingTableMapping.ObjectUuidColumnIndex];
 							if (objectId != DBNull.Value)

@@ -29,7 +29,7 @@ namespace DaldaVia.Programmability.Functions
             // Corrections with no OvertimeInHours value are skipped, and a null user uuid selects
             // all users. Each group keeps only its entry with the greatest EffectiveDate, and that
             // entry is passed to valueSelector.
-            return dataContext.Select("From O In OvertimeCorrection Where O.EffectiveDate <= @MaxDate And O.OvertimeInHours <> Null And (@UserDetailUuid = Null Or O.UserDetail = @UserDetailUuid) Select O", parameters, null).RemoveRelationsWithoutPermission("APP_UserDetail").GroupBy(o => o.RelationIdentifiers["UserDetail"].Value).ToDictionary(g => g.Key, g => valueSelector(g.OrderByDescending(eo => (DateTime)eo.GetMember("EffectiveDate", true)).First()));
+            return dataContext.Select("From O In OvertimeCorrection.Include('UserDetail') Where O.EffectiveDate <= @MaxDate And O.OvertimeInHours <> Null And (@UserDetailUuid = Null Or O.UserDetail = @UserDetailUuid) Select O", parameters, null).RemoveRelationsWithoutPermission("APP_UserDetail").GroupBy(o => o.RelationIdentifiers["UserDetail"].Value).ToDictionary(g => g.Key, g => valueSelector(g.OrderByDescending(eo => (DateTime)eo.GetMember("EffectiveDate", true)).First()));
         }
 
         protected internal override DaldaViaCommonTree Substitute(AstFunction function)

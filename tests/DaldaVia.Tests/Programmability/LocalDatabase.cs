@@ -12,25 +12,41 @@ namespace DaldaVia.Tests.Programmability
 
         public LocalDatabase()
         {
-            var userAccountId = Guid.NewGuid();
-            var connectionString = "Data Source=" + this.path;
-            SqlCompactDbClient.CreateDatabase(connectionString, userAccountId);
-            this.Context = DataContext.Create(new DataContextSettings
+            this.UserAccountId = Guid.NewGuid();
+            SqlCompactDbClient.CreateDatabase(this.ConnectionString, this.UserAccountId);
+            this.Context = this.Open();
+        }
+
+        public Guid UserAccountId { get; }
+
+        public DataContext Context { get; private set; }
+
+        private string ConnectionString => "Data Source=" + this.path;
+
+        /// <summary>Opens the database again, as the application does after the wizard, so the environment holds the account's user.</summary>
+        public void Reopen()
+        {
+            this.Context.Dispose();
+            this.Context = this.Open();
+        }
+
+        private DataContext Open()
+        {
+            return DataContext.Create(new DataContextSettings
             {
                 DataContextType = DataContextType.Client,
+                AllowUnsignedScripts = true, // as the application's connections open it
                 InstallMissingSystemEntities = true,
                 PerformVersionCheck = false,
                 DbClientSettings = new DbClientSettings
                 {
                     ProviderName = "System.Data.SqlServerCe.4.0",
-                    ConnectionString = connectionString,
-                    UserAccountId = userAccountId,
+                    ConnectionString = this.ConnectionString,
+                    UserAccountId = this.UserAccountId,
                     InstallMissingSystemObjects = true,
                 },
             });
         }
-
-        public DataContext Context { get; }
 
         public void Dispose()
         {

@@ -15,7 +15,7 @@ def invoiceInsertUpdateBeforeSave(actionContext):
 
 	for invoice in actionContext.InputSet:
 		stored = None if invoice.IsNew else dc.SelectSingleWithParams({'Query': 'From I In APP_Invoice Where I.APP_InvoiceUuid = @Id Select I', '@Id': invoice.ObjectUuid})
-		if (stored is None or stored.APP_InvoiceNumber != invoice.APP_InvoiceNumber) and dc.DataContextType == DataContextType.Client and not dc.Model.IsSystemMode:
+		if (stored is None or stored.APP_InvoiceNumber != invoice.APP_InvoiceNumber) and dc.DataContextType == DataContextType.Client and not dc.IsSystemMode:
 			fail('OnlyServerAllowed')
 
 		if not String.IsNullOrEmpty(invoice.APP_InvoiceNumber) and invoice.APP_InvoiceNumberIsSet != False:

@@ -13,7 +13,7 @@ def provision(actionContext):
 		key = 'Trigger.APP_UserDetail.APP_UserProvisioning.' + reason
 		raise ValidationException(key if dc.Localizer is None else dc.Localizer.GetLocalizedText(key, CultureInfo.CurrentUICulture))
 
-	if dc.Model.IsSystemMode:
+	if dc.IsSystemMode:
 		return
 
 	current = dc.Environment.CurrentUser
