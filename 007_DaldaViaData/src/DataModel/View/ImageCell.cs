@@ -83,4 +83,16 @@ namespace DaldaVia.Data.DataModel.View
             }
         }
     }
+
+    /// <summary>
+    /// How the image fills its cell; the names are those of the WPF Stretch the form markup is built with. Kept in
+    /// the data layer, so that the view types load where WPF is absent (the script preamble imports them all).
+    /// </summary>
+    public enum Stretch
+    {
+        None,
+        Fill,
+        Uniform,
+        UniformToFill
+    }
 }
