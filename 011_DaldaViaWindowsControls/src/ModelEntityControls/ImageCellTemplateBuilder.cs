@@ -51,9 +51,9 @@ namespace DaldaVia.Windows.Controls.ModelEntityControls
                 content.Append(BuildControlProperty("Height",imageCell.ImageHeight.Value.ToString()));
             }
 
-            if (imageCell.Stretch.HasValue)
+            if (!string.IsNullOrEmpty(imageCell.Stretch))
             {
-                content.Append(BuildControlProperty("Stretch", imageCell.Stretch.Value.ToString()));
+                content.Append(BuildControlProperty("Stretch", imageCell.Stretch));
             }
             else
             {

@@ -4,6 +4,7 @@ using System.Linq;
 using DaldaVia.Data;
 using DaldaVia.Data.Database;
 using DaldaVia.Data.Database.Install;
+using DaldaVia.Data.Install;
 using DaldaVia.Data.DataModel;
 using DaldaVia.Data.DataModel.Actions;
 using DaldaVia.Data.QueryLanguage;
@@ -19,30 +20,46 @@ namespace DaldaVia.Tests.Programmability
     /// The standard data model installed on a new local database as the account wizard does it, then its views,
     /// actions, triggers and timesheet functions at work on objects the tests create.
     /// </summary>
+    [Collection("DaldaViaApplication")] // the composition catalog is the application's, shared with the application tests
     public class StandardModelTests : IClassFixture<StandardModelTests.InstalledDatabase>
     {
         private readonly DataContext context;
+        private readonly Feature[] features;
 
         public StandardModelTests(InstalledDatabase database)
         {
             this.context = database.Context;
+            this.features = database.Features;
             this.context.EnableSystemMode();
         }
 
         /// <summary>The features the update coordinator gathers from the providers, installed in order.</summary>
         public sealed class InstalledDatabase : IDisposable
         {
-            private readonly LocalDatabase database = Install("en");
+            private readonly LocalDatabase database;
+
+            public InstalledDatabase()
+            {
+                this.database = Install("en", out var features);
+                this.Features = features;
+            }
 
             public DataContext Context => this.database.Context;
 
-            internal static LocalDatabase Install(string language)
+            /// <summary>The features the update coordinator gathered, in their order.</summary>
+            public Feature[] Features { get; }
+
+            internal static LocalDatabase Install(string language, out Feature[] features)
             {
                 new DaldaViaModule();
-                CompositionCatalog.Current = new CompositionContainer(new AssemblyCatalog(typeof(DaldaViaModule).Assembly));
+                // The providers of Programmability as the application composes them; the error report handler is left out:
+                // its signature names the controls' (WPF) error dialog, which Mono does not load.
+                CompositionCatalog.Current = new CompositionContainer(new TypeCatalog(typeof(DaldaViaModule).Assembly.GetTypes().Where(t => t != typeof(ErrorReportHandler))));
                 var database = new LocalDatabase();
                 database.Context.EnableSystemMode();
-                InstallationManager.Create(database.Context, null, language).ActivateAndInstallFeatures(UpdateCoordinator.GetFeatures(language));
+                features = UpdateCoordinator.GetFeatures(language).ToArray();
+                CompositionCatalog.Current = new CompositionContainer();
+                InstallationManager.Create(database.Context, null, language).ActivateAndInstallFeatures(features);
 
                 // The account's user, an admin, as the first synchronization brings it to a new database.
                 var context = database.Context;
@@ -117,7 +134,7 @@ namespace DaldaVia.Tests.Programmability
         public void EveryFeatureIsInstalledAndTheViewsOfTheModelLoad()
         {
             var manager = InstallationManager.Create(this.context);
-            Assert.All(UpdateCoordinator.GetFeatures("en"), f => Assert.Equal(FeatureStatus.Installed, manager.GetFeatureStatus(f)));
+            Assert.All(this.features, f => Assert.Equal(FeatureStatus.Installed, manager.GetFeatureStatus(f)));
             Assert.Contains("APP_InvoiceDetail", this.context.Model.Entities.Select(e => e.Name));
             Assert.Equal(10, this.context.Model.Actions.Count(a => a.Binding is IronPythonBinding && a.Name.StartsWith("APP_") && a.Name != "APP_CancelImportAction"));
 
@@ -135,7 +152,7 @@ namespace DaldaVia.Tests.Programmability
         [Fact]
         public void TheGermanModelInstallsToo()
         {
-            using (var database = InstalledDatabase.Install("de"))
+            using (var database = InstalledDatabase.Install("de", out _))
             {
                 var localizer = database.Context.Localizer;
                 localizer.PrepareLocalizations(database.Context);

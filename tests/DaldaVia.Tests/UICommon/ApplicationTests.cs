@@ -101,4 +101,13 @@ namespace DaldaVia.Tests.UICommon
             Assert.Equal("pa55word", DaldaViaApplication.Current.ApplicationSettings.ServicePassword);
         }
     }
+
+    /// <summary>
+    /// The tests of the application's start run alone: the program registers its modules' functions before any query
+    /// runs, and the registration is not safe beside a query of another test.
+    /// </summary>
+    [CollectionDefinition("DaldaViaApplication", DisableParallelization = true)]
+    public class DaldaViaApplicationCollection
+    {
+    }
 }
