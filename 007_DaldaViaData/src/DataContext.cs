@@ -2078,6 +2078,11 @@ namespace DaldaVia.Data
             {
                 return new Action(DisableSystemMode);
             }
+            else if (name.Equals("IsSystemMode"))
+            {
+                // Read like a property: scripts (triggers) skip their guards while the system installs.
+                return Model != null && Model.IsSystemMode;
+            }
             else if (name.Equals("Dispose"))
             {
                 return new Action(Dispose);
@@ -2192,6 +2197,7 @@ namespace DaldaVia.Data
                 "ReplicaId",
                 "EnableSystemMode",
                 "DisableSystemMode",
+                "IsSystemMode",
                 "Dispose",
                 "ReadLocalizedTextValues",
                 "UserHasAdminRole",

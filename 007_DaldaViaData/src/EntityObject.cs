@@ -195,6 +195,21 @@ namespace DaldaVia.Data
                     return this.ObjectUuid;
                 }
 
+                // The "Me" pseudo-member (as in "Environment.CurrentUser.Me") is the object itself.
+                if (name == "Me")
+                {
+                    return this;
+                }
+
+                // "Relation.TargetUuid", which compiled conditions read to compare relations, is the related object's identifier.
+                var dot = name.IndexOf('.');
+                var relationIndex = dot > 0 ? this.ContentMap.TryGetIndex(name.Substring(0, dot)) : -1;
+                if (relationIndex >= 0 && this.ContentMap.ModelElements[relationIndex].IsRelation)
+                {
+                    var related = this.GetMember(relationIndex, ignorePermissions);
+                    return related is EntityObject relatedObject ? relatedObject.ObjectUuid : related;
+                }
+
                 return base.GetMember(name);
             }
 
@@ -303,7 +318,8 @@ namespace DaldaVia.Data
                     value = this.CheckValue(property, value);
                 }
 
-                this.content[index] = value;
+                // A database null (DBNull, as query results deliver it) is kept as null, as for relations.
+                this.content[index] = value == DBNull.Value ? null : value;
             }
 
             if (initialization)

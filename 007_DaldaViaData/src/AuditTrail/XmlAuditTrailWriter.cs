@@ -11,6 +11,7 @@ namespace DaldaVia.Data.AuditTrail
 
     /// <summary>
     /// Writes the audit trail entry of one save as XML: the members of the object with their stored (old) and saved (new) values.
+    /// Public so that the namespace exists for scripts (the script preamble imports DaldaVia.Data.AuditTrail).
     /// </summary>
     public static class XmlAuditTrailWriter
     {

@@ -8,6 +8,7 @@ using DaldaVia.Data.QueryLanguage;
 using DaldaVia.Data.QueryLanguage.Functions;
 using Antlr.Runtime;
 using Antlr.Runtime.Tree;
+using DayOfWeek = System.DayOfWeek;
 
 namespace DaldaVia.Programmability.Functions
 {
@@ -231,8 +232,8 @@ namespace DaldaVia.Programmability.Functions
             var legalHolidays = dc.Select("From L In LegalHoliday Where L.LegalHolidayDate >= @BeginTime And L.LegalHolidayDate <= @EndTime Select L", queryParameter).GroupBy(w => w.RelationIdentifiers["LegalHolidayCalendar"]).ToDictionary(g => g.Key.HasValue ? g.Key.Value : Guid.Empty, g => g.ToArray());
             // Absences are loaded when they end on or after the begin date and start on or before
             // the end date, so entries crossing the range boundaries are included.
-            var vacations = dc.Select("From V In Vacation Where (@UserDetailUuid = Null Or @UserDetailUuid = V.UserDetail) And V.EndTime >= @BeginTime And :Date(V.BeginTime) <= @EndTime Select V", queryParameter).RemoveRelationsWithoutPermission("APP_UserDetail").GroupBy(v => v.RelationIdentifiers["UserDetail"].Value).ToDictionary(g => g.Key, g => g.ToArray());
-            var sickLeaves = dc.Select("From S In SickLeave Where (@UserDetailUuid = Null Or @UserDetailUuid = S.UserDetail) And S.EndTime >= @BeginTime And :Date(S.BeginTime) <= @EndTime Select S", queryParameter).RemoveRelationsWithoutPermission("APP_UserDetail").GroupBy(w => w.RelationIdentifiers["UserDetail"].Value).ToDictionary(g => g.Key, g => g.ToArray());
+            var vacations = dc.Select("From V In Vacation.Include('UserDetail') Where (@UserDetailUuid = Null Or @UserDetailUuid = V.UserDetail) And V.EndTime >= @BeginTime And :Date(V.BeginTime) <= @EndTime Select V", queryParameter).RemoveRelationsWithoutPermission("APP_UserDetail").GroupBy(v => v.RelationIdentifiers["UserDetail"].Value).ToDictionary(g => g.Key, g => g.ToArray());
+            var sickLeaves = dc.Select("From S In SickLeave.Include('UserDetail') Where (@UserDetailUuid = Null Or @UserDetailUuid = S.UserDetail) And S.EndTime >= @BeginTime And :Date(S.BeginTime) <= @EndTime Select S", queryParameter).RemoveRelationsWithoutPermission("APP_UserDetail").GroupBy(w => w.RelationIdentifiers["UserDetail"].Value).ToDictionary(g => g.Key, g => g.ToArray());
 
             return weeklyHoursOfWorkGroups.ToDictionary(w => w.Key, w => GetPlannedHoursOfWork(beginTime, endTime, includeLumpSumOvertime, w.Key, w.Value, legalHolidays, vacations, sickLeaves));
         }
@@ -253,8 +254,8 @@ namespace DaldaVia.Programmability.Functions
             var queryParameter = new[] { new QueryParameter("@BeginTime", beginTime), new QueryParameter("@EndTime", endTime), new QueryParameter("@UserDetailUuid", userDetailUuid) };
             var weeklyHoursOfWorkGroups = dc.Select("From W In WeeklyHoursOfWork.Include('UserDetail.LegalHolidayCalendar') Where (@UserDetailUuid = Null Or @UserDetailUuid = W.UserDetail) And W.ValidUntil >= @BeginTime And W.ValidFrom <= @EndTime Select W", queryParameter).RemoveRelationsWithoutPermission("APP_UserDetail").GroupBy(w => (EntityObject)w.GetMember("UserDetail")).ToDictionary(g => g.Key, g => g.ToArray());
             var legalHolidays = dc.Select("From L In LegalHoliday Where L.LegalHolidayDate >= @BeginTime And L.LegalHolidayDate <= @EndTime Select L", queryParameter).GroupBy(w => w.RelationIdentifiers["LegalHolidayCalendar"]).ToDictionary(g => g.Key.HasValue ? g.Key.Value : Guid.Empty, g => g.ToArray());
-            var vacations = dc.Select("From V In Vacation Where (@UserDetailUuid = Null Or @UserDetailUuid = V.UserDetail) And V.EndTime >= @BeginTime And :Date(V.BeginTime) <= @EndTime Select V", queryParameter).RemoveRelationsWithoutPermission("APP_UserDetail").GroupBy(v => v.RelationIdentifiers["UserDetail"].Value).ToDictionary(g => g.Key, g => g.ToArray());
-            var sickLeaves = dc.Select("From S In SickLeave Where (@UserDetailUuid = Null Or @UserDetailUuid = S.UserDetail) And S.EndTime >= @BeginTime And :Date(S.BeginTime) <= @EndTime Select S", queryParameter).RemoveRelationsWithoutPermission("APP_UserDetail").GroupBy(w => w.RelationIdentifiers["UserDetail"].Value).ToDictionary(g => g.Key, g => g.ToArray());
+            var vacations = dc.Select("From V In Vacation.Include('UserDetail') Where (@UserDetailUuid = Null Or @UserDetailUuid = V.UserDetail) And V.EndTime >= @BeginTime And :Date(V.BeginTime) <= @EndTime Select V", queryParameter).RemoveRelationsWithoutPermission("APP_UserDetail").GroupBy(v => v.RelationIdentifiers["UserDetail"].Value).ToDictionary(g => g.Key, g => g.ToArray());
+            var sickLeaves = dc.Select("From S In SickLeave.Include('UserDetail') Where (@UserDetailUuid = Null Or @UserDetailUuid = S.UserDetail) And S.EndTime >= @BeginTime And :Date(S.BeginTime) <= @EndTime Select S", queryParameter).RemoveRelationsWithoutPermission("APP_UserDetail").GroupBy(w => w.RelationIdentifiers["UserDetail"].Value).ToDictionary(g => g.Key, g => g.ToArray());
 
             return weeklyHoursOfWorkGroups.ToDictionary(
                 w => w.Key.ObjectUuid,

@@ -20,9 +20,12 @@ namespace DaldaVia.UI.Common.Version
       /// <param name="featureGuid">The unique GUID of the feature.</param>
       /// <param name="invariantFriendlyName">The name of the feature.</param>
       /// <param name="mandatory"><c>True</c> if it is mandatory to install this feature.</param>
-      public FeatureAttribute(string featureGuid, string invariantFriendlyName, bool mandatory = true, bool isInternal = false)
+      /// <param name="isInternal"><c>True</c> if the feature belongs to the framework itself.</param>
+      /// <param name="migrationsOnly"><c>True</c> if the feature only migrates existing data.</param>
+      public FeatureAttribute(string featureGuid, string invariantFriendlyName, bool mandatory = true, bool isInternal = false, bool migrationsOnly = false)
       {
          this.IsInternal = isInternal;
+         this.MigrationsOnly = migrationsOnly;
          // A null or malformed string makes Guid.Parse throw when reflection creates the
          // attribute. The parsed value becomes the feature's ComponentUuid, which the next feature
          // in a chain lists as its prerequisite.
@@ -50,5 +53,10 @@ namespace DaldaVia.UI.Common.Version
       /// Gets a value indicating whether the feature belongs to the framework itself (e.g. DataModelI18N).
       /// </summary>
       public bool IsInternal { get; private set; }
+
+      /// <summary>
+      /// Gets a value indicating whether the feature only migrates existing data.
+      /// </summary>
+      public bool MigrationsOnly { get; private set; }
    }
 }

@@ -1,0 +1,60 @@
+using System;
+using System.IO;
+using DaldaVia.Data;
+using DaldaVia.Data.Database;
+
+namespace DaldaVia.Tests.Programmability
+{
+    /// <summary>A new local database, created and opened as the account wizard does.</summary>
+    public sealed class LocalDatabase : IDisposable
+    {
+        private readonly string path = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".tic");
+
+        public LocalDatabase()
+        {
+            this.UserAccountId = Guid.NewGuid();
+            SqlCompactDbClient.CreateDatabase(this.ConnectionString, this.UserAccountId);
+            this.Context = this.Open();
+        }
+
+        public Guid UserAccountId { get; }
+
+        public DataContext Context { get; private set; }
+
+        private string ConnectionString => "Data Source=" + this.path;
+
+        /// <summary>Opens the database again, as the application does after the wizard, so the environment holds the account's user.</summary>
+        public void Reopen()
+        {
+            this.Context.Dispose();
+            this.Context = this.Open();
+        }
+
+        private DataContext Open()
+        {
+            return DataContext.Create(new DataContextSettings
+            {
+                DataContextType = DataContextType.Client,
+                AllowUnsignedScripts = true, // as the application's connections open it
+                InstallMissingSystemEntities = true,
+                PerformVersionCheck = false,
+                DbClientSettings = new DbClientSettings
+                {
+                    ProviderName = "System.Data.SqlServerCe.4.0",
+                    ConnectionString = this.ConnectionString,
+                    UserAccountId = this.UserAccountId,
+                    InstallMissingSystemObjects = true,
+                },
+            });
+        }
+
+        public void Dispose()
+        {
+            this.Context.Dispose();
+            foreach (var file in Directory.GetFiles(Path.GetDirectoryName(this.path), Path.GetFileName(this.path) + "*"))
+            {
+                File.Delete(file);
+            }
+        }
+    }
+}
