@@ -1,10 +1,13 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Threading;
 using DaldaVia.Data;
 using DaldaVia.Data.Database;
 using DaldaVia.Data.DataModel;
 using DaldaVia.Data.QueryLanguage;
+using DaldaVia.Data.Scripting;
 using Xunit;
 
 namespace DaldaVia.Tests.Data
@@ -29,6 +32,7 @@ namespace DaldaVia.Tests.Data
             return DataContext.Create(new DataContextSettings
             {
                 InstallMissingSystemEntities = true,
+                AllowUnsignedScripts = true, // as the application's connections open it
                 DbClientSettings = new DbClientSettings
                 {
                     ProviderName = "System.Data.SqlServerCe.4.0",
@@ -100,6 +104,37 @@ namespace DaldaVia.Tests.Data
                 var read = context.SelectSingle("From X In Project Select X");
                 Assert.Equal("B-1", read.GetMember("Code"));
                 Assert.Equal("Build", read.GetMember("Title"));
+            }
+        }
+
+        [Fact]
+        public void AnAsynchronousSelectHandsItsResultAndStateToTheCallback()
+        {
+            using (var context = this.CreateContext())
+            {
+                AddEntity(context, "Customer", "Name");
+                var customer = context.Model.Entities["Customer"].CreateEntityObject<EntityObject>();
+                context.SaveObject(customer);
+
+                ICollection<EntityObject> items = null;
+                string state = null;
+                using (var done = new ManualResetEventSlim())
+                {
+                    context.BeginSelect("From X In Customer Select X", result => { items = context.EndSelect(result, out state); done.Set(); }, "list 1");
+                    Assert.True(done.Wait(10000));
+                }
+
+                Assert.Equal(customer.ObjectUuid, items.Single().ObjectUuid);
+                Assert.Equal("list 1", state);
+            }
+        }
+
+        [Fact]
+        public void AScriptRunsOnTheContextAndItsOutputIsReturned()
+        {
+            using (var context = this.CreateContext())
+            {
+                Assert.Equal("True\n", context.ExecuteScriptReturnOutput(ExecutionInfo.FromString("print(Context.Model.Entities.Contains('UserAccount'))")));
             }
         }
     }

@@ -1,6 +1,7 @@
 using System;
 using System.Data.SqlServerCe;
 using System.IO;
+using DaldaVia.Common;
 using DaldaVia.Data;
 using DaldaVia.Data.Database;
 using DaldaVia.Data.DataModel;
@@ -35,14 +36,14 @@ namespace DaldaVia.Tests.UICommon
         }
 
         [Fact]
-        public void LocalDatabaseIsUpgradedAndOpenedFromTheSettings()
+        public void LocalDatabaseIsUpgradedAndOpenedFromTheSettingsAndItsBlobKeyUnlocked()
         {
             var application = DaldaViaApplication.Current;
             application.InitializeSettings();
             application.ApplicationSettings.ClientDatabaseFilename = Path.Combine(this.folder, "daldavia.tic");
             application.ApplicationSettings.UserAccountId = Guid.NewGuid();
             application.ApplicationSettings.Save();
-            CreateLocalDatabase(application.ApplicationSettings);
+            var blobKey = CreateLocalDatabase(application.ApplicationSettings);
 
             // The database misses the last system object batch of these binaries: the version check
             // fails, the database is upgraded and the connection opened again.
@@ -55,6 +56,7 @@ namespace DaldaVia.Tests.UICommon
             Assert.False(DataContextConnections.ApplicationServer.Initialized);
             Assert.Equal(DataContextType.Client, connection.FullDataContext.DataContextType);
             Assert.True(connection.DataContext.Model.Entities.Contains("UserAccount"));
+            Assert.Equal(blobKey, connection.FullDataContext.DbClient.BlobEncryptionKey);
             Assert.Equal(1, ExecuteOnLocalDatabase(application.ApplicationSettings, "UPDATE [SYS_InstalledBatch] SET [SYS_Mandatory] = [SYS_Mandatory] WHERE [SYS_BatchUuid] = @p0", LastSystemObjectBatch));
         }
 
@@ -71,18 +73,38 @@ namespace DaldaVia.Tests.UICommon
         }
 
         /// <summary>
-        /// The local database as the first-run configuration creates it.
+        /// The local database as the first-run configuration leaves it: the account's user (its model comes
+        /// with the first synchronization), whose account keeps the blob key encrypted with the settings' key.
         /// </summary>
-        private static void CreateLocalDatabase(DaldaViaApplicationSettings settings)
+        private static byte[] CreateLocalDatabase(DaldaViaApplicationSettings settings)
         {
             SqlCompactDbClient.CreateDatabase(settings.ClientConnectionString, settings.UserAccountId);
-            var created = DataContext.Create(new DataContextSettings
+            using (var created = DataContext.Create(new DataContextSettings
             {
-                DataContextType = DataContextType.Client,
                 InstallMissingSystemEntities = true,
                 DbClientSettings = new DbClientSettings { ConnectionString = settings.ClientConnectionString, UserAccountId = settings.UserAccountId, InstallMissingSystemObjects = true },
-            });
-            created.Dispose();
+            }))
+            {
+                created.EnableSystemMode();
+                var model = created.GetWritableModel();
+                var userDetail = new ModelEntity { Name = "UserDetail", Ownership = Ownership.ApplicationSpecific };
+                userDetail.Properties.Add(new TextProperty { Name = "Username", MaxStorageSize = 50, IsNullable = true });
+                userDetail.Relations.Add(new Relation { Name = "UserAccount", Target = model.Entities["UserAccount"], BackReferenceName = "UserDetails" });
+                model.Entities.Add(userDetail);
+                created.SaveModel(model);
+                created.RefreshModel();
+
+                var blobKey = EncryptionHelper.GenerateKey();
+                settings.BlobEncryptionKeyProtectionKey = EncryptionHelper.GenerateKey();
+                var account = created.Model.Entities["UserAccount"].CreateEntityObject<EntityObject>(settings.UserAccountId);
+                account.MarkAsNew(true);
+                account.SetMember("BlobEncryptionKey", EncryptionHelper.Encrypt(blobKey, settings.BlobEncryptionKeyProtectionKey));
+                created.SaveObject(account);
+                var user = created.Model.Entities["UserDetail"].CreateEntityObject<EntityObject>();
+                user.SetMember("UserAccount", account);
+                created.SaveObject(user);
+                return blobKey;
+            }
         }
 
         [Fact]
