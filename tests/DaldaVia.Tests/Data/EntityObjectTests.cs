@@ -101,6 +101,25 @@ namespace DaldaVia.Tests.Data
         }
 
         [Fact]
+        public void CloneCopiesMembersAndRelationsIntoANewObject()
+        {
+            var model = CreateModel();
+            var customer = model.Entities["Customer"].CreateEntityObject<EntityObject>();
+            var order = model.Entities["Order"].CreateEntityObject<EntityObject>();
+            order.SetMember("Number", "A-1");
+            order.SetMember("Customer", customer);
+
+            var copy = order.Clone();
+            Assert.NotEqual(order.ObjectUuid, copy.ObjectUuid);
+            Assert.True(copy.IsNew);
+            Assert.Equal("A-1", copy.GetMember("Number"));
+            Assert.Equal(MemberStatus.Changed, copy.GetMemberStatus("Number"));
+            Assert.Equal(customer.ObjectUuid, copy.RelationIdentifiers["Customer"]);
+            Assert.Null(order.Clone(true, false).RelationIdentifiers["Customer"]);
+            Assert.Equal(order.ObjectUuid, order.Clone(false).ObjectUuid);
+        }
+
+        [Fact]
         public void JsonConverterRoundTripsObjectsWithTheirRelations()
         {
             var model = CreateModel();
