@@ -7,9 +7,11 @@ using DaldaVia.Data.Database.Install;
 using DaldaVia.Data.Install;
 using DaldaVia.Data.DataModel;
 using DaldaVia.Data.DataModel.Actions;
+using DaldaVia.Data.DataModel.Signals;
 using DaldaVia.Data.QueryLanguage;
 using DaldaVia.Programmability;
 using DaldaVia.Programmability.DataModel.EntityViews;
+using DaldaVia.Programmability.Functions;
 using DaldaVia.UI.Common.Composition;
 using DaldaVia.UI.Common.Version;
 using Xunit;
@@ -186,6 +188,19 @@ namespace DaldaVia.Tests.Programmability
             var vacationDuration = this.context.SelectSingle("From V In APP_Vacation Where V.APP_VacationUuid = @Vacation Select New With { .Hours = :VacationDurationInHours(V.APP_VacationUuid), .Weeks = :VacationDurationInWeeks(V.APP_VacationUuid) }", leaves);
             var sickLeaveDuration = this.context.SelectSingle("From S In APP_SickLeave Where S.APP_SickLeaveUuid = @SickLeave Select New With { .Hours = :SickLeaveDurationInHours(S.APP_SickLeaveUuid), .Weeks = :SickLeaveDurationInWeeks(S.APP_SickLeaveUuid) }", leaves);
             Assert.Equal(new[] { 8m, 0.2m, 16m, 0.4m }, new[] { vacationDuration.GetMember("Hours"), vacationDuration.GetMember("Weeks"), sickLeaveDuration.GetMember("Hours"), sickLeaveDuration.GetMember("Weeks") }.Select(Convert.ToDecimal));
+        }
+
+        [Fact]
+        public void TimesheetsAndSignalsAreDurationsOrPointsInTime()
+        {
+            // The working time validation reads a day's time sheets as durations: the gap between them is the break.
+            var user = this.Save("APP_UserDetail", ("APP_Username", "walker"));
+            var day = WorkingTimeValidation.GetBreakInformationSingleDay(new[] { this.Timesheet(user, new DateTime(2024, 3, 4, 8, 0, 0), 4), this.Timesheet(user, new DateTime(2024, 3, 4, 12, 30, 0), 4.5) });
+            Assert.Equal(new[] { 8.5, 0.5 }, new[] { day.Work.TotalTime.TotalHours, day.Breaks.TotalTime.TotalHours });
+
+            // Signal storage files each signal by its begin and end time or by its event time.
+            var signals = this.context.Model.Entities.Where(e => e.Name.EndsWith("Signal")).Select(e => e.CreateEntityObject<EntityObject>(this.context.Environment)).ToList();
+            Assert.All(signals, s => Assert.True((s is IDuration) != (s is IPointSignal), s.Entity.Name));
         }
 
         [Fact]
