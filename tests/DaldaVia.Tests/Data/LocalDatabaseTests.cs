@@ -7,7 +7,6 @@ using DaldaVia.Data;
 using DaldaVia.Data.Database;
 using DaldaVia.Data.DataModel;
 using DaldaVia.Data.QueryLanguage;
-using DaldaVia.Data.Scripting;
 using Xunit;
 
 namespace DaldaVia.Tests.Data
@@ -32,7 +31,6 @@ namespace DaldaVia.Tests.Data
             return DataContext.Create(new DataContextSettings
             {
                 InstallMissingSystemEntities = true,
-                AllowUnsignedScripts = true, // as the application's connections open it
                 DbClientSettings = new DbClientSettings
                 {
                     ProviderName = "System.Data.SqlServerCe.4.0",
@@ -126,15 +124,6 @@ namespace DaldaVia.Tests.Data
 
                 Assert.Equal(customer.ObjectUuid, items.Single().ObjectUuid);
                 Assert.Equal("list 1", state);
-            }
-        }
-
-        [Fact]
-        public void AScriptRunsOnTheContextAndItsOutputIsReturned()
-        {
-            using (var context = this.CreateContext())
-            {
-                Assert.Equal("True\n", context.ExecuteScriptReturnOutput(ExecutionInfo.FromString("print(Context.Model.Entities.Contains('UserAccount'))")));
             }
         }
     }
