@@ -184,10 +184,17 @@ namespace DaldaVia.Tests.Programmability
                 ".Remaining = :RemainingVacationWeeks(U.APP_UserDetailUuid, @End), .Average = :AverageHoursOfWorkPerDay(U.APP_UserDetailUuid, @Begin) }", parameters);
             Assert.Equal(new[] { 16.5m, 16m, 4.8m, 8m, -37.5m }, new[] { "Actual", "Planned", "Remaining", "Average", "Overtime" }.Select(n => Convert.ToDecimal(hours.GetMember(n))));
 
+            // The in-memory variants over the loaded rows, and the leaves of a user in an interval.
+            var inMemory = this.context.SelectSingle(
+                "From U In APP_UserDetail Where U.APP_UserDetailUuid = @Id Select New With { U.UserDetailUuid, .Actual = :ActualHoursOfWork2(U.UserDetailUuid, @Begin, @End, False), " +
+                ".Planned = :PlannedHoursOfWork2(U.UserDetailUuid, @Begin, @End, False), .Overtime = :Overtime2(U.UserDetailUuid, @End, False, False), " +
+                ".Remaining = :RemainingVacationWeeks2(U.UserDetailUuid, @End), .Vacation = :VacationDurationInIntervalInHours(@Begin, @End, U.UserDetailUuid), .SickLeave = :SickLeaveDurationInIntervalInWeeks(@Begin, @End, U.UserDetailUuid) }", parameters);
+            Assert.Equal(new[] { 16.5m, 16m, 4.8m, -37.5m, 8m, 0.4m }, new[] { "Actual", "Planned", "Remaining", "Overtime", "Vacation", "SickLeave" }.Select(n => Convert.ToDecimal(inMemory.GetMember(n))));
+
             var leaves = new[] { new QueryParameter("@Vacation", vacation.ObjectUuid), new QueryParameter("@SickLeave", sickLeave.ObjectUuid) };
-            var vacationDuration = this.context.SelectSingle("From V In APP_Vacation Where V.APP_VacationUuid = @Vacation Select New With { .Hours = :VacationDurationInHours(V.APP_VacationUuid), .Weeks = :VacationDurationInWeeks(V.APP_VacationUuid) }", leaves);
+            var vacationDuration = this.context.SelectSingle("From V In APP_Vacation Where V.APP_VacationUuid = @Vacation Select New With { V.VacationUuid, .Hours = :VacationDurationInHours(V.APP_VacationUuid), .Weeks = :VacationDurationInWeeks(V.APP_VacationUuid), .InMemory = :VacationDurationInWeeks2(V.VacationUuid) }", leaves);
             var sickLeaveDuration = this.context.SelectSingle("From S In APP_SickLeave Where S.APP_SickLeaveUuid = @SickLeave Select New With { .Hours = :SickLeaveDurationInHours(S.APP_SickLeaveUuid), .Weeks = :SickLeaveDurationInWeeks(S.APP_SickLeaveUuid) }", leaves);
-            Assert.Equal(new[] { 8m, 0.2m, 16m, 0.4m }, new[] { vacationDuration.GetMember("Hours"), vacationDuration.GetMember("Weeks"), sickLeaveDuration.GetMember("Hours"), sickLeaveDuration.GetMember("Weeks") }.Select(Convert.ToDecimal));
+            Assert.Equal(new[] { 8m, 0.2m, 0.2m, 16m, 0.4m }, new[] { vacationDuration.GetMember("Hours"), vacationDuration.GetMember("Weeks"), vacationDuration.GetMember("InMemory"), sickLeaveDuration.GetMember("Hours"), sickLeaveDuration.GetMember("Weeks") }.Select(Convert.ToDecimal));
         }
 
         [Fact]
