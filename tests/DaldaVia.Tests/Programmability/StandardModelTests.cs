@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.ComponentModel.Composition.Hosting;
 using System.Linq;
 using DaldaVia.Data;
@@ -205,9 +206,18 @@ namespace DaldaVia.Tests.Programmability
             var day = WorkingTimeValidation.GetBreakInformationSingleDay(new[] { this.Timesheet(user, new DateTime(2024, 3, 4, 8, 0, 0), 4), this.Timesheet(user, new DateTime(2024, 3, 4, 12, 30, 0), 4.5) });
             Assert.Equal(new[] { 8.5, 0.5 }, new[] { day.Work.TotalTime.TotalHours, day.Breaks.TotalTime.TotalHours });
 
-            // Signal storage files each signal by its begin and end time or by its event time.
-            var signals = this.context.Model.Entities.Where(e => e.Name.EndsWith("Signal")).Select(e => e.CreateEntityObject<EntityObject>(this.context.Environment)).ToList();
+            // Signal storage files each cleansed signal by its begin and end time or by its event time; the entities hold the
+            // members their interfaces ask for, so the model validates.
+            var signals = this.context.Model.Entities.Where(e => e.Name.StartsWith("APP_Cleansed")).Select(e => e.CreateEntityObject<EntityObject>(this.context.Environment)).ToList();
+            Assert.Equal(13, signals.Count);
             Assert.All(signals, s => Assert.True((s is IDuration) != (s is IPointSignal), s.Entity.Name));
+            IList<PropertyValidationMessage> messages = new List<PropertyValidationMessage>();
+            foreach (var entity in this.context.Model.Entities)
+            {
+                entity.Validate(ref messages, false);
+            }
+
+            Assert.DoesNotContain(messages, m => m.PropertyName == "ImplementedInterfaces");
         }
 
         [Fact]
