@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using DaldaVia.Common;
 using DaldaVia.Data;
 using DaldaVia.Data.Database;
 using DaldaVia.Data.DataModel;
@@ -19,10 +20,14 @@ namespace DaldaVia.Tests.SignalTracker
             "IpConnectSignal EventTime:T InterfaceName HostName DHCPServerName DNSSuffix GatewayName NetworkName NetworkId:G",
             "IpDisconnectSignal EventTime:T InterfaceName",
             "CleansedIpConnectSignal BeginTime:T EndTime:T InterfaceName HostName DHCPServerName DNSSuffix GatewayName NetworkName NetworkId:G",
+            "PhoneCallSignal BeginTime:T EndTime:T Direction PhoneNumber NumberType RemoteParty",
+            "ShortMessageSignal EventTime:T Direction PhoneNumber NumberType RemoteParty Subject",
+            "PhoneCsvSignalTrackerState FetchedUntil:T Configuration",
         };
 
         private readonly string path = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".tic");
         private readonly Guid userAccountId = Guid.NewGuid();
+        private readonly byte[] blobKey = EncryptionHelper.GenerateKey();
 
         public TrackerDatabase()
         {
@@ -35,6 +40,11 @@ namespace DaldaVia.Tests.SignalTracker
             {
                 var names = definition.Split(' ');
                 var entity = new ModelEntity { Name = "APP_" + names[0] };
+                if (names[1] == "BeginTime:T")
+                {
+                    entity.AddImplementedInterface("DaldaVia.Data.DataModel.IDuration");
+                }
+
                 for (var i = 1; i < names.Length; i++)
                 {
                     var member = names[i].Split(':');
@@ -59,10 +69,11 @@ namespace DaldaVia.Tests.SignalTracker
         public DataContext Context { get; }
 
         /// <summary>A context on the database, opened as the program's connections open theirs.</summary>
-        public DataContext OpenContext()
+        public DataContext OpenContext(DataContextType type = DataContextType.NotSet)
         {
             return DataContext.Create(new DataContextSettings
             {
+                DataContextType = type,
                 InstallMissingSystemEntities = true,
                 AllowUnsignedScripts = true,
                 DbClientSettings = new DbClientSettings
@@ -71,6 +82,7 @@ namespace DaldaVia.Tests.SignalTracker
                     ConnectionString = "Data Source=" + this.path,
                     UserAccountId = this.userAccountId,
                     InstallMissingSystemObjects = true,
+                    BlobEncryptionKey = this.blobKey,
                 },
             });
         }
