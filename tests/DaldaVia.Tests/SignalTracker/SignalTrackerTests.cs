@@ -17,8 +17,8 @@ using Xunit;
 namespace DaldaVia.Tests.SignalTracker
 {
     /// <summary>
-    /// The signal tracker's writing of signals into the local database, and the cleansing of what the network tracker
-    /// wrote.
+    /// The trackers, run by the manager as the program runs them, recording signals into the local database through
+    /// the write queue or directly; the manager's clock check; the cleansing of what the network tracker wrote.
     /// </summary>
     [Collection("DaldaViaApplication")] // the composition catalog the manager finds its trackers in is the application's
     public class SignalTrackerTests
