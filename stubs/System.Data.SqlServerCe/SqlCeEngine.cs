@@ -263,15 +263,18 @@ namespace System.Data.SqlServerCe
             lock (RegisterLock)
             {
                 DbProviderFactories.GetFactoryClasses();
-                var table = (DataTable)typeof(DbProviderFactories).GetField("_providerTable", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
-                if (table.Rows.Find(InvariantName) == null)
+                var field = typeof(DbProviderFactories).GetField("_providerTable", BindingFlags.NonPublic | BindingFlags.Static);
+                if (((DataTable)field.GetValue(null)).Rows.Find(InvariantName) == null)
                 {
+                    // A copy with the entry replaces the table, so that a reader on another thread never sees it change.
+                    var table = ((DataTable)field.GetValue(null)).Copy();
                     var row = table.NewRow();
                     row["Name"] = "SQL Server Compact Data Provider 4.0";
                     row["Description"] = ".NET Framework Data Provider for Microsoft SQL Server Compact";
                     row["InvariantName"] = InvariantName;
                     row["AssemblyQualifiedName"] = typeof(SqlCeProviderFactory).AssemblyQualifiedName;
                     table.Rows.Add(row);
+                    field.SetValue(null, table);
                 }
             }
         }
