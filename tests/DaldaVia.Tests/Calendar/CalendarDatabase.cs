@@ -8,7 +8,7 @@ namespace DaldaVia.Tests.Calendar
 {
     /// <summary>
     /// A local database with the entities the timesheet calendar reads (timesheets, weekly hours of work, legal
-    /// holidays, vacations, sick leaves, global settings) and a current user, opened as a client.
+    /// holidays, vacations, sick leaves, template queries, global settings) and a current user, opened as a client.
     /// </summary>
     public sealed class CalendarDatabase : IDisposable
     {
@@ -53,6 +53,10 @@ namespace DaldaVia.Tests.Calendar
                 timesheet.Properties.Add(new BooleanProperty { Name = "APP_IsDurationTimesheet", IsNullable = true });
                 timesheet.Relations.Add(new Relation { Name = "APP_UserDetail", Target = user, BackReferenceName = "APP_Timesheets", IsNullable = true });
                 timesheet.Relations.Add(new Relation { Name = "APP_WorkingTimeWeight", Target = weight, BackReferenceName = "APP_Timesheets", IsNullable = true });
+                var templateQuery = AddEntity(model, "TemplateQuery");
+                templateQuery.Properties.Add(new TextProperty { Name = "APP_TemplateQueryName", MaxStorageSize = 100, IsNullable = true });
+                templateQuery.Properties.Add(new TextProperty { Name = "APP_Query", MaxStorageSize = 4000, IsNullable = true });
+                templateQuery.Properties.Add(new NumericProperty { Name = "APP_SortOrder", Precision = 18, Scale = 0, IsNullable = true });
                 var settings = AddEntity(model, "GlobalSettings");
                 settings.Properties.Add(new BooleanProperty { Name = "APP_IncludeDurationTimesheetsInHoursOfWork", IsNullable = true });
                 settings.Properties.Add(new BooleanProperty { Name = "APP_ShowAbsoluteWorkingTimeInCalendar", IsNullable = true });

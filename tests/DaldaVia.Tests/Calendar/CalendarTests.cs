@@ -52,6 +52,9 @@ namespace DaldaVia.Tests.Calendar
 
         [Fact]
         public void ANewTimesheetIsSavedForTheSelectedUser() => this.scenario.Run("ANewTimesheetIsSavedForTheSelectedUser");
+
+        [Fact]
+        public void ANewTimesheetTakesTheSelectedTemplatesMembersButNotItsTimes() => this.scenario.Run("ANewTimesheetTakesTheSelectedTemplatesMembersButNotItsTimes");
     }
 
     /// <summary>
@@ -221,6 +224,25 @@ namespace DaldaVia.Tests.Calendar
 
             var saved = this.db.Context.Select("From T In Timesheet Where T.BeginTime = @Begin Select T", new[] { new QueryParameter("@Begin", monday.AddHours(10)) }).Single();
             Assert.Equal(this.db.User.ObjectUuid, saved.RelationIdentifiers["UserDetail"]);
+        }
+
+        public void ANewTimesheetTakesTheSelectedTemplatesMembersButNotItsTimes()
+        {
+            var weight = this.db.Save("WorkingTimeWeight", "Weight", 0.5m);
+            var template = this.db.Save("Timesheet", "BeginTime", Tuesday.AddHours(18), "EndTime", Tuesday.AddHours(19), "WorkingTimeWeight", weight, "UserDetail", this.db.User);
+            this.db.Save("TemplateQuery", "TemplateQueryName", "Weighted", "SortOrder", 1m,
+                "Query", "From T In APP_Timesheet Where T.APP_UserDetail.APP_UserDetailUuid = @UserDetailUuid And T.APP_WorkingTimeWeight <> Null Select T");
+            this.OpenMonth();
+
+            this.calendar.LoadTemplateTimesheets(true, true);
+            this.calendar.SelectedTemplateEntityObject = this.calendar.TemplateQueries.Single().TemplateObjects.Single();
+            var timesheet = this.calendar.CreateNewTimesheet().Wait();
+
+            Assert.Equal(template.ObjectUuid, this.calendar.SelectedTemplateEntityObject.EntityObject.Timesheet.ObjectUuid);
+            Assert.Equal(weight.ObjectUuid, timesheet.RelationIdentifiers["WorkingTimeWeight"]);
+            Assert.Equal(this.db.User.ObjectUuid, timesheet.RelationIdentifiers["UserDetail"]);
+            Assert.Null(timesheet.GetMember("BeginTime"));
+            Assert.NotEqual(template.ObjectUuid, timesheet.ObjectUuid);
         }
 
         private static string Convert<TConverter>(Month month)
