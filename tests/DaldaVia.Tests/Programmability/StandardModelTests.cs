@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.ComponentModel.Composition.Hosting;
 using System.Linq;
 using DaldaVia.Data;
@@ -7,9 +8,11 @@ using DaldaVia.Data.Database.Install;
 using DaldaVia.Data.Install;
 using DaldaVia.Data.DataModel;
 using DaldaVia.Data.DataModel.Actions;
+using DaldaVia.Data.DataModel.Signals;
 using DaldaVia.Data.QueryLanguage;
 using DaldaVia.Programmability;
 using DaldaVia.Programmability.DataModel.EntityViews;
+using DaldaVia.Programmability.Functions;
 using DaldaVia.UI.Common.Composition;
 using DaldaVia.UI.Common.Version;
 using Xunit;
@@ -182,10 +185,39 @@ namespace DaldaVia.Tests.Programmability
                 ".Remaining = :RemainingVacationWeeks(U.APP_UserDetailUuid, @End), .Average = :AverageHoursOfWorkPerDay(U.APP_UserDetailUuid, @Begin) }", parameters);
             Assert.Equal(new[] { 16.5m, 16m, 4.8m, 8m, -37.5m }, new[] { "Actual", "Planned", "Remaining", "Average", "Overtime" }.Select(n => Convert.ToDecimal(hours.GetMember(n))));
 
+            // The in-memory variants over the loaded rows, and the leaves of a user in an interval.
+            var inMemory = this.context.SelectSingle(
+                "From U In APP_UserDetail Where U.APP_UserDetailUuid = @Id Select New With { U.UserDetailUuid, .Actual = :ActualHoursOfWork2(U.UserDetailUuid, @Begin, @End, False), " +
+                ".Planned = :PlannedHoursOfWork2(U.UserDetailUuid, @Begin, @End, False), .Overtime = :Overtime2(U.UserDetailUuid, @End, False, False), " +
+                ".Remaining = :RemainingVacationWeeks2(U.UserDetailUuid, @End), .Vacation = :VacationDurationInIntervalInHours(@Begin, @End, U.UserDetailUuid), .SickLeave = :SickLeaveDurationInIntervalInWeeks(@Begin, @End, U.UserDetailUuid) }", parameters);
+            Assert.Equal(new[] { 16.5m, 16m, 4.8m, -37.5m, 8m, 0.4m }, new[] { "Actual", "Planned", "Remaining", "Overtime", "Vacation", "SickLeave" }.Select(n => Convert.ToDecimal(inMemory.GetMember(n))));
+
             var leaves = new[] { new QueryParameter("@Vacation", vacation.ObjectUuid), new QueryParameter("@SickLeave", sickLeave.ObjectUuid) };
-            var vacationDuration = this.context.SelectSingle("From V In APP_Vacation Where V.APP_VacationUuid = @Vacation Select New With { .Hours = :VacationDurationInHours(V.APP_VacationUuid), .Weeks = :VacationDurationInWeeks(V.APP_VacationUuid) }", leaves);
+            var vacationDuration = this.context.SelectSingle("From V In APP_Vacation Where V.APP_VacationUuid = @Vacation Select New With { V.VacationUuid, .Hours = :VacationDurationInHours(V.APP_VacationUuid), .Weeks = :VacationDurationInWeeks(V.APP_VacationUuid), .InMemory = :VacationDurationInWeeks2(V.VacationUuid) }", leaves);
             var sickLeaveDuration = this.context.SelectSingle("From S In APP_SickLeave Where S.APP_SickLeaveUuid = @SickLeave Select New With { .Hours = :SickLeaveDurationInHours(S.APP_SickLeaveUuid), .Weeks = :SickLeaveDurationInWeeks(S.APP_SickLeaveUuid) }", leaves);
-            Assert.Equal(new[] { 8m, 0.2m, 16m, 0.4m }, new[] { vacationDuration.GetMember("Hours"), vacationDuration.GetMember("Weeks"), sickLeaveDuration.GetMember("Hours"), sickLeaveDuration.GetMember("Weeks") }.Select(Convert.ToDecimal));
+            Assert.Equal(new[] { 8m, 0.2m, 0.2m, 16m, 0.4m }, new[] { vacationDuration.GetMember("Hours"), vacationDuration.GetMember("Weeks"), vacationDuration.GetMember("InMemory"), sickLeaveDuration.GetMember("Hours"), sickLeaveDuration.GetMember("Weeks") }.Select(Convert.ToDecimal));
+        }
+
+        [Fact]
+        public void TimesheetsAndSignalsAreDurationsOrPointsInTime()
+        {
+            // The working time validation reads a day's time sheets as durations: the gap between them is the break.
+            var user = this.Save("APP_UserDetail", ("APP_Username", "walker"));
+            var day = WorkingTimeValidation.GetBreakInformationSingleDay(new[] { this.Timesheet(user, new DateTime(2024, 3, 4, 8, 0, 0), 4), this.Timesheet(user, new DateTime(2024, 3, 4, 12, 30, 0), 4.5) });
+            Assert.Equal(new[] { 8.5, 0.5 }, new[] { day.Work.TotalTime.TotalHours, day.Breaks.TotalTime.TotalHours });
+
+            // Signal storage files each cleansed signal by its begin and end time or by its event time; the entities hold the
+            // members their interfaces ask for, so the model validates.
+            var signals = this.context.Model.Entities.Where(e => e.Name.StartsWith("APP_Cleansed")).Select(e => e.CreateEntityObject<EntityObject>(this.context.Environment)).ToList();
+            Assert.Equal(13, signals.Count);
+            Assert.All(signals, s => Assert.True((s is IDuration) != (s is IPointSignal), s.Entity.Name));
+            IList<PropertyValidationMessage> messages = new List<PropertyValidationMessage>();
+            foreach (var entity in this.context.Model.Entities)
+            {
+                entity.Validate(ref messages, false);
+            }
+
+            Assert.DoesNotContain(messages, m => m.PropertyName == "ImplementedInterfaces");
         }
 
         [Fact]
