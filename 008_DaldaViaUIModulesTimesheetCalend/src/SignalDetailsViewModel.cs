@@ -7,6 +7,7 @@ using DaldaVia.Data.DataModel;
 using DaldaVia.SignalProcessing;
 using DaldaVia.SignalProcessing.Details;
 using DaldaVia.UI.Common.Modularity;
+using DaldaVia.UI.Modules.TimesheetCalendar.Controls;
 using DaldaVia.UI.Modules.TimesheetCalendar.Options;
 
 namespace DaldaVia.UI.Modules.TimesheetCalendar
@@ -24,6 +25,7 @@ namespace DaldaVia.UI.Modules.TimesheetCalendar
         /// </summary>
         public static readonly string[] DetailTypes = { "Applications", "Files", "Windows", "Keywords", "LAN", "WLAN" };
 
+        private CancellationTokenSource detailCancellation;
         private CancellationTokenSource lookupCancellation;
         private List<SignalContainer> lookupSignals;
 
@@ -32,6 +34,14 @@ namespace DaldaVia.UI.Modules.TimesheetCalendar
         {
             this.TimesheetCalendarViewModel = timesheetCalendarViewModel;
             this.SelectedSignalDetailsPerType = DetailTypes.ToDictionary(t => t, t => new List<object>());
+            this.SignalDetailsPerType = DetailTypes.ToDictionary(t => t, t => new SignalDetailGroupContainer());
+            timesheetCalendarViewModel.PropertyChanged += (s, e) =>
+            {
+                if (e.PropertyName == "SelectedDay" || e.PropertyName == "SelectedDevice")
+                {
+                    this.LoadSignalDetails();
+                }
+            };
         }
 
         public TimesheetCalendarViewModel TimesheetCalendarViewModel { get; private set; }
@@ -40,6 +50,11 @@ namespace DaldaVia.UI.Modules.TimesheetCalendar
         /// Gets the selected details (ranked words, ranking tree nodes) per detail type.
         /// </summary>
         public Dictionary<string, List<object>> SelectedSignalDetailsPerType { get; private set; }
+
+        /// <summary>
+        /// Gets the details (word rankings, the file tree) of the selected day and device per detail type.
+        /// </summary>
+        public Dictionary<string, SignalDetailGroupContainer> SignalDetailsPerType { get; private set; }
 
         public IEnumerable<object> SelectedSignalDetails
         {
@@ -61,6 +76,46 @@ namespace DaldaVia.UI.Modules.TimesheetCalendar
                 this.lookupSignals = value;
                 this.OnPropertyChanged("LookupSignals");
             }
+        }
+
+        /// <summary>
+        /// Requests the details of every detail type for the selected day of the selected device.
+        /// </summary>
+        public void LoadSignalDetails()
+        {
+            if (this.detailCancellation != null)
+            {
+                this.detailCancellation.Cancel();
+            }
+
+            foreach (var container in this.SignalDetailsPerType.Values)
+            {
+                container.Signals = null;
+            }
+
+            var calendar = this.TimesheetCalendarViewModel;
+            if (calendar.ProcessingManager == null || calendar.SelectedDevice == null)
+            {
+                return;
+            }
+
+            this.detailCancellation = new CancellationTokenSource();
+            var token = this.detailCancellation.Token;
+            var request = new SignalDetailRequest(
+                DetailTypes,
+                new MultiDuration(calendar.SelectedDay, calendar.SelectedDay.AddDays(1).AddTicks(-1)),
+                calendar.SelectedDevice.ObjectUuid,
+                Priority.High,
+                token,
+                (name, detail) => this.Dispatcher.BeginInvoke(new Action(() =>
+                {
+                    if (!token.IsCancellationRequested)
+                    {
+                        this.SignalDetailsPerType[name].Signals = detail;
+                    }
+                })));
+
+            calendar.ProcessingManager.Request(new ProcessingRequest(new SignalTrackRequest[0], new[] { request }, new SignalLookupRequest[0], calendar.Devices.Select(d => d.ObjectUuid).ToArray(), ProcessingConfigurationProvider.GetConfiguration()));
         }
 
         /// <summary>

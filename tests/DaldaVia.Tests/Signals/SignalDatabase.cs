@@ -18,7 +18,7 @@ namespace DaldaVia.Tests.Signals
         private static readonly string[] SignalEntities =
         {
             "UserActiveSignal BeginTime", "CleansedUserActiveSignal BeginTime", "CleansedComputerActiveSignal BeginTime",
-            "CleansedWindowActiveSignal BeginTime WindowTitle ProcessName", "CleansedPhoneCallSignal BeginTime Direction RemoteParty",
+            "CleansedWindowActiveSignal BeginTime WindowTitle ProcessName ProductName", "CleansedPhoneCallSignal BeginTime Direction RemoteParty",
             "CleansedIpConnectSignal BeginTime", "CleansedWifiAvailableSignal BeginTime", "CleansedAttendanceClockSignal EventTime",
             "CleansedFileSystemSignal EventTime FullPath", "CleansedEmailSentSignal EventTime Subject", "CleansedShortMessageSignal EventTime",
             "CleansedWorkItemChangeSignal EventTime", "CleansedChangeSetSignal EventTime", "CleansedUserNoteSignal EventTime Note",
