@@ -94,8 +94,16 @@ namespace DaldaVia.Tests.Calendar
         public void Dispose()
         {
             CalendarSession.Close();
-            this.db.Dispose();
-            Directory.Delete(this.folder, true);
+            try
+            {
+                this.db.Dispose();
+                Directory.Delete(this.folder, true);
+            }
+            catch (IOException)
+            {
+                // A load of the month still running in the background may write beside the database: the temporary
+                // folders are left behind then.
+            }
         }
 
         /// <summary>
