@@ -8,6 +8,10 @@ using DaldaVia.Data.DataModel;
 using DaldaVia.UI.Common;
 using Xunit;
 
+// The tests run one at a time: the program opens its data contexts and registers its modules' functions one after
+// the other, and Mono's XAML schema context (read by every database client's install) is not safe beside another thread.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
 namespace DaldaVia.Tests.UICommon
 {
     /// <summary>
@@ -122,14 +126,5 @@ namespace DaldaVia.Tests.UICommon
             DaldaViaApplication.Current.InitializeSettings();
             Assert.Equal("pa55word", DaldaViaApplication.Current.ApplicationSettings.ServicePassword);
         }
-    }
-
-    /// <summary>
-    /// The tests of the application's start run alone: the program registers its modules' functions before any query
-    /// runs, and the registration is not safe beside a query of another test.
-    /// </summary>
-    [CollectionDefinition("DaldaViaApplication", DisableParallelization = true)]
-    public class DaldaViaApplicationCollection
-    {
     }
 }
