@@ -99,12 +99,10 @@ namespace DaldaVia.Data.Properties {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to User does not have permissions for entity {0} and member {1}..
+        ///   Looks up a localized string similar to User does not have administrator permissions..
         /// </summary>
         internal static string DataContext_NoAdminPermission {
             get {
-                // The text has two placeholders, entity then member, which the caller fills with
-                // string.Format.
                 return ResourceManager.GetString("DataContext_NoAdminPermission", resourceCulture);
             }
         }

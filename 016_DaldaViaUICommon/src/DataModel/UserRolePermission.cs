@@ -31,7 +31,7 @@ namespace DaldaVia.UI.Common.DataModel
                     Name = "APP_PreventModificationOfDefaultRoles",
                     ElementGuid = new Guid("6C8E0A2B-4D6F-4B8A-9C1E-5A7C9E1B3D46"),
                     InvariantFriendlyName = "APP_PreventModificationOfDefaultRoles",
-                    AccessType = PermissionType.Update | PermissionType.Delete,
+                    AccessType = PermissionType.Write,
                     Condition = "Current.Code <> 'Admin' And Current.Code <> 'User'",
                     Message = "The default roles must not be edited or deleted.",
                     Ownership = Ownership.ApplicationSpecific

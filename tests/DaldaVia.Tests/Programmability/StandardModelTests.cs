@@ -10,6 +10,7 @@ using DaldaVia.Data.DataModel;
 using DaldaVia.Data.DataModel.Actions;
 using DaldaVia.Data.DataModel.Signals;
 using DaldaVia.Data.QueryLanguage;
+using DaldaVia.Data.Security;
 using DaldaVia.Programmability;
 using DaldaVia.Programmability.DataModel.EntityViews;
 using DaldaVia.Programmability.Functions;
@@ -275,6 +276,35 @@ namespace DaldaVia.Tests.Programmability
             Assert.True(this.Execute("APP_DeleteInvoiceAction", new[] { invoice }).Succeeded());
             Assert.Null(this.Reload(invoice));
             Assert.Null(this.Reload(design).RelationIdentifiers["Invoice"]);
+        }
+
+        [Fact]
+        public void TheAdminHoldsTheRoleAndAClerkIsRefusedTheSettings()
+        {
+            var account = this.context.Model.Entities["SYS_UserAccount"].CreateEntityObject<EntityObject>(Guid.NewGuid());
+            account.MarkAsNew(true);
+            this.context.SaveObject(account);
+            var clerk = this.Save("APP_UserDetail", ("APP_Username", "clerk"), ("APP_UserAccount", account));
+            this.Save("APP_UserDetailRole", ("APP_UserDetail", clerk), ("APP_UserRole", this.context.SelectSingle("From R In APP_UserRole Where R.APP_Code = 'User' Select R")));
+
+            this.context.DisableSystemMode();
+            try
+            {
+                Assert.True(this.context.UserHasAdminRole());
+                this.context.SaveModel(this.context.GetWritableModel(true));
+                this.context.BeginImpersonateUser(account.ObjectUuid);
+                Assert.False(this.context.UserHasAdminRole());
+                Assert.Equal("User does not have administrator permissions.", Assert.Throws<SecurityException>(() => this.context.SaveModel(this.context.GetWritableModel(true))).Message);
+
+                var settings = this.context.SelectSingle("From G In APP_GlobalSettings Select G");
+                Assert.Throws<SecurityException>(() => settings.SetMember("APP_AllowDurationTimesheets", false));
+                Assert.Equal("Only administrators are allowed to modify settings.", Assert.Single(PermissionEvaluator.GetUnsatisfiedEntityCrudPermissions(settings, this.context.Environment)).Message);
+            }
+            finally
+            {
+                this.context.EndImpersonateUser();
+                this.context.EnableSystemMode();
+            }
         }
 
         [Fact]
