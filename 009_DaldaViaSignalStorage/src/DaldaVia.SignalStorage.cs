@@ -164,8 +164,8 @@ namespace DaldaVia.SignalStorage
                                     {
                                         // A signal already in the chunk makes the whole store
                                         // fail, and the transaction is rolled back. Duplicates are
-                                        // judged by EntityObject equality.
-                                        if (existingContent.Intersect(newContent).Count() > 0)
+                                        // judged by their ObjectUuid.
+                                        if (existingContent.Intersect(newContent, new EntityObjectComparer()).Count() > 0)
                                         {
                                             throw new ArgumentException("Trying to store already stored signal");
                                         }

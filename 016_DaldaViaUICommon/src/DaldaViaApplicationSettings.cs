@@ -1368,6 +1368,10 @@ namespace DaldaVia.UI.Common
                 }
             }
 
+            if (this.ProcessingConfiguration == null)
+            {
+                this.ProcessingConfiguration = new ProcessingConfiguration();
+            }
             if (this.ApplicationDetailsSettings == null)
             {
                 this.ApplicationDetailsSettings = new SignalDetailsSettings() { IsExpanded = true, Position = 0, DetailLevel = DetailLevel.Low, SortOrder = SortOrder.Value };

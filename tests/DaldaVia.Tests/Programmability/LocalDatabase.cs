@@ -21,6 +21,9 @@ namespace DaldaVia.Tests.Programmability
 
         public DataContext Context { get; private set; }
 
+        /// <summary>The settings it was opened with last.</summary>
+        public DataContextSettings Settings { get; private set; }
+
         private string ConnectionString => "Data Source=" + this.path;
 
         /// <summary>Opens the database again, as the application does after the wizard, so the environment holds the account's user.</summary>
@@ -32,7 +35,7 @@ namespace DaldaVia.Tests.Programmability
 
         private DataContext Open()
         {
-            return DataContext.Create(new DataContextSettings
+            return DataContext.Create(this.Settings = new DataContextSettings
             {
                 DataContextType = DataContextType.Client,
                 AllowUnsignedScripts = true, // as the application's connections open it

@@ -1,7 +1,14 @@
 using System;
 using System.Collections.Generic;
 using System.ComponentModel.Composition.Hosting;
+using System.IO;
 using System.Linq;
+using System.Reactive.Linq;
+using System.Runtime.CompilerServices;
+using System.Text;
+using System.Threading;
+using System.Xml.Linq;
+using ClosedXML.Excel;
 using DaldaVia.Data;
 using DaldaVia.Data.Database;
 using DaldaVia.Data.Database.Install;
@@ -9,12 +16,19 @@ using DaldaVia.Data.Install;
 using DaldaVia.Data.DataModel;
 using DaldaVia.Data.DataModel.Actions;
 using DaldaVia.Data.DataModel.Signals;
+using DaldaVia.Data.DataModel.View;
+using DaldaVia.Data.Export.Excel;
+using DaldaVia.Data.Import;
 using DaldaVia.Data.QueryLanguage;
 using DaldaVia.Programmability;
 using DaldaVia.Programmability.DataModel.EntityViews;
 using DaldaVia.Programmability.Functions;
+using DaldaVia.SignalProcessing.Cache;
+using DaldaVia.SignalProcessing.SignalTypes;
 using DaldaVia.UI.Common.Composition;
 using DaldaVia.UI.Common.Version;
+using DaldaVia.Windows.Controls.ModelEntityControls;
+using Newtonsoft.Json;
 using Xunit;
 
 namespace DaldaVia.Tests.Programmability
@@ -28,11 +42,13 @@ namespace DaldaVia.Tests.Programmability
     {
         private readonly DataContext context;
         private readonly Feature[] features;
+        private readonly DataContextSettings settings;
 
         public StandardModelTests(InstalledDatabase database)
         {
             this.context = database.Context;
             this.features = database.Features;
+            this.settings = database.Settings;
             this.context.EnableSystemMode();
         }
 
@@ -48,6 +64,8 @@ namespace DaldaVia.Tests.Programmability
             }
 
             public DataContext Context => this.database.Context;
+
+            public DataContextSettings Settings => this.database.Settings;
 
             /// <summary>The features the update coordinator gathered, in their order.</summary>
             public Feature[] Features { get; }
@@ -316,6 +334,114 @@ namespace DaldaVia.Tests.Programmability
             finally
             {
                 this.context.EnableSystemMode();
+            }
+        }
+
+        [Fact]
+        public void AnImportOnAStoredDefinitionReportsItsResultAsTheImportDialogReadsIt()
+        {
+            // The definition editor stores the definition as UTF-8 bytes, which the import dialog reads back.
+            var sheet = new ImportSheetDefinition { SourceWorksheetName = "default", TargetModelEntityName = "APP_Customer" };
+            sheet.Columns.Add(new ImportColumnDefinition { SourceColumnName = "Code", TargetPropertyName = "APP_Code", IsKey = true });
+            sheet.Columns.Add(new ImportColumnDefinition { SourceColumnName = "Name", TargetPropertyName = "APP_CompanyName" });
+            var book = new ImportBookDefinition { SourceProvider = "csv" };
+            book.Sheets.Add(sheet);
+            var definition = this.Save("APP_ImportDefinition", ("APP_ImportDefinitionName", "Customers"), ("APP_Definition", Encoding.UTF8.GetBytes(new XDocument(book.WriteXML()).ToString())));
+            var stored = (byte[])this.context.SelectSingle("From I In ImportDefinition Where I.ImportDefinitionUuid = @DefId Select I", new[] { new QueryParameter("DefId", definition.ObjectUuid) }).GetMember("Definition");
+
+            var state = this.Save("APP_ImportTaskState");
+            ImportServiceClientFactory.Create(this.context, this.settings.CloneForFork(this.context))
+                .Import(Encoding.UTF8.GetString(stored), Encoding.UTF8.GetBytes("Code;Name\nI1;Imported One\n"), "customers.csv", true, state.ObjectUuid, definition.ObjectUuid, "Customers", null, null).Wait();
+
+            // On completion the dialog reads the task state's result, JSON as bytes.
+            var result = (byte[])this.context.SelectSingleAsync(new EntityObjectProxy(state.ObjectUuid, state.Entity.Name)).Wait().GetMember("APP_ImportResult");
+            using (var reader = new JsonTextReader(new StreamReader(new MemoryStream(result))))
+            {
+                Assert.Equal(1, ImportResult.FromJSON(reader, this.context.Model).CreatedCounts["default"]);
+            }
+        }
+
+        [Fact]
+        public void AListIsExportedWithoutATemplateAsItsRowsValuesUnderTheirHeaders()
+        {
+            var austria = this.context.SelectSingle("From C In APP_Country Where C.APP_IsoCode = 'AT' Select C");
+            this.Save("APP_Customer", ("APP_Code", "X1"), ("APP_CompanyName", "Export One"), ("APP_Town", "Graz"), ("APP_Country", austria), ("APP_HourlyRate", 90m));
+            var domain = AppDomain.CreateDomain("ListExport", null, AppDomain.CurrentDomain.SetupInformation);
+            try
+            {
+                // A list naming only its entity is queried with all its relations, as the grid does.
+                var export = (ListExport)domain.CreateInstanceAndUnwrap(typeof(ListExport).Assembly.FullName, typeof(ListExport).FullName);
+                var rows = export.Run(this.settings.DbClientSettings.ConnectionString, this.settings.DbClientSettings.UserAccountId, "APP_DefaultCustomerList", "From C In APP_Customer.Include(*) Where C.APP_Code = 'X1' Select C");
+                Assert.Equal(new[] { "Customer Code|Company Name|Town|Country|Hourly Rate", "X1|Export One|Graz|Austria|90" }, rows);
+            }
+            finally
+            {
+                AppDomain.Unload(domain);
+            }
+        }
+
+        [Fact]
+        public void ProcessingBooksTheUsersTimesheetsButNotItsDurations()
+        {
+            var day = new DateTime(2024, 4, 2);
+            this.Timesheet(this.context.Environment.CurrentUser, day.AddHours(9), 2);
+            var duration = this.Timesheet(this.context.Environment.CurrentUser, day.AddHours(13), 1);
+            duration.SetMember("APP_IsDurationTimesheet", true);
+            this.context.SaveObject(duration);
+
+            DurationSignal[] booked = null;
+            using (var done = new ManualResetEventSlim())
+            {
+                new TimesheetDurationCache(this.context).LoadAsync(new MultiDuration(day, day.AddDays(1)), t =>
+                {
+                    booked = t;
+                    done.Set();
+                });
+                Assert.True(done.Wait(TimeSpan.FromSeconds(30)), "The timesheets did not answer.");
+            }
+
+            Assert.Equal(new[] { day.AddHours(9) }, booked.Select(t => t.BeginTime));
+        }
+
+        /// <summary>
+        /// A list of the model in its grid and exported, in an application domain of its own: the controls' assembly,
+        /// which prepares the grid's columns, stops Mono's XAML reader once loaded (see ReportDefinitionTests).
+        /// </summary>
+        public class ListExport : MarshalByRefObject
+        {
+            public string[] Run(string connectionString, Guid userAccountId, string listName, string query)
+            {
+                var settings = new DataContextSettings { DataContextType = DataContextType.Client, PerformVersionCheck = false };
+                settings.DbClientSettings = new DbClientSettings { ProviderName = "System.Data.SqlServerCe.4.0", ConnectionString = connectionString, UserAccountId = userAccountId };
+                using (var context = DataContext.Create(settings))
+                {
+                    context.EnableSystemMode();
+                    var list = (List)context.Model.EntityViews[listName].Configuration;
+                    var columns = list.Columns.OfType<BoundCell>().ToList();
+                    var data = Export(context, list.ModelEntityName, columns, context.Select(query).ToList());
+                    using (var workbook = new XLWorkbook(new MemoryStream(data)))
+                    {
+                        return workbook.Worksheets.First().RowsUsed().Select(r => string.Join("|", r.Cells(1, columns.Count).Select(c => c.GetString()))).ToArray();
+                    }
+                }
+            }
+
+            /// <summary>
+            /// The grid's columns prepared from the members their content names (CellTemplateBuilder.Create), then the
+            /// list exported without a template. Compiled only when called, after the model and the list are read.
+            /// </summary>
+            [MethodImpl(MethodImplOptions.NoInlining)]
+            private static byte[] Export(DataContext context, string entityName, List<BoundCell> columns, List<EntityObject> items)
+            {
+                foreach (var cell in columns)
+                {
+                    if (CellTemplateBuilder.FindPropertyOrRelation(context.Model.Entities[entityName], cell.Content, out var entity, out var property, out var relation))
+                    {
+                        CellTemplateBuilder.PrepareCell(cell, entity, property, relation, context.Localizer);
+                    }
+                }
+
+                return XlsxExporter2.Export(null, items, columns, null, CancellationToken.None);
             }
         }
     }

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using System.Threading;
 using System.Xaml;
@@ -10,7 +11,10 @@ using DaldaVia.SignalProcessing;
 using DaldaVia.SignalProcessing.Definitions;
 using DaldaVia.SignalProcessing.SignalTypes;
 using DaldaVia.SignalStorage;
+using DaldaVia.UI.Common;
+using DaldaVia.UI.Modules.TimesheetCalendar.Options;
 using Xunit;
+using ProcessingConfiguration = DaldaVia.SignalProcessing.ProcessingConfiguration;
 
 namespace DaldaVia.Tests.Signals
 {
@@ -23,7 +27,7 @@ namespace DaldaVia.Tests.Signals
 
         private static DateTime At(double hours) => Day.AddHours(hours);
 
-        private static IDictionary<string, SignalBase[]> Request(SignalDatabase db, Guid device, Guid[] allDevices, params string[] names)
+        private static IDictionary<string, SignalBase[]> Request(SignalDatabase db, Guid device, Guid[] allDevices, ProcessingConfiguration configuration, params string[] names)
         {
             Processing definitions;
             using (var stream = typeof(Processing).Assembly.GetManifestResourceStream("DaldaVia.SignalProcessing.Definitions.Processing.xaml"))
@@ -42,7 +46,7 @@ namespace DaldaVia.Tests.Signals
                         done.Signal();
                     }
                 });
-                manager.Request(new ProcessingRequest(new[] { track }, new SignalDetailRequest[0], new SignalLookupRequest[0], allDevices, new ProcessingConfiguration()));
+                manager.Request(new ProcessingRequest(new[] { track }, new SignalDetailRequest[0], new SignalLookupRequest[0], allDevices, configuration));
                 Assert.True(done.Wait(TimeSpan.FromSeconds(30)), "Tracks not finished: " + string.Join(", ", names.Except(results.Keys)));
             }
 
@@ -68,7 +72,7 @@ namespace DaldaVia.Tests.Signals
                     db.NewSignal("CleansedComputerActiveSignal", At(10), At(11.5)),
                 });
 
-                var result = Request(db, db.Device.ObjectUuid, new[] { db.Device.ObjectUuid }, "UserActive", "ComputerActiveOnly");
+                var result = Request(db, db.Device.ObjectUuid, new[] { db.Device.ObjectUuid }, new ProcessingConfiguration(), "UserActive", "ComputerActiveOnly");
 
                 // Breaks up to the configured 10 minutes are bridged.
                 Assert.Equal(new[] { "09:00-10:00", "11:00-11:20" }, Spans(result["UserActive"]));
@@ -91,8 +95,22 @@ namespace DaldaVia.Tests.Signals
                 });
                 db.AddTimesheet(At(10), At(12));
 
-                // Every track the calendar asks for the selected device comes back.
-                var result = Request(db, db.Device.ObjectUuid, new[] { db.Device.ObjectUuid, phone.ObjectUuid }, "UnbookedActivity", "BookedActivity", "OtherBooked", "OtherComputerActivity",
+                // Every track the calendar asks for the selected device comes back, asked with the processing
+                // configuration of the application's settings, here new ones.
+                System.Environment.SetEnvironmentVariable("XDG_DATA_HOME", Path.Combine(db.Folder, "data"));
+                IdentifierHelper.CommandLineConfigurationName = "Test";
+                DaldaViaApplication.Current.InitializeSettings();
+                ProcessingConfiguration configuration;
+                try
+                {
+                    configuration = ProcessingConfigurationProvider.GetConfiguration();
+                }
+                finally
+                {
+                    DaldaViaApplication.Current.Dispose();
+                }
+
+                var result = Request(db, db.Device.ObjectUuid, new[] { db.Device.ObjectUuid, phone.ObjectUuid }, configuration, "UnbookedActivity", "BookedActivity", "OtherBooked", "OtherComputerActivity",
                     "PhoneCalls", "ShortMessages", "WorkItemChanges", "ChangeSets", "Email", "UserNotes", "NonAllDayOutlookAppointments", "AllDayOutlookAppointments");
 
                 Assert.Equal(new[] { "09:00-10:00" }, Spans(result["UnbookedActivity"]));
@@ -119,7 +137,7 @@ namespace DaldaVia.Tests.Signals
                     db.NewSignal("CleansedEmailSentSignal", At(9), lineage: phoneLineage, members: new[] { "Subject", "Invoice" }),
                 });
 
-                var result = Request(db, db.Device.ObjectUuid, new[] { db.Device.ObjectUuid, phone.ObjectUuid }, "PhoneCalls", "Email", "NonAllDayOutlookAppointments");
+                var result = Request(db, db.Device.ObjectUuid, new[] { db.Device.ObjectUuid, phone.ObjectUuid }, new ProcessingConfiguration(), "PhoneCalls", "Email", "NonAllDayOutlookAppointments");
 
                 // Calls of known directions from both devices; one mail per content.
                 Assert.Equal(new[] { "Jones", "Smith" }, result["PhoneCalls"].Cast<PhoneCallSignal>().Select(c => c.RemoteParty).OrderBy(p => p));

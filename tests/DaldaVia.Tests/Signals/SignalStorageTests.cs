@@ -48,6 +48,21 @@ namespace DaldaVia.Tests.Signals
         }
 
         [Fact]
+        public void ASignalStoredAgainIsRefusedAndReadBackOnce()
+        {
+            using (var db = new SignalDatabase())
+            {
+                var storage = new SignalStorageManager(db.Context);
+                var signals = new[] { db.NewSignal("CleansedUserActiveSignal", Day.AddHours(9), Day.AddHours(9.5)) };
+                storage.Store(signals);
+
+                // The chunk's signals are read back as new objects: a stored signal is known by its id.
+                Assert.Throws<ArgumentException>(() => storage.Store(signals));
+                Assert.Single(storage.Load(new MultiDuration(Day.AddHours(8), Day.AddHours(10)), "CleansedUserActiveSignal", db.Device.ObjectUuid));
+            }
+        }
+
+        [Fact]
         public void RemovingARangeKeepsSignalsReachingOutsideItAndRemovingAllDataClearsTheAccount()
         {
             using (var db = new SignalDatabase())
