@@ -214,6 +214,7 @@ namespace DaldaVia.UI.Shell
 			Logger.Write(LogLevel.Detail, "OnStartup");
 			try
 			{
+				ShellViewModel.ModuleToLoad = commandLine.ModuleToLoad;
 				shell = CompositionCatalog.Current.GetExportedValue<ShellView>();
 				if (commandLine.Silent)
 				{

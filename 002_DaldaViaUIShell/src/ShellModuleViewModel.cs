@@ -1,4 +1,6 @@
 using System;
+using System.Collections.Generic;
+using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
@@ -267,6 +269,16 @@ namespace DaldaVia.UI.Shell
             }
         }
 
+
+        /// <summary>
+        /// The module the shell selects when nothing was selected before: the visible, enabled module of the given
+        /// type name (the module named on the command line), else the first visible, enabled one; null when none is.
+        /// </summary>
+        public static ShellModuleViewModel SelectFirst(IEnumerable<ShellModuleViewModel> modules, string moduleToLoad)
+        {
+            var selectable = modules.Where(m => m.IsVisible && m.IsEnabled).ToList();
+            return selectable.FirstOrDefault(m => m.TypeName == moduleToLoad) ?? selectable.FirstOrDefault();
+        }
 
         private static bool HasUIModuleIconSupport(ModelEntityBase uimodule)
         {

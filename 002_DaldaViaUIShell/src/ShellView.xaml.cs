@@ -331,7 +331,7 @@ namespace DaldaVia.UI.Shell
             }
 
             // add now all the outlook bar items from the currently set into the WPF control
-            bool alreadySelected = true;
+            ShellModuleViewModel firstModule = ShellModuleViewModel.SelectFirst(this.model.ApplicationModules, ShellViewModel.ModuleToLoad);
             foreach (ShellModuleViewModel entityObject in this.model.ApplicationModules)
             {
                 RadOutlookBarItem outlookItem = new RadOutlookBarItem();
@@ -344,17 +344,16 @@ namespace DaldaVia.UI.Shell
 
                 this.OutlookBar.Items.Add(outlookItem);
                 // Hidden or disabled modules are never selected. For example, with modules A
-                // (hidden), B and C and no earlier selection, B is selected; if C was selected
-                // before, C is selected again. If the earlier module is gone or disabled, nothing
-                // is selected.
+                // (hidden), B and C and no earlier selection, B is selected, or C when the command
+                // line named C; if C was selected before, C is selected again. If the earlier
+                // module is gone or disabled, nothing is selected.
                 if (entityObject.IsVisible && entityObject.IsEnabled)
                 {
-                    if ((alreadySelected && previouslySelectedRadOutlookBarItem is null)
+                    if ((entityObject == firstModule && previouslySelectedRadOutlookBarItem is null)
                         || ((previouslySelectedRadOutlookBarItem != null) && ((ShellModuleViewModel)previouslySelectedRadOutlookBarItem.DataContext).Module.ObjectUuid
                             == entityObject.Module.ObjectUuid))
                     {
                         this.OutlookBar.SelectedItem = outlookItem;
-                        alreadySelected = false;
                     }
                 }
             }

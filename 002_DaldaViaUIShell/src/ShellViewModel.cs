@@ -135,6 +135,12 @@ namespace DaldaVia.UI.Shell
 
 		public static bool HandleSyncDeferral { get; set; }
 
+        /// <summary>
+        /// The type name of the module the shell selects first when it is among the loaded ones (-m on the command
+        /// line); null selects the first one.
+        /// </summary>
+        public static string ModuleToLoad { get; set; }
+
         public CommandBinding Exit { get; private set; }
         public CommandBinding CheckBlobs { get; private set; }
         public CommandBinding DoCleansingCommandBinding { get; private set; }

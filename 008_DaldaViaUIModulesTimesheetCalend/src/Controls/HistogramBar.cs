@@ -15,7 +15,7 @@ namespace DaldaVia.UI.Modules.TimesheetCalendar.Controls
             // This overload takes only a callback, so the default is 0. The callback runs only
             // when the value changes.
             PercentageProperty = DependencyProperty.Register("Percentage", typeof(double), typeof(HistogramBar), new PropertyMetadata(OnPercentageChanged));
-            HistogramBarWidthProperty = DependencyProperty.Register("HistogramBarWidth", typeof(double), typeof(HistogramBar), new PropertyMetadata(null));
+            HistogramBarWidthProperty = DependencyProperty.Register("HistogramBarWidth", typeof(double), typeof(HistogramBar), new PropertyMetadata(0d));
             DefaultStyleKeyProperty.OverrideMetadata(typeof(HistogramBar), new FrameworkPropertyMetadata(typeof(HistogramBar)));
         }
 

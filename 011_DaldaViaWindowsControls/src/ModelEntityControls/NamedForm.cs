@@ -784,6 +784,9 @@ namespace DaldaVia.Windows.Controls.ModelEntityControls
             ApplicationResources.EnsureResource(new GuidConverter());
             ApplicationResources.EnsureResource(new BinaryConverter());
             ApplicationResources.EnsureResource(new ByteArrayToImageConverter());
+            ApplicationResources.EnsureResource(new BooleanToTextConverter());
+            ApplicationResources.EnsureResource(new BooleanCompareConverter());
+            ApplicationResources.EnsureResource(new FindResourceConverter());
 
             this.DefaultDockPosition = DockPosition.Floating;
             this.Actions = new ObservableCollection<ModelAction>();

@@ -394,6 +394,9 @@ namespace DaldaVia.Windows.Controls.ModelEntityControls
             ApplicationResources.EnsureResource(new GuidConverter());
             ApplicationResources.EnsureResource(new BinaryConverter());
             ApplicationResources.EnsureResource(new ByteArrayToImageConverter());
+            ApplicationResources.EnsureResource(new BooleanToTextConverter());
+            ApplicationResources.EnsureResource(new BooleanCompareConverter());
+            ApplicationResources.EnsureResource(new FindResourceConverter());
 
             // New instances dock on the right unless the host changes DefaultDockPosition.
             DefaultDockPosition = DockPosition.Right;
