@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using System.Windows.Forms;
 using DaldaVia.Common;
@@ -283,9 +284,19 @@ namespace DaldaVia.UI.Common
                 this.DataModelLanguage = connectionInformation.DataModelLanguage;
             }
 
+            // A tenant database that is a file on this machine (the management service's stand-in) is a SQL Server
+            // Compact database, shared by the tenant's users and so not encrypted with one account's key.
+            var dataContextSettings = DataContext.GetSettings(connectionInformation, null);
+            if (File.Exists(new System.Data.SqlClient.SqlConnectionStringBuilder(connectionInformation.ConnectionString).DataSource))
+            {
+                dataContextSettings.DbClientSettings.ProviderName = SqlCompactProviderName;
+                dataContextSettings.DbClientSettings.ConnectionString = connectionInformation.ConnectionString;
+                dataContextSettings.DbClientSettings.SkipDatabaseEncryption = true;
+            }
+
             return new DataContextConnection.Settings
             {
-                DataContextSettings = DataContext.GetSettings(connectionInformation, null),
+                DataContextSettings = dataContextSettings,
                 UserAccountUuid = connectionInformation.UserAccountId,
                 IsTenantAdmin = connectionInformation.IsTenantAdmin,
             };

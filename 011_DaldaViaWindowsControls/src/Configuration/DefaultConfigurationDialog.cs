@@ -398,6 +398,8 @@ namespace DaldaVia.Windows.Controls.Configuration
             dataContextSettings.InstallMissingSystemEntities = true;
             dataContextSettings.DataContextType = DataContextType.Client;
             dataContextSettings.PerformVersionCheck = false;
+            // Installed as the upgrade installs features: unsigned scripts allowed, in system mode.
+            dataContextSettings.AllowUnsignedScripts = true;
 
             using (var dataContext = Data.DataContext.Create(dataContextSettings))
             {
@@ -409,7 +411,9 @@ namespace DaldaVia.Windows.Controls.Configuration
               // is needed, using the feature list for the same culture.
               if (UpdateCoordinator.FeatureCheckRequired(false))
               {
+                dataContext.EnableSystemMode();
                 installationManager.ActivateAndInstallFeatures(UpdateCoordinator.GetFeatures(culture, false).ToArray());
+                dataContext.DisableSystemMode();
               }
             }
           });

@@ -1,0 +1,124 @@
+using System;
+using System.ComponentModel.Composition.Hosting;
+using System.Configuration;
+using System.IO;
+using System.Linq;
+using DaldaVia.Common;
+using DaldaVia.Data;
+using DaldaVia.Data.Database;
+using DaldaVia.Data.DataModel;
+using DaldaVia.Data.QueryLanguage;
+using DaldaVia.Data.RoutingService;
+using DaldaVia.Programmability;
+using DaldaVia.UI.Common;
+using DaldaVia.UI.Common.Composition;
+using DaldaVia.UI.Common.Version;
+using Xunit;
+
+namespace DaldaVia.Tests.Configuration
+{
+    /// <summary>
+    /// The first start's account configuration wizard (028 AccountConfigurationViewModel.Validate) without its WPF: its
+    /// calls page by page against the management service's stand-in, then the shell's connections of the next start.
+    /// </summary>
+    [Collection("DaldaViaApplication")]
+    public class AccountConfigurationTests : IDisposable
+    {
+        private readonly string folder = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString());
+
+        public AccountConfigurationTests()
+        {
+            Directory.CreateDirectory(this.folder);
+            System.Environment.SetEnvironmentVariable("XDG_DATA_HOME", Path.Combine(this.folder, "data"));
+            IdentifierHelper.CommandLineConfigurationName = "Test";
+
+            // The program's container: the feature providers of Programmability (its error report handler names WPF's
+            // dialog) and the stand-in, both beside the program.
+            new DaldaViaModule();
+            CompositionCatalog.Current = new CompositionContainer(new AggregateCatalog(
+                new TypeCatalog(typeof(DaldaViaModule).Assembly.GetTypes().Where(t => t != typeof(ErrorReportHandler))),
+                new AssemblyCatalog(typeof(LocalManagementService).Assembly)));
+        }
+
+        public void Dispose()
+        {
+            DaldaViaApplication.Current.Dispose();
+            CompositionCatalog.Current = null;
+            Directory.Delete(this.folder, true);
+        }
+
+        [Fact]
+        public void WizardSetsUpTheDatabaseAndTheAccountAndTheNextStartOpensTheShellsConnections()
+        {
+            var application = DaldaViaApplication.Current;
+            application.InitializeSettings();
+            var settings = application.ApplicationSettings;
+            var userName = ConfigurationManager.AppSettings["LocalManagementService:UserName"];
+            var password = ConfigurationManager.AppSettings["LocalManagementService:Password"];
+
+            // Welcome and account: the service is available and knows the account.
+            var routingService = application.CreateRoutingService();
+            Assert.True(routingService.GetStatus().IsAvailable);
+            settings.UserAccountId = routingService.GetConnectionInformation(userName, password, false).UserAccountId;
+
+            // Database file: a new file with the features installed, then the client and the tenant's server context.
+            settings.ServiceUser = userName;
+            settings.ServicePassword = password;
+            settings.ClientDatabaseFilename = IdentifierHelper.DatabaseFileName;
+            Directory.CreateDirectory(Path.GetDirectoryName(settings.ClientDatabaseFilename));
+            SqlCompactDbClient.CreateDatabase(settings.ClientConnectionString, settings.UserAccountId);
+            using (var dataContext = DataContext.Create(new DataContextSettings
+            {
+                DbClientSettings = new DbClientSettings { ConnectionString = settings.ClientConnectionString, ProviderName = "System.Data.SqlServerCe.4.0", TenantSchema = settings.ServerDatabaseSchema, InstallMissingSystemObjects = true, UserAccountId = settings.UserAccountId },
+                InstallMissingSystemEntities = true,
+                DataContextType = DataContextType.Client,
+                PerformVersionCheck = false,
+                AllowUnsignedScripts = true,
+            }))
+            {
+                var culture = application.DataModelLanguage ?? "en";
+                var configuration = InstallationManager.Create(dataContext, dataModelLanguage: culture);
+                dataContext.EnableSystemMode();
+                configuration.ActivateAndInstallFeatures(UpdateCoordinator.GetFeatures(culture).ToArray());
+                dataContext.DisableSystemMode();
+            }
+
+            Assert.True(application.InitializeDataContext(true, new[] { ConnectionType.Client, ConnectionType.Server }, new[] { ConnectionType.Client, ConnectionType.Server }, true));
+            Assert.True(DataContextConnections.Default.DataContext.Model.Entities.Contains("APP_Timesheet"));
+            var server = DataContextConnections.Current.First(c => c.ConnectionType == ConnectionType.Server).FullDataContext;
+            Assert.Equal(DataContextType.Server, server.DataContextType);
+            // The account's user is the server context's current user; it takes the chosen culture, and has no device yet.
+            var user = server.Environment.CurrentUser;
+            Assert.Equal(userName, user.GetMember("APP_Username"));
+            user.SetMember("APP_CultureInfo", server.SelectSingle("From C In APP_CultureInfo Where C.APP_CultureInfoName = @CultureName Select C", new[] { new QueryParameter("@CultureName", "en-US") }));
+            server.SaveObject(user);
+            Assert.Empty(server.Select("From D In Device Where D.UserAccount.UserAccountUuid = @Id Select D", new[] { new QueryParameter("@Id", settings.UserAccountId) }));
+
+            // Device: a new one.
+            settings.DeviceId = settings.SelectedDeviceId = Guid.NewGuid();
+            settings.Save();
+
+            // Signal data password: a new key, kept with the account on the server.
+            var userNameParam = new[] { new QueryParameter("@Username", userName) };
+            var key = EncryptionHelper.GenerateKey();
+            var salt = EncryptionHelper.GenerateSalt();
+            var protectionKey = EncryptionHelper.DeriveKey("signal data", salt);
+            server.DbClient.BeginTransaction();
+            var account = (EntityObject)server.SelectSingle("From U In UserDetail Where U.Username = @Username Select New With { U.UserAccount }", userNameParam).GetMember("UserAccount");
+            account.SetMember("Salt", salt);
+            account.SetMember("BlobEncryptionKey", EncryptionHelper.Encrypt(key, protectionKey));
+            server.SaveObject(account);
+            server.DbClient.TryCommitTransaction();
+            settings.BlobEncryptionKeyProtectionKey = protectionKey;
+            settings.Save();
+            account = server.SelectSingle("From A In UserAccount Where A.UserAccountUuid = @Id Select A", new[] { new QueryParameter("@Id", settings.UserAccountId) });
+            Assert.Equal(key, EncryptionHelper.Decrypt((byte[])account.GetMember("BlobEncryptionKey"), protectionKey));
+
+            // The next start: the shell's connections, the local database opened from the settings.
+            application.Dispose();
+            application.InitializeSettings();
+            Assert.True(application.InitializeDataContext(true, new[] { ConnectionType.Processing, ConnectionType.Input }, new[] { ConnectionType.Processing }));
+            Assert.True(DataContextConnections.ApplicationClient.DataContext.Model.Entities.Contains("APP_Timesheet"));
+        }
+    }
+}
