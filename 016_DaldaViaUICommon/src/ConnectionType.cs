@@ -16,11 +16,12 @@ namespace DaldaVia.UI.Common
 		// local database, and Input is the server context (the only one with ServerContextOnly).
 		Processing = ApplicationClient,
 		Input = ApplicationServer,
+		// The signal tracker's name of the application's local connection, which its sync manager syncs.
+		SignalTracker = ApplicationClient,
 
 		ClientOffline,
 		FullServerDataContext,
 		WorkManager,
-		SignalTracker,
 		Automatic,
 		Database,
 		ReplicaDatabase,
@@ -34,8 +35,5 @@ namespace DaldaVia.UI.Common
 		Admin,
 		DeveloperSeperated,
 		AdministratorSeperated,
-
-		/// <summary>No connection: InitializeDataContext creates none for it.</summary>
-		None
 	}
 }

@@ -94,13 +94,13 @@ namespace DaldaVia.UI.Common
         }
 
         /// <summary>
-        /// Adds a connection for each of createTypes not yet present (None adds nothing), then opens
+        /// Adds a connection for each of createTypes not yet present, then opens
         /// those of initializeTypes; the first of these becomes the default connection. False when a
         /// connection could not be opened.
         /// </summary>
         public bool InitializeDataContext(bool interactive, ConnectionType[] createTypes, ConnectionType[] initializeTypes, bool initialConfiguration = false)
         {
-            foreach (var type in createTypes.Where(t => t != ConnectionType.None))
+            foreach (var type in createTypes)
             {
                 if (!DataContextConnections.Current.Any(c => c.ConnectionType == type))
                 {

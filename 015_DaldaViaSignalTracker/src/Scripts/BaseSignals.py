@@ -3,11 +3,13 @@
 Context.EnableSystemMode()
 model = Context.GetWritableModel()
 for entity in list(model.Entities):
-	if entity.Name.startswith('APP_') and entity.Name.endswith('Signal'):
+	# str() gives the entity's name: entity.Name would be its property called Name where it has one.
+	name = str(entity)
+	if name.startswith('APP_') and name.endswith('Signal'):
 		if not entity.Properties.Contains('APP_Finalized'):
-			entity.Properties.Add(BooleanProperty(Name='APP_Finalized'))
+			entity.Properties.Add(BooleanProperty(Name='APP_Finalized', IsNullable=False))
 		if not entity.Relations.Contains('APP_Lineage'):
-			entity.Relations.Add(Relation(Name='APP_Lineage', Target=model.Entities['SignalLineage'], BackReferenceName=entity.Name[4:] + 's', IsNullable=True))
+			entity.Relations.Add(Relation(Name='APP_Lineage', Target=model.Entities['SignalLineage'], BackReferenceName=name[4:] + 's', IsNullable=True))
 Context.SaveModel(model)
 Context.RefreshModel()
 Context.DisableSystemMode()

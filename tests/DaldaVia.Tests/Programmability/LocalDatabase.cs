@@ -21,6 +21,9 @@ namespace DaldaVia.Tests.Programmability
 
         public DataContext Context { get; private set; }
 
+        /// <summary>The database file, as the settings name it.</summary>
+        public string FileName => this.path;
+
         private string ConnectionString => "Data Source=" + this.path;
 
         /// <summary>Opens the database again, as the application does after the wizard, so the environment holds the account's user.</summary>
@@ -30,11 +33,12 @@ namespace DaldaVia.Tests.Programmability
             this.Context = this.Open();
         }
 
-        private DataContext Open()
+        /// <summary>Opens another context on the database, a client context as the application's or a server context.</summary>
+        public DataContext Open(DataContextType type = DataContextType.Client)
         {
             return DataContext.Create(new DataContextSettings
             {
-                DataContextType = DataContextType.Client,
+                DataContextType = type,
                 AllowUnsignedScripts = true, // as the application's connections open it
                 InstallMissingSystemEntities = true,
                 PerformVersionCheck = false,

@@ -11,6 +11,7 @@ using DaldaVia.SignalTracker;
 using DaldaVia.SignalTracker.Core.Network;
 using DaldaVia.SignalTracker.PhoneCsv;
 using DaldaVia.SignalStorage;
+using DaldaVia.Tests.Programmability;
 using DaldaVia.UI.Common.Composition;
 using Xunit;
 
@@ -197,6 +198,28 @@ namespace DaldaVia.Tests.SignalTracker
 
                 Assert.Single(errors);
                 Assert.Single(db.Context.Select("From L In SignalLineage Select L"));
+            }
+        }
+
+        [Fact]
+        public void OnAServerDatabaseWithTheStandardModelTheManagerGivesEachSignalEntityItsBaseMembers()
+        {
+            using (var db = StandardModelTests.InstalledDatabase.Install("en", out _))
+            using (var server = db.Open(DataContextType.Server))
+            {
+                // An installation in system mode: a tracker's own signal entity, as its install script adds it, lacks the
+                // members the standard model's have; the manager runs the base signal script on server contexts.
+                server.EnableSystemMode();
+                var model = server.GetWritableModel();
+                model.Entities.Add(new ModelEntity { Name = "APP_KeyboardSignal" });
+                server.SaveModel(model);
+                server.RefreshModel();
+                new SignalTrackerManager(false, false, server, server, Guid.NewGuid()).Dispose();
+
+                server.RefreshModel();
+                var signalEntities = server.Model.Entities.Where(e => e.Name.StartsWith("APP_") && e.Name.EndsWith("Signal")).ToList();
+                Assert.Equal(29, signalEntities.Count);
+                Assert.All(signalEntities, e => Assert.True(e.Properties.Contains("APP_Finalized") && e.Relations.Contains("APP_Lineage"), e.Name));
             }
         }
 

@@ -449,7 +449,7 @@ namespace DaldaVia.SignalTracker.UI
 			try
 			{
 				if (!DaldaViaApplication.Current.InitializeDataContext(true,
-					new[] { ConnectionType.SignalTracker, ConnectionType.None },
+					new[] { ConnectionType.SignalTracker, ConnectionType.ApplicationServer },
 					new[] { ConnectionType.SignalTracker }, false))
 				{
 					ApplicationExtensions.ShutdownClean(System.Windows.Application.Current, -1);
