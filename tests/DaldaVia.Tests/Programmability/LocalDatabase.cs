@@ -24,6 +24,9 @@ namespace DaldaVia.Tests.Programmability
         /// <summary>The settings it was opened with last.</summary>
         public DataContextSettings Settings { get; private set; }
 
+        /// <summary>The database file, as the settings name it.</summary>
+        public string FileName => this.path;
+
         private string ConnectionString => "Data Source=" + this.path;
 
         /// <summary>Opens the database again, as the application does after the wizard, so the environment holds the account's user.</summary>
@@ -33,11 +36,12 @@ namespace DaldaVia.Tests.Programmability
             this.Context = this.Open();
         }
 
-        private DataContext Open()
+        /// <summary>Opens another context on the database, a client context as the application's or a server context.</summary>
+        public DataContext Open(DataContextType type = DataContextType.Client)
         {
             return DataContext.Create(this.Settings = new DataContextSettings
             {
-                DataContextType = DataContextType.Client,
+                DataContextType = type,
                 AllowUnsignedScripts = true, // as the application's connections open it
                 InstallMissingSystemEntities = true,
                 PerformVersionCheck = false,
