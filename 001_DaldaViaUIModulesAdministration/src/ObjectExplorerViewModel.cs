@@ -391,8 +391,8 @@ namespace DaldaVia.UI.Modules.Administration
                     {
                         // The entity's name is also used as its invariant friendly name. The
                         // friendly name from the dialog is written as the default culture's
-                        // localization.
-                        modelEntityEditor.Entity = new ModelEntity() { Name = newEntityView.Model.EntityName, InvariantFriendlyName = newEntityView.Model.EntityName };
+                        // localization. A new entity belongs to the user unless its name carries a prefix.
+                        modelEntityEditor.Entity = new ModelEntity() { Ownership = Ownership.User, Name = newEntityView.Model.EntityName, InvariantFriendlyName = newEntityView.Model.EntityName };
                         // The localization row is found by entity name. If no row exists, no
                         // localization is set.
                         var row = modelEntityEditor.ViewModel.LocalizationGridViewModel.FindRow(RowType.Entity, modelEntityEditor.Entity.Name);
@@ -439,8 +439,8 @@ namespace DaldaVia.UI.Modules.Administration
                     var actionEditor = CompositionCatalog.Current.GetExportedValue<ActionEditorView>();
                     actionEditor.ViewModel.Prepare(activeConnection, true);
                     // New actions start with an IronPython sample that iterates the input set,
-                    // when there is one, and does nothing else.
-                    actionEditor.ViewModel.Action = new ModelAction() { Name = newActionView.Model.Name, InvariantFriendlyName = newActionView.Model.Name, Binding = new IronPythonBinding() { SourceCode = "clr.AddReference(\"System\")\n\ndef actionSample(actionContext):\n\tif actionContext.InputSet <> None:\n\t\tfor item in actionContext.InputSet:\n\t\t\t#item.MyMember = newValue\n\t\t\t#actionContext.DataContext.SaveObject(item);\n\t\t\tpass" } };
+                    // when there is one, and does nothing else. Like a new entity, it belongs to the user.
+                    actionEditor.ViewModel.Action = new ModelAction() { Ownership = Ownership.User, Name = newActionView.Model.Name, InvariantFriendlyName = newActionView.Model.Name, Binding = new IronPythonBinding() { SourceCode = "clr.AddReference(\"System\")\n\ndef actionSample(actionContext):\n\tif actionContext.InputSet <> None:\n\t\tfor item in actionContext.InputSet:\n\t\t\t#item.MyMember = newValue\n\t\t\t#actionContext.DataContext.SaveObject(item);\n\t\t\tpass" } };
                     actionEditor.Model.HasChanges = true;
                     actionEditor.Loaded += (o, e) => ((UIElement)o).Focus();
                     var row = actionEditor.ViewModel.LocalizationGridViewModel.FindRow(RowType.Action, actionEditor.ViewModel.Action.Name);

@@ -9,13 +9,17 @@ namespace DaldaVia.UI.Common
 	{
 		ApplicationServer,
 		ApplicationClient,
-		Server,
-		Client,
 
-		// The shell's names of the application's two connections: signals are processed in the
-		// local database, and Input is the server context (the only one with ServerContextOnly).
+		// The program's two connections under the names its parts give them: the server context
+		// (the account wizard's Server, the shell's Input, the only one with ServerContextOnly),
+		// where the administration changes the model, and the local database (Client, the shell's
+		// Processing, where signals are processed). Impersonation takes both (SilverlightOut, Local).
+		Server = ApplicationServer,
+		Client = ApplicationClient,
 		Processing = ApplicationClient,
 		Input = ApplicationServer,
+		SilverlightOut = ApplicationServer,
+		Local = ApplicationClient,
 
 		ClientOffline,
 		FullServerDataContext,
@@ -25,11 +29,9 @@ namespace DaldaVia.UI.Common
 		Database,
 		ReplicaDatabase,
 		Sync,
-		Local,
 		Remote,
 		Online,
 		WCF,
-		SilverlightOut,
 		Individual,
 		Admin,
 		DeveloperSeperated,

@@ -1279,9 +1279,9 @@ namespace DaldaVia.Data.JsonConverters
             else if (property is NumericProperty)
             {
                 toJson = (o, writer) => {
-                    if (o != null && o is decimal)
+                    if (o != null)
                     {
-                        writer.WriteValue(((decimal)o).ToString(System.Globalization.CultureInfo.InvariantCulture.NumberFormat));
+                        writer.WriteValue(Convert.ToDecimal(o).ToString(System.Globalization.CultureInfo.InvariantCulture.NumberFormat));
                     }
                     else
                     {

@@ -1,23 +1,25 @@
 namespace DaldaVia.Data.JsonConverters
 {
     using System.Collections.Generic;
-    using System.Xaml;
 
     using DaldaVia.Data.DataModel;
 
     using Newtonsoft.Json;
 
     /// <summary>
-    /// The anonymous result types of a select on the wire: an array of their XAML.
+    /// The anonymous result types of a select on the wire: an array of the JSON their model attributes name (each
+    /// with its type); the default display property travels as its property's flag.
     /// </summary>
     public static class ModelEntityBaseJsonConverter
     {
+        private static readonly JsonSerializer Serializer = JsonSerializer.Create(new JsonSerializerSettings { TypeNameHandling = TypeNameHandling.Auto });
+
         public static void WriteAnonymousTypeArray(JsonWriter writer, Model model, IEnumerable<ModelEntityBase> modelEntities)
         {
             writer.WriteStartArray();
             foreach (var modelEntity in modelEntities)
             {
-                writer.WriteValue(DaldaViaXamlServices.Save(modelEntity));
+                Serializer.Serialize(writer, modelEntity, typeof(ModelEntityBase));
             }
 
             writer.WriteEndArray();
@@ -37,7 +39,7 @@ namespace DaldaVia.Data.JsonConverters
 
             while (reader.Read() && reader.TokenType != JsonToken.EndArray)
             {
-                var modelEntity = (ModelEntityBase)XamlServices.Parse((string)reader.Value);
+                var modelEntity = Serializer.Deserialize<ModelEntityBase>(reader);
                 modelEntity.RebuildContentMap();
                 modelEntities.Add(modelEntity);
             }

@@ -1,9 +1,12 @@
 using System;
+using System.Data.SqlServerCe;
 using System.Globalization;
 using System.Linq;
 using System.Reflection;
+using System.Threading;
 using DaldaVia.Data;
 using DaldaVia.Data.DataModel;
+using DaldaVia.Data.DataModel.Actions;
 using DaldaVia.Tests.ImportExport;
 using DaldaVia.UI.Common;
 using DaldaVia.UI.Modules.Administration;
@@ -26,6 +29,12 @@ namespace DaldaVia.Tests.Administration
         [Fact]
         public void PropertyRelationAndValidationFromTheEntityEditorDialogsAreStoredWithTheEntity() => Run(nameof(CreateDialogSession.PropertyRelationAndValidationFromTheEntityEditorDialogsAreStoredWithTheEntity));
 
+        [Fact]
+        public void ANewEntityWithAPropertyAndANewActionAsTheExplorerCreatesThemAreSavedAndReadBack() => Run(nameof(CreateDialogSession.ANewEntityWithAPropertyAndANewActionAsTheExplorerCreatesThemAreSavedAndReadBack));
+
+        [Fact]
+        public void TheShellsServerConnectionTakesTheExplorersModelChangesAndImpersonationTakesTheOpenContexts() => Run(nameof(CreateDialogSession.TheShellsServerConnectionTakesTheExplorersModelChangesAndImpersonationTakesTheOpenContexts));
+
         private static void Run(string test)
         {
             var domain = AppDomain.CreateDomain("Administration", null, AppDomain.CurrentDomain.SetupInformation);
@@ -44,11 +53,14 @@ namespace DaldaVia.Tests.Administration
         /// </summary>
         public void RunHere(string test)
         {
+            // The explorer points at WPF's UIElement and error dialog, which Mono lacks: the test assembly answers for
+            // PresentationCore and PresentationFramework with the types below.
+            AppDomain.CurrentDomain.AssemblyResolve += (s, e) => e.Name.StartsWith("PresentationCore,") || e.Name.StartsWith("PresentationFramework,") ? typeof(CreateDialogTests).Assembly : null;
             using (var db = new LocalDatabase())
             {
                 try
                 {
-                    typeof(CreateDialogSession).GetMethod(test).Invoke(null, new object[] { db.Context });
+                    typeof(CreateDialogSession).GetMethod(test).Invoke(null, new object[] { db });
                 }
                 catch (TargetInvocationException ex)
                 {
@@ -64,10 +76,10 @@ namespace DaldaVia.Tests.Administration
     /// </summary>
     internal static class CreateDialogSession
     {
-        public static void ExplorerDialogsRefuseNamesTheModelHoldsAndAcceptNewOnes(DataContext context)
+        public static void ExplorerDialogsRefuseNamesTheModelHoldsAndAcceptNewOnes(LocalDatabase db)
         {
             StartApplication();
-            var connection = new DataContextConnection { Name = "Local", ConnectionType = ConnectionType.Database, DataContext = context };
+            var connection = new DataContextConnection { Name = "Local", ConnectionType = ConnectionType.Database, DataContext = db.Context };
 
             var entity = new NewEntityViewModel { DataContextConnection = connection, EntityName = "Customer", InvariantFriendlyName = "Customer" };
             Assert.Equal(Resources.NewEntity_EntityAlreadyExists, entity.Error);
@@ -92,9 +104,10 @@ namespace DaldaVia.Tests.Administration
             Assert.Empty(culture.Error);
         }
 
-        public static void PropertyRelationAndValidationFromTheEntityEditorDialogsAreStoredWithTheEntity(DataContext context)
+        public static void PropertyRelationAndValidationFromTheEntityEditorDialogsAreStoredWithTheEntity(LocalDatabase db)
         {
             StartApplication();
+            var context = db.Context;
             var model = context.GetWritableModel();
             var invoice = model.Entities["Invoice"];
 
@@ -125,10 +138,150 @@ namespace DaldaVia.Tests.Administration
             Assert.Equal(Resources.NewModelEntityProperty_PropertyAlreadyExists, property.Error);
         }
 
+        /// <summary>
+        /// A name without a prefix, as typed in the explorer's dialogs: the new entity, its property and the new action
+        /// belong to the user.
+        /// </summary>
+        public static void ANewEntityWithAPropertyAndANewActionAsTheExplorerCreatesThemAreSavedAndReadBack(LocalDatabase db)
+        {
+            StartApplication();
+            var context = db.Context;
+            var connection = new DataContextConnection { Name = "Local", ConnectionType = ConnectionType.Database, DataContext = context };
+            var model = context.GetWritableModel();
+            var entityDialog = new NewEntityViewModel { DataContextConnection = connection, EntityName = "Gadget", InvariantFriendlyName = "Gadget" };
+            Assert.Empty(entityDialog.Error);
+            model.Entities.Add(new ModelEntity { Ownership = Ownership.User, Name = entityDialog.EntityName, InvariantFriendlyName = entityDialog.EntityName });
+            var property = new NewModelEntityPropertyModel { ModelEntity = model.Entities["Gadget"], PropertyName = "Weight", InvariantFriendlyName = "Weight", SelectedDataType = typeof(NumericProperty) };
+            model.Entities["Gadget"].Properties.Add(property.CreateSelectedInstance());
+            var actionDialog = new NewActionViewModel { DataContextConnection = connection, Name = "ScoreGadgets", InvariantFriendlyName = "Score gadgets" };
+            Assert.Empty(actionDialog.Error);
+            model.Actions.Add(new ModelAction { Ownership = Ownership.User, Name = actionDialog.Name, InvariantFriendlyName = actionDialog.Name, Binding = new IronPythonBinding { SourceCode = "pass" } });
+
+            context.SaveModel(model);
+            context.RefreshModel();
+
+            Assert.Equal("USR_Weight", context.Model.Entities["USR_Gadget"].Properties["Weight"].Name);
+            Assert.Equal(Ownership.User, context.Model.Actions["ScoreGadgets"].Ownership);
+            Assert.Equal(Resources.NewAction_ActionAlreadyExists, new NewActionViewModel { DataContextConnection = connection, Name = "ScoreGadgets", InvariantFriendlyName = "Again" }.Error);
+        }
+
+        /// <summary>
+        /// The connections as the shell's start leaves them: the local database open (Processing) and the server
+        /// context (Input). The server (SQL Server through the routing service) is not here: the settings' database
+        /// opened as a server context stands in for it. The contexts open before the explorer loads WindowsBase.
+        /// </summary>
+        public static void TheShellsServerConnectionTakesTheExplorersModelChangesAndImpersonationTakesTheOpenContexts(LocalDatabase db)
+        {
+            var admin = db.Settings.DbClientSettings.UserAccountId;
+            var other = Guid.NewGuid();
+            AddUser(db.Context, admin, "admin");
+            AddUser(db.Context, other, "other");
+            StartApplication();
+            DaldaViaApplication.Current.ApplicationSettings.ClientDatabaseFilename = new SqlCeConnectionStringBuilder(db.Settings.DbClientSettings.ConnectionString).DataSource;
+            DaldaViaApplication.Current.ApplicationSettings.UserAccountId = admin;
+            try
+            {
+                Assert.True(DaldaViaApplication.Current.InitializeDataContext(false, new[] { ConnectionType.Processing, ConnectionType.Input }, new[] { ConnectionType.Processing }));
+                var processing = DataContextConnections.ApplicationClient;
+                var input = DataContextConnections.ApplicationServer;
+                input.CreateSettings = () =>
+                {
+                    var settings = processing.CreateSettings();
+                    settings.DataContextSettings.DataContextType = DataContextType.Server;
+                    return settings;
+                };
+                input.InitializeOrThrow();
+                Administer(processing, input, other);
+            }
+            finally
+            {
+                DaldaViaApplication.Current.Dispose();
+            }
+        }
+
+        /// <summary>
+        /// The explorer opens on the first connection; the server context is picked in its list (the selection
+        /// completes on the synchronization context, here the thread pool's). The entity editor saves there; then the
+        /// impersonation command's connections take another user, until it ends.
+        /// </summary>
+        private static void Administer(DataContextConnection processing, DataContextConnection input, Guid other)
+        {
+            SynchronizationContext.SetSynchronizationContext(new SynchronizationContext());
+            var explorer = new ObjectExplorerViewModel();
+            WaitFor(() => explorer.SelectedDataContextConnection == processing);
+            Assert.False(explorer.SelectedDataContextIsServerContext);
+            explorer.SelectedDataContextConnection = input;
+            WaitFor(() => explorer.SelectedDataContextConnection == input);
+            Assert.True(explorer.SelectedDataContextIsServerContext);
+
+            var context = (DataContext)input.DataContext;
+            var model = context.GetWritableModel();
+            model.Entities.Add(new ModelEntity { Ownership = Ownership.User, Name = "Gadget", InvariantFriendlyName = "Gadget" });
+            model.Entities["Gadget"].Properties.Add(new NewModelEntityPropertyModel { ModelEntity = model.Entities["Gadget"], PropertyName = "Weight", InvariantFriendlyName = "Weight", SelectedDataType = typeof(NumericProperty) }.CreateSelectedInstance());
+            context.SaveModel(model);
+            context.RefreshModel();
+            Assert.True(context.Model.Entities["Gadget"].Properties.Contains("Weight"));
+
+            DaldaViaApplication.Current.BeginImpersonate(other, DataContextConnections.Current.Where(d => d.ConnectionType == ConnectionType.SilverlightOut || d.ConnectionType == ConnectionType.Local).ToArray());
+            Assert.Equal(new[] { "other", "other" }, new[] { processing, input }.Select(c => c.DataContext.Environment.CurrentUser.GetMember("Username")));
+            DaldaViaApplication.Current.EndImpersonate();
+            Assert.Equal(new[] { "admin", "admin" }, new[] { processing, input }.Select(c => c.DataContext.Environment.CurrentUser.GetMember("Username")));
+        }
+
+        private static void AddUser(DataContext context, Guid userAccountId, string name)
+        {
+            var account = context.Model.Entities["UserAccount"].CreateEntityObject<EntityObject>(userAccountId, null);
+            account.MarkAsNew(true);
+            context.SaveObject(account);
+            var user = context.Model.Entities["APP_UserDetail"].CreateEntityObject<EntityObject>();
+            user.SetMember("Username", name);
+            user.RelationIdentifiers["UserAccount"] = userAccountId;
+            context.SaveObject(user);
+        }
+
+        private static void WaitFor(Func<bool> condition)
+        {
+            for (var i = 0; i < 500 && !condition(); i++)
+            {
+                Thread.Sleep(10);
+            }
+
+            Assert.True(condition());
+        }
+
         private static void StartApplication()
         {
             IdentifierHelper.CommandLineConfigurationName = "Test";
             DaldaViaApplication.Current.InitializeSettings();
         }
+    }
+}
+
+namespace System.Windows
+{
+    /// <summary>
+    /// Test stand-in for WPF's UIElement, the type of the object explorer's command target (see CreateDialogTests.RunHere).
+    /// </summary>
+    public class UIElement
+    {
+    }
+
+    /// <summary>
+    /// Test stand-ins for WPF's routed event handler and its arguments, the type of the explorer's focusing handlers.
+    /// </summary>
+    public delegate void RoutedEventHandler(object sender, RoutedEventArgs e);
+
+    public class RoutedEventArgs : EventArgs
+    {
+    }
+}
+
+namespace System.Windows.Controls
+{
+    /// <summary>
+    /// Test stand-in for WPF's Control, the base of the error dialog the explorer reports to (see CreateDialogTests.RunHere).
+    /// </summary>
+    public class Control
+    {
     }
 }

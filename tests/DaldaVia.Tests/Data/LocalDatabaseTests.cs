@@ -6,7 +6,9 @@ using System.Threading;
 using DaldaVia.Data;
 using DaldaVia.Data.Database;
 using DaldaVia.Data.DataModel;
+using DaldaVia.Data.JsonConverters;
 using DaldaVia.Data.QueryLanguage;
+using Newtonsoft.Json;
 using Xunit;
 
 namespace DaldaVia.Tests.Data
@@ -102,6 +104,29 @@ namespace DaldaVia.Tests.Data
                 var read = context.SelectSingle("From X In Project Select X");
                 Assert.Equal("B-1", read.GetMember("Code"));
                 Assert.Equal("Build", read.GetMember("Title"));
+            }
+        }
+
+        [Fact]
+        public void AGroupedSelectResultOfAnAnonymousTypeRoundTripsThroughTheJsonConverters()
+        {
+            using (var context = this.CreateContext())
+            {
+                AddEntity(context, "Customer", "Name");
+                foreach (var name in new[] { "Smith", "Smith", "Jones" })
+                {
+                    var customer = context.Model.Entities["Customer"].CreateEntityObject<EntityObject>();
+                    customer.SetMember("Name", name);
+                    context.SaveObject(customer);
+                }
+
+                var items = context.Select("From C In Customer Select New With { .N = Count(), C.Name }");
+                var text = new StringWriter();
+                JsonEntityObjectList.Write(new JsonTextWriter(text), context.Model, new JsonEntityObjectList { AnonynmousTypes = JsonEntityObjectList.FindAnonymousTypes(items, context.Model), Items = items });
+                var read = JsonEntityObjectList.Read(new JsonTextReader(new StringReader(text.ToString())), context.Model, null);
+
+                Assert.Equal(items.First().Entity.Name, read.AnonynmousTypes.Single().Name);
+                Assert.Equal(new[] { "Jones:1", "Smith:2" }, read.Items.Select(i => i.GetMember("Name") + ":" + i.GetMember("N")).OrderBy(s => s));
             }
         }
 
