@@ -241,7 +241,8 @@ namespace DaldaVia.UI.Common
             return new DataContextConnection
             {
                 ConnectionType = type,
-                Name = type.ToString(),
+                // The two connections have several names (ConnectionType); the calendar looks the local one up as "Client".
+                Name = type == ConnectionType.Client ? "Client" : type == ConnectionType.Server ? "Server" : type.ToString(),
                 CreateSettings = LocalConnectionTypes.Contains(type) ? (Func<DataContextConnection.Settings>)this.CreateLocalSettings : this.CreateServerSettings,
                 VersionCheckFailed = this.UpgradeDatabase,
             };
