@@ -214,6 +214,15 @@ namespace DaldaVia.Data.Sync
                     queryForLocalVersion = targetTables.First().QueryForLocalVersion;
                 }
 
+                // A server without table-valued parameters (a SQL Server Compact file) takes the ids as a list in the
+                // query text, as ModelAction does.
+                string sourceObjectUuids = "@SourceObjectUuid";
+                if (!this.SyncSession.ServerDataContext.DbClient.SupportsTableValuedParameters)
+                {
+                    sourceObjectUuids = string.Format("({0})", string.Join(",", ids.Rows.Cast<DataRow>().Select(r => "{" + r[0] + "}")));
+                    ids = null;
+                }
+
                 QueryParameter[] parameter = new QueryParameter[]
                     {
                         new QueryParameter("@SourceObjectUuid", ids),
@@ -222,13 +231,13 @@ namespace DaldaVia.Data.Sync
 
                 // At first let's see which of the sourceChanges are really available in server
                 ICollection<EntityObject> eos = this.SyncSession.ServerDataContext.DbClient.Select(
-                    String.Format(CultureInfo.InvariantCulture, queryForLocalVersion, entity.Name),
+                    String.Format(CultureInfo.InvariantCulture, queryForLocalVersion, entity.Name).Replace("@SourceObjectUuid", sourceObjectUuids),
                     this.SyncSession.ServerDataContext.Model,
                     new SelectSettings { BlobHandling = BlobHandling.DoNotReadBlobs },
                     parameter);
 
                 ICollection<EntityObject> dead_eos = this.SyncSession.ServerDataContext.Select(
-                    String.Format(CultureInfo.InvariantCulture, "From X In DeadOf({0}) Where X.SYS_DeadUuid In @SourceObjectUuid Select X With ( VersionInfoOnly )", entity.Name),
+                    String.Format(CultureInfo.InvariantCulture, "From X In DeadOf({0}) Where X.SYS_DeadUuid In {1} Select X With ( VersionInfoOnly )", entity.Name, sourceObjectUuids),
                     new QueryParameter[] { new QueryParameter("@SourceObjectUuid", ids) });
 
 

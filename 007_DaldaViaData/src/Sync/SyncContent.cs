@@ -12,10 +12,11 @@ namespace DaldaVia.Data.Sync
         DataUploadOnly = 3,
         DataOnly = 4,
 
-        // Names under which callers ask for the same content.
+        // Names under which callers ask for the same content. The sync manager's sync (Data) takes the model's changes
+        // before the data: it reports a model step and lists the entities the download brings.
         NoSync = None,
         Schema = ModelOnly,
-        Data = DataOnly,
-        DataAndUserSettings = ModelAndData
+        Data = ModelAndData,
+        DataAndUserSettings = DataOnly
     }
 }

@@ -398,8 +398,6 @@ namespace DaldaVia.Windows.Controls.Configuration
             dataContextSettings.InstallMissingSystemEntities = true;
             dataContextSettings.DataContextType = DataContextType.Client;
             dataContextSettings.PerformVersionCheck = false;
-            // Installed as the upgrade installs features: unsigned scripts allowed, in system mode.
-            dataContextSettings.AllowUnsignedScripts = true;
 
             using (var dataContext = Data.DataContext.Create(dataContextSettings))
             {
@@ -411,9 +409,9 @@ namespace DaldaVia.Windows.Controls.Configuration
               // is needed, using the feature list for the same culture.
               if (UpdateCoordinator.FeatureCheckRequired(false))
               {
-                dataContext.EnableSystemMode();
-                installationManager.ActivateAndInstallFeatures(UpdateCoordinator.GetFeatures(culture, false).ToArray());
-                dataContext.DisableSystemMode();
+                // Recorded as the upgrade records them on a local database: their model and data come from the
+                // tenant with the first (initial) sync.
+                installationManager.ActivateAndInstallFeatures(UpdateCoordinator.GetFeatures(culture, false).ToArray(), ComponentInstallationOptions.None);
               }
             }
           });

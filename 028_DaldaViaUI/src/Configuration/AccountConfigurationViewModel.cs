@@ -655,9 +655,6 @@ namespace DaldaVia.UI.Configuration
                                     // No version check is done on a database that was just
                                     // created.
                                     dataContextSettings.PerformVersionCheck = false;
-                                    // The features are installed as the upgrade installs them: unsigned
-                                    // scripts allowed, in system mode (a new database has no user yet).
-                                    dataContextSettings.AllowUnsignedScripts = true;
 
                                     using (var dataContext = DataContext.Create(dataContextSettings))
                                     {
@@ -666,9 +663,9 @@ namespace DaldaVia.UI.Configuration
                                         var configuration = Data.Database.InstallationManager.Create(dataContext, dataModelLanguage: culture);
                                         if (UpdateCoordinator.FeatureCheckRequired())
                                         {
-                                            dataContext.EnableSystemMode();
-                                            configuration.ActivateAndInstallFeatures(UpdateCoordinator.GetFeatures(culture).ToArray());
-                                            dataContext.DisableSystemMode();
+                                            // Recorded as the upgrade records them on a local database: their model
+                                            // and data come from the tenant with the first (initial) sync.
+                                            configuration.ActivateAndInstallFeatures(UpdateCoordinator.GetFeatures(culture).ToArray(), ComponentInstallationOptions.None);
                                         }
                                     }
 

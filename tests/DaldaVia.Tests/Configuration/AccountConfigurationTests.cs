@@ -9,6 +9,7 @@ using DaldaVia.Data.Database;
 using DaldaVia.Data.DataModel;
 using DaldaVia.Data.QueryLanguage;
 using DaldaVia.Data.RoutingService;
+using DaldaVia.Data.Sync;
 using DaldaVia.Programmability;
 using DaldaVia.UI.Common;
 using DaldaVia.UI.Common.Composition;
@@ -19,12 +20,19 @@ namespace DaldaVia.Tests.Configuration
 {
     /// <summary>
     /// The first start's account configuration wizard (028 AccountConfigurationViewModel.Validate) without its WPF: its
-    /// calls page by page against the management service's stand-in, then the shell's connections of the next start.
+    /// calls page by page against the management service's stand-in and its first sync, then the shell's connections of
+    /// the next start.
     /// </summary>
     [Collection("DaldaViaApplication")]
     public class AccountConfigurationTests : IDisposable
     {
         private readonly string folder = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString());
+
+        static AccountConfigurationTests()
+        {
+            // SyncSession reads its queries with WPF's XamlReader: the test assembly answers for it (see LocalSyncTests).
+            AppDomain.CurrentDomain.AssemblyResolve += (s, e) => e.Name.StartsWith("PresentationFramework,") ? typeof(AccountConfigurationTests).Assembly : null;
+        }
 
         public AccountConfigurationTests()
         {
@@ -61,7 +69,7 @@ namespace DaldaVia.Tests.Configuration
             Assert.True(routingService.GetStatus().IsAvailable);
             settings.UserAccountId = routingService.GetConnectionInformation(userName, password, false).UserAccountId;
 
-            // Database file: a new file with the features installed, then the client and the tenant's server context.
+            // Database file: a new file with the features recorded, then the client and the tenant's server context.
             settings.ServiceUser = userName;
             settings.ServicePassword = password;
             settings.ClientDatabaseFilename = IdentifierHelper.DatabaseFileName;
@@ -73,19 +81,15 @@ namespace DaldaVia.Tests.Configuration
                 InstallMissingSystemEntities = true,
                 DataContextType = DataContextType.Client,
                 PerformVersionCheck = false,
-                AllowUnsignedScripts = true,
             }))
             {
                 var culture = application.DataModelLanguage ?? "en";
-                var configuration = InstallationManager.Create(dataContext, dataModelLanguage: culture);
-                dataContext.EnableSystemMode();
-                configuration.ActivateAndInstallFeatures(UpdateCoordinator.GetFeatures(culture).ToArray());
-                dataContext.DisableSystemMode();
+                InstallationManager.Create(dataContext, dataModelLanguage: culture).ActivateAndInstallFeatures(UpdateCoordinator.GetFeatures(culture).ToArray(), ComponentInstallationOptions.None);
             }
 
-            Assert.True(application.InitializeDataContext(true, new[] { ConnectionType.Client, ConnectionType.Server }, new[] { ConnectionType.Client, ConnectionType.Server }, true));
-            Assert.True(DataContextConnections.Default.DataContext.Model.Entities.Contains("APP_Timesheet"));
-            var server = DataContextConnections.Current.First(c => c.ConnectionType == ConnectionType.Server).FullDataContext;
+            // (The wizard's Client and Server connections are the application's.)
+            Assert.True(application.InitializeDataContext(true, new[] { ConnectionType.ApplicationClient, ConnectionType.ApplicationServer }, new[] { ConnectionType.ApplicationClient, ConnectionType.ApplicationServer }, true));
+            var server = DataContextConnections.Current.First(c => c.ConnectionType == ConnectionType.ApplicationServer).FullDataContext;
             Assert.Equal(DataContextType.Server, server.DataContextType);
             // The account's user is the server context's current user; it takes the chosen culture, and has no device yet.
             var user = server.Environment.CurrentUser;
@@ -114,11 +118,39 @@ namespace DaldaVia.Tests.Configuration
             account = server.SelectSingle("From A In UserAccount Where A.UserAccountUuid = @Id Select A", new[] { new QueryParameter("@Id", settings.UserAccountId) });
             Assert.Equal(key, EncryptionHelper.Decrypt((byte[])account.GetMember("BlobEncryptionKey"), protectionKey));
 
+            // The first sync, as the wizard's sync manager runs it (SyncManager.Sync; the manager is a WPF Freezable): on
+            // clones of the application's two connections in sync mode, the manager's content, marked initial.
+            var sync = new[] { ConnectionType.ApplicationClient, ConnectionType.ApplicationServer }.Select(type =>
+            {
+                var connection = DataContextConnections.Current.First(c => c.ConnectionType == type).Clone();
+                var createSettings = connection.CreateSettings;
+                connection.CreateSettings = () => { var s = createSettings(); s.DataContextSettings.IsSyncMode = true; return s; };
+                connection.InitializeOrThrow();
+                return connection;
+            }).ToArray();
+            sync[0].FullDataContext.Sync(new SyncSettings
+            {
+                BlobRetryInfo = new BlobRetryInfo(), ServerContext = sync[1].FullDataContext, CurrentUserAccountUuid = sync[1].CurrentSettings.UserAccountUuid,
+                SyncContent = SyncContent.Data, UseTransaction = true, IsInitialSync = true, CurrentDeviceId = settings.DeviceId,
+            });
+            Array.ForEach(sync, c => c.FullDataContext.Dispose());
+
+            // The sync succeeded: the wizard saves the new device in the local database.
+            var device = DataContextConnections.Default.DataContext.Model.Entities["SYS_Device"].CreateEntityObject<EntityObject>(settings.DeviceId, null);
+            device.SetMember("DeviceName", "Notebook");
+            device.SetMember("UserAccount", settings.UserAccountId);
+            device.MarkAsNew(true);
+            DataContextConnections.Default.FullDataContext.SaveObject(device);
+
             // The next start: the shell's connections, the local database opened from the settings.
             application.Dispose();
             application.InitializeSettings();
+            // It holds the tenant's model and the account's user, and the device.
             Assert.True(application.InitializeDataContext(true, new[] { ConnectionType.Processing, ConnectionType.Input }, new[] { ConnectionType.Processing }));
-            Assert.True(DataContextConnections.ApplicationClient.DataContext.Model.Entities.Contains("APP_Timesheet"));
+            var local = DataContextConnections.ApplicationClient.FullDataContext;
+            Assert.True(local.Model.Entities.Contains("APP_Timesheet"));
+            Assert.Equal(userName, local.Environment.CurrentUser.GetMember("APP_Username"));
+            Assert.Equal("Notebook", local.SelectSingle("From D In Device Where D.DeviceUuid = @Id Select D", new[] { new QueryParameter("@Id", settings.DeviceId) }).GetMember("DeviceName"));
         }
     }
 }

@@ -112,27 +112,6 @@ namespace DaldaVia.Tests.Sync
             });
         }
 
-        /// <summary>
-        /// Runs an upload as DataContext.Sync sets it up, with the server side of <see cref="LocalServerProvider"/>.
-        /// </summary>
-        private void Upload()
-        {
-            this.batchSizes.Clear();
-            this.completedWork = 0;
-            this.client.EnableSystemMode();
-            this.server.EnableSystemMode();
-            this.client.Model.IsSyncMode = this.server.Model.IsSyncMode = true;
-            var session = SyncSession.Create(this.client, this.server, SyncContent.ModelAndData, true, false);
-            session.CurrentDeviceId = this.deviceId;
-            session.SyncAttemptStarted = DateTime.UtcNow;
-            var orchestrator = new SyncOrchestrator { LocalProvider = new ClientSyncProvider(session), RemoteProvider = new LocalServerProvider(session), Direction = SyncDirectionOrder.Upload };
-            orchestrator.SessionProgress += this.OnProgress;
-            orchestrator.Synchronize();
-            this.client.DisableSystemMode();
-            this.server.DisableSystemMode();
-            this.client.Model.IsSyncMode = this.server.Model.IsSyncMode = false;
-        }
-
         private void OnProgress(object sender, SyncStagedProgressEventArgs e)
         {
             this.batchSizes.Add(e.CompletedWork - this.completedWork);
@@ -219,61 +198,14 @@ namespace DaldaVia.Tests.Sync
             Rename(this.client, "Smith", "Smith (client)");
             this.client.DeleteObject(Find(this.client, "Jones"));
             Save(this.client, "Brown", new byte[] { 4, 5 });
-            this.Upload();
+            this.Sync(SyncDirectionOrder.Upload);
 
             Assert.Equal(new[] { "Brown", "Smith (client)" }, Names(this.server));
             Assert.Equal(new byte[] { 4, 5 }, Find(this.server, "Brown").GetMember("Photo"));
 
             // The client stored what the server took: the next upload moves nothing.
-            this.Upload();
+            this.Sync(SyncDirectionOrder.Upload);
             Assert.All(this.batchSizes, size => Assert.Equal(0u, size));
-        }
-
-        /// <summary>
-        /// The server side of an upload into a local database. The server provider applies entity
-        /// batches with local versions it asks for by a table-valued parameter
-        /// (ServerSyncProvider.GetLocalVersions), which SQL Server Compact refuses
-        /// (DbClient.AddParamsAndValidate); here they go through the server's entity applier, which
-        /// looks its versions up itself. All else is the server provider's own.
-        /// </summary>
-        private sealed class LocalServerProvider : KnowledgeSyncProvider
-        {
-            private readonly SyncSession session;
-            private readonly ServerSyncProvider provider;
-            private SyncKnowledge knowledge;
-
-            public LocalServerProvider(SyncSession session)
-            {
-                this.session = session;
-                this.provider = new ServerSyncProvider(session);
-                this.Configuration.ConflictResolutionPolicy = ConflictResolutionPolicy.SourceWins;
-            }
-
-            public override SyncIdFormatGroup IdFormats => this.provider.IdFormats;
-
-            public override void BeginSession(SyncProviderPosition position, SyncSessionContext context) => this.provider.BeginSession(position, context);
-
-            public override void EndSession(SyncSessionContext context) => this.provider.EndSession(context);
-
-            public override ChangeBatch GetChangeBatch(uint batchSize, SyncKnowledge destinationKnowledge, out object retriever) => this.provider.GetChangeBatch(batchSize, destinationKnowledge, out retriever);
-
-            public override void GetSyncBatchParameters(out uint batchSize, out SyncKnowledge knowledge)
-            {
-                this.provider.GetSyncBatchParameters(out batchSize, out knowledge);
-                this.knowledge = knowledge;
-            }
-
-            public override void ProcessChangeBatch(ConflictResolutionPolicy policy, ChangeBatch changes, object retriever, SyncCallbacks callbacks, SyncSessionStatistics statistics)
-            {
-                if (this.session.CurrentSyncStep == SyncStep.Blobs)
-                {
-                    this.provider.ProcessChangeBatch(policy, changes, retriever, callbacks, statistics);
-                    return;
-                }
-
-                var applier = new EntityObjectChangeApplier(this.session, PartnerType.Server, this.session.ServerDataContext, this.IdFormats);
-                new NotifyingChangeApplier(this.IdFormats).ApplyChanges(policy, changes, (IChangeDataRetriever)retriever, this.knowledge, new ForgottenKnowledge(), applier, null, callbacks);
-            }
         }
     }
 }
