@@ -30,8 +30,9 @@ namespace DaldaVia.UI.Common
         /// </summary>
         private static readonly ConnectionType[] LocalConnectionTypes =
         {
-            ConnectionType.ApplicationClient, ConnectionType.Client, ConnectionType.ClientOffline, ConnectionType.WorkManager,
-            ConnectionType.SignalTracker, ConnectionType.Automatic, ConnectionType.Local, ConnectionType.ReplicaDatabase
+            // ApplicationClient stands for its other names too (Client, Processing, SignalTracker, Local).
+            ConnectionType.ApplicationClient, ConnectionType.ClientOffline, ConnectionType.WorkManager,
+            ConnectionType.Automatic, ConnectionType.ReplicaDatabase
         };
 
         private static readonly DaldaViaApplication current = new DaldaViaApplication();
