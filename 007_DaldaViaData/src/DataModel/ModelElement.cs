@@ -248,11 +248,11 @@ namespace DaldaVia.Data.DataModel
         public abstract void Accept(ModelElementVisitor visitor);
 
         /// <summary>
-        /// Tells whether the element was changed in the version range (min, max] by another replica than the sync partner.
+        /// Tells whether the element was changed in the version range [min, max] by another replica than the sync partner.
         /// </summary>
         public bool HasChanged(ulong minVersion, ulong maxVersion, Guid syncPartnerReplicaId)
         {
-            return this.LastUpdateVersion > minVersion && this.LastUpdateVersion <= maxVersion && this.CurrentSyncSource != syncPartnerReplicaId;
+            return this.LastUpdateVersion >= minVersion && this.LastUpdateVersion <= maxVersion && this.CurrentSyncSource != syncPartnerReplicaId;
         }
 
         public T FindAncestor<T>() where T : ModelElement
