@@ -1,6 +1,7 @@
 using System.Collections.ObjectModel;
 using System.Linq;
 using DaldaVia.Data.Localization.Default;
+using DaldaVia.Tests.Programmability;
 using DaldaVia.UI.Modules.Administration.LocalizationGrid;
 using Xunit;
 
@@ -46,6 +47,65 @@ namespace DaldaVia.Tests.Administration
             }
 
             Assert.Equal(new[] { "a", "b", "b", "c", "d" }, rows.Select(r => r.Key));
+        }
+    }
+
+    /// <summary>
+    /// Translations saved through DefaultLocalizationManager on the standard model, as the localization editor and the
+    /// object explorer's script export save and read them.
+    /// </summary>
+    [Collection("DaldaViaApplication")]
+    public class LocalizationSaveTests : IClassFixture<StandardModelTests.InstalledDatabase>
+    {
+        private readonly DaldaVia.Data.DataContext context;
+
+        public LocalizationSaveTests(StandardModelTests.InstalledDatabase database)
+        {
+            this.context = database.Context;
+        }
+
+        [Fact]
+        public void AnEditedOrRemovedTranslationReadsBackAsSavedAndUntouchedTextsStay()
+        {
+            // The editor's user localizer as the localization grid loads it, and the row of a user entity's name.
+            var user = new DefaultLocalizer();
+            user.MergeFrom(DefaultLocalizationManager.GetUserLocalizations(this.context));
+            var row = new RowViewModel("USR_Machine", RowType.Entity, new StringLocalizer("FriendlyName"), user.Entities["USR_Machine"].FriendlyName);
+            row.SetTextForCulture("de", "Maschine");
+            row.SetTextForCulture("en", "Machine");
+            DefaultLocalizationManager.SaveDirtyUserLocalizations(this.context, user);
+
+            // Meanwhile an exported script's localization lines save a text the editor does not hold.
+            var script = new DefaultLocalizer();
+            script.GenericKeys["Machines"]["de"] = "Maschinen";
+            DefaultLocalizationManager.SaveDirtyUserLocalizations(this.context, script);
+
+            row.SetTextForCulture("de", "Anlage");
+            DefaultLocalizationManager.SaveDirtyUserLocalizations(this.context, user);
+            var stored = DefaultLocalizationManager.GetUserLocalizations(this.context);
+            Assert.Equal(new[] { "Anlage", "Machine", "Maschinen" }, new[] { stored.Entities["USR_Machine"].FriendlyName["de"], stored.Entities["USR_Machine"].FriendlyName["en"], stored.GenericKeys["Machines"]["de"] });
+
+            row.DeleteCultures();
+            DefaultLocalizationManager.SaveDirtyUserLocalizations(this.context, user);
+            stored = DefaultLocalizationManager.GetUserLocalizations(this.context);
+            Assert.Empty(stored.Entities["USR_Machine"].FriendlyName.Cultures);
+            Assert.Equal("Maschinen", stored.GenericKeys["Machines"]["de"]);
+        }
+
+        [Fact]
+        public void TheScriptExportShowsTheUsersTranslationOverTheApplications()
+        {
+            var application = new DefaultLocalizer();
+            application.Entities["APP_Customer"].FriendlyName["de"] = "Kunde";
+            DefaultLocalizationManager.SaveDirtyApplicationLocalizations(this.context, application);
+            var user = new DefaultLocalizer();
+            user.Entities["APP_Customer"].FriendlyName["de"] = "Auftraggeber";
+            DefaultLocalizationManager.SaveDirtyUserLocalizations(this.context, user);
+
+            // As the object explorer merges them before it writes the localization lines.
+            var localizer = DefaultLocalizationManager.GetApplicationLocalizations(this.context);
+            localizer.MergeFrom(DefaultLocalizationManager.GetUserLocalizations(this.context));
+            Assert.Equal("Auftraggeber", localizer.Entities["APP_Customer"].FriendlyName["de"]);
         }
     }
 }

@@ -492,6 +492,9 @@ namespace DaldaVia.Data.Localization.Default
                     }
                 }
             }
+
+            // Texts read are stored, not changed: a merge into them takes the source's texts (StringLocalizer.MergeFrom).
+            localizer.ClearDirtyFlag();
             return localizer;
         }
 

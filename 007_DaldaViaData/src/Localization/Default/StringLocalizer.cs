@@ -99,19 +99,26 @@ namespace DaldaVia.Data.Localization.Default
         }
 
         /// <summary>
-        /// Takes over the texts of the source; cultures the source has removed are removed here too.
+        /// Takes over the texts of the source; cultures the source has removed are removed here too. A culture
+        /// changed (dirty) or removed here keeps its own state, so saving merges the stored texts under the edits.
         /// </summary>
         public void MergeFrom(StringLocalizer source)
         {
-            foreach (var localization in source.localizations.Values)
+            foreach (var localization in source.localizations.Values.Where(l => !this.IsChanged(l.Culture)))
             {
                 this[localization.Culture] = localization.Text;
             }
 
-            foreach (var culture in source.deletedCultures)
+            foreach (var culture in source.deletedCultures.Where(c => !this.IsChanged(c)))
             {
                 this.RemoveCulture(culture);
             }
+        }
+
+        private bool IsChanged(string culture)
+        {
+            LocalizedString localization;
+            return this.deletedCultures.Contains(culture) || (this.localizations.TryGetValue(culture, out localization) && localization.Dirty);
         }
 
         public void ClearDirtyFlag()
