@@ -1,8 +1,9 @@
 // Plain stand-in of the management (routing) server, which this machine does not have: the programs take an exported
 // IRoutingService before the service proxy. It answers from the LocalManagementService:* settings of the program's
 // app.config: the service is available, and the one account it knows gets the connection information of one local
-// tenant, whose server database is a SQL Server Compact file made on first use with the standard data model and the
-// account's user (the tenant's admin). Another user or password is refused as the server refuses it.
+// tenant, whose server database is a SQL Server Compact file made on first use with the standard data model (the
+// container's modules created first, as the programs create them) and the account's user (the tenant's admin).
+// Another user or password is refused as the server refuses it.
 using System;
 using System.ComponentModel.Composition;
 using System.Configuration;
@@ -11,9 +12,11 @@ using System.IO;
 using System.Linq;
 using System.ServiceModel;
 using System.ServiceModel.Security;
+using DaldaVia.Common.Modularity;
 using DaldaVia.Data.Database;
 using DaldaVia.Data.DataModel;
 using DaldaVia.UI.Common;
+using DaldaVia.UI.Common.Composition;
 using DaldaVia.UI.Common.Version;
 using WebManagementService;
 
@@ -73,6 +76,10 @@ namespace DaldaVia.Data.RoutingService
         /// </summary>
         private static void CreateTenantDatabase(ConnectionInformation information)
         {
+            // The model's triggers name types a module registers when it is created: the first caller may not have created
+            // the modules yet (the script runner opens its data context first).
+            CompositionCatalog.Current.GetExports<FrameworkModule, FrameworkModuleMetadata>().Select(module => module.Value).ToList();
+
             using (var engine = new SqlCeEngine(information.ConnectionString))
             {
                 engine.CreateDatabase();
