@@ -59,6 +59,51 @@ namespace DaldaVia.Tests.Configuration
         public void WizardSetsUpTheDatabaseAndTheAccountAndTheNextStartOpensTheShellsConnections()
         {
             var application = DaldaViaApplication.Current;
+            var settings = this.RunWizard(application);
+            var userName = ConfigurationManager.AppSettings["LocalManagementService:UserName"];
+
+            // The next start: the shell's connections, the local database opened from the settings.
+            application.Dispose();
+            application.InitializeSettings();
+            // It holds the tenant's model and the account's user, and the device.
+            Assert.True(application.InitializeDataContext(true, new[] { ConnectionType.Processing, ConnectionType.Input }, new[] { ConnectionType.Processing }));
+            var local = DataContextConnections.ApplicationClient.FullDataContext;
+            Assert.True(local.Model.Entities.Contains("APP_Timesheet"));
+            Assert.Equal(userName, local.Environment.CurrentUser.GetMember("APP_Username"));
+            Assert.Equal("Notebook", local.SelectSingle("From D In Device Where D.DeviceUuid = @Id Select D", new[] { new QueryParameter("@Id", settings.DeviceId) }).GetMember("DeviceName"));
+        }
+
+        [Fact]
+        public void AModelChangeSavedOnTheServerRightAfterASyncReachesTheClientWithTheNextSync()
+        {
+            var application = DaldaViaApplication.Current;
+            var settings = this.RunWizard(application);
+
+            // A user entity, synced; right after that sync the administration adds a property to it and a new entity.
+            var server = DataContextConnections.Current.First(c => c.ConnectionType == ConnectionType.ApplicationServer).FullDataContext;
+            var model = server.GetWritableModel();
+            model.Entities.Add(new ModelEntity { Ownership = Ownership.User, Name = "Machine", SyncBehavior = SyncContent.ModelAndData });
+            server.SaveModel(model);
+            Sync(settings, false);
+            model = server.GetWritableModel();
+            model.Entities["USR_Machine"].Properties.Add(new TextProperty { Ownership = Ownership.User, Name = "Location", MaxStorageSize = 100, IsNullable = true });
+            var vendor = new ModelEntity { Ownership = Ownership.User, Name = "Vendor", SyncBehavior = SyncContent.ModelAndData };
+            vendor.Properties.Add(new TextProperty { Ownership = Ownership.User, Name = "Name", MaxStorageSize = 100, IsNullable = true });
+            model.Entities.Add(vendor);
+            server.SaveModel(model);
+
+            Sync(settings, false);
+            var local = DataContextConnections.Current.First(c => c.ConnectionType == ConnectionType.ApplicationClient).FullDataContext;
+            local.RefreshModel();
+            Assert.True(local.Model.Entities["USR_Machine"].Properties.Contains("USR_Location"));
+            Assert.True(local.Model.Entities["USR_Vendor"].Properties.Contains("USR_Name"));
+            // The table and the column are there.
+            Assert.Empty(local.Select("From M In USR_Machine Where M.USR_Location = Null Select M"));
+            Assert.Empty(local.Select("From V In USR_Vendor Select V"));
+        }
+
+        private DaldaViaApplicationSettings RunWizard(DaldaViaApplication application)
+        {
             application.InitializeSettings();
             var settings = application.ApplicationSettings;
             var userName = ConfigurationManager.AppSettings["LocalManagementService:UserName"];
@@ -118,8 +163,24 @@ namespace DaldaVia.Tests.Configuration
             account = server.SelectSingle("From A In UserAccount Where A.UserAccountUuid = @Id Select A", new[] { new QueryParameter("@Id", settings.UserAccountId) });
             Assert.Equal(key, EncryptionHelper.Decrypt((byte[])account.GetMember("BlobEncryptionKey"), protectionKey));
 
-            // The first sync, as the wizard's sync manager runs it (SyncManager.Sync; the manager is a WPF Freezable): on
-            // clones of the application's two connections in sync mode, the manager's content, marked initial.
+            // The first sync, as the wizard's sync manager runs it, marked initial.
+            Sync(settings, true);
+
+            // The sync succeeded: the wizard saves the new device in the local database.
+            var device = DataContextConnections.Default.DataContext.Model.Entities["SYS_Device"].CreateEntityObject<EntityObject>(settings.DeviceId, null);
+            device.SetMember("DeviceName", "Notebook");
+            device.SetMember("UserAccount", settings.UserAccountId);
+            device.MarkAsNew(true);
+            DataContextConnections.Default.FullDataContext.SaveObject(device);
+            return settings;
+        }
+
+        /// <summary>
+        /// Syncs as the sync manager does (SyncManager.Sync; the manager is a WPF Freezable): on clones of the
+        /// application's two connections in sync mode, the manager's content.
+        /// </summary>
+        private static void Sync(DaldaViaApplicationSettings settings, bool initial)
+        {
             var sync = new[] { ConnectionType.ApplicationClient, ConnectionType.ApplicationServer }.Select(type =>
             {
                 var connection = DataContextConnections.Current.First(c => c.ConnectionType == type).Clone();
@@ -131,26 +192,9 @@ namespace DaldaVia.Tests.Configuration
             sync[0].FullDataContext.Sync(new SyncSettings
             {
                 BlobRetryInfo = new BlobRetryInfo(), ServerContext = sync[1].FullDataContext, CurrentUserAccountUuid = sync[1].CurrentSettings.UserAccountUuid,
-                SyncContent = SyncContent.Data, UseTransaction = true, IsInitialSync = true, CurrentDeviceId = settings.DeviceId,
+                SyncContent = SyncContent.Data, UseTransaction = true, IsInitialSync = initial, CurrentDeviceId = settings.DeviceId,
             });
             Array.ForEach(sync, c => c.FullDataContext.Dispose());
-
-            // The sync succeeded: the wizard saves the new device in the local database.
-            var device = DataContextConnections.Default.DataContext.Model.Entities["SYS_Device"].CreateEntityObject<EntityObject>(settings.DeviceId, null);
-            device.SetMember("DeviceName", "Notebook");
-            device.SetMember("UserAccount", settings.UserAccountId);
-            device.MarkAsNew(true);
-            DataContextConnections.Default.FullDataContext.SaveObject(device);
-
-            // The next start: the shell's connections, the local database opened from the settings.
-            application.Dispose();
-            application.InitializeSettings();
-            // It holds the tenant's model and the account's user, and the device.
-            Assert.True(application.InitializeDataContext(true, new[] { ConnectionType.Processing, ConnectionType.Input }, new[] { ConnectionType.Processing }));
-            var local = DataContextConnections.ApplicationClient.FullDataContext;
-            Assert.True(local.Model.Entities.Contains("APP_Timesheet"));
-            Assert.Equal(userName, local.Environment.CurrentUser.GetMember("APP_Username"));
-            Assert.Equal("Notebook", local.SelectSingle("From D In Device Where D.DeviceUuid = @Id Select D", new[] { new QueryParameter("@Id", settings.DeviceId) }).GetMember("DeviceName"));
         }
     }
 }

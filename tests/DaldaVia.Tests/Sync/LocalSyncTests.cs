@@ -175,27 +175,6 @@ namespace DaldaVia.Tests.Sync
         }
 
         [Fact]
-        public void APropertyAndAnEntityAddedOnTheServerRightAfterASyncReachTheClient()
-        {
-            this.Sync(SyncDirectionOrder.Download);
-
-            // Saved right after the sync, the model change's version is the client's model anchor + 1.
-            var model = this.server.GetWritableModel();
-            model.Entities["Customer"].Properties.Add(new TextProperty { Name = "Location", MaxStorageSize = 100, IsNullable = true });
-            var vendor = new ModelEntity { Name = "Vendor", Ownership = Ownership.User, SyncBehavior = SyncContent.ModelAndData };
-            vendor.Properties.Add(new TextProperty { Name = "Name", MaxStorageSize = 100, IsNullable = true });
-            model.Entities.Add(vendor);
-            this.server.SaveModel(model);
-            this.Sync(SyncDirectionOrder.Download);
-
-            Assert.True(this.client.Model.Entities["Customer"].Properties.Contains("Location"));
-            Assert.True(this.client.Model.Entities["Vendor"].Properties.Contains("Name"));
-            // The client's table and column are there: selects of both entities run.
-            Assert.Empty(this.client.Select("From X In Customer Select X"));
-            Assert.Empty(this.client.Select("From X In Vendor Select X"));
-        }
-
-        [Fact]
         public void MoreThanAThousandChangesOfAnEntityTravelInBatchesOfAThousand()
         {
             for (int i = 0; i < 1001; i++)
