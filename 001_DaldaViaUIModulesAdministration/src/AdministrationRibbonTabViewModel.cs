@@ -101,7 +101,7 @@ namespace DaldaVia.UI.Modules.Administration
       // stay hidden.
       if (administrationView != null)
       {
-        actionItems.Where(ai => !dataContext.Model.Actions.Any(a => a.Name == ai.Name)).ToList().ForEach(tr => actionItems.Remove(tr));
+        actionItems.Where(ai => !dataContext.Model.Actions.Any(a => ai.Tag.Equals(a.Name))).ToList().ForEach(tr => actionItems.Remove(tr));
 
         //add actions ..
         foreach (ModelAction a in dataContext.Model.Actions.OrderBy(a => dataContext.Localizer.GetLocalizedFriendlyName(a, CultureInfo.CurrentUICulture)))
