@@ -105,7 +105,7 @@ namespace DaldaVia.UI.Modules.Administration
 				// Example: Open records time t. If at t+20 ms the active pane moves away from
 				// lastOpenedPane, that pane is focused and made active again. At t+60 ms, or when
 				// a different pane loses activation, the change stands.
-				if (DateTime.Now.Subtract(lastPaneOpenTime) < new TimeSpan(0, 0, 0, 0, 50) && e.OldPane == lastOpenedPane)
+				if (lastOpenedPane != null && DateTime.Now.Subtract(lastPaneOpenTime) < new TimeSpan(0, 0, 0, 0, 50) && e.OldPane == lastOpenedPane)
 				{
 					lastOpenedPane.Focus();
 					DockSite.ActivePane = lastOpenedPane;
