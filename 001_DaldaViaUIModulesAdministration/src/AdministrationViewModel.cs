@@ -124,7 +124,7 @@ namespace DaldaVia.UI.Modules.Administration
 		{
 			OpenFileDialog dialog = new OpenFileDialog();
 			dialog.AddExtension = true;
-			dialog.DefaultExt = "*.tcql";
+			dialog.DefaultExt = ".tcql";
 			dialog.Filter = Resources.Administration_OpenFileFilter;
 			dialog.Title = Resources.Administration_OpenFileTitle;
 
