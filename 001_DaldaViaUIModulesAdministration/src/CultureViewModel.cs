@@ -153,6 +153,7 @@ namespace DaldaVia.UI.Modules.Administration {
                 }).ContinueWith(t => {
                     // The continuation runs only on fault and on the UI thread, so the error
                     // dialog can be shown directly.
+                    RemoveJob(Properties.Resources.LoadingModel);
                     Exception ex = t.Exception.InnerException;
                     Logger.Write(LogLevel.Error, ex);
                     ErrorDialog.ShowErrorMessage(ex);
@@ -244,13 +245,20 @@ namespace DaldaVia.UI.Modules.Administration {
             // Do this delayed, so we don't have conflicts while saving from this editor
             Dispatcher.BeginInvoke(new Action(() => {
                 if (IsWriteable) {
-                    // Reloading resets FallbackCulture and sets HasChanges, so the earlier value
-                    // is kept and restored when there were no pending edits.
+                    // Reloading resets FallbackCulture and sets HasChanges, so the earlier flag
+                    // is kept and restored, and a pending fallback edit is reapplied.
                     bool wasChanged = HasChanges;
+                    Culture pendingFallback = FallbackCulture;
                     WriteableModel = DataContextConnection.FullDataContext.GetWritableModel();
                     // This should not count as changes, because they are probably from this editor
                     if (!wasChanged) {
                         HasChanges = false;
+                    }
+                    else {
+                        Culture restored = null;
+                        if (pendingFallback == null || WriteableModel.Cultures.TryGetValue(pendingFallback.Name, out restored)) {
+                            FallbackCulture = restored;
+                        }
                     }
                 }
                 else {
