@@ -137,10 +137,14 @@ namespace DaldaVia.UI.Modules.Administration.LocalizationGrid
         /// </summary>
         public void SetSearchDescriptors()
         {
-            // Notifications are suspended so that clearing and re-adding the filter refilters the
+            // Notifications are suspended so that removing and re-adding the filter refilters the
             // grid once instead of twice.
             this.localizatonGrid.FilterDescriptors.SuspendNotifications();
-            this.localizatonGrid.FilterDescriptors.Clear();
+            foreach (var old in this.localizatonGrid.FilterDescriptors.OfType<FilterDescriptor>().Where(f => f.Member == "SearchSummary").ToList())
+            {
+                this.localizatonGrid.FilterDescriptors.Remove(old);
+            }
+
             // An empty or null search term leaves no filter, so all rows show.
             if (!string.IsNullOrEmpty(this.viewModel.SearchTerm))
             {
@@ -177,9 +181,8 @@ namespace DaldaVia.UI.Modules.Administration.LocalizationGrid
         {
             var data = LocalizationExporter.ExportToWorkbook(this.ViewModel.ApplicationSpecificLocalizer);
             // A unique temp name gets an .xlsx suffix so the shell opens the file with the
-            // spreadsheet application. The temporary file created by GetTempFileName itself is
-            // left behind.
-            var file = Path.GetTempFileName() + ".xlsx";
+            // spreadsheet application.
+            var file = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".xlsx");
             File.WriteAllBytes(file, data);
 
             System.Diagnostics.Process.Start(file);
@@ -246,6 +249,7 @@ namespace DaldaVia.UI.Modules.Administration.LocalizationGrid
                 case NotifyCollectionChangedAction.Remove:
                     {
                         this.localizatonGrid.Columns.RemoveItems(e.OldItems.Cast<CultureColumn>());
+                        this.RemoveStaleColumnFilters();
                         break;
                     }
 
@@ -253,7 +257,18 @@ namespace DaldaVia.UI.Modules.Administration.LocalizationGrid
                     // On reset only the Key column is rebuilt; culture columns come back through
                     // later Add notifications.
                     this.ResetCultureColumns();
+                    this.RemoveStaleColumnFilters();
                     break;
+            }
+        }
+
+        private void RemoveStaleColumnFilters()
+        {
+            foreach (var filter in this.localizatonGrid.FilterDescriptors
+                .OfType<MemberColumnFilterDescriptor>().Where(f => !this.localizatonGrid.Columns.Contains(f.Column))
+                .ToList())
+            {
+                this.localizatonGrid.FilterDescriptors.Remove(filter);
             }
         }
 
