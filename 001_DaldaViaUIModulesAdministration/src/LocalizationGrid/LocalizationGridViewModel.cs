@@ -291,6 +291,7 @@ namespace DaldaVia.UI.Modules.Administration.LocalizationGrid
 		public void RemoveLocalizer(ModelEntityBase entity)
 		{
 			RowViewModel entityVM = this.Entities.FindItem(entity.Name);
+			entityVM.DeleteCultures();
 			this.Entities.Items.Remove(entityVM);
 			this.Dirty = true;
 		}
@@ -449,6 +450,7 @@ namespace DaldaVia.UI.Modules.Administration.LocalizationGrid
 		public void RemoveFormLocalizer(EntityView form, Permission permission)
 		{
 			RemoveEntityViewLocalizer(this.Forms, form, permission);
+			this.Dirty = true;
 		}
 
 		public void RemoveFormLocalizer(EntityView form)
@@ -734,7 +736,7 @@ namespace DaldaVia.UI.Modules.Administration.LocalizationGrid
 		/// </summary>
 		public RowViewModel CreatePermissionRowViewModel(string name, RowType type, PermissionLocalizer app, PermissionLocalizer user)
 		{
-			var permissionVM = this.CreateRowViewModel(name, RowType.EntityPermission, app.FriendlyName, user.FriendlyName);
+			var permissionVM = this.CreateRowViewModel(name, type, app.FriendlyName, user.FriendlyName);
 			permissionVM.Items.Add(this.CreateRowViewModel("ErrorMessage", RowType.ErrorMessage, app.ErrorMessage, user.ErrorMessage));
 			return permissionVM;
 		}
@@ -817,7 +819,7 @@ namespace DaldaVia.UI.Modules.Administration.LocalizationGrid
 
 			foreach (var item in row.Items)
 			{
-				if (this.CompareRowTypes(row, rowType) && item.Key == key)
+				if (this.CompareRowTypes(item, rowType) && item.Key == key)
 				{
 					return item;
 				}
