@@ -185,7 +185,10 @@ namespace DaldaVia.UI.Modules.Administration.LocalizationGrid
 
                     // The row creates the cell on first request and caches it, so repeated loads
                     // return the same instance.
-                    Cell = row.GetViewModelForCulture(Culture);
+                    if (row != null)
+                    {
+                        Cell = row.GetViewModelForCulture(Culture);
+                    }
                 }
             }
         }
