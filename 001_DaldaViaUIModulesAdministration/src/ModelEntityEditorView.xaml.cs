@@ -46,6 +46,8 @@ namespace DaldaVia.UI.Modules.Administration
         
         public CommandBinding EditCommandBinding { get; private set; }
 
+        private INotifyCollectionChanged observedProperties;
+
         [ImportingConstructor]
         public ModelEntityEditorView(ModelEntityEditorViewModel model)
             : base(model)
@@ -132,6 +134,7 @@ namespace DaldaVia.UI.Modules.Administration
                 RelationGrid.SelectedItem = null;
                 ValidationGrid.SelectedItem = null;
                 PermissionGrid.SelectedItem = null;
+                TriggerGrid.SelectedItem = null;
             };
             // Changing the selection collapses all expanded row details, so at most the row just
             // opened stays expanded.
@@ -214,7 +217,10 @@ namespace DaldaVia.UI.Modules.Administration
             var viewModel = GetModel();
             // Detaching happens before WriteableModel is cleared, because clearing may leave
             // WriteableEntity unreachable and the handler attached.
-            viewModel.WriteableEntity.Properties.CollectionChanged -= Properties_CollectionChanged;
+            if (viewModel.WriteableEntity != null)
+            {
+                viewModel.WriteableEntity.Properties.CollectionChanged -= Properties_CollectionChanged;
+            }
             viewModel.WriteableModel = null;
             viewModel.PropertyChanged -= Model_PropertyChanged;
 
@@ -263,13 +269,18 @@ namespace DaldaVia.UI.Modules.Administration
             if (e.PropertyName == "WriteableEntity")
             {
                 var modelEntity = Model as ModelEntityEditorViewModel;
+                if (observedProperties != null)
+                {
+                    observedProperties.CollectionChanged -= Properties_CollectionChanged;
+                    observedProperties = null;
+                }
                 if (modelEntity.WriteableEntity != null)
                 {
                     PropertyGrid.ItemsSource = modelEntity.WriteableEntity.Properties;
-                    // This handler is never detached here when the entity is replaced, so each new
-                    // writeable entity adds another subscription; OnClosed only detaches from the
-                    // entity current at close time.
+                    // The handler on the previously observed entity is detached above, so only the
+                    // current writeable entity stays subscribed.
                     modelEntity.WriteableEntity.Properties.CollectionChanged += Properties_CollectionChanged;
+                    observedProperties = modelEntity.WriteableEntity.Properties;
                 }
             }
 
