@@ -679,6 +679,11 @@ namespace DaldaVia.UI.Modules.Administration
             // Pairs with the Subscribe call in the constructor, so a closed editor no longer
             // reacts to deletions.
             EventAggregator.Instance.GetEvent<ModelElementDeletedEvent>().Unsubscribe(OnDeleted);
+
+            if (this.LocalizationGridViewModel != null)
+            {
+                this.LocalizationGridViewModel.PropertyChanged -= this.LocalizationGridViewModel_PropertyChanged;
+            }
         }
 
         public bool CanDeleteElement()
@@ -1041,7 +1046,12 @@ namespace DaldaVia.UI.Modules.Administration
                         };
 
                     // Without a selected parent, the permission is attached to no element in the
-                    // model, but it is still listed and selected.
+                    // model, so nothing is added.
+                    if (page.Model.SelectedParent == null)
+                    {
+                        return;
+                    }
+
                     if (page.Model.SelectedParent != null)
                     {
                         page.Model.SelectedParent.Accept(new ModelElementDelegateVisitor()
@@ -1128,7 +1138,7 @@ namespace DaldaVia.UI.Modules.Administration
         {
             // IsSaving keeps a second Save from starting while one is running; the finally block
             // always resets it.
-            if (this.IsWriteable && !this.IsSaving)
+            if (this.IsWriteable && !this.IsSaving && this.WriteableEntity != null)
             {
                 // A non-empty Error on the entity stops the save before IsSaving is set and before
                 // anything is written.
@@ -1357,17 +1367,20 @@ namespace DaldaVia.UI.Modules.Administration
                 var userLocalizer = DefaultLocalizationManager.GetUserLocalizations(this.DataContextConnection.FullDataContext);
                 this.LocalizationGridViewModel.MergeLocalizer(appLocalizer, userLocalizer);
 
-                this.LocalizationGridViewModel.PropertyChanged += (o, e) =>
-                {
-                    if (e.PropertyName == "Dirty")
-                    {
-                        this.Validate();
-                    }
-                };
+                this.LocalizationGridViewModel.PropertyChanged -= this.LocalizationGridViewModel_PropertyChanged;
+                this.LocalizationGridViewModel.PropertyChanged += this.LocalizationGridViewModel_PropertyChanged;
 
                 // EntityLocalizer is computed from the grid contents, so it must be read again
                 // after the merge.
                 OnPropertyChanged("EntityLocalizer");
+            }
+        }
+
+        private void LocalizationGridViewModel_PropertyChanged(object sender, PropertyChangedEventArgs e)
+        {
+            if (e.PropertyName == "Dirty")
+            {
+                this.Validate();
             }
         }
     }
