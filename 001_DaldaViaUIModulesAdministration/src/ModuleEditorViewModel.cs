@@ -86,7 +86,7 @@ namespace DaldaVia.UI.Modules.Administration
                 }
 
                 // Get the default data context
-                DataContextConnection context = DataContextConnections.Current.FirstOrDefault(x => x.Name == (string)module.GetMember("SYS_DefaultDataContext"));
+                DataContextConnection context = module != null ? DataContextConnections.Current.FirstOrDefault(x => x.Name == (string)module.GetMember("SYS_DefaultDataContext")) : null;
                 // An unknown or unset stored context name shows as an empty string.
                 this.DefaultContext = context != null ? context.Name : string.Empty;
 
@@ -134,7 +134,7 @@ namespace DaldaVia.UI.Modules.Administration
                     // Matches the stored UIModuleTypeName against the full type name of each
                     // exported application module; no match yields a null type and no settings
                     // panel.
-                    module = CompositionCatalog.Current.GetExports<ApplicationModule, ApplicationModuleMetadata>().FirstOrDefault(m => m.Metadata.Type.FullName == UIModule.GetMember("UIModuleTypeName").ToString());
+                    module = CompositionCatalog.Current.GetExports<ApplicationModule, ApplicationModuleMetadata>().FirstOrDefault(m => m.Metadata.Type.FullName == Convert.ToString(UIModule.GetMember("UIModuleTypeName")));
 
                     if (module != null && module.Metadata.ApplicationModuleConfigurationViewType != null && module.Metadata.ApplicationModuleConfigurationType != null)
                     {
@@ -222,7 +222,8 @@ namespace DaldaVia.UI.Modules.Administration
                 {
                     defaultContext = value;
                     // An empty selection is stored as null in SYS_DefaultDataContext.
-                    UIModule.SetMember("SYS_DefaultDataContext", value != string.Empty ? value : null);
+                    if (UIModule != null)
+                        UIModule.SetMember("SYS_DefaultDataContext", value != string.Empty ? value : null);
                     OnPropertyChanged("DefaultContext");
                 }
             }
@@ -248,6 +249,10 @@ namespace DaldaVia.UI.Modules.Administration
 
             // Remove event subscriptions
             EventAggregator.Instance.GetEvent<ModelElementDeletedEvent>().Unsubscribe(OnDeleted);
+            if (module != null)
+            {
+                module.PropertyChanged -= UIModule_PropertyChanged;
+            }
         }
 
         #endregion
