@@ -229,6 +229,7 @@ namespace DaldaVia.UI.Modules.Administration
                         Logger.Write(LogLevel.Debug, ex);
 
                         ErrorDialog.ShowErrorMessage(ex);
+                        base.RemoveJob(Properties.Resources.LoadingModel);
                     },
                     System.Threading.CancellationToken.None,
                     TaskContinuationOptions.OnlyOnFaulted,
@@ -276,7 +277,7 @@ namespace DaldaVia.UI.Modules.Administration
         {
             // Read-only connections and saves already under way are ignored, so a second Ctrl+S
             // cannot start another save.
-            if (IsWriteable && !IsSaving)
+            if (IsWriteable && !IsSaving && WriteableModel != null && WriteableNamedSetDefinition != null)
             {
                 WriteableNamedSetDefinition.Query = Query;
 
@@ -308,6 +309,7 @@ namespace DaldaVia.UI.Modules.Administration
                         .Publish(DataContextConnection.DataContext.Model);
 
                     ModelHasChanged = false;
+                    HasChanges = false;
                 }
                 catch (InvalidOperationException invalidOperationException)
                 {
@@ -330,11 +332,9 @@ namespace DaldaVia.UI.Modules.Administration
                     ErrorDialog.ShowErrorMessage(exception);
                 }
 
-                // These resets follow the try and catch blocks, so a failed save also clears
-                // IsSaving and drops HasChanges.
+                // This reset follows the try and catch blocks, so a failed save also clears
+                // IsSaving.
                 IsSaving = false;
-
-                HasChanges = false;
             }
         }
 
@@ -426,13 +426,13 @@ namespace DaldaVia.UI.Modules.Administration
                 }
             }
 
-            // This final step overrides the lookup above: system elements get no writable copy,
-            // and any other definition is edited as the instance it was given.
+            // This final step overrides the lookup above for system elements, which get no writable
+            // copy; without a writable model any other definition is edited as the instance it was given.
             if (NamedSetDefinition.IsSystemElement)
             {
                 WriteableNamedSetDefinition = null;
             }
-            else
+            else if (WriteableModel == null)
             {
                 WriteableNamedSetDefinition = NamedSetDefinition;
             }
