@@ -530,7 +530,6 @@ namespace DaldaVia.UI.Modules.Administration
                     activeConnection.FullDataContext.SaveModel(model);
                     activeConnection.FullDataContext.RefreshModel();
                     EventAggregator.Instance.GetEvent<ModelUpdatedEvent>().Publish(activeConnection.DataContext.Model);
-                    EventAggregator.Instance.GetEvent<ModelElementDeletedEvent>().Publish(new Tuple<Guid, DataContextConnection>(culture.ElementGuid, activeConnection));
                 }
             }
             catch (Exception ex)
@@ -755,6 +754,7 @@ namespace DaldaVia.UI.Modules.Administration
                                 // Only exceptions from the pool-thread part reach this
                                 // continuation. Dispatcher.Invoke rethrows exceptions from the
                                 // UI-thread block into that task.
+                                RemoveJob(DaldaVia.UI.Modules.Administration.Properties.Resources.ObjectExplorer_SetDefaultCulture);
                                 Exception ex = t.Exception.InnerException;
                                 Logger.Write(LogLevel.Error, ex);
                                 ErrorDialog.ShowErrorMessage(ex);
