@@ -47,7 +47,10 @@ namespace DaldaVia.UI.Modules.Administration
                 // FindAncestor returns null when the double-click lands outside a row, such as on
                 // a header or empty space, so a later null check belongs on row.
                 var row = (e.OriginalSource as System.Windows.UIElement).FindAncestor(typeof(Telerik.Windows.Controls.GridView.GridViewRow)) as Telerik.Windows.Controls.GridView.GridViewRow;
-                row.ExpandRow();
+                if (row != null)
+                {
+                    row.ExpandRow();
+                }
             };
 
 			var saveCommandBinding = new CommandBinding(ApplicationCommands.Save,
@@ -133,9 +136,14 @@ namespace DaldaVia.UI.Modules.Administration
 
                 if (model.Model != null)
                 {
+                    var oldPermissions = PermissionGrid.ItemsSource as INotifyCollectionChanged;
+                    if (oldPermissions != null)
+                    {
+                        oldPermissions.CollectionChanged -= Properties_CollectionChanged;
+                    }
                     PermissionGrid.ItemsSource = model.Model.Permissions;
-                    // Each Model replacement adds another CollectionChanged subscription, and the
-                    // handler on the old collection stays attached.
+                    // The handler on the previously bound collection is detached before the new
+                    // collection is subscribed.
                     model.Model.Permissions.CollectionChanged += Properties_CollectionChanged;
                 }
 
