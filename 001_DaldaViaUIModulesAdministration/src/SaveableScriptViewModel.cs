@@ -152,10 +152,13 @@ namespace DaldaVia.UI.Modules.Administration
         {
             try
             {
-                // The file is deleted before writing, so a failed write can leave no file at all.
+                // The text is written to a temporary file first, so a failed write leaves the existing file intact.
+                string tempFileName = fileName + ".tmp";
+                File.WriteAllText(tempFileName, ScriptDocument.Text);
                 if (File.Exists(fileName))
-                    File.Delete(fileName);
-                File.WriteAllText(fileName, ScriptDocument.Text);
+                    File.Replace(tempFileName, fileName, null);
+                else
+                    File.Move(tempFileName, fileName);
                 FileName = fileName;
 
                 // HasChanges is cleared only after the write and rename succeed; on failure the
@@ -230,7 +233,7 @@ namespace DaldaVia.UI.Modules.Administration
                 Dispatcher.Invoke(() => {
                     // in the TCQL case, the file change event is triggered after "ExecuteTCQLStatement" is called by simply updating the
                     // Query property. Thus, we must avoid re-loading the file and thus updating the TextDocument with false contents in this case.
-                    if (newContent != ScriptDocument.Text) {
+                    if (!HasChanges && newContent != ScriptDocument.Text) {
                         try
                         {
                             // This reads the fileName field, not e.FullPath; both point to the
