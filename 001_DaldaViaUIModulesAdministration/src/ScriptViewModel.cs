@@ -149,15 +149,15 @@ namespace DaldaVia.UI.Modules.Administration
                     task.ContinueWith((Task<ScriptResult> t) => {
                         if (t.Exception != null)
                         {
-                            // The syntax-error text gathered here is never written; only the full
-                            // exception goes to the output.
+                            // The syntax-error text gathered here is written when present; otherwise
+                            // the full exception goes to the output.
                             var ex = t.Exception.InnerExceptions.OfType<SyntaxErrorException>();
                             var sb = new StringBuilder();
                             foreach (var exception in ex)
                                 sb.Append(string.Format("{0} at line {1}, column {2}", exception.Message, exception.Line, exception.Column));
                             var w = new StreamWriter(ScriptOutput);
 
-                            w.WriteLine(t.Exception.ToString());
+                            w.WriteLine(sb.Length > 0 ? sb.ToString() : t.Exception.ToString());
                             w.Flush();
                         }
                     }, cancellationToken, TaskContinuationOptions.OnlyOnFaulted, TaskScheduler.FromCurrentSynchronizationContext());
