@@ -238,7 +238,8 @@ namespace DaldaVia.UI.Shell
 						}
 					});
 				}
-				// On a failed composition no window is shown and no shutdown is requested here.
+				// On a failed composition no window is shown and the process is shut down.
+				ApplicationExtensions.ShutdownClean(Application.Current, -1);
 				return;
 			}
 			// Guards against a shutdown requested during shell composition having cleared the
