@@ -25,10 +25,10 @@ namespace DaldaVia.UI.Shell.Configuration
             this.GotFocus += (sender, e) =>
                                {
                                    // GotFocus is a routed event, so it also fires when a child
-                                   // inside gets focus; refocusing only when the scope has no
-                                   // focused element keeps a click on a radio button or the list
+                                   // inside gets focus; refocusing only when the control itself
+                                   // is the source keeps a click on a radio button or the list
                                    // from being pulled back.
-                                   if (FocusManager.GetFocusedElement(FocusManager.GetFocusScope(this)) == null)
+                                   if (e.OriginalSource == this)
                                        this.NewDeviceTextBox.Focus();
                                };
         }
