@@ -92,8 +92,7 @@ namespace DaldaVia.UI.Shell.Configuration
             {
                 selectedCulture = value;
                 // The culture is applied immediately to the settings and to the current thread, so
-                // resources shown later use it. A null value throws here; the constructor can pass
-                // null when no culture matches the saved name.
+                // resources shown later use it. A null value throws here.
                 DaldaViaApplication.Current.ApplicationSettings.CurrentUICulture = selectedCulture.ToString();
                 Thread.CurrentThread.CurrentCulture = DaldaViaApplication.Current.ApplicationSettings.CurrentUICultureInfo;
                 Thread.CurrentThread.CurrentUICulture = DaldaViaApplication.Current.ApplicationSettings.CurrentUICultureInfo;
@@ -282,7 +281,9 @@ namespace DaldaVia.UI.Shell.Configuration
 
             // Init cultures and get selected default
             Cultures = CultureInfo.GetCultures(CultureTypes.SpecificCultures).OrderBy(c => c.DisplayName);
-            SelectedCulture = Cultures.FirstOrDefault(c => c.ToString() == DaldaViaApplication.Current.ApplicationSettings.CurrentUICulture);
+            SelectedCulture = Cultures.FirstOrDefault(c => c.ToString() == DaldaViaApplication.Current.ApplicationSettings.CurrentUICulture)
+                ?? Cultures.FirstOrDefault(c => c.Name == CultureInfo.CurrentCulture.Name)
+                ?? Cultures.First();
 
             // Signal data password
             ResetSignalDataPasswordCommand = new DelegateCommand(o => ResetSignalDataPassword());
@@ -302,9 +303,8 @@ namespace DaldaVia.UI.Shell.Configuration
                 Width = 600,
                 MinWidth = 600
             };
-            window.ShowDialog();
-            // This handler is attached after ShowDialog returns, so it cannot run for this window.
             window.Closed += (o, e) => { RefreshUserAccount(); };
+            window.ShowDialog();
         }
 
         public override void Validate(Type type)
@@ -424,14 +424,26 @@ namespace DaldaVia.UI.Shell.Configuration
                                     }
                                 }
                                 // This is set only after the database and its system objects were
-                                // created without an exception. If creation fails, the method
-                                // returns early and leaves WorkInProgress true.
+                                // created without an exception. If creation fails, the partial
+                                // file is removed and the method returns early.
                                 DatabaseFileCreatedByWizard = true;
                             }
                             catch (Exception ex)
                             {
                                 Error = ex.Message;
                                 Logger.Write(LogLevel.Exception, "message: {0} exception: {1}", ex.Message, ex);
+                                try
+                                {
+                                    if (File.Exists(DatabaseFullFileName))
+                                    {
+                                        File.Delete(DatabaseFullFileName);
+                                    }
+                                }
+                                catch (Exception deleteException)
+                                {
+                                    Logger.Write(LogLevel.Exception, "Could not remove database file: {0}", deleteException);
+                                }
+                                WorkInProgress = false;
                                 return;
                             }
                         }
@@ -455,6 +467,7 @@ namespace DaldaVia.UI.Shell.Configuration
                                     {
                                         Application.Current.Shutdown(-1);
                                     }));
+                                    return;
                                 }
                                 if (serverContext.Environment.CurrentUser.Entity.Relations.Contains("APP_CultureInfo"))
                                 { 
@@ -554,18 +567,19 @@ namespace DaldaVia.UI.Shell.Configuration
                 }
                 if (!IsNewDevice)
                 {
-                    // The confirmation runs on the UI thread. confirmed is read right after
-                    // Confirm returns, so it is true only if Closed has already fired by that
-                    // point.
+                    // The confirmation runs on the UI thread. A nested frame waits until Closed
+                    // has fired before confirmed is read.
                     Dispatcher.Invoke(new Action(() =>
                     {
                         bool confirmed = false;
+                        System.Windows.Threading.DispatcherFrame frame = new System.Windows.Threading.DispatcherFrame();
                         RadWindow.Confirm(new DialogParameters()
                             {
                                 Header = Resources.AccountConfigurationDeviceControl_ChooseDeviceConfirmTitle,
                                 Content = Resources.AccountConfigurationDeviceControl_ChooseDeviceConfirm,
-                                Closed = (s, e) => { confirmed = e.DialogResult.HasValue && e.DialogResult.Value; }
+                                Closed = (s, e) => { confirmed = e.DialogResult.HasValue && e.DialogResult.Value; frame.Continue = false; }
                             });
+                        System.Windows.Threading.Dispatcher.PushFrame(frame);
                         if (!confirmed)
                         {
                             Error = Resources.AccountConfigurationDeviceControl_ChooseDeviceError;
