@@ -160,19 +160,20 @@ namespace DaldaVia.UI.Shell.Options
         {
             var optionsSaved = false;
 
-            // Every write, including the tracker flag and autorun entries, happens only when a
-            // culture is selected; with none selected Save changes nothing and returns false.
+            // The pending culture and the stored user culture are written only when a culture
+            // is selected; the tracker flag and autorun entries are always written.
             if (this.SelectedCulture != null)
             {
                 var culture = this.SelectedCulture.GetMember("APP_CultureInfoName") as string;
-                // Skips storing a culture that is already pending or already active, so Save
-                // reports no change when nothing differs.
-                if (DaldaViaApplication.Current.ApplicationSettings.NewUICulture != culture && DaldaViaApplication.Current.ApplicationSettings.CurrentUICulture != culture)
+                // Skips storing a culture that is already pending, or already active with no other
+                // culture pending, so Save reports no change when nothing differs.
+                if (DaldaViaApplication.Current.ApplicationSettings.NewUICulture != culture && (DaldaViaApplication.Current.ApplicationSettings.CurrentUICulture != culture || !string.IsNullOrEmpty(DaldaViaApplication.Current.ApplicationSettings.NewUICulture)))
                 {
                     DaldaViaApplication.Current.ApplicationSettings.NewUICulture = culture;
 
                     optionsSaved = true;
                 }
+            }
 
                 if (DaldaViaApplication.Current.ApplicationSettings.CheckForSignalTracker != this.CheckForSignalTracker)
                 {
@@ -201,6 +202,8 @@ namespace DaldaVia.UI.Shell.Options
                     MagicKeyHelper.DisableAutorun(IdentifierHelper.DaldaViaUIKey);
                 }
                 
+            if (this.SelectedCulture != null)
+            {
                 // Save current user
                 var user = DataContextConnections.Default.DataContext.SelectSingle("From U In APP_UserDetail.Include('APP_CultureInfo') Where U.APP_UserDetailUuid = @UserDetailUuid Select U", new List<DaldaVia.Data.QueryLanguage.QueryParameter>()
                     { new DaldaVia.Data.QueryLanguage.QueryParameter("@UserDetailUuid", DataContextConnections.Default.DataContext.Environment.CurrentUser.ObjectUuid) });
