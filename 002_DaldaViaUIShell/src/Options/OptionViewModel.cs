@@ -27,7 +27,8 @@ namespace DaldaVia.UI.Shell.Options
 				.Current
 				.GetExportedValues<OptionPage>()
 				.OrderBy(op => op.Title)
-				.Select(o => new OptionPageContainer(o.Title, o));
+				.Select(o => new OptionPageContainer(o.Title, o))
+				.ToList();
 
 			// If no page is exported, SelectedPage stays null.
 			if (this.Pages.Count() > 0)
