@@ -158,6 +158,7 @@ namespace DaldaVia.UI.Shell
                             Logger.Write(LogLevel.Information, "RemoveAllSignalData: Started for user {0}.", DataContext.DbClient.UserAccountId);
                             SignalStorageManager.RemoveAllSignalData(DataContext, DataContext.DbClient.UserAccountId, OnProgress);
                             Logger.Write(LogLevel.Information, "RemoveAllSignalData: Completed.");
+                            return true;
                         }
                         catch(Exception ex)
                         {
@@ -165,11 +166,26 @@ namespace DaldaVia.UI.Shell
                             // BeginInvoke lets the worker finish without waiting for the user to
                             // dismiss the error dialog.
                             dispatcher.BeginInvoke(new Action<Exception>(ErrorDialog.ShowErrorMessage), ex);
+                            return false;
                         }
                     });
                     // The continuation runs on a pool thread, so OnDoneDeleting must marshal its
                     // UI work.
-                    deleterTask.ContinueWith(t => OnDoneDeleting(), TaskContinuationOptions.OnlyOnRanToCompletion);
+                    ((Task<bool>)deleterTask).ContinueWith(t =>
+                    {
+                        if(t.Result)
+                        {
+                            OnDoneDeleting();
+                            return;
+                        }
+                        dispatcher.BeginInvoke(new Action(() =>
+                        {
+                            deleterTask = null;
+                            OnPropertyChanged("IsDeleting");
+                            StartDeletingCommand.InvalidateCanExecute();
+                            CloseCommand.InvalidateCanExecute();
+                        }));
+                    }, TaskContinuationOptions.OnlyOnRanToCompletion);
 
                     // IsDeleting has no setter, so bindings and command states are refreshed by
                     // hand once the task exists.
