@@ -144,6 +144,10 @@ namespace DaldaVia.UI.Shell
                 // minimizes, while 45 to 40 changes nothing.
                 if (e.NewSize.Width <= 50 && e.PreviousSize.Width > 50)
                 {
+                    if (!OutlookBar.IsMinimized)
+                    {
+                        this.outlookBarWidth = e.PreviousSize.Width;
+                    }
                     OutlookBar.IsMinimized = true;
                 }
                 else if (e.NewSize.Width > 50 && e.PreviousSize.Width <= 50)
@@ -220,7 +224,7 @@ namespace DaldaVia.UI.Shell
             // point.
             base.OnClosing(e);
 
-            if (Model?.CurrentModule?.ClosingRequiresConfirm == true)
+            if (!e.Cancel && Model?.CurrentModule?.ClosingRequiresConfirm == true)
             {
                 // The dialog answers through its Closed callback, so the close is cancelled now
                 // and shutdown happens later only on a yes.
