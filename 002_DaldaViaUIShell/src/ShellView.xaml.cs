@@ -178,6 +178,11 @@ namespace DaldaVia.UI.Shell
                 {
                     if (e.PreviousSize.Width > 50.0)
                     {
+                        if (!this.OutlookBar.IsMinimized)
+                        {
+                            this.outlookBarWidth = e.PreviousSize.Width;
+                        }
+
                         this.OutlookBar.IsMinimized = true;
                     }
                 }
@@ -270,7 +275,7 @@ namespace DaldaVia.UI.Shell
         {
             base.OnClosing(e);
 
-            if (Model.CurrentModule != null && Model.CurrentModule.ClosingRequiresConfirm)
+            if (!e.Cancel && Model.CurrentModule != null && Model.CurrentModule.ClosingRequiresConfirm)
             {
                 // The close is always cancelled here because RadWindow.Confirm returns before the
                 // user answers. Shutdown happens later, only from the dialog's Closed callback.
