@@ -4,8 +4,8 @@
  * is turned off. A SyncSession is then built from the settings and shared by a server-side remote
  * provider and a client-side local provider, and a SyncOrchestrator drives the exchange in the
  * configured direction. On a foreign-key failure, the session's replica id and anchors are copied
- * into the exception so the caller can retry from the same point. The modes are reset only after a
- * run that completes without an exception.
+ * into the exception so the caller can retry from the same point. The modes are reset after the
+ * run, whether or not it throws.
  */
 using Microsoft.Synchronization;
 using System;
@@ -32,14 +32,14 @@ namespace DaldaVia.Data
             // contexts untouched.
             if (settings.ServerContext == null)
             {
-                throw new ArgumentNullException("Server context must not be null", "settings.ServerContext");
+                throw new ArgumentNullException("settings.ServerContext", "Server context must not be null");
             }
 
             // Guid.Empty counts as no device id, and the default SyncSettings leave it empty, so
             // callers must assign one before syncing.
             if (settings.CurrentDeviceId == Guid.Empty)
             {
-                throw new ArgumentNullException("DeviceId must not be null or empty", "settings.CurrentDeviceId");
+                throw new ArgumentNullException("settings.CurrentDeviceId", "DeviceId must not be null or empty");
             }
 
             dataContext.EnableSystemMode();
@@ -137,15 +137,18 @@ namespace DaldaVia.Data
                     throw;
                 }
             }
+            finally
+            {
+                // Runs whether Synchronize returns normally or a catch branch rethrows.
+                dataContext.DisableSystemMode();
+                settings.ServerContext.DisableSystemMode();
 
-            // Reached only when Synchronize returns normally, since every catch branch rethrows.
-            dataContext.DisableSystemMode();
-            settings.ServerContext.DisableSystemMode();
+                dataContext.Model.IsSyncMode = false;
+                settings.ServerContext.Model.IsSyncMode = false;
 
-            dataContext.Model.IsSyncMode = false;
-            settings.ServerContext.Model.IsSyncMode = false;
-
-            settings.ServerContext.Model.GenerateClrProperties = generateClrProperties;
+                dataContext.Model.GenerateClrProperties = generateClrProperties;
+                settings.ServerContext.Model.GenerateClrProperties = generateClrProperties;
+            }
         }
         #endregion
     }
