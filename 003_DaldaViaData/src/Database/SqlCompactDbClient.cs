@@ -252,7 +252,7 @@ namespace DaldaVia.Data.Database
                                 if (!sqlCeEngine.Verify(System.Data.SqlServerCe.VerifyOption.Enhanced))
                                 {
                                     Logger.Write(LogLevel.Error, Resource.DbClient_CouldNotUpgradeDB);
-                                    File.Move(backupPathFile, originPath);
+                                    File.Replace(backupPathFile, originPath, null);
                                     throw new Exception(Resource.DbClient_CouldNotUpgradeDB);
                                 }
                             }
@@ -262,7 +262,7 @@ namespace DaldaVia.Data.Database
                                 // message and wrapped, keeping the original as the inner
                                 // exception.
                                 Logger.Write(LogLevel.Error, Resource.DbClient_CouldNotUpgradeDBGeneric + " " + exception.Message);
-                                File.Move(backupPathFile, originPath);
+                                File.Replace(backupPathFile, originPath, null);
                                 throw new Exception(Resource.DbClient_CouldNotUpgradeDBGeneric, exception);
                             }
                         }
@@ -308,6 +308,7 @@ namespace DaldaVia.Data.Database
             }
             // Set on whichever client is returned, the first one or a replacement built in a
             // recovery branch.
+            sqlCompactClient.RetryStrategy = settings.RetryStrategy ?? new SqlCompactRetryStrategy(sqlCompactClient);
             sqlCompactClient.DatabaseConnectionMode = DatabaseConnectionMode.ImplicitTransaction;
             return sqlCompactClient;
         }
