@@ -198,8 +198,8 @@ namespace DaldaVia.Data.Sync
                             this.model.Cultures.Remove(culture.Name);
                         }
 
-                        // A permission can belong to an entity, property, action, view or the
-                        // model itself. Each possible parent type is tried, and the name is
+                        // A permission can belong to an entity, property, relation, action, view
+                        // or the model itself. Each possible parent type is tried, and the name is
                         // removed from that parent's Permissions.
                         Permission permission = changedElement as Permission;
                         if (permission != null)
@@ -214,6 +214,12 @@ namespace DaldaVia.Data.Sync
                             if (parentProperty != null)
                             {
                                 parentProperty.Permissions.Remove(permission.Name);
+                            }
+
+                            RelationBase parentRelation = permission.Parent as RelationBase;
+                            if (parentRelation != null)
+                            {
+                                parentRelation.Permissions.Remove(permission.Name);
                             }
 
                             Actions.ModelAction parentAction = permission.Parent as Actions.ModelAction;
