@@ -84,6 +84,7 @@ internal class ParallelBlobTransfer
                     Logger.Write(LogLevel.Debug, () => string.Format("Blob sync wait loop, re-queing blob with id: {0}, retryCount: {1}", blobId, retryCounts));
                     Enqueue(f);
                 }
+                toRetry.Clear();
             }
         }
         Logger.Write(LogLevel.Debug, "Done with wait-loop for finishing blob sync");
