@@ -24,10 +24,10 @@ namespace DaldaVia.UI.Common.DataModel
             if (assembly == null)
                 assembly = typeof(Programmability).Assembly;
 
-            // Keeps concrete types and static classes, which the runtime marks as both abstract
+            // Keeps concrete types, interfaces and static classes, which the runtime marks as both abstract
             // and sealed. One type can be registered in more than one way. Attributes are read
             // with inherit false, so only attributes declared directly on the type count.
-            foreach (var type in assembly.GetTypes().Where(t => !t.IsAbstract || (t.IsAbstract && t.IsSealed)))
+            foreach (var type in assembly.GetTypes().Where(t => !t.IsAbstract || t.IsInterface || (t.IsAbstract && t.IsSealed)))
             {
                 if (typeof(AbstractFunction).IsAssignableFrom(type))
                     DynamicTypeProvider.RegisterFunction(type);
