@@ -18,7 +18,7 @@ namespace DaldaVia.Windows.Controls.Reporting {
 			// The table is renamed so the report's data source named "ReportDataSet" binds to it;
 			// the caller's table is changed in place.
 			data.TableName = "ReportDataSet";
-			ds.Tables.Add(data);
+			ds.Tables.Add(data.DataSet == null ? data : data.Copy());
 
 			return this.RenderReport(format, reportDefinition, ds);
 		}
