@@ -56,10 +56,11 @@ namespace DaldaVia.Windows.Controls.Reporting
         public byte[] RenderReport(string format, string reportDefinition, DataTable data)
         {
             DataSet ds = new DataSet();
-            // The caller's table is renamed in place, so the definition's data source must use
-            // exactly this name; ADO.NET throws if the table already belongs to another DataSet.
-            data.TableName = "ReportDataSet";
-            ds.Tables.Add(data);
+            // The caller's table is renamed in place, or a copy is used when it already belongs to
+            // another DataSet, so the definition's data source must use exactly this name.
+            DataTable table = data.DataSet == null ? data : data.Copy();
+            table.TableName = "ReportDataSet";
+            ds.Tables.Add(table);
 
             return RenderReport(format, reportDefinition, ds);
         }
