@@ -242,9 +242,13 @@ namespace DaldaVia.UI.Modules.SignalTracker
                     {
                         lock (this)
                         {
-                            pipeFactory.Close();
-                            pipeFactory = null;
-                            signalTrackerManager = null;
+                            var faultedFactory = (ChannelFactory<ISignalTrackerManager>)s;
+                            faultedFactory.Abort();
+                            if (pipeFactory == faultedFactory)
+                            {
+                                pipeFactory = null;
+                                signalTrackerManager = null;
+                            }
                         }
                     };
                 signalTrackerManager = pipeFactory.CreateChannel();
@@ -270,6 +274,7 @@ namespace DaldaVia.UI.Modules.SignalTracker
         /// Runs func on the current channel. If it throws, the factory is aborted, a reconnect is
         /// attempted, and on success the whole call is retried. On a failed reconnect,
         /// communication and timeout errors return failover; any other exception is rethrown.
+        /// A fault returned by the service keeps the channel and returns failover without retrying.
         /// </summary>
         private TResult ExecuteCall<TResult>(Func<ISignalTrackerManager, TResult> func, TResult failover)
         {
@@ -282,6 +287,10 @@ namespace DaldaVia.UI.Modules.SignalTracker
                     try
                     {
                         return func(signalTrackerManager);
+                    }
+                    catch (FaultException)
+                    {
+                        return failover;
                     }
                     catch (CommunicationException)
                     {
