@@ -119,7 +119,8 @@ namespace DaldaVia.UI.Modules.SignalTracker
         private SignalTrackerBaseConfig CreateDefaultConfiguration()
         {
             var config = managerViewModel.SignalTrackerManagerClient.GetDefaultConfiguration(Name);
-            config.DataContext = dataContext;
+            if (config != null)
+                config.DataContext = dataContext;
             return config;
         }
 
