@@ -96,10 +96,10 @@ namespace DaldaVia.UI.Modules.SignalTracker
                         viewModel.SignalTrackerManagerClient.AssertConnection();
                     viewModel.UpdateModel();
                     DaldaVia.UI.Common.Events.EventAggregator.Instance.GetEvent<DaldaVia.UI.Common.Events.StatusMessageEvent>().Publish(new DaldaVia.UI.Common.Events.StatusMessage("Signal Tracker Prozess erfolgreich gestartet.", DaldaVia.UI.Common.Events.StatusMessageType.Info));
+                    // Asks WPF to re-evaluate CanExecute for commands such as the start and connect
+                    // commands, whose results depend on the client's connection state.
+                    System.Windows.Input.CommandManager.InvalidateRequerySuggested();
                 }));
-            // Asks WPF to re-evaluate CanExecute for commands such as the start and connect
-            // commands, whose results depend on the client's connection state.
-            System.Windows.Input.CommandManager.InvalidateRequerySuggested();
         }
 
         /// <summary>
@@ -159,7 +159,10 @@ namespace DaldaVia.UI.Modules.SignalTracker
         {
             if (serviceHost != null)
             {
-                serviceHost.Close();
+                if (serviceHost.State == CommunicationState.Faulted)
+                    serviceHost.Abort();
+                else
+                    serviceHost.Close();
                 serviceHost = null;
             }
         }
