@@ -395,6 +395,7 @@ namespace DaldaVia.Data
 
                 this.Model.IsSyncMode = false;
                 settings.ServerContext.Model.IsSyncMode = false;
+                this.Model.GenerateClrProperties = clearProperties;
                 settings.ServerContext.Model.GenerateClrProperties = clearProperties;
             }
         }
