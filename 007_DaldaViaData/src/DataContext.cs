@@ -623,6 +623,10 @@ namespace DaldaVia.Data
                 context.Model = XamlServices.Load(settings.InitializationXamlModelStream) as Model;
                 if (context.Model == null)
                 {
+                    if (settings.DbClient == null && context.dbClient != null)
+                    {
+                        context.dbClient.Dispose();
+                    }
                     throw new ArgumentException("Could not successfully read XAML from stream.");
                 }
             }
@@ -3097,7 +3101,7 @@ namespace DaldaVia.Data
 
                             relation = entityObject.Entity.Relations.Where(r => r.Target.Name == relationTargetName).FirstOrDefault();
                         }
-                        throw new ForeignKeyException(string.Format(Resource.DbClient_ForeignKeyExceptionMessage, entityObject, Localizer.GetLocalizedFriendlyName(entityObject.Entity, CultureInfo.CurrentUICulture), relation != null ? Localizer.GetLocalizedFriendlyName(relation, CultureInfo.CurrentUICulture) : string.Empty), entityObject, relation, sqlException);
+                        throw new ForeignKeyException(string.Format(Resource.DbClient_ForeignKeyExceptionMessage, entityObject, Localizer != null ? Localizer.GetLocalizedFriendlyName(entityObject.Entity, CultureInfo.CurrentUICulture) : entityObject.Entity.Name, relation != null ? (Localizer != null ? Localizer.GetLocalizedFriendlyName(relation, CultureInfo.CurrentUICulture) : relation.Name) : string.Empty), entityObject, relation, sqlException);
                     }
                     else if (sqlException.Message.Contains("The DELETE statement conflicted with the REFERENCE constraint"))
                     {
