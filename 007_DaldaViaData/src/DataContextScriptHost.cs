@@ -70,7 +70,7 @@ namespace DaldaVia.Data
 
 			this.scriptEngine = Python.CreateEngine(options);
 			// This default sink throws away everything scripts print. ExecuteScript swaps it when
-			// a stream is given, and that swap stays in effect for later runs on this host.
+			// a stream is given, and restores this sink for runs without one.
 			this.scriptEngine.Runtime.IO.SetOutput(new OutputToDebuggerStream(), Encoding.UTF8);
 
 			// Import App assembly
@@ -403,6 +403,10 @@ namespace DaldaVia.Data
 			{
 				this.scriptEngine.Runtime.IO.SetOutput(outputStream, noBomEncoding);
 			}
+			else
+			{
+				this.scriptEngine.Runtime.IO.SetOutput(new OutputToDebuggerStream(), Encoding.UTF8);
+			}
 
 			//------------------------
 			try
@@ -421,12 +425,12 @@ namespace DaldaVia.Data
 
 					scriptSource = sb.ToString();
 
-					// This runs the file as stored, so scriptSource, with the debug call and any
-					// suffix, is not used on this path.
+					// This runs scriptSource, with the debug call and any suffix, under the
+					// script file's path.
 					if (!string.IsNullOrEmpty(script.ScriptFilePath))
 					{
-						// we've got a dedicated script file, just execute that
-						this.scriptEngine.CreateScriptSourceFromFile(script.ScriptFilePath, System.Text.Encoding.UTF8, SourceCodeKind.Statements).Execute(scriptScope);
+						// we've got a dedicated script file, execute the text under its path
+						this.scriptEngine.CreateScriptSourceFromString(scriptSource, script.ScriptFilePath, SourceCodeKind.Statements).Execute(scriptScope);
 					}
 					else if (string.IsNullOrEmpty(script.ModelElementPath))
 					{
