@@ -25,9 +25,11 @@ namespace DaldaVia.Data.DataModel.Actions
                 {
                     System.Collections.Generic.List<string> errors = new System.Collections.Generic.List<string>();
                     System.Collections.Generic.List<ValidationRule> rules = new System.Collections.Generic.List<ValidationRule>();
-                    // Assigning null when a parameter is set throws a NullReferenceException here
-                    // rather than clearing the parameter.
-                    value.Validate(out errors, out rules, IDataContext.Localizer);
+                    // Assigning null clears the parameter without validation.
+                    if (value != null)
+                    {
+                        value.Validate(out errors, out rules, IDataContext.Localizer);
+                    }
                     if (errors.Count > 0)
                     {
                         // Only the first validation error becomes the exception message; the rest
