@@ -45,9 +45,13 @@ namespace DaldaVia.Data.DataModel.Actions
             : base(element)
         {
             InitializeObject();
-            this.Binding = element.Binding.Clone();
+            if (element.Binding != null)
+            {
+                this.Binding = element.Binding.Clone();
+            }
 
             this.conditions = new ModelCollection<Condition>();
+            this.conditions.CollectionChanged += new NotifyCollectionChangedEventHandler(this.ConditionCollectionChanged);
             foreach (Condition condition in element.Conditions)
             {
                 this.conditions.Add(condition.Clone());
@@ -104,7 +108,7 @@ namespace DaldaVia.Data.DataModel.Actions
                 if (this.binding != value)
                 {
                     // for backward compatibility with olther versions of model elemlets
-                    if (!string.IsNullOrEmpty(this.Name))
+                    if (value != null && !string.IsNullOrEmpty(this.Name))
                     {
                         value.ModelElementPath = Path.Combine("Action", this.Name);
                     }
@@ -678,7 +682,10 @@ namespace DaldaVia.Data.DataModel.Actions
             switch (e.Action)
             {
                 case NotifyCollectionChangedAction.Add:
-                    ((Condition)e.NewItems[0]).PropertyChanged += new PropertyChangedEventHandler(this.ConditionPropertyChanged);
+                    foreach (Condition condition in e.NewItems)
+                    {
+                        condition.PropertyChanged += new PropertyChangedEventHandler(this.ConditionPropertyChanged);
+                    }
                     break;
                 case NotifyCollectionChangedAction.Remove:
                     ((Condition)e.OldItems[0]).PropertyChanged -= new PropertyChangedEventHandler(this.ConditionPropertyChanged);
