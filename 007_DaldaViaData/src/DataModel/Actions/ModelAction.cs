@@ -89,6 +89,7 @@ namespace DaldaVia.Data.DataModel.Actions
             this.Binding = element.Binding.Clone();
 
             this.conditions = new ModelCollection<Condition>();
+            this.conditions.CollectionChanged += ConditionCollectionChanged;
             foreach (var condition in element.Conditions)
             {
                 conditions.Add(condition.Clone());
@@ -145,7 +146,7 @@ namespace DaldaVia.Data.DataModel.Actions
 
                 if (this.binding != value)
                 {
-                    if (!string.IsNullOrEmpty(Name))
+                    if (value != null && !string.IsNullOrEmpty(Name))
                     {
                         value.ModelElementPath = Path.Combine("Action",Name);
                     }
