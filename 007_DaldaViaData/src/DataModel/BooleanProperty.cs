@@ -65,7 +65,7 @@ namespace DaldaVia.Data.DataModel
                 (value is bool? && this.IsNullable))
                 return value;
 
-            if (value == null || String.IsNullOrEmpty(value.ToString()))
+            if (this.IsNullable && (value == null || String.IsNullOrEmpty(value.ToString())))
                 return null;
 
             if(value == DBNull.Value || value == null || (value is string && String.IsNullOrEmpty(value as string)))
