@@ -235,7 +235,7 @@ namespace DaldaVia.Data.DataModel
                     }
                     if (cultures.ContainsKey(i.ElementGuid))
                     {
-                        messages.Add(new PropertyValidationMessage { TypeName = GetType().Name, PropertyName = "FallbackCulture", ErrorMessage = string.Format(CultureInfo.InvariantCulture, "'{0}' is contained multiple times in the fallback chain.", Name) });
+                        messages.Add(new PropertyValidationMessage { TypeName = GetType().Name, PropertyName = "FallbackCulture", ErrorMessage = string.Format(CultureInfo.InvariantCulture, "'{0}' is contained multiple times in the fallback chain.", i.Name) });
                         return;
                     }
                     // Reached once, at the fifth fallback culture, which is six including this
