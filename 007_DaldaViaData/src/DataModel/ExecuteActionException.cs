@@ -45,10 +45,17 @@ namespace DaldaVia.Data.DataModel
             this.action = action;
         }
 
+        protected ExecuteActionException(SerializationInfo info, StreamingContext context)
+            : base(info, context)
+        {
+            this.action = info.GetString("Action");
+        }
+
         [SecurityPermission(SecurityAction.Demand, SerializationFormatter = true)]
         public override void GetObjectData(SerializationInfo info, StreamingContext context)
         {
             base.GetObjectData(info, context);
+            info.AddValue("Action", action);
         }
     }
 
