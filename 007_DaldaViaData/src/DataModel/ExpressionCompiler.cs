@@ -530,6 +530,17 @@ namespace DaldaVia.Data.DataModel
             // context itself is the wrapper.
             var environmentAccesses = ((DaldaViaCommonTree)sourceContext.Children[0]).FindElements<AstEnvironmentAccess>();
             var memberAccesses = ((DaldaViaCommonTree)sourceContext.Children[0]).FindElements<AstMemberAccess>();
+            // the entire current expression may itself be a member or environment access
+            var rootEnvironmentAccess = sourceContext.Children[0] as AstEnvironmentAccess;
+            if (rootEnvironmentAccess != null)
+            {
+                environmentAccesses.Add(rootEnvironmentAccess);
+            }
+            var rootMemberAccess = sourceContext.Children[0] as AstMemberAccess;
+            if (rootMemberAccess != null)
+            {
+                memberAccesses.Add(rootMemberAccess);
+            }
 
             // Member accesses come first and environment accesses last; duplicates are skipped by
             // Contains, which uses the node's own equality.
