@@ -185,6 +185,12 @@ namespace DaldaVia.Data.DataModel
         {
             base.Validate(ref messages, validateRecursively);
 
+            bool messagesWereNull = messages == null;
+            if (messagesWereNull)
+            {
+                messages = new List<PropertyValidationMessage>();
+            }
+
             // Once any column name is set, the parent must be a ModelEntity. Otherwise the cast
             // yields null and parent is dereferenced below without a check.
             var parent = this.Parent as ModelEntity;
@@ -313,6 +319,11 @@ namespace DaldaVia.Data.DataModel
                         new object[0])
                         });
                 }
+            }
+
+            if (messagesWereNull && messages.Count == 0)
+            {
+                messages = null;
             }
 
 
