@@ -68,9 +68,9 @@ namespace DaldaVia.Data.DataModel
             if ((value is Guid && !IsNullable) || (value is Guid? && IsNullable))
                 return value;
 
-            // DBNull becomes null even for a non-nullable property, before the null check below.
+            // DBNull is treated as null and goes through the null checks below.
             if (value == DBNull.Value)
-                return null;
+                value = null;
 
             if (value == null && IsNullable)
                 return null;
