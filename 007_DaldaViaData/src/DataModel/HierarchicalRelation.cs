@@ -55,8 +55,8 @@ namespace DaldaVia.Data.DataModel
             {
                 // Values of two characters or fewer are compared whole; longer ones use their
                 // first three characters as the ownership prefix.
-                string prefix = value.Length > 2 ? value.Substring(0, 3) : value;
-                bool containsPrefix = Prefixes.DatabasePrefixes.Contains(prefix);
+                string prefix = value != null && value.Length > 2 ? value.Substring(0, 3) : value;
+                bool containsPrefix = prefix != null && Prefixes.DatabasePrefixes.Contains(prefix);
                 if (containsPrefix)
                 {
                     this.relationName = value;
@@ -66,7 +66,7 @@ namespace DaldaVia.Data.DataModel
                 {
                     // Without a known prefix the current ownership prefix is prepended, e.g.
                     // prefix "APP" and "Foo" give "APP_Foo".
-                    this.relationName = !string.IsNullOrEmpty(this.OwnershipPrefix) ? this.OwnershipPrefix + "_" + value : value;
+                    this.relationName = value != null && !string.IsNullOrEmpty(this.OwnershipPrefix) ? this.OwnershipPrefix + "_" + value : value;
                 }
                 OnPropertyChanged("Name");
                 OnPropertyChanged("Ownership");
