@@ -23,6 +23,7 @@ namespace DaldaVia.Data.DataModel
             // A relation named "Parent" gives the entity name "ParentObject".
             this.Name = string.Format(CultureInfo.InvariantCulture, "{0}Object", hierarchicalRelation.Name);
             this.hierarchicalRelation = hierarchicalRelation;
+            PersistBehavior = PersistBehavior.None;
 
             foreach (var hr in hierarchicalRelation.HierarchyRelations)
             {
