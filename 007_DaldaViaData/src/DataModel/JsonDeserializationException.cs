@@ -35,6 +35,9 @@ namespace DaldaVia.Data.DataModel
     protected JsonDeserializationException(SerializationInfo info, StreamingContext context)
       : base(info, context)
     {
+      this.ServerMessage = info.GetString("ServerMessage");
+      this.ServerStackTrace = info.GetString("ServerStackTrace");
+      this.ServerExceptionType = info.GetString("ServerExceptionType");
     }
 
     public string ServerMessage { get; private set; }
@@ -45,6 +48,9 @@ namespace DaldaVia.Data.DataModel
     public override void GetObjectData(SerializationInfo info, StreamingContext context)
     {
       base.GetObjectData(info, context);
+      info.AddValue("ServerMessage", this.ServerMessage);
+      info.AddValue("ServerStackTrace", this.ServerStackTrace);
+      info.AddValue("ServerExceptionType", this.ServerExceptionType);
     }
   }
 }
