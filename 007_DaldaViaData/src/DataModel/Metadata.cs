@@ -526,18 +526,25 @@ namespace DaldaVia.Data.DataModel
 
             if (ignorePermissions)
             {
-                // A fresh collection is created without the change handler that InitializeObject
+                // A fresh collection is created with the same change handler that InitializeObject
                 // attaches.
                 clone.permissions = new ModelCollection<Permission>();
+                clone.permissions.CollectionChanged += new NotifyCollectionChangedEventHandler(clone.Permissions_CollectionChanged);
                 clone.enabledPermissions = new List<Permission>();
+                clone.enabledReadPermissions = null;
+                clone.enabledWritePermissions = null;
             }
 
             if (ignoreDefaultValues)
             {
-                // Only the expression texts are cleared; the compiled caches copied from the
-                // source stay in place, and the getters return them while they are not null.
+                // The expression texts and the compiled caches copied from the source are
+                // cleared together.
                 clone.defaultValueExpression = null;
                 clone.evaluateDefaultValueExpression = null;
+                clone.compiledDefaultValue = null;
+                clone.defaultValueFunction = null;
+                clone.compiledEvaluateDefaultValue = null;
+                clone.evaluateDefaultValueFunction = null;
             }
 
             return clone;
