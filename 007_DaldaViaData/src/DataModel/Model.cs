@@ -40,9 +40,8 @@ namespace DaldaVia.Data.DataModel
         private ModelCollection<NamedSetDefinition> modelNamedSetDefinitions;
         private ModelCollection<Security.Permission> modelPermissions;
         /// <summary>
-        /// Cultures is created only here and never recreated in InitializeObject. A deserializer
-        /// that skips field initializers leaves it null, which is why HasCultures and Validate
-        /// check it for null.
+        /// Cultures is created here and recreated in InitializeObject, so a deserializer that
+        /// skips field initializers still gets a collection before any member touches it.
         /// </summary>
         private ModelCollection<Culture> cultures = new ModelCollection<Culture>();
         private ModelOperationQueue pendingOperations;
@@ -1056,6 +1055,7 @@ namespace DaldaVia.Data.DataModel
             this.modelEntityViews = new ModelCollection<EntityView>();
             this.modelNamedSetDefinitions = new ModelCollection<NamedSetDefinition>();
             this.modelPermissions = new ModelCollection<Security.Permission>();
+            this.cultures = new ModelCollection<Culture>();
             this.trackChanges = false;
             this.isSystemMode = false;
             this.IsSyncMode = false;
