@@ -206,9 +206,9 @@ namespace DaldaVia.Data.DataModel
             if (value is T)
             {
                 this.Add((T)value);
-                // The new key is taken to be last in enumeration order; this holds only while no
-                // entries have been removed before it.
-                return items.Count - 1;
+                // The index is the item's actual position in enumeration order, which need not be
+                // last once entries have been removed.
+                return items.Values.ToList().IndexOf((T)value);
             }
 
             throw new ArgumentException("Value must be of type {T}", "value");
@@ -288,7 +288,7 @@ namespace DaldaVia.Data.DataModel
 
         public bool Remove(T item)
         {
-            return Remove(item.Name);
+            return items.ContainsKey(item.Name) ? TryRemoveExactWithNotification(item.Name) : Remove(item.Name);
         }
 
         public bool Remove(string item)
@@ -489,9 +489,18 @@ namespace DaldaVia.Data.DataModel
                            || (element.Parent.Ownership == Ownership.User && element.Ownership != Ownership.User))
                         {
                             var oldName = element.Name;
+                            var oldOwnership = element.Ownership;
                             element.Ownership = element.Parent.Ownership;
                             items.Remove(oldName);
-                            items.Add(element.Name, element as T);
+                            try
+                            {
+                                items.Add(element.Name, element as T);
+                            }
+                            catch (ArgumentException)
+                            {
+                                element.Ownership = oldOwnership;
+                                throw;
+                            }
 
                             // The content map is rebuilt only in the notifying path, so AddRange
                             // leaves it as it was.
