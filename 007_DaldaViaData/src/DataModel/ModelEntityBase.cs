@@ -414,6 +414,8 @@ namespace DaldaVia.Data.DataModel
                 {
                     modelProperty.PersistBehavior = value;
                 }
+
+                this.persistedProperties = null;
             }
         }
 
@@ -1351,7 +1353,7 @@ namespace DaldaVia.Data.DataModel
                 messages.Add(new PropertyValidationMessage { TypeName = this.GetType().Name, PropertyName = "Relations", ErrorMessage = "circular relations: " + string.Join("->", relationCircles) });
             }
 
-            if (!string.IsNullOrEmpty(this.DefaultFormName))
+            if (model != null && !string.IsNullOrEmpty(this.DefaultFormName))
             {
                 EntityView defaultForm = null;
                 model.EntityViews.TryGetValue(this.DefaultFormName, out defaultForm);
@@ -1369,7 +1371,7 @@ namespace DaldaVia.Data.DataModel
                 }
             }
 
-            if (!string.IsNullOrEmpty(this.DefaultListName))
+            if (model != null && !string.IsNullOrEmpty(this.DefaultListName))
             {
                 EntityView defaultList = null;
                 model.EntityViews.TryGetValue(this.DefaultListName, out defaultList);
@@ -1379,7 +1381,7 @@ namespace DaldaVia.Data.DataModel
                 }
             }
 
-            if (!string.IsNullOrEmpty(this.DefaultRelationListName))
+            if (model != null && !string.IsNullOrEmpty(this.DefaultRelationListName))
             {
                 EntityView defaultList = null;
                 model.EntityViews.TryGetValue(this.DefaultRelationListName, out defaultList);
@@ -1535,7 +1537,14 @@ namespace DaldaVia.Data.DataModel
 
                 if (relations.Count > 0)
                 {
-                    dependentEntities.Add(entity, relations);
+                    if (dependentEntities.TryGetValue(entity, out rels))
+                    {
+                        rels.AddRange(relations);
+                    }
+                    else
+                    {
+                        dependentEntities.Add(entity, relations);
+                    }
 
                     // now find all depended entities of this particular entity and merge them into the existing list
                     foreach (var f in entity.FindDependentModelEntities(model, predicate))
