@@ -97,14 +97,14 @@ namespace DaldaVia.Data.DataModel
         {
             base.Validate(ref messages, validateRecursively);
 
-            // If InterfaceType is null, building the message text below would throw.
+            // If InterfaceType is null, the message text falls back to InterfaceTypeName.
             if (!ClrTypeBuilder.ValidateModelEntityInterfaceType(this.InterfaceType))
             {
                 messages.Add(new PropertyValidationMessage
                 {
                     PropertyName = "InterfaceType",
                     TypeName = this.GetType().Name,
-                    ErrorMessage = string.Format("The interface {0} of type {1} is no valid ModelEntityInterface.", this.Name, this.InterfaceType.FullName)
+                    ErrorMessage = string.Format("The interface {0} of type {1} is no valid ModelEntityInterface.", this.Name, this.InterfaceType == null ? this.InterfaceTypeName : this.InterfaceType.FullName)
                 });
             }
         }
