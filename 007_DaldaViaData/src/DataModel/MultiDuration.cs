@@ -690,6 +690,13 @@ namespace DaldaVia.Data.DataModel
         /// <returns></returns>
         private static bool FastIsFlat(Duration[] durations)
         {
+            for (int i = 1; i < durations.Length; i++)
+            {
+                if (durations[i].BeginTime < durations[i - 1].BeginTime)
+                {
+                    return false;
+                }
+            }
             var flatteningEvents = new FlattenEvent<object>[durations.Length * 2];
 
             for (int i = 0; i < durations.Length; i++)
