@@ -203,6 +203,8 @@ namespace DaldaVia.Data.DataModel
                    }
                    catch
                    {
+                      errorMessage = string.Format(CultureInfo.CurrentCulture, "Value for {0} does not fit Precision {1} and Scale {2}.", this.GetHumanReadableMemberPath(), this.Precision, this.Scale);
+                      return false;
                       
                    }
                 }
