@@ -111,8 +111,7 @@ namespace DaldaVia.Data.DataModel
     public Relation()
     {
       // InitializeObject subscribes the duplicate-backreference check to PropertyChanged, so every
-      // constructor and deserialization path must call it exactly once, or the check runs twice or
-      // not at all.
+      // constructor and deserialization path must call it, or the check does not run at all.
       this.InitializeObject();
     }
 
@@ -130,9 +129,9 @@ namespace DaldaVia.Data.DataModel
       // Runs before any property is copied, so the assignments below already raise PropertyChanged
       // through the duplicate-backreference handler.
       this.InitializeObject();
-      // Storage columns are shared with the source, not cloned; adding them here also forces the
-      // lazy getter on this instance to build its own column first, so the list ends up with that
-      // column plus the source's.
+      // Storage columns are shared with the source, not cloned; the list starts empty so the lazy
+      // getter on this instance does not build a column of its own first.
+      this.storageColumns = new Collection<StorageColumn>();
       foreach (StorageColumn storageColumn in element.StorageColumns)
       {
         StorageColumns.Add(storageColumn);
@@ -508,7 +507,7 @@ namespace DaldaVia.Data.DataModel
       if (this.HasDefaultValueExpression)
       {
         // Plain properties read straight off the entity, with no relation path in front.
-        var directPropertyAccesses = this.CompiledDefaultValue.MemberAccesses.Where(m => !m.IsRelation && (m.RelationReferencePath == null || m.RelationReferencePath.IsEmpty())).ToList();
+        var directPropertyAccesses = this.CompiledDefaultValue.MemberAccesses.Where(m => !m.IsEnvironmentAccess && !m.IsRelation && (m.RelationReferencePath == null || m.RelationReferencePath.IsEmpty())).ToList();
         // Relations read directly on the entity; environment reads are left out because they do
         // not belong to the entity.
         var directRelationAccesses = this.CompiledDefaultValue.MemberAccesses.Where(m => !m.IsEnvironmentAccess && m.IsRelation && (m.RelationReferencePath == null || m.RelationReferencePath.IsEmpty())).ToList();
@@ -558,9 +557,11 @@ namespace DaldaVia.Data.DataModel
     [SuppressMessage("Microsoft.Usage", "CA2214:DoNotCallOverridableMethodsInConstructors")]
     public override RelationBase ShallowCopy(string name, PersistBehavior persistBehavior, Ownership ownership, bool ignorePermissions = false, bool ignoreDefaultValues = false)
     {
-      // MemberwiseClone shares every reference with the original, including the storage columns
-      // and the compiled expressions, and adds no PropertyChanged subscription of its own.
+      // MemberwiseClone shares every reference with the original, including the compiled
+      // expressions, and adds no PropertyChanged subscription of its own; the storage columns are
+      // rebuilt for the copy.
       var shallowCopy = this.MemberwiseClone() as Relation;
+      shallowCopy.storageColumns = null;
       shallowCopy.SetName(name);
       shallowCopy.SetOwnership(ownership);
       shallowCopy.SetPersistBehavior(persistBehavior);
@@ -740,8 +741,8 @@ namespace DaldaVia.Data.DataModel
       }
 
       // Cascading delete on a relation to its own type is refused; Parent and Target are both
-      // dereferenced, so both must be set here.
-      if (OnDeleteAction == OnDeleteAction.Cascade && Parent.ElementGuid == Target.ElementGuid)
+      // dereferenced, so it is checked only when both are set.
+      if (OnDeleteAction == OnDeleteAction.Cascade && Parent != null && Target != null && Parent.ElementGuid == Target.ElementGuid)
       {
         messages.Add(
           new PropertyValidationMessage
@@ -808,6 +809,7 @@ namespace DaldaVia.Data.DataModel
       base.InitializeObject();
       // Any change to Parent, BackReferenceName or Target is checked for duplicate backreferences
       // straight away.
+      this.PropertyChanged -= this.OnRelationPropertyChanged;
       this.PropertyChanged += this.OnRelationPropertyChanged;
     }
 
