@@ -205,9 +205,12 @@ namespace DaldaVia.Data.DataModel
             // Replacing the collection rather than clearing it raises no CollectionChanged, so the
             // system-element check does not run here.
             permissions = new ModelCollection<Permission>();
+            permissions.CollectionChanged += Permissions_CollectionChanged;
             // An empty list is a computed result meaning no enabled permissions; null would mean
             // not yet computed.
             enabledPermissions = new List<Permission>();
+            enabledReadPermissions = null;
+            enabledWritePermissions = null;
         }
 
         /// <summary>
