@@ -202,7 +202,7 @@ namespace DaldaVia.Data.DataModel
     /// </value>
     public bool IsDateTime
     {
-      get { return this.DataType == typeof(DateTime); }
+      get { return this.DataType == typeof(DateTime) || this.DataType == typeof(DateTime?); }
     }
 
     /// <summary>
