@@ -87,6 +87,11 @@ namespace DaldaVia.Data.DataModel.Triggers
                         value.ModelElementPath = System.IO.Path.Combine("Trigger", Name);
                     }
 
+                    if (this.modelActionBinding != null)
+                    {
+                        this.modelActionBinding.PropertyChanged -= Binding_PropertyChanged;
+                    }
+
                     this.modelActionBinding = value;
                     this.OnPropertyChanged("Binding");
                     // The handler is added to the new binding, and change events of the binding
