@@ -171,10 +171,15 @@ namespace DaldaVia.Data.DataModel.View
             // below are copied onto it.
             BoundCell clonedCell = Activator.CreateInstance<T>();
 
-            // Copies the properties one by one: DefaultValue, the filter settings, ColSpan, Width,
-            // LabelPosition, DataType and the subclass fields are not copied; the constructor of T
-            // sets DataType.
+            // Copies the properties one by one: Width, LabelPosition, DataType and the subclass
+            // fields are not copied; the constructor of T sets DataType.
             clonedCell.Content = Content;
+            clonedCell.DefaultValue = DefaultValue;
+            clonedCell.FilterPath = FilterPath;
+            clonedCell.FilterIgnorePathInQuery = FilterIgnorePathInQuery;
+            clonedCell.FilterOperator = FilterOperator;
+            clonedCell.FilterParameterName = FilterParameterName;
+            clonedCell.FilterIsMandatory = FilterIsMandatory;
             // Shares the same Hyperlink instance; the setter registers the clone as a listener on
             // it, so both cells are notified of its changes.
             clonedCell.Hyperlink = Hyperlink;
@@ -193,6 +198,7 @@ namespace DaldaVia.Data.DataModel.View
             clonedCell.MinWidth = MinWidth;
             clonedCell.Name = Name;
             clonedCell.RowSpan = RowSpan;
+            clonedCell.ColSpan = ColSpan;
 
             // The cast through object is needed because the compiler cannot convert BoundCell to T
             // directly.
