@@ -23,7 +23,7 @@ namespace DaldaVia.Data.DataModel.View
         /// <summary>
         /// Gets or sets the value.
         /// </summary>
-        [DefaultValue("0")]
+        [DefaultValue(null)]
         public string Value
         {
             get
