@@ -10,7 +10,7 @@ namespace DaldaVia.Data.DataModel.View
     public class DataBarCellBase : Cell
     {
         /// <summary>
-        /// Minimum and maximum are kept as text with defaults "-100" and "100"; nothing here checks
+        /// Minimum and maximum are kept as text and default to null; nothing here checks
         /// that the minimum is below the maximum.
         /// </summary>
         private string minimum;
@@ -23,7 +23,7 @@ namespace DaldaVia.Data.DataModel.View
         /// <summary>
         /// Gets or sets the minimum value allowed.
         /// </summary>
-        [DefaultValue("-100")]
+        [DefaultValue(null)]
         public string Minimum
         {
             get
@@ -40,7 +40,7 @@ namespace DaldaVia.Data.DataModel.View
         /// <summary>
         /// Gets or sets the maximum value allowed.
         /// </summary>
-        [DefaultValue("100")]
+        [DefaultValue(null)]
         public string Maximum
         {
             get
