@@ -123,9 +123,9 @@ namespace DaldaVia.Data.DataModel.View
             set
             {
                 selectedItemsDisplayExpression = value;
-                // The notification name differs from the property name, so a listener that watches
-                // "SelectedItemsDisplayExpression" will not see this change.
-                OnPropertyChanged("DisplayExpression");
+                // The notification name matches the property name, so a listener that watches
+                // "SelectedItemsDisplayExpression" sees this change.
+                OnPropertyChanged("SelectedItemsDisplayExpression");
             }
         }
     
@@ -145,9 +145,9 @@ namespace DaldaVia.Data.DataModel.View
             set
             {
                 displayProperty = value;
-                // The notification name differs from the property name; listeners watching
-                // "DisplayProperty" on this cell are not told of this change.
-                OnPropertyChanged("AvailableItemsDisplayExpression");
+                // The notification name matches the property name; listeners watching
+                // "DisplayProperty" on this cell are told of this change.
+                OnPropertyChanged("DisplayProperty");
             }
         }
 
