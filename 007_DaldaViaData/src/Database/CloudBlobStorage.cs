@@ -1,6 +1,7 @@
 using System;
 using System.Globalization;
 using System.IO;
+using System.Net;
 using System.Security.Cryptography;
 using System.Threading.Tasks;
 using Microsoft.WindowsAzure.Storage;
@@ -174,8 +175,8 @@ namespace DaldaVia.Data.Database
 
             Byte[] blobContent = null;
 
-            // Any storage failure, not only a missing blob, yields null instead of an exception;
-            // callers must treat null as "no content".
+            // A missing blob yields null instead of an exception; other storage failures are thrown.
+            // Callers must treat null as "no content".
             try
             {
                 using(var memoryStream = new MemoryStream())
@@ -184,9 +185,13 @@ namespace DaldaVia.Data.Database
                     blobContent = memoryStream.ToArray();
                 }
             }
-            catch(StorageException)
+            catch(StorageException exception)
             {
                 //No exception if blob doesn't exist
+                if(exception.RequestInformation == null || exception.RequestInformation.HttpStatusCode != (int)HttpStatusCode.NotFound)
+                {
+                    throw;
+                }
             }
 
             return blobContent;
