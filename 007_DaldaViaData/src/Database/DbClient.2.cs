@@ -387,17 +387,16 @@ namespace DaldaVia.Data.Database
                                         if (!ceEngine.Verify(VerifyOption.Enhanced))
                                         {
                                             Logger.Write(LogLevel.Severe, Resource.DbClient_CouldNotUpgradeDB);
-                                            // File.Move fails if the target still exists. The
-                                            // restore depends on the failed upgrade having left no
-                                            // file at dataSource.
-                                            File.Move(backupDataSource, dataSource);
+                                            // The backup is copied over whatever the failed
+                                            // upgrade left at dataSource.
+                                            File.Copy(backupDataSource, dataSource, true);
                                             throw new Exception(Resource.DbClient_CouldNotUpgradeDB);
                                         }
                                     }
                                     catch (SqlCeException e)
                                     {
                                         Logger.Write(LogLevel.Severe, Resource.DbClient_CouldNotUpgradeDBGeneric + " " + e.Message);
-                                        File.Move(backupDataSource, dataSource);
+                                        File.Copy(backupDataSource, dataSource, true);
                                         throw new Exception(Resource.DbClient_CouldNotUpgradeDBGeneric, e);
                                     }
                                 }
@@ -416,10 +415,12 @@ namespace DaldaVia.Data.Database
                             var connectionStringBuilder = new SqlCeConnectionStringBuilder(client.GetConnectionString(settings));
                             string dataSource = connectionStringBuilder.DataSource;
                             // The backup name includes the day, so repeated repairs on the same
-                            // day reuse one name. File.Copy then throws because the target already
-                            // exists.
+                            // day reuse one name. The first backup of the day is kept.
                             string backupDataSource = dataSource.Replace(".tic", string.Format(".preRepair.{0}.tic", DateTime.Now.ToString("yyyy-MM-dd")));
-                            File.Copy(dataSource, backupDataSource);
+                            if (!File.Exists(backupDataSource))
+                            {
+                                File.Copy(dataSource, backupDataSource);
+                            }
 
                             // The repair recovers every row it can. If it reports failure, the
                             // original SqlCeException is rethrown unchanged.
@@ -521,9 +522,9 @@ namespace DaldaVia.Data.Database
                         blobStore = Path.Combine(blobStore, "daldavia blob store");
                     }
 
-                    // Local storage is keyed by this database's replica id. GetSyncConfig returns
-                    // null on failure, and then this line throws.
-                    client.BlobStorage = new LocalBlobStorage(blobStore, client.GetSyncConfig().ReplicaId);
+                    // Local storage is keyed by this database's replica id. A failed read throws
+                    // with its original error.
+                    client.BlobStorage = new LocalBlobStorage(blobStore, client.GetSyncConfig(null, null).ReplicaId);
                     client.BlobStorage.BlobEncryptionKey = client.BlobEncryptionKey;
                     client.BlobStorage.OpenOrCreateCurrentContainer();
                     break;
@@ -543,7 +544,7 @@ namespace DaldaVia.Data.Database
 
                     // An explicit replica id from the settings wins. Otherwise the database's own
                     // replica id is read.
-                    Guid replicaId = settings.ReplicaId ?? client.GetSyncConfig().ReplicaId;
+                    Guid replicaId = settings.ReplicaId ?? client.GetSyncConfig(null, null).ReplicaId;
                     if (!string.IsNullOrEmpty(settings.AzureBlobStorageKey))
                     {
                         client.BlobStorage = CloudBlobStorage.Create(settings.AzureBlobStorageAccountName, settings.AzureBlobStorageKey, BlobStorageAccessType.Default, replicaId);
@@ -1922,9 +1923,8 @@ namespace DaldaVia.Data.Database
                     }
                     catch (Exception ex)
                     {
-                        // Failures are logged and swallowed, so callers get null. Create
-                        // dereferences the result's ReplicaId directly for local and Azure blob
-                        // storage.
+                        // Failures are logged and swallowed, so callers get null. Create uses
+                        // the overload that does not swallow failures.
                         Logger.Write(LogLevel.Severe, "GetSyncConfig: {0}\r\n{1}", ex.Message, ex.StackTrace);
                     }
                 }
@@ -2886,36 +2886,39 @@ namespace DaldaVia.Data.Database
         {
             if (dateTreshold != null || serverGeneratedTime)
             {
-                // Unlike the other helpers, this takes no dbConnectionLockObject around the shared
+                // Like the other helpers, this takes dbConnectionLockObject around the shared
                 // connection.
-                DbConnection connection = GetConnection();
-                try
+                lock (dbConnectionLockObject)
                 {
-                    using (DbCommand cmd = connection.CreateCommand())
+                    DbConnection connection = GetConnection();
+                    try
                     {
-                        var template = new DataTemplates(DbDataAdapter.Dialect);
-                        template.CleanupGraveyard(TenantSchema, serverGeneratedTime);
-
-                        cmd.CommandText = template.TransformText();
-                        cmd.Transaction = CurrentTransaction;
-
-                        if (!serverGeneratedTime)
+                        using (DbCommand cmd = connection.CreateCommand())
                         {
-                            DbParameter parameter = dbDataAdapter.CreateParameter(cmd, typeof(DateTime));
-                            parameter.ParameterName = "@deletionDate";
-                            parameter.DbType = DbType.DateTime;
+                            var template = new DataTemplates(DbDataAdapter.Dialect);
+                            template.CleanupGraveyard(TenantSchema, serverGeneratedTime);
 
-                            dateTreshold.AddAsParameterValue(parameter, DBNull.Value, () => dateTreshold.HasValue);
+                            cmd.CommandText = template.TransformText();
+                            cmd.Transaction = CurrentTransaction;
 
-                            cmd.Parameters.Add(parameter);
+                            if (!serverGeneratedTime)
+                            {
+                                DbParameter parameter = dbDataAdapter.CreateParameter(cmd, typeof(DateTime));
+                                parameter.ParameterName = "@deletionDate";
+                                parameter.DbType = DbType.DateTime;
+
+                                dateTreshold.AddAsParameterValue(parameter, DBNull.Value, () => dateTreshold.HasValue);
+
+                                cmd.Parameters.Add(parameter);
+                            }
+
+                            return cmd.ExecuteNonQueryWithRetry(RetryStrategy);
                         }
-
-                        return cmd.ExecuteNonQueryWithRetry(RetryStrategy);
                     }
-                }
-                finally
-                {
-                    ReleaseConnection();
+                    finally
+                    {
+                        ReleaseConnection();
+                    }
                 }
             }
 
@@ -3252,7 +3255,7 @@ namespace DaldaVia.Data.Database
                     Logger.Write(LogLevel.Severe, "GetConnection: {0}\r\n{1}", ex.Message, ex.StackTrace);
                     // This clears the half-built connection so the next call tries again from
                     // scratch instead of reusing a connection that failed to open.
-                    ReleaseConnection();
+                    ReleaseConnection(true);
                     throw;
                 }
             }
@@ -3547,13 +3550,14 @@ namespace DaldaVia.Data.Database
                         }
                     }
 
-                    if (blobGarbageCleanupWorkerThread != null)
+                    Thread workerThread = blobGarbageCleanupWorkerThread;
+                    if (workerThread != null)
                     {
                         // Set the flag before signalling so the woken worker sees it on its first
                         // check and returns. Join then blocks until it has.
                         blobGarbageCleanupWorkerEndFlag = true;
                         blobGarbageSignalEvent.Set();
-                        blobGarbageCleanupWorkerThread.Join();
+                        workerThread.Join();
                     }
 
                     if (databaseConnection != null)
@@ -3751,14 +3755,22 @@ namespace DaldaVia.Data.Database
                 }
                 while (runsInBackground);
             }
-            catch (Exception)
+            catch (Exception ex)
             {
-                // Background failures are swallowed, so one bad pass ends the worker thread
-                // silently. The thread field stays non-null, so no new worker is started
-                // afterwards.
+                // A background failure ends the worker thread. The thread field is cleared so
+                // the next cleanup request starts a new worker.
                 if (!runsInBackground)
                 {
                     throw;
+                }
+
+                Logger.Write(LogLevel.Warning, "BlobGarbageCleanupWorker: {0}\r\n{1}", ex.Message, ex.StackTrace);
+                lock (blobGarbageCleanupWorkerThreadLockObject)
+                {
+                    if (!blobGarbageCleanupWorkerEndFlag)
+                    {
+                        blobGarbageCleanupWorkerThread = null;
+                    }
                 }
             }
         }
