@@ -717,6 +717,8 @@ namespace DaldaVia.Data.Database
 
         internal int DoDeadCleanup(DateTime? dateTreshold, bool serverGeneratedTime = false)
         {
+            lock (dbConnectionLockObject)
+            {
             if (dateTreshold != null || serverGeneratedTime)
             {
                 var connection = GetConnection();
@@ -746,6 +748,7 @@ namespace DaldaVia.Data.Database
                 {
                     ReleaseConnection();
                 }
+            }
             }
 
             return 0;
@@ -1072,7 +1075,8 @@ namespace DaldaVia.Data.Database
                 catch (Exception exc)
                 {
                     Logger.Write(LogLevel.Error, "GetConnection: {0}\r\n{1}", exc.Message, exc.StackTrace);
-                    ReleaseConnection();
+                    databaseConnection?.Dispose();
+                    databaseConnection = null;
                     throw;
                 }
             }
