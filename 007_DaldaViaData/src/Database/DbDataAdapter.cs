@@ -219,9 +219,8 @@ namespace DaldaVia.Data.Database
 
 				if (!column.IsRelation)
 				{
-					// The lookup uses the root object's entity, even when the path has already
-					// stepped into a related object.
-					var property = obj.Entity.Properties[propertyName] as BinaryProperty;
+					// The lookup uses the entity of the object currently reached along the path.
+					var property = objValue.Entity.Properties[propertyName] as BinaryProperty;
 					if (property != null)
 						value = property.Pack(value, blobEncryptionKey);
 				}
