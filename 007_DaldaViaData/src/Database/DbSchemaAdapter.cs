@@ -1221,7 +1221,7 @@ namespace DaldaVia.Data.Database
             this.AddParameter("modelActionInvariantFriendlyName", entityAction.InvariantFriendlyName, entityAction.NonPrefixedName, () => !string.IsNullOrEmpty(entityAction.InvariantFriendlyName), typeof(string), command);
             // The value argument is evaluated before AddParameter runs. The predicate only decides
             // between that value and DBNull.
-            this.AddParameter("executionCondition", Encoding.UTF8.GetBytes(DbSchemaAdapter.SerializeObject(entityAction.Conditions)), DBNull.Value, () => entityAction.Conditions != null, typeof(byte[]), command);
+            this.AddParameter("executionCondition", entityAction.Conditions != null ? (object)Encoding.UTF8.GetBytes(DbSchemaAdapter.SerializeObject(entityAction.Conditions)) : null, DBNull.Value, () => entityAction.Conditions != null, typeof(byte[]), command);
             // The single parameter is wrapped in a list, so the serializer always receives a
             // non-null object. A null Parameter is then replaced by DBNull through the predicate.
             this.AddParameter("parameter", Encoding.UTF8.GetBytes(DbSchemaAdapter.SerializeObject(new List<ModelActionParameterDefinition>() { entityAction.Parameter })), DBNull.Value, () => entityAction.Parameter != null, typeof(byte[]), command);
