@@ -345,12 +345,11 @@ namespace DaldaVia.Data.Database.Install
 			Write("[SYS_Relation] ADD SYS_IsNullable [bit] default 0");
 		}
 		/// <summary>
-		/// The check and the content use different constraint names, so the existing constraints do
-		/// not make this check match.
+		/// Checks for the source foreign key by the name the content below gives it.
 		/// </summary>
 		public void AlterTable_SYS_Relation_MatchCriteriaQuery(string schema)
 		{
-			Write("(select 1 from information_schema.table_constraints where [constraint_name] = 'FK_Relation_SYS_Entity'  AND ");
+			Write("(select 1 from information_schema.table_constraints where [constraint_name] = 'FK_SYS_RelationSourceEntity_SYS_EntityEntityUuid'  AND ");
 			IsInSchema(schema);
 			Write(")");
 		}
@@ -742,7 +741,7 @@ namespace DaldaVia.Data.Database.Install
 		}
 		public void AddDefaultValueTo_Column_SeverityLevel_MatchCriteriaQuery(string schema)
 		{
-			Write("(SELECT 1 FROM INFORMATION_SCHEMA.COLUMNS WHERE TABLE_NAME = 'SYS_ValidationRule' AND COLUMN_NAME = 'SeverityLevel' AND ");
+			Write("(SELECT 1 FROM INFORMATION_SCHEMA.COLUMNS WHERE TABLE_NAME = 'SYS_ValidationRule' AND COLUMN_NAME = 'SYS_SeverityLevel' AND COLUMN_DEFAULT IS NULL AND ");
 			IsInSchema(schema);
 			Write(")");
 		}
@@ -794,7 +793,7 @@ namespace DaldaVia.Data.Database.Install
 		{
 			Write("ALTER TABLE ");
 			SchemaTemplate(schema);
-			Write("[SYS_ModelAction] ALTER COLUMN [SYS_ModelActionInvariantFriendlyName] [nvarchar](128) NULL");
+			Write("[SYS_ModelAction] ALTER COLUMN [SYS_ModelActionInvariantFriendlyName] [nvarchar](128) NOT NULL");
 		}
 		public void UpdateTable_SYS_Entity_add_Ownership_MatchCriteriaQuery(string schema)
 		{
