@@ -334,7 +334,7 @@ namespace DaldaVia.Data.Database
                     {
                         if (feature.FeaturePrerequisites.All(fp =>
                                 installedGuids.Contains(fp) ||
-                                GetFeatureStatus(fp, installedFeatures) == FeatureStatus.Installed))
+                                (!uninstall && GetFeatureStatus(fp, installedFeatures) == FeatureStatus.Installed)))
                         {
                             sorted.Add(feature);
                             installedGuids.Add(feature.ComponentUuid);
@@ -408,9 +408,12 @@ namespace DaldaVia.Data.Database
         /// <param name="featureGuid">The feature's UUID</param>
         internal void InstallInstallationGroup(InstallationGroup installationGroup, ComponentInstallationOptions installationOption, Guid? guidOfLastBatchToBeExecuted, Guid? featureGuid)
         {
-            // The group itself is recorded unconditionally, whatever the installation option is.
+            // The group itself is recorded only when the installation option remembers batches.
             // Its children are then installed with their own missing check.
-            client.AddInstalledBatch(installationGroup.ComponentUuid, installationGroup.Mandatory, featureGuid);
+            if (installationOption == ComponentInstallationOptions.None || installationOption == ComponentInstallationOptions.RememberAndInstall)
+            {
+                client.AddInstalledBatch(installationGroup.ComponentUuid, installationGroup.Mandatory, featureGuid);
+            }
             InstallMissingUpdateBatches(installationGroup.Components, guidOfLastBatchToBeExecuted, installationOption, featureGuid);
         }
 
