@@ -113,10 +113,10 @@ namespace DaldaVia.Data.Database
                 Directory.CreateDirectory(categoryPath);
             }
 
-            // OpenOrCreate does not truncate, so a shorter new content leaves the tail of an
-            // older, longer file in place. WriteThrough asks the OS to write to disk before the
+            // Create truncates an existing file, so no tail of an older, longer file remains.
+            // WriteThrough asks the OS to write to disk before the
             // call returns.
-            using (var fileStream = new FileStream(Path.Combine(categoryPath, blobName), FileMode.OpenOrCreate, FileAccess.Write, FileShare.None, 4096, FileOptions.WriteThrough))
+            using (var fileStream = new FileStream(Path.Combine(categoryPath, blobName), FileMode.Create, FileAccess.Write, FileShare.None, 4096, FileOptions.WriteThrough))
             {
                 fileStream.Write(blobContent, 0, blobContent.Length);
             }
@@ -155,7 +155,7 @@ namespace DaldaVia.Data.Database
 #pragma warning disable SA1305 // FieldNamesMustNotUseHungarianNotation
             // The stream is not in a using block; the write callback closes it, because it must
             // stay open until the asynchronous write completes.
-            var fileStream = new FileStream(filePath, FileMode.OpenOrCreate, FileAccess.Write, FileShare.None, 4096, FileOptions.WriteThrough);
+            var fileStream = new FileStream(filePath, FileMode.Create, FileAccess.Write, FileShare.None, 4096, FileOptions.WriteThrough);
 #pragma warning restore SA1305 // FieldNamesMustNotUseHungarianNotation 
 
             // FromAsync wraps an already started BeginWrite; the returned task completes when
