@@ -152,10 +152,10 @@ namespace DaldaVia.Data.Database
                 var binaryProperty = column.ModelProperty as BinaryProperty;
                 // Requests for version info only skip binary columns entirely, leaving those
                 // members unset.
-                if (binaryProperty != null && !select.ReadVersionInfoOnly)
+                if (binaryProperty != null)
                 {
                     // We have to handle binary properties
-                    var value = row[column.DbColumnIndex];
+                    var value = select.ReadVersionInfoOnly ? System.DBNull.Value : row[column.DbColumnIndex];
                     if (value != System.DBNull.Value)
                     {
                         // Unpack the binary value
