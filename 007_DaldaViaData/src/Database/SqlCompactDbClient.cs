@@ -532,9 +532,17 @@ namespace DaldaVia.Data.Database
         protected internal override Task<DbConnection> OpenConnectionAsync(CancellationToken cancellationToken)
         {
             DbConnection connection = (System.Data.SqlServerCe.SqlCeConnection)DbFactory.CreateConnection();
-            connection.ConnectionString = ConnectionString;
-            // Opens synchronously; the returned task is already completed.
-            connection.Open();
+            try
+            {
+                connection.ConnectionString = ConnectionString;
+                // Opens synchronously; the returned task is already completed.
+                connection.Open();
+            }
+            catch
+            {
+                connection.Dispose();
+                throw;
+            }
             return Task.FromResult(connection);
         }
 
