@@ -555,15 +555,16 @@ this.Write(this.ToStringHelper.ToStringWithCulture(payload.GetFirstDayOfWeekOffs
 } else { 
 #line default
 #line hidden
-            // SQL Server also subtracts @@DATEFIRST so the session's first-day setting does not
-            // move the result. The SqlCompact branch leaves this term out.
+            // SQL Server also adds @@DATEFIRST (less 14, which keeps the modulo operand positive)
+            // so the session's first-day setting does not move the result. The SqlCompact branch
+            // leaves this term out.
             this.Write("DATEADD(dd, 0, DATEDIFF(dd, 0, DATEADD(DAY , ((7 - (DATEPART(dw, ");
 
 #line 241 "D:\Projects\DaldaVia.NET\main-v2\DaldaVia.Data\Database\StringTemplates\FunctionTemplates.tt"
  callViaTypeName(it.Children.Skip(1).First()); 
 #line default
 #line hidden
-            this.Write(") - @@DATEFIRST - ");
+            this.Write(") + @@DATEFIRST - 14 - ");
 
 #line 241 "D:\Projects\DaldaVia.NET\main-v2\DaldaVia.Data\Database\StringTemplates\FunctionTemplates.tt"
 this.Write(this.ToStringHelper.ToStringWithCulture(payload.GetFirstDayOfWeekOffset));
