@@ -198,7 +198,7 @@ namespace DaldaVia.Data.Database.StringTemplates {
                     else {
                         this.Write("DATEADD(dd, 0, DATEDIFF(dd, 0, DATEADD(DAY , ((7 - (DATEPART(dw, ");
                         this.callViaTypeName(System.Linq.Enumerable.First(System.Linq.Enumerable.Skip(it.Children, 1)));
-                        this.Write(") - @@DATEFIRST - ");
+                        this.Write(") + @@DATEFIRST - 14 - ");
                         this.Write(this.ToStringHelper.ToStringWithCulture(payload.GetFirstDayOfWeekOffset));
                         this.Write(")) % 7), ");
                         this.callViaTypeName(System.Linq.Enumerable.First(System.Linq.Enumerable.Skip(it.Children, 1)));
