@@ -487,14 +487,17 @@ GO();
         {
             Write(" ");
 WriteLine("");
-            // Every cyclic relation is dropped regardless of its target's persist behavior. GO is
+            // Only cyclic relations whose target has a table have a foreign key to drop. GO is
             // written between constraints, not after the last one.
             foreach (Relation r in entity.CyclicRelations)
             {
+                if (r.Target.IsFullPersistBehavior)
+                {
                 Write("ALTER TABLE "); SchemaTemplate(schema);Write("[");TableName(entity);Write("] DROP CONSTRAINT [FK_");Write(this.ToStringHelper.ToStringWithCulture(entity.Name));Write("_");Write(this.ToStringHelper.ToStringWithCulture(r.Name));Write("]");
                 if (r != entity.CyclicRelations.Last())
                 {   WriteLine("");
                     Write(" GO "); WriteLine("");
+                }
                 }
                 
             }
@@ -710,17 +713,16 @@ WriteLine("");
  
         public void GetExistingLocalizedColumnsByProperty(string schema, ModelProperty property)
         {
-            // In LIKE the underscore is itself a wildcard, so '<Name>_%' matches the name followed
-            // by any one character and then anything. That can include columns of other properties
-            // whose names start with the same text.
-            Write("\tSELECT COLUMN_NAME FROM INFORMATION_SCHEMA.COLUMNS WHERE TABLE_SCHEMA ");SchemaTemplateWithEquals(schema);Write(" AND TABLE_NAME=\'");TableName(property.Parent);Write("\' AND COLUMN_NAME LIKE \'");Write(this.ToStringHelper.ToStringWithCulture(property.Name));Write("_%\'  ");
+            // The underscore after the name is escaped in LIKE, so the filter matches the name
+            // followed by a literal underscore and then anything.
+            Write("\tSELECT COLUMN_NAME FROM INFORMATION_SCHEMA.COLUMNS WHERE TABLE_SCHEMA ");SchemaTemplateWithEquals(schema);Write(" AND TABLE_NAME=\'");TableName(property.Parent);Write("\' AND COLUMN_NAME LIKE \'");Write(this.ToStringHelper.ToStringWithCulture(property.Name));Write("\\_%\' ESCAPE \'\\\'  ");
         }
 
         public void HasColumnBeenLocalized(string schema, ModelProperty property)
         {
             // This uses the same filter as GetExistingLocalizedColumnsByProperty but returns 1 per
             // match, so an empty result means the property was never localized.
-            Write("\tSELECT 1 FROM INFORMATION_SCHEMA.COLUMNS WHERE TABLE_SCHEMA ");SchemaTemplateWithEquals(schema);Write(" AND TABLE_NAME=\'");TableName(property.Parent);Write("\' AND COLUMN_NAME LIKE \'");Write(this.ToStringHelper.ToStringWithCulture(property.Name));Write("_%\'  ");
+            Write("\tSELECT 1 FROM INFORMATION_SCHEMA.COLUMNS WHERE TABLE_SCHEMA ");SchemaTemplateWithEquals(schema);Write(" AND TABLE_NAME=\'");TableName(property.Parent);Write("\' AND COLUMN_NAME LIKE \'");Write(this.ToStringHelper.ToStringWithCulture(property.Name));Write("\\_%\' ESCAPE \'\\\'  ");
         }
 
         public void DropCulture(string schema, TextProperty[] localizedProperties, Culture culture)
