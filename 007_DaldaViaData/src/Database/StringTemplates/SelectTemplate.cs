@@ -108,6 +108,19 @@ namespace DaldaVia.Data.Database.StringTemplates
                 {
                     type = TableValuedParameterHelper.GetTypeName(schema, (DataTable)p.Value);
                 }
+                else if (paramType == typeof(int))
+                {
+                    type = "INT";
+                }
+                else if (paramType == typeof(decimal))
+                {
+                    // SQL_VARIANT keeps the precision and scale of the assigned literal.
+                    type = "SQL_VARIANT";
+                }
+                else if (paramType == typeof(bool))
+                {
+                    type = "BIT";
+                }
                 else
                 {
                     // Values of any other CLR type get no DECLARE and no SET at all. The script
@@ -457,7 +470,8 @@ namespace DaldaVia.Data.Database.StringTemplates
             {
                 Write("\t");
                 // With a WHERE clause the whole dead-row clause is ANDed on. Without one, only its
-                // search condition is used after a new WHERE.
+                // search condition is used, after AND when the permission filter opened the WHERE
+                // and after a new WHERE otherwise.
                 if (ast.WhereClause != null)
                 {
                     Write("\t\tAND ("); 
@@ -467,7 +481,7 @@ namespace DaldaVia.Data.Database.StringTemplates
                 }
                 else
                 {
-                    Write("\t\tWHERE ("); 
+                    Write(ast.FromClause.HasPermissions ? "\t\tAND (" : "\t\tWHERE ("); 
                     callViaTypeName(((AstWhere)ast.DeadWhereClause).SearchCondition); 
                     Write(")"); 
                     Write("\t");
@@ -518,6 +532,11 @@ namespace DaldaVia.Data.Database.StringTemplates
                 // since the select list carries it.
                 if (ast.SourceContext.IsSubquery)
                 {
+                    if ((ast.SelectClause.SelectListPropertiesWithoutAggregations != null && ast.SelectClause.SelectListPropertiesWithoutAggregations.Count() > 0)
+                        || (ast.SelectClause.SelectListRelations != null && ast.SelectClause.SelectListRelations.Count() > 0))
+                    {
+                        Write(", ");
+                    }
                     Write(ToStringHelper.ToStringWithCulture( ast.FromClause.AliasForCorrelation )); 
                     Write("."); 
                     RelationName(ast.FromClause.CorrelatingRelation); 
