@@ -45,9 +45,9 @@ namespace DaldaVia.Data.Database.StringTemplates.SubTemplates
 
         private void AddPropertySqlAzure(string schema, ModelProperty property, StorageColumn[] columns)
         {
-            this.Write("DECLARE @ExecuteString NVARCHAR(MAX)\r\nDECLARE @df  NVARCHAR(MAX)\r\n");
             foreach (var column in columns)
             {
+                this.Write("DECLARE @ExecuteString NVARCHAR(MAX)\r\nDECLARE @df  NVARCHAR(MAX)\r\n");
                 this.Write("\tSET @ExecuteString = ''\r\n\tSET @ExecuteString = \r\n\t'ALTER TABLE ");
                 this.SchemaTemplate(schema);
                 this.Write("[");
@@ -57,16 +57,16 @@ namespace DaldaVia.Data.Database.StringTemplates.SubTemplates
                 this.Write("] ");
                 this.DataType(column); if (column.IsBinary)
                 {
-                    if (column.IsStoredOnBlobStorage) { if (!String.IsNullOrEmpty(property.DefaultValueExpression)) { this.Write(" CONSTRAINT [DF_"); this.TableName(property.Parent); this.Write("_"); this.ColumnName(column); this.Write("] DEFAULT CONVERT("); this.DataType(column); this.Write(",\'00000000-0000-0000-0000-000000000000\') "); } }
+                    if (column.IsStoredOnBlobStorage) { if (!String.IsNullOrEmpty(property.DefaultValueExpression)) { this.Write(" CONSTRAINT [DF_"); this.TableName(property.Parent); this.Write("_"); this.ColumnName(column); this.Write("] DEFAULT CONVERT("); this.DataType(column); this.Write(",\'\'00000000-0000-0000-0000-000000000000\'\') "); } }
                     else if (!String.IsNullOrEmpty(property.DefaultValueExpression)) { this.Write(" CONSTRAINT [DF_"); this.TableName(property.Parent); this.Write("_"); this.ColumnName(column); this.Write("] DEFAULT CONVERT("); this.DataType(column); this.Write(",0x0) "); }
                 }
                 else if (column.IsDateTime)
                 {
-                    if (!String.IsNullOrEmpty(property.DefaultValueExpression)) { this.Write(" CONSTRAINT [DF_"); this.TableName(property.Parent); this.Write("_"); this.ColumnName(column); this.Write("] DEFAULT CONVERT("); this.DataType(column); this.Write(",\'\' + CAST(@defaultValue AS NVARCHAR(MAX)) + \'\', 104) "); }
+                    if (!String.IsNullOrEmpty(property.DefaultValueExpression)) { this.Write(" CONSTRAINT [DF_"); this.TableName(property.Parent); this.Write("_"); this.ColumnName(column); this.Write("] DEFAULT CONVERT("); this.DataType(column); this.Write(",\'\'"); this.Write(this.ToStringHelper.ToStringWithCulture(property.DefaultValue).Replace("\'", "\'\'\'\'")); this.Write("\'\', 104) "); }
                 }
                 else
                 {
-                    if (!String.IsNullOrEmpty(property.DefaultValueExpression)) { this.Write(" CONSTRAINT [DF_"); this.TableName(property.Parent); this.Write("_"); this.ColumnName(column); this.Write("] DEFAULT CONVERT("); this.DataType(column); this.Write(", \'\' + CAST(@defaultValue AS NVARCHAR(MAX)) + \'\') "); }
+                    if (!String.IsNullOrEmpty(property.DefaultValueExpression)) { this.Write(" CONSTRAINT [DF_"); this.TableName(property.Parent); this.Write("_"); this.ColumnName(column); this.Write("] DEFAULT CONVERT("); this.DataType(column); this.Write(", \'\'"); this.Write(this.ToStringHelper.ToStringWithCulture(property.DefaultValue).Replace("\'", "\'\'\'\'")); this.Write("\'\') "); }
                 } this.Write("\'\r\n\t\t\r\n\tEXECUTE (@ExecuteString)\r\n\t"); if (!property.IsNullable)
                 {
                     this.Write("\t\t\t\t"); this.GO(); this.Write("\t\tALTER TABLE "); this.SchemaTemplate(schema); this.Write("["); this.TableName(property.Parent); this.Write("] ALTER COLUMN ["); this.ColumnName(column); this.Write("] "); this.DataType(column); this.Write(" NOT NULL \r\n\t");
@@ -97,7 +97,7 @@ namespace DaldaVia.Data.Database.StringTemplates.SubTemplates
                 }
                 else if (column.IsString)
                 {
-                    if (!String.IsNullOrEmpty(property.DefaultValueExpression)) { this.Write(" CONSTRAINT [DF_"); this.TableName(property.Parent); this.Write("_"); this.ColumnName(column); this.Write("] DEFAULT \'"); this.Write(this.ToStringHelper.ToStringWithCulture(property.DefaultValue)); this.Write("\' "); }
+                    if (!String.IsNullOrEmpty(property.DefaultValueExpression)) { this.Write(" CONSTRAINT [DF_"); this.TableName(property.Parent); this.Write("_"); this.ColumnName(column); this.Write("] DEFAULT \'"); this.Write(this.ToStringHelper.ToStringWithCulture(property.DefaultValue).Replace("\'", "\'\'")); this.Write("\' "); }
                 }
                 else
                 {
