@@ -52,7 +52,7 @@ namespace DaldaVia.Data
                     // Conversion happens only when this check fails, and only for Byte properties;
                     // any other mismatch goes straight to SetValue, whose exceptions are rewrapped
                     // below.
-                    if (!kp.Value.GetType().IsAssignableFrom(pi.PropertyType))
+                    if (kp.Value != null && !pi.PropertyType.IsAssignableFrom(kp.Value.GetType()))
                     {
                         if (pi.PropertyType == typeof(Byte))
                         {
