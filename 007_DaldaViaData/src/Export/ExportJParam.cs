@@ -58,10 +58,11 @@ namespace DaldaVia.Data.Export
 		public static IEnumerable<ExportParameter> ReadExportParameterArray(JsonReader jsonReader)
 		{
 			var result = new List<ExportParameter>();
-			// Collects scalar tokens in order; array tokens are ignored, so the reader depends on
+			// Collects scalar tokens in order; array tokens only track nesting, so the reader depends on
 			// exactly three scalars per parameter and a stray or missing token shifts all
 			// following triples.
 			var items = new List<string>(3);
+			var depth = jsonReader.TokenType == JsonToken.StartArray ? 1 : 0;
 
 			while (jsonReader.Read())
 			{
@@ -69,9 +70,12 @@ namespace DaldaVia.Data.Export
 				{
 					case JsonToken.String: items.Add(jsonReader.Value as string); break;
 					case JsonToken.Null: items.Add(null); break;
-          case JsonToken.EndArray: break;
-          case JsonToken.StartArray: break;
+          case JsonToken.EndArray: depth--; break;
+          case JsonToken.StartArray: depth++; break;
 				}
+
+				if (jsonReader.TokenType == JsonToken.EndArray && depth <= 0)
+					break;
 
 				// Numbers, booleans and other token types are skipped, so a non-string value never
 				// completes a triple.
