@@ -254,12 +254,14 @@ namespace DaldaVia.Data.Extensibility
          
         private static void LoadAllFunctionsInAssembly()
         {
-            // Checked again inside the lock-free caller path; a second thread may still rebuild
-            // the cache, but it swaps in a complete dictionary, never a half-filled one.
+            // Checked again inside the lock so only one thread builds the cache, and it swaps in
+            // a complete dictionary, never a half-filled one.
             if (functionTypeCache == null)
             {
                 lock(lockObject)
                 {
+                    if (functionTypeCache != null)
+                        return;
                     Dictionary<string, Type> functionTypeCacheN = new Dictionary<string, Type>();
                     // Dictionary.Add throws if two function classes in this assembly share a short
                     // name in different namespaces.
