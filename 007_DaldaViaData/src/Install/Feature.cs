@@ -62,8 +62,10 @@ namespace DaldaVia.Data.Install
             lock (collectionLockObject)
             {
                 // The item being replaced is still in the collection, so setting a slot to the
-                // same item or one with its UUID throws.
-                if (ContainsComponent(item))
+                // same item or one with its UUID skips the duplicate check.
+                InstallationComponent existing = this[index];
+                bool replacesSelf = (object)existing == (object)item || existing.ComponentUuid == item.ComponentUuid;
+                if (!replacesSelf && ContainsComponent(item))
                 {
                     throw new ArgumentException("Specified item is already in collection.", "item");
                 }
