@@ -155,7 +155,7 @@ namespace DaldaVia.Data.Install
         /// A regular expression used to validate the version number of the minimun application required.
         /// </summary>
         static Regex versionValidationRegex = 
-            new Regex(@"\d+\.\d+\.\d+(\.\d+)?", RegexOptions.Compiled);
+            new Regex(@"\A\d+\.\d+\.\d+(\.\d+)?\z", RegexOptions.Compiled);
 
         /// <summary>
         /// Default accepts any application version; it matches the validation regex, so the default
@@ -171,8 +171,8 @@ namespace DaldaVia.Data.Install
             get { return minimumApplicationVersion; }
             set
             {
-                // IsMatch is unanchored, so any text containing a dotted triple passes, e.g.
-                // "v1.2.3-beta"; a null value throws from Regex before this check.
+                // The pattern is anchored, so the whole value must be a dotted version number;
+                // a null value throws from Regex before this check.
                 if (!versionValidationRegex.IsMatch(value))
                 {
                     throw new ArgumentException("value");
