@@ -296,7 +296,10 @@ namespace DaldaVia.Data.JsonConverters
                     writer.WriteStartArray();
                     foreach (var e in entityObjects)
                     {
-                        WriteHomogenousEntityObject(e, schema, writer, writtenObjects);
+                        if (e != null)
+                            WriteHomogenousEntityObject(e, schema, writer, writtenObjects);
+                        else
+                            writer.WriteNull();
                     }
                     writer.WriteEndArray();
                 }
@@ -440,6 +443,12 @@ namespace DaldaVia.Data.JsonConverters
                         }
                         writer.WriteEndArray();
                     }
+                }
+                else
+                {
+                    // write empty array
+                    writer.WriteStartArray();
+                    writer.WriteEnd();
                 }
 
 
@@ -989,9 +998,10 @@ namespace DaldaVia.Data.JsonConverters
                         if (eoCollection != null)
                         {
                             writer.WriteStartArray();
+                            var collectionWritten = new HashSet<Guid> { entityObject.ObjectUuid };
                             foreach (var e in eoCollection)
                             {
-                                WriteEntityObject(e, writer, null);
+                                WriteEntityObject(e, writer, collectionWritten);
                             }
                             writer.WriteEndArray();
                         }
