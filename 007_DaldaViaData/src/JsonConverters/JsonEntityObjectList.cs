@@ -143,9 +143,14 @@ namespace DaldaVia.Data.JsonConverters
         /// <param name="target">The target.</param>
         public static void FindAnonymousTypesAlongRelations(EntityObject entityObject, Model model, HashSet<ModelEntityBase> target)
         {
+            FindAnonymousTypesAlongRelations(entityObject, model, target, new HashSet<EntityObject>());
+        }
+
+        private static void FindAnonymousTypesAlongRelations(EntityObject entityObject, Model model, HashSet<ModelEntityBase> target, HashSet<EntityObject> visited)
+        {
             // Only types outside the model are collected and followed; at a model entity the walk
-            // stops and its related objects are not visited.
-            if (!model.Entities.Contains(entityObject.Entity))
+            // stops and its related objects are not visited. Each object is visited only once.
+            if (!model.Entities.Contains(entityObject.Entity) && visited.Add(entityObject))
             {
                 target.Add(entityObject.Entity);
 
@@ -156,7 +161,7 @@ namespace DaldaVia.Data.JsonConverters
                     var o = entityObject.GetMember(r.Name) as EntityObject;
                     if (o != null)
                     {
-                        FindAnonymousTypesAlongRelations(o, model, target);
+                        FindAnonymousTypesAlongRelations(o, model, target, visited);
                     }
                 }
             }
