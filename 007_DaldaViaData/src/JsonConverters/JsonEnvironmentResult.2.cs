@@ -41,9 +41,11 @@ namespace DaldaVia.Data.JsonConverters
             JsonEnvironmentResult result = new JsonEnvironmentResult();
             while (!endOfObjectReached)
             {
-                // The return value of Read is ignored, so truncated input without a closing
-                // EndObject keeps the loop running.
-                reader.Read();
+                // Input that ends before the closing EndObject stops the read with an exception.
+                if (!reader.Read())
+                {
+                    throw new JsonSerializationException("Unexpected end of JSON input while reading the environment.");
+                }
                 
                 switch (reader.TokenType)
                 {
@@ -109,7 +111,10 @@ namespace DaldaVia.Data.JsonConverters
 
             while (!endOfArrayReached)
             {
-                reader.Read();
+                if (!reader.Read())
+                {
+                    throw new JsonSerializationException("Unexpected end of JSON input while reading named sets.");
+                }
                 switch (reader.TokenType)
                 {
                     case JsonToken.PropertyName:
