@@ -59,7 +59,10 @@ namespace DaldaVia.Data.JsonConverters
             {
                 // The loop ends at the first EndObject it sees; nested objects are consumed by the
                 // readers called below.
-                reader.Read();
+                if (!reader.Read())
+                {
+                    throw new JsonReaderException("Unexpected end of environment data.");
+                }
 
                 switch (reader.TokenType)
                 {
@@ -129,7 +132,10 @@ namespace DaldaVia.Data.JsonConverters
             string namedSetName = string.Empty;
             while (!abort)
             {
-                reader.Read();
+                if (!reader.Read())
+                {
+                    throw new JsonReaderException("Unexpected end of named sets data.");
+                }
 
                 switch (reader.TokenType)
                 {
