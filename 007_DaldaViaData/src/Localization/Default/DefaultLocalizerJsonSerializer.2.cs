@@ -435,7 +435,7 @@ namespace DaldaVia.Data.Localization.Default
             {
                 foreach (var permission in permissions)
                 {
-                    var jPermission = (JObject)permission.Value;
+                    var jPermission = permission.Value as JObject;
                     if (jPermission != null)
                     {
                         ReadModelElementProperties(target.Permissions[permission.Key], jPermission, culture);
