@@ -145,7 +145,7 @@ namespace DaldaVia.Data
         {
             if (this.entityObjects == null)
             {
-                return null;
+                return Enumerable.Empty<EntityObject>().GetEnumerator();
             }
             else
             {
@@ -161,7 +161,7 @@ namespace DaldaVia.Data
         {
             if (this.entityObjects == null)
             {
-                return null;
+                return Enumerable.Empty<EntityObject>().GetEnumerator();
             }
             else
             {
