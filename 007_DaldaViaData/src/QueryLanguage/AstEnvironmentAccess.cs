@@ -58,11 +58,11 @@ namespace DaldaVia.Data.QueryLanguage
 		{
 			get
 			{
-				// Union removes duplicates, so a relation name that repeats in the path is
-				// dropped. For example, CurrentUser plus [A, A] gives [CurrentUser, A].
+				// A relation name that repeats in the path is kept. For example, CurrentUser plus
+				// [A, A] gives [CurrentUser, A, A].
 				string[] result = new string[] { this.MemberAccess.Source };
 				if (this.MemberAccess.RelationReferencePath != null)
-					result = result.Union(this.MemberAccess.RelationReferencePath).ToArray();
+					result = result.Concat(this.MemberAccess.RelationReferencePath).ToArray();
 
 				return result;
 			}
@@ -217,7 +217,7 @@ namespace DaldaVia.Data.QueryLanguage
 				// _Validation of the local environment is always possible at parse time.
 				// We can safely execute an expression on the environment to retrieve the values
 				// Set all local environment accesses to parameters => more efficient
-				string name = string.Join("_", this.RelationReferencePath.Union(new string[] { simpleProperty }));
+				string name = string.Join("_", this.RelationReferencePath.Concat(new string[] { simpleProperty }));
 				AstParameter param = adaptor.Create(EnvironmentReferenceTokenType, name) as AstParameter;
 				this.Value = param;
 				// A parameter already registered under this name keeps its first value, so
