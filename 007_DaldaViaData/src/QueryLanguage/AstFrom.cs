@@ -15,6 +15,7 @@ namespace DaldaVia.Data.QueryLanguage
         public AstFrom()
         {
             this.Includes = new List<string>();
+            this.Correlations = new List<string>();
             this.BackreferenceIncludes = new List<AstIncludeConditional>();
         }
 
