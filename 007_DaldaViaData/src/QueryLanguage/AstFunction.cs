@@ -262,7 +262,7 @@ namespace DaldaVia.Data.QueryLanguage
 
             if (DynamicTypeProvider.
                     GetFunctions<InMemoryFunction>().
-                    Any(f => f.Value.Name == functionName) &&
+                    Any(f => f.Key == functionName) &&
                 sourceContext.IsAnonymous)
             {
                 // in memory functions are implicitly wrapped in an anonymous
