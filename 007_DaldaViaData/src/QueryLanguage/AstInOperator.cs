@@ -209,7 +209,7 @@ namespace DaldaVia.Data.QueryLanguage
 						// The list is substituted only when every non-null value has the same
 						// runtime type, since the table built from the items needs a single column
 						// type. Otherwise the list is left as written.
-						if (items.Where(x => x != null).Select(x => x.GetType()).Distinct().ToArray().Count() == 1)
+						if (items != null && items.Where(x => x != null).Select(x => x.GetType()).Distinct().ToArray().Count() == 1)
 						{
 							SubstituteWithValues(sourceContext, sourceContext.GetNextAlias(), items, TVPCapable);
 						}
