@@ -184,7 +184,7 @@ namespace DaldaVia.Data.QueryLanguage
         internal static DaldaViaCommonTree CreateTokenFromClrValueAsParam(object value, bool wrapStringInParam)
         {
             var val = AstLiteral.CreateTokenFromClrValue(value);
-            if (value == typeof(string))
+            if (wrapStringInParam && value is string)
             {
                 return new QueryLanguageTreeAdaptor().Create(StringParameterToken, "P" + Guid.NewGuid().ToString("N")) as DaldaViaCommonTree;
             }
