@@ -150,7 +150,7 @@ namespace DaldaVia.Data.QueryLanguage
                         // A bare identifier in the select list must be the source alias itself.
                         // That alias is what the transient self relation replaces.
                         if (sCtx.Alias != identifierNode.Text)
-                            throw new SemanticException(String.Format(CultureInfo.InvariantCulture, "'{0}' is not a valid identifier. Only the source identifier {1} can be used in the select list.", identifierNode.Text, sCtx.Text));
+                            throw new SemanticException(String.Format(CultureInfo.InvariantCulture, "'{0}' is not a valid identifier. Only the source identifier {1} can be used in the select list.", identifierNode.Text, sCtx.Alias));
 
                         Relation transientRelation = new Relation()
                         {
@@ -204,19 +204,25 @@ namespace DaldaVia.Data.QueryLanguage
                 // This is reset before the walk because validation can run more than once on the
                 // same node.
                 IsAggregatedMember = false;
+                hasPlainMemberAccess = false;
                 foreach (DaldaViaCommonTree node in Children.Cast<DaldaViaCommonTree>()) RecursiveValidate(node);
             }
         }
 
+		private bool hasPlainMemberAccess;
+
 		private void RecursiveValidate(DaldaViaCommonTree treeNode)
 		{
-			// This rejects a plain member access once an aggregate has been seen. The check
-			// depends on traversal order, since an access visited before the aggregate is not
-			// caught here.
+			// This rejects a plain member access once an aggregate has been seen, and an
+			// aggregate once a plain member access has been seen.
 			if (treeNode is AstMemberAccess && IsAggregatedMember)
 				throw new SemanticException("Aggregation functions and non-aggregated member access clauses must not be mixed in a single member declaration.");
+			if (treeNode is AstMemberAccess)
+				hasPlainMemberAccess = true;
 			if (treeNode is AstAggregateFunction)
 			{
+				if (hasPlainMemberAccess)
+					throw new SemanticException("Aggregation functions and non-aggregated member access clauses must not be mixed in a single member declaration.");
 				if (!IsAggregatedMember)
 					IsAggregatedMember = true ;
 			}
