@@ -43,12 +43,12 @@ namespace DaldaVia.Data.QueryLanguage
 
       // Find duplicate expression
       var duplicateExpression = memberAccessExpressions.
-                                   GroupBy(i => (i.HasRelationReferencePath ? string.Join(".", i.RelationReferencePath) + i.Member : i.Member)).
+                                   GroupBy(i => (i.HasRelationReferencePath ? string.Join(".", i.RelationReferencePath) + "." + i.Member : i.Member)).
                                    Where(g => g.Count() > 1).
                                    Select(g => g.Key);
 
       // Duplicates are keyed by relation path plus member, so "Customer" then "Name" joins to
-      // "CustomerName"; entries without a path key on the member alone.
+      // "Customer.Name"; entries without a path key on the member alone.
       if (duplicateExpression.Count() > 0)
         throw new SemanticException(string.Format(CultureInfo.InvariantCulture, "An order-by clause must not have duplicate expression ({0})", string.Join(", ", duplicateExpression.Select(s => s).ToArray())));
 
