@@ -89,9 +89,9 @@ namespace DaldaVia.Data.QueryLanguage
         object paramValue = parameter.Value;
         if (paramValue != null)
         {
-          // Unlike the own-context branch, an entity object found in the parent context keeps its
-          // own runtime type here.
-          this.parameterType = paramValue.GetType();
+          // As in the own-context branch, an entity object found in the parent context is typed
+          // as Guid.
+          this.parameterType = paramValue is EntityObject ? typeof(Guid) : paramValue.GetType();
         }
         else
         {
