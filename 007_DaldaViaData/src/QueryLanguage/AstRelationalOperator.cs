@@ -183,7 +183,7 @@ namespace DaldaVia.Data.QueryLanguage
 				AstFunction leftFunction = this.Left as AstFunction;
 				AstFunction rightFunction = this.Right as AstFunction;
 
-				// Only the left function is checked when both sides are functions.
+				// Each side that is an in-memory function is checked.
 				if (leftFunction != null)
 				{
 					if (leftFunction.Payload is InMemoryFunction function)
@@ -195,7 +195,7 @@ namespace DaldaVia.Data.QueryLanguage
 						ValidateHaveEqualTypes(function.GetClrReturnType(leftFunction, modelElement), rightType);
 					}
 				}
-				else if (rightFunction != null)
+				if (rightFunction != null)
 				{
 					if (rightFunction.Payload is InMemoryFunction function)
 					{
@@ -374,7 +374,7 @@ namespace DaldaVia.Data.QueryLanguage
 						throw new SemanticException($"{function.Payload.GetType().Name} does not return a single item and cannot be used with a relational operation.");
 
 					if (!inMemoryFunction.ValidateMainMethod(function, modelElement))
-						throw new SemanticException(string.Format(CultureInfo.InvariantCulture, "The parameter types of the Main method of {0} do not match", this.Children[0].ToString()));
+						throw new SemanticException(string.Format(CultureInfo.InvariantCulture, "The parameter types of the Main method of {0} do not match", function.Payload.GetType().Name));
 				}
 				else
 				{
