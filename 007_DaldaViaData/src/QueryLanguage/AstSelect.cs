@@ -172,7 +172,7 @@ namespace DaldaVia.Data.QueryLanguage
 								// only when its member name equals the result entity name
 								// (uuid-aware), which selects the entity itself and clears the
 								// need for a new id.
-								if (ma != null && !UuidNameCompare.EqualsNamePlusUuid(ma.Member, ResultModelEntity.Name))
+								if (ma == null || !UuidNameCompare.EqualsNamePlusUuid(ma.Member, ResultModelEntity.Name))
 								{
 									throw new SemanticException(String.Format(CultureInfo.InvariantCulture, "Model entity '{0}' does not contain property or relation '{1}'.", ResultModelEntity.Name, member.Identifier));
 								}
@@ -452,7 +452,7 @@ namespace DaldaVia.Data.QueryLanguage
 								.ToArray();
 
 							// The scale of the resulting property is equal to the supremum of the scales of the contributing properties.	
-							((dynamic)newProperty).Scale = (scales.Length < 2) ? 2 : scales.Max();
+							((dynamic)newProperty).Scale = (scales.Length < 1) ? 2 : scales.Max();
 						}
 						catch
 						{
