@@ -95,7 +95,7 @@ namespace DaldaVia.Data.QueryLanguage
       NamedSetDefinition namedSetDefinition;
       // Repeats the lookup against the environment model, which may differ from the one used in
       // Validate.
-      if (!Model.GetModel(modelElement).NamedSetDefinitions.TryGetValue(this.Name, out namedSetDefinition))
+      if (!(Model.GetModel(modelElement) ?? this.Model).NamedSetDefinitions.TryGetValue(this.Name, out namedSetDefinition))
         throw new SemanticException(string.Format(CultureInfo.InvariantCulture, "Unknown Named Set '{0}'", this.Name));
     }
 
