@@ -123,6 +123,8 @@ namespace DaldaVia.Data.QueryLanguage
 				{
 					if (environment == null)
 						continue;
+					if (ma.RelationReferencePath == null)
+						continue;
 					if (ma.RelationReferencePath != null)
 					{
 						if (!(environment[ma.RelationReferencePath[0]] is EntityObject envEntity))
@@ -171,8 +173,7 @@ namespace DaldaVia.Data.QueryLanguage
 					}
 				}
 
-				// Entity may still be null here when the environment path is null, and the lookup
-				// then throws.
+				// Entity is set here, since environment accesses without a path are skipped above.
 				if (ma.IsRelation)
 				{
 					yield return entity.Relations[ma.Member];
