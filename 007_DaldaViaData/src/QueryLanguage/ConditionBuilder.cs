@@ -2,6 +2,7 @@ namespace DaldaVia.Data.QueryLanguage
 {
     using System;
     using System.Collections.Generic;
+    using System.Globalization;
     using System.Linq;
     using System.Text;
     using DaldaVia.Data.DataModel;
@@ -57,9 +58,10 @@ namespace DaldaVia.Data.QueryLanguage
 
             foreach (var entry in conditionParams)
             {
-                // The separator is added before the entry is inspected, so an entry that appends
-                // nothing still leaves a dangling " And ".
-                if (condition.Length > 0)
+                // The separator is added before the entry is inspected and removed again when the
+                // entry appends nothing.
+                int mark = condition.Length;
+                if (mark > 0)
                     condition.Append(" And ");
 
                 ModelProperty property = null;
@@ -77,7 +79,7 @@ namespace DaldaVia.Data.QueryLanguage
                     {
                         decimal? value = entry.Value as decimal?;
                         if (value != null)
-                            condition.AppendFormat("Current.{0} = {1}", property.Name, value.Value);
+                            condition.AppendFormat("Current.{0} = {1}", property.Name, value.Value.ToString(CultureInfo.InvariantCulture));
                     }
                     else if (property.DataType == typeof(bool) || property.DataType == typeof(bool?))
                     {
@@ -94,8 +96,8 @@ namespace DaldaVia.Data.QueryLanguage
                     else
                     {
                         // Any other property type is compared as a quoted string of the value's
-                        // ToString(); a null value throws here.
-                        condition.AppendFormat("Current.{0} = {1}", property.Name, ToTCQLString(entry.Value.ToString()));
+                        // ToString(); a null value is compared with Null.
+                        condition.AppendFormat("Current.{0} = {1}", property.Name, entry.Value == null ? TCQLNullString : ToTCQLString(entry.Value.ToString()));
                     }
                 }
                 else
@@ -111,6 +113,9 @@ namespace DaldaVia.Data.QueryLanguage
                             relation.Name, ToTCQLString(value.ObjectUuid));
                     }
                 }
+
+                if (condition.Length == mark + 5)
+                    condition.Length = mark;
             }
             
             return condition.ToString();
@@ -140,9 +145,9 @@ namespace DaldaVia.Data.QueryLanguage
             {
                 foreach (var param in conditions.HiddenConditions)
                 {
-                    // Hidden entries are checked by their plain key, but added under a
+                    // Hidden entries are checked and added under a
                     // "BackReferenceList_" prefix, with a "Uuid" suffix for entity values.
-                    if (queryParameters.FirstOrDefault(q => q.Name == param.Key) == null)
+                    if (queryParameters.FirstOrDefault(q => q.Name == "BackReferenceList_" + param.Key + (param.Value is EntityObject ? "Uuid" : string.Empty)) == null)
                     {
                         var entity = param.Value as EntityObject;
                         if (entity != null)
