@@ -260,11 +260,14 @@ namespace DaldaVia.Data.QueryLanguage
                 object value = null;
                 foreach (var context in sourceContexts)
                 {
-                    // Every context holding the name replaces the same slot again, so the last
+                    // The first context holding the name replaces the slot, so the first
                     // matching context wins.
                     if (context.TryGetParameterValue(parameter.ParameterName, out value))
+                    {
                         treeAdaptor.ReplaceChildren(parameter.Parent, parameter.ParameterIndex, parameter.ParameterIndex,
                             AstLiteral.CreateTokenFromClrValue(value));
+                        break;
+                    }
                 }
             }
         }
@@ -349,6 +352,7 @@ namespace DaldaVia.Data.QueryLanguage
                     child.CurrentCulture = CurrentCulture;
                     child.Environment = Environment;
                     child.Model = Model;
+                    child.SkipEveryQuerySetEvaluation = SkipEveryQuerySetEvaluation;
                     child.ValidateEnvironment(modelElement);
                 }
             }
@@ -378,11 +382,11 @@ namespace DaldaVia.Data.QueryLanguage
             if (validateEnvironment)
             {
                 child.ValidateEnvironment(sourceContext.SourceEntity, parent.Environment, parent.IgnorePermissions,
-                    parent.SkipEveryQuerySetEvaluation);
+                    parent.SkipEveryQuerySetEvaluation, parent.Model);
             }
             else
             {
-                child.Validate(sourceContext.SourceEntity, parent.IgnorePermissions);
+                child.Validate(sourceContext.SourceEntity, parent.IgnorePermissions, parent.Model);
             }
 
             if (!attachPermanently)
