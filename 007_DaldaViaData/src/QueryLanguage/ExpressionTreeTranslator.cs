@@ -222,7 +222,7 @@ namespace DaldaVia.Data.QueryLanguage
                 // For a DataTable, only the first column of each row is compared.
                 foreach (DataRow row in ((DataTable)collection).Rows)
                 {
-                    if (element == null && row[0] == null || element != null && element.Equals(row[0]))
+                    if (element == null && (row[0] == null || row[0] == DBNull.Value) || element != null && element.Equals(row[0]))
                     {
                         return !negated;
                     }
@@ -570,7 +570,7 @@ namespace DaldaVia.Data.QueryLanguage
                 // The pattern comes from the raw text of the right child, not from the translated
                 // right expression. % becomes .* and _ becomes ., so 'A%' is compiled as ^A.*$ and
                 // matches "Abc" but not "bAc".
-                pattern = pattern.Replace("%", ".*").Replace("_", ".");
+                pattern = Regex.Escape(pattern.Replace("\\'", "\'").Replace("\\\"", "\"")).Replace("%", ".*").Replace("_", ".");
                 // The anchors force a whole-value match, as LIKE expects, instead of a substring
                 // search.
                 pattern = "^" + pattern + "$";
