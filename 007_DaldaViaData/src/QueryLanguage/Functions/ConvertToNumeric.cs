@@ -54,7 +54,7 @@ namespace DaldaVia.Data.QueryLanguage.Functions
                 Expression precisionExpression = ((DaldaViaCommonTree)function.Children[2]).ConvertToExpressionTree(param, this.EnvironmentParameter, modelEntity, out type, this.IgnorePermissions);
                 Expression scaleExpression = ((DaldaViaCommonTree)function.Children[3]).ConvertToExpressionTree(param, this.EnvironmentParameter, modelEntity, out type, this.IgnorePermissions);
 
-                return Expression.Call(null, new Func<string, decimal?, decimal?, decimal?>(Convert).Method, expression, precisionExpression, scaleExpression);
+                return Expression.Call(null, new Func<string, decimal?, decimal?, decimal?>(Convert).Method, expression, Expression.Convert(precisionExpression, typeof(decimal?)), Expression.Convert(scaleExpression, typeof(decimal?)));
             }
         }
 
