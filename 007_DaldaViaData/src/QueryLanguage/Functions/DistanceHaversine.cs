@@ -25,7 +25,7 @@ namespace DaldaVia.Data.QueryLanguage.Functions
             Expression longitude2 = ExpressionTreeTranslator.ConvertToExpressionTree((DaldaViaCommonTree)function.Children[4], param, this.EnvironmentParameter, modelEntity, out type, this.IgnorePermissions);
 
             var methodInfo = ((Func<decimal?, decimal?, decimal?, decimal?, decimal?>)NullableHaversine).Method;
-            return Expression.Call(null, methodInfo, latitude1, longitude1, latitude2, longitude2);
+            return Expression.Call(null, methodInfo, Expression.Convert(latitude1, typeof(decimal?)), Expression.Convert(longitude1, typeof(decimal?)), Expression.Convert(latitude2, typeof(decimal?)), Expression.Convert(longitude2, typeof(decimal?)));
         }
 
         protected internal override bool Validate(AstFunction function, ModelElement modelElement)
