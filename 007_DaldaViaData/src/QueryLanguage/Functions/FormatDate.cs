@@ -37,6 +37,11 @@ namespace DaldaVia.Data.QueryLanguage.Functions
 
             // The static helper is resolved through a typed delegate, so renaming or changing its
             // signature breaks at compile time rather than at run time.
+            if (dateExpression.Type == typeof(DateTime))
+            {
+                dateExpression = Expression.Convert(dateExpression, typeof(DateTime?));
+            }
+
             return Expression.Call(((Func<DateTime?, string, string>)FormatDateInternal).Method, dateExpression, formatExpression);
         }
 
