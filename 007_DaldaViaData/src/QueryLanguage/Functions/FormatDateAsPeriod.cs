@@ -26,8 +26,8 @@ namespace DaldaVia.Data.QueryLanguage.Functions
 			var dateTimeProperty = typeof(DateTime).GetProperty("Date");
 			var formatDate = typeof(FormatDateAsPeriod).GetMethod("DoFormatting", BindingFlags.Static | BindingFlags.NonPublic);
 			var toFormatExpression = ExpressionTreeTranslator.ConvertToExpressionTree(toFormatTree as DaldaViaCommonTree, param, this.EnvironmentParameter, modelEntity, out innerType, this.IgnorePermissions, this.ExpressionParameters);
-			// The argument expression must be typed DateTime? for the call to bind.
-			return Expression.Call(null, formatDate, toFormatExpression);
+			// The argument is converted to DateTime? so that the call binds.
+			return Expression.Call(null, formatDate, Expression.Convert(toFormatExpression, typeof(DateTime?)));
 		}
 
 		protected internal override bool Validate(AstFunction function, ModelElement modelElement)
