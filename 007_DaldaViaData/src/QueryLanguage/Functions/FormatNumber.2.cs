@@ -52,15 +52,17 @@ namespace DaldaVia.Data.QueryLanguage.Functions
             }
             else
             {
-                // All other formats, including an empty one, go through decimal, which keeps the
-                // fractional digits for formats like "N2".
+                // All other format texts are checked again at run time; formats like "N2" go through
+                // decimal, which keeps the fractional digits.
                 convertedSourceExpression = Expression.Convert(sourceExpression, typeof(decimal));
-                toStringMethod = typeof(decimal).GetMethod("ToString", new Type[] { typeof(string), typeof(IFormatProvider) });
+                toStringMethod = typeof(FormatNumber).GetMethod("FormatDecimal", BindingFlags.NonPublic | BindingFlags.Static);
             }
 
             // The current UI culture decides separators, so 1234.5 with "N2" is "1,234.50" under
             // en-US and "1.234,50" under de-DE.
-            return Expression.Call(convertedSourceExpression, toStringMethod, new Expression[] { formatExpression, Expression.Call(null, FunctionHelper.GetCurrentUICultureMethodInfo()) });
+            return toStringMethod.IsStatic
+                ? Expression.Call(toStringMethod, convertedSourceExpression, formatExpression, Expression.Call(null, FunctionHelper.GetCurrentUICultureMethodInfo()))
+                : Expression.Call(convertedSourceExpression, toStringMethod, new Expression[] { formatExpression, Expression.Call(null, FunctionHelper.GetCurrentUICultureMethodInfo()) });
         }
 
         /// <summary>
@@ -106,6 +108,16 @@ namespace DaldaVia.Data.QueryLanguage.Functions
         {
             // Always string, even when the source number is null.
             return typeof(string);
+        }
+
+        private static string FormatDecimal(decimal value, string format, IFormatProvider provider)
+        {
+            if (!string.IsNullOrEmpty(format) && (char.ToLower(format[0]) == 'd' || char.ToLower(format[0]) == 'x'))
+            {
+                return ((int)value).ToString(format, provider);
+            }
+
+            return value.ToString(format, provider);
         }
     }
 }
