@@ -61,7 +61,12 @@ namespace DaldaVia.Data.QueryLanguage.Functions
             
             // The culture comes from a call embedded in the tree, so it is read each time the
             // expression runs, not when it is built.
-            return Expression.Call(convertToExpression, toStringMethod, formatExpression, Expression.Call(null, FunctionHelper.GetCurrentUICultureMethodInfo()));
+            Expression callExpression = Expression.Call(convertToExpression, toStringMethod, formatExpression, Expression.Call(null, FunctionHelper.GetCurrentUICultureMethodInfo()));
+            if (Nullable.GetUnderlyingType(cultureExpression.Type) != null)
+            {
+                callExpression = Expression.Condition(Expression.Equal(cultureExpression, Expression.Constant(null, cultureExpression.Type)), Expression.Constant(null, typeof(string)), callExpression);
+            }
+            return callExpression;
         }
 
         protected internal override bool Validate(AstFunction function, ModelElement modelElement)
