@@ -97,7 +97,7 @@ namespace DaldaVia.Data.QueryLanguage.Functions
                 MethodCallExpression replaceExpression = Expression.Call((Expression)Expression.Convert(sourceExpression, typeof(string)), replaceInfo, oldExpression, newExpression);
                 // The conditional gives the result the static type string, which matches what
                 // GetClrReturnType states.
-                Expression resultCheckExpression = Expression.Condition(Expression.NotEqual(replaceExpression, Expression.Constant(null)), Expression.Convert(replaceExpression, typeof(string)), Expression.Convert(Expression.Constant(null), typeof(string)));
+                Expression resultCheckExpression = Expression.Condition(Expression.NotEqual(sourceExpression, Expression.Constant(null)), Expression.Convert(replaceExpression, typeof(string)), Expression.Convert(Expression.Constant(null), typeof(string)));
                 return resultCheckExpression;
             }
 
@@ -233,7 +233,7 @@ namespace DaldaVia.Data.QueryLanguage.Functions
                         // The true branch stands in for the function. The false branch is dropped.
                         if (result == true)
                         {
-                            if (leftExpression.IsEvaluatable() && rightExpression.GetType() != typeof(AstLiteral))
+                            if (leftExpression.IsEvaluatable() && leftExpression.GetType() != typeof(AstLiteral))
                             {
                                 object value = ExpressionCompiler.EvaluateExpression(leftExpression, modelElement, false, parameters, null, environment);
 
