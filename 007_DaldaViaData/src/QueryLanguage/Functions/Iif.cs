@@ -80,6 +80,10 @@ namespace DaldaVia.Data.QueryLanguage.Functions
             // other has no type. For example, int? with int passes, while int? with string fails.
             if (trueExpr != falseExpr)
             {
+                if (trueExpr != null && falseExpr != null && !trueExpr.IsNullableType() && !falseExpr.IsNullableType())
+                {
+                    return false;
+                }
                 if (trueExpr.IsNullableType() && trueExpr.GetGenericArguments()[0] != falseExpr && falseExpr != null)
                 {
                     return false;
@@ -121,7 +125,7 @@ namespace DaldaVia.Data.QueryLanguage.Functions
                         // The test is evaluated once here. Exactly one of the two blocks that
                         // follow runs, and the branch that was not chosen is left out of
                         // OptimizedTree.
-                        bool testResult = (bool)ExpressionCompiler.EvaluateExpression(testArg, modelElement, false, parameters, null, environment);
+                        bool testResult = (ExpressionCompiler.EvaluateExpression(testArg, modelElement, false, parameters, null, environment) as bool?) == true;
                         if (testResult)
                         {
                             // The chosen branch becomes the optimized tree, either as a freshly
