@@ -231,9 +231,9 @@ namespace DaldaVia.Data.QueryLanguage.Functions
 
 			Action<Type, object, int> setParameterValue = (pType, value, index) =>
 			{
-				// Unlike MapParameters, null is refused for any non-nullable type, reference types
-				// included, as IsNullableType is the only test.
-				if (!pType.IsNullableType() && value == null)
+				// As in MapParameters, null is refused only for plain value types; reference types
+				// and Nullable<T> accept null.
+				if (!pType.IsNullableType() && pType.IsValueType && value == null)
 				{
 					throw new ArgumentException(String.Format(CultureInfo.InvariantCulture, "Cannot assign null to a not nullable parameter"));
 				}
