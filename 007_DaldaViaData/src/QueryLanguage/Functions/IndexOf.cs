@@ -56,6 +56,10 @@ namespace DaldaVia.Data.QueryLanguage.Functions
         /// </summary>
         private static Int32 IndexOfString(String text, String searchItem)
         {
+            if (text == null)
+            {
+                return 0;
+            }
             return text.IndexOf(searchItem) + 1;
         }
     }
