@@ -20,8 +20,12 @@ namespace DaldaVia.Data.QueryLanguage.Functions
         /// <returns>Quarter of the <paramref name="input"/>.</returns>
         public static decimal? QuarterFunction(DateTime? input)
         {
-            // A null input throws InvalidOperationException from Nullable.Value rather than
-            // returning null, so callers must not pass a null date.
+            // A null input yields a null quarter.
+            if (!input.HasValue)
+            {
+                return null;
+            }
+
             int month = input.Value.Month;
 
             // Months map to quarters in blocks of three, e.g. May (5) gives 2 and November (11)
