@@ -44,10 +44,12 @@ namespace DaldaVia.Data.QueryLanguage.Functions
 
 			MethodInfo method = typeof(Math).GetMethod("Round", BindingFlags.Static | BindingFlags.Public, null, new Type[] { typeof(decimal), typeof(int), typeof(MidpointRounding) }, null);
 			MethodInfo getValue = typeof(decimal?).GetMethod("get_Value", BindingFlags.Public | BindingFlags.Instance | BindingFlags.GetProperty | BindingFlags.IgnoreCase | BindingFlags.NonPublic);
-			// Reading Value throws at evaluation when the argument is null.
+			// Value is only read when the argument has a value; a null argument yields null.
 			MethodCallExpression decimalVal = Expression.Call(nullableDecimal, getValue);
 			// NOTE: This is not mathematically correct, but complies with .NET Framework
-			return Expression.Call(null, method, decimalVal, Expression.Convert(decimals, typeof(int)), Expression.Constant(MidpointRounding.AwayFromZero));
+			return Expression.Condition(Expression.Property(nullableDecimal, "HasValue"),
+				Expression.Convert(Expression.Call(null, method, decimalVal, Expression.Convert(decimals, typeof(int)), Expression.Constant(MidpointRounding.AwayFromZero)), typeof(decimal?)),
+				Expression.Constant(null, typeof(decimal?)));
 		}
 
 		protected internal override bool Validate(AstFunction function, ModelElement modelElement)
