@@ -95,10 +95,10 @@ namespace DaldaVia.Data.QueryLanguage.Functions
             MethodInfo mi = typeof(Math).GetMethod("Round", BindingFlags.Static | BindingFlags.Public, null, new[] { typeof(decimal), typeof(int), typeof(MidpointRounding) }, null);
             var valueProp = typeof(decimal?).GetMethod("get_Value", BindingFlags.IgnoreCase | BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.GetProperty);
 
-            // The Value getter of Nullable<decimal> is called on the number expression, so that
-            // expression has to be typed decimal?. A null number throws InvalidOperationException
+            // The Value getter of Nullable<decimal> is called on the number expression when that
+            // expression is typed decimal?; a decimal expression is used as it is. A null number throws InvalidOperationException
             // when the tree is evaluated, not when it is built.
-            var value = Expression.Call(number, valueProp);
+            Expression value = number.Type == typeof(decimal?) ? (Expression)Expression.Call(number, valueProp) : number;
 
             // The decimals expression is converted to int in the tree. Validate has already made
             // sure its text is a whole number from 0 to 28.
