@@ -68,7 +68,8 @@ namespace DaldaVia.Data.QueryLanguage.Functions
 
             // The constant is typed by the runtime type of the boxed value, which has to be
             // decimal to match the decimal parameter of Round.
-            return Expression.Call(null, func.Method, dateExpNode, Expression.Constant(minutes));
+            Expression dateArg = dateExpNode.Type == typeof(DateTime) ? Expression.Convert(dateExpNode, typeof(DateTime?)) : (Expression)dateExpNode;
+            return Expression.Call(null, func.Method, dateArg, Expression.Constant(minutes));
         }
 
         /// <inheritdoc />
