@@ -1,8 +1,8 @@
 /*
  * Validates a call with one decimal argument and translates it into a call to
  * DateTimeHelper.SecondsToHours, which turns a count of seconds into decimal hours.
- * GetExpressionTree translates the single argument and passes it straight to the helper without
- * converting it. GetClrReturnType reports decimal? to match the helper's delegate signature.
+ * GetExpressionTree translates the single argument, lifts it to decimal? when needed, and passes it
+ * to the helper. GetClrReturnType reports decimal? to match the helper's delegate signature.
  */
 namespace DaldaVia.Data.QueryLanguage.Functions
 {
@@ -48,8 +48,12 @@ namespace DaldaVia.Data.QueryLanguage.Functions
             Func<decimal?, decimal?> func = DateTimeHelper.SecondsToHours;
             MethodInfo method = func.Method;
 
-            // The argument expression is passed unchanged, so it has to be typed decimal? for the
-            // call to bind.
+            // A decimal argument is converted to decimal? so the call can bind.
+            if (numbers.Type != typeof(decimal?))
+            {
+                numbers = Expression.Convert(numbers, typeof(decimal?));
+            }
+
             return Expression.Call(null, method, numbers);
         }
 
