@@ -68,7 +68,7 @@ namespace DaldaVia.Data.QueryLanguage.Functions
         {
             // A count below four allows one or two arguments after the function node. Both must be
             // typed exactly string.
-            if (function.Children.Count < 4)
+            if (function.Children.Count > 1 && function.Children.Count < 4)
             {
                 if (((DaldaViaCommonTree)function.Children[1]).GetClrType() != typeof(string))
                 {
