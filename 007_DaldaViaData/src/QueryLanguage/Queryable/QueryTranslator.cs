@@ -56,13 +56,15 @@ namespace DaldaVia.Data.QueryLanguage.Queryable
 
             switch (b.NodeType)
             {
-                // Bitwise And and Or map to the short-circuit operators. C# && and || arrive as
-                // AndAlso and OrElse, which fall through to the default branch and throw.
+                // Bitwise And and Or map to the short-circuit operators, as do C# && and ||,
+                // which arrive as AndAlso and OrElse.
                 case ExpressionType.And:
+                case ExpressionType.AndAlso:
                     binaryOperator = EX.BinaryOperator.AndAlso;
                     break;
 
                 case ExpressionType.Or:
+                case ExpressionType.OrElse:
                     binaryOperator = EX.BinaryOperator.OrElse;
                     break;
 
