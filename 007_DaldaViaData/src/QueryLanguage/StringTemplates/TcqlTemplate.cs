@@ -161,7 +161,7 @@ namespace DaldaVia.Data.QueryLanguage.StringTemplates
 			callViaTypeName(it.Children.Cast<DaldaViaCommonTree>().First());
 			
 			this.Write(" ");
-			this.Write(this.ToStringHelper.ToStringWithCulture(((AstOrderBy)it.Parent).SortOrder));
+			this.Write(this.ToStringHelper.ToStringWithCulture(it.SortOrder));
 		}
 		
 		
