@@ -347,7 +347,7 @@ namespace DaldaVia.Data.QueryLanguage.Syntax
       // parameter.
       if (stringValue == null)
       {
-        throw new ArgumentException("stringValue");
+        throw new ArgumentNullException("stringValue");
       }
 
       return new StringConstant(stringValue);
