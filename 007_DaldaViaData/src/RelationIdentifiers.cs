@@ -67,7 +67,7 @@ namespace DaldaVia.Data
                 return relatedObject.ObjectUuid;
             }
 
-            Guid? relationIdentifier = relationIdentifiers[relationIdentifierIndex];
+            Guid? relationIdentifier = relationIdentifierIndex >= 0 && relationIdentifierIndex < relationIdentifiers.Length ? relationIdentifiers[relationIdentifierIndex] : null;
             if (relationIdentifier != null)
             {
                 return relationIdentifier;
