@@ -251,6 +251,10 @@ namespace DaldaVia.Data.Security
             // The index from the content map is used directly as an array index into the member
             // permission array.
             int index = entityObject.ContentMap.TryGetIndex(memberName);
+            if (index == -1)
+            {
+                return false;
+            }
 
             return HasMemberPermission(HasEntityPermission(entityObject, permissionType),
                                        index,
