@@ -65,16 +65,18 @@ namespace DaldaVia.Data.Services.Authentication
             // Single throws unless exactly one scope is requested, and that scope is appended
             // as-is after "resource=".
             var uri = this.baseUri + requestContext.Scopes.Single();
-            var response = await httpClient.GetAsync(uri);
-            // A non-success status throws HttpRequestException. The body must be JSON with a
-            // "token" string and a parseable "expiresOn" date, or GetProperty or GetDateTimeOffset
-            // throws.
-            response.EnsureSuccessStatusCode();
-            using (var stream = await response.Content.ReadAsStreamAsync())
+            using (var response = await httpClient.GetAsync(uri))
             {
-                using (var document = await JsonDocument.ParseAsync(stream))
+                // A non-success status throws HttpRequestException. The body must be JSON with a
+                // "token" string and a parseable "expiresOn" date, or GetProperty or GetDateTimeOffset
+                // throws.
+                response.EnsureSuccessStatusCode();
+                using (var stream = await response.Content.ReadAsStreamAsync())
                 {
-                    return new AccessToken(document.RootElement.GetProperty("token").GetString(), document.RootElement.GetProperty("expiresOn").GetDateTimeOffset());
+                    using (var document = await JsonDocument.ParseAsync(stream))
+                    {
+                        return new AccessToken(document.RootElement.GetProperty("token").GetString(), document.RootElement.GetProperty("expiresOn").GetDateTimeOffset());
+                    }
                 }
             }
         }
