@@ -32,9 +32,9 @@ namespace DaldaVia.Data.Services.Authentication
 
         protected override async Task<HttpResponseMessage> SendAsync(HttpRequestMessage request, CancellationToken cancellationToken)
         {
-            // The key holds only ApiResource, so handlers with the same resource and the same
-            // cache share one token even if their credentials differ.
-            var accessToken = await this.memoryCache.GetOrCreateAsync("TCH@" + this.ApiResource, async ce =>
+            // The key holds the credential instance and ApiResource, so only handlers with the same
+            // credential, the same resource and the same cache share one token.
+            var accessToken = await this.memoryCache.GetOrCreateAsync(("TCH@", this.credential, this.ApiResource), async ce =>
             {
                 TokenRequestContext tokenRequestContext = new TokenRequestContext(new[] { this.ApiResource });
                 AccessToken token = await this.credential.GetTokenAsync(tokenRequestContext, cancellationToken);
