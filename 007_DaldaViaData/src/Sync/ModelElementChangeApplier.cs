@@ -174,7 +174,7 @@ namespace DaldaVia.Data.Sync
                 {
                     model.Cultures.Remove(culture.Name);
                 }
-                // A permission can hang off an entity, property, action, view or the model itself;
+                // A permission can hang off an entity, property, relation, action, view or the model itself;
                 // whichever of these the parent is, the permission is removed from that owner's
                 // collection.
                 var permission = modelElement as Permission;
@@ -189,6 +189,11 @@ namespace DaldaVia.Data.Sync
                     if (modelProperty != null)
                     {
                         modelProperty.Permissions.Remove(permission.Name);
+                    }
+                    var relation = permission.Parent as RelationBase;
+                    if (relation != null)
+                    {
+                        relation.Permissions.Remove(permission.Name);
                     }
                     var action = permission.Parent as ModelAction;
                     if (action != null)
