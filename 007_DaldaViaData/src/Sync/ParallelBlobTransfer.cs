@@ -62,14 +62,15 @@ namespace DaldaVia.Data.Sync
                 if (retryCounts < MaxRetries)
                 {
                     retryCounts++;
-                    // toRetry is never cleared, so each retry round re-queues every blob that has
-                    // ever failed, including ones retried before.
+                    // Each retry round re-queues the blobs that failed in the last round, then
+                    // clears the list.
                     foreach (var retry in toRetry)
                     {
                         Guid cur = retry.BlobId;
                         Logger.Write(LogLevel.Trace, () => String.Format("Blob sync wait loop, re-queing blob with id: {0}, retryCount: {1}", cur, retryCounts));
                         Enqueue(retry);
                     }
+                    lock (this) { toRetry.Clear(); }
                 }
             }
             Logger.Write(LogLevel.Trace, "Done with wait-loop for finishing blob sync");
@@ -115,8 +116,8 @@ namespace DaldaVia.Data.Sync
 
         private Task TransferBlobAsync(BlobIdentification blob)
         {
-            // The returned task completes when the read continuation ends, not when the nested
-            // write finishes; done and inprogress track the actual completion.
+            // The returned task completes only after the nested write has finished; done and
+            // inprogress track the completion.
             return source.GetBlobContentAsync(blob.BlobId, blob.EntityId, blob.PropertyId).ContinueWith((getTask) =>
             {
                 try
@@ -136,7 +137,7 @@ namespace DaldaVia.Data.Sync
                             {
                                 Logger.Write(LogLevel.Warning, ex); this.Failed(blob);
                             }
-                        });
+                        }).Wait();
                     }
                     else
                     {
