@@ -127,20 +127,26 @@ namespace DaldaVia.Data.Sync
             IEnumerable<ItemChange> localVersions = GetLocalVersions(sourceChanges);
 
             EntityObjectChangeDataRetriever edc = (EntityObjectChangeDataRetriever)changeDataRetriever;
-            // Constraint handling wraps ApplyChanges. If ApplyChanges throws, PostApplyChanges is
-            // skipped and the keys stay dropped.
+            // Constraint handling wraps ApplyChanges. PostApplyChanges runs even if ApplyChanges
+            // throws, so the keys are restored.
             entityChangeApplier.PreApplyChanges(this, edc.IsFirstBatch, edc.IsLastBatch, edc.EntityHasChanges, this.SyncSession.CurrentSyncStep);
-            changeApplier.ApplyChanges(
-                resolutionPolicy,
-                sourceChanges,
-                changeDataRetriever,
-                localVersions,
-                knowledge,
-                new ForgottenKnowledge(),
-                entityChangeApplier,
-                null,
-                syncCallbacks);
-            entityChangeApplier.PostApplyChanges(this, edc.IsFirstBatch, edc.IsLastBatch, edc.EntityHasChanges, this.SyncSession.CurrentSyncStep);
+            try
+            {
+                changeApplier.ApplyChanges(
+                    resolutionPolicy,
+                    sourceChanges,
+                    changeDataRetriever,
+                    localVersions,
+                    knowledge,
+                    new ForgottenKnowledge(),
+                    entityChangeApplier,
+                    null,
+                    syncCallbacks);
+            }
+            finally
+            {
+                entityChangeApplier.PostApplyChanges(this, edc.IsFirstBatch, edc.IsLastBatch, edc.EntityHasChanges, this.SyncSession.CurrentSyncStep);
+            }
         }
 
 
