@@ -184,13 +184,13 @@ namespace DaldaVia.Data.Sync
                         SyncSession.ClientDataContext.DbClient.TryRollbackTransaction();
                         SyncSession.ClientDataContext.DbClient.UpdateClient(SyncSession.ClientReplicaId, SyncSession.CurrentDeviceId, SyncSession.SyncAttemptStarted, false);
 
-                        Logger.Write(LogLevel.ERROR, string.Format("An exception occurred during sync on the client: {0}\n\n{1}", syncSessionContext.SyncSessionStatus.Message, syncSessionContext.SyncSessionStatus.StackTrace));
+                        Logger.Write(LogLevel.ERROR, string.Format("An exception occurred during sync on the client: {0}\n\n{1}", syncSessionContext.SyncSessionStatus?.Message, syncSessionContext.SyncSessionStatus?.StackTrace));
                     }
                     else
                     {
                         SyncSession.ServerDataContext.DbClient.TryRollbackTransaction();
 
-                        Logger.Write(LogLevel.ERROR, string.Format("An exception occurred during sync on the server: {0}\n\n{1}", syncSessionContext.SyncSessionStatus.Message, syncSessionContext.SyncSessionStatus.StackTrace));
+                        Logger.Write(LogLevel.ERROR, string.Format("An exception occurred during sync on the server: {0}\n\n{1}", syncSessionContext.SyncSessionStatus?.Message, syncSessionContext.SyncSessionStatus?.StackTrace));
                     }
                 }
             }
