@@ -49,7 +49,7 @@ namespace DaldaVia.Data
         return false;
       }
 
-      return true;
+      return sourceType == null || typeToCompare == null || sourceType.IsNullableType() || typeToCompare.IsNullableType();
     }
   }
 }
