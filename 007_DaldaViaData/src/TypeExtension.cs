@@ -40,7 +40,7 @@ namespace DaldaVia.Data
                 return false;
             }
 
-            return true;
+            return sourceType.IsNullableType() || typeToCompare.IsNullableType();
         }
     }
 }
