@@ -672,10 +672,12 @@ namespace DaldaVia.UI.Modules.TimesheetCalendar
             if (this.SelectedDataContextConnection.DataContext.Model.Entities["APP_GlobalSettings"].Properties.Contains("USR_HidePlannedHoursOfWork"))
             {
                 this.AddJob(Properties.Resources.TimesheetCalendar_LoadUsersJob);
+                bool settingFound = false;
 
                 this.SelectedDataContextConnection.FullDataContext.SelectAsync("From G In APP_GlobalSettings Select New With { G.USR_HidePlannedHoursOfWork }").ObserveOnDispatcher().Subscribe(
                     eo =>
                         {
+                            settingFound = true;
                             bool? hidePlannedHoursOfWork = eo.GetMember("USR_HidePlannedHoursOfWork") as bool?;
                             // A null database value counts as false.
                             this.HidePlannedHoursOfWork = hidePlannedHoursOfWork.HasValue ? hidePlannedHoursOfWork.Value : false;
@@ -686,6 +688,11 @@ namespace DaldaVia.UI.Modules.TimesheetCalendar
                             Logger.Write(LogLevel.Error, ex);
                         }, () =>
                         {
+                            if (!settingFound)
+                            {
+                                this.HidePlannedHoursOfWork = false;
+                            }
+
                             this.RemoveJob(Properties.Resources.TimesheetCalendar_LoadUsersJob);
                         });
             }
@@ -1018,16 +1025,15 @@ namespace DaldaVia.UI.Modules.TimesheetCalendar
             if (this.FormattingProfiles != null)
             {
                 // If no visible formatting profiles are stored, make the first one visible
-                if (DaldaViaApplication.Current.ApplicationSettings.VisibleFormattingProfiles == null)
+                // (with no profile yet, the setting stays unset until one exists)
+                if ((DaldaViaApplication.Current.ApplicationSettings.VisibleFormattingProfiles == null) && (this.FormattingProfiles.Count > 0))
                 {
-                    // This assumes at least one profile exists when the setting is null; an empty
-                    // FormattingProfiles list makes First() throw.
                     DaldaViaApplication.Current.ApplicationSettings.VisibleFormattingProfiles = new[] { this.FormattingProfiles.First().FormattingProfile.ObjectUuid };
                 }
 
                 // search the visible formatting profiles based on their IDs from the application settings
                 this.VisibleFormattingProfiles =
-                    DaldaViaApplication.Current.ApplicationSettings.VisibleFormattingProfiles.Select(
+                    (DaldaViaApplication.Current.ApplicationSettings.VisibleFormattingProfiles ?? new Guid[0]).Select(
                         v => this.FormattingProfiles.FirstOrDefault(f => f.FormattingProfileConfiguration.ObjectUuid == v))
                         .Where(v => v != null).OrderBy(v => v.FormattingProfile.GetMember("APP_Name")).ToList();
 
