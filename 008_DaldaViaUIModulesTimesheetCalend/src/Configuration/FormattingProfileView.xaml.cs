@@ -561,6 +561,8 @@ namespace DaldaVia.UI.Modules.TimesheetCalendar.Configuration
                         this.SelectedDataContextConnection.FullDataContext.DeleteObject(color);
                     }
 
+                    this.colorsToRemove.Clear();
+
                     foreach (var value in this.FormattingProfileConfiguration.BackgroundValues)
                     {
                         if (value.EntityObject == null)
