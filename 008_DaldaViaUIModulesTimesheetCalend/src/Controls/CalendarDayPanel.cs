@@ -325,8 +325,8 @@ namespace DaldaVia.UI.Modules.TimesheetCalendar.Controls
                 {
                     if (AdaptToLocalTime)
                     {
-                        startTime = startTime.Value;
-                        endTime = endTime.Value;
+                        startTime = startTime.Value.ToLocalTime();
+                        endTime = endTime.Value.ToLocalTime();
                     }
 
                     // Auf den heutigen Tag begrenzen
@@ -675,7 +675,7 @@ namespace DaldaVia.UI.Modules.TimesheetCalendar.Controls
                     timer.Interval = new TimeSpan(0, 0, 0, 0, 50);
                     timer.Tick += delegate(object sender1, EventArgs e1)
                     {
-                        if (this.newTimesheetInitialized && this.newTimesheet != null)
+                        if (!this.mouseIsPressed || (this.newTimesheetInitialized && this.newTimesheet != null))
                         {
                             UpdateDragDropTimesheet();
                             calendar.UpdateLayout();
