@@ -48,12 +48,12 @@ namespace DaldaVia.UI.Modules.TimesheetCalendar.Controls
         public static void SetExpandable(
             DependencyObject obj, string scrollGroup)
         {
-            obj.SetValue(ExpandableProperty, scrollGroup);
+            obj.SetValue(ExpandableProperty, bool.Parse(scrollGroup));
         }
 
         public static string GetExpandable(DependencyObject obj)
         {
-            return (string)obj.GetValue(ExpandableProperty);
+            return ((bool)obj.GetValue(ExpandableProperty)).ToString();
         }
 
         private static void OnExpandableChanged(DependencyObject d,
