@@ -52,6 +52,8 @@ namespace DaldaVia.UI.Modules.TimesheetCalendar
 
 		TimesheetCalendarViewModel timesheetCalendarViewModel;
 
+		private PropertyChangedEventHandler formattingProfilesSettingsChanged;
+
 		#endregion Member
 
 		#region Constructors
@@ -88,7 +90,7 @@ namespace DaldaVia.UI.Modules.TimesheetCalendar
                 this.Days.Add(new Day(workingDay, this, i++) { IsSelected = workingDay == date });
 			}
 
-			((TileViewSettings)this.TimesheetCalendarViewModel.ApplicationSettings.FormattingProfilesSettings).PropertyChanged += new PropertyChangedEventHandler((sender, e) =>
+			this.formattingProfilesSettingsChanged = new PropertyChangedEventHandler((sender, e) =>
 				{
 					// Key figures are recomputed when the view mode or the sort order of the
 					// profiles changes.
@@ -97,11 +99,20 @@ namespace DaldaVia.UI.Modules.TimesheetCalendar
 						this.UpdateKeyFigureValuesOfFormattingProfile();
 					}
 				});
+			((TileViewSettings)this.TimesheetCalendarViewModel.ApplicationSettings.FormattingProfilesSettings).PropertyChanged += this.formattingProfilesSettingsChanged;
 
 			this.LoadData();
 		}
 
 		#endregion Constructors
+
+		/// <summary>
+		/// Removes this month's handler from the shared settings, once another month replaces it.
+		/// </summary>
+		internal void Release()
+		{
+			((TileViewSettings)this.TimesheetCalendarViewModel.ApplicationSettings.FormattingProfilesSettings).PropertyChanged -= this.formattingProfilesSettingsChanged;
+		}
 
 		public static string[] SignalNamesAllDevices { get { return signalNamesAllDevices; } }
 		public static string[] SignalNamesPerDevice { get { return signalNamesPerDevice; } }

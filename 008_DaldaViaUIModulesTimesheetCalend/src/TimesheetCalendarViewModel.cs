@@ -668,6 +668,7 @@ namespace DaldaVia.UI.Modules.TimesheetCalendar
             // A selected day of the grid outside the month (the weeks around it) is selected after the month is made.
             var newMonth = new Month(this.selectedDay.FirstDayOfMonth() == month ? this.selectedDay : month, this.SelectedUser, this.SelectedDataContextConnection);
             newMonth.Days.ToList().ForEach(d => d.IsSelected = d.BeginTime == this.selectedDay);
+            this.SelectedMonth?.Release();
             this.SelectedMonth = newMonth;
             this.OnPropertyChanged("SelectedDay");
         }
