@@ -30,6 +30,7 @@ namespace DaldaVia.UI.Modules.TimesheetCalendar.Options
         private bool loadOutlookSenderData;
         private string additionalCalendarsToLoad;
         private TimeSpan outlookPollingLimit;
+        private bool calendarsLoaded;
 
         /// <summary>
         /// Initializes a new instance of the <see cref="OfficeIntegrationOptionsModel"/> class.
@@ -290,7 +291,13 @@ namespace DaldaVia.UI.Modules.TimesheetCalendar.Options
         protected void StoreSelectedCalendars()
         {
             // Rebuilds the list from the selected calendars' StorageName joined with "||"; when
-            // none are selected, the result is an empty string.
+            // none are selected, the result is an empty string. Until the calendar list has
+            // finished loading, the stored string is kept as it is.
+            if (!this.calendarsLoaded)
+            {
+                return;
+            }
+
             this.AdditionalCalendarsToLoad = string.Join("||", this.availableCalendars.Where(x => x.IsSelected).Select(x => x.StorageName));
         }
 
@@ -392,6 +399,7 @@ namespace DaldaVia.UI.Modules.TimesheetCalendar.Options
                     // Runs only after every calendar has been added, so each stored entry can
                     // match against the whole list.
                     this.ExtractSelectedCalendars();
+                    this.calendarsLoaded = true;
                 });
         }
     }
