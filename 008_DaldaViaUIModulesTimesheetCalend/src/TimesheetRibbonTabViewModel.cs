@@ -97,9 +97,9 @@ namespace DaldaVia.UI.Modules.TimesheetCalendar
                 item.Visibility = Visibility.Collapsed;
             }
 
-            // Drops items whose Name matches no model action; ToList copies the matches first so
+            // Drops items whose Tag matches no model action; ToList copies the matches first so
             // the collection is not changed while it is enumerated.
-            actionItems.Where(ai => !dataContext.Model.Actions.Any(a => a.Name == ai.Name)).ToList().ForEach(tr => actionItems.Remove(tr));
+            actionItems.Where(ai => !dataContext.Model.Actions.Any(a => ai.Tag.Equals(a.Name))).ToList().ForEach(tr => actionItems.Remove(tr));
             // Actions are visited in order of their localized friendly name for the current UI
             // culture, so new items are appended in that order after the items already kept.
             foreach (var item in dataContext.Model.Actions.OrderBy(a => dataContext.Localizer.GetLocalizedFriendlyName(a, System.Globalization.CultureInfo.CurrentUICulture)))
