@@ -223,6 +223,8 @@ public partial class QueryLanguageParser : Parser
     			    // that token's position and text while taking the QUERYOPTION type.
     			    root_1 = (object)adaptor.BecomeRoot((object)adaptor.Create(QUERYOPTION, VERSIONINFOONLY26), root_1);
 
+    			    adaptor.AddChild(root_1, stream_VERSIONINFOONLY.NextNode());
+
     			    adaptor.AddChild(root_0, root_1);
     			    }
 
