@@ -652,6 +652,7 @@ namespace DaldaVia.UI.Modules.Administration
                         // t.Exception is an AggregateException, so the inner exception carries the
                         // real error. TaskScheduler.FromCurrentSynchronizationContext requires
                         // Prepare to be called on the UI thread.
+                        this.RemoveJob(Resources.LoadingModel);
                         Exception exception = t.Exception.InnerException;
                         Logger.Write(LogLevel.Error, exception);
                         ErrorDialog.ShowErrorMessage(exception);
