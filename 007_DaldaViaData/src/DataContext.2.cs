@@ -309,12 +309,12 @@ namespace DaldaVia.Data
 
             if (settings.ServerContext == null)
             {
-                throw new ArgumentNullException("Server context must not be null", "settings.ServerContext");
+                throw new ArgumentNullException("settings.ServerContext", "Server context must not be null");
             }
 
             if (settings.CurrentDeviceId == Guid.Empty)
             {
-                throw new ArgumentNullException("DeviceId must not be null or empty", "settings.CurrentDeviceId");
+                throw new ArgumentNullException("settings.CurrentDeviceId", "DeviceId must not be null or empty");
             }
 
             // Both contexts run in system and sync mode for the whole sync, and the finally block
