@@ -14,9 +14,9 @@ namespace DaldaVia.Programmability
   {
     public DaldaViaModule()
     {
-      // Concrete types and static classes (abstract and sealed) are scanned; plain abstract types
-      // are skipped.
-      foreach (var type in typeof(DaldaViaModule).Assembly.GetTypes().Where(t => !t.IsAbstract || (t.IsAbstract && t.IsSealed)))
+      // Concrete types, interfaces and static classes (abstract and sealed) are scanned; plain
+      // abstract types are skipped.
+      foreach (var type in typeof(DaldaViaModule).Assembly.GetTypes().Where(t => !t.IsAbstract || t.IsInterface || (t.IsAbstract && t.IsSealed)))
       {
         if (typeof(AbstractFunction).IsAssignableFrom(type))
           DynamicTypeProvider.RegisterFunction(type);
