@@ -155,11 +155,13 @@ namespace DaldaVia.UI.Configuration
             this.Cultures =
                 CultureInfo.GetCultures(CultureTypes.SpecificCultures)
                            .OrderBy(c => c.DisplayName);
-            // Preselects the culture already stored in the settings. If none matches, this is
-            // null, and the SelectedCulture setter would then throw on ToString.
+            // Preselects the culture already stored in the settings. If none matches, the current
+            // culture or else the first one is taken, as the SelectedCulture setter throws on null.
             this.SelectedCulture = this.Cultures.FirstOrDefault(
                 c =>
-                c.ToString() == DaldaViaApplication.Current.ApplicationSettings.CurrentUICulture);
+                c.ToString() == DaldaViaApplication.Current.ApplicationSettings.CurrentUICulture)
+                ?? this.Cultures.FirstOrDefault(c => c.Name == CultureInfo.CurrentCulture.Name)
+                ?? this.Cultures.First();
 
             // The reset dialog uses serverContext, which is only assigned in the file-location
             // step. Running this command earlier hands the dialog a null context.
@@ -516,10 +518,9 @@ namespace DaldaVia.UI.Configuration
                                  MinHeight = 350
                              };
 
-            // ShowDialog blocks until the window closes, so the Closed handler below is attached
-            // only after that.
-            window.ShowDialog();
+            // ShowDialog blocks until the window closes, so the Closed handler is attached before.
             window.Closed += (o, e) => this.RefreshUserAccount();
+            window.ShowDialog();
         }
 
         /// <summary>
@@ -675,12 +676,22 @@ namespace DaldaVia.UI.Configuration
                                 }
                                 catch (Exception fh)
                                 {
-                                    // On failure the raw exception message is shown and the method
-                                    // returns with WorkInProgress still true. The file may already
-                                    // exist on disk, so a retry then hits the "already exists"
-                                    // check.
+                                    // On failure the raw exception message is shown, the partial
+                                    // file is removed and WorkInProgress is reset.
                                     this.Error = fh.Message;
                                     Logger.Write(LogLevel.Error, "message: {0} exception: {1}", fh.Message, fh);
+                                    try
+                                    {
+                                        if (File.Exists(this.DatabaseFullFileName))
+                                        {
+                                            File.Delete(this.DatabaseFullFileName);
+                                        }
+                                    }
+                                    catch (Exception deleteException)
+                                    {
+                                        Logger.Write(LogLevel.Error, "Could not remove database file: {0}", deleteException);
+                                    }
+                                    this.WorkInProgress = false;
                                     return;
                                 }
                             }
@@ -716,6 +727,7 @@ namespace DaldaVia.UI.Configuration
                                         {
                                             Application.Current.ShutdownClean(-1);
                                         });
+                                        return;
                                     }
 
                                     // The culture is synchronized only if the data model has the
@@ -855,12 +867,13 @@ namespace DaldaVia.UI.Configuration
                     {
                         if (!this.IsNewDevice)
                         {
-                            // The confirmation runs on the UI thread and is assumed to block until
-                            // the dialog closes, so "confirmed" is read afterwards. If the user
+                            // The confirmation runs on the UI thread. A nested frame waits until the
+                            // dialog closes, so "confirmed" is read afterwards. If the user
                             // declines, the step fails through Error.
                             this.Dispatcher.Invoke(() =>
                                                        {
                                                            var confirmed = false;
+                                                           var frame = new System.Windows.Threading.DispatcherFrame();
 
                                                            RadWindow.Confirm(
                                                                new DialogParameters
@@ -874,8 +887,10 @@ namespace DaldaVia.UI.Configuration
                                                                        Closed = (s, e) =>
                                                                                     {
                                                                                         confirmed = e.DialogResult.HasValue && e.DialogResult.Value;
+                                                                                        frame.Continue = false;
                                                                                     }
                                                                    });
+                                                           System.Windows.Threading.Dispatcher.PushFrame(frame);
 
                                                            if (!confirmed)
                                                            {
