@@ -184,20 +184,36 @@ namespace DaldaVia.UI.Configuration
 							DaldaVia.Common.Logger.Write(DaldaVia.Common.LogLevel.Info, "RemoveAllSignalData: Started for user {0}.", DataContext.DbClient.UserAccountId);
 							SignalStorageManager.RemoveAllSignalData(DataContext, DataContext.DbClient.UserAccountId, OnProgress);
 							DaldaVia.Common.Logger.Write(DaldaVia.Common.LogLevel.Info, "RemoveAllSignalData: Completed.");
+							return true;
 						}
 						catch (System.Exception ex)
 						{
 							DaldaVia.Common.Logger.Write(DaldaVia.Common.LogLevel.Error, ex.Message);
 
-							// Errors are caught here, so the task still ends as RanToCompletion
-							// and the success continuation runs after the error message.
+							// Errors are caught here, so the task still ends as RanToCompletion;
+							// its false result keeps the success continuation from running.
 							_dispatcher.BeginInvoke(new System.Action<System.Exception>(ErrorDialog.ShowErrorMessage), ex);
+							return false;
 						}
 					});
 
 					// This continuation runs on a thread-pool thread, which is why OnDoneDeleting
 					// marshals its dialog to the dispatcher.
-					_deleterTask.ContinueWith(t => OnDoneDeleting(), TaskContinuationOptions.OnlyOnRanToCompletion);
+					((Task<bool>)_deleterTask).ContinueWith(t =>
+					{
+						if (t.Result)
+						{
+							OnDoneDeleting();
+							return;
+						}
+						_dispatcher.BeginInvoke(new System.Action(() =>
+						{
+							_deleterTask = null;
+							OnPropertyChanged("IsDeleting");
+							StartDeletingCommand.InvalidateCanExecute();
+							CloseCommand.InvalidateCanExecute();
+						}));
+					}, TaskContinuationOptions.OnlyOnRanToCompletion);
 
 					OnPropertyChanged("IsDeleting");
 
