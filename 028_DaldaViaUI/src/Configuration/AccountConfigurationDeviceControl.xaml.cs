@@ -11,11 +11,11 @@ namespace DaldaVia.UI.Configuration
             InitializeComponent();
 
             Loaded += (sender, e) => NewDeviceTextBox.Focus();
-            // If the page receives focus but no element in its focus scope is focused, focus moves
-            // back to the new-device name box.
+            // If the page itself receives focus, not an element inside it, focus moves on to the
+            // new-device name box.
             GotFocus += (sender, e) =>
             {
-                if (FocusManager.GetFocusedElement(FocusManager.GetFocusScope(this)) == null)
+                if (e.OriginalSource == this)
                 {
                     NewDeviceTextBox.Focus();
                 }
