@@ -52,6 +52,13 @@ namespace DaldaVia.Tests.Controls
         }
 
         [Fact]
+        public void ATableFilledIntoADataSetRendersToo()
+        {
+            var definition = InReportDomain(r => r.Definition(2, true, "Portrait"));
+            Assert.StartsWith("%PDF", InReportDomain(r => r.RenderFromDataSet(definition)));
+        }
+
+        [Fact]
         public void ColumnsWiderThanAPortraitPageTurnItToLandscapeAndFitItsWidth()
         {
             var narrow = XDocument.Parse(InReportDomain(r => r.Definition(3, false, "Automatic")));
@@ -89,6 +96,16 @@ namespace DaldaVia.Tests.Controls
                 data.Rows.Add("Smith", "London", 12.5m);
                 var pdf = new ReportHelper().RenderReport("PDF", definition, data);
                 return data.TableName + ":" + Encoding.ASCII.GetString(pdf, 0, 4);
+            }
+
+            public string RenderFromDataSet(string definition)
+            {
+                var data = new DataSet().Tables.Add("Customers");
+                data.Columns.Add("C1");
+                data.Columns.Add("C2");
+                data.Columns.Add("Amount", typeof(decimal));
+                data.Rows.Add("Smith", "London", 12.5m);
+                return Encoding.ASCII.GetString(new ReportHelper().RenderReport("PDF", definition, data), 0, 4);
             }
         }
     }
