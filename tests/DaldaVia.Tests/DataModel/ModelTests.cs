@@ -7,6 +7,7 @@ using DaldaVia.Data;
 using DaldaVia.Data.Database.Install;
 using DaldaVia.Data.DataModel;
 using DaldaVia.Data.DataModel.View;
+using DaldaVia.Data.Extensibility;
 using DaldaVia.Data.Install;
 using DaldaVia.Data.Localization.Default;
 using Xunit;
@@ -183,6 +184,37 @@ namespace DaldaVia.Tests.DataModel
             sickLeave.ImplementedInterfaces.Add(new ModelEntityInterface { InterfaceType = typeof(IDisposable) });
             sickLeave.Validate(ref messages, true);
             Assert.Contains(messages, m => m.PropertyName == "InterfaceType");
+        }
+
+        [ModelEntityInterface]
+        public interface IRegisteredByScan
+        {
+            string Label { get; set; }
+        }
+
+        /// <summary>Scans in a domain of its own: the UI assemblies it loads name WPF, which Mono's XAML reader fails on.</summary>
+        public class InterfaceScan : MarshalByRefObject
+        {
+            public bool Registers(string interfaceName)
+            {
+                DaldaVia.UI.Common.DataModel.Programmability.RegisterTypes(typeof(ModelTests).Assembly);
+                return DynamicTypeProvider.InterfaceTypes.ContainsKey(interfaceName);
+            }
+        }
+
+        [Fact]
+        public void TheEntityInterfacesOfAnAssemblyAreRegisteredByItsScan()
+        {
+            var domain = AppDomain.CreateDomain("Scan", null, AppDomain.CurrentDomain.SetupInformation);
+            try
+            {
+                var scan = (InterfaceScan)domain.CreateInstanceAndUnwrap(typeof(InterfaceScan).Assembly.FullName, typeof(InterfaceScan).FullName);
+                Assert.True(scan.Registers(typeof(IRegisteredByScan).FullName));
+            }
+            finally
+            {
+                AppDomain.Unload(domain);
+            }
         }
 
         [Fact]
