@@ -55,6 +55,9 @@ namespace DaldaVia.Tests.Calendar
 
         [Fact]
         public void ANewTimesheetTakesTheSelectedTemplatesMembersButNotItsTimes() => this.scenario.Run("ANewTimesheetTakesTheSelectedTemplatesMembersButNotItsTimes");
+
+        [Fact]
+        public void WithoutFormattingProfilesNoneIsShownAndNoneIsStored() => this.scenario.Run("WithoutFormattingProfilesNoneIsShownAndNoneIsStored");
     }
 
     /// <summary>
@@ -251,6 +254,17 @@ namespace DaldaVia.Tests.Calendar
             Assert.Equal(this.db.User.ObjectUuid, timesheet.RelationIdentifiers["UserDetail"]);
             Assert.Null(timesheet.GetMember("BeginTime"));
             Assert.NotEqual(template.ObjectUuid, timesheet.ObjectUuid);
+        }
+
+        public void WithoutFormattingProfilesNoneIsShownAndNoneIsStored()
+        {
+            var settings = CompositionCatalog.Current.GetExportedValue<CalendarSettingsViewModel>();
+            DaldaViaApplication.Current.ApplicationSettings.VisibleFormattingProfiles = null;
+
+            typeof(CalendarSettingsViewModel).GetProperty("FormattingProfiles").SetValue(settings, new System.Collections.Generic.List<FormattingProfileContainer>());
+
+            Assert.Empty(settings.VisibleFormattingProfiles);
+            Assert.Null(DaldaViaApplication.Current.ApplicationSettings.VisibleFormattingProfiles);
         }
 
         private static string Convert<TConverter>(Month month)
