@@ -18,6 +18,9 @@ namespace DaldaVia.Tests.QueryLanguage
         [InlineData(":ToUpper(Current.Name) + :Substring(Current.Name, 1, 2)", "SMITHSm")]
         [InlineData(":Year(Current.Created) + :Round(Current.Amount / 3, 2)", "2025.17")]
         [InlineData(":AddDays(Current.Created, 3)", "2021-03-07")]
+        // LIKE matches regex characters in the pattern literally
+        [InlineData("Current.Name Like 'Sm.th'", "False")]
+        [InlineData("Current.Name Like 'Smith (%' Or Current.Name Like 'Smith'", "True")]
         public void Expressions_evaluate_on_an_entity_object(string expression, string expected)
         {
             var model = SqlCompactSelectTests.CreateModel();

@@ -97,10 +97,58 @@ namespace DaldaVia.Tests.QueryLanguage.Sql
             Assert.Equal("Jones", ast.Parameters.Single(p => p.FullName == "CurrentUser_APP_Name").Value);
         }
 
+        [Fact]
+        public void Environment_paths_that_repeat_a_relation_keep_their_own_value()
+        {
+            var model = CreateModel();
+            var user = model.Entities["APP_UserDetail"];
+            user.Relations.Add(new Relation { Name = "APP_Boss", Target = user, BackReferenceName = "APP_Staff", IsNullable = true });
+            var me = user.CreateEntityObject<EntityObject>();
+            var boss = user.CreateEntityObject<EntityObject>();
+            var top = user.CreateEntityObject<EntityObject>();
+            boss.SetMember("APP_Name", "Boss");
+            top.SetMember("APP_Name", "Top");
+            me.SetMember("APP_Boss", boss);
+            boss.SetMember("APP_Boss", top);
+            var client = new SqlCompactDbClient(new DbClientSettings { ConnectionString = "Data Source=query.tic", UserAccountId = Guid.NewGuid() }, null);
+            var ast = DbClient.ParseQuery("From C In Customer Where C.Name = Environment.CurrentUser.Boss.Name Or C.Name = Environment.CurrentUser.Boss.Boss.Name Select C");
+            client.PrepareAstStatement(ast, new QueryParameter[0], model, new SelectSettings { Environment = new DaldaVia.Data.Environment(null, me), SkipEveryQuerySetEvaluation = true });
+
+            Assert.Equal("Boss", ast.Parameters.Single(p => p.FullName == "CurrentUser_APP_Boss_APP_Name").Value);
+            Assert.Equal("Top", ast.Parameters.Single(p => p.FullName == "CurrentUser_APP_Boss_APP_Boss_APP_Name").Value);
+        }
+
+        [Fact]
+        public void A_computed_decimal_keeps_the_scale_of_its_only_part()
+        {
+            AstStatement ast;
+            Sql("From C In Customer Select New With { .X = 1.2345 }", out ast);
+
+            Assert.Equal(4, ((NumericProperty)ast.SelectClause.ResultModelEntity.Properties["USR_X"]).Scale);
+        }
+
+        [Fact]
+        public void Hidden_conditions_become_a_condition_text()
+        {
+            var culture = System.Threading.Thread.CurrentThread.CurrentCulture;
+            System.Threading.Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
+            try
+            {
+                var conditions = new System.Collections.Generic.Dictionary<string, object> { { "USR_Amount", 12.5m }, { "USR_Created", null }, { "USR_Name", null } };
+
+                Assert.Equal("Current.USR_Amount = 12.5 And Current.USR_Name = Null", ConditionBuilder.BuildCondition(conditions, CreateModel().Entities["USR_Customer"]));
+            }
+            finally
+            {
+                System.Threading.Thread.CurrentThread.CurrentCulture = culture;
+            }
+        }
+
         [Theory]
         [InlineData("From C In Customer Where C.Nothing = 1 Select C")]
         [InlineData("From C In Customer Where X.Name = 'a' Select C")]
         [InlineData("From C In Nothing Select C")]
+        [InlineData("From I In Invoice Select New With { .X = I.Total + Sum(I.Total) }")]
         public void Statements_that_do_not_fit_the_model_are_refused(string tcql)
         {
             Assert.Throws<SemanticException>(() => Sql(tcql));
