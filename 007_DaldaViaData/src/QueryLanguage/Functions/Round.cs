@@ -96,18 +96,22 @@ namespace DaldaVia.Data.QueryLanguage.Functions
             var valueProp = typeof(decimal?).GetMethod("get_Value", BindingFlags.IgnoreCase | BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.GetProperty);
 
             // The Value getter of Nullable<decimal> is called on the number expression when that
-            // expression is typed decimal?; a decimal expression is used as it is. A null number throws InvalidOperationException
-            // when the tree is evaluated, not when it is built.
+            // expression is typed decimal?; a decimal expression is used as it is. A null number
+            // yields null.
             Expression value = number.Type == typeof(decimal?) ? (Expression)Expression.Call(number, valueProp) : number;
 
             // The decimals expression is converted to int in the tree. Validate has already made
             // sure its text is a whole number from 0 to 28.
-            return Expression.Call(
+            Expression rounded = Expression.Call(
                null,
                mi,
                value,
                Expression.Convert(rawDecimalTree, typeof(int)),
                Expression.Constant(MidpointRounding.AwayFromZero));
+
+            return number.Type == typeof(decimal?)
+                ? Expression.Condition(Expression.Property(number, "HasValue"), Expression.Convert(rounded, typeof(decimal?)), Expression.Constant(null, typeof(decimal?)))
+                : rounded;
         }
 
         /// <inheritdoc />
