@@ -229,7 +229,7 @@ namespace DaldaVia.Data.QueryLanguage.Functions
                             this.SetOptimizedTree(function, function, modelElement, environment, parameters, scps);
                             return;
                         }
-                        bool result = (bool)ExpressionCompiler.EvaluateExpression(booleanExpression, modelElement, false, parameters, null, environment);
+                        bool result = (ExpressionCompiler.EvaluateExpression(booleanExpression, modelElement, false, parameters, null, environment) as bool?) == true;
                         // The true branch stands in for the function. The false branch is dropped.
                         if (result == true)
                         {
