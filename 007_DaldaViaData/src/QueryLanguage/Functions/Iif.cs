@@ -130,7 +130,7 @@ namespace DaldaVia.Data.QueryLanguage.Functions
                         {
                             // The chosen branch becomes the optimized tree, either as a freshly
                             // evaluated token or as that branch's own OptimizedTree.
-                            if (trueArg.IsEvaluatable() && falseArg.GetType() != typeof(AstLiteral))
+                            if (trueArg.IsEvaluatable() && trueArg.GetType() != typeof(AstLiteral))
                             {
                                 object value = ExpressionCompiler.EvaluateExpression(trueArg, modelElement, false, parameters, null, environment);
                                 DaldaViaCommonTree token = AstLiteral.CreateTokenFromClrValueAsParam(value, true);
