@@ -46,7 +46,7 @@ namespace DaldaVia.Data.QueryLanguage.Functions
 				// values at run time.
 				var precision = ExpressionTreeTranslator.ConvertToExpressionTree((DaldaViaCommonTree)function.Children[2], param, EnvironmentParameter, modelEntity, out childExpressionType, this.IgnorePermissions);
 				var scale = ExpressionTreeTranslator.ConvertToExpressionTree((DaldaViaCommonTree)function.Children[3], param, EnvironmentParameter, modelEntity, out childExpressionType, this.IgnorePermissions);
-				return Expression.Call(new Func<string, decimal?, decimal?, decimal?>(Convert).Method, argument, precision, scale);
+				return Expression.Call(new Func<string, decimal?, decimal?, decimal?>(Convert).Method, argument, Expression.Convert(precision, typeof(decimal?)), Expression.Convert(scale, typeof(decimal?)));
 			}
 		}
 
