@@ -20,7 +20,7 @@ namespace DaldaVia.Data.QueryLanguage.Functions
 			Expression dateTime = ExpressionTreeTranslator.ConvertToExpressionTree(dateTimeTree as DaldaViaCommonTree, param, EnvironmentParameter, modelEntity, out dynamicType, IgnorePermissions, ExpressionParameters);
 			// DateInternal is called through its MethodInfo so a null input yields null instead of
 			// throwing.
-			return Expression.Call(new Func<DateTime?, DateTime?>(DateInternal).Method, dateTime);
+			return Expression.Call(new Func<DateTime?, DateTime?>(DateInternal).Method, Expression.Convert(dateTime, typeof(DateTime?)));
 		}
 
 		protected internal override bool Validate(AstFunction function, ModelElement modelElement)
