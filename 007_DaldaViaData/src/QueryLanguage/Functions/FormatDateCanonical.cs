@@ -62,7 +62,7 @@ namespace DaldaVia.Data.QueryLanguage.Functions
 				exp2 = Expression.Constant(false, typeof(bool?));
 			}
 			var method = new Func<DateTime?, bool?, string>(Format).Method;
-			return Expression.Call(null, method, exp1, exp2);
+			return Expression.Call(null, method, Expression.Convert(exp1, typeof(DateTime?)), Expression.Convert(exp2, typeof(bool?)));
 		}
 
 		protected internal override bool Validate(AstFunction function, ModelElement modelElement)
