@@ -67,12 +67,12 @@ namespace DaldaVia.Data.QueryLanguage.Functions
         protected Expression GetExpressionTree(AstFunction function, ParameterExpression param, ModelEntityBase modelEntity, Func<DateTime?, DateTime?> converter)
         {
             Type parameterType = typeof(DateTime?);
-            // The argument expression has to be typed DateTime? to bind to the converter's
+            // The argument expression is converted to DateTime? to bind to the converter's
             // parameter.
             var functionNode = ExpressionTreeTranslator.ConvertToExpressionTree(function.Children[1] as DaldaViaCommonTree, param, this.EnvironmentParameter, modelEntity, out parameterType, this.IgnorePermissions, this.ExpressionParameters);
             // The converter has to be a static method, because the call is built with a null
             // instance.
-            return Expression.Call(null, converter.Method, functionNode);
+            return Expression.Call(null, converter.Method, Expression.Convert(functionNode, typeof(DateTime?)));
         }
 
         /// <summary>
