@@ -68,8 +68,9 @@ namespace DaldaVia.Data.QueryLanguage.Functions
 		private static int IndexOfString(string text, string searchItem)
 		{
 			// string.IndexOf returns -1 when not found, so adding one maps "absent" to 0 and the
-			// first character to 1. For example, "abc" and "b" give 1 + 1 = 2. A null text throws
-			// here.
+			// first character to 1. For example, "abc" and "b" give 1 + 1 = 2. A null text gives 0.
+			if (text == null)
+				return 0;
 			var result = text.IndexOf(searchItem) + 1;
 			return result;
 		}
