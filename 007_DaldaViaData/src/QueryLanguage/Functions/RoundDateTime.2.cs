@@ -43,7 +43,7 @@ namespace DaldaVia.Data.QueryLanguage.Functions
 			object minutes = AstLiteral.CreateClrValue(function.Children[2].Text, function.Children[2].Type);
 			MethodInfo method = new Func<DateTime?, decimal, DateTime>(Round).Method;
 
-			return Expression.Call(null, method, input, Expression.Constant(minutes));
+			return Expression.Call(null, method, Expression.Convert(input, typeof(DateTime?)), Expression.Constant(minutes));
 		}
 
 		protected internal override bool Validate(AstFunction function, ModelElement modelElement)
