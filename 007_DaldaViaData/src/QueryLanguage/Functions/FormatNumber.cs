@@ -42,7 +42,8 @@ namespace DaldaVia.Data.QueryLanguage.Functions
             {
                 // A format starting with d or x in either case, such as "X4", needs an integer, so
                 // the value is converted to int and int.ToString(string, IFormatProvider) is
-                // bound. Every other format, including an empty one, falls through to decimal.
+                // bound. Every other format, including an empty one, falls through to decimal,
+                // where the format value is checked again at run time.
                 if (char.ToLower(formatString[0]) == 'd' || char.ToLower(formatString[0]) == 'x')
                 {
                     convertToExpression = Expression.Convert(cultureExpression, typeof(int));
@@ -56,12 +57,14 @@ namespace DaldaVia.Data.QueryLanguage.Functions
             {
                 convertToExpression = Expression.Convert(cultureExpression, typeof(decimal));
 
-                toStringMethod = typeof(decimal).GetMethod("ToString", new[] { typeof(string), typeof(IFormatProvider) });
+                toStringMethod = typeof(FormatNumber).GetMethod("FormatDecimal", BindingFlags.NonPublic | BindingFlags.Static);
             }
             
             // The culture comes from a call embedded in the tree, so it is read each time the
             // expression runs, not when it is built.
-            Expression callExpression = Expression.Call(convertToExpression, toStringMethod, formatExpression, Expression.Call(null, FunctionHelper.GetCurrentUICultureMethodInfo()));
+            Expression callExpression = toStringMethod.IsStatic
+                ? Expression.Call(toStringMethod, convertToExpression, formatExpression, Expression.Call(null, FunctionHelper.GetCurrentUICultureMethodInfo()))
+                : Expression.Call(convertToExpression, toStringMethod, formatExpression, Expression.Call(null, FunctionHelper.GetCurrentUICultureMethodInfo()));
             if (Nullable.GetUnderlyingType(cultureExpression.Type) != null)
             {
                 callExpression = Expression.Condition(Expression.Equal(cultureExpression, Expression.Constant(null, cultureExpression.Type)), Expression.Constant(null, typeof(string)), callExpression);
@@ -95,6 +98,16 @@ namespace DaldaVia.Data.QueryLanguage.Functions
         protected internal override Type GetClrReturnType(params object[] args)
         {
             return typeof(string);
+        }
+
+        private static string FormatDecimal(decimal value, string format, IFormatProvider provider)
+        {
+            if (!string.IsNullOrEmpty(format) && (char.ToLower(format[0]) == 'd' || char.ToLower(format[0]) == 'x'))
+            {
+                return ((int)value).ToString(format, provider);
+            }
+
+            return value.ToString(format, provider);
         }
     }
 }
