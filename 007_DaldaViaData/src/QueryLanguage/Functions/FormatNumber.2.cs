@@ -60,9 +60,14 @@ namespace DaldaVia.Data.QueryLanguage.Functions
 
             // The current UI culture decides separators, so 1234.5 with "N2" is "1,234.50" under
             // en-US and "1.234,50" under de-DE.
-            return toStringMethod.IsStatic
+            Expression callExpression = toStringMethod.IsStatic
                 ? Expression.Call(toStringMethod, convertedSourceExpression, formatExpression, Expression.Call(null, FunctionHelper.GetCurrentUICultureMethodInfo()))
                 : Expression.Call(convertedSourceExpression, toStringMethod, new Expression[] { formatExpression, Expression.Call(null, FunctionHelper.GetCurrentUICultureMethodInfo()) });
+            if (Nullable.GetUnderlyingType(sourceExpression.Type) != null)
+            {
+                callExpression = Expression.Condition(Expression.Equal(sourceExpression, Expression.Constant(null, sourceExpression.Type)), Expression.Constant(null, typeof(string)), callExpression);
+            }
+            return callExpression;
         }
 
         /// <summary>
