@@ -21,6 +21,7 @@ namespace DaldaVia.Tests.QueryLanguage
         // LIKE matches regex characters in the pattern literally
         [InlineData("Current.Name Like 'Sm.th'", "False")]
         [InlineData("Current.Name Like 'Smith (%' Or Current.Name Like 'Smith'", "True")]
+        [InlineData(":FormatNumber(Current.Amount, 'D' + '3')", "012")]
         public void Expressions_evaluate_on_an_entity_object(string expression, string expected)
         {
             var model = SqlCompactSelectTests.CreateModel();
@@ -43,6 +44,28 @@ namespace DaldaVia.Tests.QueryLanguage
             Assert.Equal("Jones/", ExpressionCompiler.Evaluate<string>(expression, environment, invoice));
             invoice.SetMember("USR_Customer", Customer(model));
             Assert.Equal("Jones/Smith", ExpressionCompiler.Evaluate<string>(expression, environment, invoice));
+        }
+
+        [Theory]
+        [InlineData("USR_Customer", ":Quarter(Current.Created)")]
+        [InlineData("USR_Customer", ":Round(Current.Amount, 2)")]
+        [InlineData("USR_Customer", ":FormatNumber(Current.Amount, 'N2')")]
+        [InlineData("USR_Invoice", ":Replace(Current.Number, 'a', 'b')")]
+        public void Functions_of_an_empty_field_give_null(string entity, string expression)
+        {
+            var model = SqlCompactSelectTests.CreateModel();
+            var current = model.Entities[entity].CreateEntityObject<EntityObject>();
+
+            Assert.Null(ExpressionCompiler.CompileExpression<object>(expression, model.Entities[entity]).Function(current));
+        }
+
+        [Fact]
+        public void IndexOf_in_an_empty_text_gives_zero()
+        {
+            var model = SqlCompactSelectTests.CreateModel();
+            var invoice = model.Entities["USR_Invoice"].CreateEntityObject<EntityObject>();
+
+            Assert.Equal(0m, ExpressionCompiler.CompileExpression<object>(":IndexOf(Current.Number, 'a')", model.Entities["USR_Invoice"]).Function(invoice));
         }
 
         private static EntityObject Customer(Model model)
