@@ -188,6 +188,10 @@ namespace DaldaVia.Data.QueryLanguage.Functions
                 // The condition must be bool or bool?.
                 if (trueType != typeof(bool?) && trueType != typeof(bool))
                     return false;
+                // Two different non-nullable branch types, such as decimal and string, have no
+                // common result type.
+                if (leftResultType != rightResultType && leftResultType != null && rightResultType != null && !leftResultType.IsNullableType() && !rightResultType.IsNullableType())
+                    return false;
                 // A nullable branch is rejected when its underlying type differs from a typed
                 // other branch. int? against decimal fails, while int? against int passes.
                 if (leftResultType != rightResultType && leftResultType.IsNullableType() && leftResultType.GetGenericArguments()[0] != rightResultType && rightResultType != null)
