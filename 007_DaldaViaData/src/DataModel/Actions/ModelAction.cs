@@ -814,7 +814,10 @@ namespace DaldaVia.Data.DataModel.Actions
             switch (e.Action)
             {
                 case NotifyCollectionChangedAction.Add:
-                    (e.NewItems[0] as Condition).PropertyChanged += ConditionPropertyChanged;
+                    foreach (Condition condition in e.NewItems)
+                    {
+                        condition.PropertyChanged += ConditionPropertyChanged;
+                    }
                     break;
 
                 case NotifyCollectionChangedAction.Remove:
