@@ -10,8 +10,7 @@ namespace DaldaVia.Data.DataModel.View
     public class BulletGraphCell : DataBarCellBase
     {
         /// <summary>
-        /// All values are property paths or color texts stored as strings; the DefaultValue of "0"
-        /// for Value is also text.
+        /// All values are property paths or color texts stored as strings.
         /// </summary>
         private string value;
         private string projectedValue;
@@ -23,7 +22,7 @@ namespace DaldaVia.Data.DataModel.View
         /// <summary>
         /// (Required) Gets or sets the property path for the value.
         /// </summary>
-        [DefaultValue("0")]
+        [DefaultValue(null)]
         public string Value
         {
             get
