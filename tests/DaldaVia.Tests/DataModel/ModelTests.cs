@@ -218,6 +218,80 @@ namespace DaldaVia.Tests.DataModel
         }
 
         [Fact]
+        public void PropertiesConvertAndCheckValuesByTheirSettings()
+        {
+            // A non-nullable property refuses null, also as a database null or an empty text.
+            Assert.Throws<MemberNullException>(() => new BooleanProperty { Name = "Done", IsNullable = false }.Convert(null));
+            Assert.Null(new BooleanProperty { Name = "Done", IsNullable = true }.Convert(string.Empty));
+            Assert.Throws<MemberNullException>(() => new GuidProperty { Name = "Key", IsNullable = false }.Convert(DBNull.Value));
+
+            // A value whose integer part exceeds the digits Precision and Scale leave does not fit, also at a precision above 28.
+            var amount = new NumericProperty { Name = "Amount", Precision = 30, Scale = 5 };
+            string error;
+            Assert.False(amount.ValidateValue(100000000000000000000000000m, out error));
+            Assert.True(amount.ValidateValue(1.5m, out error));
+        }
+
+        [Fact]
+        public void CopiesWithoutPermissionsGrantNoneOfTheSource()
+        {
+            var model = CreateModel();
+            var name = model.Entities["Customer"].Properties["Name"];
+            var customer = model.Entities["Order"].Relations["Customer"];
+            name.Permissions.Add(new DaldaVia.Data.Security.Permission { Name = "ReadName", AccessType = DaldaVia.Data.Security.PermissionType.Read });
+            customer.Permissions.Add(new DaldaVia.Data.Security.Permission { Name = "ReadCustomer", AccessType = DaldaVia.Data.Security.PermissionType.Read });
+            Assert.NotEmpty(name.EnabledReadPermissions);
+            Assert.NotEmpty(customer.EnabledReadPermissions);
+
+            Assert.Empty(name.ShallowCopy("NameFilter", PersistBehavior.None, Ownership.None, true, true).EnabledReadPermissions);
+            Assert.Empty(customer.ShallowCopy("CustomerFilter", PersistBehavior.None, Ownership.None, true, true).EnabledReadPermissions);
+        }
+
+        [Fact]
+        public void RemovingAnItemRemovesThatItemBesideItsPrefixedNamesake()
+        {
+            var properties = new ModelCollection<ModelProperty>();
+            var note = new TextProperty { Name = "Note" };
+            var userNote = new TextProperty { Name = "Note", Ownership = Ownership.User };
+            properties.Add(note);
+            properties.Add(userNote);
+
+            // A bare name resolves to the prefixed item; the item itself is removed as it is.
+            Assert.Same(userNote, properties["Note"]);
+            properties.Remove(note);
+            Assert.Equal(new ModelProperty[] { userNote }, properties);
+        }
+
+        [Fact]
+        public void DependentEntitiesReachedOnTwoPathsAreFoundOnce()
+        {
+            var model = new Model();
+            var project = new ModelEntity { Name = "Project", Ownership = Ownership.User };
+            var task = new ModelEntity { Name = "Task", Ownership = Ownership.User };
+            var booking = new ModelEntity { Name = "Booking", Ownership = Ownership.User };
+            model.Entities.Add(project);
+            model.Entities.Add(task);
+            model.Entities.Add(booking);
+            task.Relations.Add(new Relation { Name = "Project", Target = project, BackReferenceName = "Tasks" });
+            booking.Relations.Add(new Relation { Name = "Task", Target = task, BackReferenceName = "Bookings" });
+            booking.Relations.Add(new Relation { Name = "Project", Target = project, BackReferenceName = "Bookings" });
+
+            // Booking depends on Project through Task and directly.
+            var dependents = project.FindDependentModelEntities(e => true).ToList();
+            Assert.Equal(2, dependents.Count);
+            Assert.Equal(2, dependents.Single(d => d.Key == booking).Value.Count);
+        }
+
+        [Fact]
+        public void PartsGivenOutOfOrderAreNotFlat()
+        {
+            var morning = new Duration(new DateTime(2020, 3, 2, 8, 0, 0), new DateTime(2020, 3, 2, 9, 0, 0));
+            var noon = new Duration(new DateTime(2020, 3, 2, 11, 0, 0), new DateTime(2020, 3, 2, 12, 0, 0));
+            Assert.True(new MultiDuration(new IDuration[] { morning, noon }).Flat);
+            Assert.False(new MultiDuration(new IDuration[] { noon, morning }).Flat);
+        }
+
+        [Fact]
         public void InstallResourcesNameExistingStepsAndBatches()
         {
             var assembly = typeof(Model).Assembly;
