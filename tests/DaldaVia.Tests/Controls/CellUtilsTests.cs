@@ -30,6 +30,20 @@ namespace DaldaVia.Tests.Controls
         }
 
         [Fact]
+        public void ADerivedCellKeepsItsDefaultFilterAndSpan()
+        {
+            var cell = new BoundCell { Content = "=Current.Amount", DefaultValue = "1", FilterPath = "Current.Amount", FilterOperator = ">=", FilterParameterName = "Limit", FilterIsMandatory = "True", ColSpan = 2 };
+            var derived = CellUtils.DeriveSpecificCellType(cell, new NumericProperty(), null);
+
+            Assert.Equal("1", derived.DefaultValue);
+            Assert.Equal("Current.Amount", derived.FilterPath);
+            Assert.Equal(">=", derived.FilterOperator);
+            Assert.Equal("Limit", derived.FilterParameterName);
+            Assert.Equal("True", derived.FilterIsMandatory);
+            Assert.Equal(2, derived.ColSpan);
+        }
+
+        [Fact]
         public void AFileCellTakesTheNameTypeAndSizeMembersOfItsProperty()
         {
             var property = new FileProperty { FileNameColumn = "DocumentName", FileMimeTypeColumn = "DocumentType", FileSizeColumn = "DocumentSize", MaxFileSizeInKB = 512 };
