@@ -122,8 +122,14 @@ namespace DaldaVia.Data.Sync
             // Pre and post hooks bracket the applier so first and last batch handling happens
             // around each batch.
             applyTarget.PreApplyChanges(this, EOdataRetriever.IsFirstBatch, EOdataRetriever.IsLastBatch, EOdataRetriever.Changes.Count > 0, this.SyncSession.CurrentSyncStep);
-            changeApplier.ApplyChanges(resolutionPolicy, sourceChanges, changeDataRetriever, knowledge, new ForgottenKnowledge(), (INotifyingChangeApplierTarget)applyTarget, this.SyncSessionContext, syncCallbacks);
-            applyTarget.PostApplyChanges(this, EOdataRetriever.IsFirstBatch, EOdataRetriever.IsLastBatch, EOdataRetriever.Changes.Count > 0, this.SyncSession.CurrentSyncStep);
+            try
+            {
+                changeApplier.ApplyChanges(resolutionPolicy, sourceChanges, changeDataRetriever, knowledge, new ForgottenKnowledge(), (INotifyingChangeApplierTarget)applyTarget, this.SyncSessionContext, syncCallbacks);
+            }
+            finally
+            {
+                applyTarget.PostApplyChanges(this, EOdataRetriever.IsFirstBatch, EOdataRetriever.IsLastBatch, EOdataRetriever.Changes.Count > 0, this.SyncSession.CurrentSyncStep);
+            }
         }
 
         /// <summary>
