@@ -6,6 +6,7 @@ using System.Threading;
 using DaldaVia.Data;
 using DaldaVia.Data.Database;
 using DaldaVia.Data.DataModel;
+using DaldaVia.Data.Install;
 using DaldaVia.Data.JsonConverters;
 using DaldaVia.Data.QueryLanguage;
 using Newtonsoft.Json;
@@ -84,6 +85,43 @@ namespace DaldaVia.Tests.Data
 
                 context.DeleteObject(read);
                 Assert.Empty(context.Select("From X In Customer Select X"));
+            }
+        }
+
+        [Fact]
+        public void InstalledFeaturesAreOrderedForRemovalWithTheirPrerequisiteFirst()
+        {
+            using (var context = this.CreateContext())
+            {
+                var prerequisite = new Feature();
+                var dependent = new Feature();
+                dependent.FeaturePrerequisites.Add(prerequisite.ComponentUuid);
+                context.DbClient.AddInstalledFeature(prerequisite.ComponentUuid);
+                context.DbClient.AddInstalledFeature(dependent.ComponentUuid);
+
+                // The removal reverses this order, so the dependent feature goes first.
+                var order = InstallationManager.Create(context).OrderByDependencies(new[] { dependent, prerequisite }, true);
+                Assert.Equal(new[] { prerequisite, dependent }, order);
+            }
+        }
+
+        [Fact]
+        public void ABlobOverwrittenWithShorterContentReadsBackOnlyTheNewContent()
+        {
+            var folder = this.path + ".blobs";
+            try
+            {
+                var storage = new LocalBlobStorage(folder, Guid.NewGuid());
+                storage.OpenOrCreateCurrentContainer();
+                Guid blobId = Guid.NewGuid(), entityId = Guid.NewGuid(), propertyId = Guid.NewGuid();
+                storage.CreateBlob(blobId, entityId, propertyId, new byte[] { 1, 2, 3, 4 });
+                storage.CreateBlob(blobId, entityId, propertyId, new byte[] { 5, 6 });
+
+                Assert.Equal(new byte[] { 5, 6 }, storage.GetBlobContent(blobId, entityId, propertyId));
+            }
+            finally
+            {
+                Directory.Delete(folder, true);
             }
         }
 
