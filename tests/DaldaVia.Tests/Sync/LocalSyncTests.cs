@@ -207,6 +207,89 @@ namespace DaldaVia.Tests.Sync
             this.Sync(SyncDirectionOrder.Upload);
             Assert.All(this.batchSizes, size => Assert.Equal(0u, size));
         }
+
+        [Fact]
+        public void ABlobThatFailsOnceIsTransferredAndFinishedOnceAfterItsRetry()
+        {
+            var source = new MemoryBlobStorage();
+            var target = new MemoryBlobStorage();
+            BlobIdentification once = new BlobIdentification { BlobId = Guid.NewGuid() }, always = new BlobIdentification { BlobId = Guid.NewGuid() };
+            source.Blobs[once.BlobId.ToString()] = new byte[] { 1 };
+            source.Failures[once.BlobId.ToString()] = 1;
+            source.Failures[always.BlobId.ToString()] = int.MaxValue;
+
+            var transfer = new ParallelBlobTransfer(source, target, null);
+            transfer.Enqueue(once);
+            transfer.Enqueue(always);
+            transfer.WaitToFinish();
+
+            Assert.Equal(new[] { once }, transfer.FinishedBlobs);
+            Assert.Equal(1, target.Writes);
+        }
+
+        /// <summary>
+        /// Blobs in memory; a read of a blob with failures left fails.
+        /// </summary>
+        private sealed class MemoryBlobStorage : BlobStorage
+        {
+            public readonly Dictionary<string, byte[]> Blobs = new Dictionary<string, byte[]>();
+            public readonly Dictionary<string, int> Failures = new Dictionary<string, int>();
+            public int Writes;
+
+            public MemoryBlobStorage() : base(Guid.NewGuid())
+            {
+            }
+
+            public override void OpenOrCreateCurrentContainer()
+            {
+            }
+
+            public override void OpenCurrentContainer()
+            {
+            }
+
+            protected override void CreateContainer(string containerName)
+            {
+            }
+
+            protected override void CreateBlob(string containerName, string blobName, string categoryName, byte[] blobContent)
+            {
+                lock (this)
+                {
+                    this.Blobs[blobName] = blobContent;
+                    this.Writes++;
+                }
+            }
+
+            protected override System.Threading.Tasks.Task CreateBlobAsync(string containerName, string blobName, string categoryName, byte[] blobContent)
+            {
+                return System.Threading.Tasks.Task.Run(() => this.CreateBlob(containerName, blobName, categoryName, blobContent));
+            }
+
+            protected override void DeleteBlob(string containerName, string blobName, string categoryName)
+            {
+            }
+
+            protected override byte[] GetBlobContent(string containerName, string blobName, string categoryName)
+            {
+                lock (this)
+                {
+                    int failures;
+                    if (this.Failures.TryGetValue(blobName, out failures) && failures > 0)
+                    {
+                        this.Failures[blobName] = failures - 1;
+                        throw new IOException("read failed");
+                    }
+
+                    return this.Blobs[blobName];
+                }
+            }
+
+            protected override System.Threading.Tasks.Task<byte[]> GetBlobContentAsync(string containerName, string blobName, string categoryName)
+            {
+                return System.Threading.Tasks.Task.Run(() => this.GetBlobContent(containerName, blobName, categoryName));
+            }
+        }
     }
 }
 
