@@ -146,6 +146,19 @@ namespace DaldaVia.Tests.Data
         }
 
         [Fact]
+        public void APropertyHasNoLocalizedColumnsWhenAnotherPropertyNameOnlyStartsWithItsName()
+        {
+            using (var context = this.CreateContext())
+            {
+                AddEntity(context, "Customer", "Name", "Names");
+                var name = (TextProperty)context.Model.Entities["Customer"].Properties["Name"];
+
+                Assert.Empty(context.DbClient.GetExistingLocalizedColumnsForProperty(context.Model.Cultures, name));
+                Assert.False(context.DbClient.HasColumnBeenLocalized(context.Model.Cultures, name).Value);
+            }
+        }
+
+        [Fact]
         public void AGroupedSelectResultOfAnAnonymousTypeRoundTripsThroughTheJsonConverters()
         {
             using (var context = this.CreateContext())
