@@ -490,7 +490,7 @@ namespace DaldaVia.Data.Localization.Default
             {
                 foreach (var p in permissions)
                 {
-                    var child = (JObject)p.Value;
+                    var child = p.Value as JObject;
                     if (child != null)
                     {
                         // FriendlyName and ErrorMessage are each applied only if present in the
