@@ -140,5 +140,51 @@ namespace DaldaVia.Tests.Data
             Assert.Equal(customer.ObjectUuid, readCustomer.ObjectUuid);
             Assert.Equal("Smith", readCustomer.GetMember("Name"));
         }
+
+        [Fact]
+        public void JsonConverterKeepsNullItemsAndStopsAtTruncatedInput()
+        {
+            var model = CreateModel();
+            var customer = model.Entities["Customer"].CreateEntityObject<EntityObject>();
+            customer.SetMember("Name", "Smith");
+
+            // A null entry beside an object is written as null and read back as null.
+            var text = new StringWriter();
+            EntityObjectJsonConverter.WriteHomogenousEntityObjectArray(new[] { customer, null }, new JsonTextWriter(text), new System.Collections.Generic.HashSet<Guid>());
+            var read = EntityObjectJsonConverter.ReadHomogenousEntityObjectArray(new JsonTextReader(new StringReader(text.ToString())), model, null, null).ToList();
+            Assert.Equal(2, read.Count);
+            Assert.Equal(customer.ObjectUuid, read[0].ObjectUuid);
+            Assert.Null(read[1]);
+
+            // Environment data that ends before its closing brace fails instead of reading forever.
+            var reading = System.Threading.Tasks.Task.Run(() => JsonEnvironmentResult.ReadEnvironmentResult(new JsonTextReader(new StringReader("{\"Other\": 1")), model, null));
+            Assert.True(reading.ContinueWith(t => { }).Wait(10000));
+            Assert.True(reading.IsFaulted);
+        }
+
+        private class Settings : DaldaVia.Data.DynamicObject
+        {
+            public Settings(System.Collections.Generic.IDictionary<object, object> properties) : base(properties) { }
+            public string Title { get; set; }
+            public int? Count { get; set; }
+        }
+
+        [Fact]
+        public void HelpersAcceptNullsAndEmptySets()
+        {
+            // Null values are assigned to reference and nullable properties.
+            var settings = new Settings(new System.Collections.Generic.Dictionary<object, object> { { "Title", null }, { "Count", null } });
+            Assert.Null(settings.Title);
+            Assert.Null(settings.Count);
+
+            // A set built without a DataContext has no results and enumerates as empty.
+            Assert.Empty(NamedSet.Create(new NamedSetDefinition(), null, null));
+
+            // A null permission entry in a localization file is skipped.
+            var localizer = new DaldaVia.Data.Localization.Default.DefaultLocalizer();
+            DaldaVia.Data.Localization.Default.DefaultLocalizerJsonSerializer.FromJson(localizer,
+                Newtonsoft.Json.Linq.JObject.Parse("{\"Entities\": {\"Customer\": {\"Permissions\": {\"Edit\": null, \"View\": {\"ErrorMessage\": \"No\"}}}}}"), "de");
+            Assert.Equal("No", localizer.Entities["Customer"].Permissions["View"].ErrorMessage["de"]);
+        }
     }
 }
