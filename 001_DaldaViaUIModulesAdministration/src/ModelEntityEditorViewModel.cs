@@ -1048,11 +1048,6 @@ namespace DaldaVia.UI.Modules.Administration
 
                     // Without a selected parent, the permission is attached to no element in the
                     // model, so nothing is added.
-                    if (page.Model.SelectedParent == null)
-                    {
-                        return;
-                    }
-
                     if (page.Model.SelectedParent != null)
                     {
                         page.Model.SelectedParent.Accept(new ModelElementDelegateVisitor()
@@ -1070,6 +1065,10 @@ namespace DaldaVia.UI.Modules.Administration
                                     relation.Permissions.Add(newPermission);
                                 }
                             });
+                    }
+                    else
+                    {
+                        return;
                     }
 
                     // Hooked here because the WriteableEntity setter hooked only the permissions

@@ -123,8 +123,6 @@ namespace DaldaVia.Data.QueryLanguage
 				{
 					if (environment == null)
 						continue;
-					if (ma.RelationReferencePath == null)
-						continue;
 					if (ma.RelationReferencePath != null)
 					{
 						if (!(environment[ma.RelationReferencePath[0]] is EntityObject envEntity))
@@ -149,6 +147,8 @@ namespace DaldaVia.Data.QueryLanguage
 							}
 						}
 					}
+					else
+						continue;
 				}
 				else
 				{
