@@ -217,9 +217,9 @@ namespace DaldaVia.UI.Modules.Administration
             var viewModel = GetModel();
             // Detaching happens before WriteableModel is cleared, because clearing may leave
             // WriteableEntity unreachable and the handler attached.
-            if (viewModel.WriteableEntity != null)
+            if (observedProperties != null)
             {
-                viewModel.WriteableEntity.Properties.CollectionChanged -= Properties_CollectionChanged;
+                observedProperties.CollectionChanged -= Properties_CollectionChanged;
             }
             viewModel.WriteableModel = null;
             viewModel.PropertyChanged -= Model_PropertyChanged;
