@@ -126,7 +126,7 @@ namespace DaldaVia.Data.Sync
 
                     if (blobContent != null)
                     {
-                        target.CreateBlobAsync(blob.BlobId, blob.EntityId, blob.PropertyId, blobContent).ContinueWith((setTask) =>
+                        return target.CreateBlobAsync(blob.BlobId, blob.EntityId, blob.PropertyId, blobContent).ContinueWith((setTask) =>
                         {
                             try
                             {
@@ -137,7 +137,7 @@ namespace DaldaVia.Data.Sync
                             {
                                 Logger.Write(LogLevel.Warning, ex); this.Failed(blob);
                             }
-                        }).Wait();
+                        });
                     }
                     else
                     {
@@ -190,7 +190,9 @@ namespace DaldaVia.Data.Sync
                 {
                     Logger.Write(LogLevel.Warning, ex); this.Failed(blob);
                 }
-            });
+
+                return Task.CompletedTask;
+            }).Unwrap();
         }
     }
 }
