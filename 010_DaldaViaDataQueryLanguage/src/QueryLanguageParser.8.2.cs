@@ -235,9 +235,8 @@ public partial class QueryLanguageParser : Parser {
             	    // QueryLanguage.g:365:14: ^( SET STRINGLITERAL ( STRINGLITERAL )? )
             	    {
             	    object root_1 = (object)adaptor.Nil();
-            	    // The SET root is a new node made from the token type and the text "SET", not
-            	    // from the matched token.
-            	    root_1 = (object)adaptor.BecomeRoot((object)adaptor.Create(SET, "SET"), root_1);
+            	    // The SET root is a node made from the matched SET token.
+            	    root_1 = (object)adaptor.BecomeRoot(stream_SET.NextNode(), root_1);
 
             	    // The first NextNode always succeeds, because the grammar requires at least
             	    // one literal. The second child is added only if a second literal was matched.
