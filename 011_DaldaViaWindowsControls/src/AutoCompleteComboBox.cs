@@ -271,7 +271,11 @@ namespace DaldaVia.Windows.Controls
                     this.SelectedItem = entity;
                     this.SelectedValue = entity;
 
-                    if (!string.IsNullOrEmpty(this.DisplayMemberPath))
+                    if (entity == null)
+                    {
+                        this.Text = string.Empty;
+                    }
+                    else if (!string.IsNullOrEmpty(this.DisplayMemberPath))
                     {
                         this.Text = this.GetDisplayMemberPathString(entity);
                     }
@@ -281,8 +285,7 @@ namespace DaldaVia.Windows.Controls
                     }
                     else
                     {
-                        // When the record is not found and not added, entity and SelectedItem are
-                        // null here.
+                        // Here the record was found or added, so entity and SelectedItem are set.
                         this.Text = this.SelectedItem.ToString();
                     }
                 }
@@ -417,9 +420,9 @@ namespace DaldaVia.Windows.Controls
                 }
 
                 obj.changeSearchableItemsSource = false;
-                // New items count as the end of any pending search, so loading ends here without
-                // raising FinishedLoading.
-                obj.isLoading = false;
+                // New items count as the end of any pending search, so loading ends here and
+                // FinishedLoading is raised.
+                obj.OnFinishedLoading();
             }
         }
 
@@ -467,7 +470,7 @@ namespace DaldaVia.Windows.Controls
                     PropertyInfo pi = value.GetType().GetProperty(this.DisplayMemberPath);
                     if (pi != null)
                     {
-                        text = pi.GetValue(value, null).ToString().ToLower();
+                        text = pi.GetValue(value, null)?.ToString().ToLower() ?? string.Empty;
                     }
                 }
             }
