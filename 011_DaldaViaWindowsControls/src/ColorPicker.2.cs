@@ -33,6 +33,7 @@ namespace DaldaVia.Windows.Controls
         {
             // Needs application resources "Color1" to "Color32", each a SolidColorBrush; a missing
             // key makes FindResource throw.
+            this.Colors = new ObservableCollection<Color>();
             for (int i = 1; i <= 32; i++)
             {
                 this.Colors.Add(((SolidColorBrush)Application.Current.FindResource("Color" + i)).Color);
