@@ -104,6 +104,7 @@ namespace DaldaVia.Windows.Controls.Configuration
         private PasswordBox passwordBox;
         private string error;
         private bool databaseFileCreatedByWizard;
+        private string databaseFileCreatedPath;
 
         /// <summary>
         /// Static constructor
@@ -456,11 +457,17 @@ namespace DaldaVia.Windows.Controls.Configuration
                 this.UsernamePasswordValid = true;
 
                 // Create the local database
-                var initializeLocalDatabaseResult = await CreateLocalDatabase(userAccountId, LocalDatabasePath, this.databaseFileCreatedByWizard);
+                var localDatabasePath = LocalDatabasePath;
+                var databaseFileCreated = this.databaseFileCreatedByWizard && string.Equals(this.databaseFileCreatedPath, localDatabasePath, StringComparison.OrdinalIgnoreCase);
+                var initializeLocalDatabaseResult = await CreateLocalDatabase(userAccountId, localDatabasePath, databaseFileCreated);
                 // Keep the created flag across attempts even when the step fails. On a retry,
                 // CreateLocalDatabase then accepts the file that an earlier attempt of this dialog
-                // left behind instead of reporting that it already exists.
-                databaseFileCreatedByWizard = initializeLocalDatabaseResult.DatabaseCreated;
+                // left behind at the same path instead of reporting that it already exists.
+                if (initializeLocalDatabaseResult.DatabaseCreated)
+                {
+                    databaseFileCreatedByWizard = true;
+                    databaseFileCreatedPath = localDatabasePath;
+                }
                 if (!initializeLocalDatabaseResult.Success)
                 {
                     Error = initializeLocalDatabaseResult.Error;
