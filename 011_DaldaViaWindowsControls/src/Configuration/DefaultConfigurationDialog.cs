@@ -94,6 +94,8 @@ namespace DaldaVia.Windows.Controls.Configuration
     /// same dialog passes the "file already exists" check for that file.
     /// </summary>
     private bool databaseFileCreatedByWizard = false;
+    private string databaseFilePathCreatedByWizard;
+    private bool clientContextSeen = false;
     #endregion
 
     #region construction
@@ -361,11 +363,19 @@ namespace DaldaVia.Windows.Controls.Configuration
       DataContextConnections.Current.Clear();
 
       // check if the directory specified exists, otherwhise create it
-      var directoryName = Path.GetDirectoryName(localDatabasePath);
-      if (!Directory.Exists(directoryName))
+      try
       {
-        // CreateDirectory also creates any missing intermediate folders of the path.
-        Directory.CreateDirectory(directoryName);
+        var directoryName = Path.GetDirectoryName(localDatabasePath);
+        if (!Directory.Exists(directoryName))
+        {
+          // CreateDirectory also creates any missing intermediate folders of the path.
+          Directory.CreateDirectory(directoryName);
+        }
+      }
+      catch (Exception ex)
+      {
+        DaldaVia.Common.Logger.Write(DaldaVia.Common.LogLevel.Warning, "message: {0} exception: {1}", ex.Message, ex);
+        return new InitializeLocalDatabaseResult(success: false, error: ex.Message, databaseCreated: databaseFileCreated);
       }
 
       if (!File.Exists(localDatabasePath))
@@ -529,9 +539,10 @@ namespace DaldaVia.Windows.Controls.Configuration
       this.UsernamePasswordValid = false;
       try
       {
-        // Captured before CreateLocalDatabase clears the connection list, so both the database
-        // step and the sync decision use the state from the start of the attempt.
-        var hasClientContext = DataContextConnections.Current.Any(dcc => dcc.ConnectionType == ConnectionType.Client);
+        // Captured before CreateLocalDatabase clears the connection list and kept for later
+        // attempts, so both the database step and the sync decision use the state seen first.
+        var hasClientContext = this.clientContextSeen || DataContextConnections.Current.Any(dcc => dcc.ConnectionType == ConnectionType.Client);
+        this.clientContextSeen = hasClientContext;
 
         // Read on the UI thread before any await; the same value is later stored in the settings
         // as ServicePassword.
@@ -549,10 +560,16 @@ namespace DaldaVia.Windows.Controls.Configuration
 
         if (hasClientContext)
         {
-          var initializeLocalDatabaseResult = await CreateLocalDatabase(userAccountId, LocalDatabasePath, this.databaseFileCreatedByWizard);
+          var localDatabasePath = LocalDatabasePath;
+          var createdByWizard = this.databaseFileCreatedByWizard && string.Equals(this.databaseFilePathCreatedByWizard, localDatabasePath, StringComparison.OrdinalIgnoreCase);
+          var initializeLocalDatabaseResult = await CreateLocalDatabase(userAccountId, localDatabasePath, createdByWizard);
           // Stored even when the step fails, so a file made in this attempt is accepted on the
           // next one.
-          this.databaseFileCreatedByWizard = initializeLocalDatabaseResult.DatabaseCreated;
+          if (initializeLocalDatabaseResult.DatabaseCreated)
+          {
+            this.databaseFileCreatedByWizard = true;
+            this.databaseFilePathCreatedByWizard = localDatabasePath;
+          }
           if (!initializeLocalDatabaseResult.Success)
           {
             this.Error = initializeLocalDatabaseResult.Error;
