@@ -286,13 +286,15 @@ namespace DaldaVia.Windows.Controls
 
             if (dateSelector != null)
             {
-                // The value is matched by enum name, ignoring case, so each name in the data model
-                // enum needs a Telerik enum member of the same name. Enum.Parse throws if no
-                // member matches.
+                // Date maps to Day. Other values are matched by enum name, ignoring case, so each
+                // other name in the data model enum needs a Telerik enum member of the same name.
+                // Enum.Parse throws if no member matches.
                 dateSelector.TelerikDateSelectionMode =
-                    (Telerik.Windows.Controls.Calendar.DateSelectionMode)
-                        Enum.Parse(typeof(Telerik.Windows.Controls.Calendar.DateSelectionMode),
-                            e.NewValue.ToString(), true);
+                    (Data.DataModel.View.DateSelectionMode)e.NewValue == Data.DataModel.View.DateSelectionMode.Date
+                        ? Telerik.Windows.Controls.Calendar.DateSelectionMode.Day
+                        : (Telerik.Windows.Controls.Calendar.DateSelectionMode)
+                            Enum.Parse(typeof(Telerik.Windows.Controls.Calendar.DateSelectionMode),
+                                e.NewValue.ToString(), true);
             }
         }
 
@@ -312,8 +314,8 @@ namespace DaldaVia.Windows.Controls
                         // The rule is read by name from the CalendarWeekRuleCode member of the
                         // global settings entity and parsed as a CalendarWeekRule name.
                         var appCalendarWeekRule = ((DynamicObject)dateSelector.DataContextConnection.DataContext.Environment.GlobalSettings).GetMember("APP_CalendarWeekRule") as EntityObject;
-                        if (appCalendarWeekRule != null)
-                            Enum.TryParse(((DynamicObject)appCalendarWeekRule).GetMember("CalendarWeekRuleCode").ToString(), out calendarWeekRule);
+                        if (appCalendarWeekRule != null && Enum.TryParse(((DynamicObject)appCalendarWeekRule).GetMember("CalendarWeekRuleCode").ToString(), out CalendarWeekRule parsedRule))
+                            calendarWeekRule = parsedRule;
                     }
 
                 dateSelector.CalendarWeekRule = calendarWeekRule;
@@ -327,10 +329,12 @@ namespace DaldaVia.Windows.Controls
             {
                 if (dateSelector.datePicker != null)
                 {
-                    // This changes the picker's culture in place and applies only after a template
-                    // has been applied. Before that, OnApplyTemplate applies the pattern itself.
-                    dateSelector.datePicker.Culture.DateTimeFormat.ShortDatePattern = ExpandDateTimePattern(
-                        dateSelector.datePicker.Culture, dateSelector.DateTimeFormatPattern);
+                    // This sets the pattern on a clone of the picker's culture and applies only after
+                    // a template has been applied. Before that, OnApplyTemplate applies the pattern itself.
+                    var clonedCulture = dateSelector.datePicker.Culture.Clone() as CultureInfo;
+                    clonedCulture.DateTimeFormat.ShortDatePattern = ExpandDateTimePattern(
+                        clonedCulture, dateSelector.DateTimeFormatPattern);
+                    dateSelector.datePicker.Culture = clonedCulture;
                 }
             }
         }
@@ -410,6 +414,7 @@ namespace DaldaVia.Windows.Controls
                             {
                                 // Each row must hold a DateTime in the ListDateProperty column.
                                 // Any other value makes the cast throw.
+                                HighlightDates.Clear();
                                 query.Items.ToList().ForEach(i => { HighlightDates.Add((DateTime)((DynamicObject)i).GetMember(ListDateProperty)); });
                             }
                         };
