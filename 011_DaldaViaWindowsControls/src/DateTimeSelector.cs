@@ -462,6 +462,17 @@ namespace DaldaVia.Windows.Controls
         }
 
         /// <summary>
+        /// Refreshes the visual state when the validation error flag changes.
+        /// </summary>
+        /// <param name="e">The <see cref="System.Windows.DependencyPropertyChangedEventArgs"/> instance containing the event data.</param>
+        protected override void OnPropertyChanged(DependencyPropertyChangedEventArgs e)
+        {
+            base.OnPropertyChanged(e);
+            if (e.Property == Validation.HasErrorProperty)
+                UpdateStates(true);
+        }
+
+        /// <summary>
         /// Updates the states.
         /// </summary>
         /// <param name="useTransitions">if set to <c>true</c> [use transitions].</param>
