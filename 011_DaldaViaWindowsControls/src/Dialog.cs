@@ -64,7 +64,7 @@ namespace DaldaVia.Windows.Controls
         /// <summary>
         /// Identifies the <see cref="PaddingHeader"/> dependency property.
         /// </summary>
-        public static readonly DependencyProperty PaddingHeaderProperty = DependencyProperty.Register("PaddingHeader", typeof(Thickness), typeof(Dialog), new PropertyMetadata(null));
+        public static readonly DependencyProperty PaddingHeaderProperty = DependencyProperty.Register("PaddingHeader", typeof(Thickness), typeof(Dialog), new PropertyMetadata(default(Thickness)));
         
         /// <summary>
         /// Identifies the <see cref="ShowHeader"/> dependency property.
