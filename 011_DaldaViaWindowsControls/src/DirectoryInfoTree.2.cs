@@ -83,11 +83,12 @@ namespace DaldaVia.Windows.Controls
                 }
                 switch (item.SelectionState)
                 {
-                    // Selecting adds only to the selected list, and excluding adds only to the
-                    // excluded list. A path can therefore sit in both until it returns to
-                    // NotSelected, which removes it from each.
+                    // Selecting adds to the selected list and removes from the excluded list, and
+                    // excluding does the reverse, so a path never sits in both. NotSelected
+                    // removes it from each.
                     case DirectoryInfoTreeItem.SelectionStates.Selected:
                         SelectedDirectories = AddDirectory(SelectedDirectories, item.DirectoryInfo.FullName);
+                        ExcludedDirectories = RemoveDirectory(ExcludedDirectories, item.DirectoryInfo.FullName);
                         break;
 
                     case DirectoryInfoTreeItem.SelectionStates.NotSelected:
@@ -97,6 +98,7 @@ namespace DaldaVia.Windows.Controls
 
                     case DirectoryInfoTreeItem.SelectionStates.Excluded:
                         ExcludedDirectories = AddDirectory(ExcludedDirectories, item.DirectoryInfo.FullName);
+                        SelectedDirectories = RemoveDirectory(SelectedDirectories, item.DirectoryInfo.FullName);
                         break;
                 }
             }
