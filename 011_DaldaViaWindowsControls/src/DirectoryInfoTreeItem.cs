@@ -217,11 +217,11 @@ namespace DaldaVia.Windows.Controls
 
                     break;
                 // Re-inheriting selection pushes SelectedByInheritance down; a parent marked
-                // SelectedByInheritanceChildExcluded is re-evaluated only when every one of its
-                // children is now SelectedByInheritance.
+                // SelectedChildExcluded or SelectedByInheritanceChildExcluded is re-evaluated only
+                // when every one of its children is now SelectedByInheritance.
                 case SelectionStates.SelectedByInheritance:
                     this.Children.ForEach(d => d.SelectionState = SelectionStates.SelectedByInheritance);
-                    if (this.Parent != null && this.Parent.SelectionState == SelectionStates.SelectedByInheritanceChildExcluded)
+                    if (this.Parent != null && this.Parent.SelectionState == SelectionStates.SelectedChildExcluded)
                     {
                         if (this.Parent.Children.Count(c => c.SelectionState != SelectionStates.SelectedByInheritance) == 0)
                         {
