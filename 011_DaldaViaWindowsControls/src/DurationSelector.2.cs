@@ -194,7 +194,9 @@ namespace DaldaVia.Windows.Controls
 
             if (durationSelector.updateDuration)
             {
+                durationSelector.updateDuration = false;
                 durationSelector.Duration = durationSelector.BeginDateTime.Date.Add(durationSelector.EndDateTime.Subtract(durationSelector.BeginDateTime));
+                durationSelector.updateDuration = true;
             }
         }
 
@@ -205,7 +207,9 @@ namespace DaldaVia.Windows.Controls
 
             if (durationSelector.updateDuration)
             {
+                durationSelector.updateDuration = false;
                 durationSelector.Duration = durationSelector.BeginDateTime.Date.Add(durationSelector.EndDateTime.Subtract(durationSelector.BeginDateTime));
+                durationSelector.updateDuration = true;
             }
         }
 
@@ -227,7 +231,7 @@ namespace DaldaVia.Windows.Controls
         {
             DurationSelector durationSelector = (DurationSelector)d;
             
-            if (durationSelector.EditDuration)
+            if (durationSelector.EditDuration && durationSelector.updateDuration)
             {
                 durationSelector.updateDuration = false;
                 if (durationSelector.BeginDateTime.Date != durationSelector.Duration.Date)
