@@ -36,8 +36,9 @@ namespace DaldaVia.Windows.Controls
         public static readonly DependencyProperty DataContextConnectionProperty = DependencyProperty.Register(nameof(DataContextConnection), typeof(DataContextConnection), typeof(DurationSelector), new PropertyMetadata(null));
 
         /// <summary>
-        /// Cleared only inside OnDurationChanged while it writes BeginDateTime or EndDateTime back,
-        /// so those callbacks leave Duration alone meanwhile.
+        /// Cleared inside OnDurationChanged while it writes BeginDateTime or EndDateTime back,
+        /// so those callbacks leave Duration alone meanwhile, and while those callbacks set
+        /// Duration, so OnDurationChanged writes nothing back.
         /// </summary>
         private bool updateDuration = true;
 
@@ -133,7 +134,9 @@ namespace DaldaVia.Windows.Controls
             {
                 // Begin date plus the begin-to-end span; a span past 24 hours carries into the
                 // next day, so 26 hours shows as 02:00 on the following date.
+                durationSelector.updateDuration = false;
                 durationSelector.Duration = durationSelector.BeginDateTime.Date.Add(durationSelector.EndDateTime.Subtract(durationSelector.BeginDateTime));
+                durationSelector.updateDuration = true;
             }
         }
 
@@ -147,7 +150,9 @@ namespace DaldaVia.Windows.Controls
 
             if (durationSelector.updateDuration)
             {
+                durationSelector.updateDuration = false;
                 durationSelector.Duration = durationSelector.BeginDateTime.Date.Add(durationSelector.EndDateTime.Subtract(durationSelector.BeginDateTime));
+                durationSelector.updateDuration = true;
             }
         }
 
@@ -174,7 +179,7 @@ namespace DaldaVia.Windows.Controls
         private static void OnDurationChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
             DurationSelector durationSelector = (DurationSelector)d;
-            if (durationSelector.EditDuration)
+            if (durationSelector.EditDuration && durationSelector.updateDuration)
             {
                 durationSelector.updateDuration = false;
                 // A Duration whose date differs from the begin date is read as a day move:
