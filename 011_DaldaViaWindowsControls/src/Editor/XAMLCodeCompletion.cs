@@ -239,9 +239,9 @@ namespace DaldaVia.Windows.Controls.Editor
             var nodeNames = new List<string>();
             while (nodes.Any())
             {
-                // Takes the first run of word characters, so "</X>" yields "X" and a dotted name
-                // such as "List.Filter" yields only "List".
-                Match pop = Regex.Match(nodes.Pop(), @"[\w]+");
+                // Takes the first run of word characters and dots, so "</X>" yields "X" and a
+                // dotted name such as "List.Filter" is kept whole.
+                Match pop = Regex.Match(nodes.Pop(), @"[\w.]+");
 
                 if (pop.Success)
                 {
