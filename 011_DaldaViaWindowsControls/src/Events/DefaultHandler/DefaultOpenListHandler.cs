@@ -93,6 +93,7 @@ namespace DaldaVia.Windows.Controls.Events.DefaultHandler
                                 {
                                     ErrorDialog.ShowMessage(Resources.DefaultOpenListHandler_ModelEntityNameInListNotSet, null);
                                     eventArgs.Response(new OpenListClosedEventArgs(null));
+                                    view.OnClosed();
                                     return;
                                 }
 
