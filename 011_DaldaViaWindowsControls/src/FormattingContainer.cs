@@ -45,6 +45,7 @@ namespace DaldaVia.Windows.Controls
         /// </summary>
         private bool disposed = false;
         private SubscriptionToken formattingExpressionHasChangedEventToken;
+        private bool formattingExpressionSubscribed = true;
 
         /// <summary>
         /// Groups are static, so every container shares the same rules, and a change to one group
@@ -68,6 +69,30 @@ namespace DaldaVia.Windows.Controls
                     UpdateValues();
                 });
 
+            // Loaded attaches the record handler and the rule-change subscription again after an
+            // unload, and refreshes the values.
+            this.Loaded += new RoutedEventHandler(
+                (sender, e) =>
+                {
+                    if (this.EntityObject != null)
+                    {
+                        this.EntityObject.PropertyChanged -= new PropertyChangedEventHandler(FormattingContainer_EntityObjectChanged);
+                        this.EntityObject.PropertyChanged += new PropertyChangedEventHandler(FormattingContainer_EntityObjectChanged);
+                    }
+
+                    if (!formattingExpressionSubscribed)
+                    {
+                        formattingExpressionHasChangedEventToken = EventAggregator.Instance.GetEvent<FormattingExpressionHasChangedEvent>().
+                            Subscribe(o =>
+                            {
+                                UpdateValues();
+                            });
+                        formattingExpressionSubscribed = true;
+                    }
+
+                    UpdateValues();
+                });
+
             // Unloaded detaches both the record handler and the rule-change subscription, so an
             // unloaded container stops refreshing.
             this.Unloaded += new RoutedEventHandler(
@@ -79,6 +104,7 @@ namespace DaldaVia.Windows.Controls
                     }
 
                     EventAggregator.Instance.GetEvent<FormattingExpressionHasChangedEvent>().Unsubscribe(formattingExpressionHasChangedEventToken);
+                    formattingExpressionSubscribed = false;
                 });
         }
 
