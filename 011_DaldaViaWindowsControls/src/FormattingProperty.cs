@@ -141,7 +141,8 @@ namespace DaldaVia.Windows.Controls
             
             // Keys match by Equals, so boxed values of different types, such as int 1 and long 1,
             // do not match.
-            return this.MappedValues.FirstOrDefault(p => p.Key.Equals(value)).Value;
+            var mappedValue = this.MappedValues.FirstOrDefault(p => p.Key.Equals(value));
+            return mappedValue == null ? null : mappedValue.Value;
         }
     }
 }
