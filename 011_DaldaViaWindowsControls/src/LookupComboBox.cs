@@ -405,7 +405,10 @@ namespace DaldaVia.Windows.Controls
             }
             else
             {
-                SelectItem(null, true);
+                if (this.combobox != null)
+                {
+                    SelectItem(null, true);
+                }
                 // Tag is kept when an item with that Uuid is still in Items, and cleared
                 // otherwise.
                 if (this.Items.Cast<EntityObject>().FirstOrDefault(eo => eo != null && eo.ObjectUuid == (this.Tag as Guid?)) == null)
@@ -707,7 +710,7 @@ namespace DaldaVia.Windows.Controls
                     if (collection.Count >= maxNumberOfRows && !showAllRows)
                     {
                         combobox.SearchFunction = searchText =>
-                            LoadDataFromList(false, searchText.Replace("'", "\\'"));
+                            LoadDataFromList(false, searchText.Replace("\\", "\\\\").Replace("'", "\\'"));
                     }
                     else
                     {
@@ -861,10 +864,10 @@ namespace DaldaVia.Windows.Controls
                         // is fetched by its Uuid and appended, so the selection survives a reload.
                         // This applies only when the target entity can be resolved from the view
                         // or from ModelEntityName.
-                        if ((ListName != null && DataContextConnection.DataContext.Model.EntityViews.Contains(ListName)) || !string.IsNullOrEmpty(ModelEntityName))
+                        if ((!string.IsNullOrEmpty(ListName) && DataContextConnection.DataContext.Model.EntityViews.Contains(ListName)) || !string.IsNullOrEmpty(ModelEntityName))
                         {
                             ModelEntityBase modelEntity = null;
-                            if (ListName != null)
+                            if (!string.IsNullOrEmpty(ListName))
                             {
                                 modelEntity = DataContextConnection.DataContext.Model.EntityViews[ListName].TargetEntity;
                             }
@@ -891,22 +894,32 @@ namespace DaldaVia.Windows.Controls
                                 var parameters = new List<QueryParameter>();
                                 parameters.Add(new QueryParameter("@EntityObjectUuid", new Guid(oldTag.ToString())));
                                 var itemsCollection = collection;
-                                // The async result adds the fetched row and selects it. If no row
-                                // arrives, neither the items source nor OnItemsLoaded is set or
-                                // raised from this path.
+                                var itemReceived = false;
+                                // The async result adds the fetched row and selects it. If the row
+                                // no longer exists or none arrives, the items source is set without
+                                // a selection.
                                 DataContextConnection.DataContext.SelectSingleAsync(query, parameters).ObserveOnDispatcher().Subscribe(eo =>
                                 {
                                     // Read entityobject and add it to the item source collection, also select item
-                                    itemsCollection.Add(eo);
+                                    itemReceived = true;
+                                    if (eo != null)
+                                    {
+                                        itemsCollection.Add(eo);
+                                    }
                                     SetItemsSource(collection, eo, false, initialLoad);
                                 }, ex =>
                                 {
                                     // Exception, write to log
                                     Logger.Write(LogLevel.Information, ex);
                                     ErrorDialog.ShowErrorMessage(ex);
+                                    SetItemsSource(collection, null, false, initialLoad);
                                 }, () =>
                                 {
                                     // Sequence completed
+                                    if (!itemReceived)
+                                    {
+                                        SetItemsSource(collection, null, false, initialLoad);
+                                    }
                                 });
                             }
                         }
