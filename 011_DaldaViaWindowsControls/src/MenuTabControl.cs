@@ -53,6 +53,13 @@ namespace DaldaVia.Windows.Controls
         private int previouslySelectedIndex;
 
         /// <summary>
+        /// The form and busy-change handler still waiting to move focus for the last selected tab.
+        /// </summary>
+        private NamedForm pendingBusyForm;
+
+        private System.EventHandler<System.EventArgs> pendingBusyHandler;
+
+        /// <summary>
         /// Gets or sets MenuItems
         /// </summary>
         public ObservableCollection<Control> MenuItems
@@ -150,6 +157,13 @@ namespace DaldaVia.Windows.Controls
 
                 NamedForm namedForm = this.ParentOfType<NamedForm>();
 
+                if (this.pendingBusyForm != null)
+                {
+                    this.pendingBusyForm.IsBusyChanged -= this.pendingBusyHandler;
+                    this.pendingBusyForm = null;
+                    this.pendingBusyHandler = null;
+                }
+
                 if (namedForm != null)
                 {
                     System.EventHandler<System.EventArgs> loadedEventHandler = null;
@@ -162,6 +176,8 @@ namespace DaldaVia.Windows.Controls
                         if (!namedForm.IsBusy)
                         {
                             namedForm.IsBusyChanged -= loadedEventHandler;
+                            this.pendingBusyForm = null;
+                            this.pendingBusyHandler = null;
                             // The input control is searched for again because the earlier one may
                             // have been replaced while the form was busy.
                             UIElement elementToFocus = root.GetFirstInputControl<UIElement>();
@@ -172,6 +188,8 @@ namespace DaldaVia.Windows.Controls
                         }
                     };
                     namedForm.IsBusyChanged += loadedEventHandler;
+                    this.pendingBusyForm = namedForm;
+                    this.pendingBusyHandler = loadedEventHandler;
                 }
             }
         }
