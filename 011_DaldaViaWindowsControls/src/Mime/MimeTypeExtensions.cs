@@ -18,7 +18,8 @@ public class MimeTypeExtensions
 		{
 			// Keys without a "Content Type" value are skipped; the match is ordinal and
 			// case-sensitive.
-			string? value = (string?)Registry.ClassesRoot.OpenSubKey(extensionKey)?.GetValue("Content Type");
+			using var extensionRegKey = Registry.ClassesRoot.OpenSubKey(extensionKey);
+			string? value = (string?)extensionRegKey?.GetValue("Content Type");
 
 			if (value != null && mimeType.Equals(value))
 			{
@@ -35,7 +36,7 @@ public class MimeTypeExtensions
 
 		// The extension must include its leading dot, as registry keys do; an unknown extension
 		// keeps the octet-stream default.
-		var regKey = Registry.ClassesRoot.OpenSubKey(extension);
+		using var regKey = Registry.ClassesRoot.OpenSubKey(extension);
 
 		if (regKey != null
 			&& regKey.GetValue("Content Type") is string value)
