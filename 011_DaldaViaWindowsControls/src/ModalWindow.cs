@@ -54,7 +54,7 @@ namespace DaldaVia.Windows.Controls
                     if (radWindow.Header is TextBlock)
                         window.Title = ((TextBlock)radWindow.Header).Text;
                     else
-                        window.Title = radWindow.Header.ToString();
+                        window.Title = Convert.ToString(radWindow.Header);
                 }
 
                 // Content is expected to be a Control; its first input control receives focus in
