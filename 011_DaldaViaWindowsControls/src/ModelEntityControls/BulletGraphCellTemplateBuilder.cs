@@ -124,9 +124,9 @@ namespace DaldaVia.Windows.Controls.ModelEntityControls
                 (decimal.TryParse(bulletGraphCell.Minimum, out minValue) && decimal.TryParse(bulletGraphCell.Maximum, out maxValue)))
             {
                 var builder = new StringBuilder();
-                // A null bound is written as 0 or 100, the same default range the graph itself
+                // An unset bound is written as 0 or 100, the same default range the graph itself
                 // uses.
-                builder.Append(string.Format("<telerik:RadHorizontalDataAxis Margin=\"5,0\" Minimum=\"{0}\" Maximum=\"{1}\" LabelsVisibility=\"All\" />", bulletGraphCell.Minimum ?? "0", bulletGraphCell.Maximum ?? "100"));
+                builder.Append(string.Format("<telerik:RadHorizontalDataAxis Margin=\"5,0\" Minimum=\"{0}\" Maximum=\"{1}\" LabelsVisibility=\"All\" />", string.IsNullOrEmpty(bulletGraphCell.Minimum) ? "0" : bulletGraphCell.Minimum, string.IsNullOrEmpty(bulletGraphCell.Maximum) ? "100" : bulletGraphCell.Maximum));
 
                 return builder.ToString();
             }
