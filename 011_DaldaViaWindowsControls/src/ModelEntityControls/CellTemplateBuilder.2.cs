@@ -245,10 +245,11 @@ namespace DaldaVia.Windows.Controls.ModelEntityControls {
 
             // find data template for datatype
             ICellTemplateMapping[] cellTemplateMappings = CompositionCatalog.Current.GetExportedValues<ICellTemplateMapping>().ToArray();
-            // Every exported mapping is asked in turn and the last one's result is kept, even when
-            // it is null, so a later mapping overrides an earlier match.
+            // Exported mappings are asked in turn until one produces a builder; the first match
+            // is kept and later mappings cannot override it.
             cellTemplateMappings.ToList().ForEach(r => {             
-                cellTemplateBuilder = r.CreateCellTemplateBuilder(cell, modelEntity, modelProperty, relation, dataContext);
+                if (cellTemplateBuilder == null)
+                    cellTemplateBuilder = r.CreateCellTemplateBuilder(cell, modelEntity, modelProperty, relation, dataContext);
             });
 
             // The built-in mapping is the fallback when no exported mapping produced a builder.
