@@ -274,6 +274,11 @@ namespace DaldaVia.Windows.Controls.ModelEntityControls
                 cellTemplateBuilder.DoNotUseUpdateSourceTriggerPropertyChanged = false;
             }
 
+            if (cellTemplateBuilder == null)
+            {
+                return null;
+            }
+
             // The default read-only state only applies when cell.IsReadOnly is null. A bool is
             // used as it is, and a string starting with "=" is evaluated as a boolean expression.
             // When there is a data context, the expression is compiled against its model and run
