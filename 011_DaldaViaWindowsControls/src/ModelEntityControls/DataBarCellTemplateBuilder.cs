@@ -80,19 +80,17 @@ namespace DaldaVia.Windows.Controls.ModelEntityControls {
 		}
 
 		/// <summary>
-		/// Returns an axis for the bar's range, or null when both bounds are given but either is
-		/// not a decimal.
+		/// Returns an axis for the bar's range, or null when a given bound is not a decimal.
 		/// </summary>
 		protected override string GetFooterTemplateContent() {
 			decimal minimum, maximum;
-			if (string.IsNullOrEmpty(this.dataBarCell.Minimum) ||
-				string.IsNullOrEmpty(this.dataBarCell.Maximum) ||
-				decimal.TryParse(this.dataBarCell.Minimum, out minimum) && decimal.TryParse(this.dataBarCell.Maximum, out maximum)) {
+			string minimumText = string.IsNullOrEmpty(this.dataBarCell.Minimum) ? "0" : this.dataBarCell.Minimum;
+			string maximumText = string.IsNullOrEmpty(this.dataBarCell.Maximum) ? "100" : this.dataBarCell.Maximum;
+			if (decimal.TryParse(minimumText, out minimum) && decimal.TryParse(maximumText, out maximum)) {
 				var stringBuilder = new StringBuilder();
 
-				// Only null bounds fall back to 0 and 100, so an empty bound string passes through
-				// as an empty attribute.
-				stringBuilder.Append(string.Format("<telerik:RadHorizontalDataAxis Margin=\"5,0\" Minimum=\"{0}\" Maximum=\"{1}\" LabelsVisibility=\"All\" />", this.dataBarCell.Minimum ?? "0", this.dataBarCell.Maximum ?? "100"));
+				// Empty bounds fall back to 0 and 100, matching the bar's own range.
+				stringBuilder.Append(string.Format("<telerik:RadHorizontalDataAxis Margin=\"5,0\" Minimum=\"{0}\" Maximum=\"{1}\" LabelsVisibility=\"All\" />", minimumText, maximumText));
 				return stringBuilder.ToString();
 			}
 
