@@ -347,6 +347,7 @@ namespace DaldaVia.Windows.Controls.ModelEntityControls
 
                         ErrorDialog.ShowMessage(string.Format(Properties.Resources.FileContentControl_FileSizeToBig, MaxFileSizeInKB), null);
 
+                        inputStream.Dispose();
                         return;
                     }
 
@@ -355,6 +356,8 @@ namespace DaldaVia.Windows.Controls.ModelEntityControls
                     IsReadingFile = true;
 
                     var readTask = inputStream.ReadAllBytesAsync();
+
+                    readTask.ContinueWith(t => inputStream.Dispose());
 
                     readTask.ContinueWith(t =>
                                               {
