@@ -41,10 +41,10 @@ namespace DaldaVia.Windows.Controls.ModelEntityControls
         public static readonly DependencyProperty IsFilterValidProperty = DependencyProperty.Register("IsFilterValid", typeof(bool), typeof(FilterForm), new PropertyMetadata(false));
         public static readonly DependencyProperty FullTextFilterValueProperty = DependencyProperty.Register("FullTextFilterValue", typeof(string), typeof(FilterForm), new PropertyMetadata(null));
         /// <summary>
-        /// The default is null although the property type is bool; OnAstStatementChanged always
+        /// The default is false; OnAstStatementChanged always
         /// sets it to true or false.
         /// </summary>
-        public static readonly DependencyProperty HasAstStatementProperty = DependencyProperty.Register("HasAstStatement", typeof(bool), typeof(FilterForm), new PropertyMetadata(null));
+        public static readonly DependencyProperty HasAstStatementProperty = DependencyProperty.Register("HasAstStatement", typeof(bool), typeof(FilterForm), new PropertyMetadata(false));
         public static readonly DependencyProperty IsCollapsedProperty = DependencyProperty.Register("IsCollapsed", typeof(bool), typeof(FilterForm), new PropertyMetadata(false));
         public static readonly DependencyProperty ApplyCommandProperty = DependencyProperty.Register("ApplyCommand", typeof(DelegateCommand), typeof(FilterForm), new PropertyMetadata(null));
         /// <summary>
