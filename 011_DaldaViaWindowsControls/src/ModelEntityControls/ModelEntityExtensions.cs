@@ -91,18 +91,19 @@ namespace DaldaVia.Windows.Controls.ModelEntityControls
             });
 
           //Create a nested uuid property for this relation
-          if (!uuidProperties.ContainsKey(relation.Key.RelationPath))
+          var uuidPath = relation.Key.RelationPath + "." + relation.Value.Target.Name + "Uuid";
+          if (!uuidProperties.ContainsKey(uuidPath))
           {
-            // Keyed by relation path, but the Name is only the target's name plus "Uuid"; e.g.
+            // Keyed by the full Uuid path, but the Name is only the target's name plus "Uuid"; e.g.
             // path "Project.Customer" gives Name "CustomerUuid" and Path
             // "Project.Customer.CustomerUuid".
-            uuidProperties.Add(relation.Key.RelationPath, new GuidProperty {Name = relation.Value.Target.Name + "Uuid"});
+            uuidProperties.Add(uuidPath, new GuidProperty {Name = relation.Value.Target.Name + "Uuid"});
           }
           properties.Add(new ModelEntityFilterProperty
           {
             Path = relation.Key.RelationPath + "." + relation.Value.Target.Name + "Uuid",
             InvariantFriendlyPath = relation.Key.InvariantFriendlyName + " / Uuid",
-            Property = uuidProperties[relation.Key.RelationPath]
+            Property = uuidProperties[uuidPath]
           });
 
           // Nested properties are listed without their own read-permission check; only the
