@@ -235,7 +235,7 @@ namespace DaldaVia.Windows.Controls.ModelEntityControls
 
                     // Loads every record of the target entity, without any filter.
                     var data = this.dataContext.SelectAsync("From X In " + relation.Target.Name + " Select X", null, null);
-                    rightValueCandidateFetch = data.ObserveOnDispatcher().Subscribe(c => { rightValueCandidates.Add(c); }, () => { OnPropertyChanged("RightValueCandidates"); OnPropertyChanged("RightValue"); });
+                    rightValueCandidateFetch = data.ObserveOnDispatcher().Subscribe(c => { rightValueCandidates.Add(c); }, ex => { OnPropertyChanged("RightValueCandidates"); OnPropertyChanged("RightValue"); }, () => { OnPropertyChanged("RightValueCandidates"); OnPropertyChanged("RightValue"); });
                     // Cleared right away while the load is still running. A relation row starts
                     // with no record selected.
                     this.RightValue = null;
