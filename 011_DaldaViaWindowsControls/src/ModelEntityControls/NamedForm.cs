@@ -3062,9 +3062,6 @@ namespace DaldaVia.Windows.Controls.ModelEntityControls
                                 string errorString = "Could not save form list " + formList.ModelEntityName + ": " + ex.ToString();
                                 Logger.Write(LogLevel.Error, errorString);
                                 ErrorDialog.ShowErrorMessage("Could not save form list", errorString);
-#pragma warning disable 618
-                                this.RemoveJob();
-#pragma warning restore 618
                             }
                         }
 
@@ -3137,7 +3134,7 @@ namespace DaldaVia.Windows.Controls.ModelEntityControls
                 if (string.IsNullOrEmpty(this.FormName))
                 {
                     string formName = this.ModelEntity.DefaultFormName;
-                    if (this.ModelEntity.DefaultFormName.StartsWith("="))
+                    if (!string.IsNullOrEmpty(formName) && formName.StartsWith("="))
                     {
                         if (this.Form != null && this.formNotEvaluated)
                         {
@@ -3170,7 +3167,7 @@ namespace DaldaVia.Windows.Controls.ModelEntityControls
 
                     // When the evaluated name is not a known view, FormName stays empty and a
                     // default form is generated from the entity.
-                    if (this.DataContextConnection.DataContext.Model.EntityViews.Contains(formName))
+                    if (!string.IsNullOrEmpty(formName) && this.DataContextConnection.DataContext.Model.EntityViews.Contains(formName))
                     {
                         var view = this.DataContextConnection.DataContext.Model.EntityViews[formName];
                         this.FormName = formName;
