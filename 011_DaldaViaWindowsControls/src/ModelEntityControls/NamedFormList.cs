@@ -350,7 +350,7 @@ namespace DaldaVia.Windows.Controls.ModelEntityControls
         /// </summary>
         public Task<bool> Save()
         {
-            if (this.CanSave())
+            if (this.Items != null && this.CanSave())
             {
                 TaskCompletionSource<bool> task = new TaskCompletionSource<bool>();
 
@@ -416,7 +416,8 @@ namespace DaldaVia.Windows.Controls.ModelEntityControls
                 return task.Task;
             }
 
-            return Task.FromResult(false);
+            // A list that has not loaded yet holds no changes, so there is nothing to save.
+            return Task.FromResult(this.Items == null);
         }
 
         private static void OnErrorChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
@@ -566,7 +567,7 @@ namespace DaldaVia.Windows.Controls.ModelEntityControls
 
         private void Add()
         {
-            if (this.DataContextConnection.DataContext.Model.Entities.Contains(this.ModelEntityName))
+            if (this.Items != null && this.DataContextConnection.DataContext.Model.Entities.Contains(this.ModelEntityName))
             {
                 EntityObject o = this.DataContextConnection.DataContext.Model.Entities[this.ModelEntityName].CreateEntityObject<EntityObject>();
 
