@@ -240,10 +240,13 @@ namespace DaldaVia.Windows.Controls.ModelEntityControls
 					if (originalCell != null || originalRow != null)
 						OnItemSelected();
 				}
+
+				lastClick = DateTime.MinValue;
+				return;
 			}
 
-			// Updated on every mouse-up, including the second of a pair, so three quick clicks
-			// count as two double clicks.
+			// Updated on every mouse-up except the second of a pair, which clears it so a third
+			// quick click starts a new pair.
 			lastClick = DateTime.Now;
 		}
 	}
