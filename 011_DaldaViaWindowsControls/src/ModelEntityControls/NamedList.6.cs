@@ -536,10 +536,13 @@ namespace DaldaVia.Windows.Controls.ModelEntityControls
                 }
             };
 
+            var deleteExecutedOnKeyDown = false;
+
             this.listDataGrid.PreviewKeyDown += (o, e) =>
             {
                 if (e.Key == Key.Delete)
                 {
+                    deleteExecutedOnKeyDown = true;
                     DaldaViaCommands.DeleteItem.Execute(null, this);
                 }
             };
@@ -548,7 +551,11 @@ namespace DaldaVia.Windows.Controls.ModelEntityControls
             {
                 if (e.Key == Key.Delete)
                 {
-                    DaldaViaCommands.DeleteItem.Execute(null, this);
+                    if (!deleteExecutedOnKeyDown)
+                    {
+                        DaldaViaCommands.DeleteItem.Execute(null, this);
+                    }
+                    deleteExecutedOnKeyDown = false;
                 }
             };
 
@@ -556,8 +563,9 @@ namespace DaldaVia.Windows.Controls.ModelEntityControls
 
             if (sortingColumn != null)
             {
-                // The saved column is looked up again in the columns of the rebuilt grid.
-                sortingColumn = listDataGrid.Columns.Cast<GridViewDataColumn>().FirstOrDefault(c => c == sortingColumn);
+                // The saved column is looked up again in the columns of the rebuilt grid by its
+                // sort path, as the columns are built anew without names or bindings.
+                sortingColumn = listDataGrid.Columns.Cast<GridViewDataColumn>().FirstOrDefault(c => c.SortMemberPath != null && c.SortMemberPath == sortingColumn.SortMemberPath);
             }
 
             // The full-text filter is attached to every data column and keeps the current search
