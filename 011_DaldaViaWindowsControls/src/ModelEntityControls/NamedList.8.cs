@@ -244,11 +244,15 @@ namespace DaldaVia.Windows.Controls.ModelEntityControls
                                     }
                                     catch (AggregateException aex)
                                     {
-                                        // In the unlimited branch every AggregateException is
-                                        // shown, including one caused only by cancellation, unlike
-                                        // the limited branch.
-                                        ErrorDialog.ShowErrorMessage(aex.InnerException);
-                                        this.Dispatcher.Invoke((Action)(() => { this.Error = aex.InnerException.ToString(); }));
+                                        // As in the limited branch, task cancellations are skipped
+                                        // so that a replaced query closes quietly.
+                                        var exception =
+                                            aex.InnerExceptions.FirstOrDefault(e => !(e is TaskCanceledException));
+                                        if (exception != null)
+                                        {
+                                            ErrorDialog.ShowErrorMessage(exception);
+                                            this.Dispatcher.Invoke((Action)(() => { this.Error = exception.ToString(); }));
+                                        }
 
                                         return new List<EntityObject>().ToObservable();
                                     }
@@ -614,9 +618,8 @@ namespace DaldaVia.Windows.Controls.ModelEntityControls
 
                             var dataContext = this.DataContextConnection.DataContext;
                             // The load is asynchronous, so the try/catch does not cover errors
-                            // raised inside the subscription. The subscription has no error
-                            // handler, so if the load fails, RemoveJob is never called on that
-                            // path.
+                            // raised inside the subscription. The subscription's error handler
+                            // releases the job when the load fails.
                             dataContext.SelectSingleAsync(
                                 String.Format(
                                     "From I In {0}{2} Where I.{0}Uuid = {{{1}}} Select I",
@@ -667,6 +670,12 @@ namespace DaldaVia.Windows.Controls.ModelEntityControls
                                         {
                                             this.RemoveJob();
                                         }
+                                    },
+                                    (Exception ex) =>
+                                    {
+                                        this.RemoveJob();
+                                        Logger.Write(LogLevel.Error, ex);
+                                        ErrorDialog.ShowErrorMessage(ex);
                                     });
                         }
                         else
