@@ -183,6 +183,10 @@ namespace DaldaVia.Windows.Controls.ModelEntityControls
 
                     }
                 }
+                if (aggregateFunction == null)
+                {
+                    return null;
+                }
                 aggregateFunction.Caption = String.Empty;
                 // Dates use the default format of the value.
                 aggregateFunction.ResultFormatString = "{0" + "}";
