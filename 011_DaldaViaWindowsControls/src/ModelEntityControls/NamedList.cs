@@ -183,7 +183,7 @@ namespace DaldaVia.Windows.Controls.ModelEntityControls
         ///     Identifies the <see cref="NamedList.HasActions" /> dependency property. This field is read-only.
         /// </summary>
         public static readonly DependencyProperty HasActionsProperty = DependencyProperty.Register(
-            "HasActions", typeof(bool), typeof(NamedList), new PropertyMetadata(null));
+            "HasActions", typeof(bool), typeof(NamedList), new PropertyMetadata(false));
 
         /// <summary>
         ///     Identifies the <see cref="NamedList.ModelHasChanged" /> dependency property. This field is read-only.
