@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using System.Text;
 using DaldaVia.Data.QueryLanguage;
@@ -85,13 +86,13 @@ namespace DaldaVia.Windows.Controls.ModelEntityControls
 
         private static string ToString(float value)
         {
-            return string.Format("{0}F", value);
+            return string.Format(CultureInfo.InvariantCulture, "{0}F", value);
         }
 
         private static string ToString(string value)
         {
-            // Only doubles single quotes: O'Neil becomes O''Neil.
-            return value.Replace("'", "''");
+            // Doubles single quotes and encloses in single quotes: O'Neil becomes 'O''Neil'.
+            return "'" + value.Replace("'", "''") + "'";
         }
 
         private static string ToString(Byte[] value)
