@@ -57,7 +57,7 @@ namespace DaldaVia.Windows.Controls.ModelEntityControls {
                         stringBuilder.Append(
                             this.BuildControlProperty(
                                 "Dependencies",
-                                participatingMembers.Aggregate((member, next) => member.GetUnprefixedName() + "," + next)));
+                                string.Join(",", participatingMembers.Select(member => member.GetUnprefixedName()).ToArray())));
                     }
                 }
             }
