@@ -71,9 +71,9 @@ namespace DaldaVia.Windows.Controls.ModelEntityControls
                     }
 					if (dependencies.Any())
 					{
-						// The aggregate strips the prefix from every member except the last one,
-						// e.g. members a, b, c give "a',b',c" where ' marks an unprefixed name.
-						sb.Append(BuildControlProperty("Dependencies", dependencies.Aggregate((string member, string next) => member.GetUnprefixedName() + "," + next)));
+						// The prefix is stripped from every member,
+						// e.g. members a, b, c give "a',b',c'" where ' marks an unprefixed name.
+						sb.Append(BuildControlProperty("Dependencies", dependencies.Select((string member) => member.GetUnprefixedName()).Aggregate((string member, string next) => member + "," + next)));
 					}
 				}
 			}
