@@ -57,13 +57,12 @@ namespace DaldaVia.Windows.Controls.ModelEntityControls {
 					// The Dependencies property is written only when at least one member other
 					// than "Me" remains.
 					if (participatingMembers.Any()) {
-						// Aggregate joins the members with commas, but GetUnprefixedName is
-						// applied only to the running accumulator. For members A, B and C that
-						// gives unprefixed(unprefixed(A)+","+B)+","+C.
+						// Each member is unprefixed with GetUnprefixedName, and Aggregate joins
+						// the resulting names with commas.
 						stringBuilder.Append(
 							this.BuildControlProperty(
 								"Dependencies",
-								participatingMembers.Aggregate((member, next) => member.GetUnprefixedName() + "," + next)));
+								participatingMembers.Select(member => member.GetUnprefixedName()).Aggregate((member, next) => member + "," + next)));
 					}
 				}
 			}
