@@ -27,7 +27,7 @@ namespace DaldaVia.Windows.Controls
         {
 
             // Text defaults to null, not an empty string.
-            TextProperty = DependencyProperty.Register("Text", typeof(string), typeof(MultiLanguageTextBox), new PropertyMetadata(null));
+            TextProperty = DependencyProperty.Register("Text", typeof(string), typeof(MultiLanguageTextBox), new FrameworkPropertyMetadata(null, FrameworkPropertyMetadataOptions.BindsTwoWayByDefault));
 
             DefaultStyleKeyProperty.OverrideMetadata(typeof(MultiLanguageTextBox),
             new FrameworkPropertyMetadata(typeof(MultiLanguageTextBox), FrameworkPropertyMetadataOptions.BindsTwoWayByDefault));
