@@ -292,9 +292,8 @@ namespace DaldaVia.Windows.Controls
         private static void OnConditionChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
             MultiSelectLookupComboBox control = (MultiSelectLookupComboBox)d;
-            // The condition is only rebuilt while an item is selected. Otherwise the next load
-            // rebuilds it.
-            if (control.SelectedItem != null)
+            // The condition is rebuilt from the current links whenever Condition changes.
+            if (control.SelectedItems != null)
                 control.UpdateExtendedCondition();
         }
 
@@ -478,9 +477,8 @@ namespace DaldaVia.Windows.Controls
                 {
                     bool? value = sourceCheckBox.IsChecked;
                     object groupValue = ((EntityObject)sourceCheckBoxTag.Tag).GetMember(GroupBy);
-                    // Group values are compared with == on object, which compares by reference,
-                    // not by value.
-                    itemCheckBoxes.Where(c => ((EntityObject)c.Tag).GetMember(GroupBy) == groupValue).ToList().ForEach(c =>
+                    // Group values are compared by value with object.Equals.
+                    itemCheckBoxes.Where(c => object.Equals(((EntityObject)c.Tag).GetMember(GroupBy), groupValue)).ToList().ForEach(c =>
                         {
                             // Each item box takes the header's state, and SelectItem then adds it
                             // to or removes it from the pending batch.
