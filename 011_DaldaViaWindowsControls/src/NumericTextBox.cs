@@ -32,6 +32,7 @@ namespace DaldaVia.Windows.Controls
 
 		private string error;
 		private bool templateApplied = false;
+		private bool updatingText = false;
 
 		static NumericTextBox()
 		{
@@ -157,6 +158,19 @@ namespace DaldaVia.Windows.Controls
 			return decimalValue;
 		}
 
+		private void SetTextFromValue(string text)
+		{
+			this.updatingText = true;
+			try
+			{
+				this.Text = text;
+			}
+			finally
+			{
+				this.updatingText = false;
+			}
+		}
+
 		public static decimal? FindFactor(string factorText)
 		{
 			if (factorText == "m" || factorText == "M")
@@ -181,7 +195,7 @@ namespace DaldaVia.Windows.Controls
 			// Earlier Value changes do not touch Text, so Text is rebuilt here from the current
 			// value.
 			this.templateApplied = true;
-			this.Text = NumericTextBox.PrintValue(this.FormatPattern, this.Value);
+			this.SetTextFromValue(NumericTextBox.PrintValue(this.FormatPattern, this.Value));
 		}
 
 		protected static void OnValueChanged(DependencyObject source, DependencyPropertyChangedEventArgs eventArgs)
@@ -194,7 +208,7 @@ namespace DaldaVia.Windows.Controls
 					decimal? value = (decimal?)eventArgs.NewValue;
 					if (value.HasValue)
 					{
-						ctrl.Text = NumericTextBox.PrintValue(ctrl.FormatPattern, value.Value);
+						ctrl.SetTextFromValue(NumericTextBox.PrintValue(ctrl.FormatPattern, value.Value));
 					}
 					else
 					{
@@ -214,12 +228,12 @@ namespace DaldaVia.Windows.Controls
 			NumericTextBox ctrl = source as NumericTextBox;
 			try
 			{
-				if (ctrl != null && ctrl.templateApplied)
+				if (ctrl != null && ctrl.templateApplied && !ctrl.updatingText)
 				{
 					ctrl.Value = NumericTextBox.ParseValue(ctrl.FormatPattern, eventArgs.NewValue as string);
-					// Writing the formatted text back re-enters this callback and parses it again.
+					// Writing the formatted text back re-enters this callback, which leaves Value as it is.
 					// A failed parse leaves Value unchanged and only records the message.
-					ctrl.Text = NumericTextBox.PrintValue(ctrl.FormatPattern, ctrl.Value);
+					ctrl.SetTextFromValue(NumericTextBox.PrintValue(ctrl.FormatPattern, ctrl.Value));
 				}
 				ctrl.error = null;
 			}
@@ -238,7 +252,7 @@ namespace DaldaVia.Windows.Controls
 				if (ctrl.Value.HasValue)
 				{
 					string formatPattern = eventArgs.NewValue as string;
-					ctrl.Text = NumericTextBox.PrintValue(formatPattern, ctrl.Value);
+					ctrl.SetTextFromValue(NumericTextBox.PrintValue(formatPattern, ctrl.Value));
 				}
 			}
 		}
