@@ -234,9 +234,10 @@ namespace DaldaVia.Windows.Controls
                     byte[] buffer = Encoding.UTF8.GetBytes(reportDefinition);
                     try
                     {
-                        Stream fs = saveFileDialog.OpenFile();
-                        fs.Write(buffer, 0, buffer.Length);
-                        fs.Close();
+                        using (Stream fs = saveFileDialog.OpenFile())
+                        {
+                            fs.Write(buffer, 0, buffer.Length);
+                        }
                     }
                     catch (Exception exc)
                     {
@@ -315,6 +316,7 @@ namespace DaldaVia.Windows.Controls
             {
                 CommandManager.InvalidateRequerySuggested();
                 this.RefreshReportCommand.InvalidateCanExecute();
+                this.DownloadRDLCommand.InvalidateCanExecute();
                 this.SaveSettingsCommand.InvalidateCanExecute();
             };
 
@@ -350,9 +352,12 @@ namespace DaldaVia.Windows.Controls
             this.FontFamilies = new ObservableCollection<string>();
             // Only fonts that are both installed on this machine and listed in AzureFontFamilies
             // are offered, sorted by name. If none of them is installed, the list stays empty.
-            foreach (string fontName in new InstalledFontCollection().Families.Select(f => f.Name).Where(f => AzureFontFamilies.Contains(f)).OrderBy(f => f))
+            using (InstalledFontCollection installedFonts = new InstalledFontCollection())
             {
-                this.FontFamilies.Add(fontName);
+                foreach (string fontName in installedFonts.Families.Select(f => f.Name).Where(f => AzureFontFamilies.Contains(f)).OrderBy(f => f))
+                {
+                    this.FontFamilies.Add(fontName);
+                }
             }
 
             // Handle Enter
@@ -1082,6 +1087,7 @@ namespace DaldaVia.Windows.Controls
                 {
                     // Execute find, bypass not being able to use binding with argument
                     this.pdfViewer.CommandDescriptors.FindCommandDescriptor.Command.Execute(control.Text);
+                    e.Handled = true;
                 }
             }
         }
@@ -1093,8 +1099,9 @@ namespace DaldaVia.Windows.Controls
             {
                 var expression = control.GetBindingExpression(TextBox.TextProperty);
                 // This commits the typed page number to its binding source on Enter. The event is
-                // not marked handled, so it keeps bubbling to the control's own KeyDown handler.
+                // marked handled, so it does not bubble to the part's Enter handler.
                 expression.UpdateSource();
+                e.Handled = true;
             }
         }
     }
