@@ -71,6 +71,7 @@ namespace DaldaVia.Windows.Controls
             }
             else
             {
+                Tag = null;
                 SelectItem(null);
             }
         }
