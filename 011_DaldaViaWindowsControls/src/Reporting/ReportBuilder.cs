@@ -369,7 +369,7 @@ namespace DaldaVia.Windows.Controls.Reporting
                         int groupNameCounter = 0;
 
                         // here we have a conflict with the path
-                        while (mapping.GroupNames.Contains(groupName))
+                        while (mapping.GroupNames.Contains(groupName.Replace(".", "_")))
                         {
                             groupNameCounter++;
                             groupName = group.MemberPath.Replace("=Current.", string.Empty) + groupNameCounter.ToString();
@@ -837,7 +837,7 @@ namespace DaldaVia.Windows.Controls.Reporting
 
                     var codeElement = document.XPathSelectElement("rs:Report/rs:Code", namespaceManager);
 
-                    if (codeElement != null && !codeElement.Value.IsValidSignedVBScriptMultipleCerts(context.Certificates))
+                    if (codeElement != null && (context == null || !codeElement.Value.IsValidSignedVBScriptMultipleCerts(context.Certificates)))
                     {
                         throw new SecurityException("The report contains code, which is not signed. Only signed code can be executed in Silverlight. Please contact us at support@report-vendor.example to sign your report.");
                     }
@@ -879,12 +879,19 @@ namespace DaldaVia.Windows.Controls.Reporting
                     helper = new ReportHelper();
                 }
 
-                var report = helper.RenderReport(GetRenderFormat(format), reportDefinition, data);
+                byte[] report;
 
-                // The domain is unloaded only after a successful render.
-                if (reportServicesDomain != null)
+                try
                 {
-                    AppDomain.Unload(reportServicesDomain);
+                    report = helper.RenderReport(GetRenderFormat(format), reportDefinition, data);
+                }
+                finally
+                {
+                    // The domain is unloaded after rendering, whether or not it succeeded.
+                    if (reportServicesDomain != null)
+                    {
+                        AppDomain.Unload(reportServicesDomain);
+                    }
                 }
 
                 return report;
@@ -1005,7 +1012,7 @@ namespace DaldaVia.Windows.Controls.Reporting
                             builder = CellTemplateBuilder.Create(cell, filterObject.Entity, dataContext, false, false, string.Empty);
                         }
                         catch { }
-                        var header = cell.Header;
+                        var header = cell.Header ?? string.Empty;
 
                         // Fields that are neither a property nor a relation of the filter entity
                         // keep a null value, which is shown as "-".
