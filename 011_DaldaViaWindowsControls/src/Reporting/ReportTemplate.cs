@@ -1516,7 +1516,7 @@ this.Write(this.ToStringHelper.ToStringWithCulture(filter.Name));
                     "\r\n          <Value>");
             
             #line 621 "DaldaVia.UI.Common\Windows.Controls\Reporting\ReportTemplate.tt"
-            this.Write(this.ToStringHelper.ToStringWithCulture(Encode(filter.Value.ToString())));
+            this.Write(this.ToStringHelper.ToStringWithCulture(Encode(filter.Value == null ? string.Empty : filter.Value.ToString())));
             
             #line default
             #line hidden
