@@ -1710,7 +1710,7 @@ Write(this.ToStringHelper.ToStringWithCulture(filterValue.Name));
             #line 548 "DaldaVia.Windows.Controls\Reporting\ReportTemplate.tt"
 // The default value is the encoded ToString of the filter value, which the render-time expressions
 // compare with "-".
-Write(this.ToStringHelper.ToStringWithCulture(Encode(filterValue.Value.ToString())));
+Write(this.ToStringHelper.ToStringWithCulture(Encode(filterValue.Value == null ? string.Empty : filterValue.Value.ToString())));
             
             #line default
             #line hidden
