@@ -97,11 +97,17 @@ namespace DaldaVia.Windows.Controls
         {
           if (e.Key == Key.Down)
           {
-            Time = Time.Value.Subtract(minutesToAdd);
+            if (Time.Value >= minutesToAdd)
+            {
+              Time = Time.Value.Subtract(minutesToAdd);
+            }
           }
           else if (e.Key == Key.Up)
           {
-            Time = Time.Value.Add(minutesToAdd);
+            if (Time.Value.Add(minutesToAdd) < new TimeSpan(1, 0, 0, 0))
+            {
+              Time = Time.Value.Add(minutesToAdd);
+            }
           }
         }
         
@@ -150,6 +156,7 @@ namespace DaldaVia.Windows.Controls
         }
 
         ((TextBox)sender).SelectAll();
+        e.Handled = true;
       }
     }
   }
