@@ -162,7 +162,7 @@ namespace DaldaVia.Windows.Controls
                 {
                     if (Keyboard.Modifiers == ModifierKeys.Control && e.Key == Key.L)
                     {
-                        if (this.dropDownButton.IsOpen)
+                        if (this.dropDownButton != null && this.dropDownButton.IsOpen)
                         {
                             this.ReloadItemsCommand.Execute(null);
                             e.Handled = true;
@@ -248,8 +248,14 @@ namespace DaldaVia.Windows.Controls
         /// <param name="e">The event args.</param>
         protected override void OnSelectedEntityObjectChanged(DependencyPropertyChangedEventArgs e)
         {
-            // Changes that SelectItem makes itself are ignored. The Tag is stored so that a later
-            // reload can select the record again.
+            // The Tag follows every change, also those SelectItem makes itself, so that a later
+            // reload selects the current record again. Only other changes call SelectItem.
+            if (e.OldValue != e.NewValue)
+            {
+                EntityObject selectedEntityObject = e.NewValue as EntityObject;
+                this.Tag = selectedEntityObject != null ? (object)selectedEntityObject.ObjectUuid : null;
+            }
+
             if (e.OldValue != e.NewValue && !this.skipUpdating)
             {
                 EntityObject newEntityObject = e.NewValue as EntityObject;
@@ -317,7 +323,15 @@ namespace DaldaVia.Windows.Controls
                             },
                             () =>
                             {
-                                this.SetItemsSource(collection);
+                                try
+                                {
+                                    this.SetItemsSource(collection);
+                                }
+                                catch (Exception exception)
+                                {
+                                    Common.Logger.Write(Common.LogLevel.Error, exception);
+                                    this.OnErrorOccured(exception.ToString());
+                                }
                             });
                     }
                     else if (this.ListName != null)
@@ -445,7 +459,7 @@ namespace DaldaVia.Windows.Controls
         /// <summary>
         /// Replaces all containers and rebuilds the tree from the flat collection on each load.
         /// Throws when the entity or the parent relation cannot be resolved; ReloadItems catches
-        /// this only for list loads, because the query path calls it from the async completion
+        /// this for list loads, and the query path catches it inside the async completion
         /// callback.
         /// </summary>
         private void SetItemsSource(ObservableCollection<EntityObject> collection)
