@@ -135,14 +135,18 @@ namespace DaldaVia.Windows.Controls
                     }
                     else
                     {
-                        Uri url = new Uri(this.Uri + (this.Uri.Contains("?") ? "&" : "?") + "target=daldavia.ui", UriKind.Absolute);
+                        string address = this.Uri;
+                        int hashIndex = address.IndexOf('#');
+                        string fragment = hashIndex >= 0 ? address.Substring(hashIndex) : string.Empty;
+                        address = hashIndex >= 0 ? address.Substring(0, hashIndex) : address;
+                        Uri url = new Uri(address + (address.Contains("?") ? "&" : "?") + "target=daldavia.ui" + fragment, UriKind.Absolute);
 
                         Cookie cookie = new Cookie("userAgent", "DaldaVia.UI", "/", "/");
 
-                        var host = url.AbsoluteUri.Replace(url.PathAndQuery, string.Empty);
+                        var host = url.GetLeftPart(UriPartial.Authority);
                         // Adding an RFC 1123 expiry ten days ahead makes the cookie persistent
                         // rather than session-only.
-                        var cookieExpires = cookie.ToString() + "; expires = " + DateTime.Now.AddDays(10).ToString("R");
+                        var cookieExpires = cookie.ToString() + "; expires = " + DateTime.UtcNow.AddDays(10).ToString("R");
                         
                         // Set before Navigate so the first request already carries the cookie.
                         InternetSetCookie(host, null, cookieExpires);
