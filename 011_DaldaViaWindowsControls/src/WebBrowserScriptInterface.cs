@@ -47,7 +47,7 @@ namespace DaldaVia.Windows.Controls
 
         public void SetCookie(string url, string name, string data)
         {
-            InternetSetCookie(url, name, data + "; expires = " + DateTime.Now.AddMonths(3).ToString("R"));
+            InternetSetCookie(url, name, data + "; expires = " + DateTime.UtcNow.AddMonths(3).ToString("R"));
         }
 
         public void ShowFormEvent(string entityObjectName, string uuid)
