@@ -339,6 +339,7 @@ namespace DaldaVia.Windows.Controls.Wizard
             {
                 // This asks WPF to call CanExecute again on every command source.
                 CommandManager.InvalidateRequerySuggested();
+                OnPropertyChanged("PreviousPageVisibility");
                 OnPropertyChanged("FinishVisibility");
                 OnPropertyChanged("NextPageVisibility");
 
@@ -386,7 +387,7 @@ namespace DaldaVia.Windows.Controls.Wizard
                     Thread.CurrentThread.CurrentUICulture = currentUiCulture;
                     // Validate receives the type of the current page control, so the underlying
                     // view model can check only that page.
-                    validatingPageViewModel.Validate(this.CurrentPageUserControl.GetType());
+                    validatingPageViewModel.Validate(this.CurrentPage.PageControlType);
                 };
 
                 // Set before starting the work so the commands disable at once.
@@ -402,6 +403,16 @@ namespace DaldaVia.Windows.Controls.Wizard
                     // This is cleared before the success action, so a page change afterwards sees
                     // the wizard as not busy.
                     Validating = false;
+
+                    try
+                    {
+                        act.EndInvoke(ar);
+                    }
+                    catch (Exception ex)
+                    {
+                        validatingPageViewModel.Error = ex.Message;
+                        return;
+                    }
 
                     // AsyncState is the view model passed to BeginInvoke. A null or empty Error
                     // counts as success.
