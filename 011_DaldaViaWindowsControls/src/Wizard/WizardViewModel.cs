@@ -297,7 +297,7 @@ namespace DaldaVia.Windows.Controls.Wizard
 
                     // Validation receives the current page control's type, so it can tell which
                     // page is being checked.
-                    validatingPageViewModel.Validate(this.CurrentPageUserControl.GetType());
+                    validatingPageViewModel.Validate(this.CurrentPage.PageControlType);
                 };
 
                 // Set before starting so the commands are blocked at once; it is cleared in the
@@ -313,6 +313,15 @@ namespace DaldaVia.Windows.Controls.Wizard
                     Thread.CurrentThread.CurrentUICulture = currentUiCulture;
 
                     this.Validating = false;
+                    try
+                    {
+                        validateViewModelAction.EndInvoke(ar);
+                    }
+                    catch (Exception ex)
+                    {
+                        ((WizardContentViewModel)ar.AsyncState).Error = ex.Message;
+                        return;
+                    }
                     // A null or empty Error means success; any text leaves the index unchanged.
                     if (string.IsNullOrEmpty(((WizardContentViewModel)ar.AsyncState).Error))
                     {
