@@ -42,9 +42,8 @@ namespace DaldaVia.Programmability.DataModel.Version_1_10
                 }
                 if (entity.Properties.Contains("APP_KeyFigureFormatPattern"))
                 {
-                    // The check tests APP_KeyFigureFormatPattern, but the indexer reads
-                    // KeyFigureFormatPattern.
-                    entity.Properties["KeyFigureFormatPattern"].DefaultValueExpression = "'#,##0.00 h'";
+                    // The check and the indexer both use APP_KeyFigureFormatPattern.
+                    entity.Properties["APP_KeyFigureFormatPattern"].DefaultValueExpression = "'#,##0.00 h'";
                 }
 
                 // Existing rows get the same values that the new defaults supply, so old and new
