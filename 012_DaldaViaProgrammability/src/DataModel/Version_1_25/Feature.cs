@@ -192,11 +192,11 @@ namespace DaldaVia.Programmability.DataModel.Version_1_25
         newNavigationCommand.SetMember("NavigationCommandInvariantFriendlyName", @"=:Translate('Navigation.UserManagement.Holiday.CompensatoryTime')");
         newNavigationCommand.SetMember("NavigationCommandName", @"CompensatoryTime");
         int newSortOrder = 70;
-        if (newNavigationCommand.GetMember("SortOrder") is double)
+        if (navigationCommand.GetMember("SortOrder") is double)
         {
           // SortOrder is read as a double when present; the new entry sorts 10 after it, e.g. 60.0
           // gives 70. If it is missing or not a double, 70 is used.
-          newSortOrder = (int)((double)(newNavigationCommand.GetMember("SortOrder"))) + 10;
+          newSortOrder = (int)((double)(navigationCommand.GetMember("SortOrder"))) + 10;
         }
         newNavigationCommand.SetMember("SortOrder", newSortOrder);
         dataContext.SaveObject(newNavigationCommand);
