@@ -279,8 +279,9 @@ namespace DaldaVia.Programmability.DataModel.Version_1_49
 			foreach (EntityObject meansOfTransport in dataContext.Select("From MOT In APP_MeansOfTransport Select MOT"))
 			{
 				// Rows are matched on both code and description, compared exactly and
-				// case-sensitively, so rows the user has renamed or edited are left alone. A null
-				// value in either column would make ToString throw.
+				// case-sensitively, so rows the user has renamed or edited are left alone. Rows
+				// with a null value in either column match nothing and are skipped.
+				if (meansOfTransport["APP_Code"] == null || meansOfTransport["APP_Description"] == null) continue;
 				if (meansOfTransport["APP_Code"].ToString() == "Car (company)" && meansOfTransport["APP_Description"].ToString() == "private car")
 				{
 					meansOfTransport["APP_Code"] = "Company Car (driver)";
