@@ -22,7 +22,7 @@ namespace DaldaVia.Programmability.DataModel.Version_1_55
                 // The cast yields null if the property is not numeric, and the next line would
                 // then throw.
                 var numProp = entity.Properties["APP_Revenue"] as NumericProperty;
-                numProp.InvariantFriendlyName = "Calculated Revenue";
+                if (numProp.InvariantFriendlyName == "Revenue") numProp.InvariantFriendlyName = "Calculated Revenue";
                 numProp.FormatPattern = "#,##0.00";
 
                 // Only added when absent, so running this step again does not add a second
