@@ -41,7 +41,7 @@ namespace DaldaVia.Programmability.DataModel.Version_1_66
             ModelEntityBase entity = model.Entities["APP_GlobalSettings"];
 
             // Precision 10 with scale 0 stores whole numbers of up to ten digits.
-            if (!entity.Properties.Contains("NumberOfItemsPerPageEditableLists"))
+            if (!entity.Properties.Contains("APP_NumberOfItemsPerPageEditableLists"))
                 entity.Properties.Add(new NumericProperty()
                 {
                     Ownership = DaldaVia.Data.DataModel.Ownership.ApplicationSpecific,
