@@ -192,7 +192,8 @@ namespace DaldaVia.Programmability.Functions
             // Entries are kept only if they overlap the half-open range [beginTime, endTime). An
             // entry ending exactly at beginTime is dropped, so it cannot add zero-length events.
             timeTimesheets = timeTimesheets.Where(t => (DateTime)t.GetMember("BeginTime") < endTime &&
-                                    (DateTime)t.GetMember("EndTime") > beginTime); // Filtrere datoene som ikke følger med i beregningen  
+                                    (DateTime)t.GetMember("EndTime") > beginTime &&
+                                    (DateTime)t.GetMember("EndTime") > (DateTime)t.GetMember("BeginTime")); // Filtrere datoene som ikke følger med i beregningen  
 
             // This is a sweep over begin and end events. Each entry's times are clipped to the
             // range, so only the part inside the range is counted. At equal times, ThenBy puts end
@@ -305,7 +306,7 @@ namespace DaldaVia.Programmability.Functions
                 // Parameter names are numbered by a shared index, so users with and without a
                 // correction date never reuse a name. Users that have a correction date are listed
                 // first.
-                foreach (var correction in overtimeCorrectionDates)
+                foreach (var correction in overtimeCorrectionDates.Where(c => userDetailUuids.Contains(c.Key)))
                 {
                     userConditions.Add(string.Format("(T.UserDetail.UserDetailUuid = @UserDetailUuid{0} And T.EndTime >= @LastOvertimeCorrectionDate{0})", index));
                     qpList.Add(new QueryParameter(string.Format("@UserDetailUuid{0}", index), correction.Key));
