@@ -356,6 +356,7 @@ namespace DaldaVia.Programmability.Functions
             var weeklyHoursOfWorkGroups = 
                 dc.Select(weeklyHoursOfWorkQuery, queryParameter)
                 .RemoveRelationsWithoutPermission("APP_UserDetail")
+                .Where(w => userDetailUuids == null || userDetailUuids.Length < 2 || userDetailUuids.Contains(w.RelationIdentifiers["UserDetail"].Value))
                 .GroupBy(w => (EntityObject)w.GetMember("UserDetail"))
                 .ToDictionary(g => g.Key, g => g.ToArray());
 
