@@ -43,11 +43,9 @@ namespace DaldaVia.ExecuteScript
 
         public bool Validate()
         {
-            // The three tests are combined with XOR, so exactly one of them must hold in the usual
-            // cases. File only gives false ^ true ^ false = true. File and action gives false ^
-            // false ^ false = false. Neither, without update, gives true ^ true ^ false = false.
-            // Neither, with update, gives true ^ true ^ true = true.
-            return (string.IsNullOrEmpty(this.InputFile) ^ string.IsNullOrEmpty(this.ActionName) ^ this.ForceUpdate);
+            // Exactly one of a file, an action or a forced update is required; Main exits right
+            // after a forced update, so a file or an action beside it would not run.
+            return (string.IsNullOrEmpty(this.InputFile) ? 0 : 1) + (string.IsNullOrEmpty(this.ActionName) ? 0 : 1) + (this.ForceUpdate ? 1 : 0) == 1;
         }
 
         protected override void AddAditionalSettings(HelpText text)
