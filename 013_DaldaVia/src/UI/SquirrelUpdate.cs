@@ -11,6 +11,7 @@
 using Microsoft.QueryStringDotNET;
 using Squirrel;
 using System;
+using System.Collections.Generic;
 using System.ComponentModel;
 using System.Configuration;
 using System.Diagnostics;
@@ -278,7 +279,7 @@ namespace DaldaVia.UI
                     {
                         Logger.Write(LogLevel.Warn, ex, "Squirrel.Setup");
                     }
-                }, TaskContinuationOptions.LongRunning).DebugWriteExceptions();
+                }, TaskContinuationOptions.LongRunning).Unwrap().DebugWriteExceptions();
 
             return update;
         }
@@ -377,6 +378,7 @@ namespace DaldaVia.UI
             // The install path is computed here but takes no part in which processes are selected.
             var installPath = Path.GetFullPath(Path.Combine(Path.GetDirectoryName(Assembly.GetEntryAssembly().Location), ".."));
             var done = false;
+            var failed = new HashSet<int>();
             try
             {
                 while (!done)
@@ -386,7 +388,7 @@ namespace DaldaVia.UI
                     var processes = Process
                         .GetProcessesByName("DaldaVia.UI")
                         .Union(Process.GetProcessesByName("DaldaVia.SignalTracker.UI"))
-                        .Where(p => p.Id != myPid)
+                        .Where(p => p.Id != myPid && !failed.Contains(p.Id))
                         .ToList();
                     done = processes.Count == 0;
                     if (!done)
@@ -396,14 +398,25 @@ namespace DaldaVia.UI
                             // If one Kill throws, the remaining processes in this round are
                             // skipped; the next round, after two seconds, collects and tries them
                             // again.
-                            processes.ForEach(p => p.Kill());
+                            processes.ForEach(p =>
+                            {
+                                try
+                                {
+                                    p.Kill();
+                                }
+                                catch
+                                {
+                                    failed.Add(p.Id);
+                                    throw;
+                                }
+                            });
                         }
                         catch (Exception ex)
                         {
                             Logger.Write(LogLevel.Warn, ex, "Could not kill legacy processes.");
                         }
                         // The loop exits only after a pass finds no matching process, so it keeps
-                        // polling every two seconds until all are gone.
+                        // polling every two seconds until all are gone or could not be killed.
                         Thread.Sleep(2000);
                     }
                 }
@@ -534,7 +547,7 @@ namespace DaldaVia.UI
                 var processes = Process
                     .GetProcessesByName("DaldaVia.UI")
                     .Union(Process.GetProcessesByName("DaldaVia.SignalTracker.UI"))
-                    .Where(p => p.MainModule != null && Path.GetFullPath(Path.GetDirectoryName(p.MainModule.FileName)) == installLocation)
+                    .Where(p => p.MainModule != null && string.Equals(Path.GetFullPath(Path.GetDirectoryName(p.MainModule.FileName)), installLocation, StringComparison.OrdinalIgnoreCase))
                     .ToList();
                 Logger.Write(LogLevel.Warn, "Terminating {0} processes in {1}.", processes.Count(), installLocation);
                 // Any exception, such as reading MainModule of an inaccessible process, ends the
@@ -556,6 +569,7 @@ namespace DaldaVia.UI
         {
             uint handle = 0;
             int result = -1;
+            bool sessionStarted = false;
             try
             {
                 Logger.Write(LogLevel.Info, "Terminating legacy processes via restart manager.");
@@ -567,6 +581,7 @@ namespace DaldaVia.UI
                     Logger.Write(LogLevel.Error, "Failed terminating legacy processes via restart manager: RmStartSession failed: {0}", result);
                     return false;
                 }
+                sessionStarted = true;
 
                 string[] resources = new string[] { Path.Combine(installLocation, "DaldaVia.UI.exe"), Path.Combine(installLocation, "DaldaVia.SignalTracker.UI.exe") };
                 result = NativeMethods.RmRegisterResources(handle, (uint)resources.Length, resources, 0, null, 0, null);
@@ -601,9 +616,8 @@ namespace DaldaVia.UI
                 // the application shuts down.
                 try
                 {
-                    // The session is ended only when the last native call recorded in result
-                    // returned zero.
-                    if (result == 0)
+                    // The session is ended whenever RmStartSession succeeded.
+                    if (sessionStarted)
                     {
                         NativeMethods.RmEndSession(handle);
                     }
@@ -682,17 +696,22 @@ namespace DaldaVia.UI
                             "DaldaVia Update");
                     });
 
-                    OnCurrentStep?.Invoke(this, Resources.UpdateProgress_ApplyReleases);
-                    string result = await Manager.ApplyReleases(u, progress);
-
-                    Logger.Write(LogLevel.Fine, "Squirrel.ApplyReleases.Result: {0}", result);
-
-                    // Clears the block reason once ApplyReleases has returned.
-                    Application.Current.Dispatcher.Invoke(() =>
+                    try
                     {
-                        ApplicationHelper.ShutdownBlockReasonDestroy(
-                            new WindowInteropHelper(Application.Current.MainWindow).Handle);
-                    });
+                        OnCurrentStep?.Invoke(this, Resources.UpdateProgress_ApplyReleases);
+                        string result = await Manager.ApplyReleases(u, progress);
+
+                        Logger.Write(LogLevel.Fine, "Squirrel.ApplyReleases.Result: {0}", result);
+                    }
+                    finally
+                    {
+                        // Clears the block reason once ApplyReleases has returned or thrown.
+                        Application.Current.Dispatcher.Invoke(() =>
+                        {
+                            ApplicationHelper.ShutdownBlockReasonDestroy(
+                                new WindowInteropHelper(Application.Current.MainWindow).Handle);
+                        });
+                    }
 
                     Logger.Write(LogLevel.Info, "Squirrel.Done");
 
