@@ -56,8 +56,9 @@ namespace DaldaVia.Data.Import.CSV
         streamReader.ReadLine();
       }
       reader = new CsvReader(streamReader, true, ';');
-      // Counts every '\n' byte minus one. Eleven line breaks give 10.
-      currentRowCount = OriginalSource.Count(x => x == '\n') - 1; // minus the header row
+      // Counts every '\n' byte minus the header row and the lines above it. Eleven line breaks with
+      // header row 1 give 10.
+      currentRowCount = OriginalSource.Count(x => x == '\n') - headerRow; // minus the header row and skipped lines
       return true;
     }
 
@@ -114,6 +115,11 @@ namespace DaldaVia.Data.Import.CSV
     {
       var metaColumns = new Dictionary<string, List<string>>();
       var headerRow = defaultHeaderRowNumber;
+      int sheetHeaderRow;
+      if (headerRowNumbers != null && headerRowNumbers.TryGetValue(WorksheetName, out sheetHeaderRow))
+      {
+        headerRow = sheetHeaderRow;
+      }
       using (var memoryStream = new MemoryStream(sourceData))
       {
         using (var streamReader = new StreamReader(memoryStream))
@@ -176,13 +182,22 @@ namespace DaldaVia.Data.Import.CSV
         var lineArray = new List<string>();
         for (int i = 0; i < lines.Count; i++)
         {
-          lineArray.Add(j < lines[i].Count ? lines[i][j] : string.Empty);
+          lineArray.Add(j < lines[i].Count ? QuoteField(lines[i][j]) : string.Empty);
         }
         // The output uses ';' and '\n' to match the import format, so it can be read back.
         csv.Append(string.Join(";", lineArray));
         csv.Append("\n");
       }
       return Encoding.UTF8.GetBytes(csv.ToString());
+    }
+
+    private static string QuoteField(string value)
+    {
+      if (value == null || value.IndexOfAny(new[] { ';', '"', '\r', '\n' }) < 0)
+      {
+        return value;
+      }
+      return "\"" + value.Replace("\"", "\"\"") + "\"";
     }
 
     public override void GetSourceMetadata(out string filename, out string mimeType)
