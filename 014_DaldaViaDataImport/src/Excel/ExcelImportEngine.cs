@@ -41,9 +41,10 @@ namespace DaldaVia.Data.Import.Excel
     public override PreviewWorkbook LoadPreviewData(int sampleSize, byte[] sourceData, Dictionary<string, int> headerRowNumbers = null, int defaultHeaderRowNumber = 1)
     {
       XLWorkbook wb;
+      MemoryStream sourceStream = null;
       // A null or empty source gives a workbook without worksheets, so the preview has no sheets.
       if (sourceData!=null && sourceData.Length>0)
-        wb = new XLWorkbook(new MemoryStream(sourceData));
+        wb = new XLWorkbook(sourceStream = new MemoryStream(sourceData));
       else
         wb = new XLWorkbook();
       var pWorksheets = new List<PreviewWorksheet>();
@@ -81,6 +82,8 @@ namespace DaldaVia.Data.Import.Excel
         }
         pWorksheets.Add(new PreviewWorksheet(ws.Name, pColumns));
       }
+      wb.Dispose();
+      if (sourceStream != null) sourceStream.Dispose();
       return new PreviewWorkbook(pWorksheets);
     }
 
@@ -309,7 +312,7 @@ namespace DaldaVia.Data.Import.Excel
 
     /// <summary>
     /// Text cells are recognized only for the listed words, with exact case. Other text and other
-    /// data types fall through to GetBoolean.
+    /// data types fall through to TryGetValue, which gives false when the cell cannot be read as a boolean.
     /// </summary>
     protected override bool GetCellValueDecimal(object cellValue, out decimal d)
     {
@@ -344,8 +347,7 @@ namespace DaldaVia.Data.Import.Excel
         }
       }
       // Blank text returns false as "no value" rather than false as a result.
-      b = cell.GetBoolean();
-      return true;
+      return cell.TryGetValue<bool>(out b);
     }
 
     private IXLWorksheet currentWorksheet;
