@@ -89,7 +89,7 @@ namespace DaldaVia.Data.Import
         /// </summary>
         public string NonPrefixedRelationMatchPath
         {
-            get => (relationMatchPath.StartsWith(".") ? relationMatchPath.Substring(1) : relationMatchPath);
+            get => (relationMatchPath != null && relationMatchPath.StartsWith(".") ? relationMatchPath.Substring(1) : relationMatchPath);
         }
 
         public bool Optional
