@@ -200,7 +200,7 @@ namespace DaldaVia.Data.Import
                 {
                     SourceColumnName = string.Empty,
                     TargetPropertyName = targetModelRelation.Name,
-                    RelationMatchPath = targetModelRelation.Target.DefaultDisplayPropertyName
+                    RelationMatchPath = "." + targetModelRelation.Target.DefaultDisplayPropertyName
                 });
             }
 
