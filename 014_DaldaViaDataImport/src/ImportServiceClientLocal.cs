@@ -115,8 +115,8 @@ namespace DaldaVia.Data.Import
                         if (hasCancellationSupport)
                         {
                             // check for cancellation requested by some external
-                            var state = importStateDataContext.SelectSingle(@"From I In ImportTaskState Where I.ImportTaskStateUuid = @ImportTaskStateUuid Select New With { I.CancellationRequested }", parameters);
-                            bool? requested = (bool?)state.GetMember("CancellationRequested");
+                            var state = importStateDataContext.SelectSingle(@"From I In APP_ImportTaskState Where I.APP_ImportTaskStateUuid = @ImportTaskStateUuid Select New With { I.APP_CancellationRequested }", parameters);
+                            bool? requested = (bool?)state.GetMember("APP_CancellationRequested");
                             if (requested == true)
                             {
                                 cancellationTokenSource.Cancel();
@@ -200,7 +200,19 @@ namespace DaldaVia.Data.Import
                 }, TaskCreationOptions.LongRunning).ContinueWithWithCulture((t2) =>
                 {
                     done = true; // make sure any wait loop for e.g. import progress is abandoned
+                    Common.Logger.Write(LogLevel.Error, t2.Exception, "Import failed.");
 
+                    try
+                    {
+                        stateUpdater.Wait();
+                    }
+                    catch (Exception ex)
+                    {
+                        Common.Logger.Write(LogLevel.Error, ex, "Error during import state handling.");
+                    }
+
+                    FinishImportState(importState, importStateDataContext, new ImportResult(createdCounts, updatedCounts, messages, saveOnSuccess));
+                    throw t2.Exception;
                 }, TaskContinuationOptions.OnlyOnFaulted);
 
                 return Task.WhenAll(t, stateUpdater).ContinueWith((tx) =>
@@ -216,6 +228,9 @@ namespace DaldaVia.Data.Import
                         importStateDataContext.Dispose();
                         importStateDataContext = null;
                     }
+
+                    if (t.IsFaulted)
+                        throw t.Exception;
                 }).DebugWriteExceptions();
             }
             catch (Exception ex)
