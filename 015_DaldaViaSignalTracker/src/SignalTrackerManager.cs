@@ -444,7 +444,8 @@ namespace DaldaVia.SignalTracker
                 if (disposing)
                 {
                     // Trackers are stopped before the write queue finishes, since they were handed
-                    // this queue in Initialize. The service host is not closed here.
+                    // this queue in Initialize. The service host is closed first.
+                    StopService();
                     StopAllSignalTrackers();
                     SignalWriteQueue.FinishWork();
                 }
