@@ -2,7 +2,7 @@
  * Shows Windows toast notifications and receives their clicks back through a COM-visible
  * activator. The two update prompts each return a Task<bool> backed by a static
  * TaskCompletionSource. That source stays pending until OnActivated sees the matching button or
- * body click, sets the result and clears the field. The note prompt carries the event time in its
+ * body click, or the toast is dismissed, which sets the result and clears the field. The note prompt carries the event time in its
  * button arguments and passes the typed text to the PersistUserNote callback. Every toast's
  * arguments are QueryString-encoded with an "action" key, which is how OnActivated tells them
  * apart, and all activation handling runs on the WPF dispatcher thread.
@@ -119,10 +119,23 @@ namespace DaldaVia.SignalTracker
 
                 var notif = new ToastNotification(doc);
 
+                var pending = NewerVersionAvailableResult;
+                notif.Dismissed += (sender, e) =>
+                {
+                    lock (lockObject)
+                    {
+                        if (NewerVersionAvailableResult == pending)
+                        {
+                            NewerVersionAvailableResult = null;
+                        }
+                    }
+                    pending.TrySetResult(false);
+                };
+
                 DesktopNotificationManagerCompat.CreateToastNotifier().Show(notif);
 
-                // The task completes only when OnActivated handles a newerVersionAvailable
-                // activation; until then, repeat calls get this same task.
+                // The task completes when OnActivated handles a newerVersionAvailable
+                // activation or the toast is dismissed; until then, repeat calls get this same task.
                 return NewerVersionAvailableResult.Task;
             }
         }
@@ -192,6 +205,19 @@ namespace DaldaVia.SignalTracker
                 doc.LoadXml(content.GetContent());
 
                 var notif = new ToastNotification(doc);
+
+                var pending = NewerVersionInstalledResult;
+                notif.Dismissed += (sender, e) =>
+                {
+                    lock (lockObject)
+                    {
+                        if (NewerVersionInstalledResult == pending)
+                        {
+                            NewerVersionInstalledResult = null;
+                        }
+                    }
+                    pending.TrySetResult(false);
+                };
 
                 DesktopNotificationManagerCompat.CreateToastNotifier().Show(notif);
 

@@ -33,6 +33,12 @@ namespace Windows.UI.Notifications
         public XmlDocument Content { get; }
 
         public string Group { get; set; }
+
+        public event System.EventHandler<ToastDismissedEventArgs> Dismissed;
+    }
+
+    public class ToastDismissedEventArgs : System.EventArgs
+    {
     }
 
     public class ToastNotifier
