@@ -11,7 +11,11 @@ namespace DaldaVia.UI.Common
             #region Get Default Browser
 
             var UrlAssociationKey = "htmlfile\\shell\\open\\command";
-            var browserCommand = (String)Registry.ClassesRoot.OpenSubKey(UrlAssociationKey, false).GetValue(null);
+            String browserCommand;
+            using (var commandKey = Registry.ClassesRoot.OpenSubKey(UrlAssociationKey, false))
+            {
+                browserCommand = (String)commandKey.GetValue(null);
+            }
             // Takes the text between the first two quotes, so the registered command must start
             // with a quoted executable path.
             var defaultBrowserPath = browserCommand.Split(new Char[] { '"' })[1];
