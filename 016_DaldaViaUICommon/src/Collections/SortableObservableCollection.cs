@@ -42,14 +42,19 @@ namespace DaldaVia.UI.Common.Collections
 
 		private void InternalSort(IEnumerable<T> sortedItems)
 		{
-			// Materialised before Move changes Items, and gives IndexOf the target positions.
+			// Materialised before Move changes Items, and gives the target positions.
 			var sortedItemsList = sortedItems.ToList();
 
-			foreach (var item in sortedItemsList)
+			for (int i = 0; i < sortedItemsList.Count; i++)
 			{
 				// One Move notification per item instead of a Reset. Example: [c,a,b] moves a 1→0
 				// giving [a,c,b], then b 2→1 giving [a,b,c].
-				Move(IndexOf(item), sortedItemsList.IndexOf(item));
+				int oldIndex = i;
+				while (!EqualityComparer<T>.Default.Equals(this.Items[oldIndex], sortedItemsList[i]))
+				{
+					oldIndex++;
+				}
+				Move(oldIndex, i);
 			}
 		}
 
