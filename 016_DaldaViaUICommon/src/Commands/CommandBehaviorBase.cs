@@ -86,14 +86,15 @@ namespace DaldaVia.UI.Common.Commands
 		{
 			// Once the control is gone, clearing Command unhooks the handler. Command is cleared
 			// first, so the re-entry from the CommandParameter setter ends without recursion.
-			if (TargetObject == null)
+			T target = TargetObject;
+			if (target == null)
 			{
 				Command = null;
 				CommandParameter = null;
 			}
 			else if (Command != null)
 			{
-				TargetObject.IsEnabled = Command.CanExecute(CommandParameter);
+				target.IsEnabled = Command.CanExecute(CommandParameter);
 			}
 		}
 
