@@ -78,9 +78,8 @@ namespace DaldaVia.UI.Common.Commands
             NavigateForward.InputGestures.Add(new KeyGesture(Key.N, ModifierKeys.Alt));
 
             GoToNextWeek = new RoutedUICommand("GoToNextWeek", "GoToNextWeek", typeof(DaldaViaCommands));
-            // The name passed here is "GoToNextWeek", the same as GoToNextWeek's, while the
-            // display text is "GoToNextDay".
-            GoToNextDay = new RoutedUICommand("GoToNextDay", "GoToNextWeek", typeof(DaldaViaCommands));
+            // The name and the display text passed here are both "GoToNextDay".
+            GoToNextDay = new RoutedUICommand("GoToNextDay", "GoToNextDay", typeof(DaldaViaCommands));
             GoToPreviousMonth = new RoutedUICommand("GoToPreviousMonth", "GoToPreviousMonth", typeof(DaldaViaCommands));
             // Ctrl+P is added to both GoToPreviousMonth and NavigateBack; only NavigateBack also
             // takes Alt+P.
@@ -91,9 +90,8 @@ namespace DaldaVia.UI.Common.Commands
             NavigateBack.InputGestures.Add(new KeyGesture(Key.P, ModifierKeys.Alt));
 
             GoToPreviousWeek = new RoutedUICommand("GoToPreviousWeek", "GoToPreviousWeek", typeof(DaldaViaCommands));
-            // The name passed here is "GoToPreviousWeek", the same as GoToPreviousWeek's, while
-            // the display text is "GoToPreviousDay".
-            GoToPreviousDay = new RoutedUICommand("GoToPreviousDay", "GoToPreviousWeek", typeof(DaldaViaCommands));
+            // The name and the display text passed here are both "GoToPreviousDay".
+            GoToPreviousDay = new RoutedUICommand("GoToPreviousDay", "GoToPreviousDay", typeof(DaldaViaCommands));
 
             AddTimesheet = new RoutedUICommand("AddTimesheet", "AddTimesheet", typeof(DaldaViaCommands));
             AddTimesheet.InputGestures.Add(new KeyGesture(Key.I, ModifierKeys.Control));
