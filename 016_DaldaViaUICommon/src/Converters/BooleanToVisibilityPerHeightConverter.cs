@@ -26,7 +26,7 @@ namespace DaldaVia.UI.Common.Converters
 
             // A null value throws here; text that is not a boolean falls through to NaN.
             if (bool.TryParse(value.ToString(), out val) && invert == val)
-                return 0;
+                return 0.0;
 
             return double.NaN;
         }
