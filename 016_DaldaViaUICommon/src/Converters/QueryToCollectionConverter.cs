@@ -44,7 +44,8 @@ namespace DaldaVia.UI.Common.Converters
             var resultListCollection = new ObservableCollection<EntityObject>();
             resultLists.Add(resultListId, resultListCollection);
             this.controls.Add(resultListId, selector);
-            dataContexts.Add(resultListId, connection);
+            lock (dataContexts)
+                dataContexts.Add(resultListId, connection);
 
             connection.DataContext.BeginSelect(queryPath, DataSelectedFinished, resultListId);
 
@@ -63,7 +64,10 @@ namespace DaldaVia.UI.Common.Converters
             object state;
             // EndSelect runs on the callback thread, while the collection and control are touched
             // only through the dispatcher captured at construction.
-            var items = this.dataContexts[resultListId].DataContext.EndSelect(asyncResult, out state);
+            DataContextConnection connection;
+            lock (this.dataContexts)
+                connection = this.dataContexts[resultListId];
+            var items = connection.DataContext.EndSelect(asyncResult, out state);
 
             this.dispatcher.BeginInvoke(new Action(() =>
             {
@@ -86,7 +90,8 @@ namespace DaldaVia.UI.Common.Converters
                 // results alive.
                 resultLists.Remove(resultListId);
                 controls.Remove(resultListId);
-                dataContexts.Remove(resultListId);
+                lock (dataContexts)
+                    dataContexts.Remove(resultListId);
             }));
         }
     }
