@@ -109,15 +109,15 @@ namespace DaldaVia.UI.Common.Converters
             {
 
                // normalize string
-               // "000" -> "0:00"
+               // "000" -> "00:00"
                // "0000" -> "00:00"
                if (!stringValue.Contains(":"))
                {
                   if (stringValue.Length == 3)
                   {
-                     // Three digits are read as h:mm, so "930" becomes "9:30"; this is four
-                     // characters long, so neither length check below picks it up.
-                     stringValue = stringValue.Substring(0, 1) + ":" + stringValue.Substring(1, 2);
+                     // Three digits are read as h:mm and padded to hh:mm, so "930" becomes
+                     // "09:30".
+                     stringValue = "0" + stringValue.Substring(0, 1) + ":" + stringValue.Substring(1, 2);
                   }
                   else if (stringValue.Length == 4)
                   {
