@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using System.Collections.Generic;
 using System.Configuration;
 using System.ComponentModel;
 using System.Data.SqlServerCe;
@@ -1301,9 +1302,8 @@ namespace DaldaVia.UI.Common
         public CalendarWeekRule CalendarWeekRule
         {
             // Defaults to FirstFourDayWeek when there are no global settings, no week rule entry,
-            // or a code that does not parse as CalendarWeekRule. TryParse leaves the default value
-            // in place only when it succeeds. On failure it resets the value to the enum's zero
-            // value.
+            // or a code that does not parse as CalendarWeekRule. A parsed value replaces the
+            // default only when TryParse succeeds.
             get
             {
                 CalendarWeekRule weekRule = CalendarWeekRule.FirstFourDayWeek;
@@ -1312,8 +1312,9 @@ namespace DaldaVia.UI.Common
                 {
                     EntityObject weekrule = ((DynamicObject)DataContextConnections.Default.DataContext.Environment.GlobalSettings).GetMember("APP_CalendarWeekRule") as EntityObject;
 
-                    if (weekrule != null)
-                        Enum.TryParse<CalendarWeekRule>((((DynamicObject)weekrule).GetMember("CalendarWeekRuleCode")).ToString(), out weekRule);
+                    CalendarWeekRule parsedRule;
+                    if (weekrule != null && Enum.TryParse<CalendarWeekRule>((((DynamicObject)weekrule).GetMember("CalendarWeekRuleCode")).ToString(), out parsedRule))
+                        weekRule = parsedRule;
                 }
                 return weekRule;
             }
@@ -1329,6 +1330,22 @@ namespace DaldaVia.UI.Common
             {
                 return (!string.IsNullOrEmpty(ServiceUser));
             }
+        }
+
+        private readonly Dictionary<string, PropertyChangedEventHandler> forwardingHandlers = new Dictionary<string, PropertyChangedEventHandler>();
+
+        private PropertyChangedEventHandler ForwardingHandler(string settingName)
+        {
+            PropertyChangedEventHandler handler;
+            if (!this.forwardingHandlers.TryGetValue(settingName, out handler))
+            {
+                handler = delegate(object sender1, PropertyChangedEventArgs e1)
+                {
+                    OnPropertyChanged(this, new PropertyChangedEventArgs(settingName));
+                };
+                this.forwardingHandlers[settingName] = handler;
+            }
+            return handler;
         }
 
         /// <summary>
@@ -1435,58 +1452,34 @@ namespace DaldaVia.UI.Common
 
             // Changes inside a nested settings object are forwarded as a change of the whole
             // setting, so listeners of this class see them. LoadSettings runs again after every
-            // settings load, so each reload adds another handler to objects that are still
-            // attached. LocationSettings gets no forwarding handler, so its inner changes are not
-            // reported.
-            this.ApplicationDetailsSettings.PropertyChanged += delegate(object sender1, PropertyChangedEventArgs e1)
-            {
-                OnPropertyChanged(this, new PropertyChangedEventArgs("ApplicationDetailsSettings"));
-            };
-            this.FileTreeDetailsSettings.PropertyChanged += delegate(object sender1, PropertyChangedEventArgs e1)
-            {
-                OnPropertyChanged(this, new PropertyChangedEventArgs("FileTreeDetailsSettings"));
-            };
-            this.WindowTitleDetailsSettings.PropertyChanged += delegate(object sender1, PropertyChangedEventArgs e1)
-            {
-                OnPropertyChanged(this, new PropertyChangedEventArgs("WindowTitleDetailsSettings"));
-            };
-            this.KeywordsSettings.PropertyChanged += delegate(object sender1, PropertyChangedEventArgs e1)
-            {
-                OnPropertyChanged(this, new PropertyChangedEventArgs("KeywordsSettings"));
-            };
-            this.IPConnectionsSettings.PropertyChanged += delegate(object sender1, PropertyChangedEventArgs e1)
-            {
-                OnPropertyChanged(this, new PropertyChangedEventArgs("IPConnectionsSettings"));
-            };
-            this.AvailableWifisSettings.PropertyChanged += delegate(object sender1, PropertyChangedEventArgs e1)
-            {
-                OnPropertyChanged(this, new PropertyChangedEventArgs("AvailableWifisSettings"));
-            };
-            this.UserWorkingHoursSettings.PropertyChanged += delegate(object sender1, PropertyChangedEventArgs e1)
-            {
-                OnPropertyChanged(this, new PropertyChangedEventArgs("UserWorkingHoursSettings"));
-            };
-            this.CalendarSettings.PropertyChanged += delegate(object sender1, PropertyChangedEventArgs e1)
-            {
-                OnPropertyChanged(this, new PropertyChangedEventArgs("CalendarSettings"));
-            };
-            this.FormattingProfilesSettings.PropertyChanged += delegate(object sender1, PropertyChangedEventArgs e1)
-            {
-                OnPropertyChanged(this, new PropertyChangedEventArgs("FormattingProfilesSettings"));
-            };
+            // settings load, so each handler is removed before it is added, keeping one per object.
+            this.ApplicationDetailsSettings.PropertyChanged -= ForwardingHandler("ApplicationDetailsSettings");
+            this.ApplicationDetailsSettings.PropertyChanged += ForwardingHandler("ApplicationDetailsSettings");
+            this.FileTreeDetailsSettings.PropertyChanged -= ForwardingHandler("FileTreeDetailsSettings");
+            this.FileTreeDetailsSettings.PropertyChanged += ForwardingHandler("FileTreeDetailsSettings");
+            this.WindowTitleDetailsSettings.PropertyChanged -= ForwardingHandler("WindowTitleDetailsSettings");
+            this.WindowTitleDetailsSettings.PropertyChanged += ForwardingHandler("WindowTitleDetailsSettings");
+            this.KeywordsSettings.PropertyChanged -= ForwardingHandler("KeywordsSettings");
+            this.KeywordsSettings.PropertyChanged += ForwardingHandler("KeywordsSettings");
+            this.IPConnectionsSettings.PropertyChanged -= ForwardingHandler("IPConnectionsSettings");
+            this.IPConnectionsSettings.PropertyChanged += ForwardingHandler("IPConnectionsSettings");
+            this.AvailableWifisSettings.PropertyChanged -= ForwardingHandler("AvailableWifisSettings");
+            this.AvailableWifisSettings.PropertyChanged += ForwardingHandler("AvailableWifisSettings");
+            this.LocationSettings.PropertyChanged -= ForwardingHandler("LocationSettings");
+            this.LocationSettings.PropertyChanged += ForwardingHandler("LocationSettings");
+            this.UserWorkingHoursSettings.PropertyChanged -= ForwardingHandler("UserWorkingHoursSettings");
+            this.UserWorkingHoursSettings.PropertyChanged += ForwardingHandler("UserWorkingHoursSettings");
+            this.CalendarSettings.PropertyChanged -= ForwardingHandler("CalendarSettings");
+            this.CalendarSettings.PropertyChanged += ForwardingHandler("CalendarSettings");
+            this.FormattingProfilesSettings.PropertyChanged -= ForwardingHandler("FormattingProfilesSettings");
+            this.FormattingProfilesSettings.PropertyChanged += ForwardingHandler("FormattingProfilesSettings");
 
-            this.PdfReportViewerReportConfigurationSettings.PropertyChanged += delegate(object sender1, PropertyChangedEventArgs e1)
-            {
-                OnPropertyChanged(this, new PropertyChangedEventArgs("PdfReportViewerReportConfigurationSettings"));
-            };
-            this.PdfReportViewerLayoutConfigurationSettings.PropertyChanged += delegate(object sender1, PropertyChangedEventArgs e1)
-            {
-                OnPropertyChanged(this, new PropertyChangedEventArgs("PdfReportViewerLayoutConfigurationSettings"));
-            };
-            this.PdfReportViewerPageSetupConfigurationSettings.PropertyChanged += delegate(object sender1, PropertyChangedEventArgs e1)
-            {
-                OnPropertyChanged(this, new PropertyChangedEventArgs("PdfReportViewerPageSetupConfigurationSettings"));
-            };
+            this.PdfReportViewerReportConfigurationSettings.PropertyChanged -= ForwardingHandler("PdfReportViewerReportConfigurationSettings");
+            this.PdfReportViewerReportConfigurationSettings.PropertyChanged += ForwardingHandler("PdfReportViewerReportConfigurationSettings");
+            this.PdfReportViewerLayoutConfigurationSettings.PropertyChanged -= ForwardingHandler("PdfReportViewerLayoutConfigurationSettings");
+            this.PdfReportViewerLayoutConfigurationSettings.PropertyChanged += ForwardingHandler("PdfReportViewerLayoutConfigurationSettings");
+            this.PdfReportViewerPageSetupConfigurationSettings.PropertyChanged -= ForwardingHandler("PdfReportViewerPageSetupConfigurationSettings");
+            this.PdfReportViewerPageSetupConfigurationSettings.PropertyChanged += ForwardingHandler("PdfReportViewerPageSetupConfigurationSettings");
 
             // Applies the stored culture to the calling thread. The CurrentUICultureInfo getter
             // also sets the process-wide default thread cultures the first time it creates the
