@@ -122,7 +122,7 @@ namespace DaldaVia.UI.Common
                     {
                         try
                         {
-                            return Initialize(interactive, false);
+                            return Initialize(interactive, false, throwOnError);
                         }
                         catch (VersionCheckException vcx)
                         {
