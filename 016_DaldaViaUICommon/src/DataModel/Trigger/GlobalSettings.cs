@@ -18,6 +18,7 @@ namespace DaldaVia.UI.Common.DataModel.Trigger
 		[TriggerMethod]
 		public static void PreventInsertOrDelete(ExecutionContext context)
 		{
+			CultureInfo previousUICulture = Thread.CurrentThread.CurrentUICulture;
 			// only works when client connected
 			try {
 				// Each link is checked for null because the culture can only be read when a client
@@ -32,7 +33,11 @@ namespace DaldaVia.UI.Common.DataModel.Trigger
 				}
 			} catch {
 			}
-			throw new ValidationException(DaldaVia.UI.Common.Properties.Resources.GlobalSettings_OnlyOneRecord);
+			try {
+				throw new ValidationException(DaldaVia.UI.Common.Properties.Resources.GlobalSettings_OnlyOneRecord);
+			} finally {
+				Thread.CurrentThread.CurrentUICulture = previousUICulture;
+			}
 		}
 
 		[TriggerMethod]
