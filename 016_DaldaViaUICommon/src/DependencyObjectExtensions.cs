@@ -94,9 +94,12 @@ namespace DaldaVia.UI.Common
                 var parentDocking = control.ParentOfType<RadDocking>();
                 if (parentDocking != null)
                 {
-                    // Hides whichever pane is active in the docking host, which is not necessarily
-                    // the pane holding this control.
-                    parentDocking.ActivePane.IsHidden = true;
+                    // Hides the pane holding this control.
+                    var parentPane = control.ParentOfType<RadPane>();
+                    if (parentPane != null)
+                    {
+                        parentPane.IsHidden = true;
+                    }
                 }
             }
         }
