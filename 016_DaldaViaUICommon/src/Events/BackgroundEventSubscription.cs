@@ -25,6 +25,13 @@ namespace DaldaVia.UI.Common.Events
                                                           ? default(TPayload)
                                                           : (TPayload)e.Argument);
                                  };
+            worker.RunWorkerCompleted += (sender, e) =>
+                                 {
+                                     if (e.Error != null)
+                                     {
+                                         throw new System.Reflection.TargetInvocationException(e.Error);
+                                     }
+                                 };
             worker.RunWorkerAsync(argument);
 
         }
