@@ -41,13 +41,16 @@ namespace DaldaVia.UI.Common.Events
         public TEventType GetEvent<TEventType>() where TEventType : EventBase, new()
         {
             EventBase existingEvent = null;
-            // Lookup is keyed by the exact type, so a subclass of an event gets its own separate
-            // instance.
-            if (!events.TryGetValue(typeof(TEventType), out existingEvent))
+            lock (events)
             {
-                var newEvent = new TEventType();
-                events[typeof(TEventType)] = newEvent;
-                return newEvent;
+                // Lookup is keyed by the exact type, so a subclass of an event gets its own separate
+                // instance.
+                if (!events.TryGetValue(typeof(TEventType), out existingEvent))
+                {
+                    var newEvent = new TEventType();
+                    events[typeof(TEventType)] = newEvent;
+                    return newEvent;
+                }
             }
 
             return (TEventType)existingEvent;
