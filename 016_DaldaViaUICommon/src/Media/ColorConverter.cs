@@ -43,7 +43,7 @@ namespace DaldaVia.UI.Common.Media
         /// <returns>The string format of the color.</returns>
         public static string ConvertToString(Color color)
         {
-            return string.Format("#{1:X2}{2:X2}{3:X2}", color.A, color.R, color.G, color.B);
+            return string.Format("#{0:X2}{1:X2}{2:X2}{3:X2}", color.A, color.R, color.G, color.B);
         }
     }
 }
