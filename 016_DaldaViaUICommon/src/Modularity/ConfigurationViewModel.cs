@@ -40,7 +40,6 @@ namespace DaldaVia.UI.Common.Modularity
         public ConfigurationViewModel()
         {
             this.Parameters = new ParameterCollection();
-            this.Parameters.Changed += ParametersChanged;
         }
 
         /// <summary>
@@ -56,7 +55,16 @@ namespace DaldaVia.UI.Common.Modularity
             get { return (ParameterCollection)GetValue(ParametersProperty); }
             set
             {
+                ParameterCollection oldParameters = (ParameterCollection)GetValue(ParametersProperty);
+                if (oldParameters != null)
+                {
+                    oldParameters.Changed -= ParametersChanged;
+                }
                 SetValue(ParametersProperty, value);
+                if (value != null)
+                {
+                    value.Changed += ParametersChanged;
+                }
                 OnPropertyChanged("Parameters");
             }
         }
