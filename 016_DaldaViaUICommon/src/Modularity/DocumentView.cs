@@ -121,7 +121,7 @@ namespace DaldaVia.UI.Common.Modularity
                 this.Model.OnClosed();
                 
             }
-            this.Model = null;
+            this._model = null;
 
             ApplicationPart ap = Content as ApplicationPart;
             if (ap != null)
