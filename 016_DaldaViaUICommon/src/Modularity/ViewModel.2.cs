@@ -109,9 +109,9 @@ namespace DaldaVia.UI.Common.Modularity
                 if (this.jobList.Contains(name))
                 {
                     this.jobList.Remove(name);
-                    if (this.jobList.Contains(name))
+                    while (this.jobList.Contains(name))
                     {
-                        this.RemoveAllJobs(name);
+                        this.jobList.Remove(name);
                     }
                     if (this.jobList.Count == 0)
                     {
