@@ -137,9 +137,9 @@ namespace DaldaVia.UI.Common.Modularity
                 {
                     jobList.Remove(name);
 
-                    if (jobList.Contains(name))
+                    while (jobList.Contains(name))
                     {
-                        RemoveAllJobs(name);
+                        jobList.Remove(name);
                     }
 
                     if (jobList.Count == 0)
