@@ -117,12 +117,12 @@ namespace DaldaVia.UI.Common
         /// <returns>The deserialized object.</returns>
         public static object Deserialize(Type type, string deserializationObject, IEnumerable<Type> knownTypes)
         {
-            // This must use the same encoding as Serialize. The default quotas cap depth and
-            // string and array lengths, so very large documents can fail to read.
+            // This must use the same encoding as Serialize. The quotas are at their maximum, so
+            // anything Serialize can write can be read back.
             XmlDictionaryReader reader = XmlDictionaryReader.CreateTextReader(
                 new MemoryStream(Encoding.Unicode.GetBytes(deserializationObject)),
                 Encoding.Unicode,
-                new XmlDictionaryReaderQuotas(),
+                XmlDictionaryReaderQuotas.Max,
                 null);
 
             // It uses the same known types and options as Serialize, so anything written there
@@ -204,7 +204,14 @@ namespace DaldaVia.UI.Common
 
             public string GetReference(object context, object value)
             {
-                return this.referencesByValue[value];
+                string reference;
+                if (!this.referencesByValue.TryGetValue(value, out reference))
+                {
+                    reference = (this.referencesByKey.Count + 1).ToString();
+                    this.AddReference(context, reference, value);
+                }
+
+                return reference;
             }
 
             public object ResolveReference(object context, string reference)
