@@ -164,7 +164,7 @@ namespace DaldaVia.UI.Common
         {
             // Nothing happens if the UI is already running. The configuration module is started
             // only in a new UI process.
-            if (GetApplicationProcess("UI") != null)
+            if (IsApplicationAvailable("UI"))
             {
                 return;
             }
@@ -175,7 +175,7 @@ namespace DaldaVia.UI.Common
         public static void StartUI()
         {
             // Same single-instance check as StartSignalTrackerConfiguration.
-            if (GetApplicationProcess("UI") != null)
+            if (IsApplicationAvailable("UI"))
             {
                 return;
             }
@@ -218,7 +218,14 @@ namespace DaldaVia.UI.Common
                 Logger.Write(LogLevel.Warning, "Application process mismatch for {0}: {1} vs {2} ({3})", applicationName, currentVersion, version, IdentifierHelper.ConfigurationName);
             }
             // The caller owns the returned Process and should dispose it.
-            return Process.GetProcessById(processId);
+            try
+            {
+                return Process.GetProcessById(processId);
+            }
+            catch (ArgumentException)
+            {
+                return null;
+            }
         }
 
         /// <summary>
