@@ -76,6 +76,8 @@ namespace DaldaVia.UI.Common
             }
             catch (AddressAlreadyInUseException)
             {
+                if (service.serviceHost != null)
+                    service.serviceHost.Abort();
                 return null;
             }
         }
