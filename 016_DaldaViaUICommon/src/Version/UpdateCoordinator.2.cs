@@ -265,7 +265,7 @@ namespace DaldaVia.UI.Common.Version
 						AllowUnsignedScripts = true,
 					});
 
-					InstallationManager manager = InstallationManager.Create(context, null, DaldaViaApplication.Current.DataModelLanguage);
+					InstallationManager manager = InstallationManager.Create(context, null, language);
 					context.EnableSystemMode();
 					manager.ActivateAndInstallFeatures(features);
 					context.DisableSystemMode();
