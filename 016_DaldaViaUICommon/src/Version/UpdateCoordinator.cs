@@ -258,7 +258,7 @@ namespace DaldaVia.UI.Common.Version
                         AllowUnsignedScripts = true,
                     });
 
-                    InstallationManager installationManager = InstallationManager.Create(dataContext, null, DaldaViaApplication.Current.DataModelLanguage);
+                    InstallationManager installationManager = InstallationManager.Create(dataContext, null, language);
                     dataContext.EnableSystemMode();
                     installationManager.ActivateAndInstallFeatures(features);
                     dataContext.DisableSystemMode();
