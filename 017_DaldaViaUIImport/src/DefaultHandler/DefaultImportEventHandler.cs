@@ -75,8 +75,9 @@ namespace DaldaVia.UI.Import.DefaultHandler
 				// Each tick starts a new asynchronous lookup, so a lookup issued before the final
 				// one may still return; TakeWhile ends that sequence once stopped is set.
 				args.TargetDataContext.SelectSingleAsync(new EntityObjectProxy(args.ImportTaskId, "APP_ImportTaskState"))
+				.ObserveOnDispatcher()
 				.TakeWhile(y => !stopped)
-				.ObserveOnDispatcher().Subscribe(
+				.Subscribe(
 					x =>
 					{
 						var currentWorksheet = (string)x.GetMember("APP_CurrentWorksheet");
@@ -107,7 +108,17 @@ namespace DaldaVia.UI.Import.DefaultHandler
 							args.Completed();
 						}
 					},
-					ErrorDialog.ShowErrorMessage);
+					e =>
+					{
+						if (stopped)
+						{
+							return;
+						}
+
+						stopped = true;
+						subscription.Dispose();
+						ErrorDialog.ShowErrorMessage(e);
+					});
 			});
 		}
 
