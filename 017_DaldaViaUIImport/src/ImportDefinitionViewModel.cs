@@ -274,7 +274,7 @@ namespace DaldaVia.UI.Import
 
                         // Read after the workbook view model exists, because
                         // LoadPreviewData(byte[]) uses its source provider and header row.
-                        var templateData = (byte[])this.importDefinition.GetMember("TemplateFile");
+                        var templateData = (byte[])this.importDefinition.GetMember("APP_TemplateFile");
                         if (templateData != null)
                         {
                             LoadPreviewData(templateData);
@@ -674,7 +674,7 @@ namespace DaldaVia.UI.Import
                         .ContinueWith(t =>
                         {
                             stream.Close();
-                            ErrorDialog.ShowErrorMessage(t.Exception);
+                            dispatcher.BeginInvoke(new Action(() => ErrorDialog.ShowErrorMessage(t.Exception)));
                         }, TaskContinuationOptions.OnlyOnFaulted);
                 }
                 catch (IOException ex)
@@ -747,7 +747,7 @@ namespace DaldaVia.UI.Import
                     {
                         // For example, the definition name "Hours/Project" with the ".xlsx" engine
                         // gives "HoursProject.xlsx".
-                        SetTemplateData(data, BuildSafeFileName((string)ImportDefinition.GetMember("APP_ImportDefinitionName")) + extension);
+                        SetTemplateData(data, BuildSafeFileName((string)ImportDefinition.GetMember("ImportDefinitionName")) + extension);
                     },
                     ErrorDialog.ShowErrorMessage
                 );
@@ -789,7 +789,7 @@ namespace DaldaVia.UI.Import
                         using (Stream stream = dlg.OpenFile())
                         {
                             // Writes the stored template bytes unchanged.
-                            var data = (byte[])this.ImportDefinition.GetMember("TemplateFile");
+                            var data = (byte[])this.ImportDefinition.GetMember("APP_TemplateFile");
 
                             stream.Write(data, 0, data.Length);
                             stream.Close();
