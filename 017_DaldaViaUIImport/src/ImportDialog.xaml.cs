@@ -164,7 +164,11 @@ namespace DaldaVia.UI.Import
 
             // If DefinitionId is not a valid GUID, no query runs and no message is shown, so the
             // view model stays without a definition and both import commands remain disabled.
-            if (Guid.TryParse(importDialogConfiguration.DefinitionId, out id))
+            if (!Guid.TryParse(importDialogConfiguration.DefinitionId, out id))
+            {
+                RemoveJob();
+            }
+            else
             {
                 // The id is bound as a query parameter rather than spliced into the query text.
                 DataContextConnection.FullDataContext.SelectAsync($"From I In ImportDefinition Where I.ImportDefinitionUuid = @DefId Select I", new[] { new QueryParameter("DefId", id) })
@@ -511,7 +515,7 @@ namespace DaldaVia.UI.Import
                     if (result == true)
                     {
                         IsBusy = true;
-                        using (Stream output = File.OpenWrite(dialog.FileName))
+                        using (Stream output = File.Create(dialog.FileName))
                         {
                             output.Write(ReportData, 0, ReportData.Length);
                         }
@@ -620,7 +624,11 @@ namespace DaldaVia.UI.Import
                 .Subscribe( 
                     _ => 
                     { },
-                    ErrorDialog.ShowErrorMessage,
+                    ex =>
+                    {
+                        ErrorDialog.ShowErrorMessage(ex);
+                        IsBusy = false;
+                    },
                     () => 
                     {
                         // Published only after the save has completed, so the record exists before
