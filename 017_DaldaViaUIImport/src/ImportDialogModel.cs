@@ -108,6 +108,7 @@ namespace DaldaVia.UI.Import
                     // Update commands
                     ImportCommand.InvalidateCanExecute();
                     SimulateImportCommand.InvalidateCanExecute();
+                    SaveTemplateCommand.InvalidateCanExecute();
 
                     // Notify source has been changed
                     OnPropertyChanged("ImportDefinition");
@@ -136,7 +137,7 @@ namespace DaldaVia.UI.Import
 
         /// <summary>
         /// Set to true by SelectSource, SaveTemplate, SaveReport and Import; after an import it
-        /// only returns to false once the task-state entity has been deleted.
+        /// returns to false once the task-state entity has been deleted, or when a step fails.
         /// </summary>
         bool isBusy;
         public bool IsBusy
@@ -419,7 +420,7 @@ namespace DaldaVia.UI.Import
                         IsBusy = true;
 
                         // Write report to the selected file
-                        using (var reportStream = File.OpenWrite(dialog.FileName))
+                        using (var reportStream = File.Create(dialog.FileName))
                         {
                             reportStream.Write(ReportData, 0, ReportData.Length);
                         }
@@ -557,7 +558,11 @@ namespace DaldaVia.UI.Import
             var taskStateObject = TargetDataContext.Model.Entities["APP_ImportTaskState"].CreateEntityObject<EntityObject>(TargetDataContext.Environment);
 
             // Save task state object, then continue on UI thread
-            TargetDataContext.SaveObjectAsync(taskStateObject).ObserveOnDispatcher().Subscribe(_ => { }, ErrorDialog.ShowErrorMessage,
+            TargetDataContext.SaveObjectAsync(taskStateObject).ObserveOnDispatcher().Subscribe(_ => { }, ex =>
+                {
+                    ErrorDialog.ShowErrorMessage(ex);
+                    IsBusy = false;
+                },
                 () =>
             {
                 // Post event
@@ -622,12 +627,12 @@ namespace DaldaVia.UI.Import
                 {
                     // ImportCompleted is raised with null event data before the task state is
                     // deleted, so IsBusy is still true at this point; it is reset, and the
-                    // save-report command re-queried, only after the deletion succeeds.
+                    // save-report command re-queried, after the deletion succeeds or a step fails.
                     ImportCompleted(this, null);
                 }
 
                 // Delete task state
-                TargetDataContext.DeleteObjectAsync(taskState).ObserveOnDispatcher().Subscribe(_ => { }, ErrorDialog.ShowErrorMessage,
+                TargetDataContext.DeleteObjectAsync(taskState).ObserveOnDispatcher().Subscribe(_ => { }, OnImportCompletedError,
                     () =>
                 {
                     // System is idle
@@ -636,7 +641,14 @@ namespace DaldaVia.UI.Import
                     // Notify can save report, after import has completed
                     SaveReportCommand.InvalidateCanExecute();
                 });
-            }, ErrorDialog.ShowErrorMessage);
+            }, OnImportCompletedError);
+        }
+
+        private void OnImportCompletedError(Exception ex)
+        {
+            ErrorDialog.ShowErrorMessage(ex);
+            IsBusy = false;
+            SaveReportCommand.InvalidateCanExecute();
         }
 
         /// <summary>
