@@ -577,8 +577,8 @@ namespace DaldaVia.UI.Import
             content.ViewModel.HandleOnInsertExpression = HandleOnInsertExpression;
             content.ViewModel.HandleOnUpdateExpression = HandleOnUpdateExpression;
 			// The title is formatted from the source sheet name and the target entity's friendly
-			// name, so both must be set before this runs.
-			content.ViewModel.Title = string.Format(Properties.Resources.ImportDefinition_SheetAdvancedTitleMapping, SourceWorksheet.Name, TargetEntity.FriendlyName);
+			// name; with no target entity, an empty name is used.
+			content.ViewModel.Title = string.Format(Properties.Resources.ImportDefinition_SheetAdvancedTitleMapping, SourceWorksheet.Name, TargetEntity != null ? TargetEntity.FriendlyName : string.Empty);
 			w.Title = DaldaVia.UI.Import.Properties.Resources.ImportDefinition_SheetAdvancedTitle;
             w.Width = 600;
             w.Content = content;
