@@ -125,7 +125,7 @@ namespace DaldaVia.UI.Modules.ListDashboard
                         ShowFilter = false,
                         Margin = new Thickness(20),
                     };
-                    var header = list.Header;
+                    var header = list.Header ?? list.ListName ?? string.Empty;
                     // A header starting with "=" is an expression; the text after "=" is evaluated
                     // against the connection's environment, e.g. "=X" evaluates "X".
                     if (header.StartsWith("="))
