@@ -71,6 +71,7 @@ namespace DaldaVia.UI.Modules.ListDashboard
         {
             if (ViewModel.FilterList != null)
             {
+                ViewModel.FilterList.LayoutUpdated -= LoadForm;
                 ViewModel.FilterList.OnClosed();
             }
             ViewModel.FilterList = new NamedList()
