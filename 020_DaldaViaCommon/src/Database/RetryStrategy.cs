@@ -52,7 +52,7 @@ namespace DaldaVia.Common.Database
             {
                 if (defaultSqlAzureRetryStrategy == null)
                 {
-                    defaultSqlAzureRetryStrategy = new RetryStrategy(HandleSqlAzure);
+                    Interlocked.CompareExchange(ref defaultSqlAzureRetryStrategy, new RetryStrategy(HandleSqlAzure), null);
                 }
 
                 return defaultSqlAzureRetryStrategy;
@@ -228,7 +228,7 @@ namespace DaldaVia.Common.Database
 
                 if (retryCount > 0)
                 {
-                    Thread.Sleep(this.retryInterval);
+                    await Task.Delay(this.retryInterval);
                 }
 
                 retryCount++;
@@ -248,9 +248,9 @@ namespace DaldaVia.Common.Database
                 }, retryInfo, fatalInfo);
         }
 
-        public void ExecuteAsync(Func<Task> func, Func<string> retryInfo, Func<string> fatalInfo)
+        public Task ExecuteAsync(Func<Task> func, Func<string> retryInfo, Func<string> fatalInfo)
         {
-            this.Execute(
+            return this.ExecuteAsync(
                 async () =>
                 {
                     await func();
