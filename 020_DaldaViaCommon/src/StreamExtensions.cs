@@ -38,7 +38,17 @@ namespace DaldaVia.Common
             static void AsyncCallback(IAsyncResult asyncResult)
             {
                 var state = (ReadAllBytesState)asyncResult.AsyncState;
-                var read = state.stream.EndRead(asyncResult);
+                int read;
+                try
+                {
+                    read = state.stream.EndRead(asyncResult);
+                }
+                catch (IOException)
+                {
+                    // A failed read passes null to the callback.
+                    state.completed.Invoke(null);
+                    return;
+                }
                 // EndRead returning zero marks the end of the stream.
                 if (read > 0)
                 {
