@@ -19,7 +19,8 @@ namespace DaldaVia.Data.Export.Excel
         /// </summary>
         public static byte[] ExportToWorkbook(DefaultLocalizer localizer)
         {
-            XLWorkbook wb = new XLWorkbook();
+            using (XLWorkbook wb = new XLWorkbook())
+            {
 
             // GenericKeys must opt in to the culture header because that overload defaults to
             // false, unlike the generic one.
@@ -47,6 +48,7 @@ namespace DaldaVia.Data.Export.Excel
             {
                 wb.SaveAs(stream);
                 return stream.ToArray();
+            }
             }
         }
 
