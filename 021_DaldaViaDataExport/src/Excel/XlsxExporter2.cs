@@ -212,7 +212,7 @@ namespace DaldaVia.Data.Export.Excel
             foreach (var entity in entityObjects)
             {
                 // Columns are counted from the template row's first cell. A null field (an empty
-                // template cell) does not advance colNum, so later values move left by one column.
+                // template cell) still advances colNum, so later values stay in their columns.
                 int colNum = templaterow.FirstCell().Address.ColumnNumber;
                 for (var j = 0; j < rowFields.Length; j++)
                 {
@@ -282,8 +282,8 @@ namespace DaldaVia.Data.Export.Excel
                                 c.Value = value;
                             }
                         }
-                        colNum++;
                     }
+                    colNum++;
                     // Cancellation only stops the current row's columns. The outer loop keeps
                     // running over all entities, and the caller discards the result once the token
                     // is set.
@@ -580,9 +580,13 @@ namespace DaldaVia.Data.Export.Excel
                 foreach (var c in templaterow.Rows().First().Cells())
                 {
                     // Each cell is expected to have the form "[...]". The outer characters are cut
-                    // without being checked, and a cell shorter than two characters makes
-                    // Substring throw outside the try block.
+                    // without being checked. Cells shorter than two characters hold no expression
+                    // and are skipped.
                     string f = (c.GetString());
+                    if (f.Length < 2)
+                    {
+                        continue;
+                    }
                     var field = f.Substring(1, f.Length - 2);
                     try
                     {
