@@ -37,25 +37,30 @@ namespace DaldaVia.Data.Export.Model {
         {
             this.Write(this.ToStringHelper.ToStringWithCulture(viewName));
             this.Write(" = EntityView({\r\n\t\"Name\" : \"");
-            this.Write(this.ToStringHelper.ToStringWithCulture(targetView.Name));
+            this.Write(EscapePython(this.ToStringHelper.ToStringWithCulture(targetView.Name)));
             this.Write("\",\r\n\t\"InvariantFriendlyName\" : \"");
-            this.Write(this.ToStringHelper.ToStringWithCulture(targetView.InvariantFriendlyName));
+            this.Write(EscapePython(this.ToStringHelper.ToStringWithCulture(targetView.InvariantFriendlyName)));
             this.Write("\",\r\n\t\"Ownership\": ");
             this.Write(PythonSyntax.EnumValue(targetView.Ownership));
             this.Write(",\r\n\t\"TargetEntity\" : model.");
             this.Write(this.ToStringHelper.ToStringWithCulture(targetView.TargetEntity.Name));
             // TypeName and ConfigurationMarkup are wrapped in triple-quoted Python strings so
-            // multi-line markup survives; values are written without escaping.
+            // multi-line markup survives; the markup is escaped for the literal, TypeName is written as is.
             this.Write(",\r\n\t\"TypeName\" : \'\'\'");
             this.Write(this.ToStringHelper.ToStringWithCulture(targetView.TypeName));
             this.Write("\'\'\',\r\n\t\"ConfigurationMarkup\" : \'\'\'");
-            this.Write(this.ToStringHelper.ToStringWithCulture(targetView.ConfigurationMarkup));
+            this.Write(EscapePython(this.ToStringHelper.ToStringWithCulture(targetView.ConfigurationMarkup)));
             this.Write("\'\'\',\r\n})\r\n");
             // The GUID is set in a second statement on the variable named by viewName.
             this.Write(this.ToStringHelper.ToStringWithCulture(viewName));
             this.Write(".ElementGuid = Guid(\"");
             this.Write(this.ToStringHelper.ToStringWithCulture(targetView.ElementGuid));
             this.Write("\")\r\n");
+        }
+
+        private static string EscapePython(string value)
+        {
+            return value == null ? value : value.Replace("\\", "\\\\").Replace("\"", "\\\"").Replace("'", "\\'");
         }
     }
 }
