@@ -125,7 +125,7 @@ namespace DaldaVia.Data.Export.Model
             this.Write(",\r\n\t\"IsDefaultDisplayProperty\" :  ");
             this.Write(this.ToStringHelper.ToStringWithCulture(modelProperty.IsDefaultDisplayProperty));
             this.Write(",\r\n\t\"DefaultValueExpression\" : '''");
-            this.Write(this.ToStringHelper.ToStringWithCulture(modelProperty.DefaultValueExpression));
+            this.Write(this.ToStringHelper.ToStringWithCulture(modelProperty.DefaultValueExpression).Replace("\\", "\\\\").Replace("'", "\\'"));
             this.Write("''',\r\n\t\"EvaluateDefaultValueExpression\" : '''");
             this.Write(this.ToStringHelper.ToStringWithCulture(modelProperty.EvaluateDefaultValueExpression));
             this.Write("''',\r\n\t\"DefaultAggregateFunction\" : ");
