@@ -38,12 +38,12 @@ namespace DaldaVia.Data.Export.Model {
             this.Write(this.ToStringHelper.ToStringWithCulture(validationRule.InvariantFriendlyName));
             this.Write("\",\r\n\t\"Ownership\" : ");
             this.Write(PythonSyntax.EnumValue(validationRule.Ownership));
-            // Condition and Message go inside triple single quotes unescaped, so text containing
-            // ''' ends the Python string early.
+            // Condition and Message go inside triple single quotes, with backslashes and single
+            // quotes escaped so the text stays literal inside the Python string.
             this.Write(",\r\n\t\"Condition\" : \'\'\'");
-            this.Write(this.ToStringHelper.ToStringWithCulture(validationRule.Condition));
+            this.Write(this.ToStringHelper.ToStringWithCulture(validationRule.Condition).Replace("\\", "\\\\").Replace("\'", "\\\'"));
             this.Write("\'\'\',\r\n\t\"Message\" : \'\'\'");
-            this.Write(this.ToStringHelper.ToStringWithCulture(validationRule.Message));
+            this.Write(this.ToStringHelper.ToStringWithCulture(validationRule.Message).Replace("\\", "\\\\").Replace("\'", "\\\'"));
             this.Write("\'\'\'\r\n})\r\n");
             this.Write(this.ToStringHelper.ToStringWithCulture(validationRuleName));
             this.Write(".ElementGuid = Guid(\"");
