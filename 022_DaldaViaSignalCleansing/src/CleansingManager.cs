@@ -105,6 +105,7 @@ namespace DaldaVia.SignalCleansing
             lock (lockObject)
             {
                 Monitor.Enter(lockObject);
+                Monitor.Exit(lockObject);
             }
         }
 
@@ -128,6 +129,13 @@ namespace DaldaVia.SignalCleansing
             // returns at once without doing anything.
             if (this.Cancellation.IsCancellationRequested || !Monitor.TryEnter(this.lockObject))
             {
+                // Clears the flag set by DoCleansingAsync when no run is left holding the lock to do so.
+                if (Monitor.TryEnter(this.lockObject))
+                {
+                    this.CleansingInProgress = false;
+                    Monitor.Exit(this.lockObject);
+                }
+
                 return;
             }
 
