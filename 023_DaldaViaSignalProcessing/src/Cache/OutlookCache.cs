@@ -39,8 +39,8 @@ namespace DaldaVia.SignalProcessing.Cache
             CacheEntry existingData = null;
             Cache.TryGetValue(key, out existingData);
             // An entry is reused only while it is fresh and its task did not fail or cancel.
-            // Reading Result blocks under the lock until a running load ends.
-            if (existingData != null && existingData.BestBeforeDate >= now && !(existingData.DataTask.Status == TaskStatus.Faulted || existingData.DataTask.Status == TaskStatus.Canceled) && existingData.DataTask.Result != null)
+            // A running load is shared as it is; Result is read only once the load has completed.
+            if (existingData != null && existingData.BestBeforeDate >= now && !(existingData.DataTask.Status == TaskStatus.Faulted || existingData.DataTask.Status == TaskStatus.Canceled) && (existingData.DataTask.Status != TaskStatus.RanToCompletion || existingData.DataTask.Result != null))
             {
                task = existingData.DataTask;
             }
