@@ -163,12 +163,13 @@ namespace DaldaVia.SignalProcessing.Cache
                     this.PrefetchRange = null;
                 }
 
-                // Every queued request is answered from this result, whichever load produced it.
-                if (Requests.Count > 0)
+                // Only queued requests whose range this result covers are answered from it.
+                var covered = this.Requests.Where( r => r.BeginTime >= beginTime && r.EndTime <= endTime ).ToList();
+                if (covered.Count > 0)
                 {
-                    completioned = this.Requests;
+                    completioned = covered;
                     completionedData = data;
-                    this.Requests = new List<RangeRequest>();
+                    this.Requests = this.Requests.Except( covered ).ToList();
                 }
             }
 
