@@ -53,7 +53,7 @@ namespace DaldaVia.SignalProcessing.Cache
             var result = new List<DurationSignal>();
             // Returns the requested bounds unchanged so TimerangeCache can match the result to its
             // slot.
-            this.DataContext.SelectAsync( QUERY, parameters ).Subscribe( n => result.Add( new DurationSignal( (DateTime)n.GetMember( "BeginTime" ), (DateTime)n.GetMember( "EndTime" ) ) ), e => { }, () => completed( beginTime, endTime, result.ToArray() ) );
+            this.DataContext.SelectAsync( QUERY, parameters ).Subscribe( n => result.Add( new DurationSignal( (DateTime)n.GetMember( "BeginTime" ), (DateTime)n.GetMember( "EndTime" ) ) ), e => completed( beginTime, endTime, new DurationSignal[0] ), () => completed( beginTime, endTime, result.ToArray() ) );
         }
     }
 }
