@@ -62,10 +62,12 @@ namespace DaldaVia.SignalStorage
         public SignalBase[] Content { get; private set; }
 
         /// <summary>
-        /// Doubles as the lock object for content hand-off. It is set to null once the content is
+        /// Handlers waiting for the content. It is set to null once the content is
         /// delivered, so it only exists while a load is pending.
         /// </summary>
         private List<Action<SignalBase[]>> AvailableNotificationHandlers { get; set; }
+
+        private readonly object contentLock = new object();
 
         private SignalCacheManager Manager { get; set; }
 
@@ -92,7 +94,7 @@ namespace DaldaVia.SignalStorage
             // read here can be handed out directly.
             if (Content == null)
             {
-                lock (AvailableNotificationHandlers)
+                lock (contentLock)
                 {
                     // check that there haven't been any notifications since the previous check
                     if (Content != null)
@@ -203,10 +205,17 @@ namespace DaldaVia.SignalStorage
             string blobFileName = Path.Combine(blobStoragePath, containerName, categoryName, blobName);
             if (File.Exists(blobFileName))
             {
-                // Faults from the read or from the callback are only logged. completed is then
-                // never called, so waiting handlers stay pending.
+                // A failed read is logged and reported with null. Faults from the callback itself
+                // are only logged.
                 GetBlobContentAsync(blobFileName)
-                    .ContinueWith(t => completed(t.Result))
+                    .ContinueWith(t =>
+                    {
+                        if (t.IsFaulted)
+                        {
+                            Logger.Write(LogLevel.Information, t.Exception, () => $"Could not {nameof(GetBlobContentAsync)} for '{blobFileName}'.");
+                        }
+                        completed(t.Status == TaskStatus.RanToCompletion ? t.Result : null);
+                    })
                     .ContinueWith(x => Logger.Write(LogLevel.Information, x.Exception, () => $"Could not {nameof(GetBlobContentAsync)} for '{blobFileName}'."), TaskContinuationOptions.OnlyOnFaulted);
             }
             else
@@ -251,7 +260,7 @@ namespace DaldaVia.SignalStorage
 
         private void SetContent(SignalBase[] content)
         {
-            lock (AvailableNotificationHandlers)
+            lock (contentLock)
             {
                 Content = content;
                 // Handlers run inside the lock, so a slow handler blocks other callers of
@@ -268,7 +277,14 @@ namespace DaldaVia.SignalStorage
             if (Manager.ServiceMode)
             {
                 Manager.DataContext.DbClient.BlobStorage.GetBlobContentAsync(ContentUuid, Manager.ChunkEntityUuid, Manager.ContentPropertyUuid)
-                    .ContinueWith(t => SetContentBytesAvailable(t.Result, deserializer))
+                    .ContinueWith(t =>
+                    {
+                        if (t.IsFaulted)
+                        {
+                            Logger.Write(LogLevel.Information, t.Exception, () => $"Could not get blob content for '{ContentUuid}'.");
+                        }
+                        SetContentBytesAvailable(t.Status == TaskStatus.RanToCompletion ? t.Result : null, deserializer);
+                    })
                     .DebugWriteExceptions();
             }
             else
@@ -282,13 +298,22 @@ namespace DaldaVia.SignalStorage
         {
             // The decoded bytes are parsed as XML text. StreamReader detects the encoding from a
             // byte-order mark, or falls back to UTF-8.
-            using (MemoryStream ms = new MemoryStream(GetContent(compressedAndCryptedBytes, Manager.BlobEncryptionKey)))
-            using (StreamReader sr = new StreamReader(ms))
+            SignalBase[] plainContent;
+            try
             {
-                var doc = XDocument.Load(sr);
-                var plainContent = deserializer(doc);
-                SetContent(plainContent);
+                using (MemoryStream ms = new MemoryStream(GetContent(compressedAndCryptedBytes, Manager.BlobEncryptionKey)))
+                using (StreamReader sr = new StreamReader(ms))
+                {
+                    var doc = XDocument.Load(sr);
+                    plainContent = deserializer(doc);
+                }
             }
+            catch (Exception ex)
+            {
+                Logger.Write(LogLevel.Warning, ex, () => $"Could not deserialize chunk with contentUuid {ContentUuid}.");
+                plainContent = SignalBase.EmptyArray;
+            }
+            SetContent(plainContent);
         }
     }
 }
