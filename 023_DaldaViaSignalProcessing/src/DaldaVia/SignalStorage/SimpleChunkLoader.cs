@@ -45,7 +45,8 @@ namespace DaldaVia.SignalStorage
                     connection.OpenWithRetry(strategy);
                     try
                     {
-                        DbCommand cmd = connection.CreateCommand();
+                        using (DbCommand cmd = connection.CreateCommand())
+                        {
                         cmd.CommandText = query;
                         cmd.CommandType = CommandType.Text;
                         var param = cmd.CreateParameter();
@@ -80,6 +81,7 @@ namespace DaldaVia.SignalStorage
                                     EntityUuid = rd.GetGuid(chunkEntityEx)
                                 });
                             }
+                        }
                         }
                     }
                     finally
