@@ -195,8 +195,9 @@ namespace DaldaVia.SignalProcessing.Location
                 {
                     Telerik.Windows.Controls.Map.Location previousLocation = Telerik.Windows.Controls.Map.Location.Empty;
                     IEnumerable<JToken> items = data.Root.SelectToken("data").SelectToken("items");
-                    Dictionary<DateTime, JToken> locationsByProperties = items.ToDictionary(
-                        i => locationBeginTime.AddMilliseconds(double.Parse(((JValue)i.SelectToken("timestampMs")).Value.ToString(), CultureInfo.InvariantCulture))); // milliseconds since 1970
+                    Dictionary<DateTime, JToken> locationsByProperties = items.GroupBy(
+                        i => locationBeginTime.AddMilliseconds(double.Parse(((JValue)i.SelectToken("timestampMs")).Value.ToString(), CultureInfo.InvariantCulture))) // milliseconds since 1970
+                        .ToDictionary(g => g.Key, g => g.First());
                     foreach (KeyValuePair<DateTime, JToken> locationKeyValuePair in locationsByProperties.OrderBy(i => i.Key))
                     {
                         JToken oAccuracy = locationKeyValuePair.Value.SelectToken("accuracy");
