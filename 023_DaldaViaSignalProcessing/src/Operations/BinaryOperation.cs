@@ -20,6 +20,8 @@ namespace DaldaVia.SignalProcessing.Operations
 
         public SignalBase[] RightSignals { get; private set; }
 
+        private int performStarted;
+
         public void SetLeftReady(ProcessingOperation source, SignalBase[] signals)
         {
             LeftSignals = signals;
@@ -37,7 +39,7 @@ namespace DaldaVia.SignalProcessing.Operations
         private void CheckReady()
         {
             // Null means that side has not reported yet; an empty array counts as ready.
-            if (LeftSignals != null && RightSignals != null)
+            if (LeftSignals != null && RightSignals != null && Interlocked.CompareExchange(ref performStarted, 1, 0) == 0)
             {
                 // Target is only called when Perform ran to completion, so a fault or cancellation
                 // sends nothing downstream.
