@@ -80,6 +80,14 @@ namespace DaldaVia.SignalProcessing.Operations
             var token = tokens.Length == 1 ? tokens.Single() : new CancellationTokenSource().Token;
 
             var prototypeOperation = calendarOperations.First();
+            if (calendarOperations.Any(o => o.LoadPrivateOutlookCalendarItems != prototypeOperation.LoadPrivateOutlookCalendarItems
+                || o.ExpandOutlookRecurrences != prototypeOperation.ExpandOutlookRecurrences
+                || o.MaxCacheAge != prototypeOperation.MaxCacheAge
+                || !(o.AdditionalCalendarsToLoad == prototypeOperation.AdditionalCalendarsToLoad
+                     || (o.AdditionalCalendarsToLoad != null && prototypeOperation.AdditionalCalendarsToLoad != null && o.AdditionalCalendarsToLoad.SequenceEqual(prototypeOperation.AdditionalCalendarsToLoad)))))
+            {
+                return toMerge;
+            }
             var replacementOperation = new OutlookCalendarOperation(maxPriority, token, duration, prototypeOperation.LoadPrivateOutlookCalendarItems, prototypeOperation.ExpandOutlookRecurrences, prototypeOperation.AdditionalCalendarsToLoad, prototypeOperation.MaxCacheAge);
 
             var handlers = calendarOperations.Select(o => new Action<ProcessingOperation, SignalBase[]>((op, signals) => o.Target(op, signals.Cast<CalendarSignal>().Where(s => s.Intersects(o.Duration) && !(s.AllDayEvent && s.EndTime == o.Duration.EarliestBegin)).ToArray()))).ToList();
