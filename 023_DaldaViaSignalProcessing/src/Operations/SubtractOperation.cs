@@ -32,10 +32,13 @@ namespace DaldaVia.SignalProcessing.Operations
 
         public void LeftSourceReady(ProcessingOperation source, SignalBase[] signals)
         {
-            // The left input is stored without the lock, so it may race with the count check in
-            // RightSourceReady.
-            this.LeftSourceSignals = signals;
-            this.TryPerform();
+            // The left input is stored under the same lock as the right inputs, so it cannot race
+            // with the count check in RightSourceReady.
+            lock (this.RightSourcesSignals)
+            {
+                this.LeftSourceSignals = signals;
+                this.TryPerform();
+            }
         }
 
         public void RightSourceReady(ProcessingOperation source, SignalBase[] signals)
