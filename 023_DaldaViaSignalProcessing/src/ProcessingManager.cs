@@ -152,6 +152,10 @@ namespace DaldaVia.SignalProcessing
             {
                 operation.DispatchAsynchronousWork(this);
             }
+            else if (Interlocked.CompareExchange(ref outstandingOperations, 0, 0) == 0)
+            {
+                IsFinished = true;
+            }
         }
 
         /// <summary>
