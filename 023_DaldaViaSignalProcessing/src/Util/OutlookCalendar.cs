@@ -111,7 +111,7 @@ namespace DaldaVia.SignalProcessing.Util
 			}
 			else
 			{
-				items.IncludeRecurrences = true;
+				items.IncludeRecurrences = false;
 			}
 			AppointmentItem appointmentItem = items.GetFirst();
 			while (appointmentItem != null)
