@@ -136,7 +136,7 @@ namespace DaldaVia.SignalTracker.Core.Network
             bool linageActive = false;
             // Events are replayed in time order; lineage begin and end events fence each
             // connection, so a connect only opens a period while a lineage is active.
-            foreach (var netevent in networkEvents.OrderBy(n => n.EventTime))
+            foreach (var netevent in networkEvents.OrderBy(n => n.EventTime).ThenBy(n => n.Lineage ? (n.Up ? 2 : 1) : (n.Up ? 3 : 0)))
             {
                 if (netevent.Up)
                 {
