@@ -209,17 +209,23 @@ namespace DaldaVia.SignalTracker.Core.Network
             NetworkInterface.GetAllNetworkInterfaces();
             // Every interface still known is reported disconnected at stop, so each connect signal
             // gets a matching disconnect.
-            foreach (KeyValuePair<string, IPInformation> keyValuePair in networkInfoMap)
+            lock (lockObjectIpNetwork)
             {
-                List<KeyValuePair<object, object>> properties = new List<KeyValuePair<object, object>>();
-                properties.Add(new KeyValuePair<object, object>("InterfaceName", keyValuePair.Value.InterfaceName));
-                properties.Add(new KeyValuePair<object, object>("EventTime", DateTimeProvider.Now));
-                this.SignalWriteQueue.Enqueue(this, this.CreateSignal("IpDisconnectSignal", properties));
+                foreach (KeyValuePair<string, IPInformation> keyValuePair in networkInfoMap)
+                {
+                    List<KeyValuePair<object, object>> properties = new List<KeyValuePair<object, object>>();
+                    properties.Add(new KeyValuePair<object, object>("InterfaceName", keyValuePair.Value.InterfaceName));
+                    properties.Add(new KeyValuePair<object, object>("EventTime", DateTimeProvider.Now));
+                    this.SignalWriteQueue.Enqueue(this, this.CreateSignal("IpDisconnectSignal", properties));
+                }
+                // The maps are cleared so a later start reports all current interfaces and access
+                // points as new again.
+                networkInfoMap.Clear();
             }
-            // The maps are cleared so a later start reports all current interfaces and access
-            // points as new again.
-            networkInfoMap.Clear();
-            wifiInfoMap.Clear();
+            lock (lockObjectWifiNetwork)
+            {
+                wifiInfoMap.Clear();
+            }
             base.OnStop(e);
         }
 
