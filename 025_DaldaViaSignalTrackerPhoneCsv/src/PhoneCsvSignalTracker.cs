@@ -322,7 +322,8 @@ namespace DaldaVia.SignalTracker.PhoneCsv
                 // first call record. It matches when the first field is a direction and the date
                 // and duration fields have 14 and 8 characters.
                 if (csvProbe.Context.HeaderRecord.Length >= 5 &&
-                    (csvProbe.Context.HeaderRecord[0] == "Incoming" || csvProbe.Context.HeaderRecord[0] == "Outgoing") &&
+                    (csvProbe.Context.HeaderRecord[0] == "Incoming" || csvProbe.Context.HeaderRecord[0] == "Outgoing" ||
+                     csvProbe.Context.HeaderRecord[0] == "Missed" || csvProbe.Context.HeaderRecord[0] == "Canceled") &&
                     csvProbe.Context.HeaderRecord[1].Length == 14 &&
                     csvProbe.Context.HeaderRecord[2].Length == 8)
                 {
@@ -566,7 +567,7 @@ namespace DaldaVia.SignalTracker.PhoneCsv
                 TryParseLogexport(callsXML, TryParseAndroidCallLog);
 
                 // *.txt and *.csv (iOS)
-                var allTXT = Directory.GetFiles(path, "*.csv").Union(Directory.GetFiles(path, "*.txt")).ToArray();
+                var allTXT = Directory.GetFiles(path, "*.csv").Union(Directory.GetFiles(path, "*.txt")).Except(Directory.GetFiles(path, "log-*.csv")).ToArray();
                 TryParseLogexport(allTXT, TryParseProbedCSV);
             }
             else
@@ -751,9 +752,15 @@ namespace DaldaVia.SignalTracker.PhoneCsv
             List<EntityObject> signals = new List<EntityObject>();
             DateTime? lastEventTime = null;
             var fetchedUntil = (DateTime)FetchState.GetMember("FetchedUntil");
+            var importedFiles = new List<string>();
             foreach (var fileName in fileNames)
             {
+                var countBefore = signals.Count;
                 TryParseSymbianLogExport(fileName, ref lastEventTime, fetchedUntil, signals);
+                if (signals.Count > countBefore)
+                {
+                    importedFiles.Add(fileName);
+                }
             }
 
             if (signals.Count > 0)
@@ -768,10 +775,6 @@ namespace DaldaVia.SignalTracker.PhoneCsv
                     FetchState.SetMember("FetchedUntil", lastEventTime);
                     DataContext.SaveObject(FetchState);
 
-                    // Renaming happens inside the try block, so a failed move rolls back the
-                    // stored signals.
-                    fileNames.ToList().ForEach(f =>
-                        File.Move(f, f + ".imported"));
                 }
                 catch
                 {
@@ -780,12 +783,26 @@ namespace DaldaVia.SignalTracker.PhoneCsv
                 }
 
                 DataContext.DbClient.TryCommitTransaction();
+
+                // Renaming happens after the commit, so a failed move is only logged and does
+                // not roll back the stored signals.
+                importedFiles.ForEach(f =>
+                {
+                    try
+                    {
+                        File.Move(f, f + ".imported");
+                    }
+                    catch (Exception exception)
+                    {
+                        Logger.Write(LogLevel.Error, exception, "Could not move file '{0}' to '{1}'.", f, f + ".imported");
+                    }
+                });
             }
             
             // This deletes the renamed copies produced by the move above.
             if (Configuration.DeleteImportedFiles)
             {
-                fileNames.ToList().ForEach(f =>
+                importedFiles.ForEach(f =>
                     File.Delete(f + ".imported"));
             }
         }
