@@ -61,30 +61,37 @@ namespace DaldaVia.UI
 
         /// <summary>
         /// Created lazily, so a manager (and its lock) exists only between first use and the next
-        /// reset. Setting it nulls the field before disposing the old value, so a getter racing the
-        /// setter never sees a disposed instance.
+        /// reset. Setting it swaps the field under a lock before disposing the old value, so a getter
+        /// racing the setter never sees a disposed instance.
         /// </summary>
         private UpdateManager Manager
         {
             get
             {
-                if (manager == null)
+                lock (managerLock)
                 {
-                    var uri = BuildUri();
-                    manager = new UpdateManager(uri);
-                }
+                    if (manager == null)
+                    {
+                        var uri = BuildUri();
+                        manager = new UpdateManager(uri);
+                    }
 
-                return manager;
+                    return manager;
+                }
             }
             set
             {
-                var oldValue = manager;
-                manager = null;
+                UpdateManager oldValue;
+                lock (managerLock)
+                {
+                    oldValue = manager;
+                    manager = value;
+                }
                 oldValue?.Dispose();
-                manager = value;
             }
         }
         private UpdateManager manager;
+        private readonly Object managerLock = new Object();
 
         private Task Task { get; set; }
         private Func<UpdateInfo, SquirrelUpdate, Task<Boolean>> OnUpdateAvailable { get; set; }
@@ -202,8 +209,8 @@ namespace DaldaVia.UI
                 update.Manager = null;
             }
 
-            // The continuation is async, so Task completes once the first await is reached, not
-            // when the loop ends. Shutdown therefore does not wait for the loop to finish.
+            // The continuation is async, so it is unwrapped and Task completes only when the loop
+            // ends. Shutdown therefore waits for the loop to finish.
             update.Task = Task
                 .Delay(TimeSpan.FromMinutes(delay), update.Cancellation.Token)
                 .ContinueWith(async t =>
@@ -251,6 +258,7 @@ namespace DaldaVia.UI
                     }
                 },
                     TaskContinuationOptions.LongRunning)
+                .Unwrap()
                 .DebugWriteExceptions();
 
             return update;
@@ -485,7 +493,7 @@ namespace DaldaVia.UI
 
                 var processes = Process.GetProcessesByName("DaldaVia.UI")
                     .Union(Process.GetProcessesByName("DaldaVia.SignalTracker.UI"))
-                    .Where(p => p.MainModule != null && Path.GetFullPath(Path.GetDirectoryName(p.MainModule.FileName)) == installLocation)
+                    .Where(p => IsInFolder(p, installLocation))
                     .ToList();
 
                 Logger.Write(LogLevel.Warning, @"Terminating {0} processes in {1}.", processes.Count(), installLocation);
@@ -501,12 +509,13 @@ namespace DaldaVia.UI
 
         /// <summary>
         /// Returns true only when every Restart Manager step returns 0. The session is ended only
-        /// if no step failed, so a failed start never ends an invalid handle.
+        /// if it was started, so a failed start never ends an invalid handle.
         /// </summary>
         private static Boolean LegacyKillWithRestartManager(String installLocation)
         {
             UInt32 handle = 0;
             Int32 error = -1;
+            var sessionStarted = false;
 
             try
             {
@@ -519,6 +528,7 @@ namespace DaldaVia.UI
                     Logger.Write(LogLevel.Error, @"Failed terminating legacy processes via restart manager: RmStartSession failed: {0}", error);
                     return false;
                 }
+                sessionStarted = true;
 
                 var filesToRelease = new[] { Path.Combine(installLocation, "DaldaVia.UI.exe"), Path.Combine(installLocation, "DaldaVia.SignalTracker.UI.exe") };
                 error = NativeMethods.RmRegisterResources(handle, (UInt32)filesToRelease.Length, filesToRelease, 0, null, 0, null);
@@ -546,7 +556,7 @@ namespace DaldaVia.UI
             {
                 try
                 {
-                    if (error == 0)
+                    if (sessionStarted)
                     {
                         NativeMethods.RmEndSession(handle);
                     }
@@ -570,6 +580,18 @@ namespace DaldaVia.UI
             catch (Exception ex)
             {
                 Logger.Write(logLevel, ex, null);
+            }
+        }
+
+        private static Boolean IsInFolder(Process p, String folder)
+        {
+            try
+            {
+                return p.MainModule != null && Path.GetFullPath(Path.GetDirectoryName(p.MainModule.FileName)) == folder;
+            }
+            catch (Exception)
+            {
+                return false;
             }
         }
         #endregion
@@ -652,10 +674,16 @@ namespace DaldaVia.UI
                     // Blocks Windows shutdown while releases are applied, so a logoff does not
                     // interrupt the apply step. Both calls need the UI thread and MainWindow.
                     w.Application.Current.Dispatcher.Invoke(() => ApplicationHelper.ShutdownBlockReasonCreate(new i.WindowInteropHelper(w.Application.Current.MainWindow).Handle, "DaldaVia Update"));
-                    OnCurrentStep?.Invoke(this, Resources.UpdateProgress_ApplyReleases);
-                    var id = await Manager.ApplyReleases(updateInfo, progress);
-                    Logger.Write(LogLevel.Debug, @"Squirrel.ApplyReleases.Result: {0}", id);
-                    w.Application.Current.Dispatcher.Invoke(() => ApplicationHelper.ShutdownBlockReasonDestroy(new i.WindowInteropHelper(w.Application.Current.MainWindow).Handle));
+                    try
+                    {
+                        OnCurrentStep?.Invoke(this, Resources.UpdateProgress_ApplyReleases);
+                        var id = await Manager.ApplyReleases(updateInfo, progress);
+                        Logger.Write(LogLevel.Debug, @"Squirrel.ApplyReleases.Result: {0}", id);
+                    }
+                    finally
+                    {
+                        w.Application.Current.Dispatcher.Invoke(() => ApplicationHelper.ShutdownBlockReasonDestroy(new i.WindowInteropHelper(w.Application.Current.MainWindow).Handle));
+                    }
                     Logger.Write(LogLevel.Info, @"Squirrel.Done");
 
                     if (await OnRestartPending())
