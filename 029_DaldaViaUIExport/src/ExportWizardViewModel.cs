@@ -190,6 +190,8 @@ namespace DaldaVia.UI.Export
             if (type == typeof(ExportWizardChooseTemplate))
             {
                 // Check if file exists.
+                if (!string.IsNullOrEmpty(this.DestinationPath) && System.IO.Path.GetExtension(this.DestinationPath).ToLowerInvariant() != ".xlsx")
+                    this.DestinationPath = this.DestinationPath + ".xlsx";
                 if (System.IO.File.Exists(this.DestinationPath))
                 {
                     // Ask question.
@@ -257,8 +259,8 @@ namespace DaldaVia.UI.Export
                     {
                         // The current path goes first, then at most five earlier entries; Union
                         // drops duplicates, so reusing a template moves it to the front. The
-                        // result can hold up to six entries.
-                        var lst = new[] { this.TemplatePath }.Union(DaldaViaApplication.Current.ApplicationSettings.RecentlyUsedExportTemplates.Take(MaxRecentlyUsedTemplates));
+                        // result holds at most five entries.
+                        var lst = new[] { this.TemplatePath }.Union(DaldaViaApplication.Current.ApplicationSettings.RecentlyUsedExportTemplates.Take(MaxRecentlyUsedTemplates)).Take(MaxRecentlyUsedTemplates);
                         DaldaViaApplication.Current.ApplicationSettings.RecentlyUsedExportTemplates = lst.ToArray();
                     }
                     else
