@@ -375,8 +375,8 @@ namespace DaldaVia.UI.Modules.Navigation
                     {
                         AddJob(Resources.Navigation_ExecutingActionBusy);
                         // Publishing hands the action to a subscriber. Both callbacks remove the
-                        // busy job, one after a result and the other as the second callback, so
-                        // the job is removed only when one of them is invoked.
+                        // busy job, one after a result and the other as the second callback; a
+                        // failed publish removes it in the catch below.
                         EventAggregator.Instance.GetEvent<ExecuteActionEvent>().Publish(new ExecuteActionEventArgs(
                                 connection,
                                 action,
@@ -413,6 +413,7 @@ namespace DaldaVia.UI.Modules.Navigation
                     }
                     catch (Exception ex)
                     {
+                        RemoveJob(Resources.Navigation_ExecutingActionBusy);
                         ErrorDialog.ShowErrorMessage(ex);
                     }
                 }
@@ -497,7 +498,10 @@ namespace DaldaVia.UI.Modules.Navigation
 
             task.ContinueWith(t =>
             {
-                DaldaVia.Windows.Controls.ErrorDialog.ShowErrorMessage(t.Exception);
+                this.Dispatcher.BeginInvoke(new Action(() =>
+                {
+                    DaldaVia.Windows.Controls.ErrorDialog.ShowErrorMessage(t.Exception);
+                }));
             },
             TaskContinuationOptions.OnlyOnFaulted);
         }        
