@@ -116,7 +116,7 @@ namespace DaldaVia.UI.Modules.Navigation.Configuration {
                 control.Configuration = configurationViewModel as ConfigurationViewModel;
 
                 if (configurationViewModel != null && control.Configuration == null) {
-                  ErrorDialog.ShowErrorMessage("ConfigurationViewModel of {0} does not derive from ConfigurationViewModel", configurationViewModel.GetType().Name);
+                  ErrorDialog.ShowErrorMessage("Invalid Configuration View Model", string.Format("ConfigurationViewModel of {0} does not derive from ConfigurationViewModel", configurationViewModel.GetType().Name));
                   return null;
                 }
 
