@@ -145,8 +145,8 @@ namespace DaldaVia.UI.Modules.Navigation
     public void CreateCommand(NavigationTreeSection section)
     {
       Data.EntityObject eo = this.DataContextConnection.DataContext.Model.Entities["NavigationCommand"].CreateEntityObject<Data.EntityObject>();
-      eo.SetMember("NavigationCommandName", Properties.Resources.NavigationModuleConfiguration_NewLink);
-      eo.SetMember("NavigationCommandInvariantFriendlyName", Properties.Resources.NavigationModuleConfiguration_NewLink);
+      eo.SetMember("SYS_NavigationCommandName", Properties.Resources.NavigationModuleConfiguration_NewLink);
+      eo.SetMember("SYS_NavigationCommandInvariantFriendlyName", Properties.Resources.NavigationModuleConfiguration_NewLink);
       // A new link starts at sort order 1; the sort below then places it among the lowest entries
       // of its section.
       eo.SetMember("SYS_SortOrder", 1);
