@@ -76,9 +76,9 @@ namespace DaldaVia.UI.Modules.Navigation
                     item.SetBinding(RadMenuItem.CommandTargetProperty, new Binding("NavigationViewModel.CommandTarget") { Source = this });
                     actionItems.Add(item);
                 }
-                // The binding source is the menu item itself. Rebinding on every call gives each
+                // The binding follows the menu item's IsEnabled property. Rebinding on every call gives each
                 // item a converter that holds the current data context.
-                item.SetBinding(RadMenuItem.VisibilityProperty, new Binding(".") { RelativeSource = new System.Windows.Data.RelativeSource(RelativeSourceMode.Self), Converter = actionVisibilityConverter });
+                item.SetBinding(RadMenuItem.VisibilityProperty, new Binding("IsEnabled") { RelativeSource = new System.Windows.Data.RelativeSource(RelativeSourceMode.Self), Converter = actionVisibilityConverter, ConverterParameter = action.Name });
             }
         }
 
@@ -105,8 +105,7 @@ namespace DaldaVia.UI.Modules.Navigation
             /// </summary>
             public object Convert(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
             {
-                var menuItem = value as RadMenuItem;
-                if (dataContext.Model.Actions[menuItem.CommandParameter as string].ShowInLists(dataContext) && menuItem.IsEnabled)
+                if (dataContext.Model.Actions[parameter as string].ShowInLists(dataContext) && value is bool && (bool)value)
                     return Visibility.Visible;
                 return Visibility.Collapsed;
             }
