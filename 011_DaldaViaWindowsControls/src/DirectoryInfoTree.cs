@@ -132,9 +132,11 @@ namespace DaldaVia.Windows.Controls
                 {
                     case DirectoryInfoTreeItem.SelectionStates.Selected:
                         SelectedDirectories = this.AddDirectory(SelectedDirectories, item.DirectoryInfo.FullName);
+                        ExcludedDirectories = this.RemoveDirectory(ExcludedDirectories, item.DirectoryInfo.FullName);
                         break;
                     case DirectoryInfoTreeItem.SelectionStates.Excluded:
                         ExcludedDirectories = this.AddDirectory(ExcludedDirectories, item.DirectoryInfo.FullName);
+                        SelectedDirectories = this.RemoveDirectory(SelectedDirectories, item.DirectoryInfo.FullName);
                         break;
                     // A node set back to NotSelected is removed from both lists, since it may
                     // previously have been recorded in either.
