@@ -428,6 +428,16 @@ namespace DaldaVia.Windows.Controls
             }
         }
 
+        /// <summary>
+        /// Refreshes the visual state when the validation error flag changes.
+        /// </summary>
+        protected override void OnPropertyChanged(DependencyPropertyChangedEventArgs e)
+        {
+            base.OnPropertyChanged(e);
+            if (e.Property == Validation.HasErrorProperty)
+                UpdateStates(true);
+        }
+
         void UpdateStates(bool useTransitions)
         {
             // Validity is checked first, so a valid control shows "Valid" whether or not it has
