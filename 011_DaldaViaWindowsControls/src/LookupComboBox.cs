@@ -989,6 +989,19 @@ namespace DaldaVia.Windows.Controls
         }
 
         /// <summary>
+        /// Refreshes the visual state when the validation error flag changes.
+        /// </summary>
+        /// <param name="e">The changed property</param>
+        protected override void OnPropertyChanged(DependencyPropertyChangedEventArgs e)
+        {
+            base.OnPropertyChanged(e);
+            if (e.Property == Validation.HasErrorProperty)
+            {
+                this.UpdateStates(true);
+            }
+        }
+
+        /// <summary>
         /// Updates the visual states of the ComboBox
         /// </summary>
         /// <param name="useTransitions">True to use a transition when updating visual state, false to snap</param>
