@@ -546,7 +546,7 @@ namespace  DaldaVia.Data.QueryLanguage
 		    	    	    {
 		    	    	    object root_1 = (object)adaptor.Nil();
 		    	    	    root_1 = (object)adaptor.BecomeRoot(
-		    	    	    (object)adaptor.Create(SET, "SET")
+		    	    	    stream_SET.NextNode()
 		    	    	    , root_1);
 
 		    	    	    // The first literal is always present, and the second is added only if

@@ -36,9 +36,9 @@ namespace DaldaVia.Tests.QueryLanguage
             "(STMT (From C (SOURCE Chunk)) (Select  (MEMBERDECLARATOR (= Cnt (AGGREGATIONFUNCTION Count))) (MEMBERDECLARATOR (= Total (/ (AGGREGATIONFUNCTION Sum (MEMBERACCESS C Amount)) (AGGREGATIONFUNCTION CountDistinct (MEMBERACCESS C Id))))) (MEMBERDECLARATOR (MEMBERACCESS C Name))))")]
         // in / not in in all four forms, like / not like, environment access, nested select
         [InlineData("From C In P Where C.Id In (1, 2) And C.Id In @Ids And 'Admin' In Set('Roles', 'Code') And C.Id In :Ids() Select C",
-            "(STMT (From C (SOURCE P)) (Where (And (And (And (In (MEMBERACCESS C Id) (INLITERALLIST 1 2)) (In (MEMBERACCESS C Id) Ids)) (In Admin SET)) (In (MEMBERACCESS C Id) FUNCTION))) (Select C))")]
+            "(STMT (From C (SOURCE P)) (Where (And (And (And (In (MEMBERACCESS C Id) (INLITERALLIST 1 2)) (In (MEMBERACCESS C Id) Ids)) (In Admin Set)) (In (MEMBERACCESS C Id) FUNCTION))) (Select C))")]
         [InlineData("From C In P Where C.Id Not In (1) Or C.Id Not In @Ids Or C.Id Not In Set('a') Or C.Id Not In :Ids(1) Select C",
-            "(STMT (From C (SOURCE P)) (Where (Or (Or (Or (NOTIN (MEMBERACCESS C Id) (INLITERALLIST 1)) (NOTIN (MEMBERACCESS C Id) Ids)) (NOTIN (MEMBERACCESS C Id) SET)) (NOTIN (MEMBERACCESS C Id) FUNCTION))) (Select C))")]
+            "(STMT (From C (SOURCE P)) (Where (Or (Or (Or (NOTIN (MEMBERACCESS C Id) (INLITERALLIST 1)) (NOTIN (MEMBERACCESS C Id) Ids)) (NOTIN (MEMBERACCESS C Id) Set)) (NOTIN (MEMBERACCESS C Id) FUNCTION))) (Select C))")]
         [InlineData("From C In P Where C.Name Like 'A%' And C.Name Not Like 'B%' And C.Owner = Environment.CurrentUser.Uuid Select C",
             "(STMT (From C (SOURCE P)) (Where (And (And (Like (MEMBERACCESS C Name) A%) (NOTLIKE (MEMBERACCESS C Name) B%)) (= (MEMBERACCESS C Owner) (ENVIRONMENTACCESS (MEMBERACCESS CurrentUser Uuid))))) (Select C))")]
         [InlineData("From C In P Where C.Id In ((From Q In C.Projects Where Q.Active = True Select New With { Q.Id })) Select C",
