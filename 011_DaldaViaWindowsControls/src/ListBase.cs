@@ -491,9 +491,9 @@ namespace DaldaVia.Windows.Controls
                         whereClause += " And ";
                     }
 
-                    // Doubling single quotes keeps a quote in typed text inside the string
-                    // literal; O'Neil becomes O''Neil. The % and _ wildcards are not escaped, so
-                    // they still act as wildcards inside Like.
+                    // Backslash-prefixing backslashes and single quotes keeps typed text inside
+                    // the string literal; O'Neil becomes O\'Neil. The % and _ wildcards are not
+                    // escaped, so they still act as wildcards inside Like.
                     string filterLiteral = EscapeStringLiteral(filterPart);
 
                     if (!string.IsNullOrEmpty(displayExpression))
@@ -523,7 +523,7 @@ namespace DaldaVia.Windows.Controls
 
         private static string EscapeStringLiteral(string value)
         {
-            return value.Replace("'", "''");
+            return value.Replace("\\", "\\\\").Replace("'", "\\'");
         }
 
         protected void AddItem(string defaultText)

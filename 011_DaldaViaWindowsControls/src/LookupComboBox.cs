@@ -599,7 +599,7 @@ namespace DaldaVia.Windows.Controls
                        if (collection.Count >= maxNumberOfRows && !showAllRows)
                        {
                            combobox.SearchFunction = searchText =>
-                               LoadDataFromQuery(false, searchText.Replace("'", "\\'"));
+                               LoadDataFromQuery(false, searchText);
                        }
                        else
                        {
