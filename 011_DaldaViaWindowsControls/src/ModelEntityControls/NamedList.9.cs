@@ -134,6 +134,10 @@ namespace DaldaVia.Windows.Controls.ModelEntityControls
                         aggregateFunction = func;
                     }
                 }
+                if (aggregateFunction == null)
+                {
+                    return null;
+                }
                 // The caption is left empty so the footer shows only the value.
                 aggregateFunction.Caption = String.Empty;
                 // The column's own number pattern is reused so the footer matches the cells. For
