@@ -248,9 +248,9 @@ namespace DaldaVia.Windows.Controls.ModelEntityControls
                 cell = DaldaVia.Data.DataModel.View.CellUtils.DeriveSpecificCellType((DaldaVia.Data.DataModel.View.BoundCell)cell, modelProperty, relation);
             }
 
-            // Every exported mapping is called in turn, and the builder kept is the one returned
-            // by the last of them. The built-in mapping is used only when that result is null.
-            CompositionCatalog.Current.GetExportedValues<ICellTemplateMapping>().ToList().ForEach(r => { cellTemplateBuilder = r.CreateCellTemplateBuilder(cell, modelEntity, modelProperty, relation, dataContext); });
+            // Exported mappings are called in turn until one returns a builder; later mappings
+            // cannot override it. The built-in mapping is used only when none returned one.
+            CompositionCatalog.Current.GetExportedValues<ICellTemplateMapping>().ToList().ForEach(r => { if (cellTemplateBuilder == null) cellTemplateBuilder = r.CreateCellTemplateBuilder(cell, modelEntity, modelProperty, relation, dataContext); });
             if (cellTemplateBuilder == null)
             {
                 cellTemplateBuilder = new DaldaVia.Windows.Controls.ModelEntityControls.CellTemplateMapping().CreateCellTemplateBuilder(cell, modelEntity, modelProperty, relation, dataContext);
