@@ -246,6 +246,7 @@ namespace DaldaVia.Windows.Controls.Wizard
                 // Asks WPF's CommandManager to re-query command states, because WorkInProgress
                 // feeds every navigation command's can-execute check.
                 CommandManager.InvalidateRequerySuggested();
+                this.OnPropertyChanged("PreviousPageVisibility");
                 this.OnPropertyChanged("FinishVisibility");
                 this.OnPropertyChanged("NextPageVisibility");
             }
