@@ -69,6 +69,14 @@ namespace DaldaVia.Tests.Controls
             Assert.All(ColumnWidths(wide), w => Assert.True(w <= 27.7m));
         }
 
+        [Fact]
+        public void AFilterWithoutValueGivesAnEmptyParameterDefault()
+        {
+            var definition = XDocument.Parse(InReportDomain(r => r.DefinitionWithoutFilterValue()));
+            var parameter = definition.Descendants().Single(e => e.Name.LocalName == "ReportParameter" && (string)e.Attribute("Name") == "Region");
+            Assert.Equal(string.Empty, parameter.Descendants().Single(e => e.Name.LocalName == "Value").Value);
+        }
+
         /// <summary>
         /// Runs in the report domain: builds the definition for text columns (and an amount) and renders it.
         /// </summary>
@@ -85,6 +93,14 @@ namespace DaldaVia.Tests.Controls
                 var configuration = new ReportConfiguration { FontFamily = "Arial", FontSize = 9, Title = "Customers & Co", PageWidth = 21m, PageHeight = 29.7m, PageOrientation = (PageOrientation)Enum.Parse(typeof(PageOrientation), orientation), WrapMode = WrapMode.Wrap };
                 Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
                 return new ReportTemplate(columns, new List<ReportGroup>(), new List<FilterValue>(), null, configuration, ReportFormat.Pdf, null).TransformText();
+            }
+
+            public string DefinitionWithoutFilterValue()
+            {
+                var columns = new List<ReportColumn> { new ReportColumn { Name = "C1", Header = "Column 1", DataType = typeof(string), ShowInResult = true } };
+                var filters = new List<FilterValue> { new FilterValue { Name = "Region", Header = "Region", DataType = typeof(string), Value = null } };
+                var configuration = new ReportConfiguration { FontFamily = "Arial", FontSize = 9, Title = "Customers", PageWidth = 21m, PageHeight = 29.7m, PageOrientation = PageOrientation.Portrait, WrapMode = WrapMode.Wrap, ShowFilter = true };
+                return new ReportTemplate(columns, new List<ReportGroup>(), filters, null, configuration, ReportFormat.Pdf, null).TransformText();
             }
 
             public string Render(string definition)
