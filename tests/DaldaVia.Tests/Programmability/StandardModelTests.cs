@@ -218,6 +218,18 @@ namespace DaldaVia.Tests.Programmability
         }
 
         [Fact]
+        public void ATimesheetThatEndsWhereItBeginsAddsNoHours()
+        {
+            var user = this.Save("APP_UserDetail", ("APP_Username", "stopper"));
+            this.Timesheet(user, new DateTime(2024, 5, 6, 10, 0, 0), 0);
+            this.Timesheet(user, new DateTime(2024, 5, 6, 13, 0, 0), 2);
+
+            var parameters = new[] { new QueryParameter("@Id", user.ObjectUuid), new QueryParameter("@Day", new DateTime(2024, 5, 6)) };
+            var hours = this.context.SelectSingle("From U In APP_UserDetail Where U.APP_UserDetailUuid = @Id Select New With { .Actual = :ActualHoursOfWork(U.APP_UserDetailUuid, @Day, @Day, False) }", parameters);
+            Assert.Equal(2m, Convert.ToDecimal(hours.GetMember("Actual")));
+        }
+
+        [Fact]
         public void TimesheetsAndSignalsAreDurationsOrPointsInTime()
         {
             // The working time validation reads a day's time sheets as durations: the gap between them is the break.

@@ -15,6 +15,7 @@ namespace DaldaVia.Tests.Shell
         [InlineData(true, "--action", "APP_Import", "-T")]
         [InlineData(true, "--force-update")]
         [InlineData(false, "-f", "a.py", "--action", "APP_Import")]
+        [InlineData(false, "-f", "a.py", "--action", "APP_Import", "--force-update")]
         [InlineData(false, "-q")]
         public void ExactlyOneOfFileActionOrUpdateIsValid(bool valid, params string[] args)
         {
