@@ -610,7 +610,7 @@ namespace DaldaVia.UI.Import
 
         public void Import(bool commit)
         {
-            // Busy stays set until the task state record has been deleted in OnImportCompleted.
+            // Busy stays set until the task state record has been deleted in OnImportCompleted, or a step fails.
             IsBusy = true;
 
             // Create positive return state
@@ -701,18 +701,25 @@ namespace DaldaVia.UI.Import
                                 _ =>
                                 {
                                 },
-                                ErrorDialog.ShowErrorMessage,
+                                OnImportCompletedError,
                                 () =>
                                 {
-                                    // Busy is cleared only after the delete has finished.
+                                    // Busy is cleared after the delete has finished, or when a step fails.
                                     // SaveReport is re-queried because Result may now be set.
                                     IsBusy = false;
                                     SaveReportCommand.InvalidateCanExecute();
                                 }
                             );
                     },
-                    ErrorDialog.ShowErrorMessage
+                    OnImportCompletedError
                 );
+        }
+
+        private void OnImportCompletedError(Exception ex)
+        {
+            ErrorDialog.ShowErrorMessage(ex);
+            IsBusy = false;
+            SaveReportCommand.InvalidateCanExecute();
         }
 
         public void OnPropertyChanged(string propertyName)
