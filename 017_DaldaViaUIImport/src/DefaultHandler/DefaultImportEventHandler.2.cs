@@ -53,7 +53,7 @@ namespace DaldaVia.UI.Import.DefaultHandler
                 // Ticks come every five seconds whether or not the previous query has answered, so
                 // responses can overlap. The finished check drops any response that arrives after
                 // one has already reported an end time, so Completed runs only once.
-                args.TargetDataContext.SelectSingleAsync(new EntityObjectProxy(args.ImportTaskId, "APP_ImportTaskState")).TakeWhile(y => !finished).ObserveOnDispatcher().Subscribe(x =>
+                args.TargetDataContext.SelectSingleAsync(new EntityObjectProxy(args.ImportTaskId, "APP_ImportTaskState")).ObserveOnDispatcher().TakeWhile(y => !finished).Subscribe(x =>
                     {
                         string currentSheet = (string)x.GetMember("APP_CurrentWorksheet");
                         decimal? maxSheetRows = (decimal?)x.GetMember("APP_MaxWorksheetRows");
@@ -80,7 +80,17 @@ namespace DaldaVia.UI.Import.DefaultHandler
                             // shows the finished state.
                             args.Completed();
                         }
-                    }, ErrorDialog.ShowErrorMessage);
+                    }, e =>
+                    {
+                        if (finished)
+                        {
+                            return;
+                        }
+
+                        finished = true;
+                        sub.Dispose();
+                        ErrorDialog.ShowErrorMessage(e);
+                    });
             });
         }
     }
