@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Threading.Tasks;
 using DaldaVia.Common.Database;
 using Xunit;
 
@@ -35,6 +36,17 @@ namespace DaldaVia.Tests.Common
             runs = 0;
             Assert.Throws<InvalidOperationException>(() => RetryStrategy.DefaultSqlAzureRetryStrategy.Execute<int>(() => { runs++; throw new InvalidOperationException(); }, () => "retry", () => "fatal"));
             Assert.Equal(1, runs);
+        }
+
+        [Fact]
+        public async Task ExecuteAsync_retries_a_command_that_fails_after_it_starts_and_hands_the_failure_to_the_caller()
+        {
+            var strategy = new RetryStrategy(e => false, 2, TimeSpan.Zero);
+            int runs = 0;
+
+            await Assert.ThrowsAsync<TimeoutException>(() => strategy.ExecuteAsync(async () => { await Task.Yield(); runs++; throw new TimeoutException(); }, () => "retry", () => "fatal"));
+
+            Assert.Equal(3, runs);
         }
     }
 }

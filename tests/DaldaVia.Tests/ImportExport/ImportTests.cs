@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reactive.Linq;
@@ -91,6 +92,21 @@ namespace DaldaVia.Tests.ImportExport
             Assert.NotNull(state.GetMember("APP_EndTime"));
             Assert.Equal(2, Result(state).CreatedCounts["default"]);
             Assert.Equal("default: 1 Created.\ndefault: 2 Created.\n", Encoding.UTF8.GetString((byte[])state.GetMember("APP_ReportData")));
+        }
+
+        [Fact]
+        public void CsvPreviewStartsAtTheGivenHeaderRowAndASavedPreviewReadsBackWhole()
+        {
+            var client = ImportServiceClientFactory.Create(this.database.Context, this.database.Settings.CloneForFork(this.database.Context));
+
+            var preview = client.LoadPreviewData("csv", Encoding.UTF8.GetBytes("Invoices of May\nNumber;Customer\nI-1;Smith\n"), 5, new Dictionary<string, int> { { "default", 2 } }).Wait();
+            Assert.Equal(new[] { "Number", "Customer" }, preview.Worksheets.Single().Columns.Select(c => c.Name));
+            Assert.Equal(new[] { "Smith" }, preview.Worksheets.Single().Columns.Single(c => c.Name == "Customer").SampleValues);
+
+            var edited = new PreviewWorkbook(new[] { new PreviewWorksheet("default", new[] { new PreviewColumn("Number", new[] { "I-1" }), new PreviewColumn("Customer", new[] { "Smith; Jones" }) }) });
+            var saved = client.SavePreviewData("csv", edited).Wait();
+            var reloaded = client.LoadPreviewData("csv", saved, 5).Wait();
+            Assert.Equal(new[] { "Smith; Jones" }, reloaded.Worksheets.Single().Columns.Single(c => c.Name == "Customer").SampleValues);
         }
 
         [Fact]
