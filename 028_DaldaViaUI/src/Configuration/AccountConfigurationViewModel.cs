@@ -49,6 +49,11 @@ namespace DaldaVia.UI.Configuration
         private string databaseFullFileName;
 
         /// <summary>
+        /// Defines the full path of the database file created within this wizard.
+        /// </summary>
+        private string createdDatabaseFullFileName;
+
+        /// <summary>
         /// Defines the name of a new device that should be created.
         /// </summary>
         private string newDeviceName;
@@ -585,7 +590,8 @@ namespace DaldaVia.UI.Configuration
                         // An existing file is only accepted if this wizard created it on an
                         // earlier pass. Otherwise the user could overwrite a database they did not
                         // create here.
-                        if (File.Exists(this.DatabaseFullFileName) && !this.DatabaseFileCreatedByWizard)
+                        if (File.Exists(this.DatabaseFullFileName) &&
+                            !(this.DatabaseFileCreatedByWizard && string.Equals(this.DatabaseFullFileName, this.createdDatabaseFullFileName, StringComparison.OrdinalIgnoreCase)))
                         {
                             this.Error = Properties.Resources.AccountConfigurationFileLocationControl_DataBaseFileAlreadyExists;
                         }
@@ -673,6 +679,7 @@ namespace DaldaVia.UI.Configuration
                                     // This is only set after the file has been fully set up, so a
                                     // failure in between leaves the flag false.
                                     this.DatabaseFileCreatedByWizard = true;
+                                    this.createdDatabaseFullFileName = this.DatabaseFullFileName;
                                 }
                                 catch (Exception fh)
                                 {
@@ -946,7 +953,7 @@ namespace DaldaVia.UI.Configuration
                     // The three cases are: a password is missing, a key already exists (the
                     // password must decrypt it), or a new password is set (it must be entered
                     // twice and match).
-                    if (this.SignalDataPassword != null)
+                    if (this.SignalDataPassword != null && (this.SignalDataPassword.Length > 0 || this.SignalDataPasswordAlreadySet))
                     {
                         if (this.SignalDataPasswordAlreadySet)
                         {
