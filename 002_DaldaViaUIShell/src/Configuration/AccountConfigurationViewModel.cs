@@ -226,6 +226,7 @@ namespace DaldaVia.UI.Shell.Configuration
 
         private EntityObject UserAccount { get; set; }
         private bool DatabaseFileCreatedByWizard { get; set; }
+        private string createdDatabaseFullFileName;
         private bool signalDataPasswordAlreadySet;
         private DataContext serverContext;
 
@@ -357,7 +358,7 @@ namespace DaldaVia.UI.Shell.Configuration
                 try
                 {
                     // Show warning if file already exists and was not created by wizard
-                    if (File.Exists(DatabaseFullFileName) && !DatabaseFileCreatedByWizard)
+                    if (File.Exists(DatabaseFullFileName) && !(DatabaseFileCreatedByWizard && String.Equals(DatabaseFullFileName, createdDatabaseFullFileName, StringComparison.OrdinalIgnoreCase)))
                     {
                         this.Error = Resources.AccountConfigurationFileLocationControl_DataBaseFileAlreadyExists;
                     }
@@ -427,6 +428,7 @@ namespace DaldaVia.UI.Shell.Configuration
                                 // created without an exception. If creation fails, the partial
                                 // file is removed and the method returns early.
                                 DatabaseFileCreatedByWizard = true;
+                                createdDatabaseFullFileName = DatabaseFullFileName;
                             }
                             catch (Exception ex)
                             {
@@ -627,9 +629,9 @@ namespace DaldaVia.UI.Shell.Configuration
                 // Retrieve existing key or generate new key
                 byte[] blobEncryptionKey = null;
 
-                // A null password means "enter password" and a null repetition means "repeat
-                // password". An empty string is not null, so it passes these checks.
-                if (SignalDataPassword != null)
+                // A null password, or an empty new one, means "enter password" and a null
+                // repetition means "repeat password".
+                if (SignalDataPassword != null && (SignalDataPassword.Length > 0 || SignalDataPasswordAlreadySet))
                 {
                     if (SignalDataPasswordAlreadySet)
                     {
