@@ -29,7 +29,7 @@ namespace DaldaVia.UI.Common.Media
 
         public static String ConvertToString(Color color)
         {
-            return String.Format("#{1:X2}{2:X2}{3:X2}", color.A, color.R, color.G, color.B);
+            return String.Format("#{0:X2}{1:X2}{2:X2}{3:X2}", color.A, color.R, color.G, color.B);
         }
     }
 }
