@@ -43,9 +43,9 @@ namespace DaldaVia.Data.Export.Model
             this.Write(",\r\n\t\"AccessType\" : ");
             this.Write(PythonSyntax.EnumValue(permission.AccessType));
             this.Write(",\r\n\t\"Condition\" : '''");
-            this.Write(this.ToStringHelper.ToStringWithCulture(permission.Condition));
+            this.Write(this.ToStringHelper.ToStringWithCulture(permission.Condition).Replace("\\", "\\\\").Replace("\'", "\\\'"));
             this.Write("''',\r\n\t\"Message\" : '''");
-            this.Write(this.ToStringHelper.ToStringWithCulture(permission.Message));
+            this.Write(this.ToStringHelper.ToStringWithCulture(permission.Message).Replace("\\", "\\\\").Replace("\'", "\\\'"));
             this.Write("''',\r\n\t\"IsDisabled\" : ");
             this.Write(this.ToStringHelper.ToStringWithCulture(permission.IsDisabled));
             this.Write("\r\n\t})\r\n");
