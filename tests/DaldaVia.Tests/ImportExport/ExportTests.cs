@@ -138,5 +138,31 @@ namespace DaldaVia.Tests.ImportExport
                 Assert.Equal("Build", database.Context.SelectSingle("From P In Project Select P").GetMember("Title"));
             }
         }
+
+        [Fact]
+        public void QuotesAndBackslashesSurviveTheScriptOfAModelEntity()
+        {
+            var task = new ModelEntity { Name = "Task", InvariantFriendlyName = "Task", Ownership = Ownership.User, ElementGuid = Guid.NewGuid() };
+            task.Properties.Add(new TextProperty { Name = "State", InvariantFriendlyName = "State", MaxStorageSize = 20, IsNullable = true, DefaultValueExpression = "'open'" });
+            task.ValidationRules.Add(new ValidationRule { Name = "StateGiven", InvariantFriendlyName = "State given", Condition = "Current.State <> 'x'", Message = @"Give a state such as 'open' or 'C:\new'" });
+            task.Permissions.Add(new Permission { Name = "ReadAll", InvariantFriendlyName = "Read all", AccessType = PermissionType.Read, Condition = "True", Message = "Only for the 'owner'" });
+
+            var script = new StringBuilder();
+            var generator = new ModelEntityPythonGenerator(script);
+            generator.WritePreamble("model");
+            generator.WriteModelEntity(task, task.Name, "model");
+            generator.WriteEnd("model");
+
+            using (var database = new LocalDatabase())
+            {
+                database.Context.ExecuteScript(ExecutionInfo.FromString(script.ToString()));
+                database.Context.RefreshModel();
+
+                var created = database.Context.Model.Entities["Task"];
+                Assert.Equal("'open'", created.Properties["State"].DefaultValueExpression);
+                Assert.Equal(@"Give a state such as 'open' or 'C:\new'", created.ValidationRules["StateGiven"].Message);
+                Assert.Equal("Only for the 'owner'", created.Permissions["ReadAll"].Message);
+            }
+        }
     }
 }
