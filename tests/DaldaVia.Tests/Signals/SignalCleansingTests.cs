@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.ComponentModel.Composition;
 using System.ComponentModel.Composition.Hosting;
 using System.Linq;
+using System.Threading;
 using DaldaVia.Data;
 using DaldaVia.Data.DataModel;
 using DaldaVia.SignalCleansing;
@@ -42,6 +43,26 @@ namespace DaldaVia.Tests.Signals
                     .OrderBy(s => s.GetMember("BeginTime")).ToList();
                 Assert.Equal(new object[] { Day.AddHours(9.5), Day.AddHours(18), Day.AddHours(20) }, cleansed.Select(s => s.GetMember("EndTime")));
                 Assert.Equal(new object[] { true, true, false }, cleansed.Select(s => s.GetMember("Finalized")));
+            }
+        }
+
+        [Fact]
+        public void ACleansingAskedForAfterCancellationIsNotLeftInProgress()
+        {
+            using (var db = new SignalDatabase())
+            {
+                CompositionCatalog.Current = new CompositionContainer(new TypeCatalog(typeof(UserActiveSignalProvider)));
+                var manager = new CleansingManager(db.Context);
+
+                // On shutdown the orchestrator cancels and waits; a cleansing asked for afterwards does nothing.
+                manager.CancelAndWait();
+                manager.DoCleansingAsync();
+                for (var i = 0; i < 100 && manager.CleansingInProgress; i++)
+                {
+                    Thread.Sleep(50);
+                }
+
+                Assert.False(manager.CleansingInProgress);
             }
         }
 
