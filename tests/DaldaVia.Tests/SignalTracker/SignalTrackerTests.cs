@@ -60,6 +60,26 @@ namespace DaldaVia.Tests.SignalTracker
         }
 
         [Fact]
+        public void AConnectAtTheBeginOfItsLineageOpensAPeriod()
+        {
+            using (var db = new TrackerDatabase())
+            {
+                // The tracker records the connected interfaces at its start, the instant its lineage begins; one run
+                // ends at the instant the next begins.
+                var ended = db.NewLineage(Day.AddHours(8), Day.AddHours(12));
+                var running = db.NewLineage(Day.AddHours(12), Day.AddHours(15));
+                SaveSignal(db, "IpConnectSignal", ended, 8, "eth0");
+                SaveSignal(db, "IpConnectSignal", running, 12, "eth0");
+
+                var periods = new NetworkSignalProvider().FetchSignals(db.Context, 100).OrderBy(s => s.GetMember("BeginTime")).ToList();
+
+                Assert.Equal(
+                    new[] { "eth0 8 12 True", "eth0 12 15 False" },
+                    periods.Select(s => $"{s.GetMember("InterfaceName")} {((DateTime)s.GetMember("BeginTime")).Hour} {((DateTime)s.GetMember("EndTime")).Hour} {s.GetMember("Finalized")}"));
+            }
+        }
+
+        [Fact]
         public void QueuedSignalsOfEachTrackerAreSaved()
         {
             using (var db = new TrackerDatabase())
