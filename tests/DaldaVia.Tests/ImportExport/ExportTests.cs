@@ -82,6 +82,29 @@ namespace DaldaVia.Tests.ImportExport
         }
 
         [Fact]
+        public void ACellOfTheTemplateRowThatHoldsNoTextKeepsTheLaterValuesInTheirColumns()
+        {
+            var invoice = new ModelEntity { Name = "Invoice", Ownership = Ownership.User };
+            invoice.Properties.Add(new TextProperty { Name = "Number", MaxStorageSize = 20 });
+            new Model().Entities.Add(invoice);
+            var o = invoice.CreateEntityObject<EntityObject>();
+            o.SetMember("Number", "I-1");
+
+            using (var workbook = new XLWorkbook())
+            {
+                var sheet = workbook.AddWorksheet("Invoices");
+                sheet.Cell("A2").Value = "[=Current.Number]";
+                sheet.Cell("B2").Value = 5;
+                sheet.Cell("C2").Value = "paid";
+                sheet.Range("A2:C2").AddToNamed("TemplateRow");
+
+                XlsxExporter2.FillWorkBook(workbook, new[] { o }, new BoundCell[0], null, CancellationToken.None);
+
+                Assert.Equal(new[] { "I-1", "", "paid" }, Enumerable.Range(1, 3).Select(c => sheet.Cell(2, c).GetString()));
+            }
+        }
+
+        [Fact]
         public void LocalizationsAreExportedOnePathPerRowAndOneCulturePerColumn()
         {
             var localizer = new DefaultLocalizer();
