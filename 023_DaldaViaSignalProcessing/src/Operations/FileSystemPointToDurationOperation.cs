@@ -25,6 +25,8 @@ namespace DaldaVia.SignalProcessing.Operations
 
 		public DurationSignal[] DurationSignals { get; private set; }
 
+		private int performStarted;
+
 		/// <summary>
 		/// The two setters may arrive in either order; processing starts once both are set.
 		/// </summary>
@@ -67,7 +69,7 @@ namespace DaldaVia.SignalProcessing.Operations
 		/// </summary>
 		private void CheckPerform()
 		{
-			if (FileSystemSignals != null && DurationSignals != null)
+			if (FileSystemSignals != null && DurationSignals != null && System.Threading.Interlocked.CompareExchange(ref performStarted, 1, 0) == 0)
 			{
 				if(!CancellationToken.IsCancellationRequested)
 				{ 
