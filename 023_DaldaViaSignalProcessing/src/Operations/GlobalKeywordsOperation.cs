@@ -28,6 +28,8 @@ namespace DaldaVia.SignalProcessing.Operations
 
         public PhoneCallSignal[] PhoneCallSignals { get; private set; }
 
+        private int performStarted;
+
         public static string[] GetKeywordsFromWindowActiveSignal(WindowActiveSignal signal)
         {
             CamelCaseSplitter splitter = new CamelCaseSplitter();
@@ -103,7 +105,7 @@ namespace DaldaVia.SignalProcessing.Operations
 
         private void CheckPerform()
         {
-            if (WindowActiveSignals == null || FileSystemSignals == null || PhoneCallSignals == null)
+            if (WindowActiveSignals == null || FileSystemSignals == null || PhoneCallSignals == null || Interlocked.CompareExchange(ref performStarted, 1, 0) != 0)
                 return;
 
             if (CancellationToken.IsCancellationRequested)
