@@ -25,6 +25,8 @@ namespace DaldaVia.SignalProcessing.Operations.Details
 
         public SignalBase[] PhoneCallSignals { get; private set; }
 
+        private int performStarted;
+
         public HashSet<string> Keywords { get; private set; }
 
         /// <summary>
@@ -62,7 +64,7 @@ namespace DaldaVia.SignalProcessing.Operations.Details
         /// </summary>
         private void CheckPerform()
         {
-            if (WindowActiveSignals != null && FileSystemSignals != null && PhoneCallSignals != null)
+            if (WindowActiveSignals != null && FileSystemSignals != null && PhoneCallSignals != null && Interlocked.CompareExchange(ref performStarted, 1, 0) == 0)
             {
                 if (!CancellationToken.IsCancellationRequested)
                 {
