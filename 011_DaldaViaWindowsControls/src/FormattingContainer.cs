@@ -45,7 +45,6 @@ namespace DaldaVia.Windows.Controls
         /// </summary>
         private bool disposed = false;
         private SubscriptionToken formattingExpressionHasChangedEventToken;
-        private bool formattingExpressionSubscribed = true;
 
         /// <summary>
         /// Groups are static, so every container shares the same rules, and a change to one group
@@ -61,13 +60,7 @@ namespace DaldaVia.Windows.Controls
         /// </summary>
         public FormattingContainer()
         {
-            // Any change to any rule refreshes every subscribed container, whatever group or
-            // property was changed.
-            formattingExpressionHasChangedEventToken = EventAggregator.Instance.GetEvent<FormattingExpressionHasChangedEvent>().
-                Subscribe(o =>
-                {
-                    UpdateValues();
-                });
+            this.SubscribeFormattingExpressionHasChanged();
 
             // Loaded attaches the record handler and the rule-change subscription again after an
             // unload, and refreshes the values.
@@ -80,14 +73,9 @@ namespace DaldaVia.Windows.Controls
                         this.EntityObject.PropertyChanged += new PropertyChangedEventHandler(FormattingContainer_EntityObjectChanged);
                     }
 
-                    if (!formattingExpressionSubscribed)
+                    if (formattingExpressionHasChangedEventToken == null)
                     {
-                        formattingExpressionHasChangedEventToken = EventAggregator.Instance.GetEvent<FormattingExpressionHasChangedEvent>().
-                            Subscribe(o =>
-                            {
-                                UpdateValues();
-                            });
-                        formattingExpressionSubscribed = true;
+                        this.SubscribeFormattingExpressionHasChanged();
                     }
 
                     UpdateValues();
@@ -104,7 +92,20 @@ namespace DaldaVia.Windows.Controls
                     }
 
                     EventAggregator.Instance.GetEvent<FormattingExpressionHasChangedEvent>().Unsubscribe(formattingExpressionHasChangedEventToken);
-                    formattingExpressionSubscribed = false;
+                    formattingExpressionHasChangedEventToken = null;
+                });
+        }
+
+        /// <summary>
+        /// Any change to any rule refreshes every subscribed container, whatever group or
+        /// property was changed.
+        /// </summary>
+        private void SubscribeFormattingExpressionHasChanged()
+        {
+            formattingExpressionHasChangedEventToken = EventAggregator.Instance.GetEvent<FormattingExpressionHasChangedEvent>().
+                Subscribe(o =>
+                {
+                    UpdateValues();
                 });
         }
 

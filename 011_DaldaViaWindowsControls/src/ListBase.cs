@@ -523,7 +523,7 @@ namespace DaldaVia.Windows.Controls
 
         private static string EscapeStringLiteral(string value)
         {
-            return value.Replace("\\", "\\\\").Replace("'", "\\'");
+            return ConditionBuilder.EscapeTCQLString(value);
         }
 
         protected void AddItem(string defaultText)

@@ -710,7 +710,7 @@ namespace DaldaVia.Windows.Controls
                     if (collection.Count >= maxNumberOfRows && !showAllRows)
                     {
                         combobox.SearchFunction = searchText =>
-                            LoadDataFromList(false, searchText.Replace("\\", "\\\\").Replace("'", "\\'"));
+                            LoadDataFromList(false, ConditionBuilder.EscapeTCQLString(searchText));
                     }
                     else
                     {

@@ -1334,7 +1334,12 @@ namespace DaldaVia.UI.Common
 
         private readonly Dictionary<string, PropertyChangedEventHandler> forwardingHandlers = new Dictionary<string, PropertyChangedEventHandler>();
 
-        private PropertyChangedEventHandler ForwardingHandler(string settingName)
+        /// <summary>
+        /// Forwards changes inside a nested settings object as a change of the whole setting. The
+        /// handler is kept per setting name and removed before it is added, so repeated calls
+        /// leave one handler on the object.
+        /// </summary>
+        private void ForwardChanges(INotifyPropertyChanged settings, string settingName)
         {
             PropertyChangedEventHandler handler;
             if (!this.forwardingHandlers.TryGetValue(settingName, out handler))
@@ -1345,7 +1350,8 @@ namespace DaldaVia.UI.Common
                 };
                 this.forwardingHandlers[settingName] = handler;
             }
-            return handler;
+            settings.PropertyChanged -= handler;
+            settings.PropertyChanged += handler;
         }
 
         /// <summary>
@@ -1453,33 +1459,20 @@ namespace DaldaVia.UI.Common
             // Changes inside a nested settings object are forwarded as a change of the whole
             // setting, so listeners of this class see them. LoadSettings runs again after every
             // settings load, so each handler is removed before it is added, keeping one per object.
-            this.ApplicationDetailsSettings.PropertyChanged -= ForwardingHandler("ApplicationDetailsSettings");
-            this.ApplicationDetailsSettings.PropertyChanged += ForwardingHandler("ApplicationDetailsSettings");
-            this.FileTreeDetailsSettings.PropertyChanged -= ForwardingHandler("FileTreeDetailsSettings");
-            this.FileTreeDetailsSettings.PropertyChanged += ForwardingHandler("FileTreeDetailsSettings");
-            this.WindowTitleDetailsSettings.PropertyChanged -= ForwardingHandler("WindowTitleDetailsSettings");
-            this.WindowTitleDetailsSettings.PropertyChanged += ForwardingHandler("WindowTitleDetailsSettings");
-            this.KeywordsSettings.PropertyChanged -= ForwardingHandler("KeywordsSettings");
-            this.KeywordsSettings.PropertyChanged += ForwardingHandler("KeywordsSettings");
-            this.IPConnectionsSettings.PropertyChanged -= ForwardingHandler("IPConnectionsSettings");
-            this.IPConnectionsSettings.PropertyChanged += ForwardingHandler("IPConnectionsSettings");
-            this.AvailableWifisSettings.PropertyChanged -= ForwardingHandler("AvailableWifisSettings");
-            this.AvailableWifisSettings.PropertyChanged += ForwardingHandler("AvailableWifisSettings");
-            this.LocationSettings.PropertyChanged -= ForwardingHandler("LocationSettings");
-            this.LocationSettings.PropertyChanged += ForwardingHandler("LocationSettings");
-            this.UserWorkingHoursSettings.PropertyChanged -= ForwardingHandler("UserWorkingHoursSettings");
-            this.UserWorkingHoursSettings.PropertyChanged += ForwardingHandler("UserWorkingHoursSettings");
-            this.CalendarSettings.PropertyChanged -= ForwardingHandler("CalendarSettings");
-            this.CalendarSettings.PropertyChanged += ForwardingHandler("CalendarSettings");
-            this.FormattingProfilesSettings.PropertyChanged -= ForwardingHandler("FormattingProfilesSettings");
-            this.FormattingProfilesSettings.PropertyChanged += ForwardingHandler("FormattingProfilesSettings");
+            ForwardChanges(this.ApplicationDetailsSettings, "ApplicationDetailsSettings");
+            ForwardChanges(this.FileTreeDetailsSettings, "FileTreeDetailsSettings");
+            ForwardChanges(this.WindowTitleDetailsSettings, "WindowTitleDetailsSettings");
+            ForwardChanges(this.KeywordsSettings, "KeywordsSettings");
+            ForwardChanges(this.IPConnectionsSettings, "IPConnectionsSettings");
+            ForwardChanges(this.AvailableWifisSettings, "AvailableWifisSettings");
+            ForwardChanges(this.LocationSettings, "LocationSettings");
+            ForwardChanges(this.UserWorkingHoursSettings, "UserWorkingHoursSettings");
+            ForwardChanges(this.CalendarSettings, "CalendarSettings");
+            ForwardChanges(this.FormattingProfilesSettings, "FormattingProfilesSettings");
 
-            this.PdfReportViewerReportConfigurationSettings.PropertyChanged -= ForwardingHandler("PdfReportViewerReportConfigurationSettings");
-            this.PdfReportViewerReportConfigurationSettings.PropertyChanged += ForwardingHandler("PdfReportViewerReportConfigurationSettings");
-            this.PdfReportViewerLayoutConfigurationSettings.PropertyChanged -= ForwardingHandler("PdfReportViewerLayoutConfigurationSettings");
-            this.PdfReportViewerLayoutConfigurationSettings.PropertyChanged += ForwardingHandler("PdfReportViewerLayoutConfigurationSettings");
-            this.PdfReportViewerPageSetupConfigurationSettings.PropertyChanged -= ForwardingHandler("PdfReportViewerPageSetupConfigurationSettings");
-            this.PdfReportViewerPageSetupConfigurationSettings.PropertyChanged += ForwardingHandler("PdfReportViewerPageSetupConfigurationSettings");
+            ForwardChanges(this.PdfReportViewerReportConfigurationSettings, "PdfReportViewerReportConfigurationSettings");
+            ForwardChanges(this.PdfReportViewerLayoutConfigurationSettings, "PdfReportViewerLayoutConfigurationSettings");
+            ForwardChanges(this.PdfReportViewerPageSetupConfigurationSettings, "PdfReportViewerPageSetupConfigurationSettings");
 
             // Applies the stored culture to the calling thread. The CurrentUICultureInfo getter
             // also sets the process-wide default thread cultures the first time it creates the

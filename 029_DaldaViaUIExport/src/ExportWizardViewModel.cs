@@ -189,9 +189,11 @@ namespace DaldaVia.UI.Export
             // error.
             if (type == typeof(ExportWizardChooseTemplate))
             {
-                // Check if file exists.
+                // Ensure we have the extension.
                 if (!string.IsNullOrEmpty(this.DestinationPath) && System.IO.Path.GetExtension(this.DestinationPath).ToLowerInvariant() != ".xlsx")
                     this.DestinationPath = this.DestinationPath + ".xlsx";
+
+                // Check if file exists.
                 if (System.IO.File.Exists(this.DestinationPath))
                 {
                     // Ask question.
@@ -225,10 +227,6 @@ namespace DaldaVia.UI.Export
                     this.DestinationPath = System.IO.Path.GetTempFileName() + ".xlsx";
                     this.IsTemporaryPath = true;
                 }
-
-                // Ensure we have the extension.
-                if (System.IO.Path.GetExtension(this.DestinationPath).ToLowerInvariant() != ".xlsx")
-                    this.DestinationPath = this.DestinationPath + ".xlsx";
 
                 // Check if template is valid.
                 string templateFile = this.UseTemplate ? this.TemplatePath : null;
