@@ -575,97 +575,97 @@ namespace DaldaVia.Data.DataModel
         /// </summary>
         public ModelElement GetModelElementByUuid(Guid guid)
         {
-            var model1 = this.Entities.Where(e => e.ElementGuid == guid);
-            if (model1.Count() == 1)
+            var matchingEntities = this.Entities.Where(e => e.ElementGuid == guid);
+            if (matchingEntities.Count() == 1)
             {
-                return model1.First();
+                return matchingEntities.First();
             }
 
             foreach (var element in this.Entities)
             {
-                var model2 = element.Properties.Where(e => e.ElementGuid == guid);
-                if (model2.Count() == 1)
+                var matchingProperties = element.Properties.Where(e => e.ElementGuid == guid);
+                if (matchingProperties.Count() == 1)
                 {
-                    return model2.First();
+                    return matchingProperties.First();
                 }
 
-                var model3 = element.Properties.SelectMany(p => p.Permissions).Where(p => p.ElementGuid == guid);
-                if (model3.Count() == 1)
+                var matchingPropertyPermissions = element.Properties.SelectMany(p => p.Permissions).Where(p => p.ElementGuid == guid);
+                if (matchingPropertyPermissions.Count() == 1)
                 {
-                    return model3.First();
+                    return matchingPropertyPermissions.First();
                 }
 
-                var model4 = element.AllRelations.Where(e => e.ElementGuid == guid);
-                if (model4.Count() == 1)
+                var matchingRelations = element.AllRelations.Where(e => e.ElementGuid == guid);
+                if (matchingRelations.Count() == 1)
                 {
-                    return model4.First();
+                    return matchingRelations.First();
                 }
                 
-                var model5 = element.ValidationRules.Where(e => e.ElementGuid == guid);
-                if (model5.Count() == 1)
+                var matchingValidationRules = element.ValidationRules.Where(e => e.ElementGuid == guid);
+                if (matchingValidationRules.Count() == 1)
                 {
-                    return model5.First();
+                    return matchingValidationRules.First();
                 }
 
-                var model6 = element.Triggers.Where(e => e.ElementGuid == guid);
-                if (model6.Count() == 1)
+                var matchingTriggers = element.Triggers.Where(e => e.ElementGuid == guid);
+                if (matchingTriggers.Count() == 1)
                 {
-                    return model6.First();
+                    return matchingTriggers.First();
                 }
 
-                var model7 = element.ImplementedInterfaces.Where(e => e.ElementGuid == guid);
-                if (model7.Count() == 1)
+                var matchingInterfaces = element.ImplementedInterfaces.Where(e => e.ElementGuid == guid);
+                if (matchingInterfaces.Count() == 1)
                 {
-                    return model7.First();
+                    return matchingInterfaces.First();
                 }
 
-                var model8 = element.Permissions.Where(p => p.ElementGuid == guid);
-                if (model8.Count() == 1)
+                var matchingEntityPermissions = element.Permissions.Where(p => p.ElementGuid == guid);
+                if (matchingEntityPermissions.Count() == 1)
                 {
-                    return model8.First();
+                    return matchingEntityPermissions.First();
                 }
             }
 
-            var model9 = this.Actions.Where(e => e.ElementGuid == guid);
-            if (model9.Count() == 1)
+            var matchingActions = this.Actions.Where(e => e.ElementGuid == guid);
+            if (matchingActions.Count() == 1)
             {
-                return model9.First();
+                return matchingActions.First();
             }
 
-            var model10 = this.Actions.SelectMany(p => p.Permissions).Where(p => p.ElementGuid == guid);
-            if (model10.Count() == 1)
+            var matchingActionPermissions = this.Actions.SelectMany(p => p.Permissions).Where(p => p.ElementGuid == guid);
+            if (matchingActionPermissions.Count() == 1)
             {
-                return model10.First();
+                return matchingActionPermissions.First();
             }
 
-            var model11 = EntityViews.SelectMany(v => v.Permissions).Where(p => p.ElementGuid == guid);
-            if (model11.Count() == 1)
+            var matchingViewPermissions = EntityViews.SelectMany(v => v.Permissions).Where(p => p.ElementGuid == guid);
+            if (matchingViewPermissions.Count() == 1)
             {
-                return model11.First();
+                return matchingViewPermissions.First();
             }
 
-            var model12 = EntityViews.Where(e => e.ElementGuid == guid);
-            if (model12.Count() == 1)
+            var matchingViews = EntityViews.Where(e => e.ElementGuid == guid);
+            if (matchingViews.Count() == 1)
             {
-                return model12.First();
+                return matchingViews.First();
             }
           
-            var model13 = NamedSetDefinitions.Where(e => e.ElementGuid == guid);
-            if (model13.Count() == 1)
+            var matchingNamedSets = NamedSetDefinitions.Where(e => e.ElementGuid == guid);
+            if (matchingNamedSets.Count() == 1)
             {
-                return model13.First();
+                return matchingNamedSets.First();
             }
 
-            var model14 = Cultures.Where(e => e.ElementGuid == guid);
-            if (model14.Count() == 1)
+            var matchingCultures = Cultures.Where(e => e.ElementGuid == guid);
+            if (matchingCultures.Count() == 1)
             {
-                return model14.First();
+                return matchingCultures.First();
             }
 
-            var model15 = Permissions.Where(p => p.ElementGuid == guid);
-            if (model15.Count() == 1)
+            var matchingModelPermissions = Permissions.Where(p => p.ElementGuid == guid);
+            if (matchingModelPermissions.Count() == 1)
             {
-                return model15.First();
+                return matchingModelPermissions.First();
             }
 
             return null;
