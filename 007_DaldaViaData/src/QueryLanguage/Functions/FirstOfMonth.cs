@@ -30,21 +30,21 @@ namespace DaldaVia.Data.QueryLanguage.Functions
       // The out parameter reports whether the source is nullable, which decides the unwrapping
       // below.
       Expression sourceParameter = ExpressionTreeTranslator.ConvertToExpressionTree(function.Children[1] as DaldaViaCommonTree, param, this.EnvironmentParameter, modelEntity, out expressionType, this.IgnorePermissions, this.ExpressionParameters);
-            MethodInfo m1 = typeof(DateTime?).GetMethod("get_Value", BindingFlags.IgnoreCase | BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.GetProperty);
-            MethodInfo m2 = typeof(DateTime).GetMethod("get_Year", BindingFlags.IgnoreCase | BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.GetProperty);
-            MethodInfo m3 = typeof(DateTime).GetMethod("get_Month", BindingFlags.IgnoreCase | BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.GetProperty);
+            MethodInfo getValue = typeof(DateTime?).GetMethod("get_Value", BindingFlags.IgnoreCase | BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.GetProperty);
+            MethodInfo getYear = typeof(DateTime).GetMethod("get_Year", BindingFlags.IgnoreCase | BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.GetProperty);
+            MethodInfo getMonth = typeof(DateTime).GetMethod("get_Month", BindingFlags.IgnoreCase | BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.GetProperty);
            
 
             // A DateTime? source is unwrapped with Value, which throws at run time when it is
             // null.
             if (expressionType.IsNullableType())
             {
-                sourceParameter = Expression.Call(sourceParameter, m1);
+                sourceParameter = Expression.Call(sourceParameter, getValue);
             }
             
             // Builds a new date on day 1 of the same year and month, dropping the time, so 17 Mar
             // 2024 14:30 becomes 1 Mar 2024 00:00.
-            return Expression.New(typeof(DateTime).GetConstructor(new Type[] { typeof(int), typeof(int), typeof(int) }), Expression.Call(sourceParameter, m2), Expression.Call(sourceParameter, m3), Expression.Constant(1));
+            return Expression.New(typeof(DateTime).GetConstructor(new Type[] { typeof(int), typeof(int), typeof(int) }), Expression.Call(sourceParameter, getYear), Expression.Call(sourceParameter, getMonth), Expression.Constant(1));
         }
 
         /// <summary>

@@ -29,25 +29,25 @@ namespace DaldaVia.Data.QueryLanguage.Functions
       Type expressionType = typeof(DateTime);
       // The out parameter tells whether the source is nullable and needs unwrapping.
       Expression sourceParameter = ExpressionTreeTranslator.ConvertToExpressionTree(function.Children[1] as DaldaViaCommonTree, param, this.EnvironmentParameter, modelEntity, out expressionType, this.IgnorePermissions, this.ExpressionParameters);
-      MethodInfo m1 = typeof(DateTime?).GetMethod("get_Value", BindingFlags.IgnoreCase | BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.GetProperty);
-      MethodInfo m2 = typeof(DateTime).GetMethod("get_Year", BindingFlags.IgnoreCase | BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.GetProperty);
-      MethodInfo m3 = typeof(DateTime).GetMethod("get_Month", BindingFlags.IgnoreCase | BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.GetProperty);
+      MethodInfo getValue = typeof(DateTime?).GetMethod("get_Value", BindingFlags.IgnoreCase | BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.GetProperty);
+      MethodInfo getYear = typeof(DateTime).GetMethod("get_Year", BindingFlags.IgnoreCase | BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.GetProperty);
+      MethodInfo getMonth = typeof(DateTime).GetMethod("get_Month", BindingFlags.IgnoreCase | BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.GetProperty);
       // AddMonths and AddDays are looked up as public instance methods; each has a single
       // overload, so the lookup is unambiguous.
-      MethodInfo m4 = typeof(DateTime).GetMethod("AddMonths", BindingFlags.Instance | BindingFlags.Public);
-      MethodInfo m5 = typeof(DateTime).GetMethod("AddDays", BindingFlags.Instance | BindingFlags.Public);
+      MethodInfo addMonths = typeof(DateTime).GetMethod("AddMonths", BindingFlags.Instance | BindingFlags.Public);
+      MethodInfo addDays = typeof(DateTime).GetMethod("AddDays", BindingFlags.Instance | BindingFlags.Public);
 
 
       // A DateTime? source is unwrapped with Value, which throws at run time when the value is
       // missing.
       if (expressionType.IsNullableType())
       {
-        sourceParameter = Expression.Call(sourceParameter, m1);
+        sourceParameter = Expression.Call(sourceParameter, getValue);
       }
 
       // Takes the first of the month, adds one month and subtracts one day, so 17 Feb 2024 becomes
       // 1 Mar 2024, then 29 Feb 2024; the time is dropped.
-      return Expression.Call(Expression.Call(Expression.New(typeof(DateTime).GetConstructor(new Type[] { typeof(int), typeof(int), typeof(int) }), Expression.Call(sourceParameter, m2), Expression.Call(sourceParameter, m3), Expression.Constant(1)), m4, Expression.Constant(1)), m5, Expression.Constant(Convert.ToDouble(-1)));
+      return Expression.Call(Expression.Call(Expression.New(typeof(DateTime).GetConstructor(new Type[] { typeof(int), typeof(int), typeof(int) }), Expression.Call(sourceParameter, getYear), Expression.Call(sourceParameter, getMonth), Expression.Constant(1)), addMonths, Expression.Constant(1)), addDays, Expression.Constant(Convert.ToDouble(-1)));
     }
 
     /// <summary>
