@@ -73,7 +73,7 @@ namespace DaldaVia.Data.QueryLanguage
 
 		public bool IsRightOperandInLiteralList
 		{
-			get { return ((DaldaViaCommonTree)Children[1]).Type == 43; }
+			get { return ((DaldaViaCommonTree)Children[1]).Type == QueryLanguageParser.INLITERALLIST; }
 		}
 
 		public bool IsRightOperandGuidList { get; private set; }
@@ -163,7 +163,7 @@ namespace DaldaVia.Data.QueryLanguage
 							}
 						}
 					}
-					var primitiveNodeTypes = RightOperandList.Select(m => m.Type).Where(x => x != 56).Distinct().ToArray();
+					var primitiveNodeTypes = RightOperandList.Select(m => m.Type).Where(x => x != QueryLanguageParser.LITERALNULL).Distinct().ToArray();
 					var TVPCapable = TargetSupportsTVP;
 					// The list is collapsed into a table-valued parameter only when the items
 					// share one node kind (type 56 is ignored in this count) and the root
@@ -175,16 +175,16 @@ namespace DaldaVia.Data.QueryLanguage
 						int primitiveNodeType = primitiveNodeTypes.Single();
 						switch (primitiveNodeType)
 						{
-							case 48:
-							case 49:
-							case 50:
-							case 52:
-							case 56:
-							case 57:
-							case 60:
+							case QueryLanguageParser.LITERALBOOLEAN:
+							case QueryLanguageParser.LITERALDATE:
+							case QueryLanguageParser.LITERALDATETIME:
+							case QueryLanguageParser.LITERALGUID:
+							case QueryLanguageParser.LITERALNULL:
+							case QueryLanguageParser.LITERALNUMERIC:
+							case QueryLanguageParser.LITERALSTRING:
 								items = RightOperandList.OfType<AstLiteral>().Select(ov => ov.Value).ToArray();
 								break;
-							case 83:
+							case QueryLanguageParser.PARAMETERACCESS:
 								items = RightOperandList.OfType<AstParameter>().Select(x => x.Text).Select(x =>
 								{
 									object parameterValue = null;
@@ -309,7 +309,7 @@ namespace DaldaVia.Data.QueryLanguage
 				IsRightOperandGuidList = table.Columns[0].DataType == typeof(Guid);
 				var parameterName = parameterNamePrefix;
 				sourceContext.AddParameter(QueryParameter.CreateInternal(parameterName, table));
-				var ast = adaptor.Create(83, parameterName);
+				var ast = adaptor.Create(QueryLanguageParser.PARAMETERACCESS, parameterName);
 
 				// Replacing child 1 makes IsRightOperandParameter true from now on, so later
 				// passes see a table parameter rather than a list.
@@ -322,7 +322,7 @@ namespace DaldaVia.Data.QueryLanguage
 				foreach (object item in items)
 				{
 					var paramName = String.Format("{0}_{1}", parameterNamePrefix, parameterIndex);
-					var param = adaptor.Create(83, paramName);
+					var param = adaptor.Create(QueryLanguageParser.PARAMETERACCESS, paramName);
 					adaptor.AddChild(setNode, param);
 					if (!sourceContext.Parameters.Select(p => p.Name).Contains(paramName))
 					{
@@ -342,7 +342,7 @@ namespace DaldaVia.Data.QueryLanguage
 			// The fixed suffix lets repeated validation find the existing parameter instead of
 			// adding a duplicate.
 			var paramName = String.Format("{0}_{1}", parameterNamePrefix, "NullProxy");
-			var param = adaptor.Create(83, paramName);
+			var param = adaptor.Create(QueryLanguageParser.PARAMETERACCESS, paramName);
 			adaptor.AddChild(setNode, param);
 			if (!sourceContext.Parameters.Select(p => p.Name).Contains(paramName))
 			{

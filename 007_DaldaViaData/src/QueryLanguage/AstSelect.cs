@@ -446,7 +446,7 @@ namespace DaldaVia.Data.QueryLanguage
 							// Get all scales from source property member accesses and derive new member scale from that.
 							int[] scales = parseNodes
 								.OfType<AstMemberAccess>().Where(p => p.GetClrType() == typeof(decimal)).Select(p => p.SourceEntity.Properties[p.Member]).Select(p => (p is NumericProperty) ? ((NumericProperty)p).Scale : 2)
-								.Concat(parseNodes.OfType<AstBinaryOperator>().Select(p => (p.Type == 86 || p.Type == 68) ? 0 : 2))
+								.Concat(parseNodes.OfType<AstBinaryOperator>().Select(p => (p.Type == QueryLanguageParser.PLUS || p.Type == QueryLanguageParser.MINUS) ? 0 : 2))
 								.Concat(parseNodes.OfType<AstLiteral>().Select(p => (p.IsNumeric ? p.Scale : 2)))
 								.Concat(parseNodes.Where(p => p is AstFunction).Select(p => 2)) // If functions have been used, set a default scale.
 								.ToArray();

@@ -307,10 +307,10 @@ namespace DaldaVia.Data.QueryLanguage
                 // A new adaptor and symbol per member, so no node instance is shared between
                 // members.
                 BaseTreeAdaptor adaptor = new QueryLanguageTreeAdaptor();
-                // Token type 38 is taken to be the member source symbol; the first child of each
+                // An IDENTIFIER token is taken to be the member source symbol; the first child of each
                 // member access is replaced by it.
                 var memberSymbol =
-                    adaptor.Create(38, targetSource) as DaldaViaCommonTree;
+                    adaptor.Create(QueryLanguageParser.IDENTIFIER, targetSource) as DaldaViaCommonTree;
                 adaptor.ReplaceChildren(member, 0, 0, memberSymbol);
             }
 

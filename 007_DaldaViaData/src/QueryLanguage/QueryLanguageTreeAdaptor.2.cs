@@ -35,97 +35,97 @@ namespace DaldaVia.Data.QueryLanguage
 			{
 				switch (payload.Type)
 				{
-					case 96:
+					case QueryLanguageParser.STMT:
 						return new AstStatement(payload);
 
-					case 29:
+					case QueryLanguageParser.FROM:
 						return new AstFrom(payload);
 
-					case 90:
+					case QueryLanguageParser.SELECT:
 						return new AstSelect(payload);
 
-					case 106:
+					case QueryLanguageParser.WHERE:
 						return new AstWhere(payload);
 
-					case 65:
+					case QueryLanguageParser.MEMBERACCESS:
 						return new AstMemberAccess(payload);
 						
-					case 25:
+					case QueryLanguageParser.ENVIRONMENTACCESS:
 						return new AstEnvironmentAccess(payload);
 
-					case 48:
-					case 49:
-					case 50:
-					case 52:
-					case 57:
-					case 60:
-					case 61:
+					case QueryLanguageParser.LITERALBOOLEAN:
+					case QueryLanguageParser.LITERALDATE:
+					case QueryLanguageParser.LITERALDATETIME:
+					case QueryLanguageParser.LITERALGUID:
+					case QueryLanguageParser.LITERALNUMERIC:
+					case QueryLanguageParser.LITERALSTRING:
+					case QueryLanguageParser.LITERALTIME:
 						// Several literal token types share one factory that picks the concrete
 						// literal node.
 						return AstLiteral.CreateAstLiteral(payload);
 
-					case 56:
+					case QueryLanguageParser.LITERALNULL:
 						return new AstNullLiteral(payload);
 
-					case 66:
+					case QueryLanguageParser.MEMBERDECLARATOR:
 						return new AstMemberDeclarator(payload);
 
-					case 30:
+					case QueryLanguageParser.FUNCTION:
 						return new AstFunction(payload);
 
-					case 22:
-					case 68:
-					case 69:
-					case 70:
-					case 86:
+					case QueryLanguageParser.DIV:
+					case QueryLanguageParser.MINUS:
+					case QueryLanguageParser.MOD:
+					case QueryLanguageParser.MULT:
+					case QueryLanguageParser.PLUS:
 						return new AstBinaryOperator(payload);
 
-					case 21:
-					case 26:
-					case 31:
-					case 32:
-					case 46:
-					case 47:
-					case 63:
-					case 76:
+					case QueryLanguageParser.DIFFERENT:
+					case QueryLanguageParser.EQUAL:
+					case QueryLanguageParser.GREATERTHAN:
+					case QueryLanguageParser.GTEQ:
+					case QueryLanguageParser.LESSTHAN:
+					case QueryLanguageParser.LIKE:
+					case QueryLanguageParser.LTEQ:
+					case QueryLanguageParser.NOTLIKE:
 						return new AstRelationalOperator(payload);
 
-					case 39:
-					case 75:
+					case QueryLanguageParser.IN:
+					case QueryLanguageParser.NOTIN:
 						return new AstInOperator(payload);
 
-					case 5:
-					case 78:
+					case QueryLanguageParser.AND:
+					case QueryLanguageParser.OR:
 						return new AstLogicalOperator(payload);
 
-					case 83:
+					case QueryLanguageParser.PARAMETERACCESS:
 						return new AstParameter(payload);
 
-					case 4:
+					case QueryLanguageParser.AGGREGATIONFUNCTION:
 						return new AstAggregateFunction(payload);
 
-					case 80:
+					case QueryLanguageParser.ORDERBY:
 						return new AstOrderBy(payload);
 
-					case 35:
+					case QueryLanguageParser.HASCHANGED:
 						return new AstHasChangedFunction(payload);
 
-					case 81:
+					case QueryLanguageParser.ORDERBYEXPRESSION:
 						return new AstOrderByExpression(payload);
 
-					case 94:
+					case QueryLanguageParser.SKIP:
 						return new AstSkip(payload);
 
-					case 100:
+					case QueryLanguageParser.TAKE:
 						return new AstTake(payload);
 
-					case 92:
+					case QueryLanguageParser.SET:
 						return new AstSet(payload);
 
-					case 42:
+					case QueryLanguageParser.INCLUDECONDITIONAL:
 						return new AstIncludeConditional(payload);
 
-					case 38:
+					case QueryLanguageParser.IDENTIFIER:
 						return new AstIdentifier(payload);
 				}
 			}
@@ -167,8 +167,8 @@ namespace DaldaVia.Data.QueryLanguage
 				AstInOperator inOperator = child as AstInOperator;
 				if (inOperator != null)
 				{
-					// Token 75 marks the negated form; 39 is the plain in.
-					inOperator.Negated = (inOperator.Type == 75);
+					// NOTIN marks the negated form; IN is the plain in.
+					inOperator.Negated = (inOperator.Type == QueryLanguageParser.NOTIN);
 				}
 
 				AstStatement rootNode = t as AstStatement;
@@ -216,28 +216,28 @@ namespace DaldaVia.Data.QueryLanguage
 				{
 					switch (((DaldaViaCommonTree)child).Type)
 					{
-						case 29:
+						case QueryLanguageParser.FROM:
 							AstFrom fromClause = child as AstFrom;
 							if (fromClause != null)
 							{
 								rootNode.FromClause = fromClause;
 							}
 							break;
-						case 106:
+						case QueryLanguageParser.WHERE:
 							AstWhere whereClause = child as AstWhere;
 							if (whereClause != null)
 							{
 								rootNode.WhereClause = whereClause;
 							}
 							break;
-						case 90:
+						case QueryLanguageParser.SELECT:
 							AstSelect selectClause = child as AstSelect;
 							if (selectClause != null)
 							{
 								rootNode.SelectClause = selectClause;
 
 								// Get the number of max elements to select
-								DaldaViaCommonTree astTopNode = selectClause.Children.FirstOrDefault(c => c.Type == 102) as DaldaViaCommonTree;
+								DaldaViaCommonTree astTopNode = selectClause.Children.FirstOrDefault(c => c.Type == QueryLanguageParser.Top) as DaldaViaCommonTree;
 								if (astTopNode != null)
 								{
 									selectClause.HasTopClause = true;
@@ -248,17 +248,17 @@ namespace DaldaVia.Data.QueryLanguage
 								}
 							}
 							break;
-						case 80:								
+						case QueryLanguageParser.ORDERBY:								
 								rootNode.OrderByClause = BuildOrderByClause((DaldaViaCommonTree)child);
 							break;
 
-						case 94:
+						case QueryLanguageParser.SKIP:
 							AstSkip astSkipNode = child as AstSkip;
 							astSkipNode.NumberOfElementsToSkip = Convert.ToInt32(astSkipNode.Children.First().Text);
 							rootNode.SkipClause = astSkipNode;
 							break;
 
-						case 100:
+						case QueryLanguageParser.TAKE:
 							AstTake astTakeNode = child as AstTake;
 							astTakeNode.NumberOfElementsToTake = Convert.ToInt32(astTakeNode.Children.First().Text);
 							rootNode.TakeClause = astTakeNode;
@@ -271,15 +271,15 @@ namespace DaldaVia.Data.QueryLanguage
 				{
 					switch (((DaldaViaCommonTree)child).Type)
 					{
-						case 38:
+						case QueryLanguageParser.IDENTIFIER:
 							astFromNode.Alias = ((DaldaViaCommonTree)child).Text;
 							break;
 
-                        case 19:
+                        case QueryLanguageParser.DEAD:
                             astFromNode.IsDeadQuery = true;
                             break;
 
-						case 95:
+						case QueryLanguageParser.SOURCE:
 							astFromNode.SourceEntityName = (((DaldaViaCommonTree)child).Children[0] as DaldaViaCommonTree).Text;
 							if (((DaldaViaCommonTree)child).Children.Count > 1)
 							{
@@ -293,11 +293,11 @@ namespace DaldaVia.Data.QueryLanguage
 									}
 
 									CommonTree includeTree = (CommonTree)((CommonTree)child).Children[index];
-									if (includeTree.Type == 41)
+									if (includeTree.Type == QueryLanguageParser.INCLUDEALL)
 									{
 										astFromNode.IncludeAll = true;
 									}
-									else if (includeTree.Type == 42)
+									else if (includeTree.Type == QueryLanguageParser.INCLUDECONDITIONAL)
 									{
 										AstIncludeConditional include = includeTree as AstIncludeConditional;
 										// A conditional include expects alias, backreference and
@@ -327,11 +327,11 @@ namespace DaldaVia.Data.QueryLanguage
 							}
 							break;
 
-						case 23:
-						case 40:
+						case QueryLanguageParser.DOT:
+						case QueryLanguageParser.INCLUDE:
 							astFromNode.SourceEntityName = (((DaldaViaCommonTree)child).Text);
 							break;
-						case 13:
+						case QueryLanguageParser.CORRELATION:
 							astFromNode.SourceEntityName = ((DaldaViaCommonTree)((DaldaViaCommonTree)child).Children[0]).Text;
 							if (((DaldaViaCommonTree)child).Children.Count > 1)
 							{
@@ -394,7 +394,7 @@ namespace DaldaVia.Data.QueryLanguage
 				// select * into and select {x to y} into AstSelect node processing
 				IList<Antlr.Runtime.Tree.ITree> children = commonTreeChild.Children;
 				select.SelectList = new List<AstMemberDeclarator>();
-				if (children[0].Type == 73 && !String.IsNullOrEmpty(children[0].Text))
+				if (children[0].Type == QueryLanguageParser.NEWWITHLITERAL && !String.IsNullOrEmpty(children[0].Text))
 				{
 					select.Identifier = (DaldaViaCommonTree)children[0];
 				}
@@ -423,16 +423,16 @@ namespace DaldaVia.Data.QueryLanguage
 			}
 
 			// select * into single node
-			if (commonTreeChild.Type == 73)
+			if (commonTreeChild.Type == QueryLanguageParser.NEWWITHLITERAL)
 			{
-				if (commonTreeChild.Type == 73 && !String.IsNullOrEmpty(commonTreeChild.Text))
+				if (commonTreeChild.Type == QueryLanguageParser.NEWWITHLITERAL && !String.IsNullOrEmpty(commonTreeChild.Text))
 				{
 					select.Identifier = commonTreeChild;
 				}
 			}
 			else
 			{
-				if (commonTreeChild.Type == 66)
+				if (commonTreeChild.Type == QueryLanguageParser.MEMBERDECLARATOR)
 				{
 					if (select.SelectList == null)
 					{
@@ -441,11 +441,11 @@ namespace DaldaVia.Data.QueryLanguage
 					AstMemberDeclarator memberDeclaratorNode = commonTreeChild as AstMemberDeclarator;
 					select.SelectList.Add(memberDeclaratorNode);
 				}
-				else if (commonTreeChild.Type == 38)
+				else if (commonTreeChild.Type == QueryLanguageParser.IDENTIFIER)
 				{
 					select.Identifier = commonTreeChild;
 				}
-				else if (commonTreeChild.Type == 108)
+				else if (commonTreeChild.Type == QueryLanguageParser.WITH)
 				{
 					foreach (DaldaViaCommonTree child in commonTreeChild.Children.Cast<DaldaViaCommonTree>())
 					{

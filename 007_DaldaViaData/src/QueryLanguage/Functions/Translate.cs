@@ -50,7 +50,7 @@ namespace DaldaVia.Data.QueryLanguage.Functions
             // ExpressionParameters.
             UnaryExpression defaultValueTree = Expression.Convert(
                 ExpressionTreeTranslator.ConvertToExpressionTree(
-                function.Children.Count == 3 ? (DaldaViaCommonTree)function.Children[2] : adaptor.Create(56, "Null") as DaldaViaCommonTree,
+                function.Children.Count == 3 ? (DaldaViaCommonTree)function.Children[2] : adaptor.Create(QueryLanguageParser.LITERALNULL, "Null") as DaldaViaCommonTree,
                 param,
                 this.EnvironmentParameter,
                 modelEntity,
