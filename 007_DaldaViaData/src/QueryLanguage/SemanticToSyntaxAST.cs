@@ -138,11 +138,11 @@ namespace DaldaVia.Data.QueryLanguage
                     // Member shapes are tried in turn: a bare identifier, a single member access,
                     // and a single name = expression assignment. A declarator matching none of
                     // them is skipped without an error.
-                    if (astMemberDeclarator.Value.Type == TCQLTokens.IDENT)
+                    if (astMemberDeclarator.Value.Type == QueryLanguageParser.IDENTIFIER)
                     {
                         memberDeclarations.Add(TCQLExpression.Member(identifier, astMemberDeclarator.Value.Text));
                     }
-                    else if ((astMemberDeclarator.ChildCount == 1) && (astMemberDeclarator.Children[0].Type == TCQLTokens.MEMBER_ACCESS))
+                    else if ((astMemberDeclarator.ChildCount == 1) && (astMemberDeclarator.Children[0].Type == QueryLanguageParser.MEMBERACCESS))
                     {
                         AstMemberAccess astMemberAccess = astMemberDeclarator.Value as AstMemberAccess;
 
@@ -150,7 +150,7 @@ namespace DaldaVia.Data.QueryLanguage
                         // receives only the converted access.
                         memberDeclarations.Add(TCQLExpression.Member(ConvertExpression(astMemberAccess) as MemberAccess));
                     }
-                    else if ((astMemberDeclarator.ChildCount == 1) && (astMemberDeclarator.Children[0].Type == TCQLTokens.EQUALS))
+                    else if ((astMemberDeclarator.ChildCount == 1) && (astMemberDeclarator.Children[0].Type == QueryLanguageParser.EQUAL))
                     {
                         memberDeclarations.Add(TCQLExpression.Member(identifier, ConvertExpression(astMemberDeclarator.Value)));
                     }
@@ -164,8 +164,8 @@ namespace DaldaVia.Data.QueryLanguage
         }
 
         /// <summary>
-        /// Maps a literal node to a constant. Typed literals are checked first, then null. DECIMAL
-        /// tokens are kept as their source text rather than converted to a number. An unmatched
+        /// Maps a literal node to a constant. Typed literals are checked first, then null. STRINGLITERAL
+        /// tokens are kept as their source text. An unmatched
         /// node throws ArgumentException.
         /// </summary>
         internal static Syntax.Constant ConvertLiteral(DaldaViaCommonTree node)
@@ -177,22 +177,22 @@ namespace DaldaVia.Data.QueryLanguage
             {
                 switch (literal.Type)
                 {
-                    // Only TRUE is listed, and its boxed bool value is passed through unchanged.
-                    case TCQLTokens.TRUE:
+                    // A boolean literal passes its boxed bool value through unchanged.
+                    case QueryLanguageParser.LITERALBOOLEAN:
                         return TCQLExpression.Constant((bool) literal.Value);
-                    case TCQLTokens.STRING:
+                    case QueryLanguageParser.LITERALSTRING:
                         // The lexer leaves quote escapes in the text. Here \' becomes ' and \"
                         // becomes ".
                         return TCQLExpression.Constant(literal.Text.Replace("\\'", "'").Replace(@"\""", @""""));
-                    case TCQLTokens.INTEGER:
-                        // INTEGER literals are unboxed as decimal, so the tree must store a
+                    case QueryLanguageParser.LITERALNUMERIC:
+                        // Numeric literals are unboxed as decimal, so the tree must store a
                         // decimal rather than an int, or the cast fails.
                         return TCQLExpression.Constant((decimal) literal.Value);
-                    case TCQLTokens.DATE:
+                    case QueryLanguageParser.LITERALDATE:
                         return TCQLExpression.DateConstant((DateTime) literal.Value);
-                    case TCQLTokens.DATETIME:
+                    case QueryLanguageParser.LITERALDATETIME:
                         return TCQLExpression.DateTimeConstant((DateTime) literal.Value);
-                    case TCQLTokens.GUID:
+                    case QueryLanguageParser.LITERALGUID:
                         return TCQLExpression.Constant((Guid)literal.Value);
                 }
             }
@@ -200,7 +200,7 @@ namespace DaldaVia.Data.QueryLanguage
             {
                 return TCQLExpression.Null;
             }
-            if (node.Type == TCQLTokens.DECIMAL)
+            if (node.Type == QueryLanguageParser.STRINGLITERAL)
             {
                 return TCQLExpression.Constant(node.Text);
             }
@@ -210,7 +210,7 @@ namespace DaldaVia.Data.QueryLanguage
 
         /// <summary>
         /// Dispatches on the runtime node type with as-casts. A node that is none of the listed
-        /// kinds falls through to the IDENT check, then to ConvertLiteral, which throws for
+        /// kinds falls through to the IDENTIFIER check, then to ConvertLiteral, which throws for
         /// anything unknown.
         /// </summary>
         internal static Expression ConvertExpression(DaldaViaCommonTree expression)
@@ -302,9 +302,9 @@ namespace DaldaVia.Data.QueryLanguage
                 Expression left = ConvertExpression(inOperator.Left);
                 Expression right = null;
 
-                // Right may be a named set with an optional scope, an inline set, a literal array,
-                // or a subquery. Any other form leaves right as null.
-                if (inOperator.Right.Type == TCQLTokens.PARAMETER_SET)
+                // Right may be a named set with an optional scope, an inline literal list, a function
+                // or a parameter. Any other form leaves right as null.
+                if (inOperator.Right.Type == QueryLanguageParser.SET)
                 {
                     string namedSet = inOperator.RightOperandList.ElementAt(0).Text;
                     string scope = null;
@@ -316,11 +316,11 @@ namespace DaldaVia.Data.QueryLanguage
                     }
                     right = TCQLExpression.Set(namedSet, scope);
                 }
-                else if (inOperator.Right.Type == TCQLTokens.SET)
+                else if (inOperator.Right.Type == QueryLanguageParser.INLITERALLIST)
                 {
                     right = TCQLExpression.Set(inOperator.RightOperandList.Select(x => ConvertExpression(x)).ToArray());
                 }
-                else if ((inOperator.Right.Type == TCQLTokens.LITERAL_ARRAY) || (inOperator.Right.Type == TCQLTokens.SELECT_STATEMENT))
+                else if ((inOperator.Right.Type == QueryLanguageParser.FUNCTION) || (inOperator.Right.Type == QueryLanguageParser.PARAMETERACCESS))
                 {
                     right = ConvertExpression(inOperator.Right);
                 }
@@ -348,7 +348,7 @@ namespace DaldaVia.Data.QueryLanguage
             {
                 return new Syntax.HasChangedFunction(hasChangedFunction.Alias, ConvertExpression(hasChangedFunction.LastSentAnchor), ConvertExpression(hasChangedFunction.CurrentVersion), ConvertExpression(hasChangedFunction.ReplicaId));
             }
-            if (expression.Type == TCQLTokens.IDENT)
+            if (expression.Type == QueryLanguageParser.IDENTIFIER)
             {
                 // A bare identifier refers to a whole alias, so it becomes a member access with an
                 // empty path.
@@ -365,61 +365,25 @@ namespace DaldaVia.Data.QueryLanguage
         {
             switch (operatorType)
             {
-                case TCQLTokens.OR: return BinaryOperator.OrElse;
-                case TCQLTokens.AND: return BinaryOperator.AndAlso;
-                case TCQLTokens.LESS: return BinaryOperator.Less;
-                case TCQLTokens.LESS_EQUALS: return BinaryOperator.LessEqual;
-                case TCQLTokens.EQUALS: return BinaryOperator.Equals;
-                case TCQLTokens.NOT_EQUALS: return BinaryOperator.Different;
-                case TCQLTokens.GREATER_EQUALS: return BinaryOperator.GreaterEqual;
-                case TCQLTokens.GREATER: return BinaryOperator.Greater;
-                case TCQLTokens.PLUS: return BinaryOperator.Addition;
-                case TCQLTokens.MINUS: return BinaryOperator.Subtraction;
-                case TCQLTokens.MUL: return BinaryOperator.Multiplication;
-                case TCQLTokens.DIV: return BinaryOperator.Division;
-                case TCQLTokens.LIKE: return BinaryOperator.Like;
-                case TCQLTokens.NOTLIKE: return BinaryOperator.NotLike;
-                case TCQLTokens.IN: return BinaryOperator.In;
-                case TCQLTokens.NOTIN: return BinaryOperator.NotIn;
+                case QueryLanguageParser.OR: return BinaryOperator.OrElse;
+                case QueryLanguageParser.AND: return BinaryOperator.AndAlso;
+                case QueryLanguageParser.LESSTHAN: return BinaryOperator.Less;
+                case QueryLanguageParser.LTEQ: return BinaryOperator.LessEqual;
+                case QueryLanguageParser.EQUAL: return BinaryOperator.Equals;
+                case QueryLanguageParser.DIFFERENT: return BinaryOperator.Different;
+                case QueryLanguageParser.GTEQ: return BinaryOperator.GreaterEqual;
+                case QueryLanguageParser.GREATERTHAN: return BinaryOperator.Greater;
+                case QueryLanguageParser.PLUS: return BinaryOperator.Addition;
+                case QueryLanguageParser.MINUS: return BinaryOperator.Subtraction;
+                case QueryLanguageParser.MULT: return BinaryOperator.Multiplication;
+                case QueryLanguageParser.DIV: return BinaryOperator.Division;
+                case QueryLanguageParser.LIKE: return BinaryOperator.Like;
+                case QueryLanguageParser.NOTLIKE: return BinaryOperator.NotLike;
+                case QueryLanguageParser.IN: return BinaryOperator.In;
+                case QueryLanguageParser.NOTIN: return BinaryOperator.NotIn;
                 default: throw new ArgumentException("logicalOperatorType");
             }
         }
         #endregion
-
-        /// <summary>
-        /// Token types of the query language tree nodes
-        /// </summary>
-        private static class TCQLTokens
-        {
-            public const int AND = 5;
-            public const int NOT_EQUALS = 21;
-            public const int DIV = 22;
-            public const int EQUALS = 26;
-            public const int LITERAL_ARRAY = 30;
-            public const int GREATER = 31;
-            public const int GREATER_EQUALS = 32;
-            public const int IDENT = 38;
-            public const int IN = 39;
-            public const int SET = 43;
-            public const int LESS = 46;
-            public const int LIKE = 47;
-            public const int TRUE = 48;
-            public const int DATE = 49;
-            public const int DATETIME = 50;
-            public const int GUID = 52;
-            public const int INTEGER = 57;
-            public const int STRING = 60;
-            public const int LESS_EQUALS = 63;
-            public const int MEMBER_ACCESS = 65;
-            public const int MINUS = 68;
-            public const int MUL = 70;
-            public const int NOTIN = 75;
-            public const int NOTLIKE = 76;
-            public const int OR = 78;
-            public const int SELECT_STATEMENT = 83;
-            public const int PLUS = 86;
-            public const int PARAMETER_SET = 92;
-            public const int DECIMAL = 98;
-        }
     }
 }
