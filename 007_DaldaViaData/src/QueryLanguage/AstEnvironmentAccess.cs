@@ -12,10 +12,9 @@ namespace DaldaVia.Data.QueryLanguage
 	{
 		#region constants
 		/// <summary>
-		/// Token type for parameter nodes created from environment values; it must match the
-		/// grammar's numbering.
+		/// Token type for parameter nodes created from environment values.
 		/// </summary>
-		private const int EnvironmentReferenceTokenType = 83;
+		private const int EnvironmentReferenceTokenType = QueryLanguageParser.PARAMETERACCESS;
 		#endregion
 
 		#region constructor

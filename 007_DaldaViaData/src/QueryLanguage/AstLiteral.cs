@@ -13,18 +13,17 @@ namespace DaldaVia.Data.QueryLanguage
     internal class AstLiteral : DaldaViaCommonTree
     {
         /// <summary>
-        /// These values must match the token type numbers of the generated QueryLanguageParser, and
-        /// change when the grammar's token list changes.
+        /// The token types of the generated QueryLanguageParser that literal nodes use.
         /// </summary>
-        private const int LogicalToken = 48;
-        private const int DateToken = 49;
-        private const int DateTimeToken = 50;
-        private const int GuidToken = 52;
-        private const int NullToken = 56;
-        private const int NumericToken = 57;
-        private const int StringToken = 60;
-        private const int TimeToken = 61;
-        private const int StringParameterToken = 83;
+        private const int LogicalToken = QueryLanguageParser.LITERALBOOLEAN;
+        private const int DateToken = QueryLanguageParser.LITERALDATE;
+        private const int DateTimeToken = QueryLanguageParser.LITERALDATETIME;
+        private const int GuidToken = QueryLanguageParser.LITERALGUID;
+        private const int NullToken = QueryLanguageParser.LITERALNULL;
+        private const int NumericToken = QueryLanguageParser.LITERALNUMERIC;
+        private const int StringToken = QueryLanguageParser.LITERALSTRING;
+        private const int TimeToken = QueryLanguageParser.LITERALTIME;
+        private const int StringParameterToken = QueryLanguageParser.PARAMETERACCESS;
 
         private AstLiteral()
         {

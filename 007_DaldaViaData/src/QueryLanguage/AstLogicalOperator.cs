@@ -13,11 +13,10 @@ namespace DaldaVia.Data.QueryLanguage
 	{
 		#region constants
 		/// <summary>
-		/// Token type ids of the generated parser; they must match the grammar's token numbering or
-		/// OptimizeTree stops recognising OR and AND.
+		/// Token type ids of the generated parser that OptimizeTree recognises as OR and AND.
 		/// </summary>
-		private const int OrTokenType = 78;
-		private const int AndTokenType = 5;
+		private const int OrTokenType = QueryLanguageParser.OR;
+		private const int AndTokenType = QueryLanguageParser.AND;
 		#endregion
 
 		#region constructor

@@ -19,7 +19,7 @@ namespace DaldaVia.Data.QueryLanguage {
         /// The lexer's identifier token type. Nodes created while rewriting the tree use it so that
         /// they are treated like parsed identifiers.
         /// </summary>
-        private const int IdentifierTokenType = 38;
+        private const int IdentifierTokenType = QueryLanguageParser.IDENTIFIER;
 
         private String member;
         private String[] relationReferencePath;

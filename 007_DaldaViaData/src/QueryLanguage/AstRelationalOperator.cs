@@ -16,11 +16,11 @@ namespace DaldaVia.Data.QueryLanguage
 	{
 		#region constants
 		/// <summary>
-		/// Token type ids of the generated parser; they must stay in sync with the grammar.
+		/// Token type ids of the generated parser.
 		/// </summary>
-		private const int EqualsTokenType = 26;
-		private const int NotEqualsTokenType = 21;
-		private const int IntegerTokenType = 57;
+		private const int EqualsTokenType = QueryLanguageParser.EQUAL;
+		private const int NotEqualsTokenType = QueryLanguageParser.DIFFERENT;
+		private const int IntegerTokenType = QueryLanguageParser.LITERALNUMERIC;
 		#endregion
 
 		#region constructor

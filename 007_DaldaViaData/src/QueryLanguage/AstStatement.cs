@@ -12,10 +12,10 @@ namespace DaldaVia.Data.QueryLanguage {
     /// </summary>
     [Serializable]
     internal class AstStatement : DaldaViaCommonTree, ISourceContextProvider {
-        private const int AndTokenType = 5;
-        private const int OrderByTokenType = 80;
-        private const int OrderByExpressionTokenType = 81;
-        private const int WhereTokenType = 106;
+        private const int AndTokenType = QueryLanguageParser.AND;
+        private const int OrderByTokenType = QueryLanguageParser.ORDERBY;
+        private const int OrderByExpressionTokenType = QueryLanguageParser.ORDERBYEXPRESSION;
+        private const int WhereTokenType = QueryLanguageParser.WHERE;
 
         #region Ctor
 
