@@ -694,10 +694,10 @@ namespace DaldaVia.Data.DataModel
             return BuildAstSourceContext(queryLanguageExpression.ExpressionSyntaxTree, modelElement, false, model);
         }
 
-        private static AstSourceContext BuildAstSourceContext(DaldaViaCommonTree tcct, ModelElement modelElement, bool ignorePermissions, Model model, IEnumerable<QueryParameter> parameters = null)
+        private static AstSourceContext BuildAstSourceContext(DaldaViaCommonTree syntaxTree, ModelElement modelElement, bool ignorePermissions, Model model, IEnumerable<QueryParameter> parameters = null)
         {
             // Alias "Current" is the name member accesses of the current entity resolve against.
-            AstSourceContext sourceContext = new AstSourceContext {Alias = "Current", VisitedCalculatedProperties = tcct.VisitedCalculatedProperties};
+            AstSourceContext sourceContext = new AstSourceContext {Alias = "Current", VisitedCalculatedProperties = syntaxTree.VisitedCalculatedProperties};
 
             #region Parameters
             if (parameters != null)
@@ -711,7 +711,7 @@ namespace DaldaVia.Data.DataModel
 
             // The expression becomes Children[0], which the lambda builders and member finders
             // rely on.
-            new QueryLanguageTreeAdaptor().AddChild(sourceContext, tcct);
+            new QueryLanguageTreeAdaptor().AddChild(sourceContext, syntaxTree);
 
             if (modelElement != null)
             {
@@ -731,7 +731,7 @@ namespace DaldaVia.Data.DataModel
                     // element itself and the source entity is taken from the first nested source
                     // context, if any.
                     sourceContext.Validate(modelElement, ignorePermissions, model);
-                    var srcContext = tcct.FindElements<AstSourceContext>().FirstOrDefault();
+                    var srcContext = syntaxTree.FindElements<AstSourceContext>().FirstOrDefault();
                     if (null != srcContext)
                     {
                         sourceContext.SourceEntity = srcContext.SourceEntity;
