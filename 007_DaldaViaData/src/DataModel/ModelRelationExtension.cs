@@ -24,8 +24,8 @@ namespace DaldaVia.Data.DataModel
         {
             // The target object is cast to Relation, so using this extension on any other type
             // throws.
-            Relation e = (Relation)(serviceProvider.GetService(typeof(IProvideValueTarget)) as IProvideValueTarget).TargetObject;
-            e.TargetName = Name;
+            Relation relation = (Relation)(serviceProvider.GetService(typeof(IProvideValueTarget)) as IProvideValueTarget).TargetObject;
+            relation.TargetName = Name;
             return null;
         }
     }
