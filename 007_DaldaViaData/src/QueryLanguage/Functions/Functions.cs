@@ -36,7 +36,7 @@ namespace DaldaVia.Data.QueryLanguage.Functions
 
                 // The argument is converted to DateTime before reading Year, so it must have a
                 // type convertible to DateTime.
-                MemberExpression me = Expression.Property((Expression)Expression.Convert(dateExpression, typeof(DateTime)), pi);
+                MemberExpression me = Expression.Property(Expression.Convert(dateExpression, typeof(DateTime)), pi);
                 return me;
             }
 
@@ -94,7 +94,7 @@ namespace DaldaVia.Data.QueryLanguage.Functions
                 // String.Replace throws when the old text is null or empty, so such queries fail
                 // at evaluation. A null new text removes the matches.
                 MethodInfo replaceInfo = typeof(System.String).GetMethod("Replace", new Type[] { typeof(string), typeof(string) });
-                MethodCallExpression replaceExpression = Expression.Call((Expression)Expression.Convert(sourceExpression, typeof(string)), replaceInfo, oldExpression, newExpression);
+                MethodCallExpression replaceExpression = Expression.Call(Expression.Convert(sourceExpression, typeof(string)), replaceInfo, oldExpression, newExpression);
                 // The conditional gives the result the static type string, which matches what
                 // GetClrReturnType states.
                 Expression resultCheckExpression = Expression.Condition(Expression.NotEqual(sourceExpression, Expression.Constant(null)), Expression.Convert(replaceExpression, typeof(string)), Expression.Convert(Expression.Constant(null), typeof(string)));
@@ -413,7 +413,7 @@ namespace DaldaVia.Data.QueryLanguage.Functions
                 PropertyInfo pi = typeof(string).GetProperty("Length", typeof(int));
 
                 // The argument is converted to string, so it must have a string-compatible type.
-                MemberExpression me = Expression.Property((Expression)Expression.Convert(stringValueExpression, typeof(string)), pi);
+                MemberExpression me = Expression.Property(Expression.Convert(stringValueExpression, typeof(string)), pi);
 
                 // A null text yields null instead of throwing, because the conditional only
                 // evaluates Length on the non-null branch.
