@@ -315,9 +315,9 @@ namespace DaldaVia.Data.Database
                 // Treat all prerequisites that are not part of the given features as already satisfied.
                 foreach (var feature in features)
                 {
-                    foreach (var piid in feature.FeaturePrerequisites.Where(fpg => !features.Any(fp => fp.ComponentUuid == fpg)))
+                    foreach (var prerequisiteUuid in feature.FeaturePrerequisites.Where(prerequisite => !features.Any(fp => fp.ComponentUuid == prerequisite)))
                     {
-                        installedGuids.Add(piid);
+                        installedGuids.Add(prerequisiteUuid);
                     }
                 }
             }
@@ -480,58 +480,58 @@ namespace DaldaVia.Data.Database
                 {
                     // A blank assembly name is passed as null, so the type is looked up in the
                     // calling assembly. The type needs a public parameterless constructor.
-                    object t = Activator.CreateInstance(string.IsNullOrWhiteSpace(compiledBatch.AssemblyName) ? null : compiledBatch.AssemblyName, compiledBatch.TypeName).Unwrap();
+                    object batchObject = Activator.CreateInstance(string.IsNullOrWhiteSpace(compiledBatch.AssemblyName) ? null : compiledBatch.AssemblyName, compiledBatch.TypeName).Unwrap();
 
                     // The method is looked up by name only among public members. An overloaded
                     // name makes this lookup throw an ambiguity exception.
-                    var m = t.GetType().GetMethod(compiledBatch.MethodName);
-                    var p = m.GetParameters();
+                    var batchMethod = batchObject.GetType().GetMethod(compiledBatch.MethodName);
+                    var parameters = batchMethod.GetParameters();
 
-                    if (p.Count() == 0)
+                    if (parameters.Count() == 0)
                     {
-                        m.Invoke(t, null);
+                        batchMethod.Invoke(batchObject, null);
                     }
-                    else if (p.Count() == 1 && typeof(BatchParameters).IsAssignableFrom(p[0].ParameterType))
+                    else if (parameters.Count() == 1 && typeof(BatchParameters).IsAssignableFrom(parameters[0].ParameterType))
                     {
-                        var db = new BatchParameters()
+                        var batchParameters = new BatchParameters()
                         {
                             DataContext = context,
                             Model = WritableModel,
                             DbClient = client,
                             DataModelLanguage = language
                         };
-                        m.Invoke(t, new object[] { db });
+                        batchMethod.Invoke(batchObject, new object[] { batchParameters });
                     }
                     else
                     {
-                        bool client1 = typeof(DbClient).IsAssignableFrom(p[0].ParameterType);
-                        bool context1 = typeof(DataContext).IsAssignableFrom(p[0].ParameterType);
+                        bool takesClient = typeof(DbClient).IsAssignableFrom(parameters[0].ParameterType);
+                        bool takesContext = typeof(DataContext).IsAssignableFrom(parameters[0].ParameterType);
                         // For a model argument, either the first or the second parameter may be
                         // the model. The branches below then accept only the exact shapes Model,
                         // DataContext, DbClient, or DataContext followed by Model.
-                        bool model1 = typeof(Model).IsAssignableFrom(p[0].ParameterType) || (p.Count() > 1 && typeof(Model).IsAssignableFrom(p[1].ParameterType));
+                        bool takesModel = typeof(Model).IsAssignableFrom(parameters[0].ParameterType) || (parameters.Count() > 1 && typeof(Model).IsAssignableFrom(parameters[1].ParameterType));
 
                         // This is checked before any invocation, so a method that takes a
                         // DataContext never receives null.
-                        if (context1 && context == null)
+                        if (takesContext && context == null)
                         {
                             throw new InvalidOperationException("Cannot call a method expecting a DataContext if object has not been created based on a DataContext");
                         }
-                        if (p.Count() == 1 & context1 && !model1)
+                        if (parameters.Count() == 1 & takesContext && !takesModel)
                         {
-                            m.Invoke(t, new object[] { context });
+                            batchMethod.Invoke(batchObject, new object[] { context });
                         }
-                        else if (p.Count() == 1 & model1 && !context1)
+                        else if (parameters.Count() == 1 & takesModel && !takesContext)
                         {
-                            m.Invoke(t, new object[] { WritableModel });
+                            batchMethod.Invoke(batchObject, new object[] { WritableModel });
                         }
-                        else if (p.Count() == 2 & model1 & context1)
+                        else if (parameters.Count() == 2 & takesModel & takesContext)
                         {
-                            m.Invoke(t, new object[] { context, WritableModel });
+                            batchMethod.Invoke(batchObject, new object[] { context, WritableModel });
                         }
-                        else if (p.Count() == 1 & client1 && !model1)
+                        else if (parameters.Count() == 1 & takesClient && !takesModel)
                         {
-                            m.Invoke(t, new object[] { client });
+                            batchMethod.Invoke(batchObject, new object[] { client });
                         }
                         else
                         {
