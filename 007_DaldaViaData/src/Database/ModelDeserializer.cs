@@ -1118,9 +1118,9 @@ namespace DaldaVia.Data.Database
 
                     if (correspondingRelation != DBNull.Value)
                     {
-                        Guid? dmo = (Guid?)correspondingRelation;
+                        Guid? correspondingRelationUuid = (Guid?)correspondingRelation;
                         // Single throws unless the target has exactly one relation with this guid.
-                        logicalRelation.CorrespondingRelation = logicalRelation.Target.Relations.Single(x => x.ElementGuid == dmo);
+                        logicalRelation.CorrespondingRelation = logicalRelation.Target.Relations.Single(x => x.ElementGuid == correspondingRelationUuid);
                     }
                     logicalRelation.Condition = condition;
                 }
