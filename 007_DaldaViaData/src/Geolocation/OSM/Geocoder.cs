@@ -175,10 +175,10 @@ namespace DaldaVia.Data.Geolocation.OSM
         /// </summary>
         public FallbackMatch GetCoordinatesWithFallback(Address address)
         {
-            var u = new Address();
+            var fallbackAddress = new Address();
             if (string.IsNullOrWhiteSpace(address.City) || string.IsNullOrWhiteSpace(address.Country) || string.IsNullOrWhiteSpace(address.Postalcode))
             {
-                return new FallbackMatch(Location.NoMatch, u, address);
+                return new FallbackMatch(Location.NoMatch, fallbackAddress, address);
             }
 
             Location location;
@@ -189,39 +189,39 @@ namespace DaldaVia.Data.Geolocation.OSM
 
             if (!string.IsNullOrWhiteSpace(address.Street))
             {
-                u = new Address(address) { City = null };
-                if (TryGetFallbackLocation(u, out location))
+                fallbackAddress = new Address(address) { City = null };
+                if (TryGetFallbackLocation(fallbackAddress, out location))
                 {
-                    return new FallbackMatch(location, u, address);
+                    return new FallbackMatch(location, fallbackAddress, address);
                 }
                 // Without a leading non-digit part, StripNumber returns the street unchanged, so
                 // this step can repeat the full-address query.
-                u = new Address(address) { Street = StripNumber(address.Street) };
-                if (TryGetFallbackLocation(u, out   location))
+                fallbackAddress = new Address(address) { Street = StripNumber(address.Street) };
+                if (TryGetFallbackLocation(fallbackAddress, out   location))
                 {
-                    return new FallbackMatch(location, u, address);
+                    return new FallbackMatch(location, fallbackAddress, address);
                 }
 
-                u = new Address(address) { Street = StripNumber(address.Street), City = null };
-                if (TryGetFallbackLocation(u, out location))
+                fallbackAddress = new Address(address) { Street = StripNumber(address.Street), City = null };
+                if (TryGetFallbackLocation(fallbackAddress, out location))
                 {
-                    return new FallbackMatch(location, u, address);
+                    return new FallbackMatch(location, fallbackAddress, address);
                 }
 
-                u = new Address(address) { Street = null };
-                if (TryGetFallbackLocation(u, out location))
+                fallbackAddress = new Address(address) { Street = null };
+                if (TryGetFallbackLocation(fallbackAddress, out location))
                 {
-                    return new FallbackMatch(location, u, address);
+                    return new FallbackMatch(location, fallbackAddress, address);
                 }
             }
 
-            u = new Address(address) { Street = null, City = null };
-            if (TryGetFallbackLocation(u, out location))
+            fallbackAddress = new Address(address) { Street = null, City = null };
+            if (TryGetFallbackLocation(fallbackAddress, out location))
             {
-                return new FallbackMatch(location, u, address);
+                return new FallbackMatch(location, fallbackAddress, address);
             }
 
-            return new FallbackMatch(Location.NoMatch, u, address);
+            return new FallbackMatch(Location.NoMatch, fallbackAddress, address);
         }
 
         /// <summary>
