@@ -325,7 +325,7 @@ namespace DaldaVia.Data
             this.Model.IsSyncMode = true;
             settings.ServerContext.Model.IsSyncMode = true;
 
-            var clearProperties = this.Model.GenerateClrProperties;
+            var generateClrProperties = this.Model.GenerateClrProperties;
             // CLR property generation is turned off on both models during sync. The saved value is
             // restored afterwards.
             this.Model.GenerateClrProperties = false;
@@ -395,8 +395,8 @@ namespace DaldaVia.Data
 
                 this.Model.IsSyncMode = false;
                 settings.ServerContext.Model.IsSyncMode = false;
-                this.Model.GenerateClrProperties = clearProperties;
-                settings.ServerContext.Model.GenerateClrProperties = clearProperties;
+                this.Model.GenerateClrProperties = generateClrProperties;
+                settings.ServerContext.Model.GenerateClrProperties = generateClrProperties;
             }
         }
     }
