@@ -501,7 +501,7 @@ namespace DaldaVia.Data
                     {
                         // Only members that currently hold a byte array are cleared. Members that
                         // are null or hold any other value are left untouched.
-                        baseObject.SetMember(binaryProperty.Name, (object)null, true, false);
+                        baseObject.SetMember(binaryProperty.Name, null, true, false);
                     }
                 }
             }
@@ -2115,8 +2115,7 @@ namespace DaldaVia.Data
             {
                 // Evaluated on every access: returns the admin role result for no particular
                 // model.
-                var value = this.UserHasAdminRole(null);
-                return value;
+                return this.UserHasAdminRole(null);
             }
             else if (name.Equals("__exit__"))
             {
