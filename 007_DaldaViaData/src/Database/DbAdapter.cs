@@ -84,61 +84,61 @@ namespace DaldaVia.Data.Database
         {
             // Names are built with an @ prefix, so the command text must use @deadUuid,
             // @modelEntityUuid, @creationVersion, @syncSource and @deletionDate.
-            var parameter1 = this.CreateParameter(command, typeof(Guid));
-            parameter1.ParameterName = string.Format(CultureInfo.InvariantCulture, "@{0}", "deadUuid");
-            parameter1.DbType = DbType.Guid;
-            parameter1.Value = deadUuid;
-            command.Parameters.Add(parameter1);
+            var deadUuidParameter = this.CreateParameter(command, typeof(Guid));
+            deadUuidParameter.ParameterName = string.Format(CultureInfo.InvariantCulture, "@{0}", "deadUuid");
+            deadUuidParameter.DbType = DbType.Guid;
+            deadUuidParameter.Value = deadUuid;
+            command.Parameters.Add(deadUuidParameter);
 
-            var parameter2 = this.CreateParameter(command, typeof(Guid));
-            parameter2.ParameterName = string.Format(CultureInfo.InvariantCulture, "@{0}", "modelEntityUuid");
-            parameter2.DbType = DbType.Guid;
-            parameter2.Value = entityUuid;
-            command.Parameters.Add(parameter2);
+            var modelEntityUuidParameter = this.CreateParameter(command, typeof(Guid));
+            modelEntityUuidParameter.ParameterName = string.Format(CultureInfo.InvariantCulture, "@{0}", "modelEntityUuid");
+            modelEntityUuidParameter.DbType = DbType.Guid;
+            modelEntityUuidParameter.Value = entityUuid;
+            command.Parameters.Add(modelEntityUuidParameter);
 
-            var parameter3 = this.CreateParameter(command, typeof(byte[]));
-            parameter3.ParameterName = string.Format(CultureInfo.InvariantCulture, "@{0}", "creationVersion");
+            var creationVersionParameter = this.CreateParameter(command, typeof(byte[]));
+            creationVersionParameter.ParameterName = string.Format(CultureInfo.InvariantCulture, "@{0}", "creationVersion");
             // Versions are sent as 8 big-endian bytes, not as numbers, which keeps their byte
             // order consistent with ByteArrayToUnsignedLong.
-            parameter3.Value = UnsignedLongToByte(creationVersion);
-            command.Parameters.Add(parameter3);
+            creationVersionParameter.Value = UnsignedLongToByte(creationVersion);
+            command.Parameters.Add(creationVersionParameter);
 
             // Only the SQL Compact adapter gets @version. Other adapters receive one parameter
             // fewer, so their command text must not reference it.
             if (this is SqlCompactDataAdapter)
             {
-                var parameter4 = this.CreateParameter(command, typeof(byte[]));
-                parameter4.ParameterName = string.Format(CultureInfo.InvariantCulture, "@{0}", "version");
-                parameter4.Value = UnsignedLongToByte(version);
-                command.Parameters.Add(parameter4);
+                var versionParameter = this.CreateParameter(command, typeof(byte[]));
+                versionParameter.ParameterName = string.Format(CultureInfo.InvariantCulture, "@{0}", "version");
+                versionParameter.Value = UnsignedLongToByte(version);
+                command.Parameters.Add(versionParameter);
             }
 
-            var parameter5 = this.CreateParameter(command, typeof(Guid));
-            parameter5.ParameterName = string.Format(CultureInfo.InvariantCulture, "@{0}", "syncSource");
-            parameter5.DbType = DbType.Guid;
+            var syncSourceParameter = this.CreateParameter(command, typeof(Guid));
+            syncSourceParameter.ParameterName = string.Format(CultureInfo.InvariantCulture, "@{0}", "syncSource");
+            syncSourceParameter.DbType = DbType.Guid;
 
             // A null Guid? is not sent as null; DBNull.Value is what marks the parameter as SQL
             // NULL.
             if (!currentSyncSource.HasValue)
             {
-                parameter5.Value = DBNull.Value;
+                syncSourceParameter.Value = DBNull.Value;
             }
             else
             {
-                parameter5.Value = currentSyncSource;
+                syncSourceParameter.Value = currentSyncSource;
             }
 
-            var parameter6 = this.CreateParameter(command, typeof(DateTime));
-            parameter6.ParameterName = string.Format(CultureInfo.InvariantCulture, "@{0}", "deletionDate");
-            parameter6.DbType = DbType.DateTime;
+            var deletionDateParameter = this.CreateParameter(command, typeof(DateTime));
+            deletionDateParameter.ParameterName = string.Format(CultureInfo.InvariantCulture, "@{0}", "deletionDate");
+            deletionDateParameter.DbType = DbType.DateTime;
             // The deletion date is taken in UTC at the moment the parameters are built, not when
             // the command runs.
             var deletionDate = DateTime.UtcNow;
-            parameter6.Value = deletionDate;
+            deletionDateParameter.Value = deletionDate;
             // deletionDate is added before syncSource. Anything that binds parameters by position
             // must follow this order.
-            command.Parameters.Add(parameter6);
-            command.Parameters.Add(parameter5);
+            command.Parameters.Add(deletionDateParameter);
+            command.Parameters.Add(syncSourceParameter);
         }
     }
 }
