@@ -1399,25 +1399,25 @@ namespace DaldaVia.Data.Database
                         command.CommandText = template.TransformText();
                         command.Transaction = CurrentTransaction;
 
-                        var parameter1 = dbDataAdapter.CreateParameter(command, typeof(Guid));
-                        parameter1.ParameterName = "@device";
-                        parameter1.Value = deviceId;
-                        command.Parameters.Add(parameter1);
+                        var deviceParameter = dbDataAdapter.CreateParameter(command, typeof(Guid));
+                        deviceParameter.ParameterName = "@device";
+                        deviceParameter.Value = deviceId;
+                        command.Parameters.Add(deviceParameter);
 
                         // The replica id is bound only for deprecated lookups; @deprecated is
                         // always bound.
                         if (deprecated)
                         {
-                            var parameter2 = dbDataAdapter.CreateParameter(command, typeof(Guid));
-                            parameter2.ParameterName = "@clientReplicaId";
-                            parameter2.Value = clientReplicaId;
-                            command.Parameters.Add(parameter2);
+                            var clientReplicaIdParameter = dbDataAdapter.CreateParameter(command, typeof(Guid));
+                            clientReplicaIdParameter.ParameterName = "@clientReplicaId";
+                            clientReplicaIdParameter.Value = clientReplicaId;
+                            command.Parameters.Add(clientReplicaIdParameter);
                         }
 
-                        var parameter3 = dbDataAdapter.CreateParameter(command, typeof(bool));
-                        parameter3.ParameterName = "@deprecated";
-                        parameter3.Value = deprecated;
-                        command.Parameters.Add(parameter3);
+                        var deprecatedParameter = dbDataAdapter.CreateParameter(command, typeof(bool));
+                        deprecatedParameter.ParameterName = "@deprecated";
+                        deprecatedParameter.Value = deprecated;
+                        command.Parameters.Add(deprecatedParameter);
 
                         using (var reader = command.ExecuteReaderWithRetry(RetryStrategy))
                         {
@@ -1921,41 +1921,41 @@ namespace DaldaVia.Data.Database
                         cmd.CommandText = template.TransformText();
                         cmd.Transaction = CurrentTransaction;
 
-                        var parameter1 = dbDataAdapter.CreateParameter(cmd, typeof(Guid));
-                        parameter1.ParameterName = "@clientReplicaId";
-                        parameter1.Value = clientReplicaId;
-                        cmd.Parameters.Add(parameter1);
+                        var clientReplicaIdParameter = dbDataAdapter.CreateParameter(cmd, typeof(Guid));
+                        clientReplicaIdParameter.ParameterName = "@clientReplicaId";
+                        clientReplicaIdParameter.Value = clientReplicaId;
+                        cmd.Parameters.Add(clientReplicaIdParameter);
 
-                        var parameter2 = dbDataAdapter.CreateParameter(cmd, typeof(Guid));
-                        parameter2.ParameterName = "@device";
-                        parameter2.Value = deviceId;
-                        cmd.Parameters.Add(parameter2);
+                        var deviceParameter = dbDataAdapter.CreateParameter(cmd, typeof(Guid));
+                        deviceParameter.ParameterName = "@device";
+                        deviceParameter.Value = deviceId;
+                        cmd.Parameters.Add(deviceParameter);
 
-                        var parameter3 = dbDataAdapter.CreateParameter(cmd, typeof(DateTime));
-                        parameter3.ParameterName = "@initialSync";
-                        parameter3.Value = DateTime.UtcNow;
-                        cmd.Parameters.Add(parameter3);
+                        var initialSyncParameter = dbDataAdapter.CreateParameter(cmd, typeof(DateTime));
+                        initialSyncParameter.ParameterName = "@initialSync";
+                        initialSyncParameter.Value = DateTime.UtcNow;
+                        cmd.Parameters.Add(initialSyncParameter);
 
-                        var parameter4 = dbDataAdapter.CreateParameter(cmd, typeof(DateTime));
-                        parameter4.ParameterName = "@syncAttempt";
-                        parameter4.Value = syncAttemptStarted;
-                        cmd.Parameters.Add(parameter4);
+                        var syncAttemptParameter = dbDataAdapter.CreateParameter(cmd, typeof(DateTime));
+                        syncAttemptParameter.ParameterName = "@syncAttempt";
+                        syncAttemptParameter.Value = syncAttemptStarted;
+                        cmd.Parameters.Add(syncAttemptParameter);
 
-                        var parameter5 = dbDataAdapter.CreateParameter(cmd, typeof(DateTime));
-                        parameter5.ParameterName = "@lastSuccessfulSync";
+                        var lastSuccessfulSyncParameter = dbDataAdapter.CreateParameter(cmd, typeof(DateTime));
+                        lastSuccessfulSyncParameter.ParameterName = "@lastSuccessfulSync";
                         var utcDbTime = DateTime.UtcNow;
-                        parameter5.Value = utcDbTime;
-                        cmd.Parameters.Add(parameter5);
+                        lastSuccessfulSyncParameter.Value = utcDbTime;
+                        cmd.Parameters.Add(lastSuccessfulSyncParameter);
 
-                        var parameter6 = dbDataAdapter.CreateParameter(cmd, typeof(bool));
-                        parameter6.ParameterName = "@detached";
-                        parameter6.Value = false;
-                        cmd.Parameters.Add(parameter6);
+                        var detachedParameter = dbDataAdapter.CreateParameter(cmd, typeof(bool));
+                        detachedParameter.ParameterName = "@detached";
+                        detachedParameter.Value = false;
+                        cmd.Parameters.Add(detachedParameter);
 
-                        var parameter7 = dbDataAdapter.CreateParameter(cmd, typeof(string));
-                        parameter7.ParameterName = "@clientVersion";
-                        parameter7.Value = Assembly.GetExecutingAssembly().GetName().Version.ToString();
-                        cmd.Parameters.Add(parameter7);
+                        var clientVersionParameter = dbDataAdapter.CreateParameter(cmd, typeof(string));
+                        clientVersionParameter.ParameterName = "@clientVersion";
+                        clientVersionParameter.Value = Assembly.GetExecutingAssembly().GetName().Version.ToString();
+                        cmd.Parameters.Add(clientVersionParameter);
 
                         cmd.ExecuteNonQueryWithRetry(RetryStrategy);
                     }
@@ -3227,10 +3227,10 @@ namespace DaldaVia.Data.Database
 
 				try
 				{
-					// sw1 includes the wait for the lock, while withoutLockStopwatch starts once
+					// totalStopwatch includes the wait for the lock, while withoutLockStopwatch starts once
 					// the lock is held, so the difference between the two traced durations is the
 					// time spent waiting.
-					var sw1 = Stopwatch.StartNew();
+					var totalStopwatch = Stopwatch.StartNew();
 					var withoutLockStopwatch = new Stopwatch();
 
 					lock (dbConnectionLockObject)
@@ -3269,9 +3269,9 @@ namespace DaldaVia.Data.Database
 						}
 					}
 
-					sw1.Stop();
+					totalStopwatch.Stop();
 					withoutLockStopwatch.Stop();
-					Logger.Write(LogLevel.Trace, $"Execute T-SQL query, duration: {sw1.ElapsedMilliseconds} ms, duration without lock {withoutLockStopwatch.ElapsedMilliseconds} ms");
+					Logger.Write(LogLevel.Trace, $"Execute T-SQL query, duration: {totalStopwatch.ElapsedMilliseconds} ms, duration without lock {withoutLockStopwatch.ElapsedMilliseconds} ms");
 
 					o.OnCompleted();
 				}
