@@ -39,15 +39,15 @@ namespace DaldaVia.Data.Database
             // that matches them.
             using (MemoryStream s = new MemoryStream(System.Text.Encoding.Unicode.GetBytes(bindingString)))
             {
-                XNamespace ns = "http://schemas.datacontract.org/2004/07/DaldaVia.Data.DataModel.Actions";
-                var xml = XDocument.Load(s).Elements(ns + "ArrayOfAssemblyBinding").Elements(ns + "AssemblyBinding").First();
+                XNamespace actionsNamespace = "http://schemas.datacontract.org/2004/07/DaldaVia.Data.DataModel.Actions";
+                var xml = XDocument.Load(s).Elements(actionsNamespace + "ArrayOfAssemblyBinding").Elements(actionsNamespace + "AssemblyBinding").First();
 
-                XNamespace ns2 = "http://schemas.datacontract.org/2004/07/DaldaVia.Data.DataModel";
+                XNamespace dataModelNamespace = "http://schemas.datacontract.org/2004/07/DaldaVia.Data.DataModel";
                 // Name is in the DataModel namespace, while ClassName and MethodName are in the
                 // Actions namespace. A missing element throws a NullReferenceException.
-                var name = xml.Element(ns2 + "Name").Value;
-                var className = xml.Element(ns + "ClassName").Value;
-                var methodName = xml.Element(ns + "MethodName").Value;
+                var name = xml.Element(dataModelNamespace + "Name").Value;
+                var className = xml.Element(actionsNamespace + "ClassName").Value;
+                var methodName = xml.Element(actionsNamespace + "MethodName").Value;
                 return new AssemblyBinding() { Name = name, ClassName = className, MethodName = methodName };
             }
 
