@@ -159,13 +159,13 @@ namespace DaldaVia.Data
                 }
                 // This test accepts any DynamicObject subclass, so one rule serves them all; the
                 // member name is fixed as a constant and resolved by reflection on each call.
-                var condition1 = Expression.TypeIs(Expression, typeof(DynamicObject));
+                var dynamicObjectCondition = Expression.TypeIs(Expression, typeof(DynamicObject));
                 return new System.Dynamic.DynamicMetaObject(
                     Expression.Call(
                         Expression.Convert(Expression, typeof(DynamicObject)),
                         typeof(DynamicObject).GetMethod("GetMember", new[] { typeof(string) }),
                         Expression.Constant(info.Name)),
-                    BindingRestrictions.GetExpressionRestriction(condition1));
+                    BindingRestrictions.GetExpressionRestriction(dynamicObjectCondition));
             }
             public override System.Dynamic.DynamicMetaObject BindSetMember(SetMemberBinder info, System.Dynamic.DynamicMetaObject value)
             {
@@ -185,7 +185,7 @@ namespace DaldaVia.Data
                             BindingRestrictions.GetExpressionRestriction(condition));
                     }
                 }
-                var condition1 = Expression.TypeIs(Expression, typeof(DynamicObject));
+                var dynamicObjectCondition = Expression.TypeIs(Expression, typeof(DynamicObject));
                 return new System.Dynamic.DynamicMetaObject(
                     Expression.Block(
                         Expression.Call(
@@ -193,7 +193,7 @@ namespace DaldaVia.Data
                             typeof(DynamicObject).GetMethod("SetMember", new[] { typeof(string), typeof(object) }),
                             Expression.Constant(info.Name), Expression.Convert(value.Expression, typeof(object))),
                         Expression.Convert(value.Expression, typeof(object))),
-                    BindingRestrictions.GetExpressionRestriction(condition1));
+                    BindingRestrictions.GetExpressionRestriction(dynamicObjectCondition));
             }
         }
     }
