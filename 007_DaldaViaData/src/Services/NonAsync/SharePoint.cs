@@ -190,9 +190,9 @@ namespace DaldaVia.Data.Services.NonAsync
                     // Only a parent whose last path segment parses as a GUID is treated as
                     // removable. A parent path ending in "/Docs/" followed by a GUID passes; one
                     // ending in "/Docs", or with a trailing slash, does not.
-                    var pp = item.ParentReference.Path;
-                    var id2 = pp.LastIndexOf('/');
-                    if (id2 > 0 && id2 + 1 < pp.Length && Guid.TryParse(pp.Substring(id2 + 1), out Guid guid))
+                    var parentPath = item.ParentReference.Path;
+                    var lastSlashIndex = parentPath.LastIndexOf('/');
+                    if (lastSlashIndex > 0 && lastSlashIndex + 1 < parentPath.Length && Guid.TryParse(parentPath.Substring(lastSlashIndex + 1), out Guid guid))
                     {
                         // count starts at 0 and stays 0 when the parent is already gone, so that
                         // case also reaches the delete attempt below.
