@@ -484,10 +484,10 @@ namespace DaldaVia.Data.Sync
                     Logger.Write(LogLevel.ERROR, ex, "ProcessChangeBatch failed.\r\n{0}", new object[] { debugInfoStringBuilder.ToString() });
 
                 }
-                catch (Exception ex2)
+                catch (Exception loggingException)
                 {
                     Logger.Write(LogLevel.ERROR, ex, "ProcessChangeBatch failed.");
-                    Logger.Write(LogLevel.FATAL, ex2, "Internal logging error.");
+                    Logger.Write(LogLevel.FATAL, loggingException, "Internal logging error.");
                 }
 
                 throw;
