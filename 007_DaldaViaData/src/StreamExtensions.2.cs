@@ -37,15 +37,15 @@ namespace DaldaVia.Data
       }
 
       // Combine buffers.
-      var b = new byte[parts.Sum(x => x.Length)];
+      var result = new byte[parts.Sum(x => x.Length)];
       int offset = 0;
       foreach (byte[] buf in parts)
       {
-        Array.Copy(buf, 0, b, offset, buf.Length);
+        Array.Copy(buf, 0, result, offset, buf.Length);
         offset += buf.Length;
       }
 
-      return b;
+      return result;
     }
   }
 }

@@ -21,16 +21,16 @@ namespace DaldaVia.Data.Database
                 return true;
             }
 
-            var o = obj as BlobIdentification;
+            var other = obj as BlobIdentification;
 
-            if(o == null)
+            if(other == null)
             {
                 return false;
             }
 
-            return BlobId == o.BlobId &&
-                   EntityId == o.EntityId &&
-                   PropertyId == o.PropertyId;
+            return BlobId == other.BlobId &&
+                   EntityId == other.EntityId &&
+                   PropertyId == other.PropertyId;
         }
 
         /// <summary>

@@ -92,10 +92,10 @@ namespace DaldaVia.Data.Database
 				command.Parameters.AddWithValue("@TableType", restrictionValues[3] ?? Convert.DBNull).DbType = System.Data.DbType.String;
 
 				var adapter = new SqlCeDataAdapter(command);
-				var t = new DataSet { Locale = CultureInfo.InvariantCulture };
-				adapter.Fill(t);
+				var dataSet = new DataSet { Locale = CultureInfo.InvariantCulture };
+				adapter.Fill(dataSet);
 				// The adapter fills a single result set, so the first table holds all the rows.
-				return t.Tables[0];
+				return dataSet.Tables[0];
 			}
 		}
 	}

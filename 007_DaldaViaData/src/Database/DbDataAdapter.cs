@@ -148,9 +148,9 @@ namespace DaldaVia.Data.Database
 
 		public virtual string GetGarbageBlobCleanupCommandText()
 		{
-			var t = new SqlDataTemplate(this.Dialect);
-			t.CleanupBlobGarbageCollection(this.TenantSchema);
-			return t.TransformText();
+			var template = new SqlDataTemplate(this.Dialect);
+			template.CleanupBlobGarbageCollection(this.TenantSchema);
+			return template.TransformText();
 		}
 
 		public virtual string GetGetVersionInfoText(ModelEntityBase modelEntity)

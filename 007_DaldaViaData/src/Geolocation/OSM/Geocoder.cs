@@ -230,10 +230,10 @@ namespace DaldaVia.Data.Geolocation.OSM
         /// </summary>
         private static string StripNumber(string street)
         {
-            var m = StripNumberExpression.Match(street);
-            if (m.Success)
+            var match = StripNumberExpression.Match(street);
+            if (match.Success)
             {
-                return m.Groups[1].Captures[0].Value.Trim();
+                return match.Groups[1].Captures[0].Value.Trim();
             }
             return street;
         }
