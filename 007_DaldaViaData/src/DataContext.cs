@@ -2672,7 +2672,7 @@ namespace DaldaVia.Data
                 }
             }
 
-            var newEnvironment = new Environment((IDataContext)dataContext, currentUser, globalSettings);
+            var newEnvironment = new Environment(dataContext, currentUser, globalSettings);
             // During creation the field is set before RefreshLogonSets, so anything reading
             // dataContext.Environment inside it sees the new environment. Otherwise the caller
             // assigns the returned value.

@@ -389,7 +389,7 @@ namespace DaldaVia.Data
                         // T needs a public constructor that takes the EntityObject, otherwise
                         // Activator throws. Whichever T is requested first decides the instance,
                         // and later calls return it regardless of T.
-                        this.MemberAccessPermissionsInternal = (Activator.CreateInstance(typeof(T), new object[] { this.EntityObject }) as T) as MemberAccessPermissions;
+                        this.MemberAccessPermissionsInternal = Activator.CreateInstance(typeof(T), new object[] { this.EntityObject }) as T;
                     }
                 }
             }

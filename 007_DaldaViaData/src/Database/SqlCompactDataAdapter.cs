@@ -105,9 +105,9 @@ namespace DaldaVia.Data.Database
         /// </returns>
         internal static System.Data.Common.DbParameter CreateParameterStatic(System.Data.Common.DbCommand command, Type clrType)
         {
-            // The casts mean that the command must be a SqlCeCommand; any other command type
+            // The cast means that the command must be a SqlCeCommand; any other command type
             // throws InvalidCastException.
-            var parameter = (SqlCeParameter)((SqlCeCommand)command).CreateParameter();
+            var parameter = ((SqlCeCommand)command).CreateParameter();
             if (clrType == typeof(byte[]))
             {
                 // Byte arrays are mapped to Image, the SQL Server Compact type for large binary

@@ -124,7 +124,7 @@ namespace DaldaVia.Data.Sync
             applyTarget.PreApplyChanges(this, EOdataRetriever.IsFirstBatch, EOdataRetriever.IsLastBatch, EOdataRetriever.Changes.Count > 0, this.SyncSession.CurrentSyncStep);
             try
             {
-                changeApplier.ApplyChanges(resolutionPolicy, sourceChanges, changeDataRetriever, knowledge, new ForgottenKnowledge(), (INotifyingChangeApplierTarget)applyTarget, this.SyncSessionContext, syncCallbacks);
+                changeApplier.ApplyChanges(resolutionPolicy, sourceChanges, changeDataRetriever, knowledge, new ForgottenKnowledge(), applyTarget, this.SyncSessionContext, syncCallbacks);
             }
             finally
             {
@@ -148,7 +148,7 @@ namespace DaldaVia.Data.Sync
             // Model changes apply with no session context and fresh callbacks, so no progress or
             // error reporting reaches the caller.
             changeApplier.ApplyChanges(resolutionPolicy, sourceChanges, (IChangeDataRetriever)changeDataRetriever, knowledge, new ForgottenKnowledge(),
-                (INotifyingChangeApplierTarget)applyTarget, null, new SyncCallbacks());
+                applyTarget, null, new SyncCallbacks());
         }
 
         /// <summary>
