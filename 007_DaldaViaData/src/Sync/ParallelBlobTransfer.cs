@@ -158,7 +158,7 @@ namespace DaldaVia.Data.Sync
                             {
                                 // An HTTP 404 from storage means the source blob is likely
                                 // missing, which is recorded separately from other failures.
-                                if (inner.RequestInformation != null && inner.RequestInformation.HttpStatusCode == 404)
+                                if (inner.RequestInformation != null && inner.RequestInformation.HttpStatusCode == (int)System.Net.HttpStatusCode.NotFound)
                                 {
                                     probablyMissing = true;
                                 }
