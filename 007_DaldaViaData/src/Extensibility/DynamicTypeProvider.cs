@@ -262,17 +262,17 @@ namespace DaldaVia.Data.Extensibility
                 {
                     if (functionTypeCache != null)
                         return;
-                    Dictionary<string, Type> functionTypeCacheN = new Dictionary<string, Type>();
+                    Dictionary<string, Type> newFunctionTypeCache = new Dictionary<string, Type>();
                     // Dictionary.Add throws if two function classes in this assembly share a short
                     // name in different namespaces.
                     var types = typeof(DynamicTypeProvider).Assembly.GetTypes().Where(t => typeof(DaldaVia.Data.QueryLanguage.Functions.AbstractFunction).IsAssignableFrom(t.BaseType));
                     foreach (Type type in types)
                     {
-                        functionTypeCacheN.Add(type.Name, type);
+                        newFunctionTypeCache.Add(type.Name, type);
                     }
                     // Assigned only after filling so readers never observe a partially built
                     // cache.
-                    functionTypeCache = functionTypeCacheN;
+                    functionTypeCache = newFunctionTypeCache;
                 }  
             }
         }
