@@ -1,9 +1,0 @@
-using DaldaVia.UI.Modules.Timesheet.Events.Presentation;
-using DaldaVia.Data;
-
-namespace DaldaVia.UI.Common.Events
-{
-    public class ExportEvent : CompositePresentationEvent<ExportEventArgs>
-    {
-    }
-}

@@ -1,8 +1,0 @@
-using DaldaVia.UI.Modules.Timesheet.Events.Presentation;
-
-namespace DaldaVia.UI.Common.Events
-{
-    public class WindowsChangedEvent : CompositePresentationEvent<object>
-    {
-    }
-}
