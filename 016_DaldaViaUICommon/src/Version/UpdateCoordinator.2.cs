@@ -28,7 +28,7 @@ namespace DaldaVia.UI.Common.Version
 		public UpdateCoordinator(DataContextSettings settings)
 		{
 			settings.PerformVersionCheck = false;
-			settings.DbClientSettings.PerformVersionCheck = false; // TFS 71588 - Optimierung
+			settings.DbClientSettings.PerformVersionCheck = false;
 
 			if (DaldaViaApplication.Current != null && DaldaViaApplication.Current.ApplicationSettings != null)
 				settings.DbClientSettings.UserAccountId = DaldaViaApplication.Current.ApplicationSettings.UserAccountId;
@@ -159,7 +159,6 @@ namespace DaldaVia.UI.Common.Version
 			// Hole die im Code kompilierten Batches für Systemobjekte, die nicht in der Datenbank sind.
 			IEnumerable<InstallationComponent> missingComponents = im.GetMissingComponents(systemObjectsCodeComponents);
 
-			// TFS 33327
 			if (missingComponents.Any())
 			{
 				Logger.Write(LogLevel.Information, "UpdateCoordinator missing SystemObjects\r\n{0}", string.Join("\r\n", missingComponents.Select(m => m.ComponentUuid.ToString())));

@@ -38,7 +38,6 @@ namespace DaldaVia.UI.Common.Version
                 settings.DbClientSettings.UserAccountId = DaldaViaApplication.Current.ApplicationSettings.UserAccountId;
             }
 
-            // TFS 279296
             // When an SQL Compact database has not been locked by an application and a new application is launched, the updating SQL Compact database may be accessed by threads
             // before the update is complete, potentially causing the thread to crash on initialization.
             // This mechanism attempts to acquire an exclusive lock to the database for the duration of the update. If the lock cannot be obtained,
@@ -125,8 +124,8 @@ namespace DaldaVia.UI.Common.Version
             else
             {
                 // As default .Net FrameWork types are always displayed in English, System Entity DataFields are also English, so it is safe to default to English
-                // Related to issue TFS 369423 where a crash "Generating model code: No field created for SystemEntityMetaClass"
-                // due to installer passing a culture instead of language code to this method.
+                // This also avoids a crash "Generating model code: No field created for SystemEntityMetaClass"
+                // when the installer passes a culture instead of a language code to this method.
                 parameters.DataModelLanguage = "en";
                 Logger.Write(LogLevel.Verbose, "Defaulting DataModelLanguage to 'en' during GetFeatures due to provided value '{0}'.", dataModelLanguage);
             }
