@@ -81,12 +81,12 @@ namespace DaldaVia.UI.Common
             // text does not change between builds.
             JsonSerializerSettings settings = new JsonSerializerSettings
             {
-                ContractResolver = new TestOrderedContractResolver(excludedPropertyNames, true),
+                ContractResolver = new OrderedContractResolver(excludedPropertyNames, true),
                 PreserveReferencesHandling = PreserveReferencesHandling.Objects,
                 TypeNameHandling = TypeNameHandling.Auto,
                 TypeNameAssemblyFormat = FormatterAssemblyStyle.Simple
                 ,
-                ReferenceResolverProvider = () => new TestReferenceResolver()
+                ReferenceResolverProvider = () => new SequentialReferenceResolver()
             };
             // This converter is write-only, so text that contains model collections cannot be read
             // back with these settings.
@@ -142,9 +142,9 @@ namespace DaldaVia.UI.Common
         /// Ignores the type's opt-in markup and sorts properties, so output depends on neither
         /// declaration order nor attributes.
         /// </summary>
-        class TestOrderedContractResolver : DefaultContractResolver
+        class OrderedContractResolver : DefaultContractResolver
         {
-            public TestOrderedContractResolver(IEnumerable<string> excludedPropertyNames, bool forceOptOut)
+            public OrderedContractResolver(IEnumerable<string> excludedPropertyNames, bool forceOptOut)
             {
                 ForceOptOut = forceOptOut;
                 if (excludedPropertyNames != null)
@@ -176,7 +176,7 @@ namespace DaldaVia.UI.Common
             }
         }
 
-        private class TestReferenceResolver : IReferenceResolver
+        private class SequentialReferenceResolver : IReferenceResolver
         {
             private Dictionary<string, object> referencesByKey = new Dictionary<string, object>();
 
