@@ -92,8 +92,7 @@ namespace DaldaVia.UI.Common
             // back with these settings.
             settings.Converters.Add(new OrderedModelCollectionConverter());
 
-            string test = JsonConvert.SerializeObject(model, Newtonsoft.Json.Formatting.Indented, settings);
-            return test;
+            return JsonConvert.SerializeObject(model, Newtonsoft.Json.Formatting.Indented, settings);
         }
 
         /// <summary>
