@@ -30,7 +30,7 @@ namespace DaldaVia.UI.Common
             {
                 if (CommandLineConfigurationName != null)
                     return CommandLineConfigurationName;
-                var configurationName = (string) ConfigurationManager.AppSettings["Configuration"];
+                var configurationName = ConfigurationManager.AppSettings["Configuration"];
                 if (ConfigurationManager.AppSettings["Configuration"] == null)
                 {
                     throw new Exception("Configuration missing in AppSettings.");
