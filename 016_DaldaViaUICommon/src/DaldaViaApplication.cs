@@ -308,7 +308,7 @@ namespace DaldaVia.UI.Common
         /// A database that lacks what these binaries bring (system objects, entities, features) is
         /// brought up to date, shown to the registered upgrade observer when interactive; true lets
         /// the connection open again. Each connection is upgraded once: a database the upgrade did
-        /// not mend (e.g. one newer than the binaries) fails its next check for good.
+        /// not bring up to date (e.g. one newer than the binaries) fails its next check for good.
         /// </summary>
         private bool UpgradeDatabase(DataContextConnection connection, bool interactive, InstallationComponentStatus status, bool initialConfiguration)
         {
