@@ -79,8 +79,8 @@ namespace DaldaVia.UI.Common.Converters
          // The parameter has the form "<base64 expression>;<connection name>", and the connection
          // part is optional.
          var parameters = parameter.ToString().Split(';');
-         var expressionString1 = parameters[0];
-         if (string.IsNullOrEmpty(expressionString1))
+         var encodedExpression = parameters[0];
+         if (string.IsNullOrEmpty(encodedExpression))
          {
             string message = "The provided parameter is null or an empty string.";
             Logger.Write(LogLevel.Error, message);
@@ -95,7 +95,7 @@ namespace DaldaVia.UI.Common.Converters
 
          // Entities escaped from markup are turned back into characters. &amp; is replaced last,
          // so that for example "&amp;lt;" becomes "&lt;" and not "<".
-         string expression = DecodeExpressionParameterString(expressionString1).Replace("&gt;", ">").Replace("&lt;", "<").Replace("&amp;", "&");
+         string expression = DecodeExpressionParameterString(encodedExpression).Replace("&gt;", ">").Replace("&lt;", "<").Replace("&amp;", "&");
          try
          {
             object result;
