@@ -25,7 +25,7 @@ namespace DaldaVia.UI.Common.DataModel.Localization
 
 		public static void SetActionLocalizations(DefaultLocalizer target)
 		{
-			((ModelElementLocalizer) target.Actions[@"APP_CancelImportAction"]).FriendlyName[Lang] = "Import Abbrechen";
+			target.Actions[@"APP_CancelImportAction"].FriendlyName[Lang] = "Import Abbrechen";
 		}
 	}
 }
@@ -37,7 +37,7 @@ namespace DaldaVia.UI.Common.DataModel.Localization
 
 		public static void SetActionLocalizations(DefaultLocalizer target)
 		{
-			((ModelElementLocalizer) target.Actions[@"APP_CancelImportAction"]).FriendlyName[Lang] = "Cancel Import";
+			target.Actions[@"APP_CancelImportAction"].FriendlyName[Lang] = "Cancel Import";
 		}
 	}
 }
