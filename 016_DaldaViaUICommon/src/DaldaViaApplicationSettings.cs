@@ -1310,10 +1310,10 @@ namespace DaldaVia.UI.Common
 
                 if (DataContextConnections.Default.DataContext.Environment.GlobalSettings != null)
                 {
-                    EntityObject weekrule = ((DynamicObject)DataContextConnections.Default.DataContext.Environment.GlobalSettings).GetMember("APP_CalendarWeekRule") as EntityObject;
+                    EntityObject weekrule = DataContextConnections.Default.DataContext.Environment.GlobalSettings.GetMember("APP_CalendarWeekRule") as EntityObject;
 
                     CalendarWeekRule parsedRule;
-                    if (weekrule != null && Enum.TryParse<CalendarWeekRule>((((DynamicObject)weekrule).GetMember("CalendarWeekRuleCode")).ToString(), out parsedRule))
+                    if (weekrule != null && Enum.TryParse<CalendarWeekRule>(weekrule.GetMember("CalendarWeekRuleCode").ToString(), out parsedRule))
                         weekRule = parsedRule;
                 }
                 return weekRule;
