@@ -1310,10 +1310,10 @@ namespace DaldaVia.UI.Common
 
                 if (DataContextConnections.Default.DataContext.Environment.GlobalSettings != null)
                 {
-                    EntityObject weekrule = DataContextConnections.Default.DataContext.Environment.GlobalSettings.GetMember("APP_CalendarWeekRule") as EntityObject;
+                    EntityObject weekRuleEntity = DataContextConnections.Default.DataContext.Environment.GlobalSettings.GetMember("APP_CalendarWeekRule") as EntityObject;
 
                     CalendarWeekRule parsedRule;
-                    if (weekrule != null && Enum.TryParse<CalendarWeekRule>(weekrule.GetMember("CalendarWeekRuleCode").ToString(), out parsedRule))
+                    if (weekRuleEntity != null && Enum.TryParse<CalendarWeekRule>(weekRuleEntity.GetMember("CalendarWeekRuleCode").ToString(), out parsedRule))
                         weekRule = parsedRule;
                 }
                 return weekRule;
