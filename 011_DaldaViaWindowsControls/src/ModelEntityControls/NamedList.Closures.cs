@@ -23,19 +23,19 @@ namespace DaldaVia.Windows.Controls.ModelEntityControls
     [TemplatePart(Name = "PART_ListContainer", Type = typeof(ContentControl))]
     [TemplatePart(Name = "PART_FilterForm", Type = typeof(FilterForm))]
     public partial class NamedList : ApplicationPart, ITracingContextProvider{
-        private sealed partial class hq
+        private sealed partial class ReloadDataClosure
         {
             internal void RefreshGridData()
             {
                 try
                 {
-                    if (!string.IsNullOrEmpty(this.bbs.ListConfiguration))
+                    if (!string.IsNullOrEmpty(this.namedList.ListConfiguration))
                     {
                         XmlDocument xmlDocument = new XmlDocument();
                         xmlDocument.XmlResolver = null;
                         // The configuration is loaded as XML only to rewrite its command list;
                         // without an XmlResolver, loading fetches no external entities or DTDs.
-                        xmlDocument.LoadXml(NamedList.EncodeListConfiguration(this.bbs.ListConfiguration));
+                        xmlDocument.LoadXml(NamedList.EncodeListConfiguration(this.namedList.ListConfiguration));
                         XmlNamespaceManager xmlNamespaceManager = new XmlNamespaceManager(xmlDocument.NameTable);
                         // The "tc" prefix must map to the same namespace URI the stored
                         // configuration uses, or "//tc:Command" matches nothing and no rewrite
@@ -70,18 +70,18 @@ namespace DaldaVia.Windows.Controls.ModelEntityControls
                                 // once per stored configuration. The newline after each '>' keeps
                                 // the saved text one element per line.
                                 xmlNode2.ParentNode.RemoveChild(xmlNode2);
-                                this.bbs.ListConfiguration = xmlDocument.InnerXml.Replace(">", ">\r\n");
+                                this.namedList.ListConfiguration = xmlDocument.InnerXml.Replace(">", ">\r\n");
                             }
 
                             // The List is re-parsed only when Command nodes were found; otherwise
                             // the already parsed List stays in use.
-                            this.bbs.List = (List)XamlReader.Parse(NamedList.EncodeListConfiguration(this.bbs.ListConfiguration));
+                            this.namedList.List = (List)XamlReader.Parse(NamedList.EncodeListConfiguration(this.namedList.ListConfiguration));
                         }
                     }
 
-                    if (this.bbs.AstStatement != null && string.IsNullOrEmpty(this.bbs.ExecutionError))
+                    if (this.namedList.AstStatement != null && string.IsNullOrEmpty(this.namedList.ExecutionError))
                     {
-                        if (this.bbs.listDataGrid != null)
+                        if (this.namedList.listDataGrid != null)
                         {
                             // The grid's current sort is captured before the reload, because the
                             // new items replace the grid's contents and the sort has to be applied
@@ -90,7 +90,7 @@ namespace DaldaVia.Windows.Controls.ModelEntityControls
                             sorting.owner = this;
                             sorting.sortingColumn = null;
                             sorting.sortingState = Telerik.Windows.Controls.SortingState.None;
-                            foreach (Telerik.Windows.Controls.GridViewColumn column in this.bbs.listDataGrid.Columns)
+                            foreach (Telerik.Windows.Controls.GridViewColumn column in this.namedList.listDataGrid.Columns)
                             {
                                 if (column.SortingState != Telerik.Windows.Controls.SortingState.None)
                                 {
@@ -105,10 +105,10 @@ namespace DaldaVia.Windows.Controls.ModelEntityControls
                             // Every AddJob must be matched by exactly one RemoveJob: in the
                             // OnCompleted handler, in the error handler, when Select returns null,
                             // or in the catch.
-                            this.bbs.AddJob();
+                            this.namedList.AddJob();
                             try
                             {
-                                var observable = this.bbs.Select(this.showAll,
+                                var observable = this.namedList.Select(this.showAll,
                                     this.changedEntityObject == null
                                         ? (Guid?)null
                                         : this.changedEntityObject.ObjectUuid);
@@ -146,12 +146,12 @@ namespace DaldaVia.Windows.Controls.ModelEntityControls
                                     return;
                                 }
 
-                                this.bbs.RemoveJob();
+                                this.namedList.RemoveJob();
                                 return;
                             }
                             catch (Exception ex)
                             {
-                                this.bbs.RemoveJob();
+                                this.namedList.RemoveJob();
                                 
                                 // Rethrowing hands the exception to the outer catch, which stores
                                 // it in ExecutionError after the job has been released.
@@ -161,19 +161,19 @@ namespace DaldaVia.Windows.Controls.ModelEntityControls
 
                         // When no grid exists yet, items are loaded without sort, selection,
                         // grouping or scroll restoration.
-                        this.bbs.AddJob();
+                        this.namedList.AddJob();
                         try
                         {
                             NamedList.DirectLoadContext directLoad = new NamedList.DirectLoadContext();
                             directLoad.owner = this;
                             directLoad.targetCollection = new ObservableCollection<EntityObject>();
-                            var observable = this.bbs.Select(this.showAll,
+                            var observable = this.namedList.Select(this.showAll,
                                 this.changedEntityObject == null ? (Guid?)null : this.changedEntityObject.ObjectUuid);
                             // A null observable together with an ExecutionError means Select
                             // failed, so the job is released and nothing is subscribed.
-                            if (observable == null && !string.IsNullOrEmpty(this.bbs.ExecutionError))
+                            if (observable == null && !string.IsNullOrEmpty(this.namedList.ExecutionError))
                             {
-                                this.bbs.RemoveJob();
+                                this.namedList.RemoveJob();
                             }
                             else
                             {
@@ -184,48 +184,48 @@ namespace DaldaVia.Windows.Controls.ModelEntityControls
                         }
                         catch (Exception ex)
                         {
-                            this.bbs.RemoveJob();
+                            this.namedList.RemoveJob();
                             throw ex;
                         }
                     }
-                    else if (this.bbs.InternalList != null &&
-                             !string.IsNullOrEmpty(this.bbs.InternalList.ScriptSource))
+                    else if (this.namedList.InternalList != null &&
+                             !string.IsNullOrEmpty(this.namedList.InternalList.ScriptSource))
                     {
                         // With no query statement but a script source, the list is produced by
                         // running the script instead of a select.
-                        this.bbs.Execute(this.bbs.showAllRows, this.changedEntityObject);
+                        this.namedList.Execute(this.namedList.showAllRows, this.changedEntityObject);
                     }
                 }
                 catch (Exception ex)
                 {
                     // Failures are recorded in ExecutionError rather than propagated to the
                     // caller.
-                    this.bbs.ExecutionError = ex.ToString();
+                    this.namedList.ExecutionError = ex.ToString();
                 }
             }
 
             internal void OnAscendingSortError(Exception ex)
             {
-                this.bbs.ExecutionError = ex.ToString();
-                this.bbs.RemoveJob();
+                this.namedList.ExecutionError = ex.ToString();
+                this.namedList.RemoveJob();
             }
 
             internal void OnDescendingSortError(Exception ex)
             {
-                this.bbs.ExecutionError = ex.ToString();
-                this.bbs.RemoveJob();
+                this.namedList.ExecutionError = ex.ToString();
+                this.namedList.RemoveJob();
             }
 
             internal void OnUnsortedError(Exception ex)
             {
-                this.bbs.ExecutionError = ex.ToString();
-                this.bbs.RemoveJob();
+                this.namedList.ExecutionError = ex.ToString();
+                this.namedList.RemoveJob();
             }
 
             internal void OnSelectError(Exception ex)
             {
-                this.bbs.ExecutionError = ex.ToString();
-                this.bbs.RemoveJob();
+                this.namedList.ExecutionError = ex.ToString();
+                this.namedList.RemoveJob();
             }
 
             /// <summary>
@@ -254,7 +254,7 @@ namespace DaldaVia.Windows.Controls.ModelEntityControls
 
             public Telerik.Windows.Controls.SortingState sortingState;
 
-            public NamedList.hq owner;
+            public NamedList.ReloadDataClosure owner;
 
             public Func<EntityObject, object> ascendingExpressionSelector;
 
@@ -270,7 +270,7 @@ namespace DaldaVia.Windows.Controls.ModelEntityControls
             /// </summary>
             internal object EvaluateAscending(EntityObject eo)
             {
-                return eo.Evaluate<object>(this.sortingColumn.SortMemberPath.Substring(1), this.owner.bbs.DataContextConnection.DataContext.Environment, null);
+                return eo.Evaluate<object>(this.sortingColumn.SortMemberPath.Substring(1), this.owner.namedList.DataContextConnection.DataContext.Environment, null);
             }
 
             internal object GetMemberAscending(EntityObject eo)
@@ -280,7 +280,7 @@ namespace DaldaVia.Windows.Controls.ModelEntityControls
 
             internal object EvaluateDescending(EntityObject eo)
             {
-                return eo.Evaluate<object>(this.sortingColumn.SortMemberPath.Substring(1), this.owner.bbs.DataContextConnection.DataContext.Environment, null);
+                return eo.Evaluate<object>(this.sortingColumn.SortMemberPath.Substring(1), this.owner.namedList.DataContextConnection.DataContext.Environment, null);
             }
 
             internal object GetMemberDescending(EntityObject eo)
@@ -312,7 +312,7 @@ namespace DaldaVia.Windows.Controls.ModelEntityControls
             {
                 try
                 {
-                    this.sorting.owner.bbs.SaveGridState();
+                    this.sorting.owner.namedList.SaveGridState();
                     EntityObject[] sorted;
                     // The expression path is evaluated for each item; a plain member path is read
                     // with GetMember.
@@ -335,26 +335,26 @@ namespace DaldaVia.Windows.Controls.ModelEntityControls
                         sorted = this.eos.OrderBy(this.sorting.ascendingMemberSelector).ToArray();
                     }
 
-                    this.sorting.owner.bbs.listDataGrid.CurrentItem = null;
+                    this.sorting.owner.namedList.listDataGrid.CurrentItem = null;
                     // The column's SortingState is set again so the header shows the sort that the
                     // pre-sorted array already has.
                     this.sorting.sortingColumn.SortingState = this.sorting.sortingState;
-                    this.sorting.owner.bbs.UpdateItems(this.sorting.owner.changedEntityObject, sorted, this.sorting.sortingState, this.sorting.sortingColumn);
+                    this.sorting.owner.namedList.UpdateItems(this.sorting.owner.changedEntityObject, sorted, this.sorting.sortingState, this.sorting.sortingColumn);
                     // The order is selection, then groups, then group expansion, then scroll.
                     // Expansion needs the groups to exist, and the scroll offset applies to the
                     // final layout.
-                    this.sorting.owner.bbs.SetSelectedItems();
-                    this.sorting.owner.bbs.LoadGroupDescriptorsFromSavedState();
-                    this.sorting.owner.bbs.ExpandGroupsAccordingToGroupState();
-                    this.sorting.owner.bbs.ScrollToSavedScrollPosition();
+                    this.sorting.owner.namedList.SetSelectedItems();
+                    this.sorting.owner.namedList.LoadGroupDescriptorsFromSavedState();
+                    this.sorting.owner.namedList.ExpandGroupsAccordingToGroupState();
+                    this.sorting.owner.namedList.ScrollToSavedScrollPosition();
                 }
                 catch (Exception ex)
                 {
-                    this.sorting.owner.bbs.ExecutionError = ex.ToString();
+                    this.sorting.owner.namedList.ExecutionError = ex.ToString();
                 }
                 // RemoveJob stays outside the try, so the job is released even when sorting or
                 // restoring fails.
-                this.sorting.owner.bbs.RemoveJob();
+                this.sorting.owner.namedList.RemoveJob();
             }
         }
 
@@ -380,7 +380,7 @@ namespace DaldaVia.Windows.Controls.ModelEntityControls
             {
                 try
                 {
-                    this.sorting.owner.bbs.SaveGridState();
+                    this.sorting.owner.namedList.SaveGridState();
                     EntityObject[] sorted;
                     if (this.sorting.sortingColumn.SortMemberPath.StartsWith("="))
                     {
@@ -401,19 +401,19 @@ namespace DaldaVia.Windows.Controls.ModelEntityControls
                         sorted = this.eos.OrderByDescending(this.sorting.descendingMemberSelector).ToArray();
                     }
 
-                    this.sorting.owner.bbs.listDataGrid.CurrentItem = null;
+                    this.sorting.owner.namedList.listDataGrid.CurrentItem = null;
                     this.sorting.sortingColumn.SortingState = this.sorting.sortingState;
-                    this.sorting.owner.bbs.UpdateItems(this.sorting.owner.changedEntityObject, sorted, this.sorting.sortingState, this.sorting.sortingColumn);
-                    this.sorting.owner.bbs.SetSelectedItems();
-                    this.sorting.owner.bbs.LoadGroupDescriptorsFromSavedState();
-                    this.sorting.owner.bbs.ExpandGroupsAccordingToGroupState();
-                    this.sorting.owner.bbs.ScrollToSavedScrollPosition();
+                    this.sorting.owner.namedList.UpdateItems(this.sorting.owner.changedEntityObject, sorted, this.sorting.sortingState, this.sorting.sortingColumn);
+                    this.sorting.owner.namedList.SetSelectedItems();
+                    this.sorting.owner.namedList.LoadGroupDescriptorsFromSavedState();
+                    this.sorting.owner.namedList.ExpandGroupsAccordingToGroupState();
+                    this.sorting.owner.namedList.ScrollToSavedScrollPosition();
                 }
                 catch (Exception ex)
                 {
-                    this.sorting.owner.bbs.ExecutionError = ex.ToString();
+                    this.sorting.owner.namedList.ExecutionError = ex.ToString();
                 }
-                this.sorting.owner.bbs.RemoveJob();
+                this.sorting.owner.namedList.RemoveJob();
             }
         }
 
@@ -435,22 +435,22 @@ namespace DaldaVia.Windows.Controls.ModelEntityControls
             {
                 try
                 {
-                    this.sorting.owner.bbs.SaveGridState();
-                    this.sorting.owner.bbs.listDataGrid.CurrentItem = null;
+                    this.sorting.owner.namedList.SaveGridState();
+                    this.sorting.owner.namedList.listDataGrid.CurrentItem = null;
                     // ItemsSource is cleared before UpdateItems, so the grid drops the old items
                     // before the new collection is applied.
-                    this.sorting.owner.bbs.listDataGrid.ItemsSource = null;
-                    this.sorting.owner.bbs.UpdateItems(this.sorting.owner.changedEntityObject, this.targetCollection, null, null);
-                    this.sorting.owner.bbs.SetSelectedItems();
-                    this.sorting.owner.bbs.LoadGroupDescriptorsFromSavedState();
-                    this.sorting.owner.bbs.ExpandGroupsAccordingToGroupState();
-                    this.sorting.owner.bbs.ScrollToSavedScrollPosition();
+                    this.sorting.owner.namedList.listDataGrid.ItemsSource = null;
+                    this.sorting.owner.namedList.UpdateItems(this.sorting.owner.changedEntityObject, this.targetCollection, null, null);
+                    this.sorting.owner.namedList.SetSelectedItems();
+                    this.sorting.owner.namedList.LoadGroupDescriptorsFromSavedState();
+                    this.sorting.owner.namedList.ExpandGroupsAccordingToGroupState();
+                    this.sorting.owner.namedList.ScrollToSavedScrollPosition();
                 }
                 catch (Exception ex)
                 {
-                    this.sorting.owner.bbs.ExecutionError = ex.ToString();
+                    this.sorting.owner.namedList.ExecutionError = ex.ToString();
                 }
-                this.sorting.owner.bbs.RemoveJob();
+                this.sorting.owner.namedList.RemoveJob();
             }
         }
 
@@ -462,7 +462,7 @@ namespace DaldaVia.Windows.Controls.ModelEntityControls
         {
             public ObservableCollection<EntityObject> targetCollection;
 
-            public NamedList.hq owner;
+            public NamedList.ReloadDataClosure owner;
 
             internal void AddItem(EntityObject t)
             {
@@ -475,8 +475,8 @@ namespace DaldaVia.Windows.Controls.ModelEntityControls
             /// </summary>
             internal void OnCompleted()
             {
-                this.owner.bbs.UpdateItems(this.owner.changedEntityObject, this.targetCollection, null, null);
-                this.owner.bbs.RemoveJob();
+                this.owner.namedList.UpdateItems(this.owner.changedEntityObject, this.targetCollection, null, null);
+                this.owner.namedList.RemoveJob();
             }
         }
 
