@@ -480,7 +480,7 @@ namespace DaldaVia.Windows.Controls.ModelEntityControls
             }
         }
 
-        private sealed partial class it
+        private sealed partial class GridEventsClosure
         {
             public NamedList namedList;
 
