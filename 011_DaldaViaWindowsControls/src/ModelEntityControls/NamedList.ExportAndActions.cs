@@ -36,7 +36,7 @@ namespace DaldaVia.Windows.Controls.ModelEntityControls
         /// </summary>
         private static List CreateExportListDefinition(List list, ModelEntityBase modelEntity, DataContextConnection dataContextConnection)
         {
-            List list2 = new List
+            List exportList = new List
             {
                 AllowDelete = false,
                 AllowEdit = false,
@@ -47,9 +47,9 @@ namespace DaldaVia.Windows.Controls.ModelEntityControls
                 select (BoundCell) c)
             {
                 ModelProperty property;
-                ModelEntityBase base2;
+                ModelEntityBase targetEntity;
                 RelationBase relation;
-                BoundCell cell2 = new BoundCell {
+                BoundCell exportCell = new BoundCell {
                     Content = cell.Content
                 };
                 // A header starting with "=" is an expression; it is evaluated once here against
@@ -57,73 +57,73 @@ namespace DaldaVia.Windows.Controls.ModelEntityControls
                 // expression.
                 if (!string.IsNullOrEmpty(cell.Header) && cell.Header.StartsWith("="))
                 {
-                    cell2.Header = ExpressionCompiler.CompileEnvironmentExpression<string>(cell.Header.Substring(1), (ModelElement) dataContextConnection.DataContext.Model, false, null, null).Function(null, dataContextConnection.DataContext.Environment, null);
+                    exportCell.Header = ExpressionCompiler.CompileEnvironmentExpression<string>(cell.Header.Substring(1), (ModelElement) dataContextConnection.DataContext.Model, false, null, null).Function(null, dataContextConnection.DataContext.Environment, null);
                 }
                 else
                 {
-                    cell2.Header = cell.Header;
+                    exportCell.Header = cell.Header;
                 }
-                cell2.Width = cell.Width;
-                cell2.MinWidth = cell.MinWidth;
-                cell2.MaxWidth = cell.MaxWidth;
-                cell2.Name = cell.Name;
-                cell2.RowSpan = cell.RowSpan;
-                cell2.ColSpan = cell.ColSpan;
-                cell2.Foreground = cell.Foreground;
-                cell2.Background = cell.Background;
-                cell2.DataType = cell.DataType;
-                cell2.AggregateFunction = cell.AggregateFunction;
-                cell2.FilterPath = cell.FilterPath;
-                cell2.FilterOperator = cell.FilterOperator;
-                cell2.DefaultValue = cell.DefaultValue;
+                exportCell.Width = cell.Width;
+                exportCell.MinWidth = cell.MinWidth;
+                exportCell.MaxWidth = cell.MaxWidth;
+                exportCell.Name = cell.Name;
+                exportCell.RowSpan = cell.RowSpan;
+                exportCell.ColSpan = cell.ColSpan;
+                exportCell.Foreground = cell.Foreground;
+                exportCell.Background = cell.Background;
+                exportCell.DataType = cell.DataType;
+                exportCell.AggregateFunction = cell.AggregateFunction;
+                exportCell.FilterPath = cell.FilterPath;
+                exportCell.FilterOperator = cell.FilterOperator;
+                exportCell.DefaultValue = cell.DefaultValue;
                 // The export definition stores the mandatory flag as text in FilterIsMandatory,
                 // taken from the source cell's IsMandatory.
-                cell2.FilterIsMandatory = cell.IsMandatory.ToString();
+                exportCell.FilterIsMandatory = cell.IsMandatory.ToString();
                 // Cells whose content matches no property or relation of the entity are dropped
                 // from the export.
-                if (CellTemplateBuilder.FindPropertyOrRelation(modelEntity, cell2.Content, out base2, out property, out relation))
+                if (CellTemplateBuilder.FindPropertyOrRelation(modelEntity, exportCell.Content, out targetEntity, out property, out relation))
                 {
                     // The specific cell type comes from the model property or relation, not from
                     // the source cell, so a formatting pattern is copied only when both cells have
                     // the same numeric or date type.
-                    BoundCell cell3 = CellUtils.DeriveSpecificCellType(cell2, property, relation);
-                    if (cell3 is FileCell)
+                    BoundCell specificCell = CellUtils.DeriveSpecificCellType(exportCell, property, relation);
+                    if (specificCell is FileCell)
                     {
-                        FileCell cell4 = cell3 as FileCell;
+                        FileCell fileCell = specificCell as FileCell;
                         // File cells export the file name rather than the file content.
-                        cell3.Content = cell4.FileName;
+                        specificCell.Content = fileCell.FileName;
                     }
-                    else if ((cell3 is NumericCell) && (cell is NumericCell))
+                    else if ((specificCell is NumericCell) && (cell is NumericCell))
                     {
                         // An empty source pattern leaves the default format of the derived cell in
                         // place.
                         if (!string.IsNullOrEmpty(((NumericCell) cell).NumberFormatPattern))
                         {
-                            ((NumericCell) cell3).NumberFormatPattern = ((NumericCell) cell).NumberFormatPattern;
+                            ((NumericCell) specificCell).NumberFormatPattern = ((NumericCell) cell).NumberFormatPattern;
                         }
                     }
-                    else if ((cell3 is DateCell) && (cell is DateCell))
+                    else if ((specificCell is DateCell) && (cell is DateCell))
                     {
                         if (!string.IsNullOrEmpty(((DateCell) cell).DateTimeFormatPattern))
                         {
-                            ((DateCell) cell3).DateTimeFormatPattern = ((DateCell) cell).DateTimeFormatPattern;
+                            ((DateCell) specificCell).DateTimeFormatPattern = ((DateCell) cell).DateTimeFormatPattern;
                         }
                     }
-                    list2.Columns.Add(cell3);
+                    exportList.Columns.Add(specificCell);
                 }
             }
-            list2.EditFormName = string.Empty;
-            list2.EditModelEntityName = string.Empty;
-            list2.EditProperty = string.Empty;
+            exportList.EditFormName = string.Empty;
+            exportList.EditModelEntityName = string.Empty;
+            exportList.EditProperty = string.Empty;
             // The filter form is rebuilt for export rather than shared with the source list.
-            list2.Filter = CreateExportFilterFormDefinition(list.Filter, dataContextConnection);
+            exportList.Filter = CreateExportFilterFormDefinition(list.Filter, dataContextConnection);
             foreach (Group group in list.Groups)
             {
-                list2.Groups.Add(group);
+                exportList.Groups.Add(group);
             }
-            list2.ModelEntityName = list.ModelEntityName;
-            list2.Query = list.Query;
-            return list2;
+            exportList.ModelEntityName = list.ModelEntityName;
+            exportList.Query = list.Query;
+            return exportList;
         }
         /// <summary>
         /// Builds an export definition with one column per model property when no list definition
@@ -141,8 +141,8 @@ namespace DaldaVia.Windows.Controls.ModelEntityControls
                 BoundCell cell = new BoundCell();
                 if (property is FileProperty)
                 {
-                    FileProperty property2 = property as FileProperty;
-                    cell.Content = "=Current." + property2.FileNameColumn;
+                    FileProperty fileProperty = property as FileProperty;
+                    cell.Content = "=Current." + fileProperty.FileNameColumn;
                 }
                 else
                 {
@@ -213,13 +213,13 @@ namespace DaldaVia.Windows.Controls.ModelEntityControls
                 return path;
             }
             string[] strArray = path.Split(new char[] { '.' });
-            ModelEntityBase base2 = modelEntity;
+            ModelEntityBase targetEntity = modelEntity;
             for (int i = 0; i < strArray.Length; i++)
             {
                 string str = strArray[i];
                 // At the first segment that is not a relation, the path is returned unchanged as
                 // far as it was built.
-                if (!base2.Relations.Contains(str))
+                if (!targetEntity.Relations.Contains(str))
                 {
                     break;
                 }
@@ -227,10 +227,10 @@ namespace DaldaVia.Windows.Controls.ModelEntityControls
                 {
                     // Only the last segment appends the display property; earlier segments only
                     // move the walk to the relation target.
-                    path = path + "." + base2.Relations[str].Target.DefaultDisplayPropertyName;
+                    path = path + "." + targetEntity.Relations[str].Target.DefaultDisplayPropertyName;
                     continue;
                 }
-                base2 = base2.Relations[str].Target;
+                targetEntity = targetEntity.Relations[str].Target;
             }
             return path;
         }
@@ -334,7 +334,7 @@ namespace DaldaVia.Windows.Controls.ModelEntityControls
                 ModelEntity = this.EditModelEntity,
                 InputSet = items
             };
-            DaldaVia.Data.DataModel.View.ListAction action2 = (from a in this.InternalList.Actions
+            DaldaVia.Data.DataModel.View.ListAction listAction = (from a in this.InternalList.Actions
                 where (a.Name == action.Name) || (a.Name == action.NonPrefixedName)
                 select a).FirstOrDefault<DaldaVia.Data.DataModel.View.ListAction>();
             // The status check comes before ShowInLists, so a disabled action is rejected even
@@ -352,7 +352,7 @@ namespace DaldaVia.Windows.Controls.ModelEntityControls
             // passed on instead of UUIDs.
             if (!this.HasValidItemUuids(action, items))
             {
-                return (((action2 != null) && action2.ReselectEntityObject.HasValue) && !action2.ReselectEntityObject.Value);
+                return (((listAction != null) && listAction.ReselectEntityObject.HasValue) && !listAction.ReselectEntityObject.Value);
             }
             return true;
         }
@@ -391,12 +391,12 @@ namespace DaldaVia.Windows.Controls.ModelEntityControls
                     return;
                 }
                 bool confirm = true;
-                DaldaVia.Data.DataModel.View.ListAction action2 = (from a in this.InternalList.Actions
+                DaldaVia.Data.DataModel.View.ListAction listAction = (from a in this.InternalList.Actions
                     where (a.Name == action.Name) || (a.Name == action.NonPrefixedName)
                     select a).FirstOrDefault<DaldaVia.Data.DataModel.View.ListAction>();
-                if (action2 != null)
+                if (listAction != null)
                 {
-                    bool? reselectEntityObject = action2.ReselectEntityObject;
+                    bool? reselectEntityObject = listAction.ReselectEntityObject;
                     confirm = !reselectEntityObject.HasValue ? true : reselectEntityObject.Value;
                 }
                 List<EntityObject> items = this.GetSelectedItems();
@@ -454,16 +454,16 @@ namespace DaldaVia.Windows.Controls.ModelEntityControls
                 // validation or scripting error when the result still reports success. A server
                 // validation error shows only its message.
                 Action<ActionResult> onFinish = delegate (ActionResult actionResult) {
-                    bool flag = true;
+                    bool reloadData = true;
                     if (actionResult.Exception != null)
                     {
-                        flag = false;
+                        reloadData = false;
                         ScriptingException exception = actionResult.Exception as ScriptingException;
                         if ((actionResult.Exception is ValidationException) || (exception != null))
                         {
                             if (actionResult.Succeeded())
                             {
-                                flag = true;
+                                reloadData = true;
                             }
                             string title = string.Empty;
                             if (exception != null)
@@ -481,7 +481,7 @@ namespace DaldaVia.Windows.Controls.ModelEntityControls
                             ErrorDialog.ShowErrorMessage(actionResult.Exception);
                         }
                     }
-                    if (flag)
+                    if (reloadData)
                     {
                         // Set before the reload so that the reload does not count as a user
                         // change.
@@ -535,9 +535,9 @@ namespace DaldaVia.Windows.Controls.ModelEntityControls
             {
                 Clipboard.Clear();
                 StringBuilder builder = new StringBuilder();
-                foreach (EntityObject obj2 in this.GetSelectedItems())
+                foreach (EntityObject selectedItem in this.GetSelectedItems())
                 {
-                    if (obj2 != null)
+                    if (selectedItem != null)
                     {
                         foreach (BoundCell cell in from c in this.InternalList.Columns
                             where c is BoundCell
@@ -549,7 +549,7 @@ namespace DaldaVia.Windows.Controls.ModelEntityControls
                             // copied as literal text.
                             if (content.StartsWith("="))
                             {
-                                item = obj2.Evaluate<object>(content.Substring(1), base.DataContextConnection.DataContext.Environment, null);
+                                item = selectedItem.Evaluate<object>(content.Substring(1), base.DataContextConnection.DataContext.Environment, null);
                             }
                             else
                             {
