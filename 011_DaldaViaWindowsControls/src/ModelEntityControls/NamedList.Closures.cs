@@ -44,32 +44,32 @@ namespace DaldaVia.Windows.Controls.ModelEntityControls
                         XmlNodeList xmlNodeList = xmlDocument.SelectNodes("//tc:Command", xmlNamespaceManager);
                         if (xmlNodeList.Count > 0)
                         {
-                            foreach (XmlNode xmlNode in xmlNodeList)
+                            foreach (XmlNode commandNode in xmlNodeList)
                             {
                                 // Edit and Delete commands become AllowEdit and AllowDelete flags
                                 // on the first child of the document. Any other command name is
                                 // dropped with the removed commands node.
-                                if (xmlNode.Attributes["CommandName"].InnerText == "Edit")
+                                if (commandNode.Attributes["CommandName"].InnerText == "Edit")
                                 {
-                                    XmlAttribute xmlAttribute = xmlDocument.CreateAttribute("AllowEdit");
-                                    xmlAttribute.Value = "True";
-                                    xmlDocument.FirstChild.Attributes.Append(xmlAttribute);
+                                    XmlAttribute allowEditAttribute = xmlDocument.CreateAttribute("AllowEdit");
+                                    allowEditAttribute.Value = "True";
+                                    xmlDocument.FirstChild.Attributes.Append(allowEditAttribute);
                                 }
-                                if (xmlNode.Attributes["CommandName"].InnerText == "Delete")
+                                if (commandNode.Attributes["CommandName"].InnerText == "Delete")
                                 {
-                                    XmlAttribute xmlAttribute2 = xmlDocument.CreateAttribute("AllowDelete");
-                                    xmlAttribute2.Value = "True";
-                                    xmlDocument.FirstChild.Attributes.Append(xmlAttribute2);
+                                    XmlAttribute allowDeleteAttribute = xmlDocument.CreateAttribute("AllowDelete");
+                                    allowDeleteAttribute.Value = "True";
+                                    xmlDocument.FirstChild.Attributes.Append(allowDeleteAttribute);
                                 }
                             }
-                            XmlNode xmlNode2 = xmlDocument.SelectSingleNode("//tc:List.Commands", xmlNamespaceManager);
-                            if (xmlNode2 != null)
+                            XmlNode commandsNode = xmlDocument.SelectSingleNode("//tc:List.Commands", xmlNamespaceManager);
+                            if (commandsNode != null)
                             {
                                 // After the commands node is removed and written back, a later
                                 // refresh finds no Command nodes, so this conversion runs only
                                 // once per stored configuration. The newline after each '>' keeps
                                 // the saved text one element per line.
-                                xmlNode2.ParentNode.RemoveChild(xmlNode2);
+                                commandsNode.ParentNode.RemoveChild(commandsNode);
                                 this.namedList.ListConfiguration = xmlDocument.InnerXml.Replace(">", ">\r\n");
                             }
 
@@ -578,7 +578,7 @@ namespace DaldaVia.Windows.Controls.ModelEntityControls
             /// </summary>
             internal void OnDataLoaded(object sender, EventArgs e)
             {
-                var baseObj = (RadGridView)sender;
+                var radGridView = (RadGridView)sender;
                 
                 GridViewScrollViewer itemsScrollViewerPart = this.namedList.listDataGrid.ChildrenOfType<GridViewScrollViewer>().FirstOrDefault((GridViewScrollViewer c) => c.Name == "PART_ItemsScrollViewer");
                 if (itemsScrollViewerPart != null)
@@ -587,9 +587,9 @@ namespace DaldaVia.Windows.Controls.ModelEntityControls
                 }
                 // A non-empty grid with nothing selected gets its first row selected. An empty
                 // grid is left without a selection.
-                if (baseObj.Items.Count > 0 && baseObj.SelectedItems.Count == 0)
+                if (radGridView.Items.Count > 0 && radGridView.SelectedItems.Count == 0)
                 {
-                    baseObj.SelectedItems.Add(baseObj.Items[0]);
+                    radGridView.SelectedItems.Add(radGridView.Items[0]);
                 }
             }
 
