@@ -2570,8 +2570,8 @@ namespace DaldaVia.Windows.Controls.ModelEntityControls
 
             if (e.NewValue != null)
             {
-                DependencyEntityObject d2 = e.NewValue as DependencyEntityObject;
-                if (d2.EntityObject != null)
+                DependencyEntityObject newEntityObject = e.NewValue as DependencyEntityObject;
+                if (newEntityObject.EntityObject != null)
                 {
                     PermissionEvaluator.RefreshPermissions(((DependencyEntityObject)e.NewValue).EntityObject, namedForm.DataContextConnection.DataContext.Environment);
                     namedForm.IsReadOnly = ((DependencyEntityObject)e.NewValue).EntityObject.IsReadOnly;
@@ -2592,7 +2592,7 @@ namespace DaldaVia.Windows.Controls.ModelEntityControls
                     }
                 }
 
-                d2.PropertyChanged += namedForm.EntityObject_PropertyChanged;
+                newEntityObject.PropertyChanged += namedForm.EntityObject_PropertyChanged;
             }
 
             namedForm.UpdateExecutableActions();
@@ -3234,26 +3234,26 @@ namespace DaldaVia.Windows.Controls.ModelEntityControls
         /// <summary>
         /// Variant for lookup combobox without busy indicator while loading items.
         /// </summary>
-        /// <param name="sender1"> Sender of the event.</param>
-        /// <param name="e1">Event arguments.</param>
-        private void ComboBox_ItemsLoaded(object sender1, EventArgs e1)
+        /// <param name="sender"> Sender of the event.</param>
+        /// <param name="e">Event arguments.</param>
+        private void ComboBox_ItemsLoaded(object sender, EventArgs e)
         {
-            this.ComboBox_ItemsLoaded(sender1, e1, false);
+            this.ComboBox_ItemsLoaded(sender, e, false);
         }
 
         /// <summary>
         /// Variant for lookup combobox with busy indicator while loading items.
         /// </summary>
-        /// <param name="sender1"> Sender of the event.</param>
-        /// <param name="e1">Event arguments.</param>
-        private void ComboBox_ItemsLoadedRemoveBusyIndicator(object sender1, EventArgs e1)
+        /// <param name="sender"> Sender of the event.</param>
+        /// <param name="e">Event arguments.</param>
+        private void ComboBox_ItemsLoadedRemoveBusyIndicator(object sender, EventArgs e)
         {
-            this.ComboBox_ItemsLoaded(sender1, e1, true);
+            this.ComboBox_ItemsLoaded(sender, e, true);
         }
 
-        private void ComboBox_ItemsLoaded(object sender1, EventArgs e1, bool removeBusyIndicator)
+        private void ComboBox_ItemsLoaded(object sender, EventArgs e, bool removeBusyIndicator)
         {
-            ISelector cb = sender1 as ISelector;
+            ISelector cb = sender as ISelector;
             if (cb != null)
             {
                 if (removeBusyIndicator)
@@ -3351,7 +3351,7 @@ namespace DaldaVia.Windows.Controls.ModelEntityControls
             }
         }
 
-        private void ComboBox_ItemsLoading(object sender1, EventArgs e1)
+        private void ComboBox_ItemsLoading(object sender, EventArgs e)
         {
             this.AddJob();
 #pragma warning disable 618

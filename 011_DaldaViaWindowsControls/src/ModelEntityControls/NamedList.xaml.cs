@@ -471,12 +471,12 @@ namespace DaldaVia.Windows.Controls.ModelEntityControls
                                                     SwitchView(reportingServicesView);
                                                     this.ReloadView();
                                                 }
-                                                catch (Exception exc1)
+                                                catch (Exception exc)
                                                 {
                                                     // Read and save errors are logged and shown, and the
                                                     // current view stays in place.
-                                                    Logger.Write(LogLevel.Error, exc1);
-                                                    DaldaVia.Windows.Controls.ErrorDialog.ShowErrorMessage(exc1);
+                                                    Logger.Write(LogLevel.Error, exc);
+                                                    DaldaVia.Windows.Controls.ErrorDialog.ShowErrorMessage(exc);
                                                 }
                                             }
                                             else

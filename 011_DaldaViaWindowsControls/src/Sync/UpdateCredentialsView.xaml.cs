@@ -62,8 +62,8 @@ namespace DaldaVia.Windows.Controls.Sync
                 dialog.Model.RoutingService = routingService;
                 dialog.Model.Username = DaldaViaApplication.Current.ApplicationSettings.ServiceUser;
                 dialog.Model.AccountId = DaldaViaApplication.Current.ApplicationSettings.UserAccountId;
-                ModalWindow window1 = new ModalWindow { Width = 500, Height = 300, Content = dialog };
-                window1.Title = dialog.HeaderTitle;
+                ModalWindow window = new ModalWindow { Width = 500, Height = 300, Content = dialog };
+                window.Title = dialog.HeaderTitle;
 
                 DaldaViaApplication.Current.ExecuteService(s =>
                 {
@@ -77,13 +77,13 @@ namespace DaldaVia.Windows.Controls.Sync
                 {
                     Application.Current.MainWindow.Activate();
                 }
-                window1.ShowDialog();
+                window.ShowDialog();
 
                 SetForegroundWindow(Process.GetCurrentProcess().MainWindowHandle);
 
                 // DialogResult is null when the window closes without a result; only true returns
                 // credentials.
-                if ((window1.DialogResult != null) && (bool)window1.DialogResult)
+                if ((window.DialogResult != null) && (bool)window.DialogResult)
                 {
                     DaldaViaApplication.Current.ExecuteService(s =>
                     {

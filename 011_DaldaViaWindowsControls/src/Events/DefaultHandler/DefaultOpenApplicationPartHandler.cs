@@ -139,10 +139,10 @@ namespace DaldaVia.Windows.Controls.Events.DefaultHandler
 
                 window.Closed += delegate(object s, WindowClosedEventArgs e)
                                      {
-                                         var window1 = s as ModalWindow;
-                                         if (window1 != null)
+                                         var closedWindow = s as ModalWindow;
+                                         if (closedWindow != null)
                                          {
-                                             var ap = ((ContentControl)window1).Content as ApplicationPart;
+                                             var ap = ((ContentControl)closedWindow).Content as ApplicationPart;
                                              if (ap != null)
                                              {
                                                  ap.OnClosed();
