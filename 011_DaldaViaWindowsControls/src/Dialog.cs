@@ -281,7 +281,7 @@ namespace DaldaVia.Windows.Controls
         {
             // Typed as object so that text or any other content can serve as the commit content;
             // it starts as the save caption stored by the constructor.
-            get { return (object)this.GetValue(CommitContentProperty); }
+            get { return this.GetValue(CommitContentProperty); }
             set { this.SetValue(CommitContentProperty, value); }
         }
 

@@ -34,7 +34,7 @@ namespace DaldaVia.Windows.Controls.BindingValidation
 				{
 					// The entity lookup sits inside the try, so a missing connection or an unknown
 					// entity name also becomes a failed result carrying that exception's message.
-					var compiled = ExpressionCompiler.CompileExpression<Object>(expression, (ModelElement) this.DataContextConnection.DataContext.Model.Entities[this.TargetEntity], false);
+					var compiled = ExpressionCompiler.CompileExpression<Object>(expression, this.DataContextConnection.DataContext.Model.Entities[this.TargetEntity], false);
 					if (this.DataType != typeof (object))
 					{
 						// The rule rejects the value unless the compiled DataType is assignable

@@ -462,7 +462,7 @@ namespace DaldaVia.Windows.Controls.ModelEntityControls
         {
             get
             {
-                return (object)this.GetValue(NamedForm.SaveAndCloseContentProperty);
+                return this.GetValue(NamedForm.SaveAndCloseContentProperty);
             }
 
             private set
@@ -481,7 +481,7 @@ namespace DaldaVia.Windows.Controls.ModelEntityControls
         {
             get
             {
-                return (object)this.GetValue(NamedForm.CancelContentProperty);
+                return this.GetValue(NamedForm.CancelContentProperty);
             }
 
             private set
@@ -1934,7 +1934,7 @@ namespace DaldaVia.Windows.Controls.ModelEntityControls
                                     referenceList.HiddenConditions.Add(backReferenceRelation.Name, DependencyEntityObject.EntityObject);
                                     if (string.IsNullOrEmpty(backReferenceTab.List))
                                     {
-                                        referenceList.ModelEntityName = ((ModelElement)backReferenceRelation.Parent).Name;
+                                        referenceList.ModelEntityName = backReferenceRelation.Parent.Name;
                                     }
                                     else
                                     {

@@ -57,7 +57,7 @@ namespace DaldaVia.Windows.Controls.ModelEntityControls
                 // expression.
                 if (!string.IsNullOrEmpty(cell.Header) && cell.Header.StartsWith("="))
                 {
-                    exportCell.Header = ExpressionCompiler.CompileEnvironmentExpression<string>(cell.Header.Substring(1), (ModelElement) dataContextConnection.DataContext.Model, false, null, null).Function(null, dataContextConnection.DataContext.Environment, null);
+                    exportCell.Header = ExpressionCompiler.CompileEnvironmentExpression<string>(cell.Header.Substring(1), dataContextConnection.DataContext.Model, false, null, null).Function(null, dataContextConnection.DataContext.Environment, null);
                 }
                 else
                 {
