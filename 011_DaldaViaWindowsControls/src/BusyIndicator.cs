@@ -135,7 +135,7 @@ namespace DaldaVia.Windows.Controls
                 var window = BI.ParentOfType<RadWindow>();
                 // The active form is a NamedForm inside the content or, failing that, an enclosing
                 // FilterForm; it only widens the condition below.
-                var activeForm = BI.FindChildByType<NamedForm>() ?? BI.ParentOfType<DaldaVia.Windows.Controls.ModelEntityControls.FilterForm>() as NamedForm;
+                var activeForm = BI.FindChildByType<NamedForm>() ?? BI.ParentOfType<DaldaVia.Windows.Controls.ModelEntityControls.FilterForm>();
                 if (BI != null && !BI.IsBusy)
                 {
                     var focused = BI.focusedElement;

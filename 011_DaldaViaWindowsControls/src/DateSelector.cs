@@ -313,7 +313,7 @@ namespace DaldaVia.Windows.Controls
                     {
                         // The rule is read by name from the CalendarWeekRuleCode member of the
                         // global settings entity and parsed as a CalendarWeekRule name.
-                        var appCalendarWeekRule = ((DynamicObject)dateSelector.DataContextConnection.DataContext.Environment.GlobalSettings).GetMember("APP_CalendarWeekRule") as EntityObject;
+                        var appCalendarWeekRule = dateSelector.DataContextConnection.DataContext.Environment.GlobalSettings.GetMember("APP_CalendarWeekRule") as EntityObject;
                         if (appCalendarWeekRule != null && Enum.TryParse(((DynamicObject)appCalendarWeekRule).GetMember("CalendarWeekRuleCode").ToString(), out CalendarWeekRule parsedRule))
                             calendarWeekRule = parsedRule;
                     }
@@ -415,7 +415,7 @@ namespace DaldaVia.Windows.Controls
                                 // Each row must hold a DateTime in the ListDateProperty column.
                                 // Any other value makes the cast throw.
                                 HighlightDates.Clear();
-                                query.Items.ToList().ForEach(i => { HighlightDates.Add((DateTime)((DynamicObject)i).GetMember(ListDateProperty)); });
+                                query.Items.ToList().ForEach(i => { HighlightDates.Add((DateTime)i.GetMember(ListDateProperty)); });
                             }
                         };
                     }

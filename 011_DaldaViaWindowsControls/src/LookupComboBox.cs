@@ -224,7 +224,7 @@ namespace DaldaVia.Windows.Controls
             combobox.TagChanged += (sender, e) =>
             {
                 // Make sure tag is kept synced between combobox
-                this.Tag = (combobox as FrameworkElement).Tag;
+                this.Tag = combobox.Tag;
             };
             combobox.StartedLoading += (sender, e) =>
             {

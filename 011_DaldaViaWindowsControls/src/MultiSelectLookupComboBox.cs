@@ -272,7 +272,7 @@ namespace DaldaVia.Windows.Controls
                     control.LoadSelectedItems(entity, backRelation);
                     // The relation named by Relation on the link entity decides which entity the
                     // lookup lists.
-                    control.AvailableItemsModelEntityName = ((RelationBase)entity.Relations[control.Relation]).Target.Name;
+                    control.AvailableItemsModelEntityName = entity.Relations[control.Relation].Target.Name;
                 }
                 catch (Exception ex)
                 {

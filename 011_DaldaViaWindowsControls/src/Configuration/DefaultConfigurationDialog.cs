@@ -357,7 +357,7 @@ namespace DaldaVia.Windows.Controls.Configuration
       }
 
       // Close all database connections BEFORE deleting, otherwhise we get an access denied error.
-      DataContextConnections.Current.Where(d => d.Initialized).ToList().ForEach(dcc => { ((IDisposable)dcc.DataContext).Dispose(); });
+      DataContextConnections.Current.Where(d => d.Initialized).ToList().ForEach(dcc => { dcc.DataContext.Dispose(); });
       // After this no data contexts are registered; InitializeDataContexts creates them again
       // later in the login flow.
       DataContextConnections.Current.Clear();

@@ -80,7 +80,7 @@ namespace DaldaVia.Windows.Controls.ModelEntityControls
             }
             else if (cell is RelationCell)
             {
-                ((RelationCellBase)(RelationCell)cell).Relation = relation;
+                ((RelationCell)cell).Relation = relation;
                 // The resolved relation is stored on the cell before the builder is created.
                 // Radio-button and tree-view relation cells do the same, so these builders read it
                 // from the cell, not from a parameter.
@@ -92,12 +92,12 @@ namespace DaldaVia.Windows.Controls.ModelEntityControls
             }
             else if (cell is RadioButtonCell)
             {
-                ((RelationCellBase)(RadioButtonCell)cell).Relation = relation;
+                ((RadioButtonCell)cell).Relation = relation;
                 cellTemplateBuilder = new RadioButtonCellTemplateBuilder((RadioButtonCell)cell);
             }
             else if (cell is TreeViewRelationCell)
             {
-                ((RelationCellBase)(TreeViewRelationCell)cell).Relation = relation;
+                ((TreeViewRelationCell)cell).Relation = relation;
                 cellTemplateBuilder = new TreeViewRelationCellTemplateBuilder((TreeViewRelationCell)cell);
             }
             else if (cell is FileCell)

@@ -275,7 +275,7 @@ namespace DaldaVia.Windows.Controls.ModelEntityControls
 
             internal object GetMemberAscending(EntityObject eo)
             {
-                return ((DynamicObject)eo).GetMember(this.sortingColumn.SortMemberPath);
+                return eo.GetMember(this.sortingColumn.SortMemberPath);
             }
 
             internal object EvaluateDescending(EntityObject eo)
@@ -285,7 +285,7 @@ namespace DaldaVia.Windows.Controls.ModelEntityControls
 
             internal object GetMemberDescending(EntityObject eo)
             {
-                return ((DynamicObject)eo).GetMember(this.sortingColumn.SortMemberPath);
+                return eo.GetMember(this.sortingColumn.SortMemberPath);
             }
         }
 

@@ -57,7 +57,7 @@ namespace DaldaVia.Windows.Controls.ModelEntityControls
 						// property, and null or empty values are dropped, so the deleted set can
 						// be smaller than the selection.
 						var args = new DeleteEntityObjectsEventArgs(eoStoreNonDelete.
-								Select(eo => (useObjectUuid ? (Guid?)eo.ObjectUuid : GetEditPropertyValue(eo, InternalList.EditProperty)))
+								Select(eo => (useObjectUuid ? eo.ObjectUuid : GetEditPropertyValue(eo, InternalList.EditProperty)))
 								.Where(g => g != null && g != Guid.Empty && g != null).Select(s => s.Value).ToArray(), EditModelEntity.Name, this.DataContextConnection, false, this.Dispatcher)
 						{
 							// Both completion and error remove the job added above, so the busy

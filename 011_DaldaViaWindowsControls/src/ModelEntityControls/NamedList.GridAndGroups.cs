@@ -50,7 +50,7 @@ namespace DaldaVia.Windows.Controls.ModelEntityControls
             // This does nothing when the model has no APP_EntityViewReport entity.
             if (view != null && DataContextConnection.DataContext.Model.Entities.Contains("APP_EntityViewReport"))
             {
-                var entityView = DataContextConnection.DataContext.SelectSingle("From E In EntityView Where E.SYS_EntityViewName = @EntityViewName Select E", new List<QueryParameter> { new QueryParameter("@EntityViewName", ((DaldaVia.Data.DataModel.NamedDynamicObject)DataContextConnection.DataContext.Model.EntityViews[this.ListName]).Name) });
+                var entityView = DataContextConnection.DataContext.SelectSingle("From E In EntityView Where E.SYS_EntityViewName = @EntityViewName Select E", new List<QueryParameter> { new QueryParameter("@EntityViewName", DataContextConnection.DataContext.Model.EntityViews[this.ListName].Name) });
 
                 var entityReport = DataContextConnection.DataContext.Model.Entities["APP_EntityViewReport"].CreateEntityObject<EntityObject>();
                 // The report name is the file name with ".rdl" removed.

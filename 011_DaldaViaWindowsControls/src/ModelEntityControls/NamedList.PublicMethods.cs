@@ -256,7 +256,7 @@ namespace DaldaVia.Windows.Controls.ModelEntityControls
             statementObject.Parse();
             // The condition is parsed and converted back to text, so the returned query is the
             // normalized form of the parse tree rather than the raw condition string.
-            return TcqlTreeTranslator.ConvertToString((DaldaViaCommonTree)statementObject.StatementSyntaxTree);
+            return TcqlTreeTranslator.ConvertToString(statementObject.StatementSyntaxTree);
         }
 
         /// <summary>

@@ -142,7 +142,7 @@ namespace DaldaVia.Windows.Controls.ModelEntityControls
 
                     if (guid != null)
                     {
-                        ast = ast.AppendWhereCondition($"{((AstSourceContext)ast.FromClause).Alias}.{ast.FromClause.SourceEntityName}Uuid = {{{guid.Value}}}");
+                        ast = ast.AppendWhereCondition($"{ast.FromClause.Alias}.{ast.FromClause.SourceEntityName}Uuid = {{{guid.Value}}}");
                     }
 
                     IConnectableObservable<EntityObject> observable;

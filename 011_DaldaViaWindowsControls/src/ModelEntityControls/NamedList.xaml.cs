@@ -288,7 +288,7 @@ namespace DaldaVia.Windows.Controls.ModelEntityControls
                                         // Only a Delete response from the form changes the list:
                                         // the view is removed locally and the custom report views
                                         // are updated for its UUID.
-                                        if ((ShowFormEventResponse)response == ShowFormEventResponse.Delete)
+                                        if (response == ShowFormEventResponse.Delete)
                                         {
                                             this.ResultViews.Remove(view);
                                             this.UpdateCustomReportViews(view.ReportingServicesViewUuid);

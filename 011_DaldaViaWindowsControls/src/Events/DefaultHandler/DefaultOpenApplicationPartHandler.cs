@@ -142,7 +142,7 @@ namespace DaldaVia.Windows.Controls.Events.DefaultHandler
                                          var closedWindow = s as ModalWindow;
                                          if (closedWindow != null)
                                          {
-                                             var ap = ((ContentControl)closedWindow).Content as ApplicationPart;
+                                             var ap = closedWindow.Content as ApplicationPart;
                                              if (ap != null)
                                              {
                                                  ap.OnClosed();
