@@ -23,15 +23,15 @@ namespace System.Runtime.CompilerServices
 		/// The single-byte form wraps its argument into a one-element array, so NullableFlags is
 		/// always an array.
 		/// </summary>
-		public NullableAttribute(byte StaticArgsParam)
+		public NullableAttribute(byte value)
 		{
-			NullableFlags = new byte[] { (byte)StaticArgsParam };
+			NullableFlags = new byte[] { value };
 		}
-		public NullableAttribute(byte[] StaticArgsParam)
+		public NullableAttribute(byte[] value)
 		{
 			// The given array is stored as is, without copying, so later changes to it show
 			// through NullableFlags.
-			NullableFlags = StaticArgsParam;
+			NullableFlags = value;
 		}
 	}
 	[AttributeUsage(AttributeTargets.Class | AttributeTargets.Struct | AttributeTargets.Method | AttributeTargets.Interface | AttributeTargets.Delegate, AllowMultiple = false, Inherited = false)]
@@ -39,9 +39,9 @@ namespace System.Runtime.CompilerServices
 	{
 		public readonly byte Flag;
 
-		public NullableContextAttribute(byte StaticArgsParam)
+		public NullableContextAttribute(byte value)
 		{
-			Flag = StaticArgsParam;
+			Flag = value;
 		}
 	}
 }
