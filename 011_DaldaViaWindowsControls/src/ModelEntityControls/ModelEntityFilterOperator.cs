@@ -10,17 +10,17 @@ namespace DaldaVia.Windows.Controls.ModelEntityControls
   public class ModelEntityFilterOperator
   {
     /// <summary>
-    /// Token type numbers must match the query language grammar's token ids; IS_NULL, IS_NOT_NULL,
+    /// Token types are the query language parser's token ids; IS_NULL, IS_NOT_NULL,
     /// IS_TRUE and IS_FALSE reuse the equal and different types and are told apart by Type.
     /// </summary>
-    private const int EqualTokenType = 26;
-    private const int DifferentTokenType = 21;
-    private const int LessThanTokenType = 46;
-    private const int GreaterThanTokenType = 31;
-    private const int LessEqualThanTokenType = 63;
-    private const int GreaterEqualThanTokenType = 32;
-    private const int LikeTokenType = 47;
-    private const int NotLikeTokenType = 76;
+    private const int EqualTokenType = QueryLanguageParser.EQUAL;
+    private const int DifferentTokenType = QueryLanguageParser.DIFFERENT;
+    private const int LessThanTokenType = QueryLanguageParser.LESSTHAN;
+    private const int GreaterThanTokenType = QueryLanguageParser.GREATERTHAN;
+    private const int LessEqualThanTokenType = QueryLanguageParser.LTEQ;
+    private const int GreaterEqualThanTokenType = QueryLanguageParser.GTEQ;
+    private const int LikeTokenType = QueryLanguageParser.LIKE;
+    private const int NotLikeTokenType = QueryLanguageParser.NOTLIKE;
 
     private static ModelEntityFilterOperator[] booleanOperators;
     public static ModelEntityFilterOperator[] BooleanOperators
