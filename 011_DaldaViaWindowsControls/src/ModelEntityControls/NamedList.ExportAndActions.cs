@@ -390,17 +390,17 @@ namespace DaldaVia.Windows.Controls.ModelEntityControls
                 {
                     return;
                 }
-                bool confirm = true;
+                bool reselect = true;
                 DaldaVia.Data.DataModel.View.ListAction listAction = (from a in this.InternalList.Actions
                     where (a.Name == action.Name) || (a.Name == action.NonPrefixedName)
                     select a).FirstOrDefault<DaldaVia.Data.DataModel.View.ListAction>();
                 if (listAction != null)
                 {
                     bool? reselectEntityObject = listAction.ReselectEntityObject;
-                    confirm = !reselectEntityObject.HasValue ? true : reselectEntityObject.Value;
+                    reselect = !reselectEntityObject.HasValue ? true : reselectEntityObject.Value;
                 }
                 List<EntityObject> items = this.GetSelectedItems();
-                if (confirm)
+                if (reselect)
                 {
                     itemUuids = this.GetItemUuids(items);
                     this.ExecuteAction(action, null, itemUuids, null);
