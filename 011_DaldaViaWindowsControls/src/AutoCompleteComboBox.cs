@@ -375,24 +375,24 @@ namespace DaldaVia.Windows.Controls
 
         private static void OnSearchableItemsSourceChanged(DependencyObject dependencyObject, DependencyPropertyChangedEventArgs e)
         {
-            var obj = dependencyObject as AutoCompleteComboBox;
-            if (obj != null)
+            var comboBox = dependencyObject as AutoCompleteComboBox;
+            if (comboBox != null)
             {
                 // The old selection is read before the view is replaced because the new view may
                 // reset it.
-                obj.changeSearchableItemsSource = true;
-                var selectedValue = obj.SelectedValue;
-                obj.CollectionViewSource = new CollectionViewSource();
-                if (obj.SearchableItemsSource != null)
+                comboBox.changeSearchableItemsSource = true;
+                var selectedValue = comboBox.SelectedValue;
+                comboBox.CollectionViewSource = new CollectionViewSource();
+                if (comboBox.SearchableItemsSource != null)
                 {
-                    obj.CollectionViewSource.Source = obj.SearchableItemsSource;
-                    obj.CollectionViewSource.View.Filter = obj.Filter;
-                    if (!string.IsNullOrEmpty(obj.GroupBy))
+                    comboBox.CollectionViewSource.Source = comboBox.SearchableItemsSource;
+                    comboBox.CollectionViewSource.View.Filter = comboBox.Filter;
+                    if (!string.IsNullOrEmpty(comboBox.GroupBy))
                     {
-                        obj.CollectionViewSource.View.GroupDescriptions.Add(new PropertyGroupDescription(obj.GroupBy));
+                        comboBox.CollectionViewSource.View.GroupDescriptions.Add(new PropertyGroupDescription(comboBox.GroupBy));
                     }
 
-                    foreach (var item in obj.SearchableItemsSource)
+                    foreach (var item in comboBox.SearchableItemsSource)
                     {
                         var thisItem = item as EntityObject;
                         // Records compare by ObjectUuid; other items only by reference.
@@ -402,8 +402,8 @@ namespace DaldaVia.Windows.Controls
                         {
                             if (thisItem.ObjectUuid == comboValue.ObjectUuid)
                             {
-                                obj.SelectedItem = item;
-                                obj.SelectedValue = item;
+                                comboBox.SelectedItem = item;
+                                comboBox.SelectedValue = item;
                                 break;
                             }
                         }
@@ -411,18 +411,18 @@ namespace DaldaVia.Windows.Controls
                         {
                             if (item == selectedValue)
                             {
-                                obj.SelectedItem = selectedValue;
-                                obj.SelectedValue = selectedValue;
+                                comboBox.SelectedItem = selectedValue;
+                                comboBox.SelectedValue = selectedValue;
                                 break;
                             }
                         }
                     }
                 }
 
-                obj.changeSearchableItemsSource = false;
+                comboBox.changeSearchableItemsSource = false;
                 // New items count as the end of any pending search, so loading ends here and
                 // FinishedLoading is raised.
-                obj.OnFinishedLoading();
+                comboBox.OnFinishedLoading();
             }
         }
 

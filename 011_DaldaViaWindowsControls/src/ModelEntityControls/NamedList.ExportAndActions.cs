@@ -212,25 +212,25 @@ namespace DaldaVia.Windows.Controls.ModelEntityControls
             {
                 return path;
             }
-            string[] strArray = path.Split(new char[] { '.' });
+            string[] segments = path.Split(new char[] { '.' });
             ModelEntityBase targetEntity = modelEntity;
-            for (int i = 0; i < strArray.Length; i++)
+            for (int i = 0; i < segments.Length; i++)
             {
-                string str = strArray[i];
+                string segment = segments[i];
                 // At the first segment that is not a relation, the path is returned unchanged as
                 // far as it was built.
-                if (!targetEntity.Relations.Contains(str))
+                if (!targetEntity.Relations.Contains(segment))
                 {
                     break;
                 }
-                if (i == (strArray.Length - 1))
+                if (i == (segments.Length - 1))
                 {
                     // Only the last segment appends the display property; earlier segments only
                     // move the walk to the relation target.
-                    path = path + "." + targetEntity.Relations[str].Target.DefaultDisplayPropertyName;
+                    path = path + "." + targetEntity.Relations[segment].Target.DefaultDisplayPropertyName;
                     continue;
                 }
-                targetEntity = targetEntity.Relations[str].Target;
+                targetEntity = targetEntity.Relations[segment].Target;
             }
             return path;
         }
