@@ -161,11 +161,11 @@ namespace DaldaVia.Common.Database
                 }
                 catch (Exception e)
                 {
-                    var retry = this.Handler(e);
+                    var giveUp = this.Handler(e);
 
                     // The handler runs even when the limit is already reached, so a handler with
                     // side effects sees every failure.
-                    if (attempt >= maxRetryCount || retry)
+                    if (attempt >= maxRetryCount || giveUp)
                     {
                         Logger.Write(LogLevel.Error, () => string.Format("RetryStrategy: {0}\r\n{1}\r\n{2}", fatalInfo(), e.Message, e.StackTrace));
 
@@ -211,9 +211,9 @@ namespace DaldaVia.Common.Database
                 }
                 catch (Exception e)
                 {
-                    var retry = this.Handler(e);
+                    var giveUp = this.Handler(e);
 
-                    if (retryCount >= maxRetryCount || retry)
+                    if (retryCount >= maxRetryCount || giveUp)
                     {
                         Logger.Write(LogLevel.Error, () => string.Format("RetryStrategy: {0}\r\n{1}\r\n{2}", fatalInfo(), e.Message, e.StackTrace));
 
