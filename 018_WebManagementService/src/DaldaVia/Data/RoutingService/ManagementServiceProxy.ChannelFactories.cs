@@ -58,10 +58,10 @@ namespace DaldaVia.Data.RoutingService
                 // startup assumption when using EndpointAddress is using connection to management service only
                 // Explanation: when not using the management service this should have been specified in the config file
                 // with the EndpointName-parameter.
-                var cb = new System.ServiceModel.Channels.CustomBinding("CustomBinding_IManagementService");
-                var ea = new EndpointAddress(EndpointAddress);
+                var binding = new System.ServiceModel.Channels.CustomBinding("CustomBinding_IManagementService");
+                var address = new EndpointAddress(EndpointAddress);
 
-                return new ChannelFactory<IManagementService>(cb, ea);
+                return new ChannelFactory<IManagementService>(binding, address);
             }
             return new ChannelFactory<IManagementService>(EndpointName);
         }
@@ -77,10 +77,10 @@ namespace DaldaVia.Data.RoutingService
                 // startup assumption when using EndpointAddress is using connection to management service only
                 // Explanation: when not using the management service this should have been specified in the config file
                 // with the EndpointName-parameter.
-                var cb = new System.ServiceModel.WSHttpBinding("customBinding");
-                var ea = new EndpointAddress(EndpointAddress);
+                var binding = new System.ServiceModel.WSHttpBinding("customBinding");
+                var address = new EndpointAddress(EndpointAddress);
 
-                return new ChannelFactory<IUnsecuredManagementService>(cb, ea);
+                return new ChannelFactory<IUnsecuredManagementService>(binding, address);
             }
             return new ChannelFactory<IUnsecuredManagementService>(EndpointName);
         }
