@@ -62,12 +62,12 @@ namespace DaldaVia.Programmability.Functions
             string tsWhere = "From T In Timesheet Where (@UserDetailUuid = Null Or @UserDetailUuid = T.UserDetail) And ";
             string tsSelect = "T.BeginTime < @EndTime " +
                                 "And T.EndTime >= @BeginTime " +
-                                "Select New With { T.BeginTime, T.EndTime, T.WorkingTimeWeight, T.UserDetail, T.APP_IsDurationTimesheet }"; //#7866
+                                "Select New With { T.BeginTime, T.EndTime, T.WorkingTimeWeight, T.UserDetail, T.APP_IsDurationTimesheet }";
             string tsQuery = includeDurationTimesheets ?
                                 tsWhere + tsSelect :
                                 tsWhere + "(T.APP_IsDurationTimesheet = Null Or T.APP_IsDurationTimesheet = False) And " + tsSelect;
 
-            //#7547 - Validation of user permission on read access for UserDetails (Not Timesheets)
+            // Validation of user permission on read access for UserDetails (Not Timesheets)
             var ts = dc.Select(tsQuery, qpArray).RemoveRelationsWithoutPermission("USR_UserDetail").GroupBy(t => (Guid)t.RelationIdentifiers["UserDetail"]);
 
             if (!includeDurationTimesheets)
@@ -134,12 +134,12 @@ namespace DaldaVia.Programmability.Functions
             string tsWhere = "From T In Timesheet Where (@UserDetailUuid = Null Or @UserDetailUuid = T.UserDetail) And ";
             string tsSelect = "T.BeginTime < @EndDate " +
                                 "And T.EndTime >= @BeginDate " +
-                                "Select New With { T.BeginTime, T.EndTime, T.WorkingTimeWeight, T.UserDetail, T.APP_IsDurationTimesheet }"; //#7866
+                                "Select New With { T.BeginTime, T.EndTime, T.WorkingTimeWeight, T.UserDetail, T.APP_IsDurationTimesheet }";
             string tsQuery = includeDurationTimesheets ?
                                 tsWhere + tsSelect :
                                 tsWhere + "(T.APP_IsDurationTimesheet = Null Or T.APP_IsDurationTimesheet = False) And " + tsSelect;
 
-            //#7547 - Validation of user permission on read access for UserDetails (Not Timesheets)
+            // Validation of user permission on read access for UserDetails (Not Timesheets)
             return dc.Select(tsQuery, qpArray)
                    .RemoveRelationsWithoutPermission("USR_UserDetail")
                    .GroupBy(t => (Guid)t.RelationIdentifiers["UserDetail"])
@@ -336,7 +336,7 @@ namespace DaldaVia.Programmability.Functions
                                 tsWhere + tsSelect :
                                 tsWhere + "(T.APP_IsDurationTimesheet = Null Or T.APP_IsDurationTimesheet = False) And " + tsSelect;
 
-            //#7547 - Validation of user permission on read access for UserDetails (Not Timesheets)
+            // Validation of user permission on read access for UserDetails (Not Timesheets)
             return dc.Select(tsQuery, qpList)
                    .RemoveRelationsWithoutPermission("USR_UserDetail")
                    .GroupBy(t => (Guid)t.RelationIdentifiers["UserDetail"])
