@@ -184,7 +184,7 @@ namespace DaldaVia.Programmability.Functions
             if (endTime.TimeOfDay.Ticks != 0)
                 throw new ArgumentException("Only a date can be provided.", "endTime");
             
-            decimal s = 0.0M;
+            decimal weightedTicks = 0.0M;
             // After this line endTime is midnight of the day after the given end date, so the
             // whole last day is included.
             endTime = endTime.AddDays(1); // Enddatet er ekslusiv
@@ -199,7 +199,7 @@ namespace DaldaVia.Programmability.Functions
             // range, so only the part inside the range is counted. At equal times, ThenBy puts end
             // events (false) before begin events (true). Two back-to-back entries therefore never
             // count as active together.
-            var weight = timeTimesheets.Select(t => new { Time = (DateTime)t.GetMember("BeginTime") > beginTime ? (DateTime)t.GetMember("BeginTime") : beginTime,
+            var weightEvents = timeTimesheets.Select(t => new { Time = (DateTime)t.GetMember("BeginTime") > beginTime ? (DateTime)t.GetMember("BeginTime") : beginTime,
                                                           Value = ExtractWeight(t),
                                                           Begin=true })
                                  .Concat(
@@ -220,23 +220,23 @@ namespace DaldaVia.Programmability.Functions
             // weight, or 1 without weights. If any active entry is a break, the gap adds nothing.
             // Example: 08:00–12:00 at weight 1.5 with a break 10:00–11:00 gives 2h·1.5 + 0 +
             // 1h·1.5 = 4.5 hours.
-            foreach (var event1 in weight)
+            foreach (var weightEvent in weightEvents)
             {
                 // lastTime is always set once an entry is active, because the first event handled
                 // is a begin event.
                 if (activeWeights.Any())
                 {
                     if (!activeWeights.Any(a=>a.IsBreak))
-                        s += ((event1.Time-lastTime.Value).Ticks
+                        weightedTicks += ((weightEvent.Time-lastTime.Value).Ticks
                             * (includeWeights ? activeWeights.Max(a=>a.Value) : 1));
                 }
 
-                if (event1.Begin)
-                    activeWeights.Add(event1.Value);
+                if (weightEvent.Begin)
+                    activeWeights.Add(weightEvent.Value);
                 else
-                    activeWeights.Remove(event1.Value);
+                    activeWeights.Remove(weightEvent.Value);
 
-                lastTime = event1.Time;
+                lastTime = weightEvent.Time;
             }
 
             if (durationTimesheets != null)
@@ -254,11 +254,11 @@ namespace DaldaVia.Programmability.Functions
                                                               .Where(d => d.Weight.IsBreak == false)
                                                               .Aggregate(0M, (sum, d) => sum + d.TotalTicks * (includeWeights ? d.Weight.Value : 1)); // Adds total ticks multiplied with weight
 
-                s += addFromDurations;
+                weightedTicks += addFromDurations;
             }
 
             // The sum is in ticks, possibly times a weight. 36,000,000,000 ticks equals 1 hour.
-            return s / TimeSpan.TicksPerHour;
+            return weightedTicks / TimeSpan.TicksPerHour;
         }
 
         internal static Dictionary<Guid, Dictionary<DateTime, decimal>> GetActualHoursOfWorkPerMonth(DataContext dc, Dictionary<Guid, DateTime> overtimeCorrectionDates, Guid[] userDetailUuids,
