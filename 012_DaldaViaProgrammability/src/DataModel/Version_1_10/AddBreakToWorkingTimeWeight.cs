@@ -50,8 +50,7 @@ namespace DaldaVia.Programmability.DataModel.Version_1_10
                     propertyIsBreak.Ownership = DaldaVia.Data.DataModel.Ownership.ApplicationSpecific;
                     propertyIsBreak.ElementGuid = new Guid("60C007C6-450F-4D83-9FF4-6E6922A11458");
 
-                    BooleanProperty propertyIsBreak1 = propertyIsBreak;
-                    entity.Properties.Add(propertyIsBreak1);
+                    entity.Properties.Add(propertyIsBreak);
                 }
                 #endregion
                 #region APP_ValidateBreak

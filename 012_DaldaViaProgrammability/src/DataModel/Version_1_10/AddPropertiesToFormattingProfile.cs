@@ -50,8 +50,7 @@ namespace DaldaVia.Programmability.DataModel.Version_1_10
                     propertyKeyFigureExpression.Ownership = Ownership.ApplicationSpecific;
                     propertyKeyFigureExpression.ElementGuid = new Guid("86DEFF21-C574-432E-82A7-D5CF8A3D9380");
                     
-                    TextProperty propertyKeyFigureExpression1 = propertyKeyFigureExpression;
-                    entity.Properties.Add(propertyKeyFigureExpression1);
+                    entity.Properties.Add(propertyKeyFigureExpression);
                     
                 }
                 #endregion
@@ -67,8 +66,7 @@ namespace DaldaVia.Programmability.DataModel.Version_1_10
                     propertyKeyFigureFormatPattern.Ownership = Ownership.ApplicationSpecific;
                     propertyKeyFigureFormatPattern.ElementGuid = new Guid("7F1539AA-6244-4F20-A31B-48C5FB96CDD2");
                     
-                    TextProperty propertyKeyFigureFormatPattern1 = propertyKeyFigureFormatPattern;
-                    entity.Properties.Add(propertyKeyFigureFormatPattern1);
+                    entity.Properties.Add(propertyKeyFigureFormatPattern);
                 }
                 #endregion
                 #region ShowKeyFigureInPercent
@@ -85,8 +83,7 @@ namespace DaldaVia.Programmability.DataModel.Version_1_10
                     propertyShowKeyFigureInPercent.Ownership = Ownership.ApplicationSpecific;
                     propertyShowKeyFigureInPercent.ElementGuid = new Guid("693A7D8D-3596-45FE-80B5-5D65BA2A780F");
                     
-                    BooleanProperty propertyShowKeyFigureInPercent1 = propertyShowKeyFigureInPercent;
-                    entity.Properties.Add(propertyShowKeyFigureInPercent1);
+                    entity.Properties.Add(propertyShowKeyFigureInPercent);
                 }
                 #endregion
                 #region UsePlannedHoursOfWorkAsBaseForKeyFigure
@@ -122,8 +119,7 @@ namespace DaldaVia.Programmability.DataModel.Version_1_10
                     permissionReadFormattingProfile.Ownership = Ownership.ApplicationSpecific;
                     permissionReadFormattingProfile.ElementGuid = new Guid("75C53638-3373-4060-91E8-0406986A94AE");
 
-                    Permission permissionReadFormattingProfile1 = permissionReadFormattingProfile;
-                    entity.Permissions.Add(permissionReadFormattingProfile1);
+                    entity.Permissions.Add(permissionReadFormattingProfile);
 
                 }
                 #endregion
@@ -142,8 +138,7 @@ namespace DaldaVia.Programmability.DataModel.Version_1_10
                     permissionReadFormattingProfile.Ownership = Ownership.ApplicationSpecific;
                     permissionReadFormattingProfile.ElementGuid = new Guid("4BE2932B-9C7C-4395-8393-110154BDF369");
 
-                    Permission permissionReadFormattingProfile1 = permissionReadFormattingProfile;
-                    entity.Permissions.Add(permissionReadFormattingProfile1);
+                    entity.Permissions.Add(permissionReadFormattingProfile);
 
                 }
                 #endregion
@@ -162,8 +157,7 @@ namespace DaldaVia.Programmability.DataModel.Version_1_10
                         validationRule.Message = "You can only show the key figure in percent, if you have entered a key figure.";
                         validationRule.Ownership = Ownership.ApplicationSpecific;
                         validationRule.ElementGuid = new Guid("AEECC3F4-EA06-4EEA-B37B-19701E8FDBF5");
-                        ValidationRule validationRule1 = validationRule;
-                        entity.ValidationRules.Add(validationRule1);
+                        entity.ValidationRules.Add(validationRule);
 
                 }
                 if (entity.ValidationRules.Contains("KeyFigureFormatPatternNotValid") == false)
@@ -177,7 +171,6 @@ namespace DaldaVia.Programmability.DataModel.Version_1_10
                     validationRule.Message = "You can only enter a format pattern for the key figure, if you have entered a key figure.";
                     validationRule.Ownership = Ownership.ApplicationSpecific;
                     validationRule.ElementGuid = new Guid("445A4FB4-AD65-4626-A43B-03A5CD0CE7A2"); 
-                    ValidationRule validationRule1 = validationRule;
                     entity.ValidationRules.Add(validationRule);
                 }
                 if (entity.ValidationRules.Contains("UsePlannedHoursOfWorkAsBaseForKeyFigureNotValid") == false)
@@ -192,7 +185,6 @@ namespace DaldaVia.Programmability.DataModel.Version_1_10
                     validationRule.Message = "You can only use the planned hours of work as base for the key figure, if you have entered a key figure and show it in percent.";
                     validationRule.Ownership = Ownership.ApplicationSpecific;
                     validationRule.ElementGuid = new Guid("5301444C-1B95-421A-957C-1F31A535B29E");
-                    ValidationRule validationRule1 = validationRule;
                     entity.ValidationRules.Add(validationRule);
                 }
                 #endregion

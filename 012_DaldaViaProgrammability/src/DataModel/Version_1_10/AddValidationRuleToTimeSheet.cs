@@ -44,8 +44,7 @@ namespace DaldaVia.Programmability.DataModel.Version_1_10
                 validationRule.Message = "ProjectMustNotBeClosed";
                 validationRule.Ownership = Ownership.ApplicationSpecific;
                 validationRule.ElementGuid = new Guid("A0B8D920-0810-4FDA-AE62-6BDB420863DE");
-                ValidationRule validationRule1 = validationRule;
-                entity.ValidationRules.Add(validationRule1);
+                entity.ValidationRules.Add(validationRule);
             }
             #endregion
         }
