@@ -47,17 +47,17 @@ namespace DaldaVia.Programmability.Trigger
 						// zero is what marks it as the task's first entry.
 						if (taskCount.Cnt == 0)
 						{
-							EntityObject defJobStatus1 = ((ModelActionContext)context).DataContext.SelectSingle("From J In JobStatus Where J.USR_JobStatusName = @JName Select J",
+							EntityObject developJobStatus = ((ModelActionContext)context).DataContext.SelectSingle("From J In JobStatus Where J.USR_JobStatusName = @JName Select J",
 											new DaldaVia.Data.QueryLanguage.QueryParameter[] { new DaldaVia.Data.QueryLanguage.QueryParameter("@JName", "Develop") }, null);
 
 							// Without a "Develop" status nothing is changed and the insert fails,
 							// instead of the task being left open.
-							if (defJobStatus1 == null)
+							if (developJobStatus == null)
 							{
 								throw new ValidationException("Es exisitiert kein Vorgangstatus 'In Arbeit'.");
 							}
 
-							task.USR_JobStatus = defJobStatus1;
+							task.USR_JobStatus = developJobStatus;
 							((ModelActionContext)context).DataContext.SaveObject(task);
 
 							dynamic project = task.APP_Project;
@@ -67,7 +67,7 @@ namespace DaldaVia.Programmability.Trigger
 							if (project.USR_JobStatus == null
 									  || (project.USR_JobStatus != null && project.USR_JobStatus.USR_JobStatusName == "Open"))
 							{
-								project.USR_JobStatus = defJobStatus1;
+								project.USR_JobStatus = developJobStatus;
 								((ModelActionContext)context).DataContext.SaveObject(project);
 							}
 						}

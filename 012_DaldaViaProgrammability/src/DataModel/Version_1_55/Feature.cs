@@ -47,8 +47,8 @@ namespace DaldaVia.Programmability.DataModel.Version_1_55
                 // The formula yields the manual revenue when one is set and falls back to the
                 // calculated one otherwise, e.g. deviating 1200.00 with calculated 980.50 gives
                 // 1200.00, and a null deviating value gives 980.50.
-                var calcProp2 = entity.Properties["APP_ReadOnlyRevenue"] as CalculatedProperty;
-                calcProp2.Formula = @":Iif(Current.APP_DeviatingRevenue <> Null, Current.APP_DeviatingRevenue, Current.APP_Revenue)";
+                var readOnlyRevenueProperty = entity.Properties["APP_ReadOnlyRevenue"] as CalculatedProperty;
+                readOnlyRevenueProperty.Formula = @":Iif(Current.APP_DeviatingRevenue <> Null, Current.APP_DeviatingRevenue, Current.APP_Revenue)";
             }
 
             {
