@@ -1,6 +1,6 @@
 /*
  * Filters a sequence of entity objects lazily, keeping those whose object on a named relation
- * carries the View flag in its initial permission.
+ * carries the Read flag in its initial permission.
  */
 using System.Collections.Generic;
 using System.Linq;
