@@ -261,15 +261,15 @@ namespace DaldaVia.UI.Modules.Navigation
         {
             if (node is NavigationTreeCommand)
             {
-                NavigationTreeCommand tv = node as NavigationTreeCommand;
-                var itemFromRoot = ((TreeViewItem)NavigationTree.ItemContainerGenerator.ContainerFromItem(NavigationTree.Items[0])).ItemContainerGenerator.ContainerFromItem(tv.Section);
+                NavigationTreeCommand command = node as NavigationTreeCommand;
+                var itemFromRoot = ((TreeViewItem)NavigationTree.ItemContainerGenerator.ContainerFromItem(NavigationTree.Items[0])).ItemContainerGenerator.ContainerFromItem(command.Section);
                 if (itemFromRoot != null)
                     return itemFromRoot as TreeViewItem;
             }
             else if (node is NavigationTreeSection)
             {
-                NavigationTreeSection gn = node as NavigationTreeSection;
-                return NavigationTree.ItemContainerGenerator.ContainerFromItem(gn.Tree) as TreeViewItem;
+                NavigationTreeSection section = node as NavigationTreeSection;
+                return NavigationTree.ItemContainerGenerator.ContainerFromItem(section.Tree) as TreeViewItem;
             }
             return null;
         }
@@ -304,25 +304,25 @@ namespace DaldaVia.UI.Modules.Navigation
                 }
 
                 // Each item's Header is its navigation node.
-                NavigationTreeNode source2 = (NavigationTreeNode)nearestContainer.Header;
+                NavigationTreeNode dropTargetNode = (NavigationTreeNode)nearestContainer.Header;
 
-                if ((data != null) && (source2 != null))
+                if ((data != null) && (dropTargetNode != null))
                 {
                     bool valid = false;
                     if (data is NavigationTreeCommand)
                     {
-                        if (source2 is NavigationTreeSection)
+                        if (dropTargetNode is NavigationTreeSection)
                             valid = true;
-                        else if (source2 is NavigationTreeCommand)
-                            valid = source2 != data;
+                        else if (dropTargetNode is NavigationTreeCommand)
+                            valid = dropTargetNode != data;
                     }
-                    else if ((data is NavigationTreeSection) && (source2 is NavigationTreeSection))
+                    else if ((data is NavigationTreeSection) && (dropTargetNode is NavigationTreeSection))
                     {
-                        valid = source2 != data;
+                        valid = dropTargetNode != data;
                     }
                     if (valid)
                     {
-                        targetNode = source2;
+                        targetNode = dropTargetNode;
                         e.Effects = DragDropEffects.Move;
                     }
                 }
@@ -345,8 +345,8 @@ namespace DaldaVia.UI.Modules.Navigation
             NavigationTreeSection section = (NavigationTreeSection)e.Data.GetData(typeof(NavigationTreeSection));
             if (section != null)
             {
-                var targetSection = e.OriginalSource as UIElement;
-                if (!IsValidDropTarget(targetSection as UIElement, section))
+                var target = e.OriginalSource as UIElement;
+                if (!IsValidDropTarget(target as UIElement, section))
                     e.Effects = DragDropEffects.None;
             }
             e.Handled = true;
