@@ -158,11 +158,11 @@ namespace DaldaVia.UI.Modules.Navigation
         this.Validate();
       };
 
-      NavigationTreeCommand c = new NavigationTreeCommand(this.DataContextConnection) { CommandObject = eo, Section = section };
-      section.Commands.Add(c);
+      NavigationTreeCommand command = new NavigationTreeCommand(this.DataContextConnection) { CommandObject = eo, Section = section };
+      section.Commands.Add(command);
       section.Commands.Sort(cmd => cmd.CommandObject.GetMember("SYS_SortOrder"));
-      this.SelectedItem = c;
-      c.IsSelected = true;
+      this.SelectedItem = command;
+      command.IsSelected = true;
       this.Validate();
     }
 
@@ -218,13 +218,13 @@ namespace DaldaVia.UI.Modules.Navigation
         toMove.Section = after.Section;
         after.Section.Commands.Add(toMove);
       }
-      decimal sectionSortOrder = (decimal) after.CommandObject.GetMember("SYS_SortOrder");
-      toMove.CommandObject.SetMember("SYS_SortOrder", sectionSortOrder + 1);
-      var otherSections = after.Section.Commands;
-      for (int i = 0; i < otherSections.Count - 1; i++)
+      decimal commandSortOrder = (decimal) after.CommandObject.GetMember("SYS_SortOrder");
+      toMove.CommandObject.SetMember("SYS_SortOrder", commandSortOrder + 1);
+      var sectionCommands = after.Section.Commands;
+      for (int i = 0; i < sectionCommands.Count - 1; i++)
       {
-        NavigationTreeCommand a = otherSections.ElementAt(i);
-        NavigationTreeCommand b = otherSections.ElementAt(i + 1);
+        NavigationTreeCommand a = sectionCommands.ElementAt(i);
+        NavigationTreeCommand b = sectionCommands.ElementAt(i + 1);
         if (a.CommandObject.GetMember("SYS_SortOrder").Equals(b.CommandObject.GetMember("SYS_SortOrder")))
         {
           if (b != toMove)
@@ -258,13 +258,13 @@ namespace DaldaVia.UI.Modules.Navigation
         toMove.Section = before.Section;
         before.Section.Commands.Add(toMove);
       }
-      decimal sectionSortOrder = (decimal)before.CommandObject.GetMember("SYS_SortOrder");
-      toMove.CommandObject.SetMember("SYS_SortOrder", sectionSortOrder - 1);
-      var otherSections = before.Section.Commands;
-      for (int i = 0; i < otherSections.Count - 1; i++)
+      decimal commandSortOrder = (decimal)before.CommandObject.GetMember("SYS_SortOrder");
+      toMove.CommandObject.SetMember("SYS_SortOrder", commandSortOrder - 1);
+      var sectionCommands = before.Section.Commands;
+      for (int i = 0; i < sectionCommands.Count - 1; i++)
       {
-        NavigationTreeCommand a = otherSections.ElementAt(i);
-        NavigationTreeCommand b = otherSections.ElementAt(i + 1);
+        NavigationTreeCommand a = sectionCommands.ElementAt(i);
+        NavigationTreeCommand b = sectionCommands.ElementAt(i + 1);
         if (a.CommandObject.GetMember("SYS_SortOrder").Equals(b.CommandObject.GetMember("SYS_SortOrder")))
         {
           b.CommandObject.SetMember("SYS_SortOrder", (decimal)b.CommandObject.GetMember("SYS_SortOrder") + 1);
@@ -312,11 +312,11 @@ namespace DaldaVia.UI.Modules.Navigation
         this.Validate();
       };
 
-      NavigationTreeSection s = new NavigationTreeSection() { SectionObject = eo, Tree = this.Tree, Commands = new Common.Collections.SortableObservableCollection<NavigationTreeCommand>() };
-      this.Tree.Sections.Add(s);
+      NavigationTreeSection section = new NavigationTreeSection() { SectionObject = eo, Tree = this.Tree, Commands = new Common.Collections.SortableObservableCollection<NavigationTreeCommand>() };
+      this.Tree.Sections.Add(section);
       this.Tree.Sections.Sort(sec => sec.SectionObject.GetMember("SYS_SortOrder"));
-      s.IsSelected = true;
-      this.SelectedItem = s;
+      section.IsSelected = true;
+      this.SelectedItem = section;
       this.Validate();
     }
 
@@ -374,7 +374,7 @@ namespace DaldaVia.UI.Modules.Navigation
     {
       // The Move methods clear SelectedItem when moving the selected node, so it is kept here and
       // restored afterwards.
-      NavigationTreeNode tmp = this.SelectedItem;
+      NavigationTreeNode selectedNode = this.SelectedItem;
       if (this.SelectedItem != null)
       {
         var selectedSection = this.SelectedItem as NavigationTreeSection;
@@ -384,18 +384,18 @@ namespace DaldaVia.UI.Modules.Navigation
           && selectedSection.Tree.Sections.Count > 1
           && selectedSection.Tree.Sections.IndexOf(selectedSection) > 0)
         {
-          NavigationTreeSection nextSection = selectedSection.Tree.Sections[selectedSection.Tree.Sections.IndexOf(selectedSection) - 1];
-          this.MoveBefore(nextSection, selectedSection);
+          NavigationTreeSection previousSection = selectedSection.Tree.Sections[selectedSection.Tree.Sections.IndexOf(selectedSection) - 1];
+          this.MoveBefore(previousSection, selectedSection);
         }
         var selectedCommand = this.SelectedItem as NavigationTreeCommand;
         if (selectedCommand != null
           && selectedCommand.Section.Commands.Count > 1
           && selectedCommand.Section.Commands.IndexOf(selectedCommand) > 0)
         {
-          NavigationTreeCommand nextCommand = selectedCommand.Section.Commands[selectedCommand.Section.Commands.IndexOf(selectedCommand) - 1];
-          this.MoveBefore(nextCommand, selectedCommand);
+          NavigationTreeCommand previousCommand = selectedCommand.Section.Commands[selectedCommand.Section.Commands.IndexOf(selectedCommand) - 1];
+          this.MoveBefore(previousCommand, selectedCommand);
         }
-        this.SelectedItem = tmp;
+        this.SelectedItem = selectedNode;
         this.SelectedItem.IsSelected = true;
       }
       this.Validate();
@@ -403,7 +403,7 @@ namespace DaldaVia.UI.Modules.Navigation
 
     public void MoveSelectionDown()
     {
-      NavigationTreeNode tmp = this.SelectedItem;
+      NavigationTreeNode selectedNode = this.SelectedItem;
       if (this.SelectedItem != null)
       {
         var selectedSection = this.SelectedItem as NavigationTreeSection;
@@ -422,7 +422,7 @@ namespace DaldaVia.UI.Modules.Navigation
           NavigationTreeCommand nextCommand = selectedCommand.Section.Commands[selectedCommand.Section.Commands.IndexOf(selectedCommand) + 1];
           this.MoveAfter(nextCommand, selectedCommand);
         }
-        this.SelectedItem = tmp;
+        this.SelectedItem = selectedNode;
         this.SelectedItem.IsSelected = true;
       }
       this.Validate();
