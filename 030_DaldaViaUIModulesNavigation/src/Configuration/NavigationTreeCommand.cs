@@ -181,11 +181,11 @@ namespace DaldaVia.UI.Modules.Navigation.Configuration {
     }
 
     public void SaveConfigurationView() {
-      var configVM = this.ConfigurationView as ConfigurationControl;
-      if (configVM != null && configVM.Configuration != null) {
+      var configurationControl = this.ConfigurationView as ConfigurationControl;
+      if (configurationControl != null && configurationControl.Configuration != null) {
         // The configuration is stored as serialized text in SYS_Configuration. ApplicationPartType
         // deserializes it from there.
-        string serializedViewModel = DaldaVia.Data.DataModel.DaldaViaXamlServices.Save(configVM.Configuration);
+        string serializedViewModel = DaldaVia.Data.DataModel.DaldaViaXamlServices.Save(configurationControl.Configuration);
         this.CommandObject.SetMember("SYS_Configuration", serializedViewModel);
       }
     }
@@ -195,9 +195,9 @@ namespace DaldaVia.UI.Modules.Navigation.Configuration {
       // The script is generated from the parameter's backing object, not from this instance. The
       // command is created with that parameter type.
       writer.WriteNavigationCommand(command.BackingObject, (string)command.BackingObject.GetMember("NavigationCommandName"));
-      String errors = writer.TransformText();
+      String script = writer.TransformText();
 
-      EventAggregator.Instance.GetEvent<DisplayScriptEvent>().Publish(errors);
+      EventAggregator.Instance.GetEvent<DisplayScriptEvent>().Publish(script);
     }
 
     private void ConfigurationPropertyChanged(object sender, PropertyChangedEventArgs e) {
