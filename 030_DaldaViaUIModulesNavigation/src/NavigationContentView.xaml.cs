@@ -233,23 +233,23 @@ namespace DaldaVia.UI.Modules.Navigation
 
                     // Bottom and any position not listed add the pane as a tab (Center). Only
                     // BottomDocked docks it to the bottom edge.
-                    Telerik.Windows.Controls.Docking.DockPosition dp = Telerik.Windows.Controls.Docking.DockPosition.Center;
+                    Telerik.Windows.Controls.Docking.DockPosition paneDockPosition = Telerik.Windows.Controls.Docking.DockPosition.Center;
                     switch (dockPosition)
                     {
                         case DockPosition.Top:
-                            dp = Telerik.Windows.Controls.Docking.DockPosition.Top;
+                            paneDockPosition = Telerik.Windows.Controls.Docking.DockPosition.Top;
                             break;
                         case DockPosition.Bottom:
-                            dp = Telerik.Windows.Controls.Docking.DockPosition.Center;
+                            paneDockPosition = Telerik.Windows.Controls.Docking.DockPosition.Center;
                             break;
                         case DockPosition.Right:
-                            dp = Telerik.Windows.Controls.Docking.DockPosition.Right;
+                            paneDockPosition = Telerik.Windows.Controls.Docking.DockPosition.Right;
                             break;
                         case DockPosition.Left:
-                            dp = Telerik.Windows.Controls.Docking.DockPosition.Left;
+                            paneDockPosition = Telerik.Windows.Controls.Docking.DockPosition.Left;
                             break;
                         case DockPosition.BottomDocked:
-                            dp = Telerik.Windows.Controls.Docking.DockPosition.Bottom;
+                            paneDockPosition = Telerik.Windows.Controls.Docking.DockPosition.Bottom;
                             break;
                     }
 
@@ -259,11 +259,11 @@ namespace DaldaVia.UI.Modules.Navigation
 					var group = SplitContainer.EnumeratePanes().FirstOrDefault(p => p.IsActive);
 					if (group != null)
 					{
-                        group.PaneGroup.AddItem(tab, dp);
+                        group.PaneGroup.AddItem(tab, paneDockPosition);
 					}
 					else
 					{
-                        PaneGroup.AddItem(tab, dp);
+                        PaneGroup.AddItem(tab, paneDockPosition);
 					}
 					
 					// Select the new tab and give it focus.
