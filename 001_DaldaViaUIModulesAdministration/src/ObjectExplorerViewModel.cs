@@ -262,12 +262,12 @@ namespace DaldaVia.UI.Modules.Administration
                 // Get name of new view
                 var newFormView = CompositionCatalog.Current.GetExportedValue<NewFormView>();
                 newFormView.Model.DataContextConnection = this.SelectedDataContextConnection;
-                var win1 = new ModalWindow { Width = 500, Height = 300, Content = newFormView, Title = Administration.Properties.Resources.ObjectExplorer_NewForm };
-                win1.ShowDialog();
+                var window = new ModalWindow { Width = 500, Height = 300, Content = newFormView, Title = Administration.Properties.Resources.ObjectExplorer_NewForm };
+                window.ShowDialog();
 
                 // DialogResult is null when the window is closed without a result. Only an
                 // explicit true continues.
-                if (win1.DialogResult != null && (bool)win1.DialogResult)
+                if (window.DialogResult != null && (bool)window.DialogResult)
                 {
                     var activeConnection = this.SelectedDataContextConnection;
 
@@ -302,10 +302,10 @@ namespace DaldaVia.UI.Modules.Administration
 
             // Get name of new module
             NewModuleView newModuleView = CompositionCatalog.Current.GetExportedValue<NewModuleView>();
-            ModalWindow win1 = new ModalWindow { Width = 500, Height = 350, Content = newModuleView, Title = Administration.Properties.Resources.ObjectExplorer_NewModule };
+            ModalWindow window = new ModalWindow { Width = 500, Height = 350, Content = newModuleView, Title = Administration.Properties.Resources.ObjectExplorer_NewModule };
 
-            win1.ShowDialog();
-            if (win1.DialogResult != null && (bool)win1.DialogResult)
+            window.ShowDialog();
+            if (window.DialogResult != null && (bool)window.DialogResult)
             {
                 var moduleEditor = CompositionCatalog.Current.GetExportedValue<ModuleEditorView>();
                 moduleEditor.Model.DataContextConnection = activeConnection;
@@ -341,9 +341,9 @@ namespace DaldaVia.UI.Modules.Administration
                 var activeConnection = this.SelectedDataContextConnection;
 
                 newListView.Model.DataContextConnection = activeConnection;
-                var win1 = new ModalWindow { Width = 500, Height = 300, Content = newListView, Title = Administration.Properties.Resources.ObjectExplorer_NewList };
-                win1.ShowDialog();
-                if (win1.DialogResult != null && (bool)win1.DialogResult)
+                var window = new ModalWindow { Width = 500, Height = 300, Content = newListView, Title = Administration.Properties.Resources.ObjectExplorer_NewList };
+                window.ShowDialog();
+                if (window.DialogResult != null && (bool)window.DialogResult)
                 {
                     var viewEditor = CompositionCatalog.Current.GetExportedValue<ListEditorView>();
                     viewEditor.ViewModel.Prepare(activeConnection);
@@ -377,10 +377,10 @@ namespace DaldaVia.UI.Modules.Administration
                 var newEntityView = CompositionCatalog.Current.GetExportedValue<NewEntityView>();
                 newEntityView.Model.DataContextConnection = this.SelectedDataContextConnection;
 
-                var win1 = new ModalWindow { Width = 500, Height = 300, Content = newEntityView, Title = Administration.Properties.Resources.ObjectExplorer_NewEntity };
-                win1.ShowDialog();
+                var window = new ModalWindow { Width = 500, Height = 300, Content = newEntityView, Title = Administration.Properties.Resources.ObjectExplorer_NewEntity };
+                window.ShowDialog();
 
-                if (win1.DialogResult != null && (bool)win1.DialogResult)
+                if (window.DialogResult != null && (bool)window.DialogResult)
                 {
                     var activeConnection = this.SelectedDataContextConnection;
                     var modelEntityEditor = CompositionCatalog.Current.GetExportedValue<ModelEntityEditorView>();
@@ -432,9 +432,9 @@ namespace DaldaVia.UI.Modules.Administration
                 // Get name of new action
                 var newActionView = CompositionCatalog.Current.GetExportedValue<NewActionView>();
                 newActionView.Model.DataContextConnection = activeConnection;
-                var win1 = new ModalWindow { Width = 500, Height = 300, Content = newActionView, Title = Administration.Properties.Resources.ObjectExplorer_NewAction };
-                win1.ShowDialog();
-                if (win1.DialogResult != null && (bool)win1.DialogResult)
+                var window = new ModalWindow { Width = 500, Height = 300, Content = newActionView, Title = Administration.Properties.Resources.ObjectExplorer_NewAction };
+                window.ShowDialog();
+                if (window.DialogResult != null && (bool)window.DialogResult)
                 {
                     var actionEditor = CompositionCatalog.Current.GetExportedValue<ActionEditorView>();
                     actionEditor.ViewModel.Prepare(activeConnection, true);
@@ -476,10 +476,10 @@ namespace DaldaVia.UI.Modules.Administration
                 // Get name of new named set definition
                 var newNamedSetDefinitionView = CompositionCatalog.Current.GetExportedValue<NewNamedSetDefinitionView>();
                 newNamedSetDefinitionView.Model.DataContextConnection = activeConnection;
-                var win1 = new ModalWindow { Width = 500, Height = 300, Content = newNamedSetDefinitionView, Title = Administration.Properties.Resources.ObjectExplorer_NewNamedSetDefinition };
-                win1.ShowDialog();
+                var window = new ModalWindow { Width = 500, Height = 300, Content = newNamedSetDefinitionView, Title = Administration.Properties.Resources.ObjectExplorer_NewNamedSetDefinition };
+                window.ShowDialog();
 
-                if (win1.DialogResult != null && (bool)win1.DialogResult)
+                if (window.DialogResult != null && (bool)window.DialogResult)
                 {
                     var namedSetDefinitionEditor = CompositionCatalog.Current.GetExportedValue<NamedSetDefinitionEditorView>();
                     namedSetDefinitionEditor.ViewModel.Prepare(activeConnection);
@@ -513,10 +513,10 @@ namespace DaldaVia.UI.Modules.Administration
                 // Get name of new culture
                 var newCultureView = CompositionCatalog.Current.GetExportedValue<NewCultureView>();
                 newCultureView.Model.DataContextConnection = activeConnection;
-                var win1 = new ModalWindow { Width = 500, Height = 300, Content = newCultureView, Title = Administration.Properties.Resources.ObjectExplorer_NewCulture };
-                win1.ShowDialog();
+                var window = new ModalWindow { Width = 500, Height = 300, Content = newCultureView, Title = Administration.Properties.Resources.ObjectExplorer_NewCulture };
+                window.ShowDialog();
 
-                if (win1.DialogResult != null && (bool)win1.DialogResult)
+                if (window.DialogResult != null && (bool)window.DialogResult)
                 {
                     // The culture name and invariant friendly name come from the chosen culture's
                     // name and its English name.
@@ -1053,11 +1053,11 @@ namespace DaldaVia.UI.Modules.Administration
         {
             try
             {
-                var e = this.SelectedDataContextConnection.DataContext.Model.Actions;
+                var modelActions = this.SelectedDataContextConnection.DataContext.Model.Actions;
                 this.Dispatcher.BeginInvoke(new Action(() =>
                 {
                     this.Actions.Clear();
-                    e.OrderBy(action => action.Name).ToList().ForEach(a => this.Actions.Add(a));
+                    modelActions.OrderBy(action => action.Name).ToList().ForEach(a => this.Actions.Add(a));
 
                 }));
             }
@@ -1253,8 +1253,8 @@ namespace DaldaVia.UI.Modules.Administration
                 // keeps equal to the selection.
                 var viewEditor = new NamedList() { DataContextConnection = base.DataContextConnection };
                 viewEditor.LoadConfiguration(new NamedListConfiguration() { ListName = view.Name });
-                var res = new RadPane() { Title = view.InvariantFriendlyName, Content = viewEditor };
-                EventAggregator.Instance.GetEvent<AddWindowEvent>().Publish(res);
+                var pane = new RadPane() { Title = view.InvariantFriendlyName, Content = viewEditor };
+                EventAggregator.Instance.GetEvent<AddWindowEvent>().Publish(pane);
             }
         }
 
