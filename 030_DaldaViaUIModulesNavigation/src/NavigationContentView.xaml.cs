@@ -350,7 +350,7 @@ namespace DaldaVia.UI.Modules.Navigation
 			// Commands without ApplicationPartTypeName do nothing.
 			if (navigationCommand.GetMember("ApplicationPartTypeName") != null)
 			{
-				string applicationPartName = (string)navigationCommand.GetMember("ApplicationPartTypeName").ToString();
+				string applicationPartName = navigationCommand.GetMember("ApplicationPartTypeName").ToString();
 
 				// The export is matched by the string form of its metadata type against the stored
 				// name. The first match wins.

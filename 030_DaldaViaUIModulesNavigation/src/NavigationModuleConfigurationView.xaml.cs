@@ -178,7 +178,7 @@ namespace DaldaVia.UI.Modules.Navigation
                     // The tree root cannot be dragged.
                     if ((node != null) && !(node is NavigationTree))
                     {
-                        TreeViewItem item = (TreeViewItem)GetContainerFromNode(node);
+                        TreeViewItem item = GetContainerFromNode(node);
                         if (item != null)
                         {
                             if (DragDrop.DoDragDrop(item, node, DragDropEffects.Move) == DragDropEffects.Move)
@@ -339,14 +339,14 @@ namespace DaldaVia.UI.Modules.Navigation
             if (source != null)
             {
                 var target = e.OriginalSource as UIElement;
-                if (!IsValidDropTarget(target as UIElement, source))
+                if (!IsValidDropTarget(target, source))
                     e.Effects = DragDropEffects.None;
             }
             NavigationTreeSection section = (NavigationTreeSection)e.Data.GetData(typeof(NavigationTreeSection));
             if (section != null)
             {
                 var target = e.OriginalSource as UIElement;
-                if (!IsValidDropTarget(target as UIElement, section))
+                if (!IsValidDropTarget(target, section))
                     e.Effects = DragDropEffects.None;
             }
             e.Handled = true;
@@ -360,7 +360,7 @@ namespace DaldaVia.UI.Modules.Navigation
         {
             if (target != null)
             {
-                TreeViewItem nearestContainer = this.GetNearestContainer(target as UIElement);
+                TreeViewItem nearestContainer = this.GetNearestContainer(target);
                 if (nearestContainer != null)
                 {
                     if (sourceNode is NavigationTreeCommand)

@@ -181,7 +181,7 @@ namespace DaldaVia.UI.Modules.Navigation.Configuration {
     }
 
     public void SaveConfigurationView() {
-      var configurationControl = this.ConfigurationView as ConfigurationControl;
+      var configurationControl = this.ConfigurationView;
       if (configurationControl != null && configurationControl.Configuration != null) {
         // The configuration is stored as serialized text in SYS_Configuration. ApplicationPartType
         // deserializes it from there.
