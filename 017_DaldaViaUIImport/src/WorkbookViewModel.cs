@@ -306,7 +306,7 @@ namespace DaldaVia.UI.Import
         {
             if (managerType == typeof(CollectionChangedEventManager) && sender == this.sheets)
             {
-                var arg = (NotifyCollectionChangedEventArgs)(object)e;
+                var arg = (NotifyCollectionChangedEventArgs)e;
                 this.Sheets_CollectionChanged(sender, arg);
                 return true;
             }
