@@ -1032,7 +1032,7 @@ namespace DaldaVia.UI.Modules.Administration
         /// </summary>
         private void UpdateViews()
         {
-            // we query the DataContextConnection and not the SelectedDataContextConnection because it happens that both variables refer to different connections -> MTS#TGPRO-1157
+            // we query the DataContextConnection and not the SelectedDataContextConnection because it happens that both variables refer to different connections
             var newLists = this.DataContextConnection.DataContext.Model.EntityViews.Where((EntityView view) => view.TypeName == typeof(DaldaVia.Data.DataModel.View.List).ToString()).OrderBy(view => view.Name).ToList();
             var newForms = this.DataContextConnection.DataContext.Model.EntityViews.Where((EntityView view) => view.TypeName == typeof(DaldaVia.Data.DataModel.View.Form).ToString()).OrderBy(view => view.Name).ToList();
             this.Dispatcher.BeginInvoke(new Action(() =>
@@ -1613,7 +1613,7 @@ namespace DaldaVia.UI.Modules.Administration
                     // delete the module itself
                     context.DeleteObject(module.Module);
 
-                    UpdateModules(); // Because the module.Module has been deleted, otherwise we get an old but defined module in the observable collection -> MTS#TGPRO-1206
+                    UpdateModules(); // Because the module.Module has been deleted, otherwise we get an old but defined module in the observable collection
 
                     EventAggregator.Instance.GetEvent<ModulesChangedEvent>().Publish(null);
                     // The deleted module is identified by its object UUID. Other element types are
