@@ -747,7 +747,7 @@ namespace DaldaVia.UI.Modules.Administration.LocalizationGrid
 			// Every row's Dirty change is copied onto the view model in both directions, so the
 			// last row to change decides Dirty. Rows built without this method do not report
 			// edits.
-			rvm.PropertyChanged += (e, v) => { if (v.PropertyName == "Dirty") { var row = e as RowViewModel; this.Dirty = row.Dirty; } };
+			rvm.PropertyChanged += (sender, args) => { if (args.PropertyName == "Dirty") { var row = sender as RowViewModel; this.Dirty = row.Dirty; } };
 			return rvm;
 		}
 
@@ -796,11 +796,11 @@ namespace DaldaVia.UI.Modules.Administration.LocalizationGrid
 		{
 			foreach (var row in this.Items)
 			{
-				var x = this.FindRow(row, rowType, key);
+				var match = this.FindRow(row, rowType, key);
 
-				if (x != null)
+				if (match != null)
 				{
-					return x;
+					return match;
 				}
 			}
 
@@ -825,10 +825,10 @@ namespace DaldaVia.UI.Modules.Administration.LocalizationGrid
 				}
 				else
 				{
-					var x = this.FindRow(item, rowType, key);
-					if (x != null)
+					var match = this.FindRow(item, rowType, key);
+					if (match != null)
 					{
-						return x;
+						return match;
 					}
 				}
 			}
