@@ -57,7 +57,7 @@ namespace DaldaVia.UI.Import
             DataContext = viewModel;
             // The setter also derives TargetDataContext from the connection, so the two always
             // follow each other.
-            DataContextConnectionChanged += (e, a) => ViewModel.TargetDataContextConnection = DataContextConnection;
+            DataContextConnectionChanged += (sender, args) => ViewModel.TargetDataContextConnection = DataContextConnection;
             InitializeComponent();
         }
 
