@@ -107,17 +107,17 @@ namespace DaldaVia.UI.Modules.Administration
                         {
                             // The StreamWriter is not disposed, which would close the ScriptOutput
                             // stream; Flush pushes the text out.
-                            var w = new StreamWriter(ScriptOutput);
+                            var writer = new StreamWriter(ScriptOutput);
 
-                            w.Write(string.Format("{0} at line {1}, column {2}", ex.Message, ex.Line, ex.Column));
-                            w.Flush();
+                            writer.Write(string.Format("{0} at line {1}, column {2}", ex.Message, ex.Line, ex.Column));
+                            writer.Flush();
                         }
                         catch (Exception ex)
                         {
-                            var w = new StreamWriter(ScriptOutput);
+                            var writer = new StreamWriter(ScriptOutput);
 
-                            w.WriteLine(ex.ToString());
-                            w.Flush();
+                            writer.WriteLine(ex.ToString());
+                            writer.Flush();
                         }
                     }));
                 else
@@ -151,14 +151,14 @@ namespace DaldaVia.UI.Modules.Administration
                         {
                             // The syntax-error text gathered here is written when present; otherwise
                             // the full exception goes to the output.
-                            var ex = t.Exception.InnerExceptions.OfType<SyntaxErrorException>();
+                            var syntaxErrors = t.Exception.InnerExceptions.OfType<SyntaxErrorException>();
                             var sb = new StringBuilder();
-                            foreach (var exception in ex)
+                            foreach (var exception in syntaxErrors)
                                 sb.Append(string.Format("{0} at line {1}, column {2}", exception.Message, exception.Line, exception.Column));
-                            var w = new StreamWriter(ScriptOutput);
+                            var writer = new StreamWriter(ScriptOutput);
 
-                            w.WriteLine(sb.Length > 0 ? sb.ToString() : t.Exception.ToString());
-                            w.Flush();
+                            writer.WriteLine(sb.Length > 0 ? sb.ToString() : t.Exception.ToString());
+                            writer.Flush();
                         }
                     }, cancellationToken, TaskContinuationOptions.OnlyOnFaulted, TaskScheduler.FromCurrentSynchronizationContext());
                     // This continuation has no options, so ExecutingScript is reset after success
