@@ -353,7 +353,7 @@ namespace DaldaVia.UI.Modules.Administration
 
         protected override string Validate(string property)
         {
-            string s = string.Empty;
+            string errorMessage = string.Empty;
 
             // An empty property name means the whole object is being validated, so the query is
             // checked then too.
@@ -361,7 +361,7 @@ namespace DaldaVia.UI.Modules.Administration
             {
                 if (string.IsNullOrEmpty(Query))
                 {
-                    s = string.Format(Resources.NamedSetDefinitionEditor_QueryMustBeValid, string.Empty);
+                    errorMessage = string.Format(Resources.NamedSetDefinitionEditor_QueryMustBeValid, string.Empty);
                 }
                 else
                 {
@@ -372,22 +372,22 @@ namespace DaldaVia.UI.Modules.Administration
                         qls.Parse();
 
                         // try to validate the query
-                        Data.DataModel.Model m = new Data.DataModel.Model(DataContextConnection.DataContext.Model);
-                        m.TrackChanges = false;
-                        qls.StatementSyntaxTree.ValidateEnvironment(m, DataContextConnection.DataContext.Environment, true, true, null);
+                        Data.DataModel.Model model = new Data.DataModel.Model(DataContextConnection.DataContext.Model);
+                        model.TrackChanges = false;
+                        qls.StatementSyntaxTree.ValidateEnvironment(model, DataContextConnection.DataContext.Environment, true, true, null);
                     }
                     catch (AbstractSyntaxException ase)
                     {
-                        s = string.Format(Resources.NamedSetDefinitionEditor_QueryMustBeValid, ase.FriendlyMessge);
+                        errorMessage = string.Format(Resources.NamedSetDefinitionEditor_QueryMustBeValid, ase.FriendlyMessge);
                     }
                     catch (SemanticException se)
                     {
-                        s = string.Format(Resources.NamedSetDefinitionEditor_QueryMustBeValid, se.Message);
+                        errorMessage = string.Format(Resources.NamedSetDefinitionEditor_QueryMustBeValid, se.Message);
                     }
                 }
             }
 
-            return s;
+            return errorMessage;
         }
 
         #endregion
