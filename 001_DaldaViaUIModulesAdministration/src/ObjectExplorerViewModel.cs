@@ -734,15 +734,14 @@ namespace DaldaVia.UI.Modules.Administration
                                 Model model = DataContextConnection.FullDataContext.GetWritableModel();
                                 this.Dispatcher.Invoke(new Action(() =>
                                 {
-                                    Model currentModel = model;
-                                    Culture ownDefaultCulture = currentModel.Cultures.FirstOrDefault(c => c.ElementGuid == defaultCulture.ElementGuid);
+                                    Culture ownDefaultCulture = model.Cultures.FirstOrDefault(c => c.ElementGuid == defaultCulture.ElementGuid);
                                     // If no culture with that ElementGuid exists in the writable
                                     // model, nothing is saved, but the job is still removed.
                                     if (ownDefaultCulture != null)
                                     {
-                                        currentModel.SetDefaultCulture(ownDefaultCulture);
+                                        model.SetDefaultCulture(ownDefaultCulture);
                                         var activeConnection = this.SelectedDataContextConnection;
-                                        activeConnection.FullDataContext.SaveModel(currentModel);
+                                        activeConnection.FullDataContext.SaveModel(model);
                                         activeConnection.FullDataContext.RefreshModel();
                                         EventAggregator.Instance.GetEvent<ModelUpdatedEvent>().Publish(activeConnection.DataContext.Model);
                                     }
