@@ -210,9 +210,9 @@ namespace DaldaVia.UI.Modules.Administration
 						document.Content = control;
 
 						document.CommandBindings.Clear();
-						foreach (CommandBinding kvp in control.CommandBindings.Cast<CommandBinding>())
+						foreach (CommandBinding commandBinding in control.CommandBindings.Cast<CommandBinding>())
 						{
-							document.CommandBindings.Add(kvp);
+							document.CommandBindings.Add(commandBinding);
 						}
 						existingPane = document;
 					}
@@ -260,10 +260,10 @@ namespace DaldaVia.UI.Modules.Administration
 
 					// The pane goes into the group of the currently active pane under
 					// SplitContainer if there is one, otherwise into the root PaneGroup.
-					var parentSplitContainer = SplitContainer.EnumeratePanes().FirstOrDefault(p => p.IsActive);
-					if (parentSplitContainer != null)
+					var activePane = SplitContainer.EnumeratePanes().FirstOrDefault(p => p.IsActive);
+					if (activePane != null)
 					{
-						parentSplitContainer.PaneGroup.AddItem(existingPane, newPosition);
+						activePane.PaneGroup.AddItem(existingPane, newPosition);
 					}
 					else
 					{
