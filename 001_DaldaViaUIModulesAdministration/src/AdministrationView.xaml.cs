@@ -122,7 +122,7 @@ namespace DaldaVia.UI.Modules.Administration
 				{
 					if (Keyboard.Modifiers == ModifierKeys.Control)
 					{
-						RadPane pane = DockSite.ActivePane as RadPane;
+						RadPane pane = DockSite.ActivePane;
 						if (pane != null)
 						{
 							pane.IsHidden = true;
