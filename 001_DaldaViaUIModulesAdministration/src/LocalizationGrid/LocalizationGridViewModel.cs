@@ -330,8 +330,8 @@ namespace DaldaVia.UI.Modules.Administration.LocalizationGrid
 
 		public void AddLocalizer(ModelAction action)
 		{
-			var actionFriendlyName = ((ModelElementLocalizer)this.appLocalizer.Actions[action.Name]).FriendlyName;
-			var actionUserFriendlyName = ((ModelElementLocalizer)this.userLocalizer.Actions[action.Name]).FriendlyName;
+			var actionFriendlyName = this.appLocalizer.Actions[action.Name].FriendlyName;
+			var actionUserFriendlyName = this.userLocalizer.Actions[action.Name].FriendlyName;
 			if (!this.Actions.Items.Any(x => x.Key == action.Name))
 			{
 				var actionVM = this.CreateRowViewModel(action.Name, RowType.Action, actionFriendlyName, actionUserFriendlyName);
@@ -378,8 +378,8 @@ namespace DaldaVia.UI.Modules.Administration.LocalizationGrid
 		/// </summary>
 		public void AddModelElementPermissionLocalizer(RowViewModel elementRVM, ModelElement modelElement, Permission permission, PermissionedElementLocalizer app, PermissionedElementLocalizer user, RowType rowType)
 		{
-			var appPermissionFriendlyName = ((ModelElementLocalizer)app.Permissions[permission.Name]).FriendlyName;
-			var userPermissionFriendlyName = ((ModelElementLocalizer)user.Permissions[permission.Name]).FriendlyName;
+			var appPermissionFriendlyName = app.Permissions[permission.Name].FriendlyName;
+			var userPermissionFriendlyName = user.Permissions[permission.Name].FriendlyName;
 			var appPermissionErrorMessage = app.Permissions[permission.Name].ErrorMessage;
 			var userPermissionErrorMessage = user.Permissions[permission.Name].ErrorMessage;
 			var permissionVM = this.CreateRowViewModel(permission.Name, rowType, appPermissionFriendlyName, userPermissionFriendlyName);
@@ -461,8 +461,8 @@ namespace DaldaVia.UI.Modules.Administration.LocalizationGrid
 
 		public void AddLocalizer(ModelEntityBase entity)
 		{
-			var entityFriendlyName = ((ModelElementLocalizer)this.appLocalizer.Entities[entity.Name]).FriendlyName;
-			var entityUserFriendlyName = ((ModelElementLocalizer)this.userLocalizer.Entities[entity.Name]).FriendlyName;
+			var entityFriendlyName = this.appLocalizer.Entities[entity.Name].FriendlyName;
+			var entityUserFriendlyName = this.userLocalizer.Entities[entity.Name].FriendlyName;
 			if (!this.Entities.Items.Any(x => x.Key == entity.Name))
 			{
 				var entityVM = this.CreateRowViewModel(entity.Name, RowType.Entity, entityFriendlyName, entityUserFriendlyName);
@@ -509,8 +509,8 @@ namespace DaldaVia.UI.Modules.Administration.LocalizationGrid
 			// An already listed property is left as is, and so are its permission rows.
 			if (!propertiesVM.Items.Any(x => x.Key == property.Name))
 			{
-				var appFriendlyName = ((ModelElementLocalizer)appPropLocalizer).FriendlyName;
-				var userFriendlyName = ((ModelElementLocalizer)userPropLocalizer).FriendlyName;
+				var appFriendlyName = appPropLocalizer.FriendlyName;
+				var userFriendlyName = userPropLocalizer.FriendlyName;
 				var propertyVM = this.CreateRowViewModel(property.Name, RowType.EntityProperty, appFriendlyName, userFriendlyName);
 				propertyVM.Items.AddSortedByKey(this.CreateRowViewModel("Permissions", RowType.CollectionMarker, null, null));
 				propertiesVM.Items.AddSortedByKey(propertyVM);
@@ -534,8 +534,8 @@ namespace DaldaVia.UI.Modules.Administration.LocalizationGrid
 			var relationsVM = entityVM.FindItem("Relations");
 			if (!relationsVM.Items.Any(x => x.Key == relation.Name))
 			{
-				var appFriendlyName = ((ModelElementLocalizer)appRelationLocalizer).FriendlyName;
-				var userFriendlyName = ((ModelElementLocalizer)userRelationLocalizer).FriendlyName;
+				var appFriendlyName = appRelationLocalizer.FriendlyName;
+				var userFriendlyName = userRelationLocalizer.FriendlyName;
 				var propertyVM = this.CreateRowViewModel(relation.Name, RowType.EntityRelation, appFriendlyName, userFriendlyName);
 				// The back-reference row uses the same EntityRelation row type as the relation row
 				// itself and is appended before the Permissions marker.
@@ -557,8 +557,8 @@ namespace DaldaVia.UI.Modules.Administration.LocalizationGrid
 			var validationRulesVM = this.Entities.FindItem(entity.Name).FindItem("ValidationRules");
 			if (!validationRulesVM.Items.Any(x => x.Key == validationRule.Name))
 			{
-				var appFriendlyName = ((ModelElementLocalizer)this.appLocalizer.Entities[entity.Name].ValidationRules[validationRule.Name]).FriendlyName;
-				var userFriendlyName = ((ModelElementLocalizer)this.userLocalizer.Entities[entity.Name].ValidationRules[validationRule.Name]).FriendlyName;
+				var appFriendlyName = this.appLocalizer.Entities[entity.Name].ValidationRules[validationRule.Name].FriendlyName;
+				var userFriendlyName = this.userLocalizer.Entities[entity.Name].ValidationRules[validationRule.Name].FriendlyName;
 				var appErrorMessageLocalizers = appLocalizer.Entities[entity.Name].ValidationRules[validationRule.Name].ErrorMessage;
 				var userErrorMessageLocalizers = userLocalizer.Entities[entity.Name].ValidationRules[validationRule.Name].ErrorMessage;
 				var validationRuleVM = this.CreateRowViewModel(validationRule.Name, RowType.EntityValidationRule, appFriendlyName, userFriendlyName);
@@ -880,8 +880,8 @@ namespace DaldaVia.UI.Modules.Administration.LocalizationGrid
 		{
 			// Lists and forms both read from the EntityViews section of the localizers, keyed by
 			// the view's name.
-			var appFriendlyNameLocalizer = ((ModelElementLocalizer)this.appLocalizer.EntityViews[view.Name]).FriendlyName;
-			var userFriendlyNameLocalizer = ((ModelElementLocalizer)this.userLocalizer.EntityViews[view.Name]).FriendlyName;
+			var appFriendlyNameLocalizer = this.appLocalizer.EntityViews[view.Name].FriendlyName;
+			var userFriendlyNameLocalizer = this.userLocalizer.EntityViews[view.Name].FriendlyName;
 
 			if (!parentingCollection.Items.Any(x => x.Key == view.Name))
 			{
