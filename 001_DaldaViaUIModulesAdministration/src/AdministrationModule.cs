@@ -73,7 +73,7 @@ namespace DaldaVia.UI.Modules.Administration
         /// </summary>
         public void InitializeModule()
         {                  
-            var defaultDataContextName = (string)((DynamicObject)this.AdministrationView.Model.Module).GetMember("SYS_DefaultDataContext");
+            var defaultDataContextName = (string)this.AdministrationView.Model.Module.GetMember("SYS_DefaultDataContext");
 
             if (!String.IsNullOrEmpty(defaultDataContextName))
             {

@@ -355,7 +355,7 @@ namespace DaldaVia.UI.Modules.Administration
             var editor = sender as PythonEditor;
             if (editor != null)
             {
-                (((FrameworkElement)editor).DataContext as SourceCodeBinding).SourceCode = editor.Text;
+                (editor.DataContext as SourceCodeBinding).SourceCode = editor.Text;
             }
         }
     }

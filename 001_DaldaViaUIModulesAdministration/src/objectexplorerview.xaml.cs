@@ -205,7 +205,7 @@ namespace DaldaVia.UI.Modules.Administration
                             // How the account id is read depends on which list was shown. A
                             // configured list yields a row, and its USR_AccountUuid member is
                             // used. The generated list yields the UserAccount relation identifier.
-                            Guid? userAccountId = defaultListDefined ? ((DynamicObject)listDialogView.Model.SelectedItem).GetMember("USR_AccountUuid") as Guid? : listDialogView.Model.SelectedItem.RelationIdentifiers["UserAccount"];
+                            Guid? userAccountId = defaultListDefined ? listDialogView.Model.SelectedItem.GetMember("USR_AccountUuid") as Guid? : listDialogView.Model.SelectedItem.RelationIdentifiers["UserAccount"];
                             
                             // A selected row without an account id shows an error instead of
                             // impersonating.
