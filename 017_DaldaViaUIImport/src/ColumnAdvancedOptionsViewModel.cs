@@ -147,7 +147,7 @@ namespace DaldaVia.UI.Import
 			{
 				// An empty formula counts as valid and is never compiled.
 				if (!string.IsNullOrEmpty(this.PreprocessFormula))
-					try { ExpressionCompiler.ValidateExpression((string)this.PreprocessFormula); }
+					try { ExpressionCompiler.ValidateExpression(this.PreprocessFormula); }
 					catch (Exception ex) { result = ex.Message; }
 			}
 			// A later failure overwrites an earlier message: with an empty property name and both
@@ -155,19 +155,19 @@ namespace DaldaVia.UI.Import
 			if (property == "PostprocessFormula" || string.IsNullOrEmpty(property))
 			{
 				if (!string.IsNullOrEmpty(this.PostprocessFormula))
-					try { ExpressionCompiler.ValidateExpression((string)this.PostprocessFormula); }
+					try { ExpressionCompiler.ValidateExpression(this.PostprocessFormula); }
 					catch (Exception ex) { result = ex.Message; }
 			}
 			if (property == "HandleOnInsertExpression" || string.IsNullOrEmpty(property))
 			{
 				if (!string.IsNullOrEmpty(this.HandleOnInsertExpression))
-					try { ExpressionCompiler.ValidateExpression((string)this.HandleOnInsertExpression); }
+					try { ExpressionCompiler.ValidateExpression(this.HandleOnInsertExpression); }
 					catch (Exception ex) { result = ex.Message; }
 			}
 			if (property == "HandleOnUpdateExpression" || string.IsNullOrEmpty(property))
 			{
 				if (!string.IsNullOrEmpty(this.HandleOnUpdateExpression))
-					try { ExpressionCompiler.ValidateExpression((string)this.HandleOnUpdateExpression); }
+					try { ExpressionCompiler.ValidateExpression(this.HandleOnUpdateExpression); }
 					catch (Exception ex) { result = ex.Message; }
 			}
 			// An empty string signals that every checked formula compiled without an exception.

@@ -504,7 +504,7 @@ namespace DaldaVia.UI.Import
                 var dialog = new SaveFileDialog();
                 // The file filter comes from the definition's SourceProvider, so the dialogs offer
                 // the same file types as the import source.
-                var definition = ImportBookDefinition.ReadXaml(ImportDefinition) as ImportBookDefinition;
+                var definition = ImportBookDefinition.ReadXaml(ImportDefinition);
 
                 dialog.Filter = ImportEngineFactory.GetEngineFileFilter(definition.SourceProvider);
                 // The dialog is shown outside the try block. If it is cancelled, nothing is
@@ -553,7 +553,7 @@ namespace DaldaVia.UI.Import
         public void SelectSource()
         {
             var dialog = new OpenFileDialog();
-            var definition = ImportBookDefinition.ReadXaml(ImportDefinition) as ImportBookDefinition;
+            var definition = ImportBookDefinition.ReadXaml(ImportDefinition);
 
             dialog.Filter = ImportEngineFactory.GetEngineFileFilter(definition.SourceProvider);
             var result = dialog.ShowDialog();
@@ -740,7 +740,7 @@ namespace DaldaVia.UI.Import
             if (CanSaveTemplate())
             {
                 var dialog = new SaveFileDialog();
-                var definition = ImportBookDefinition.ReadXaml(ImportDefinition) as ImportBookDefinition;
+                var definition = ImportBookDefinition.ReadXaml(ImportDefinition);
 
                 dialog.Filter = ImportEngineFactory.GetEngineFileFilter(definition.SourceProvider);
 
