@@ -443,7 +443,7 @@ namespace DaldaVia.UI.Modules.Navigation
         {
             foreach (var pane in e.Panes)
             {
-                ContentControl tabpane = (ContentControl)pane;
+                ContentControl tabpane = pane;
 
                 DocumentView tabItem = tabpane as DocumentView;
                 if (tabItem != null)
