@@ -104,11 +104,11 @@ namespace DaldaVia.UI.Modules.ListDashboard
                 {
                     paneGroup.EnumeratePanes().ToList().ForEach(pane =>
                     {
-                        if (pane.Content is NamedList last)
+                        if (pane.Content is NamedList oldList)
                         {
                             // Each old list is closed before its pane group is emptied, so it can
                             // release what it holds.
-                            last?.OnClosed();
+                            oldList?.OnClosed();
                         }
                     });
                     paneGroup.Items.Clear();
