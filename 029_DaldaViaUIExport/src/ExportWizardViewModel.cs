@@ -258,8 +258,8 @@ namespace DaldaVia.UI.Export
                         // The current path goes first, then at most five earlier entries; Union
                         // drops duplicates, so reusing a template moves it to the front. The
                         // result holds at most five entries.
-                        var lst = new[] { this.TemplatePath }.Union(DaldaViaApplication.Current.ApplicationSettings.RecentlyUsedExportTemplates.Take(MaxRecentlyUsedTemplates)).Take(MaxRecentlyUsedTemplates);
-                        DaldaViaApplication.Current.ApplicationSettings.RecentlyUsedExportTemplates = lst.ToArray();
+                        var recentTemplates = new[] { this.TemplatePath }.Union(DaldaViaApplication.Current.ApplicationSettings.RecentlyUsedExportTemplates.Take(MaxRecentlyUsedTemplates)).Take(MaxRecentlyUsedTemplates);
+                        DaldaViaApplication.Current.ApplicationSettings.RecentlyUsedExportTemplates = recentTemplates.ToArray();
                     }
                     else
                     {
