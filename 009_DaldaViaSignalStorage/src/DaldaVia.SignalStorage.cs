@@ -24,7 +24,7 @@ namespace DaldaVia.SignalStorage
         /// </summary>
         public static readonly DateTime SignalDateMinValue = new DateTime(1900, 01, 01, 00, 00, 00);
 
-        //Logical begin time (chunk key filter) for non-finalized chunks. See also #4020.
+        //Logical begin time (chunk key filter) for non-finalized chunks.
         public static readonly DateTime SignalDateMaxValue = new DateTime(3000, 01, 01, 00, 00, 00);
 
         #endregion
@@ -444,7 +444,7 @@ namespace DaldaVia.SignalStorage
                     }
                     if (duration.Durations.Count() == 1)
                     {
-                        //Duration filter condition for chunks: #2218: prev begin < this end && prev end > this begin
+                        //Duration filter condition for chunks: prev begin < this end && prev end > this begin
                         chunks = chunks.Where(c => c.BeginTime <= duration.Durations.Single().EndTime && c.EndTime >= duration.Durations.Single().BeginTime).ToList();
                     }
                     else
