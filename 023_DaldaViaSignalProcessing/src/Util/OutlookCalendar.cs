@@ -19,7 +19,7 @@ namespace DaldaVia.SignalProcessing.Util
 		/// </summary>
 		public static CalendarSignal[] GetOutlookData(CancellationToken cancellationToken, MultiDuration duration, bool loadPrivateOutlookCalendarItems, bool expandOutlookRecurrences, string[] additionalCalendarsToLoad)
 		{
-			List<CalendarSignal> list = new List<CalendarSignal>();
+			List<CalendarSignal> result = new List<CalendarSignal>();
 			if (cancellationToken.IsCancellationRequested)
 			{
 				Logger.Write(LogLevel.Performance, "OutlookCalendar.GetOutlookData: Cancelling.");
@@ -45,23 +45,23 @@ namespace DaldaVia.SignalProcessing.Util
 				// formatted with the original default culture so the item filter parses them the
 				// same way the client does.
 				string filter = string.Format("[Start] < '{0}' AND [End] > '{1}'", duration.LatestEnd.ToString("g", CultureInfoHelper.OriginalDefaultCulture), duration.EarliestBegin.ToString("g", CultureInfoHelper.OriginalDefaultCulture));
-				OutlookCalendar.HandleFolder(folder, cancellationToken, filter, duration, loadPrivateOutlookCalendarItems, expandOutlookRecurrences, list);
+				OutlookCalendar.HandleFolder(folder, cancellationToken, filter, duration, loadPrivateOutlookCalendarItems, expandOutlookRecurrences, result);
 				Logger.Write(LogLevel.Performance, "OutlookCalendar.GetOutlookData: Handled primary calendar folder.");
 				if (cancellationToken.IsCancellationRequested)
 				{
 					Logger.Write(LogLevel.Performance, "OutlookCalendar.GetOutlookData: Cancelling.");
 					return null;
 				}
-				foreach (string text in additionalCalendarsToLoad)
+				foreach (string calendarFolderId in additionalCalendarsToLoad)
 				{
 					// Each extra calendar gets its own try, so one bad folder ID is logged and the
 					// remaining calendars are still read.
 					try
 					{
-						Folder folder2 = application.Session.GetFolderFromID(text, Type.Missing) as Folder;
-						Logger.Write(LogLevel.Performance, () => string.Format("OutlookCalendar.GetOutlookData: Handling additional calendar {0}", text));
-						OutlookCalendar.HandleFolder(folder2, cancellationToken, filter, duration, loadPrivateOutlookCalendarItems, expandOutlookRecurrences, list);
-						Logger.Write(LogLevel.Performance, () => string.Format("OutlookCalendar.GetOutlookData: Handled additional calendar {0} {1}", text, folder2.Name));
+						Folder additionalFolder = application.Session.GetFolderFromID(calendarFolderId, Type.Missing) as Folder;
+						Logger.Write(LogLevel.Performance, () => string.Format("OutlookCalendar.GetOutlookData: Handling additional calendar {0}", calendarFolderId));
+						OutlookCalendar.HandleFolder(additionalFolder, cancellationToken, filter, duration, loadPrivateOutlookCalendarItems, expandOutlookRecurrences, result);
+						Logger.Write(LogLevel.Performance, () => string.Format("OutlookCalendar.GetOutlookData: Handled additional calendar {0} {1}", calendarFolderId, additionalFolder.Name));
 						if (cancellationToken.IsCancellationRequested)
 						{
 							Logger.Write(LogLevel.Performance, "OutlookCalendar.GetOutlookData: Cancelling.");
@@ -73,17 +73,17 @@ namespace DaldaVia.SignalProcessing.Util
 						Logger.Write(LogLevel.Error, "OutlookCalendar.GetOutlookData: Error while handling additional calendar '{1}': {0}", new object[]
 						{
 							ex.Message,
-							text
+							calendarFolderId
 						});
 					}
 				}
 			}
-			catch (System.Exception ex2)
+			catch (System.Exception ex)
 			{
-				Logger.Write(LogLevel.Performance, ex2, "OutlookCalendar.GetOutlookData");
+				Logger.Write(LogLevel.Performance, ex, "OutlookCalendar.GetOutlookData");
 			}
 			Logger.Write(LogLevel.Performance, "OutlookCalendar.GetOutlookData: Done.");
-			return list.ToArray();
+			return result.ToArray();
 		}
 
 		/// <summary>
@@ -93,10 +93,10 @@ namespace DaldaVia.SignalProcessing.Util
 		private static void HandleFolder(Folder folder, CancellationToken cancellationToken, string filter, MultiDuration duration, bool loadPrivateOutlookCalendarItems, bool expandOutlookRecurrences, List<CalendarSignal> result)
 		{
 			Stopwatch stopwatch = null;
-			int num = 0;
+			int countBefore = 0;
 			if (Logger.LogLevel == LogLevel.Performance)
 			{
-				num = result.Count;
+				countBefore = result.Count;
 				stopwatch = Stopwatch.StartNew();
 			}
 			// The first restriction narrows the folder before recurrences are turned on. With
@@ -146,7 +146,7 @@ namespace DaldaVia.SignalProcessing.Util
 				Logger.Write(LogLevel.Performance, "OutlookCalendar.HandleFolder: {0} ms, {1} ({2})", new object[]
 				{
 					stopwatch.ElapsedMilliseconds,
-					result.Count - num,
+					result.Count - countBefore,
 					result.Count
 				});
 			}
