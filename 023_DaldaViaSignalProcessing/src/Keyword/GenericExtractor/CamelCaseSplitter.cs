@@ -32,20 +32,20 @@ namespace DaldaVia.SignalProcessing.Keyword.GenericExtractor
 					item
 				};
 			}
-			List<string> list = new List<string>();
-			int num = 0;
+			List<string> parts = new List<string>();
+			int partStart = 0;
 			for (int i = 1; i < item.Length - 1; i++)
 			{
 				// The split goes before an uppercase letter that follows a lowercase one or starts
 				// a new word. This keeps runs of capitals like "XML" together.
 				if (char.IsUpper(item[i]) && (char.IsLower(item[i - 1]) || char.IsLower(item[i + 1])))
 				{
-					list.Add(item.Substring(num, i - num));
-					num = i;
+					parts.Add(item.Substring(partStart, i - partStart));
+					partStart = i;
 				}
 			}
-			list.Add(item.Substring(num));
-			return list;
+			parts.Add(item.Substring(partStart));
+			return parts;
 		}
 	}
 }

@@ -26,16 +26,16 @@ namespace DaldaVia.SignalProcessing.Keyword.GenericExtractor
 		/// </summary>
 		private static bool IsHex(string s)
 		{
-			char[] array = s.ToCharArray();
-			for (int i = 0; i < array.Length; i++)
+			char[] chars = s.ToCharArray();
+			for (int i = 0; i < chars.Length; i++)
 			{
-				char c = array[i];
+				char c = chars[i];
 				if ((c < 'a' || c > 'f') && !char.IsDigit(c))
 				{
 					return false;
 				}
 			}
-			return array.Length % 2 == 0;
+			return chars.Length % 2 == 0;
 		}
 	}
 }
