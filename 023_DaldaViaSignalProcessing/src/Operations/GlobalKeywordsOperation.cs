@@ -33,16 +33,16 @@ namespace DaldaVia.SignalProcessing.Operations
         public static string[] GetKeywordsFromWindowActiveSignal(WindowActiveSignal signal)
         {
             CamelCaseSplitter splitter = new CamelCaseSplitter();
-            var ppp = SpecialCharacterRemover.TransformStatic(new[] { signal.WindowTitle });
-            var pp = StringSplitter.TransformStatic(ppp, ' ');
-            var p = WhitespaceRemover.TransformStatic(pp);
-            var pa = MinimumLengthRemover.TransformStatic(p, 4, true, true);            
-            var q = CamelCaseSplitter.TransformStatic(pa);
-            var a = q.ToArray();
+            var cleanedTitle = SpecialCharacterRemover.TransformStatic(new[] { signal.WindowTitle });
+            var titleWords = StringSplitter.TransformStatic(cleanedTitle, ' ');
+            var trimmedWords = WhitespaceRemover.TransformStatic(titleWords);
+            var longWords = MinimumLengthRemover.TransformStatic(trimmedWords, 4, true, true);            
+            var camelCaseParts = CamelCaseSplitter.TransformStatic(longWords);
+            var titleKeywords = camelCaseParts.ToArray();
 
-            var b = WhitespaceRemover.TransformStatic(StringSplitter.TransformStatic(SpecialCharacterRemover.TransformStatic(new[] { signal.ProductName }), ' ')).ToArray();
+            var productNameWords = WhitespaceRemover.TransformStatic(StringSplitter.TransformStatic(SpecialCharacterRemover.TransformStatic(new[] { signal.ProductName }), ' ')).ToArray();
 
-            return a.Except(b).ToArray();
+            return titleKeywords.Except(productNameWords).ToArray();
         }
 
         public static string[] GetKeywordsFromFileSystemSignal(DurationFileSignal signal)
