@@ -94,10 +94,10 @@ namespace DaldaVia.SignalProcessing
             // The hash covers only the first duration. Colliding entries are told apart by
             // comparing name, device and all durations below.
             int hash = HashProcessingRequest(duration, device, name);
-            List<RequestCacheItem> r = null;
-            if (operationCache.TryGetValue(hash, out r))
+            List<RequestCacheItem> cacheItems = null;
+            if (operationCache.TryGetValue(hash, out cacheItems))
             {
-                foreach (var req in r)
+                foreach (var req in cacheItems)
                 {
                     if (req.Name == name && req.Device == device)
                     {
@@ -108,9 +108,9 @@ namespace DaldaVia.SignalProcessing
                             existingOperation = req.Operation;
                             return true;
                         }
-                        var l1 = req.Duration.Durations.OrderBy(d => d.BeginTime).ThenBy(d => d.EndTime);
-                        var l2 = duration.Durations.OrderBy(d => d.BeginTime).ThenBy(d => d.EndTime);
-                        if (Enumerable.SequenceEqual(l2, l1, Comparer))
+                        var cachedDurations = req.Duration.Durations.OrderBy(d => d.BeginTime).ThenBy(d => d.EndTime);
+                        var requestedDurations = duration.Durations.OrderBy(d => d.BeginTime).ThenBy(d => d.EndTime);
+                        if (Enumerable.SequenceEqual(requestedDurations, cachedDurations, Comparer))
                         {
                             existingOperation = req.Operation;
                             return true;
@@ -134,10 +134,10 @@ namespace DaldaVia.SignalProcessing
             // No duplicate check. A caller should call TryGetExistingSignalProcessingOperation
             // first, or a second entry is added under the same hash.
             int hash = HashProcessingRequest(duration, device, name);
-            List<RequestCacheItem> r = null;
-            if (operationCache.TryGetValue(hash, out r))
+            List<RequestCacheItem> cacheItems = null;
+            if (operationCache.TryGetValue(hash, out cacheItems))
             {
-                r.Add(new RequestCacheItem(duration, device, name, newRefOp));
+                cacheItems.Add(new RequestCacheItem(duration, device, name, newRefOp));
             }
             else
             {

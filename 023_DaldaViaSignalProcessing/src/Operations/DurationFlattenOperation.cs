@@ -25,10 +25,10 @@ namespace DaldaVia.SignalProcessing.Operations
 		public override SignalBase[] Perform()
 		{
 			// Every source signal must be a DurationSignal, otherwise the cast throws.
-			var m = new MultiDuration(SourceSignals.Cast<DurationSignal>().Select(s=>new Duration(s.BeginTime, s.EndTime)));
+			var multiDuration = new MultiDuration(SourceSignals.Cast<DurationSignal>().Select(s=>new Duration(s.BeginTime, s.EndTime)));
 			// Flatten merges the durations into a single list, as the class summary states.
-			m.Flatten();
-			var ret = m.Durations.Select(d=>new DurationSignal(d.BeginTime,d.EndTime)).ToArray();
+			multiDuration.Flatten();
+			var ret = multiDuration.Durations.Select(d=>new DurationSignal(d.BeginTime,d.EndTime)).ToArray();
 			return ret;
 		}
 
