@@ -255,8 +255,8 @@ namespace DaldaVia.SignalTracker.Core.Network
                         // the same across pulses.
                         if (wlanClient.Interfaces.Count() > 0)
                         {
-                            var item = wlanClient.Interfaces.OrderBy(i =>i.InterfaceGuid).First();
-                            UpdateWifiInterface(item.InterfaceGuid);
+                            var firstInterface = wlanClient.Interfaces.OrderBy(i =>i.InterfaceGuid).First();
+                            UpdateWifiInterface(firstInterface.InterfaceGuid);
                         }
                     }
                     else
@@ -291,11 +291,11 @@ namespace DaldaVia.SignalTracker.Core.Network
             try
             {
                 // Reverse lookups can block on slow DNS; this runs inside the IP lock.
-                IEnumerable<string> collection = from a in n.GetIPProperties().UnicastAddresses
+                IEnumerable<string> hostNames = from a in n.GetIPProperties().UnicastAddresses
                                                  select Dns.GetHostEntry(a.Address).HostName;
                 // Multiple addresses that resolve to the same host give one name, for example
                 // "pc,pc.lan" rather than duplicates.
-                iPInformation.HostName = string.Join(",", collection.Distinct<string>().ToArray<string>());
+                iPInformation.HostName = string.Join(",", hostNames.Distinct<string>().ToArray<string>());
             }
             catch (Exception)
             {
@@ -304,9 +304,9 @@ namespace DaldaVia.SignalTracker.Core.Network
             try
             {
 
-                IEnumerable<string> collection2 = from a in n.GetIPProperties().DhcpServerAddresses
+                IEnumerable<string> dhcpServerNames = from a in n.GetIPProperties().DhcpServerAddresses
                                                   select Dns.GetHostEntry(a).HostName;
-                iPInformation.DHCPServerName = string.Join(",", collection2.Distinct<string>().ToArray<string>());
+                iPInformation.DHCPServerName = string.Join(",", dhcpServerNames.Distinct<string>().ToArray<string>());
             }
             catch (Exception)
             {
@@ -322,10 +322,10 @@ namespace DaldaVia.SignalTracker.Core.Network
 
             try
             {
-                IEnumerable<string> collection3 = from a in n.GetIPProperties().GatewayAddresses
+                IEnumerable<string> gatewayNames = from a in n.GetIPProperties().GatewayAddresses
                                                   where !IPAddress.Any.Equals(a.Address)
                                                   select Dns.GetHostEntry(a.Address).HostName;
-                iPInformation.GatewayName = string.Join(",", collection3.Distinct<string>().ToArray<string>());
+                iPInformation.GatewayName = string.Join(",", gatewayNames.Distinct<string>().ToArray<string>());
             }
             catch (Exception)
             {
@@ -398,41 +398,41 @@ namespace DaldaVia.SignalTracker.Core.Network
                     {
                         networkList = new NativeWifi.Wlan.WlanAvailableNetwork[0];
                     }
-                    Dictionary<string, WifiInformation> dictionary = new Dictionary<string, WifiInformation>();
-                    foreach (NativeWifi.Wlan.WlanAvailableNetwork item in networkList)
+                    Dictionary<string, WifiInformation> scannedAccessPoints = new Dictionary<string, WifiInformation>();
+                    foreach (NativeWifi.Wlan.WlanAvailableNetwork availableNetwork in networkList)
                     {
-                        foreach (WifiInformation item2 in CreateWifiInformationFrom(item))
+                        foreach (WifiInformation accessPoint in CreateWifiInformationFrom(availableNetwork))
                         {
-                            item2.InterfaceId = wlanInterface.InterfaceGuid;
+                            accessPoint.InterfaceId = wlanInterface.InterfaceGuid;
                             // Indexing rather than Add lets a BSSID found under several SSIDs
                             // overwrite itself instead of throwing.
-                            dictionary[item2.Bssid] = item2;
+                            scannedAccessPoints[accessPoint.Bssid] = accessPoint;
                         }
                     }
                     // Access points that were known but are missing from this scan are reported
                     // unavailable.
-                    foreach (string current in this.wifiInfoMap.Keys.Except(dictionary.Keys))
+                    foreach (string missingBssid in this.wifiInfoMap.Keys.Except(scannedAccessPoints.Keys))
                     {
                         List<KeyValuePair<object, object>> properties = new List<KeyValuePair<object, object>>();
-                        properties.Add(new KeyValuePair<object, object>("Bssid", current));
+                        properties.Add(new KeyValuePair<object, object>("Bssid", missingBssid));
                         properties.Add(new KeyValuePair<object, object>("EventTime", DateTimeProvider.Now));
                         SignalWriteQueue.Enqueue(this, CreateSignal("WifiUnavailableSignal", properties));
                     }
                     // Only newly seen access points are reported; ones already known raise no
                     // signal again.
-                    foreach (string current2 in dictionary.Keys.Except(wifiInfoMap.Keys))
+                    foreach (string newBssid in scannedAccessPoints.Keys.Except(wifiInfoMap.Keys))
                     {
-                        WifiInformation wifiInformation = dictionary[current2];
+                        WifiInformation wifiInformation = scannedAccessPoints[newBssid];
                          
-                        List<KeyValuePair<object, object>> properties2 = new List<KeyValuePair<object, object>>();
-                        properties2.Add(new KeyValuePair<object, object>("Essid", wifiInformation.Essid));
-                        properties2.Add(new KeyValuePair<object, object>("Bssid", wifiInformation.Bssid));
-                        properties2.Add(new KeyValuePair<object, object>("Type", wifiInformation.Type));
-                        properties2.Add(new KeyValuePair<object, object>("Security", wifiInformation.Security));
-                        properties2.Add(new KeyValuePair<object, object>("EventTime", DateTimeProvider.Now));
-                        SignalWriteQueue.Enqueue(this, CreateSignal("WifiAvailableSignal", properties2));
+                        List<KeyValuePair<object, object>> properties = new List<KeyValuePair<object, object>>();
+                        properties.Add(new KeyValuePair<object, object>("Essid", wifiInformation.Essid));
+                        properties.Add(new KeyValuePair<object, object>("Bssid", wifiInformation.Bssid));
+                        properties.Add(new KeyValuePair<object, object>("Type", wifiInformation.Type));
+                        properties.Add(new KeyValuePair<object, object>("Security", wifiInformation.Security));
+                        properties.Add(new KeyValuePair<object, object>("EventTime", DateTimeProvider.Now));
+                        SignalWriteQueue.Enqueue(this, CreateSignal("WifiAvailableSignal", properties));
                     }
-                    wifiInfoMap = dictionary;
+                    wifiInfoMap = scannedAccessPoints;
                 }
                 else
                 {
@@ -486,10 +486,10 @@ namespace DaldaVia.SignalTracker.Core.Network
                             networkInfoMap[n.Id] = iPInformation;
                             isNew = true;
                     }
-                    IPInformation iPInformation2 = networkInfoMap[n.Id];
+                    IPInformation knownIpInformation = networkInfoMap[n.Id];
                     // A signal is raised only when any compared field changed, so a DNS result
                     // that comes back different is enough to fire one.
-                    if (!iPInformation.Equals(iPInformation2) || isNew)
+                    if (!iPInformation.Equals(knownIpInformation) || isNew)
                     {
                         if (iPInformation.Connected)
                         {
@@ -516,10 +516,10 @@ namespace DaldaVia.SignalTracker.Core.Network
                 }
                 // Interfaces that vanished entirely are reported disconnected and forgotten. The
                 // lazy query is evaluated again here, which enumerates the same interfaces array.
-                string[] array = networkInfoMap.Keys.Except(connectedNetworkInterfaces.Select(a => a.Id)).ToArray();
-                for (int j = 0; j < array.Length; j++)
+                string[] vanishedInterfaceIds = networkInfoMap.Keys.Except(connectedNetworkInterfaces.Select(a => a.Id)).ToArray();
+                for (int j = 0; j < vanishedInterfaceIds.Length; j++)
                 {
-                    string key = array[j];
+                    string key = vanishedInterfaceIds[j];
                     List<KeyValuePair<object, object>> properties = new List<KeyValuePair<object, object>>();
                     properties.Add(new KeyValuePair<object, object>("InterfaceName", networkInfoMap[key].InterfaceName));
                     properties.Add(new KeyValuePair<object, object>("EventTime", DateTimeProvider.Now));
@@ -535,8 +535,8 @@ namespace DaldaVia.SignalTracker.Core.Network
         /// </summary>
         private List<WifiInformation> CreateWifiInformationFrom(NativeWifi.Wlan.WlanAvailableNetwork network)
         {
-            List<WifiInformation> list = new List<WifiInformation>();
-            HashSet<string> hashSet = new HashSet<string>();
+            List<WifiInformation> result = new List<WifiInformation>();
+            HashSet<string> bssids = new HashSet<string>();
             foreach (WlanClient.WlanInterface wlanInterface in wlanClient.Interfaces)
             {
                 NativeWifi.Wlan.WlanBssEntry[] networkBssList = wlanInterface.GetNetworkBssList(network.dot11Ssid, network.dot11BssType, network.securityEnabled);
@@ -545,7 +545,7 @@ namespace DaldaVia.SignalTracker.Core.Network
                     byte[] dot11Bssid = networkBssList[j].dot11Bssid;
                     // Formats the first six bytes of the BSSID as uppercase hex, colon separated,
                     // for example 00:1A:2B:3C:4D:5E.
-                    hashSet.Add(string.Format(CultureInfo.InvariantCulture, "{0:X2}:{1:X2}:{2:X2}:{3:X2}:{4:X2}:{5:X2}", new object[]
+                    bssids.Add(string.Format(CultureInfo.InvariantCulture, "{0:X2}:{1:X2}:{2:X2}:{3:X2}:{4:X2}:{5:X2}", new object[]
                     {
                         dot11Bssid[0],
                         dot11Bssid[1],
@@ -556,7 +556,7 @@ namespace DaldaVia.SignalTracker.Core.Network
                     }));
                 }
             }
-            foreach (string current in hashSet)
+            foreach (string bssid in bssids)
             {
                 WifiInformation wifiInformation = new WifiInformation();
                 if (network.securityEnabled)
@@ -571,10 +571,10 @@ namespace DaldaVia.SignalTracker.Core.Network
                 // Only SSIDLength bytes are read, because the SSID buffer is fixed size and
                 // padded.
                 wifiInformation.Essid = Encoding.ASCII.GetString(network.dot11Ssid.SSID, 0, (int)network.dot11Ssid.SSIDLength);
-                wifiInformation.Bssid = current;
-                list.Add(wifiInformation);
+                wifiInformation.Bssid = bssid;
+                result.Add(wifiInformation);
             }
-            return list;
+            return result;
         }
     }
 }
