@@ -169,7 +169,7 @@ namespace DaldaVia.SignalProcessing.Location
         /// <param name="day"></param>
         public List<LatitudeLocation> LoadLocationsFromFile(string path, DateTime day)
         {
-            List<LatitudeLocation> list = new List<LatitudeLocation>();
+            List<LatitudeLocation> locations = new List<LatitudeLocation>();
             // Looks for a file named history-yyyy-MM-dd.json in the given directory; with no match
             // an empty list is returned.
             string[] files = Directory.GetFiles(path, $"history-{day.ToString("yyyy-MM-dd")}.json");
@@ -218,7 +218,7 @@ namespace DaldaVia.SignalProcessing.Location
                                     Distance = CalculateDistance(currentLocation, previousLocation, this.isMetric),
                                     Accuracy = (double?)(accuracy / (isMetric ? 1 : footToMeterFactor))
                                 };
-                                list.Add(newLoc);
+                                locations.Add(newLoc);
                                 // previousLocation is set only once, so Distance is measured from
                                 // the first location of the day, not from the preceding one.
                                 if (previousLocation == Telerik.Windows.Controls.Map.Location.Empty)
@@ -230,7 +230,7 @@ namespace DaldaVia.SignalProcessing.Location
                     }
                 }
             }
-            return list;
+            return locations;
         }
 
         public void DeleteLocation(string id)
