@@ -87,7 +87,7 @@ namespace DaldaVia.SignalTracker.PhoneCsv
                             continue;
                         }
 
-                        var time2 = time.Add(length);
+                        var endTime = time.Add(length);
 
                         // The watermark advances only for calls that pass the length check. Calls
                         // skipped for length do not move it.
@@ -98,7 +98,7 @@ namespace DaldaVia.SignalTracker.PhoneCsv
 
                         if (!isLocalTime)
                         {
-                            time2 = time2.ToLocalTime();
+                            endTime = endTime.ToLocalTime();
                         }
 
                         var direction = string.Empty;
@@ -118,7 +118,7 @@ namespace DaldaVia.SignalTracker.PhoneCsv
                         }
 
                         signal.SetMember("BeginTime", time);
-                        signal.SetMember("EndTime", time2);
+                        signal.SetMember("EndTime", endTime);
                         signal.SetMember("Direction", direction);
                         signal.SetMember("PhoneNumber", csv[1]);
                         signal.SetMember("RemoteParty", csv[2]);
