@@ -41,7 +41,7 @@ namespace DaldaVia.SignalProcessing.Location
             {
                 // Haversine great-circle formula; coordinates are converted from degrees to
                 // radians first.
-                double rad = 3.141592653589793 / 180.0;
+                double rad = Math.PI / 180.0;
 
                 double lat1 = (location1.Latitude * rad);
                 double lat2 = (location2.Latitude * rad);
