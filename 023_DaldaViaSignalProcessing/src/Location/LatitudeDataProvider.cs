@@ -216,7 +216,7 @@ namespace DaldaVia.SignalProcessing.Location
                                     EventTime = EventTime,
                                     Location = currentLocation,
                                     Distance = CalculateDistance(currentLocation, previousLocation, this.isMetric),
-                                    Accuracy = (double?)(accuracy / (isMetric ? 1 : footToMeterFactor))
+                                    Accuracy = accuracy / (isMetric ? 1 : footToMeterFactor)
                                 };
                                 locations.Add(newLoc);
                                 // previousLocation is set only once, so Distance is measured from
