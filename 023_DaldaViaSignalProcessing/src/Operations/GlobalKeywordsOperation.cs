@@ -32,7 +32,6 @@ namespace DaldaVia.SignalProcessing.Operations
 
         public static string[] GetKeywordsFromWindowActiveSignal(WindowActiveSignal signal)
         {
-            CamelCaseSplitter splitter = new CamelCaseSplitter();
             var cleanedTitle = SpecialCharacterRemover.TransformStatic(new[] { signal.WindowTitle });
             var titleWords = StringSplitter.TransformStatic(cleanedTitle, ' ');
             var trimmedWords = WhitespaceRemover.TransformStatic(titleWords);
