@@ -1074,14 +1074,14 @@ namespace DaldaVia.UI.Modules.TimesheetCalendar
 						Or (V.APP_BeginTime <= @BeginTime And V.APP_EndTime >= @EndTime)
 					) Order By V.APP_BeginTime Select V";
 
-		    var parameters2 = new List<QueryParameter>();
-		    parameters2.Add(new QueryParameter("@BeginTime", this.firstDayInCalendar));
-		    parameters2.Add(new QueryParameter("@EndTime", this.lastDayInCalendar));
-		    parameters2.Add(new QueryParameter("@UserDetailUuid", this.User.ObjectUuid));
+		    var vacationParameters = new List<QueryParameter>();
+		    vacationParameters.Add(new QueryParameter("@BeginTime", this.firstDayInCalendar));
+		    vacationParameters.Add(new QueryParameter("@EndTime", this.lastDayInCalendar));
+		    vacationParameters.Add(new QueryParameter("@UserDetailUuid", this.User.ObjectUuid));
 
 			var vacations = new List<EntityObject>();
 			// process vacations
-			this.dataContextConnection.FullDataContext.SelectAsync(hql, parameters2)
+			this.dataContextConnection.FullDataContext.SelectAsync(hql, vacationParameters)
 				.Subscribe(eo =>
 					{
 						vacations.Add(eo);
@@ -1120,14 +1120,14 @@ namespace DaldaVia.UI.Modules.TimesheetCalendar
 						Or (C.APP_BeginTime <= @BeginTime And C.APP_EndTime >= @EndTime)
 					) Order By C.APP_BeginTime Select C";
 
-			    var parameters3 = new List<QueryParameter>();
-			    parameters3.Add(new QueryParameter("@BeginTime", this.firstDayInCalendar));
-			    parameters3.Add(new QueryParameter("@EndTime", this.lastDayInCalendar));
-			    parameters3.Add(new QueryParameter("@UserDetailUuid", this.User.ObjectUuid));
+			    var compensatoryTimeParameters = new List<QueryParameter>();
+			    compensatoryTimeParameters.Add(new QueryParameter("@BeginTime", this.firstDayInCalendar));
+			    compensatoryTimeParameters.Add(new QueryParameter("@EndTime", this.lastDayInCalendar));
+			    compensatoryTimeParameters.Add(new QueryParameter("@UserDetailUuid", this.User.ObjectUuid));
 
 				var compensatoryTime = new List<EntityObject>();
 				// process compensatoryTime
-				this.dataContextConnection.FullDataContext.SelectAsync(hql, parameters3)
+				this.dataContextConnection.FullDataContext.SelectAsync(hql, compensatoryTimeParameters)
 					.Subscribe(eo =>
 						{
 							compensatoryTime.Add(eo);
@@ -1160,14 +1160,14 @@ namespace DaldaVia.UI.Modules.TimesheetCalendar
 						Or (S.APP_BeginTime <= @BeginTime And S.APP_EndTime >= @EndTime)
 					) Order By S.APP_BeginTime Select S";
 			
-		    var parameters4 = new List<QueryParameter>();
-		    parameters4.Add(new QueryParameter("@BeginTime", this.firstDayInCalendar));
-		    parameters4.Add(new QueryParameter("@EndTime", this.lastDayInCalendar));
-		    parameters4.Add(new QueryParameter("@UserDetailUuid", this.User.ObjectUuid));
+		    var sickLeaveParameters = new List<QueryParameter>();
+		    sickLeaveParameters.Add(new QueryParameter("@BeginTime", this.firstDayInCalendar));
+		    sickLeaveParameters.Add(new QueryParameter("@EndTime", this.lastDayInCalendar));
+		    sickLeaveParameters.Add(new QueryParameter("@UserDetailUuid", this.User.ObjectUuid));
 
 			var sickLeaves = new List<EntityObject>();
 			// process sickLeaves
-			this.dataContextConnection.FullDataContext.SelectAsync(hql, parameters4)
+			this.dataContextConnection.FullDataContext.SelectAsync(hql, sickLeaveParameters)
 				.Subscribe(eo =>
 					{
 						sickLeaves.Add(eo);
@@ -1201,14 +1201,14 @@ namespace DaldaVia.UI.Modules.TimesheetCalendar
 						Or (W.APP_ValidFrom <= @BeginTime And W.APP_ValidUntil >= @EndTime)
 					) Order By W.APP_ValidFrom Select W";
 
-		    var parameters5 = new List<QueryParameter>();
-		    parameters5.Add(new QueryParameter("@BeginTime", this.firstDayInCalendar));
-		    parameters5.Add(new QueryParameter("@EndTime", this.lastDayInCalendar));
-		    parameters5.Add(new QueryParameter("@UserDetailUuid", this.User.ObjectUuid));
+		    var weeklyHoursOfWorkParameters = new List<QueryParameter>();
+		    weeklyHoursOfWorkParameters.Add(new QueryParameter("@BeginTime", this.firstDayInCalendar));
+		    weeklyHoursOfWorkParameters.Add(new QueryParameter("@EndTime", this.lastDayInCalendar));
+		    weeklyHoursOfWorkParameters.Add(new QueryParameter("@UserDetailUuid", this.User.ObjectUuid));
 
             var weeklyHoursOfWork = new List<EntityObject>();
 			// process weeklyHoursOfWork
-			this.dataContextConnection.FullDataContext.SelectAsync(hql, parameters5)
+			this.dataContextConnection.FullDataContext.SelectAsync(hql, weeklyHoursOfWorkParameters)
 				.Subscribe(eo =>
 					{
 						weeklyHoursOfWork.Add(eo);

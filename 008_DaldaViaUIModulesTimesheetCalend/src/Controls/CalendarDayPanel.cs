@@ -225,10 +225,10 @@ namespace DaldaVia.UI.Modules.TimesheetCalendar.Controls
                         // taken and the column that frees up earliest is picked. If the new item
                         // starts after it, the item reuses that column. Otherwise it opens a new
                         // one.
-                        var item2 = layoutResult.Where(d2 => d2.Value.Group == group).GroupBy(d2 => d2.Value.Position).Select(g => g.MaxBy(d2 => d2.Value.EndTime)).MinBy(d2 => d2.Value.EndTime);
-                        if (d.Value.BeginTime >= item2.Value.EndTime)
+                        var earliestFreeColumn = layoutResult.Where(d2 => d2.Value.Group == group).GroupBy(d2 => d2.Value.Position).Select(g => g.MaxBy(d2 => d2.Value.EndTime)).MinBy(d2 => d2.Value.EndTime);
+                        if (d.Value.BeginTime >= earliestFreeColumn.Value.EndTime)
                         {
-                            position = item2.Value.Position;
+                            position = earliestFreeColumn.Value.Position;
                         }
                         else {
                             position = layoutResult.Where(d2 => d2.Value.Group == group).Select(d2 => d2.Value.Position).Distinct().Count();
