@@ -128,15 +128,15 @@ namespace DaldaVia.Data.Export.Excel
                             {
                                 // For other counts a pattern is built, e.g. "N3" gives
                                 // "#,##0.000".
-                                var format2 = new StringBuilder("#,##0.");
+                                var excelFormat = new StringBuilder("#,##0.");
                                 // A very large count produces an equally long string of zeros, as
                                 // nothing caps decimals.
                                 for (var iDecimal = 0; iDecimal < decimals; iDecimal++)
                                 {
-                                    format2.Append('0');
+                                    excelFormat.Append('0');
                                 }
                                 excelNumberFormatId = -1;
-                                return format2.ToString();
+                                return excelFormat.ToString();
                             }
                         }
                         else
@@ -186,13 +186,13 @@ namespace DaldaVia.Data.Export.Excel
                             }
                             else
                             {
-                                var format2 = new StringBuilder("0.");
+                                var excelFormat = new StringBuilder("0.");
                                 for (var iDecimal = 0; iDecimal < decimals; iDecimal++)
                                 {
-                                    format2.Append('0');
+                                    excelFormat.Append('0');
                                 }
                                 excelNumberFormatId = -1;
-                                return format2.ToString();
+                                return excelFormat.ToString();
                             }
                         }
                         else
@@ -237,14 +237,14 @@ namespace DaldaVia.Data.Export.Excel
                             }
                             else
                             {
-                                var format2 = new StringBuilder("0.");
+                                var excelFormat = new StringBuilder("0.");
                                 for (var iDecimal = 0; iDecimal < decimals; iDecimal++)
                                 {
-                                    format2.Append('0');
+                                    excelFormat.Append('0');
                                 }
-                                format2.Append(" %");
+                                excelFormat.Append(" %");
                                 excelNumberFormatId = -1;
-                                return format2.ToString();
+                                return excelFormat.ToString();
                             }
                         }
                         else

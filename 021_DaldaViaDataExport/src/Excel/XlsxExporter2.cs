@@ -108,23 +108,23 @@ namespace DaldaVia.Data.Export.Excel
         /// <returns>content of the xlsx file</returns>
         public static byte[] Export(byte[] templateData, IEnumerable<EntityObject> entityObjects, IEnumerable<BoundCell> columns, bool showFilterParams, Form filterForm, EntityObject filterObject, IEnumerable<ExportParameter> advancedFilters, string listName, Action<int> progressCallback, CancellationToken cancelToken)
         {
-            XLWorkbook crb = null;
+            XLWorkbook workbook = null;
             bool defaulttemplate = true;
 
             // A null or empty template produces a new workbook with a generated default template.
             if (templateData != null && templateData.Length > 0)
             {
-                crb = new XLWorkbook(new MemoryStream(templateData));
+                workbook = new XLWorkbook(new MemoryStream(templateData));
 
                 // check if the template is a default template or a custom template
-                IXLNamedRange namedRows = crb.NamedRange("TemplateRow");
+                IXLNamedRange namedRows = workbook.NamedRange("TemplateRow");
 
                 // A template without a usable TemplateRow is treated as a default template.
                 // Columns are generated on the sheet named after its first worksheet, and column
                 // widths are adjusted later.
                 if (namedRows == null || !namedRows.Ranges.Any())
                 {
-                    BuildDefaultTemplate(crb, columns, showFilterParams, filterForm, filterObject, advancedFilters, crb.Worksheets.FirstOrDefault().Name);
+                    BuildDefaultTemplate(workbook, columns, showFilterParams, filterForm, filterObject, advancedFilters, workbook.Worksheets.FirstOrDefault().Name);
                     defaulttemplate = true;
                 }
                 else
@@ -134,16 +134,16 @@ namespace DaldaVia.Data.Export.Excel
             }
             else
             {
-                crb = new XLWorkbook();
+                workbook = new XLWorkbook();
                 defaulttemplate = true;
-                BuildDefaultTemplate(crb, columns,showFilterParams,filterForm,filterObject,advancedFilters, listName);
+                BuildDefaultTemplate(workbook, columns,showFilterParams,filterForm,filterObject,advancedFilters, listName);
             }
-            FillWorkBook(crb, entityObjects, columns, progressCallback, cancelToken);
+            FillWorkBook(workbook, entityObjects, columns, progressCallback, cancelToken);
 
             // only adjust the columns of the default template
             if (defaulttemplate)
             {
-                foreach (var w in crb.Worksheets)
+                foreach (var w in workbook.Worksheets)
                 {
                     try
                     {
@@ -166,7 +166,7 @@ namespace DaldaVia.Data.Export.Excel
             }
             using (MemoryStream ms = new MemoryStream())
             {
-                crb.SaveAs(ms);
+                workbook.SaveAs(ms);
                 ms.Flush();
                 byte[] data = ms.ToArray();
                 return data;
@@ -404,13 +404,13 @@ namespace DaldaVia.Data.Export.Excel
             // Exact type comparison is used, so subclasses of these cell types get no format.
             if (boundCell.GetType() == typeof(DateCell))
             {
-                var dv = boundCell as DateCell;
-                if (!string.IsNullOrEmpty(dv.DateTimeFormatPattern))
+                var dateCell = boundCell as DateCell;
+                if (!string.IsNullOrEmpty(dateCell.DateTimeFormatPattern))
                 {
                     int id;
                     // The expander returns either a custom format string or, when that is null, a
                     // built-in format id.
-                    var xlFormat = ExcelFormatExpander.GetExpandedDateTimeFormat(dv.DateTimeFormatPattern, System.Threading.Thread.CurrentThread.CurrentCulture, out id);
+                    var xlFormat = ExcelFormatExpander.GetExpandedDateTimeFormat(dateCell.DateTimeFormatPattern, System.Threading.Thread.CurrentThread.CurrentCulture, out id);
                     if (xlFormat != null)
                         cell.Style.DateFormat.Format = xlFormat;
                     else
@@ -423,12 +423,12 @@ namespace DaldaVia.Data.Export.Excel
             }
             else if (boundCell.GetType() == typeof(DateTimeCell))
             {
-                var dv = boundCell as DateTimeCell;
+                var dateTimeCell = boundCell as DateTimeCell;
 
-                if (!string.IsNullOrEmpty(dv.DateTimeFormatPattern))
+                if (!string.IsNullOrEmpty(dateTimeCell.DateTimeFormatPattern))
                 {
                     int id;
-                    var xlFormat = ExcelFormatExpander.GetExpandedDateTimeFormat(dv.DateTimeFormatPattern, System.Threading.Thread.CurrentThread.CurrentCulture, out id);
+                    var xlFormat = ExcelFormatExpander.GetExpandedDateTimeFormat(dateTimeCell.DateTimeFormatPattern, System.Threading.Thread.CurrentThread.CurrentCulture, out id);
                     if (xlFormat != null)
                         cell.Style.DateFormat.Format = xlFormat;
                     else
@@ -439,19 +439,19 @@ namespace DaldaVia.Data.Export.Excel
                     bool showTime = false;
                     // ShowTime is parsed through ToString(), so only values whose text is "True"
                     // or "False" count. Anything else keeps the date-only format.
-                    if (dv.ShowTime != null)
-                        bool.TryParse(dv.ShowTime.ToString(), out showTime);
+                    if (dateTimeCell.ShowTime != null)
+                        bool.TryParse(dateTimeCell.ShowTime.ToString(), out showTime);
 
                     cell.Style.DateFormat.NumberFormatId = showTime ? 22 : 14; // "m/d/yy h:mm" : "m/d/yy";
                 }
             }
             else if (boundCell.GetType() == typeof(NumericCell))
             {
-                var nv = boundCell as NumericCell;
-                if (!string.IsNullOrEmpty(nv.NumberFormatPattern))
+                var numericCell = boundCell as NumericCell;
+                if (!string.IsNullOrEmpty(numericCell.NumberFormatPattern))
                 {
                     int id;
-                    var xlFormat = ExcelFormatExpander.GetExpandedNumberFormat(nv.NumberFormatPattern, System.Threading.Thread.CurrentThread.CurrentCulture, out id);
+                    var xlFormat = ExcelFormatExpander.GetExpandedNumberFormat(numericCell.NumberFormatPattern, System.Threading.Thread.CurrentThread.CurrentCulture, out id);
                     if (xlFormat != null)
                         cell.Style.NumberFormat.Format = xlFormat;
                     else
@@ -474,7 +474,7 @@ namespace DaldaVia.Data.Export.Excel
             ws.Cell(1, 2).Style.Fill.BackgroundColor = XLColor.LightGray;
             // This set records parameter names already shown from the form, so an advanced filter
             // with the same name is not listed twice.
-            var unqiueFilterParams = new HashSet<string>();
+            var uniqueFilterParams = new HashSet<string>();
 
             int row = 2;
 
@@ -506,7 +506,7 @@ namespace DaldaVia.Data.Export.Excel
                                             var contentcell = ws.Cell(row, 2);
                                             var title = field.Header;
                                             if (string.IsNullOrEmpty(title)) title = content;
-                                            unqiueFilterParams.Add(tmpField.FilterParameterName);
+                                            uniqueFilterParams.Add(tmpField.FilterParameterName);
                                             titlecell.Value = title;
                                             contentcell.Value = content;
                                             SetCellStyle(tmpField, contentcell);
@@ -525,9 +525,9 @@ namespace DaldaVia.Data.Export.Excel
             if (advancedFilters != null)
                 foreach (var filterParam in advancedFilters)
                 {
-                    if (filterParam.Value != null && !unqiueFilterParams.Contains(filterParam.Name))
+                    if (filterParam.Value != null && !uniqueFilterParams.Contains(filterParam.Name))
                     {
-                        unqiueFilterParams.Add(filterParam.Name);
+                        uniqueFilterParams.Add(filterParam.Name);
                         var titlecell = ws.Cell(row, 1);
                         titlecell.Value = filterParam.Name;
                         var contentcell = ws.Cell(row, 2);
@@ -554,10 +554,10 @@ namespace DaldaVia.Data.Export.Excel
                 throw new ExcelExporterException(string.Format(Resources.XlsxExporter_TemplateDoesNotExist, templatePath));
             }
 
-            XLWorkbook crb = null;
+            XLWorkbook workbook = null;
             try
             {
-                crb = new XLWorkbook(templatePath);
+                workbook = new XLWorkbook(templatePath);
             }
             catch (IOException e)
             {
@@ -568,7 +568,7 @@ namespace DaldaVia.Data.Export.Excel
             {
                 // ClosedXML's Range lookup by name is used here, and any failure is reported as a
                 // missing TemplateRow.
-                templaterow = crb.Range("TemplateRow");
+                templaterow = workbook.Range("TemplateRow");
             }
             catch (Exception)
             {
