@@ -58,8 +58,8 @@ namespace DaldaVia.UI.Shell.Blob
 
                 foreach (var guid2Directory in Directory.EnumerateDirectories(combined1))
                 {
-                    var list2 = Directory.EnumerateFiles(Path.Combine(combined1, guid2Directory));
-                    foreach (var file in list2)
+                    var blobFiles = Directory.EnumerateFiles(Path.Combine(combined1, guid2Directory));
+                    foreach (var file in blobFiles)
                     {
                         blobInfo.Add(Path.GetFileName(file), Path.Combine(combined1, file));
                     }
@@ -128,7 +128,7 @@ namespace DaldaVia.UI.Shell.Blob
                         // cannot see; the result itself is not used.
                         try
                         {
-                            var blobStoragePath_raw = dc.DbClient.BlobStorage.GetBlobContent(blobId, chunkEO.Entity.ElementGuid, chunkEO.Entity.Properties["Content"].ElementGuid);
+                            var blobContent = dc.DbClient.BlobStorage.GetBlobContent(blobId, chunkEO.Entity.ElementGuid, chunkEO.Entity.Properties["Content"].ElementGuid);
                         }
                         catch (Exception ex)
                         {
@@ -140,8 +140,8 @@ namespace DaldaVia.UI.Shell.Blob
                         // here marks the chunk as broken.
                         try
                         {
-                            var chunk_EO = dc.SelectSingle(chunkEO);
-                            var blobStoragePath = chunk_EO.GetMember("Content");
+                            var reloadedChunk = dc.SelectSingle(chunkEO);
+                            var reloadedContent = reloadedChunk.GetMember("Content");
                         }
                         catch (Exception ex)
                         {
@@ -206,8 +206,8 @@ namespace DaldaVia.UI.Shell.Blob
 
                 foreach (var guid2Directory in Directory.EnumerateDirectories(combined1))
                 {
-                    var list2 = Directory.EnumerateFiles(Path.Combine(combined1, guid2Directory));
-                    foreach (var file in list2)
+                    var blobFiles = Directory.EnumerateFiles(Path.Combine(combined1, guid2Directory));
+                    foreach (var file in blobFiles)
                     {
                         blobInfo.Add(Path.GetFileName(file), Path.Combine(combined1, file));
                     }
@@ -268,9 +268,9 @@ namespace DaldaVia.UI.Shell.Blob
                 {
                     using (var ms = new MemoryStream())
                     {
-                        var settings = System.Xml.XmlWriter.Create(ms);
-                        chunk.Serialize(settings, false);
-                        settings.Close();
+                        var xmlWriter = System.Xml.XmlWriter.Create(ms);
+                        chunk.Serialize(xmlWriter, false);
+                        xmlWriter.Close();
                         chunkXML = ms.ToArray();
                     }
                     sb.Append(Encoding.UTF8.GetString(chunkXML));
