@@ -100,16 +100,16 @@ namespace DaldaVia.UI
                         EventAggregator.Instance.GetEvent<UpdateSoftwareVersionEvent>().Subscribe(
                             o =>
                             {
-                                var uiCultureInfo = Thread.CurrentThread.CurrentCulture;
-                                var uiCurrentUiCulture = Thread.CurrentThread.CurrentUICulture;
+                                var culture = Thread.CurrentThread.CurrentCulture;
+                                var uiCulture = Thread.CurrentThread.CurrentUICulture;
                                 // The subscriber may run off the UI thread, so the culture is
                                 // captured here and reapplied inside the dispatcher call;
                                 // otherwise the dialog could show in the default language instead
                                 // of the user's.
                                 Dispatcher.BeginInvoke((Action)(() =>
                                 {
-                                    Thread.CurrentThread.CurrentCulture = uiCultureInfo;
-                                    Thread.CurrentThread.CurrentUICulture = uiCurrentUiCulture;
+                                    Thread.CurrentThread.CurrentCulture = culture;
+                                    Thread.CurrentThread.CurrentUICulture = uiCulture;
 
                                     var dlg = new ModalWindow() { Title = DaldaVia.Windows.Controls.Properties.Resources.UpdateProgressDialog_Title };
                                     UpdateProgressDialog progressDialog = new UpdateProgressDialog();
