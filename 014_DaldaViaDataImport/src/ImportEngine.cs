@@ -1162,10 +1162,10 @@ namespace DaldaVia.Data.Import
                 }
                 else if (inputColumnType == ImportColumnType.DateTime)
                 {
-                    DateTime ss;
-                    if (this.GetCellValueDateTime(cellValue, out ss))
+                    DateTime dateTime;
+                    if (this.GetCellValueDateTime(cellValue, out dateTime))
                     {
-                        value = ss;
+                        value = dateTime;
                         success = true;
                     }
                     else
@@ -1176,10 +1176,10 @@ namespace DaldaVia.Data.Import
                 else if (inputColumnType == ImportColumnType.Date)
                 {
                     // Date keeps only the date part of the parsed value, dropping the time of day.
-                    DateTime ss;
-                    if (this.GetCellValueDateTime(cellValue, out ss))
+                    DateTime dateTime;
+                    if (this.GetCellValueDateTime(cellValue, out dateTime))
                     {
-                        value = ss.Date;
+                        value = dateTime.Date;
                         success = true;
                     }
                     else
