@@ -611,7 +611,7 @@ namespace DaldaVia.UI
                 //
                 // https://docs.microsoft.com/en-us/windows/win32/api/restartmanager/nf-restartmanager-rmshutdown
                 // RmShutdown forces applications and services to shut down when successful.
-                // An applicationâ€™s instance is terminated after it calls the RmEndSession function
+                // An application's instance is terminated after it calls the RmEndSession function
                 // to end its Restart Manager session or when the Restart Manager session that started
                 // the application shuts down.
                 try
