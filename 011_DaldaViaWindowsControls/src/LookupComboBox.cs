@@ -828,7 +828,7 @@ namespace DaldaVia.Windows.Controls
         {
             var oldTag = this.Tag;
 
-            // Do not update selected item when drop down is open, fixes #1326, AND keep the current item from the list when drop down is open
+            // Do not update selected item when drop down is open, AND keep the current item from the list when drop down is open
             if (combobox != null)
             {
                 // While the drop-down is open for filtering, only the items are swapped and the
