@@ -179,7 +179,7 @@ namespace DaldaVia.UI.Shell
 				Thread.CurrentThread.CurrentCulture = DaldaViaApplication.Current.ApplicationSettings.CurrentUICultureInfo;
 				Thread.CurrentThread.CurrentUICulture = DaldaViaApplication.Current.ApplicationSettings.CurrentUICultureInfo;
 
-				((ApplicationSettingsBase)DaldaViaApplication.Current.ApplicationSettings).PropertyChanged += (sender, args) =>
+				DaldaViaApplication.Current.ApplicationSettings.PropertyChanged += (sender, args) =>
 				{
 					// Keeps the logger level in step when the user changes the setting at runtime.
 					if (args.PropertyName == "MinimumLogLevel")

@@ -240,7 +240,7 @@ namespace DaldaVia.UI.Shell
         {
             get
             {
-                var type = ((DynamicObject)Module).GetMember("UIModuleTypeName").ToString();
+                var type = Module.GetMember("UIModuleTypeName").ToString();
 
                 // Plain timesheet modules are reported as the calendar module, so every comparison
                 // against TypeName and the icon lookup treat both types the same way.
@@ -262,7 +262,7 @@ namespace DaldaVia.UI.Shell
                 // whose model lacks it get null and use the type-based default image.
                 if (HasUIModuleIconSupport(this.Module.Entity))
                 {
-                    return (string)((DynamicObject)this.Module).GetMember(UIModuleIconKeyProperty);
+                    return (string)this.Module.GetMember(UIModuleIconKeyProperty);
                 }
 
                 return null;
