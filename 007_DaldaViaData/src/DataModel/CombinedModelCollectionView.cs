@@ -32,8 +32,8 @@ namespace DaldaVia.Data.DataModel
 		private ModelCollection<TPrimary> Primary { get; set; }
 		private ModelCollection<TSecondary> Secondary { get; set; }
 
-		private IList PrimaryList { get { return this.Primary as IList; } }
-		private IList SecondaryList { get { return this.Secondary as IList; } }
+		private IList PrimaryList { get { return this.Primary; } }
+		private IList SecondaryList { get { return this.Secondary; } }
 
 		/// <summary>
 		/// Primary is searched first, so on a key found in both collections the primary item wins.

@@ -239,7 +239,7 @@ namespace DaldaVia.Data.DataModel
                 // A null or empty expression also yields fallbackValue.
                 if (!String.IsNullOrEmpty(expression))
                 {
-                    return (T)source.Evaluate<T>(expression, environment);
+                    return source.Evaluate<T>(expression, environment);
                 }
             }
             catch (Exception e)

@@ -85,7 +85,7 @@ namespace DaldaVia.Data.DataModel
 
                 // The column is created without an owning entity and is mapped to this property's
                 // name only.
-                var column = new StorageColumn(Name, isOnBlob ? typeof(Guid) : attrib.DataType, Ownership, (ModelEntityBase)null, isLocalized);
+                var column = new StorageColumn(Name, isOnBlob ? typeof(Guid) : attrib.DataType, Ownership, null, isLocalized);
                 column.EntityObjectProperties.Add(Name);
                 // Size, precision and scale are read by reflection from the property named in the
                 // attribute, which must exist on the concrete type. Precision or scale values

@@ -1283,7 +1283,7 @@ namespace DaldaVia.Data.JsonConverters
                     if (reader.Value == null) 
                         return null;
                     else
-                        return (object)Guid.Parse((string)reader.Value);
+                        return Guid.Parse((string)reader.Value);
                 };
             }
             else if (property is NumericProperty)
@@ -1303,7 +1303,7 @@ namespace DaldaVia.Data.JsonConverters
                     if (reader.Value == null)
                         return null;
                     else
-                        return (object)Decimal.Parse((string)reader.Value, System.Globalization.CultureInfo.InvariantCulture.NumberFormat);
+                        return Decimal.Parse((string)reader.Value, System.Globalization.CultureInfo.InvariantCulture.NumberFormat);
                 };
             }
             else if (property is DateProperty)

@@ -363,7 +363,7 @@ namespace DaldaVia.Data.QueryLanguage
 					{
 						// Arguments after the first child must be known before the query runs:
 						// parameters, literals, null, or evaluatable subtrees.
-						if (!(c is AstParameter || c is AstLiteral || c is AstNullLiteral || (c as DaldaViaCommonTree).IsEvaluatable()))
+						if (!(c is AstParameter || c is AstLiteral || c is AstNullLiteral || c.IsEvaluatable()))
 							throw new SemanticException($"{function.Payload.GetType().Name} only supports constants or parameters in order to be executed before a query.");
 					}
 					

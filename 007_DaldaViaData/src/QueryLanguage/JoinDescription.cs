@@ -181,7 +181,7 @@ namespace DaldaVia.Data.QueryLanguage
         {
           // The target alias is i followed by the context's next number, e.g. i3 when that number
           // is 3.
-          ReferencedRelation = (RelationBase)baseEntity.AllRelations[referencePath[startIndex]].ShallowCopy();
+          ReferencedRelation = baseEntity.AllRelations[referencePath[startIndex]].ShallowCopy();
           AliasOfTarget = String.Format(CultureInfo.InvariantCulture, "i{0}", sourceContext.GetNextAlias());
         }
 

@@ -10,8 +10,8 @@ namespace DaldaVia.Data.QueryLanguage
     [Serializable()]
     public class SyncException : Exception, System.Runtime.Serialization.ISerializable
     {
-        public SyncException() : this(string.Empty, (Exception)null) { }
-        public SyncException(string message) : this(message, (Exception)null) { }
+        public SyncException() : this(string.Empty, null) { }
+        public SyncException(string message) : this(message, null) { }
         public SyncException(string message, Exception innerException) : base(message, innerException) { }
 
         /// <summary>

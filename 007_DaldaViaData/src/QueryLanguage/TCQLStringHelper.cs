@@ -54,7 +54,7 @@ namespace DaldaVia.Data.QueryLanguage
                     if (c > 0xFF)
                     {
                         escaped.Append(@"\u");
-                        int i = (int)c;
+                        int i = c;
                         escaped.Append(i.ToString("X4"));
                         continue;
                     }

@@ -515,8 +515,8 @@ namespace DaldaVia.Data.Security
                 // A permission is static when the first child of its condition tree can be
                 // evaluated without a record. The cast throws if the tree is not of that type, and
                 // the catch below handles it.
-                var staticPermissions = permissions.Where(r => ((DaldaViaCommonTree)((BaseTree)r.CompiledCondition.Ast).Children[0]).IsEvaluatable());
-                var dynamicPermissions = permissions.Where(r => !((DaldaViaCommonTree)((BaseTree)r.CompiledCondition.Ast).Children[0]).IsEvaluatable());
+                var staticPermissions = permissions.Where(r => ((DaldaViaCommonTree)r.CompiledCondition.Ast.Children[0]).IsEvaluatable());
+                var dynamicPermissions = permissions.Where(r => !((DaldaViaCommonTree)r.CompiledCondition.Ast.Children[0]).IsEvaluatable());
 
                 // Static evaluation is used only when no dynamic permission of the requested type
                 // exists. It runs with a null entity object.

@@ -27,7 +27,7 @@ namespace DaldaVia.Data.QueryLanguage.Functions
 			if (!dateTime.HasValue) return null;
 			// System.DayOfWeek numbers Sunday as 0 through Saturday as 6, independent of culture.
 			// For example, a Monday yields 1.
-			return (decimal)(int)dateTime.Value.DayOfWeek;
+			return (int)dateTime.Value.DayOfWeek;
 		}
 
 		/// <summary>

@@ -54,7 +54,7 @@ namespace DaldaVia.Data.QueryLanguage.Functions
 		{
 			if (!input.HasValue) return null;
 			// The int week number is widened to decimal to fit the declared decimal? result type.
-			return GetIso8601WeekOfYear((DateTime)input.Value);
+			return GetIso8601WeekOfYear(input.Value);
 		}
 
 		/// <summary>

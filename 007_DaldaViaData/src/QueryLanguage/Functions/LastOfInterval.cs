@@ -108,7 +108,7 @@ namespace DaldaVia.Data.QueryLanguage.Functions
 				|| !typeof(DateTime?).IsAssignableFrom(dateType))
 				return false;
 
-			IEnumerable<AstSourceContext> sourceContexts = (function as DaldaViaCommonTree).FindAncestors<ISourceContextProvider>().Select(isc => isc.SourceContext);
+			IEnumerable<AstSourceContext> sourceContexts = function.FindAncestors<ISourceContextProvider>().Select(isc => isc.SourceContext);
 			// The interval may be given as an enum constant or as a string naming a
 			// TimeIntervalType member; an unknown name throws from Enum.Parse.
 			if (secondArgumentType == typeof(TimeIntervalType))
