@@ -257,7 +257,7 @@ namespace DaldaVia.UI.Modules.TimesheetCalendar
 				}
 				else
 				{
-					return this.Timesheets.Where(t => (bool?)((DynamicObject)t.Timesheet).GetMember("APP_IsDurationTimesheet") == true);
+					return this.Timesheets.Where(t => (bool?)t.Timesheet.GetMember("APP_IsDurationTimesheet") == true);
 				}
 			}
 		}
@@ -272,7 +272,7 @@ namespace DaldaVia.UI.Modules.TimesheetCalendar
 				}
 				else
 				{
-					return this.Timesheets.Where(t => (bool?)((DynamicObject)t.Timesheet).GetMember("APP_IsDurationTimesheet") != true);
+					return this.Timesheets.Where(t => (bool?)t.Timesheet.GetMember("APP_IsDurationTimesheet") != true);
 				}
 			}
 		}
@@ -701,7 +701,7 @@ namespace DaldaVia.UI.Modules.TimesheetCalendar
 				!this.IsBusy)
 			{
 				var timesheetsTimeGroupedByDay = this.TimesheetsTime.Select(t => t.Timesheet).GroupBy(t => ((DateTime)t.GetMember("BeginTime", true)).Date).ToDictionary(t => t.Key);
-				var includeDurationTimesheetsInHoursOfWork = (bool)((DynamicObject)this.dataContextConnection.DataContext.Environment.GlobalSettings).GetMember("APP_IncludeDurationTimesheetsInHoursOfWork");
+				var includeDurationTimesheetsInHoursOfWork = (bool)this.dataContextConnection.DataContext.Environment.GlobalSettings.GetMember("APP_IncludeDurationTimesheetsInHoursOfWork");
 				// Duration entries count towards actual hours only when the global setting says
 				// so; otherwise an empty grouping is used and null is passed below.
 				var timesheetsDurationGroupedByDay = includeDurationTimesheetsInHoursOfWork ? this.TimesheetsDuration.Select(t => t.Timesheet).GroupBy(t => ((DateTime)t.GetMember("BeginTime", true)).Date).ToDictionary(t => t.Key) : new Dictionary<DateTime, IGrouping<DateTime, EntityObject>>();
@@ -1018,7 +1018,7 @@ namespace DaldaVia.UI.Modules.TimesheetCalendar
 			String hql = String.Empty;
 
 			Guid? legalHolidayCalendarUuid = null;
-			var legalHolidayCalendar = ((DynamicObject)this.User).GetMember("LegalHolidayCalendar") as EntityObject;
+			var legalHolidayCalendar = this.User.GetMember("LegalHolidayCalendar") as EntityObject;
 			if (legalHolidayCalendar != null)
 			{
 				legalHolidayCalendarUuid = legalHolidayCalendar.ObjectUuid;

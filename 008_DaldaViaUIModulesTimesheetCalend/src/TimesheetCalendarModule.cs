@@ -163,7 +163,7 @@ namespace DaldaVia.UI.Modules.TimesheetCalendar
                 // Only an explicit false skips the refresh; a null or missing value refreshes.
                 if (timesheetCalendarViewModel.SelectedDataContextConnection.DataContext.Environment.CurrentUser.Entity.Properties.Contains("USR_RefreshTimesheetCalendarOnModuleChange"))
                 {
-                    bool? value = ((DynamicObject)timesheetCalendarViewModel.SelectedDataContextConnection.DataContext.Environment.CurrentUser).GetMember("USR_RefreshTimesheetCalendarOnModuleChange") as bool?;
+                    bool? value = timesheetCalendarViewModel.SelectedDataContextConnection.DataContext.Environment.CurrentUser.GetMember("USR_RefreshTimesheetCalendarOnModuleChange") as bool?;
                     if (value.HasValue && !value.Value)
                     {
                         // Do not load months again when application is unloaded and loaded again

@@ -33,7 +33,7 @@ namespace DaldaVia.UI.Modules.TimesheetCalendar.Controls
         /// </summary>
         static TreeViewItemExpander()
         {
-            ((TileViewSettings)DaldaViaApplication.Current.ApplicationSettings.FileTreeDetailsSettings).PropertyChanged += (sender, e) =>
+            DaldaViaApplication.Current.ApplicationSettings.FileTreeDetailsSettings.PropertyChanged += (sender, e) =>
             {
                 if (e.PropertyName == "DetailLevel")
                 {

@@ -23,7 +23,7 @@ namespace DaldaVia.UI.Modules.TimesheetCalendar.Converters
                 {
                     if (activeConnection.DataContext.Environment.GlobalSettings.Entity.Properties.Contains("APP_ShowAbsoluteWorkingTimeInCalendar"))
                     {
-                        var showAbsoluteWorkingTime = ((DynamicObject)activeConnection.DataContext.Environment.GlobalSettings).GetMember("APP_ShowAbsoluteWorkingTimeInCalendar") as bool?;
+                        var showAbsoluteWorkingTime = activeConnection.DataContext.Environment.GlobalSettings.GetMember("APP_ShowAbsoluteWorkingTimeInCalendar") as bool?;
                         if (showAbsoluteWorkingTime.HasValue && showAbsoluteWorkingTime.Value)
                         {
                             return month.TimesheetEntriesDay.ToString("0.00", culture) + " / " + month.HoursPerDay.ToString("0.00", culture);

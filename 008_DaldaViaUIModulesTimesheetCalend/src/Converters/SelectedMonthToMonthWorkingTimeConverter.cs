@@ -36,7 +36,7 @@ namespace DaldaVia.UI.Modules.TimesheetCalendar.Converters
                     // bool, the deviation format is shown instead.
                     if (activeConnection.DataContext.Environment.GlobalSettings.Entity.Properties.Contains("APP_ShowAbsoluteWorkingTimeInCalendar"))
                     {
-                        var showAbsoluteWorkingTime = ((DynamicObject)activeConnection.DataContext.Environment.GlobalSettings).GetMember("APP_ShowAbsoluteWorkingTimeInCalendar") as bool?;
+                        var showAbsoluteWorkingTime = activeConnection.DataContext.Environment.GlobalSettings.GetMember("APP_ShowAbsoluteWorkingTimeInCalendar") as bool?;
                         if (showAbsoluteWorkingTime.HasValue && showAbsoluteWorkingTime.Value)
                         {
                             // Absolute form shows worked hours against expected hours, for example
