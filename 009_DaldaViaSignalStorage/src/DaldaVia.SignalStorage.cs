@@ -309,11 +309,11 @@ namespace DaldaVia.SignalStorage
                 user.BlobEncryptionKey = null;
                 // The count is taken once, before deleting. It drives the progress reports and the
                 // loop's end.
-                int totalChunks = Convert.ToInt32(((DynamicObject)dc.SelectSingle(
+                int totalChunks = Convert.ToInt32(dc.SelectSingle(
                     "From C In Chunk " +
                     "Where C.Device.UserAccount.UserAccountUuid = @UserAccountUuid " +
                     "Select New With { .Cnt = Count() }",
-                    parameters)).GetMember("Cnt"));
+                    parameters).GetMember("Cnt"));
                 bool more = true;
                 int chunkLimit = 200;
                 int progressUpdateBatchSize = 25;
