@@ -40,14 +40,14 @@ namespace DaldaVia.Programmability.Trigger
 
 					if (task != null && task.USR_JobStatus != null && task.USR_JobStatus.USR_JobStatusName == "Open")
 					{
-						dynamic taskCount = ((ModelActionContext)context).DataContext.SelectSingle("From T In Timesheet Where T.USR_UserDetailTaskAssignment.USR_Task.APP_TaskUuid = @TId Select New With { .Cnt = Count() }",
+						dynamic taskCount = context.DataContext.SelectSingle("From T In Timesheet Where T.USR_UserDetailTaskAssignment.USR_Task.APP_TaskUuid = @TId Select New With { .Cnt = Count() }",
 											new DaldaVia.Data.QueryLanguage.QueryParameter[] { new DaldaVia.Data.QueryLanguage.QueryParameter("@TId", task.APP_TaskUuid) }, null);
 
 						// The count is taken while the new entry is being inserted; a count of
 						// zero is what marks it as the task's first entry.
 						if (taskCount.Cnt == 0)
 						{
-							EntityObject developJobStatus = ((ModelActionContext)context).DataContext.SelectSingle("From J In JobStatus Where J.USR_JobStatusName = @JName Select J",
+							EntityObject developJobStatus = context.DataContext.SelectSingle("From J In JobStatus Where J.USR_JobStatusName = @JName Select J",
 											new DaldaVia.Data.QueryLanguage.QueryParameter[] { new DaldaVia.Data.QueryLanguage.QueryParameter("@JName", "Develop") }, null);
 
 							// Without a "Develop" status nothing is changed and the insert fails,
@@ -58,7 +58,7 @@ namespace DaldaVia.Programmability.Trigger
 							}
 
 							task.USR_JobStatus = developJobStatus;
-							((ModelActionContext)context).DataContext.SaveObject(task);
+							context.DataContext.SaveObject(task);
 
 							dynamic project = task.APP_Project;
 
@@ -68,7 +68,7 @@ namespace DaldaVia.Programmability.Trigger
 									  || (project.USR_JobStatus != null && project.USR_JobStatus.USR_JobStatusName == "Open"))
 							{
 								project.USR_JobStatus = developJobStatus;
-								((ModelActionContext)context).DataContext.SaveObject(project);
+								context.DataContext.SaveObject(project);
 							}
 						}
 					}

@@ -28,7 +28,7 @@ namespace DaldaVia.Programmability.DataModel.Version_1_48
 
             // SelectSingle returns null when no Accounting section exists under BaseData, and the
             // command is then saved with no section.
-            DaldaVia.Data.EntityObject navigationSectionAccounting = dataContext.SelectSingle("From U In SYS_NavigationSection Where U.SYS_NavigationSectionName = 'Accounting' And U.SYS_UIModule.SYS_UIModuleName = 'BaseData' Select U") as DaldaVia.Data.EntityObject;
+            DaldaVia.Data.EntityObject navigationSectionAccounting = dataContext.SelectSingle("From U In SYS_NavigationSection Where U.SYS_NavigationSectionName = 'Accounting' And U.SYS_UIModule.SYS_UIModuleName = 'BaseData' Select U");
 
             // Looked up before creating so a rerun of this step updates the existing command
             // rather than adding a duplicate; the properties below are reassigned either way.
