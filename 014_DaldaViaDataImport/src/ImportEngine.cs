@@ -1057,7 +1057,7 @@ namespace DaldaVia.Data.Import
                     resultingEntityObject = candidates.First();
                     if (resultingEntityObject is EntityObject)
                     {
-                        cacheDict.Add(value, resultingEntityObject as EntityObject);
+                        cacheDict.Add(value, resultingEntityObject);
                     }
                 }
                 else
@@ -1714,7 +1714,7 @@ namespace DaldaVia.Data.Import
                 // it.
                 if (r == null)
                 {
-                    ((DynamicObject)target.RelationIdentifiers).SetMember(column.TargetPropertyName, null);
+                    target.RelationIdentifiers.SetMember(column.TargetPropertyName, null);
                 }
             }
         }
