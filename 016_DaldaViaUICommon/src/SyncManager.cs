@@ -1138,7 +1138,7 @@ namespace DaldaVia.UI.Common
 
                 if (dataContext.Environment.CurrentUser.Entity.Properties.Contains(propertyName))
                 {
-                    var userLevelValue = (dataContext.Environment.CurrentUser as DynamicObject).GetMember(propertyName) as bool?;
+                    var userLevelValue = dataContext.Environment.CurrentUser.GetMember(propertyName) as bool?;
 
                     if (userLevelValue != null)
                     {
@@ -1149,7 +1149,7 @@ namespace DaldaVia.UI.Common
 
                 if (dataContext.Environment.GlobalSettings.Entity.Properties.Contains(propertyName))
                 {
-                    var globalLevelValue = (dataContext.Environment.GlobalSettings as DynamicObject).GetMember(propertyName) as bool?;
+                    var globalLevelValue = dataContext.Environment.GlobalSettings.GetMember(propertyName) as bool?;
 
                     if (globalLevelValue != null)
                     {
