@@ -166,7 +166,7 @@ namespace DaldaVia.Data.QueryLanguage
 					var primitiveNodeTypes = RightOperandList.Select(m => m.Type).Where(x => x != QueryLanguageParser.LITERALNULL).Distinct().ToArray();
 					var TVPCapable = TargetSupportsTVP;
 					// The list is collapsed into a table-valued parameter only when the items
-					// share one node kind (type 56 is ignored in this count) and the root
+					// share one node kind (null literals are ignored in this count) and the root
 					// statement can take a table-valued parameter.
 					if (primitiveNodeTypes.Count() == 1 && TVPCapable)
 					{
