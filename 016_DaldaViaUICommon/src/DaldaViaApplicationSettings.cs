@@ -1344,7 +1344,7 @@ namespace DaldaVia.UI.Common
             PropertyChangedEventHandler handler;
             if (!this.forwardingHandlers.TryGetValue(settingName, out handler))
             {
-                handler = delegate(object sender1, PropertyChangedEventArgs e1)
+                handler = delegate(object sender, PropertyChangedEventArgs e)
                 {
                     OnPropertyChanged(this, new PropertyChangedEventArgs(settingName));
                 };
