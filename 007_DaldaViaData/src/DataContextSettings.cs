@@ -187,6 +187,8 @@ namespace DaldaVia.Data
 				IsSyncMode = this.IsSyncMode,
 				Localizer = this.Localizer,
 				Model = this.Model,
+				OriginalUserDetailUuid = this.OriginalUserDetailUuid,
+				OriginalUsername = this.OriginalUsername,
 				Services = this.Services,
 				PerformVersionCheck = this.PerformVersionCheck,
 				PrepareLocalizations = this.PrepareLocalizations,

@@ -92,9 +92,6 @@ public class HierarchicalRelationObject : EntityObject
     
     public override void SetMember(string name, object value)
     {
-        // Raised before any value changes.
-        OnPropertyChanged(name);
-
         foreach (Relation r in HierarchicalRelation.HierarchyRelations)
         {
             HierarchicalRelation hr = r as HierarchicalRelation;
@@ -107,6 +104,8 @@ public class HierarchicalRelationObject : EntityObject
             base.SetMember(relName, (relName == Entity.Relations[name].Name) ? value : null);
         }
         NameOfSetRelation = name;
+        // Raised after the values are stored, so listeners read the new step.
+        OnPropertyChanged(name);
     }
 
 

@@ -89,6 +89,20 @@ namespace DaldaVia.Tests.Data
         }
 
         [Fact]
+        public void AForkOfAContextUnderUserSubstitutionKeepsTheOriginalUser()
+        {
+            using (var context = this.CreateContext())
+            {
+                var settings = new DataContextSettings { DbClientSettings = new DbClientSettings(), OriginalUserDetailUuid = Guid.NewGuid(), OriginalUsername = "Administrator" };
+
+                var fork = settings.CloneForFork(context);
+
+                Assert.Equal(settings.OriginalUserDetailUuid, fork.OriginalUserDetailUuid);
+                Assert.Equal("Administrator", fork.OriginalUsername);
+            }
+        }
+
+        [Fact]
         public void InstalledFeaturesAreOrderedForRemovalWithTheirPrerequisiteFirst()
         {
             using (var context = this.CreateContext())

@@ -135,6 +135,8 @@ namespace DaldaVia.Tests.DataModel
         {
             var model = CreateModel();
             var customer = model.Entities["Customer"];
+            var rule = new ValidationRule { Name = "NameMustBeSet", Condition = "Current.USR_Name <> Null", Message = "The name must be set." };
+            customer.ValidationRules.Add(rule);
             var english = InvariantFriendlyNameToLocalizationUpgrade.RetrieveLocalizationFromModel(model, "en");
             english.Entities[customer.Name].FriendlyName["de"] = "Kunde";
 
@@ -149,6 +151,9 @@ namespace DaldaVia.Tests.DataModel
             Assert.Equal("Kunde", manager.GetLocalizedFriendlyName(customer, new CultureInfo("de-AT")));
             Assert.Equal("Customer", manager.GetLocalizedFriendlyName(customer, new CultureInfo("en")));
             Assert.Equal("Name", manager.GetLocalizedFriendlyName(customer.Properties["Name"], new CultureInfo("de-AT")));
+            var visitor = new LocalizationVisitor(localizer);
+            rule.Accept(visitor);
+            Assert.Equal("The name must be set.", visitor.Message["en"]);
 
             var friendlyName = localizer.Entities[customer.Name].FriendlyName;
             Assert.True(friendlyName.ContainsCulture("de"));

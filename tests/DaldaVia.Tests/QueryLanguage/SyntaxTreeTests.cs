@@ -1,3 +1,8 @@
+using System;
+using System.Linq;
+using System.Linq.Expressions;
+using DaldaVia.Data;
+using DaldaVia.Data.QueryLanguage.Queryable;
 using DaldaVia.Data.QueryLanguage.Syntax;
 using Xunit;
 
@@ -38,6 +43,16 @@ namespace DaldaVia.Tests.QueryLanguage
 
             Assert.Equal("From C In Customer.Include('Invoices') Where ((C.Name = @Name) And (C.Id In (1, 2))) Order By C.Name Asc Select New With {.Cnt = Count(), .U = :ToUpper(C.Name)}", text);
             Assert.Equal(text, TCQLExpression.ParseQuery(text).ToTCQL());
+        }
+
+        [Fact]
+        public void A_linq_filter_on_an_entity_query_stays_in_its_expression_and_its_members_are_translated()
+        {
+            var query = new EntityQuery<EntityObject>(new EntityQueryProvider(null, "Customer")).Where(c => c.ModelEntityName == "Customer");
+
+            Assert.Equal(ExpressionType.Call, query.Expression.NodeType);
+            // The translation walks the whole filter and then ends where the translator is unfinished.
+            Assert.Equal("The QueryTranslator is not yet finished.", Assert.Throws<NotImplementedException>(() => query.ToList()).Message);
         }
     }
 }

@@ -25,8 +25,8 @@ namespace DaldaVia.Data.Localization.Default
         public StringLocalizer FriendlyName { get; private set; }
 
         /// <summary>
-        /// Only permissions set this, from their ErrorMessage. Visiting any other element leaves it
-        /// as it was, and validation rules also leave it unchanged.
+        /// Only permissions and validation rules set this, from their ErrorMessage. Visiting any
+        /// other element leaves it as it was.
         /// </summary>
         public StringLocalizer Message { get; private set; }
 
@@ -66,6 +66,7 @@ namespace DaldaVia.Data.Localization.Default
                     if (entityLocalizer.ValidationRules.TryGetLocalizer(validationRule.Name, out validationRuleLocalizer))
                     {
                         this.FriendlyName = validationRuleLocalizer.FriendlyName;
+                        this.Message = validationRuleLocalizer.ErrorMessage;
                     }
                 }
             }

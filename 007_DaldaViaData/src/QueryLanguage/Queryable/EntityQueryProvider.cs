@@ -29,9 +29,7 @@ namespace DaldaVia.Data.QueryLanguage.Queryable
         public EntityQuery(EntityQueryProvider provider, Expression expression)
         {
             this.provider = provider;
-            // The expression argument is not stored; every query built this way has only the
-            // self-constant as its expression.
-            this.expression = Expression.Constant((IQueryable<T>)this);
+            this.expression = expression;
         }
 
         public Type ElementType

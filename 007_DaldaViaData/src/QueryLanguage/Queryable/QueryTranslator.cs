@@ -143,10 +143,11 @@ namespace DaldaVia.Data.QueryLanguage.Queryable
 
         protected override Expression VisitMember(MemberExpression m)
         {
-            // Access to a member of the lambda parameter, such as x.Name, is accepted but pushes
-            // nothing on the stack.
+            // Access to a member of the lambda parameter, such as x.Name, pushes a property access
+            // by the member's name.
             if (m.Expression != null && m.Expression.NodeType == ExpressionType.Parameter)
             {
+                expressionStack.Push(EX.TCQLExpression.Property(m.Member.Name));
                 return m;
             }
 
