@@ -69,20 +69,21 @@ namespace DaldaVia.Data.Import.CSV
         // Dictionary.Add throws on duplicate header names.
         columnIndices.Add(header, reader.GetFieldIndex(header));
       }
+      var fail = false;
       foreach (var coldef in sheet.Columns)
       {
         if (!columnIndices.ContainsKey(coldef.SourceColumnName))
         {
           var msg = string.Format(Resources.ImportEngine_CouldNotFindSourceColumn, coldef.SourceColumnName);
-          // Missing columns are only warnings here, unlike in the spreadsheet engine. Reading such
-          // a column later throws KeyNotFoundException.
-          AddMessage(ImportMessage.Kind.Warning, msg);
+          // As in the spreadsheet engine, every missing column is reported before the sheet fails.
+          AddMessage(ImportMessage.Kind.Error, msg);
+          fail = true;
         }
       }
 
       // The first record is read now, so HasMoreRows is correct before the first row is processed.
       hasMoreRows = reader.ReadNextRecord();
-      return true;
+      return !fail;
     }
 
     public override bool HasMoreRows()

@@ -95,6 +95,20 @@ namespace DaldaVia.Tests.ImportExport
         }
 
         [Fact]
+        public void ACsvFileWithoutAMappedColumnFailsWithTheColumnNamed()
+        {
+            var definition = Definition("csv", "default", "Invoice",
+                new ImportColumnDefinition { SourceColumnName = "Number", TargetPropertyName = "Number", IsKey = true });
+
+            var state = this.Import(definition, Encoding.UTF8.GetBytes("No;Customer\nI-1;Smith\n"), "invoices.csv");
+
+            Assert.Empty(this.database.Context.Select("From I In Invoice Select I"));
+            var message = Assert.Single(Result(state).Messages);
+            Assert.Equal(ImportMessage.Kind.Error, message.Severity);
+            Assert.Equal("could not find source column 'Number'", message.Message);
+        }
+
+        [Fact]
         public void CsvPreviewStartsAtTheGivenHeaderRowAndASavedPreviewReadsBackWhole()
         {
             var client = ImportServiceClientFactory.Create(this.database.Context, this.database.Settings.CloneForFork(this.database.Context));
