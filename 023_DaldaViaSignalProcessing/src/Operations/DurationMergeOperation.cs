@@ -49,9 +49,10 @@ namespace DaldaVia.SignalProcessing.Operations
                 }
                 else if (signal.BeginTime - groupEnd <= this.MaximumDistance)
                 {
-                    // The group end is replaced, not maximized, so a short signal nested inside a
-                    // longer one shrinks the group's end.
-                    groupEnd = signal.EndTime;
+                    // The group end only grows, so a short signal nested inside a longer one leaves
+                    // it as it is.
+                    if (signal.EndTime > groupEnd)
+                        groupEnd = signal.EndTime;
                 }
                 else
                 {

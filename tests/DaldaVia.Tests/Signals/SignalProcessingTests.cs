@@ -9,6 +9,7 @@ using DaldaVia.Data;
 using DaldaVia.Data.DataModel;
 using DaldaVia.SignalProcessing;
 using DaldaVia.SignalProcessing.Definitions;
+using DaldaVia.SignalProcessing.Keyword.GenericExtractor;
 using DaldaVia.SignalProcessing.SignalTypes;
 using DaldaVia.SignalStorage;
 using DaldaVia.UI.Common;
@@ -66,6 +67,7 @@ namespace DaldaVia.Tests.Signals
                 new SignalStorageManager(db.Context).Store(new[]
                 {
                     db.NewSignal("CleansedUserActiveSignal", At(9), At(9.5)),
+                    db.NewSignal("CleansedUserActiveSignal", At(9 + 10 / 60.0), At(9 + 20 / 60.0)),
                     db.NewSignal("CleansedUserActiveSignal", At(9 + 35 / 60.0), At(10)),
                     db.NewSignal("CleansedUserActiveSignal", At(11), At(11 + 20 / 60.0)),
                     db.NewSignal("CleansedComputerActiveSignal", At(8.5), At(10.5)),
@@ -74,7 +76,7 @@ namespace DaldaVia.Tests.Signals
 
                 var result = Request(db, db.Device.ObjectUuid, new[] { db.Device.ObjectUuid }, new ProcessingConfiguration(), "UserActive", "ComputerActiveOnly");
 
-                // Breaks up to the configured 10 minutes are bridged.
+                // Breaks up to the configured 10 minutes are bridged; a signal inside another one keeps its end.
                 Assert.Equal(new[] { "09:00-10:00", "11:00-11:20" }, Spans(result["UserActive"]));
                 Assert.Equal(new[] { "08:30-09:00", "10:00-11:00", "11:20-11:30" }, Spans(result["ComputerActiveOnly"]));
             }
@@ -144,6 +146,15 @@ namespace DaldaVia.Tests.Signals
                 Assert.Equal(new[] { "Invoice", "Offer" }, result["Email"].Cast<EmailSentSignal>().Select(m => m.Subject).OrderBy(s => s));
                 Assert.Empty(result["NonAllDayOutlookAppointments"]);
             }
+        }
+
+        [Fact]
+        public void KeywordsOfTheGoodFieldsLoseEveryBadString()
+        {
+            var fields = new Dictionary<string, IEnumerable<string>> { { "Subject", new[] { "ProjectAlpha", "Beta" } }, { "Sender", new[] { "Project", "Alpha" } }, { "Folder", new string[0] } };
+
+            Assert.Equal(new[] { "Beta" }, new GoodBadStringRemove { Good = { "Subject" }, Bad = { "Sender" } }.Combine(fields));
+            Assert.Equal(new[] { "Beta", "ProjectAlpha" }, new GoodBadStringRemove { Good = { "Subject" }, Bad = { "Folder" } }.Combine(fields).OrderBy(k => k));
         }
     }
 }

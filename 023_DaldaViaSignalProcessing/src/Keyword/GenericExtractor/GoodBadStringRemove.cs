@@ -51,15 +51,16 @@ namespace DaldaVia.SignalProcessing.Keyword.GenericExtractor
 
             var result = new HashSet<string>();
 
-            // One result is added per good/bad pair, and each removes only one bad string. With
-            // good "foobar" and bad {"foo","bar"}, the result is {"bar","foo"}, not "". If the bad
-            // set is empty, nothing at all is returned.
+            // Every bad string is removed from each good keyword in turn. With good "foobar" and bad
+            // {"foo","bar"}, nothing is left; with no bad keywords, the good ones are returned.
             foreach (var item in goodKeywords.Where(s => !string.IsNullOrEmpty(s)))
             {
+                var stripped = item;
                 foreach (var remove in badKeywords.Where(s => !string.IsNullOrEmpty(s)))
                 {
-                    result.Add(item.Replace(remove, string.Empty));
+                    stripped = stripped.Replace(remove, string.Empty);
                 }
+                result.Add(stripped);
             }
 
             return result.Where(s => !string.IsNullOrEmpty(s));
