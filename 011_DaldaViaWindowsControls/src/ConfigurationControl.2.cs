@@ -72,8 +72,6 @@ namespace DaldaVia.Windows.Controls
         private static void OnDataContextConnectionDPChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
             var configurationControl = (ConfigurationControl)d;
-            // Subscribers are notified before the connection is initialized.
-            configurationControl.OnDataContextConnectionChanged();
 
             // As the windows will track changes on composite lifetime scope level, it is not neccessary to begin and end change
             if (configurationControl.DataContextConnection != null
@@ -83,6 +81,8 @@ namespace DaldaVia.Windows.Controls
                 // as it is.
                 configurationControl.DataContextConnection.Initialize(true, false);
             }
+            // Subscribers are notified after the connection is initialized.
+            configurationControl.OnDataContextConnectionChanged();
         }
     }
 }

@@ -64,15 +64,14 @@ namespace DaldaVia.Windows.Controls
         private static void OnDataContextConnectionDPChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
             var control = (ConfigurationControl)d;
-            // Handlers run before initialization, so they may see a connection whose Initialized
-            // is still false.
-            control.OnDataContextConnectionChanged();
             // An already initialized connection is left as it is, so it is never initialized a
             // second time here.
             if (control.DataContextConnection != null && !control.DataContextConnection.Initialized)
             {
                 control.DataContextConnection.Initialize(true, false);
             }
+            // Handlers run after initialization, so they see an initialized connection.
+            control.OnDataContextConnectionChanged();
         }
     }
 }

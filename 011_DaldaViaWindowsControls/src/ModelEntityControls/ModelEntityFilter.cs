@@ -203,6 +203,7 @@ namespace DaldaVia.Windows.Controls.ModelEntityControls
                 {
                     if (item.FilterOperator != null && (!string.IsNullOrEmpty(item.FilterLogicalOperator) || firstFilter))
                     {
+                        int rowStart = sb.Length;
                         if (!firstFilter)
                             sb.Append(" " + item.FilterLogicalOperator + " ");
 
@@ -248,9 +249,9 @@ namespace DaldaVia.Windows.Controls.ModelEntityControls
                             // right can only be a GUID
 
                             Guid targetGuid;
-                            // An invalid Guid leaves this row out but does not stop the loop. The
-                            // message is thrown only after the condition from the other rows has
-                            // been published.
+                            // An invalid Guid leaves this row out, its connector included, but does
+                            // not stop the loop. The message is thrown only after the condition from
+                            // the other rows has been published.
                             if (Guid.TryParse(item.RightValue.ToString(), out targetGuid))
                             {
                                 sb.Append(GetStatementPart(item.LeftTreeType, item.LeftValue, this.AstStatement.FromClause.Alias));
@@ -260,6 +261,8 @@ namespace DaldaVia.Windows.Controls.ModelEntityControls
                             else
                             {
                                 errorMessage = "Please enter a valid Guid.";
+                                sb.Length = rowStart;
+                                continue;
                             }
                         }
                         else
@@ -280,8 +283,9 @@ namespace DaldaVia.Windows.Controls.ModelEntityControls
                 this.OnFilterApplied();
                 this.FilterHasChanges = false;
             }
-            catch (Exception)
+            catch (Exception exception)
             {
+                errorMessage = exception.Message;
             }
 
             // Thrown outside the try so the general catch above cannot swallow it.

@@ -183,9 +183,9 @@ namespace DaldaVia.Windows.Controls.ModelEntityControls
             groupDescriptorIndex = 0;
             while (group.ParentGroup != null)
             {
-                // The group's own key is appended again on the first pass because the loop appends
-                // before it moves to the parent. For child key "B" under parent "A" the result is
-                // "|B||B||A|".
+                // The loop moves to the parent before it appends, so each ancestor's key follows the
+                // group's own. For child key "B" under parent "A" the result is "|B||A|".
+                group = group.ParentGroup;
                 if (group.Key != null)
                 {
                     builder.Append('|');
@@ -196,7 +196,6 @@ namespace DaldaVia.Windows.Controls.ModelEntityControls
                 {
                     builder.Append("(null)");
                 }
-                group = group.ParentGroup;
                 groupDescriptorIndex++;
             }
             return builder.ToString();

@@ -224,9 +224,6 @@ namespace DaldaVia.Windows.Controls.ModelEntityControls
             // dismissed or declined, no reload happens.
             if (HasPendingChanges && !ignoreChanges)
             {
-                // Resetting the flag here means a forced reload skips the prompt only once; the
-                // next reload prompts again.
-                ignoreChanges = false;
                 RadWindow.Confirm(this.ConfirmDiscardPendingChanges,
                     delegate (object sender, WindowClosedEventArgs eventArgs)
                     {
@@ -238,6 +235,9 @@ namespace DaldaVia.Windows.Controls.ModelEntityControls
             }
             else
             {
+                // Resetting the flag here means a forced reload skips the prompt only once; the
+                // next reload prompts again.
+                ignoreChanges = false;
                 reload();
             }
         }

@@ -119,9 +119,9 @@ namespace DaldaVia.Windows.Controls.Events.DefaultHandler
                                     : eventArgs.DataContextConnection.DataContext.ExecuteActionAsync(eventArgs.Action, eventArgs.InputSetUuids, eventArgs.ModelEntity, parameter).ToObservable().ObserveOnDispatcher(), () => Tracing.Instance.LeaveAction(traceActionName))
                 .Subscribe(ar =>
                     {
+                        ProcessActionResult(ar);
                         if (eventArgs.Finished != null)
                         {
-                            ProcessActionResult(ar);
                             eventArgs.Finished.Invoke(ar);
                         }
                     }, ex =>
