@@ -76,7 +76,7 @@ namespace DaldaVia.UI.Modules.Administration
         {
           result = Properties.Resources.NewNamedSetDefinition_NameNotValid;
         }
-        else if (DataContextConnection.DataContext.Model.Actions.Contains(this.Name))
+        else if (DataContextConnection.DataContext.Model.NamedSetDefinitions.Contains(this.Name))
         {
             result = Properties.Resources.NewNamedSetDefinition_NamedSetDefinitionAlreadyExists;
         }

@@ -179,6 +179,8 @@ namespace DaldaVia.UI.Modules.Administration
                     DataContextConnection.FullDataContext.SaveModel(Model);
                     DataContextConnection.FullDataContext.RefreshModel();
                     EventAggregator.Instance.GetEvent<ModelUpdatedEvent>().Publish(DataContextConnection.DataContext.Model);
+                    // HasChanges is cleared only on success, so a failed save stays dirty.
+                    HasChanges = false;
                 }
                 catch (InvalidOperationException invalidOperationException)
                 {
@@ -197,10 +199,6 @@ namespace DaldaVia.UI.Modules.Administration
                 }
 
                 IsSaving = false;
-
-                // HasChanges is cleared even when saving failed, because the catch blocks only
-                // show the error.
-                HasChanges = false;
             }
         }
 

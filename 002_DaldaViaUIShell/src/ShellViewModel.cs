@@ -344,7 +344,7 @@ namespace DaldaVia.UI.Shell
                     // An aborted or failed setup ends the application with exit code -1. A setup
                     // that finished without a valid user or password only re-enables the shell and
                     // returns without loading modules.
-                    if (!result.RanToCompletion || result.Failed) // Application was not configured
+                    if (result == null || !result.RanToCompletion || result.Failed) // Application was not configured
                     {
                         Logger.Write(LogLevel.Info, "Initial configuration was not finished.");
                         if (Application.Current != null)

@@ -192,9 +192,9 @@ namespace DaldaVia.UI.Modules.Navigation
         /// <param name="types">The data level to update.</param>
         public void DataUpdated(EntityObjectTypes types)
         {
-            // Sections are reloaded only when both the section and command flags are set (the
-            // navigation tree editor saves both). Either flag alone does nothing.
-            if ((types & (EntityObjectTypes.NavigationSections | EntityObjectTypes.NavigationCommands)) == (EntityObjectTypes.NavigationSections | EntityObjectTypes.NavigationCommands))
+            // Sections are reloaded when the section or the command flag is set (the navigation
+            // tree editor saves both).
+            if ((types & (EntityObjectTypes.NavigationSections | EntityObjectTypes.NavigationCommands)) != EntityObjectTypes.None)
             {
                 this.Dispatcher.Invoke(() =>
                 {

@@ -144,6 +144,8 @@ namespace DaldaVia.Data.RoutingService
                     status.IsAvailable = true;
                     status.Error = null;
                 }
+                // Closing the response frees its connection for the next request.
+                response.Close();
             }
             catch (Exception error)
             {
