@@ -394,25 +394,16 @@ namespace DaldaVia.Windows.Controls
                     newEntity.SetMember(this.Relation, item);
                     changeTracker.Add(newEntity);
                 }
-                // Only one save runs at a time. When another "saveItem" job is already pending,
-                // this call only drops its own job, and the link records built above are not
-                // saved.
-                if (this.jobList.Count(c => c.Equals("saveItem")) > 1)
-                {
-                    RemoveJob("saveItem");
-                }
-                else
-                {
-                    this.DataContextConnection.DataContext.SaveChangesAsync(changeTracker)
-                        .ObserveOnDispatcher().Subscribe(_ => { }, ex => { ErrorDialog.ShowErrorMessage(ex); RemoveJob("saveItem"); }, () =>
-                        {
-                            RemoveJob("saveItem");
-                            // After saving, the list is reloaded from the store, which picks up
-                            // the new links' ItemUuid and group values.
-                            LoadSelectedItems(entity, backRelation);
-                           
-                        });
-                }
+                // Each call saves its own link records, also while an earlier save is pending.
+                this.DataContextConnection.DataContext.SaveChangesAsync(changeTracker)
+                    .ObserveOnDispatcher().Subscribe(_ => { }, ex => { ErrorDialog.ShowErrorMessage(ex); RemoveJob("saveItem"); }, () =>
+                    {
+                        RemoveJob("saveItem");
+                        // After saving, the list is reloaded from the store, which picks up
+                        // the new links' ItemUuid and group values.
+                        LoadSelectedItems(entity, backRelation);
+                       
+                    });
             }
             catch (Exception ex)
             {

@@ -33,6 +33,12 @@ namespace DaldaVia.SignalTracker
         object notification = new Object();
 
         /// <summary>
+        /// Set with each pulse of notification, so a pulse sent while the worker is not waiting
+        /// still starts its next pass.
+        /// </summary>
+        bool notified;
+
+        /// <summary>
         /// Pulsed by the worker after each full pass.
         /// </summary>
         object workDoneNotification = new Object();
@@ -74,6 +80,7 @@ namespace DaldaVia.SignalTracker
 
             lock (notification)
             {
+                notified = true;
                 Monitor.PulseAll(notification);
             }
         }
@@ -89,6 +96,7 @@ namespace DaldaVia.SignalTracker
 
             lock (notification)
             {
+                notified = true;
                 Monitor.PulseAll(notification);
             }
 
@@ -97,12 +105,19 @@ namespace DaldaVia.SignalTracker
 
         internal void WaitForCurrentWork()
         {
+            // After FinishWork no further pass runs.
+            if (WorkerCancellation.IsCancellationRequested)
+            {
+                return;
+            }
+
             // The worker needs this lock to send its end-of-pass pulse, so taking it before waking
             // the worker means that pulse cannot come before Monitor.Wait below releases the lock.
             lock (workDoneNotification)
             {
                 lock (notification)
                 {
+                    notified = true;
                     Monitor.PulseAll(notification);
                 }
 
@@ -118,10 +133,11 @@ namespace DaldaVia.SignalTracker
                 {
                     // FinishWork cancels before it pulses: a cancellation seen here means its pulse may
                     // already have gone by, and waiting for it would never end.
-                    if (!WorkerCancellation.IsCancellationRequested)
+                    if (!WorkerCancellation.IsCancellationRequested && !notified)
                     {
                         Monitor.Wait(notification);
                     }
+                    notified = false;
                 }
 
                 var trackers = default(ISignalTracker[]);

@@ -49,11 +49,11 @@ namespace DaldaVia.UI.Common
 
             XmlTextWriter textWritter = new XmlTextWriter(memoryStream, byteEncoding);
 
-            // The contract comes from the runtime type, not T, so a derived instance serializes as
-            // itself and a null object throws here. preserveObjectReferences is false, so an
+            // The contract comes from T, so Deserialize with T reads it back; a derived instance
+            // needs its type among the known types. preserveObjectReferences is false, so an
             // object reached twice is written twice and a cycle fails.
             DataContractSerializer serializer = new DataContractSerializer(
-                serializationObject.GetType(),
+                typeof(T),
                 knownTypes.Union(commonKnownTypes),
                 int.MaxValue,
                 false,

@@ -179,9 +179,8 @@ namespace DaldaVia.UI.Modules.Navigation
             // the dispatcher and waits for it.
             this.Dispatcher.Invoke(() =>
             {
-                // Actions are rebuilt against the default connection's data context, not the one
-                // currently selected in navigation.
-                this.RibbonTab.Model.UpdateActions(DataContextConnections.Default.DataContext);
+                // Actions are rebuilt against the data context selected in navigation.
+                this.RibbonTab.Model.UpdateActions(this.navigationView.ViewModel.SelectedDataContextConnection.DataContext);
                 this.navigationView.ViewModel.LoadSections();
             });
         }

@@ -191,10 +191,10 @@ namespace DaldaVia.Data.Database
             try
             {
                 // File.Delete does not throw when the file is missing, so this catch seldom runs.
-                // A missing directory raises DirectoryNotFoundException, which is not caught.
+                // A missing directory raises DirectoryNotFoundException, which is ignored alike.
                 File.Delete(filePath);
             }
-            catch (FileNotFoundException)
+            catch (Exception ex) when (ex is FileNotFoundException || ex is DirectoryNotFoundException)
             {
                 // file does not exist, ignore
             }
@@ -209,14 +209,14 @@ namespace DaldaVia.Data.Database
         /// <returns>byte array.</returns>
         protected override byte[] GetBlobContent(string containerName, string blobName, string categoryName)
         {
-            // A missing file returns null instead of throwing, so callers must treat null as "no
-            // blob", not as empty content.
+            // A missing file or folder returns null instead of throwing, so callers must treat null
+            // as "no blob", not as empty content.
             var blobPath = Path.Combine(this.BlobStoragePath, containerName, categoryName, blobName);
             try
             {
                 return File.ReadAllBytes(blobPath);
             }
-            catch (FileNotFoundException)
+            catch (Exception ex) when (ex is FileNotFoundException || ex is DirectoryNotFoundException)
             {
                 return null;
             }
@@ -240,7 +240,7 @@ namespace DaldaVia.Data.Database
                 var reader = new AsyncStreamReader(blobPath, completionSource);
                 reader.BeginRead();
             }
-            catch (FileNotFoundException)
+            catch (Exception ex) when (ex is FileNotFoundException || ex is DirectoryNotFoundException)
             {
                 // The FileStream constructor throws synchronously for a missing file, so this
                 // catch matches the null result of GetBlobContent.

@@ -1214,7 +1214,8 @@ namespace DaldaVia.Data.JsonConverters
                 if (o.Type == JTokenType.Object)
                 {
                     EntityObject relObject = handleRelationObject(o as JObject, model);
-                    kvp.Add(new KeyValuePair<object, object>(relation.Name, relObject));
+                    // An object still being read (a back-reference to a parent) is kept by its identifier.
+                    kvp.Add(new KeyValuePair<object, object>(relation.Name, (object)relObject ?? new Guid(o["ObjectUuid"].Value<string>())));
                 }
                 else if (o.Type == JTokenType.String)
                 {

@@ -326,7 +326,7 @@ namespace DaldaVia.Windows.Controls.ModelEntityControls
                 {
                     FileInfo fileInfo = new FileInfo((o as OpenFileDialog).FileName);
 
-                    if (fileInfo.Length > (MaxFileSizeInKB) * 1024L)
+                    if (MaxFileSizeInKB > 0 && fileInfo.Length > (MaxFileSizeInKB) * 1024L)
                     {
 
                         ErrorDialog.ShowMessage(string.Format(Properties.Resources.FileContentControl_FileSizeToBig, MaxFileSizeInKB), null);
@@ -342,7 +342,7 @@ namespace DaldaVia.Windows.Controls.ModelEntityControls
 
                     string fileNameNoPath = Path.GetFileName(fileName);
 
-                    if (inputStream.Length > (MaxFileSizeInKB) * 1024L)
+                    if (MaxFileSizeInKB > 0 && inputStream.Length > (MaxFileSizeInKB) * 1024L)
                     {
 
                         ErrorDialog.ShowMessage(string.Format(Properties.Resources.FileContentControl_FileSizeToBig, MaxFileSizeInKB), null);

@@ -70,9 +70,9 @@ namespace DaldaVia.SignalProcessing.Operations
                 if (this.CancellationToken.IsCancellationRequested)
                     return null;
             }
-            // The last group is added without the minimum-duration check, so it is kept even when
-            // short.
-            merged.Add(new DurationSignal(groupBegin.Value, groupEnd.Value));
+            // The last group is kept under the same minimum-duration check.
+            if (groupEnd - groupBegin >= this.MinimumDuration)
+                merged.Add(new DurationSignal(groupBegin.Value, groupEnd.Value));
 
             SignalBase[] result = merged.ToArray();
             return result;

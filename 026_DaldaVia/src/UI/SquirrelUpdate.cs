@@ -383,7 +383,9 @@ namespace DaldaVia.UI
                         {
                             processes.ForEach( p => p.Kill() );
                         }
-                        catch (Exception ex)
+                        // A process that cannot be killed (another user's, or elevated) ends the
+                        // wait through the outer catch.
+                        catch (Exception ex) when (!(ex is Win32Exception))
                         {
                             Logger.Write( LogLevel.Warning, ex, @"Could not kill legacy processes." );
                         }

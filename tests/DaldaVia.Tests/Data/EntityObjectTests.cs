@@ -142,6 +142,25 @@ namespace DaldaVia.Tests.Data
         }
 
         [Fact]
+        public void JsonConverterKeepsTheBackReferenceOfARelatedObjectToItsParent()
+        {
+            var model = CreateModel();
+            model.Entities["Customer"].Relations.Add(new Relation { Name = "LastOrder", Target = model.Entities["Order"], BackReferenceName = "LastOrderOf", IsNullable = true });
+            var customer = model.Entities["Customer"].CreateEntityObject<EntityObject>();
+            customer.SetMember("Name", "Smith");
+            var order = model.Entities["Order"].CreateEntityObject<EntityObject>();
+            order.SetMember("Customer", customer);
+            customer.SetMember("LastOrder", order);
+
+            var text = new StringWriter();
+            EntityObjectJsonConverter.WriteEntityObject(customer, new JsonTextWriter(text), new System.Collections.Generic.HashSet<Guid>());
+            var read = EntityObjectJsonConverter.ReadEntityObject(new JsonTextReader(new StringReader(text.ToString())), new System.Collections.Generic.Dictionary<string, ModelEntityBase>(), model, null, new System.Collections.Generic.Dictionary<Guid, EntityObject>());
+
+            // The order is read inside its customer, so it holds the customer by identifier.
+            Assert.Equal(customer.ObjectUuid, ((EntityObject)read.GetMember("LastOrder")).RelationIdentifiers["Customer"]);
+        }
+
+        [Fact]
         public void JsonConverterKeepsNullItemsAndStopsAtTruncatedInput()
         {
             var model = CreateModel();

@@ -140,6 +140,24 @@ namespace DaldaVia.Tests.Data
         }
 
         [Fact]
+        public void ABlobOfAnEntityWithoutStoredBlobsReadsAsNone()
+        {
+            var folder = this.path + ".blobs";
+            try
+            {
+                var storage = new LocalBlobStorage(folder, Guid.NewGuid());
+                storage.OpenOrCreateCurrentContainer();
+
+                Assert.Null(storage.GetBlobContent(Guid.NewGuid(), Guid.NewGuid(), Guid.NewGuid()));
+                Assert.Null(storage.GetBlobContentAsync(Guid.NewGuid(), Guid.NewGuid(), Guid.NewGuid()).Result);
+            }
+            finally
+            {
+                Directory.Delete(folder, true);
+            }
+        }
+
+        [Fact]
         public void SaveModelAddsAnEntityAndAPropertyThatAreStored()
         {
             using (var context = this.CreateContext())

@@ -1,6 +1,7 @@
 using System;
 using DaldaVia.Data;
 using DaldaVia.Data.DataModel;
+using DaldaVia.Data.QueryLanguage;
 using DaldaVia.Tests.QueryLanguage.Sql;
 using Xunit;
 
@@ -51,12 +52,21 @@ namespace DaldaVia.Tests.QueryLanguage
         [InlineData("USR_Customer", ":Round(Current.Amount, 2)")]
         [InlineData("USR_Customer", ":FormatNumber(Current.Amount, 'N2')")]
         [InlineData("USR_Invoice", ":Replace(Current.Number, 'a', 'b')")]
+        [InlineData("USR_Customer", ":LastOfInterval(Current.Created, 'Month')")]
         public void Functions_of_an_empty_field_give_null(string entity, string expression)
         {
             var model = SqlCompactSelectTests.CreateModel();
             var current = model.Entities[entity].CreateEntityObject<EntityObject>();
 
             Assert.Null(ExpressionCompiler.CompileExpression<object>(expression, model.Entities[entity]).Function(current));
+        }
+
+        [Fact]
+        public void A_computed_time_flag_of_FormatDateCanonical_is_refused()
+        {
+            var model = SqlCompactSelectTests.CreateModel();
+
+            Assert.Throws<SemanticException>(() => ExpressionCompiler.CompileExpression<object>(":FormatDateCanonical(Current.Created, Current.Amount > 100)", model.Entities["USR_Customer"]));
         }
 
         [Fact]

@@ -10,6 +10,7 @@ using DaldaVia.Data.DataModel;
 using DaldaVia.SignalProcessing;
 using DaldaVia.SignalProcessing.Definitions;
 using DaldaVia.SignalProcessing.Keyword.GenericExtractor;
+using DaldaVia.SignalProcessing.Operations;
 using DaldaVia.SignalProcessing.SignalTypes;
 using DaldaVia.SignalStorage;
 using DaldaVia.UI.Common;
@@ -146,6 +147,20 @@ namespace DaldaVia.Tests.Signals
                 Assert.Equal(new[] { "Invoice", "Offer" }, result["Email"].Cast<EmailSentSignal>().Select(m => m.Subject).OrderBy(s => s));
                 Assert.Empty(result["NonAllDayOutlookAppointments"]);
             }
+        }
+
+        [Fact]
+        public void AMergedGroupShorterThanTheMinimumIsDroppedAlsoAtTheEnd()
+        {
+            SignalBase[] merged = null;
+            using (var done = new ManualResetEventSlim())
+            {
+                var merge = new DurationMergeOperation(Priority.High, CancellationToken.None, TimeSpan.FromMinutes(10), TimeSpan.FromMinutes(30)) { Target = (operation, signals) => { merged = signals; done.Set(); } };
+                merge.SourceReady(null, new SignalBase[] { new DurationSignal(At(9), At(10)), new DurationSignal(At(11), At(11.25)) });
+                Assert.True(done.Wait(TimeSpan.FromSeconds(30)));
+            }
+
+            Assert.Equal(new[] { "09:00-10:00" }, Spans(merged));
         }
 
         [Fact]

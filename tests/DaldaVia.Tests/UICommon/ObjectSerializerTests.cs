@@ -30,5 +30,13 @@ namespace DaldaVia.Tests.UICommon
 
             Assert.Equal(value, ObjectSerializer.Deserialize<string>(text, Enumerable.Empty<System.Type>()));
         }
+
+        [Fact]
+        public void AValueWrittenAsItsBaseTypeIsReadBackAsIt()
+        {
+            var text = ObjectSerializer.Serialize<object>(5, Enumerable.Empty<System.Type>());
+
+            Assert.Equal(5, ObjectSerializer.Deserialize<object>(text, Enumerable.Empty<System.Type>()));
+        }
     }
 }

@@ -91,9 +91,13 @@ namespace DaldaVia.Data.QueryLanguage.Functions
 					return false;
 				}
 
-				// Parses the node text, so a non-literal argument text would make
-				// Convert.ToBoolean throw FormatException.
-				this.RenderTime = Convert.ToBoolean(function.Children[2].ToString());
+				// Parses the node text, so only a literal is accepted.
+				bool renderTime;
+				if (!bool.TryParse(function.Children[2].ToString(), out renderTime))
+				{
+					return false;
+				}
+				this.RenderTime = renderTime;
 			}
 
 			return true;

@@ -72,25 +72,28 @@ namespace DaldaVia.Data.QueryLanguage.Functions
 			MethodInfo addYears = typeof(DateTime).GetMethod("AddYears", BindingFlags.Public | BindingFlags.Instance);
 			ConstructorInfo ctor = typeof(DateTime).GetConstructor(new Type[] { typeof(int), typeof(int), typeof(int) });
 
+			// An empty date gives null; the interval end is computed only for a value.
+			Expression source = date;
+			Func<Expression, Expression> orNull = e => Expression.Condition(Expression.Equal(source, Expression.Constant(null, source.Type)), Expression.Constant(null, typeof(DateTime?)), Expression.Convert(e, typeof(DateTime?)));
 			date = Expression.Call(date, getValue);
 
 			switch (IntervalType)
 			{
 				case TimeIntervalType.Day:
-					return Expression.Call(date, getDate);
+					return orNull(Expression.Call(date, getDate));
 				case TimeIntervalType.Month:
 					// Moves back to the first of the month (day minus 1), adds one month and
 					// subtracts one day; e.g. 15 Feb 2024 goes to 1 Feb, then 1 Mar, then 29 Feb.
 					UnaryExpression daysToSubtract = Expression.MakeUnary(ExpressionType.NegateChecked, Expression.MakeBinary(ExpressionType.SubtractChecked, Expression.Call(date, getDay), Expression.Constant(1)), null);
-					return Expression.Call(
+					return orNull(Expression.Call(
 								Expression.Call(
 									Expression.Call(
 										Expression.Call(date, getDate), addDays, Expression.ConvertChecked(daysToSubtract, typeof(double))),
 											addMonths, Expression.Constant(1)),
-												addDays, Expression.Constant((double)-1));
+												addDays, Expression.Constant((double)-1)));
 				case TimeIntervalType.Week:
 					// FirstDayOfWeek defaults to Sunday when no third argument is given.
-					return Expression.Convert(Expression.Call(new Func<DateTime, System.DayOfWeek, DateTime>(DateTimeExtensions.LastDayOfWeek).Method, date, Expression.Constant(FirstDayOfWeek)), typeof(DateTime?));
+					return orNull(Expression.Call(new Func<DateTime, System.DayOfWeek, DateTime>(DateTimeExtensions.LastDayOfWeek).Method, date, Expression.Constant(FirstDayOfWeek)));
 				default:
 					throw new NotImplementedException(string.Format("LastOfInterval does not support TimeIntervalType {0} yet.", IntervalType.ToString()));
 			}
